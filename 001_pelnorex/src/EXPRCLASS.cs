@@ -1,0 +1,9 @@
+namespace Pelnorex
+{
+    /// <summary>
+    /// A node kind that stands for a class.
+    /// </summary>
+    internal class EXPRCLASS : EXPR
+    {
+    }
+}

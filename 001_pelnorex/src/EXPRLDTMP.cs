@@ -1,0 +1,10 @@
+namespace Pelnorex
+{
+    /// <summary>
+    /// Loads a value from a stored temporary.
+    /// </summary>
+    internal class EXPRLDTMP : EXPR
+    {
+        internal EXPRSTTMP TmpExpr;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pelnorex
+{
+    /// <summary>
+    /// An empty expression node.
+    /// </summary>
+    internal class EXPRNOP : EXPR
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pelnorex
+{
+    /// <summary>
+    /// A node kind that stands for a type.
+    /// </summary>
+    internal class EXPRTYPE : EXPR
+    {
+    }
+}

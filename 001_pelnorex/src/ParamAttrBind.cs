@@ -1,0 +1,258 @@
+namespace Pelnorex
+{
+    using System;
+    using System.Reflection.Emit;
+    using System.Runtime.InteropServices;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Binds attributes on a method's return value (index 0) and its parameters (index 1 to n). One
+    /// binder is reused, and Init resets it for each target.
+    /// </summary>
+    internal class ParamAttrBind : AttrBind
+    {
+        protected METHSYM methodSym;
+        protected PARAMINFO paramInfo;
+        protected TYPESYM paramTypeSym;
+        protected int index;
+
+        protected bool hasDefaultValue;
+        protected int etDefaultValue;
+
+        /// <summary>
+        /// Every parameter goes through Init and EmitPredefAttrs even when it has no attributes, so
+        /// ParamArray and Out can still be synthesized.
+        /// </summary>
+        public static void CompileParamList(COMPILER compiler, METHINFO methodInfo)
+        {
+            ParamAttrBind binder = new ParamAttrBind(compiler, methodInfo.MethodSym);
+
+            // Returning here also skips every parameter, so none of them are emitted.
+            if (methodInfo.MethodSym.ClassSym.HadAttributeError)
+                return;    // member is bogus!!
+            if (methodInfo.AttributesNode != null)
+            {
+                binder.Init(methodInfo.MethodSym.ReturnTypeSym, methodInfo.ReturnValueInfo, 0);
+                binder.ProcessAll(methodInfo.AttributesNode, null);
+            }
+            List<PARAMINFO> infos = methodInfo.ParameterInfos;
+            for (int i = 0; i < infos.Count; i++)
+            {
+                // For an accessor of a property whose attributes failed, the loop stops and the
+                // remaining parameters get nothing.
+                if (methodInfo.MethodSym.IsPropertyAccessor && methodInfo.MethodSym.PropertySym.HadAttributeError)
+                    break;    // member is bogus!!
+                PARAMINFO pInfo = infos[i];
+                // Index 0 is the return value, so parameter i uses i + 1. With two parameters the
+                // indexes are 1 and 2.
+                binder.Init(methodInfo.MethodSym.ParameterTypes[i], pInfo, i + 1);
+                if (pInfo.AttrBaseNode != null)
+                {
+                    UnknownAttrBind.Compile(compiler, methodInfo.MethodSym.ContainingDeclaration() as PARENTSYM, pInfo.AttrBaseNode);
+                    binder.ProcessAll(pInfo.AttrBaseNode, null);
+                }
+
+                binder.EmitPredefAttrs();
+            }
+        }
+
+        // Locals
+        protected byte[] rgb = new byte[256];
+
+        protected List<object> blob = new List<object>();
+
+        // Constructors
+        protected ParamAttrBind(COMPILER compiler, METHSYM method)
+            : base(compiler, false)
+        {
+            methodSym = method;
+        }
+
+        /// <summary>
+        /// Every piece of per-target state, including the default value blob, must be reset here.
+        /// Otherwise the previous parameter's default value would carry over.
+        /// </summary>
+        protected void Init(TYPESYM type, PARAMINFO info, int index)
+        {
+            paramTypeSym = type;
+            paramInfo = info;
+            this.index = index;
+            customAttributeList = null;
+            sym = methodSym;
+            hasDefaultValue = false;
+            etDefaultValue = 0;
+            blob.Clear();
+
+            Init((index == 0) ? AttributeTargets.ReturnValue : AttributeTargets.Parameter, methodSym.ContainingAggDeclSym);
+            // Properties are emitted once here without a default value. EmitPredefAttrs emits them
+            // again only if one was found.
+            EmitParamProps();
+        }
+
+        protected override void VerifyAndEmitPredef(ATTRNODE attrNode)
+        {
+            switch (predefinedAttribute)
+            {
+                case PREDEFATTR.IN:
+                    // In on an out parameter is an error, and IsIn stays false.
+                    if (paramTypeSym.IsPARAMMODSYM && (paramTypeSym as PARAMMODSYM).IsOut)
+                    {
+                        compiler.Error(attrNode, CSCERRID.ERR_InAttrOnOutParam);
+                    }
+                    else
+                    {
+                        paramInfo.IsIn = true;
+                        base.VerifyAndEmitPredef(attrNode);
+                    }
+                    break;
+                case PREDEFATTR.OUT:
+                    paramInfo.IsOut = true;
+                    base.VerifyAndEmitPredef(attrNode);
+                    break;
+                case PREDEFATTR.PARAMARRAY:
+                    {
+                        compiler.Error(attrNode, CSCERRID.ERR_ExplicitParamArray);
+                    }
+                    base.VerifyAndEmitPredef(attrNode);
+                    break;
+
+                case PREDEFATTR.CLSCOMPLIANT:
+                    // CLS warnings are skipped for delegate members other than Invoke, and when
+                    // CLS errors are not allowed.
+                    if (!(methodSym.ClassSym.IsDelegate && !methodSym.IsInvoke) && compiler.AllowCLSErrors())
+                    {
+                        if (attrTarget == ATTRTARGET.PARAMETER)
+                            compiler.Error(attrNode, CSCERRID.WRN_CLS_MeaninglessOnParam);
+                        else if (attrTarget == ATTRTARGET.RETURN)
+                            compiler.Error(attrNode, CSCERRID.WRN_CLS_MeaninglessOnReturn);
+                    }
+                    base.VerifyAndEmitPredef(attrNode);
+                    break;
+
+                case PREDEFATTR.DEFAULTVALUE:
+                    EXPR arg = (ctorExpr as EXPRCALL).ArgumentsExpr;
+                    while (arg != null)
+                    {
+                        EXPR arg1;
+                        if (arg.Kind == EXPRKIND.LIST)
+                        {
+                            arg1 = arg.AsBIN.Operand1;
+                            arg = arg.AsBIN.Operand2;
+                        }
+                        else
+                        {
+                            arg1 = arg;
+                            arg = null;
+                        }
+                        {
+                            // Type comparisons use the type behind ref or out.
+                            TYPESYM paramType = paramTypeSym.IsPARAMMODSYM ? (paramTypeSym as PARAMMODSYM).ParamTypeSym : paramTypeSym;
+                            // The cast operand's type must equal the parameter type unless the
+                            // parameter is object. Arrays and Type are rejected even when the
+                            // types match.
+                            if (arg1.Kind == EXPRKIND.CAST)
+                            {
+                                EXPR cast = (arg1 as EXPRCAST).Operand;
+                                TYPESYM castType = cast.TypeSym;
+                                if (castType != paramType && !paramType.IsPredefType(PREDEFTYPE.OBJECT))
+                                {
+                                    compiler.Error(attrNode, CSCERRID.ERR_DefaultValueTypeMustMatch);
+                                }
+                                else if (castType.Kind == SYMKIND.ARRAYSYM || castType.IsPredefType(PREDEFTYPE.TYPE))
+                                {
+                                    if (paramType.IsPredefType(PREDEFTYPE.OBJECT))
+                                        compiler.Error(attrNode, CSCERRID.ERR_DefaultValueBadValueType, new ErrArg(castType));
+                                    else
+                                        compiler.Error(attrNode, CSCERRID.ERR_DefaultValueBadParamType, new ErrArg(paramType));
+                                }
+                                else
+                                {
+                                    hasDefaultValue = true;
+                                    // Strings are stored as their value and other constants
+                                    // through AddAttrArg. The element type comes from the cast
+                                    // type's underlying type.
+                                    if (castType.IsPredefType(PREDEFTYPE.STRING))
+                                        blob.Add((cast as EXPRCONSTANT).GetStringValue());
+                                    else
+                                        AddAttrArg(cast, blob);
+                                    etDefaultValue = compiler.MainSymbolManager.GetElementType(castType.UnderlyingType() as AGGTYPESYM);
+                                }
+                            }
+                            else if (paramType.Kind == SYMKIND.ARRAYSYM || paramType.IsPredefType(PREDEFTYPE.TYPE))
+                            {
+                                compiler.Error(attrNode, CSCERRID.ERR_DefaultValueBadParamType, new ErrArg(paramType));
+                            }
+                            else if ((paramType.Kind != SYMKIND.AGGTYPESYM) || !(paramType as AGGTYPESYM).GetAggregate().IsReferenceType)
+                            {
+                                compiler.Error(attrNode, CSCERRID.ERR_DefaultValueTypeMustMatch);
+                            }
+                            else
+                            {
+                                hasDefaultValue = true;
+                                etDefaultValue = (int)ELEMENT_TYPE.CLASS;
+                            }
+                        }
+                    }
+                    break;
+
+                default:
+                    base.VerifyAndEmitPredef(attrNode);
+                    break;
+            }
+        }
+
+        protected override void ValidateAttrs()
+        {
+            // Out without In on a ref parameter is an error.
+            if (paramInfo.IsOut && !paramInfo.IsIn)
+            {
+                if (paramTypeSym.IsPARAMMODSYM && (paramTypeSym as PARAMMODSYM).IsRef)
+                    compiler.ErrorRef(null, CSCERRID.ERR_OutAttrOnRefParam, new ErrArgRef(methodSym));
+            }
+        }
+        protected void EmitParamProps()
+        {
+            compiler.Emitter.EmitParamProp(methodSym.MethodBuilder, index, paramTypeSym, paramInfo, hasDefaultValue, etDefaultValue, blob);
+        }
+        protected void EmitPredefAttrs()
+        {
+            // ParamArray for a params parameter, and Out for an out parameter, are synthesized
+            // even when the source does not write them.
+            if (paramInfo.IsParametersArray)
+            {
+                // Need to synthesize a ParamArray attribute
+                AGGTYPESYM typePA = compiler.GetReqPredefType(PREDEFTYPE.PARAMS, true);
+                ProcessSynthAttr(typePA, compiler.FuncBRec.BindSimplePredefinedAttribute(PREDEFTYPE.PARAMS), null);
+            }
+
+            if (paramTypeSym.IsPARAMMODSYM && (paramTypeSym as PARAMMODSYM).IsOut)
+            {
+                // Need to synthesize a Out attribute - so that it shows up in the metadata signature
+                AGGTYPESYM typeOut = compiler.GetReqPredefType(PREDEFTYPE.OUT, true);
+                ProcessSynthAttr(typeOut, compiler.FuncBRec.BindSimplePredefinedAttribute(PREDEFTYPE.OUT), null);
+            }
+
+            // emit. with or without a custom attribute
+            if (hasDefaultValue)
+                EmitParamProps();
+        }
+
+        internal override void EmitCustomAttribute(CustomAttributeBuilder caBuilder)
+        {
+            // The parameter builder is defined on the first attribute, on the method builder if
+            // there is one and otherwise on the constructor builder. It is stored in paramInfo, so
+            // later attributes reuse it.
+            if (paramInfo.ParameterBuilder == null && methodSym != null)
+            {
+                if (methodSym.MethodBuilder != null)
+                    paramInfo.ParameterBuilder = methodSym.MethodBuilder.DefineParameter(index, paramInfo.GetParameterAttributes(), paramInfo.Name);
+                else if (methodSym.ConstructorBuilder != null)
+                    paramInfo.ParameterBuilder = methodSym.ConstructorBuilder.DefineParameter(index, paramInfo.GetParameterAttributes(), paramInfo.Name);
+            }
+            if (paramInfo.ParameterBuilder == null)
+                return;
+
+            paramInfo.ParameterBuilder.SetCustomAttribute(caBuilder);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace Uncs
+{
+    using System;
+
+    public static class CSC
+    {
+        static void Main(string[] args)
+        {
+            try
+            {
+                Uncs.Compiler.Compile(args);
+            }
+            catch (Exception ex)
+            {
+                // Prints the exception's type, message and stack trace, not just the message.
+                Console.WriteLine($"{ex}");
+            }
+        }
+    }
+}
