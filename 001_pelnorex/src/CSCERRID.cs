@@ -875,6 +875,7 @@ internal enum CSCERRID
     ERR_MultiplePartialMethodImplementation = 842,
     ERR_BadModifierForPartialMethod = 843,
     ERR_PartialMethodHasOutParameter = 844,
+    ERR_ExitLabelInFlow = 845,
 
 	ERR_COUNT
 }

@@ -46,6 +46,76 @@ namespace Pelnorex
 		static object lockObject = new object();
 	} // public class SystemConsole
 
+	// desc: writes the banner, usage text and diagnostics of a tool to an IConsole
+	internal abstract class ConsoleOutput
+	{
+		protected IConsole console;
+		protected string errorPrefix;
+
+		internal ConsoleOutput(IConsole cons)
+		{
+			console = cons;
+		}
+
+		internal string ErrorPrefix { get { return errorPrefix; } }
+
+		internal virtual int ConsoleWidth { get { return console.Width; } }
+
+		internal virtual void PrintBanner()
+		{
+		}
+
+		internal void PrintInternal(string str, bool newLine)
+		{
+			if (newLine)
+				console.WriteLine(str);
+			else
+				console.Write(str);
+		}
+
+		internal void WriteLine()
+		{
+			console.WriteLine();
+		}
+
+		internal void PrintError(CError error)
+		{
+			console.WriteLine(error.ToString());
+		}
+
+		/// <summary>
+		/// Writes "syntax  description" with the description wrapped at the console's width and
+		/// indented under its column. Without a usable width, 80 columns are assumed.
+		/// </summary>
+		internal void PrintOption(string syntax, string description, int column)
+		{
+			int width;
+			try { width = ConsoleWidth; } catch (System.Exception) { width = 0; }
+			if (width < column + 20)
+				width = 80;
+			System.Text.StringBuilder line = new System.Text.StringBuilder(syntax.PadRight(column));
+			if (syntax.Length >= column)
+			{
+				console.WriteLine(syntax);
+				line.Length = 0;
+				line.Append(' ', column);
+			}
+			foreach (string word in (description ?? "").Split(' '))
+			{
+				if (line.Length > column && line.Length + 1 + word.Length >= width)
+				{
+					console.WriteLine(line.ToString());
+					line.Length = 0;
+					line.Append(' ', column);
+				}
+				if (line.Length > column)
+					line.Append(' ');
+				line.Append(word);
+			}
+			console.WriteLine(line.ToString().TrimEnd());
+		}
+	}
+
 	// desc: implementation of ConsoleOutput
 	// called by: CSCModule.CscConsoleMessage()
 	// Note: Error Message formatted, and used for an instance of CscConsoleOutput

@@ -1,4 +1,4 @@
-namespace Uncs
+namespace Pelnorex
 {
     using System;
 
@@ -8,7 +8,7 @@ namespace Uncs
         {
             try
             {
-                Uncs.Compiler.Compile(args);
+                Compiler.Compile(args);
             }
             catch (Exception ex)
             {

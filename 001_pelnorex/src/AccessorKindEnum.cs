@@ -1,0 +1,7 @@
+namespace Pelnorex
+{
+    internal enum AccessorKindEnum
+    {
+        None, Get, Set, Add, Remove
+    }
+}

@@ -1,0 +1,7 @@
+namespace Pelnorex
+{
+    internal enum AggKindEnum
+    {
+        Unknown, Class, Delegate, Interface, Struct, Enum
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Reflection;
+
+namespace Pelnorex
+{
+    /// <summary>
+    /// The assembly linker: binds the manifest output to its PE kind and checks its signing
+    /// before it is written. System.Reflection.Emit writes the manifest itself. Its diagnostics
+    /// are the AL ones of ALErrorInfoManager.
+    /// </summary>
+    internal class CAsmLink
+    {
+        private static readonly ALErrorInfoManager errorInfo = new ALErrorInfoManager();
+
+        private CController controller;
+        private CAssemblyBuilderEx assemblyBuilderEx;
+
+        internal CAsmLink(CController cntr)
+        {
+            controller = cntr;
+        }
+
+        internal bool Init()
+        {
+            assemblyBuilderEx = null;
+            return true;
+        }
+
+        internal bool SetAssemblyFile(CAssemblyBuilderEx asmBuilderEx)
+        {
+            if (asmBuilderEx == null || asmBuilderEx.AssemblyBuilder == null)
+            {
+                return false;
+            }
+            assemblyBuilderEx = asmBuilderEx;
+            return true;
+        }
+
+        internal void SetPEKind(PortableExecutableKinds peKind, ImageFileMachine machine)
+        {
+            if (assemblyBuilderEx != null)
+            {
+                assemblyBuilderEx.PEKind = peKind;
+                assemblyBuilderEx.Machine = machine;
+            }
+        }
+
+        /// <summary>
+        /// Only a module whose metadata was read can be linked in.
+        /// </summary>
+        internal bool AddImport(INFILESYM infile)
+        {
+            return infile.IsModuleLoaded;
+        }
+
+        internal bool EmitInternalExportedTypes()
+        {
+            return assemblyBuilderEx != null;
+        }
+
+        /// <summary>
+        /// Checks the signing request: delay signing needs a key, and full signing needs the
+        /// private key.
+        /// </summary>
+        internal bool PreCloseAssembly(uint assemblyID)
+        {
+            if (assemblyBuilderEx == null)
+            {
+                return false;
+            }
+            CAssemblyInitialAttributes attrs = controller.Compiler.AssemblyInitialAttributes;
+            if (attrs == null)
+            {
+                return true;
+            }
+            if (attrs.DelaySign && attrs.KeyBlob == null && attrs.KeyName == null)
+            {
+                Error(ALERRID.WRN_DelaySignWithNoKey);
+            }
+            if (!attrs.DelaySign && attrs.KeyBlob != null && (attrs.KeyBlob.Length == 0 || attrs.KeyBlob[0] != 0x07))
+            {
+                Error(ALERRID.ERR_NeedPrivateKey, attrs.KeyFile);
+                return false;
+            }
+            return true;
+        }
+
+        internal bool CloseAssembly(uint assemblyID)
+        {
+            bool ok = assemblyBuilderEx != null;
+            assemblyBuilderEx = null;
+            return ok;
+        }
+
+        private void Error(ALERRID id, params object[] args)
+        {
+            string format = CResources.GetString(errorInfo.GetResourceNumber(id)) ?? id.ToString();
+            ERRORKIND kind = errorInfo.GetSeverity(id) > 0 ? ERRORKIND.WARNING : ERRORKIND.ERROR;
+            controller.SubmitError(new CError(kind, errorInfo.Prefix, errorInfo.GetErrorNumber(id), string.Format(format, args)));
+        }
+    }
+}

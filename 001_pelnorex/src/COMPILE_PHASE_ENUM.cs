@@ -1,0 +1,7 @@
+namespace Pelnorex
+{
+    internal enum COMPILE_PHASE_ENUM
+    {
+        DECLARETYPES, IMPORTTYPES, DEFINE, PREPARE, COMPILE, WRITEOUTPUT, WRITEINCFILE
+    }
+}

@@ -1,0 +1,8 @@
+namespace Pelnorex
+{
+    internal enum DELIMKIND
+    {
+        START,
+        END,
+    }
+}

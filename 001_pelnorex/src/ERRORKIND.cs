@@ -1,0 +1,10 @@
+namespace Pelnorex
+{
+    internal enum ERRORKIND
+    {
+        NONE,
+        WARNING,
+        ERROR,
+        FATAL,
+    }
+}

@@ -1,0 +1,527 @@
+using System;
+using System.Collections.Generic;
+
+namespace Pelnorex
+{
+    // Overload resolution: applicability (ref/out, params in expanded form), type argument
+    // inference, the better function member, argument conversion.
+    internal partial class FUNCBREC
+    {
+        /// <summary>
+        /// Chooses the best applicable candidate for args; reports (when report is set) and returns
+        /// null when there is none or it is ambiguous.
+        /// </summary>
+        private METHLIST ResolveOverload(BASENODE tree, List<SymWithType> cands, List<EXPR> args, TypeArray typeArgs, string name, bool report)
+        {
+            List<METHLIST> applicable = new List<METHLIST>();
+            bool inferenceFailed = false;
+            foreach (SymWithType swt in cands)
+            {
+                METHPROPSYM mp = swt.Sym as METHPROPSYM;
+                if (mp == null)
+                {
+                    continue;
+                }
+                METHSYM meth = mp as METHSYM;
+                int arity = meth == null ? 0 : TypeArray.Size(meth.TypeVariables);
+                TypeArray methArgs = BSYMMGR.EmptyTypeArray;
+                if (arity > 0)
+                {
+                    if (TypeArray.Size(typeArgs) == arity)
+                    {
+                        methArgs = typeArgs;
+                    }
+                    else if (TypeArray.Size(typeArgs) == 0)
+                    {
+                        methArgs = InferTypeArgs(meth, swt.AggTypeSym, args);
+                        if (methArgs == null)
+                        {
+                            inferenceFailed = true;
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        continue;
+                    }
+                }
+                else if (TypeArray.Size(typeArgs) > 0)
+                {
+                    continue;
+                }
+                TypeArray ps = SymMgr.SubstTypeArray(mp.ParameterTypes, swt.AggTypeSym.AllTypeArguments, methArgs);
+                METHLIST entry = new METHLIST();
+                entry.MethPropWithInst.Set(mp, swt.AggTypeSym, methArgs);
+                if (IsApplicable(args, ps))
+                {
+                    entry.ParameterTypes = ps;
+                    applicable.Add(entry);
+                    continue;
+                }
+                TypeArray expanded = ExpandParams(mp, ps, args.Count);
+                if (expanded != null && IsApplicable(args, expanded))
+                {
+                    entry.ParameterTypes = expanded;
+                    entry.IsExpanded = true;
+                    applicable.Add(entry);
+                }
+            }
+            if (applicable.Count == 0)
+            {
+                if (report)
+                {
+                    ReportBadArgs(tree, cands, args, name, inferenceFailed);
+                }
+                return null;
+            }
+            METHLIST best = applicable[0];
+            for (int i = 1; i < applicable.Count; i++)
+            {
+                if (Better(applicable[i], best, args))
+                {
+                    best = applicable[i];
+                }
+            }
+            foreach (METHLIST other in applicable)
+            {
+                if (other != best && !Better(best, other, args))
+                {
+                    if (report)
+                    {
+                        compiler.Error(tree, CSCERRID.ERR_AmbigCall, new ErrArg(best.MethPropWithInst.Sym), new ErrArg(other.MethPropWithInst.Sym));
+                    }
+                    return null;
+                }
+            }
+            return best;
+        }
+
+        /// <summary>
+        /// The parameter types of the expanded form of a params method for count arguments.
+        /// </summary>
+        private static TypeArray ExpandParams(METHPROPSYM mp, TypeArray ps, int count)
+        {
+            if (!mp.IsParameterArray || ps.Count == 0 || count < ps.Count - 1)
+            {
+                return null;
+            }
+            ARRAYSYM array = ps[ps.Count - 1] as ARRAYSYM;
+            if (array == null || array.Rank != 1)
+            {
+                return null;
+            }
+            TypeArray expanded = new TypeArray();
+            for (int i = 0; i < count; i++)
+            {
+                expanded.Add(i < ps.Count - 1 ? ps[i] : array.ElementTypeSym);
+            }
+            return expanded;
+        }
+
+        private bool IsApplicable(List<EXPR> args, TypeArray ps)
+        {
+            if (args.Count != ps.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < args.Count; i++)
+            {
+                if (!IsArgConvertible(args[i], ps[i]))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private bool IsArgConvertible(EXPR arg, TYPESYM param)
+        {
+            if (arg.Kind == EXPRKIND.ADDR || param.IsPARAMMODSYM)
+            {
+                return arg.TypeSym == param;
+            }
+            return Convert(arg, param, ConvFlags.NoError, null) != null;
+        }
+
+        /// <summary>
+        /// Whether a is a better function member than b for args.
+        /// </summary>
+        private bool Better(METHLIST a, METHLIST b, List<EXPR> args)
+        {
+            bool aBetter = false, bBetter = false;
+            for (int i = 0; i < args.Count; i++)
+            {
+                int r = BetterConversion(args[i], a.ParameterTypes[i], b.ParameterTypes[i]);
+                aBetter |= r == 1;
+                bBetter |= r == 2;
+            }
+            if (aBetter != bBetter)
+            {
+                return aBetter;
+            }
+            if (aBetter || a.ParameterTypes != b.ParameterTypes && !SameTypes(a.ParameterTypes, b.ParameterTypes))
+            {
+                return false;
+            }
+            METHSYM ma = a.MethPropWithInst.Sym as METHSYM, mb = b.MethPropWithInst.Sym as METHSYM;
+            int ga = ma == null ? 0 : TypeArray.Size(ma.TypeVariables), gb = mb == null ? 0 : TypeArray.Size(mb.TypeVariables);
+            if (ga != gb)
+            {
+                return ga == 0;
+            }
+            if (a.IsExpanded != b.IsExpanded)
+            {
+                return !a.IsExpanded;
+            }
+            if (a.IsExpanded)
+            {
+                return TypeArray.Size(a.MethPropWithInst.MethPropSym.ParameterTypes) > TypeArray.Size(b.MethPropWithInst.MethPropSym.ParameterTypes);
+            }
+            return CountTypeVars(a.MethPropWithInst.MethPropSym.ParameterTypes) < CountTypeVars(b.MethPropWithInst.MethPropSym.ParameterTypes);
+        }
+
+        private static bool SameTypes(TypeArray a, TypeArray b)
+        {
+            if (a.Count != b.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < a.Count; i++)
+            {
+                if (a[i] != b[i])
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private static int CountTypeVars(TypeArray types)
+        {
+            int count = 0;
+            for (int i = 0; i < TypeArray.Size(types); i++)
+            {
+                if (types[i].IsTYVARSYM)
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// 1 when converting arg to p1 is better than to p2, 2 for the reverse, 0 for neither.
+        /// </summary>
+        private int BetterConversion(EXPR arg, TYPESYM p1, TYPESYM p2)
+        {
+            if (p1 == p2)
+            {
+                return 0;
+            }
+            TYPESYM s = arg.TypeSym;
+            if (s == p1)
+            {
+                return 1;
+            }
+            if (s == p2)
+            {
+                return 2;
+            }
+            bool c12 = IsImplicitTypeConv(p1, p2), c21 = IsImplicitTypeConv(p2, p1);
+            if (c12 != c21)
+            {
+                return c12 ? 1 : 2;
+            }
+            if (IsSignedBetter(p1, p2))
+            {
+                return 1;
+            }
+            return IsSignedBetter(p2, p1) ? 2 : 0;
+        }
+
+        private static bool IsSignedBetter(TYPESYM a, TYPESYM b)
+        {
+            if (!a.IsPredefined() || !b.IsPredefined())
+            {
+                return false;
+            }
+            PREDEFTYPE pa = a.GetPredefType(), pb = b.GetPredefType();
+            switch (pa)
+            {
+                case PREDEFTYPE.SBYTE:
+                    return pb == PREDEFTYPE.BYTE || pb == PREDEFTYPE.USHORT || pb == PREDEFTYPE.UINT || pb == PREDEFTYPE.ULONG;
+                case PREDEFTYPE.SHORT:
+                    return pb == PREDEFTYPE.USHORT || pb == PREDEFTYPE.UINT || pb == PREDEFTYPE.ULONG;
+                case PREDEFTYPE.INT:
+                    return pb == PREDEFTYPE.UINT || pb == PREDEFTYPE.ULONG;
+                case PREDEFTYPE.LONG:
+                    return pb == PREDEFTYPE.ULONG;
+            }
+            return false;
+        }
+
+        private void ReportBadArgs(BASENODE tree, List<SymWithType> cands, List<EXPR> args, string name, bool inferenceFailed)
+        {
+            if (inferenceFailed)
+            {
+                compiler.Error(tree, CSCERRID.ERR_CantInferMethTypeArgs, new ErrArg(cands[0].Sym));
+                return;
+            }
+            foreach (SymWithType swt in cands)
+            {
+                METHPROPSYM mp = swt.Sym as METHPROPSYM;
+                if (mp == null)
+                {
+                    continue;
+                }
+                TypeArray ps = SymMgr.SubstTypeArray(mp.ParameterTypes, swt.AggTypeSym);
+                if (TypeArray.Size(ps) != args.Count)
+                {
+                    ps = ExpandParams(mp, ps, args.Count);
+                    if (ps == null)
+                    {
+                        continue;
+                    }
+                }
+                compiler.Error(tree, CSCERRID.ERR_BadArgTypes, new ErrArg(mp));
+                for (int i = 0; i < args.Count; i++)
+                {
+                    if (IsArgConvertible(args[i], ps[i]))
+                    {
+                        continue;
+                    }
+                    BASENODE argNode = args[i].TreeNode ?? tree;
+                    if (ps[i].IsPARAMMODSYM)
+                    {
+                        compiler.Error(argNode, CSCERRID.ERR_BadArgRef, new ErrArg(i + 1), new ErrArg((ps[i] as PARAMMODSYM).IsOut ? "out" : "ref"));
+                    }
+                    else if (args[i].Kind == EXPRKIND.ADDR)
+                    {
+                        compiler.Error(argNode, CSCERRID.ERR_BadArgExtraRef, new ErrArg(i + 1), new ErrArg((args[i].TypeSym as PARAMMODSYM).IsOut ? "out" : "ref"));
+                    }
+                    else
+                    {
+                        compiler.Error(argNode, CSCERRID.ERR_BadArgType, new ErrArg(i + 1), new ErrArg(args[i].TypeSym), new ErrArg(ps[i]));
+                    }
+                    break;
+                }
+                return;
+            }
+            compiler.Error(tree, CSCERRID.ERR_BadArgCount, new ErrArg(name), new ErrArg(args.Count));
+        }
+
+        /// <summary>
+        /// The arguments converted to the parameters of the chosen candidate; in expanded form
+        /// the trailing ones become the params array.
+        /// </summary>
+        private List<EXPR> ConvertArgs(BASENODE tree, METHLIST best, List<EXPR> args)
+        {
+            List<EXPR> result = new List<EXPR>();
+            TypeArray declared = best.MethPropWithInst.MethPropSym.ParameterTypes;
+            int fixedCount = best.IsExpanded ? declared.Count - 1 : args.Count;
+            for (int i = 0; i < args.Count; i++)
+            {
+                EXPR arg = args[i];
+                if (arg.Kind == EXPRKIND.ADDR)
+                {
+                    EXPR target = (arg as EXPRBINOP).Operand1;
+                    if (target.Kind == EXPRKIND.LOCAL)
+                    {
+                        NoteAssigned((target as EXPRLOCAL).LocVarSym, arg);
+                    }
+                }
+                else if (arg.Kind != EXPRKIND.WRAP)
+                {
+                    arg = MustConvert(arg, best.ParameterTypes[i], arg.TreeNode ?? tree);
+                }
+                result.Add(arg);
+            }
+            if (best.IsExpanded)
+            {
+                TYPESYM arrayType = SymMgr.SubstType(declared[declared.Count - 1], best.MethPropWithInst.AggTypeSym.AllTypeArguments, best.MethPropWithInst.TypeArguments);
+                EXPRARRINIT array = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, arrayType);
+                array.DimSizes.Add(args.Count - fixedCount);
+                array.ArgumentsExpr = MakeList(result.GetRange(fixedCount, result.Count - fixedCount));
+                result.RemoveRange(fixedCount, result.Count - fixedCount);
+                result.Add(array);
+            }
+            return result;
+        }
+
+        //------------------------------------------------------------
+        // Type argument inference
+        //------------------------------------------------------------
+
+        /// <summary>
+        /// Infers the type arguments of a generic method from the argument types; null when a
+        /// type parameter gets no bound or no single best one.
+        /// </summary>
+        private TypeArray InferTypeArgs(METHSYM meth, AGGTYPESYM type, List<EXPR> args)
+        {
+            int count = meth.TypeVariables.Count;
+            List<TYPESYM>[] bounds = new List<TYPESYM>[count];
+            for (int i = 0; i < count; i++)
+            {
+                bounds[i] = new List<TYPESYM>();
+            }
+            TypeArray ps = SymMgr.SubstTypeArray(meth.ParameterTypes, type);
+            TypeArray expanded = args.Count == ps.Count ? null : ExpandParams(meth, ps, args.Count);
+            if (expanded == null && args.Count != ps.Count)
+            {
+                return null;
+            }
+            for (int i = 0; i < args.Count; i++)
+            {
+                TYPESYM argType = args[i].TypeSym;
+                if (argType == null || argType.IsNULLSYM || argType.IsMETHGRPSYM || argType.IsANONMETHSYM || argType.IsLAMBDAEXPRSYM || argType.IsERRORSYM)
+                {
+                    continue;
+                }
+                InferFrom((expanded ?? ps)[i], argType, bounds);
+            }
+            List<TYPESYM> result = new List<TYPESYM>();
+            foreach (List<TYPESYM> b in bounds)
+            {
+                TYPESYM best = null;
+                foreach (TYPESYM candidate in b)
+                {
+                    bool all = true;
+                    foreach (TYPESYM other in b)
+                    {
+                        if (other != candidate && !IsImplicitTypeConv(other, candidate))
+                        {
+                            all = false;
+                            break;
+                        }
+                    }
+                    if (all && (best == null || best == candidate))
+                    {
+                        best = candidate;
+                    }
+                    else if (all)
+                    {
+                        return null;
+                    }
+                }
+                if (best == null)
+                {
+                    return null;
+                }
+                result.Add(best);
+            }
+            return SymMgr.AllocParams(result);
+        }
+
+        private void InferFrom(TYPESYM param, TYPESYM arg, List<TYPESYM>[] bounds)
+        {
+            switch (param.Kind)
+            {
+                case SYMKIND.TYVARSYM:
+                    {
+                        TYVARSYM tv = param as TYVARSYM;
+                        if (tv.IsMethodTypeVariable && tv.Index >= 0 && tv.Index < bounds.Length && !bounds[tv.Index].Contains(arg))
+                        {
+                            bounds[tv.Index].Add(arg);
+                        }
+                        return;
+                    }
+                case SYMKIND.PARAMMODSYM:
+                    if (arg.IsPARAMMODSYM)
+                    {
+                        InferFrom((param as PARAMMODSYM).ParamTypeSym, (arg as PARAMMODSYM).ParamTypeSym, bounds);
+                    }
+                    return;
+                case SYMKIND.ARRAYSYM:
+                    if (arg.IsARRAYSYM && (arg as ARRAYSYM).Rank == (param as ARRAYSYM).Rank)
+                    {
+                        InferFrom((param as ARRAYSYM).ElementTypeSym, (arg as ARRAYSYM).ElementTypeSym, bounds);
+                    }
+                    return;
+                case SYMKIND.NUBSYM:
+                    if (arg.IsNUBSYM)
+                    {
+                        InferFrom((param as NUBSYM).BaseTypeSym, (arg as NUBSYM).BaseTypeSym, bounds);
+                    }
+                    return;
+                case SYMKIND.AGGTYPESYM:
+                    {
+                        AGGTYPESYM p = param as AGGTYPESYM;
+                        if (TypeArray.Size(p.AllTypeArguments) == 0)
+                        {
+                            return;
+                        }
+                        AGGTYPESYM match = FindInstance(arg, p.GetAggregate());
+                        if (match != null)
+                        {
+                            for (int i = 0; i < p.AllTypeArguments.Count; i++)
+                            {
+                                InferFrom(p.AllTypeArguments[i], match.AllTypeArguments[i], bounds);
+                            }
+                        }
+                        return;
+                    }
+            }
+        }
+
+        /// <summary>
+        /// The instance of agg that type is, derives from or implements (arrays implement the
+        /// generic list interfaces of their element type).
+        /// </summary>
+        private AGGTYPESYM FindInstance(TYPESYM type, AGGSYM agg)
+        {
+            if (type.IsNUBSYM)
+            {
+                type = (type as NUBSYM).GetAggTypeSym();
+            }
+            if (type.IsARRAYSYM)
+            {
+                ARRAYSYM array = type as ARRAYSYM;
+                if (array.Rank == 1 && TypeArray.Size(agg.TypeVariables) == 1 && compiler.IsBaseType(array, SymMgr.GetInstAgg(agg, SymMgr.AllocParams(array.ElementTypeSym))))
+                {
+                    return SymMgr.GetInstAgg(agg, SymMgr.AllocParams(array.ElementTypeSym));
+                }
+                type = PT(PREDEFTYPE.ARRAY);
+            }
+            if (type.IsTYVARSYM)
+            {
+                TypeArray bounds = (type as TYVARSYM).BoundArray;
+                for (int i = 0; i < TypeArray.Size(bounds); i++)
+                {
+                    AGGTYPESYM found = FindInstance(bounds[i], agg);
+                    if (found != null)
+                    {
+                        return found;
+                    }
+                }
+                return null;
+            }
+            AGGTYPESYM ats = type as AGGTYPESYM;
+            if (ats == null)
+            {
+                return null;
+            }
+            for (AGGTYPESYM t = ats; t != null; t = t.GetBaseClass())
+            {
+                if (t.GetAggregate() == agg)
+                {
+                    return t;
+                }
+            }
+            TypeArray ifaces = ats.GetIfacesAll();
+            AGGTYPESYM result = null;
+            for (int i = 0; i < TypeArray.Size(ifaces); i++)
+            {
+                AGGTYPESYM iface = ifaces[i] as AGGTYPESYM;
+                if (iface != null && iface.GetAggregate() == agg)
+                {
+                    if (result != null && result != iface)
+                    {
+                        return null;
+                    }
+                    result = iface;
+                }
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,691 @@
+using System;
+using System.Collections.Generic;
+
+namespace Pelnorex
+{
+    /// <summary>
+    /// Binds method bodies, field initializers and constant expressions into EXPR trees (see
+    /// /work/tools/EXPR-CONTRACT.md for the shapes ILGENREC reads). The class is split over the
+    /// FUNCBREC.*.cs files: lookup, statements, expressions, operators, conversions, calls, flow.
+    /// </summary>
+    internal partial class FUNCBREC
+    {
+        private COMPILER compiler;
+        internal CHECKEDCONTEXT CheckedContext = new CHECKEDCONTEXT();
+        internal LOOPLABELS LoopLabels;
+
+        private METHSYM methSym;
+        private METHINFO methInfo;
+        private AGGSYM parentAgg;
+        private DECLSYM parentDecl;
+        private SCOPESYM outerScope, curScope;
+        private EXPRBLOCK curBlock;
+        private LOCVARSYM thisPointer;
+        private EXPRSWITCH curSwitch;
+        private TYPESYM curSwitchGovern;
+        private bool isUnsafe;
+        private bool inFieldInit, inCtorPreamble;
+        private MEMBVARSYM evaluatingField;
+        private readonly Stack<bool> unsafeStack = new Stack<bool>();
+        private readonly List<LOCVARSYM> userLocals = new List<LOCVARSYM>();
+        private readonly List<EXPRLABEL> userLabels = new List<EXPRLABEL>();
+        private readonly HashSet<LOCVARSYM> assignedLocals = new HashSet<LOCVARSYM>();
+
+        internal FUNCBREC(COMPILER comp)
+        {
+            compiler = comp;
+        }
+
+        private BSYMMGR SymMgr { get { return compiler.MainSymbolManager; } }
+
+        internal void DiscardLocalState()
+        {
+            methSym = null;
+            methInfo = null;
+            outerScope = curScope = null;
+            curBlock = null;
+            thisPointer = null;
+            curSwitch = null;
+            LoopLabels = null;
+            inFieldInit = inCtorPreamble = false;
+            userLocals.Clear();
+            userLabels.Clear();
+            assignedLocals.Clear();
+        }
+
+        internal void SetUnsafe(bool unsafeContext)
+        {
+            unsafeStack.Push(isUnsafe);
+            isUnsafe = unsafeContext;
+        }
+
+        internal void ResetUnsafe()
+        {
+            isUnsafe = unsafeStack.Count > 0 && unsafeStack.Pop();
+        }
+
+        internal bool IsThisPointer(EXPR expr)
+        {
+            return expr.Kind == EXPRKIND.LOCAL && (expr as EXPRLOCAL).LocVarSym.IsThis;
+        }
+
+        internal EXPRLABEL NewExprLabel()
+        {
+            EXPRLABEL label = New<EXPRLABEL>(EXPRKIND.LABEL, null, null);
+            label.ScopeSym = curScope;
+            return label;
+        }
+
+        /// <summary>
+        /// Orders switch labels by key; the default label (no key) sorts last, a null string first.
+        /// </summary>
+        internal static int CompareSwitchLabels(EXPRSWITCHLABEL e1, EXPRSWITCHLABEL e2)
+        {
+            EXPRCONSTANT k1 = e1.KeyExpr as EXPRCONSTANT, k2 = e2.KeyExpr as EXPRCONSTANT;
+            if (k1 == null || k2 == null)
+            {
+                return (k1 == null ? 1 : 0) - (k2 == null ? 1 : 0);
+            }
+            if (k1.ConstVal.IsString || k2.ConstVal.IsString || k1.ConstVal.IsNull || k2.ConstVal.IsNull)
+            {
+                return string.CompareOrdinal(k1.GetStringValue(), k2.GetStringValue());
+            }
+            if (k1.TypeSym.IsUnsigned())
+            {
+                return k1.ConstVal.GetULong().CompareTo(k2.ConstVal.GetULong());
+            }
+            return k1.ConstVal.GetLong().CompareTo(k2.ConstVal.GetLong());
+        }
+
+        //------------------------------------------------------------
+        // Entry points
+        //------------------------------------------------------------
+
+        /// <summary>
+        /// Binds the body of a method, constructor, accessor or operator. Returns null when there is
+        /// nothing to generate or when binding reported errors.
+        /// </summary>
+        internal EXPRBLOCK CompileMethod(METHSYM meth, METHINFO info)
+        {
+            int errors = compiler.ErrorCount();
+            InitMethod(meth, info);
+            BASENODE tree = meth.ParseTreeNode;
+            BLOCKNODE body = null;
+            if (tree is METHODBASENODE)
+            {
+                body = (tree as METHODBASENODE).BodyNode;
+            }
+            else if (tree is ACCESSORNODE)
+            {
+                body = (tree as ACCESSORNODE).BodyNode;
+            }
+
+            EXPRBLOCK block = New<EXPRBLOCK>(EXPRKIND.BLOCK, tree, null);
+            block.ScopeSym = outerScope;
+            curBlock = block;
+            StmtList list = new StmtList();
+            if (meth.IsCtor)
+            {
+                BindCtorPreamble(tree as CTORMETHODNODE, list);
+            }
+            if (meth.IsAutoImplementedAccessor)
+            {
+                list.Add(BindAutoAccessor(tree));
+            }
+            else if (meth.IsEventAccessor && body == null)
+            {
+                list.Add(BindFieldLikeEventAccessor(tree));
+            }
+            if (body != null)
+            {
+                list.Add(BindBlock(body));
+            }
+            block.StatementsExpr = list.First;
+
+            FinishMethod(block);
+            if (compiler.ErrorCount() != errors)
+            {
+                return null;
+            }
+            return block;
+        }
+
+        private void InitMethod(METHSYM meth, METHINFO info)
+        {
+            DiscardLocalState();
+            methSym = meth;
+            methInfo = info;
+            parentAgg = meth.ClassSym;
+            parentDecl = meth.ContainingAggDeclSym ?? parentAgg.FirstDeclSym;
+            CheckedContext.IsNormal = compiler.GetCheckedMode();
+            CheckedContext.IsConstant = true;
+            isUnsafe = meth.IsUnsafe || IsUnsafeDecl(parentDecl);
+            outerScope = curScope = NewScope(meth.ParseTreeNode, SCOPEFLAGS.NONE);
+            info.OuterScopeSym = outerScope;
+            info.MethodSym = meth;
+
+            if (!meth.IsStatic)
+            {
+                thisPointer = NewLocal("<this>", parentAgg.GetThisType(), meth.ParseTreeNode);
+                thisPointer.IsThis = true;
+                thisPointer.LocSlotInfo.IsParameter = true;
+                thisPointer.LocSlotInfo.Index = 0;
+                thisPointer.LocSlotInfo.IsReferenceParameter = parentAgg.IsValueType;
+            }
+            TypeArray ptypes = meth.ParameterTypes;
+            int count = TypeArray.Size(ptypes);
+            for (int i = 0; i < count; i++)
+            {
+                string name = i < info.ParameterInfos.Count ? info.ParameterInfos[i].Name : null;
+                if (name == null)
+                {
+                    name = meth.AccessorKind != AccessorKindEnum.None && i == count - 1
+                        ? compiler.NameManager.GetPredefinedName(PREDEFNAME.VALUE) : "<p" + i + ">";
+                }
+                TYPESYM type = ptypes[i];
+                BASENODE ptree = i < info.ParameterInfos.Count ? info.ParameterInfos[i].ParameterNode : null;
+                LOCVARSYM param = NewLocal(name, type.IsPARAMMODSYM ? (type as PARAMMODSYM).ParamTypeSym : type, ptree);
+                param.LocSlotInfo.IsParameter = true;
+                param.LocSlotInfo.Index = i + (meth.IsStatic ? 0 : 1);
+                if (type.IsPARAMMODSYM)
+                {
+                    param.LocSlotInfo.IsReferenceParameter = true;
+                    if ((type as PARAMMODSYM).IsOut)
+                    {
+                        outParams.Add(param);
+                    }
+                }
+                param.IsReferenced = true;
+            }
+        }
+
+        private static bool IsUnsafeDecl(DECLSYM decl)
+        {
+            for (; decl != null; decl = decl.ParentDeclSym)
+            {
+                if (decl is AGGDECLSYM && (decl as AGGDECLSYM).IsUnsafe)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Reachability, the missing return check, definite assignment, and the warnings about
+        /// unused locals and labels.
+        /// </summary>
+        private void FinishMethod(EXPRBLOCK block)
+        {
+            ReachabilityChecker checker = new ReachabilityChecker(compiler);
+            checker.SetReachability(block, true);
+            RealizeAllGotos(block.StatementsExpr, checker);
+            methInfo.HasReturnAsLeave = checker.HasReturnAsLeave;
+            if (block.ReachableEnd() && !methSym.ReturnTypeSym.IsVOIDSYM && methSym.ReturnTypeSym != null)
+            {
+                compiler.Error(EndNode(methSym.ParseTreeNode), CSCERRID.ERR_ReturnExpected, new ErrArg(methSym));
+            }
+            CheckDefiniteAssignment(block);
+            foreach (EXPRLABEL label in userLabels)
+            {
+                if ((label.Flags & EXPRFLAG.CTOR) == 0)
+                {
+                    compiler.Error(label.TreeNode, CSCERRID.WRN_UnreferencedLabel);
+                }
+            }
+            foreach (LOCVARSYM local in userLocals)
+            {
+                if (!local.IsReferenced && !local.IsConst)
+                {
+                    if (!assignedLocals.Contains(local))
+                    {
+                        compiler.Error(local.ParseTreeNode, CSCERRID.WRN_UnreferencedVar, new ErrArg(local.Name));
+                    }
+                    else if (!local.IsUsed)
+                    {
+                        compiler.Error(local.ParseTreeNode, CSCERRID.WRN_UnreferencedVarAssg, new ErrArg(local.Name));
+                    }
+                }
+            }
+        }
+
+        private static BASENODE EndNode(BASENODE tree)
+        {
+            if (tree is METHODBASENODE && (tree as METHODBASENODE).BodyNode != null)
+            {
+                return (tree as METHODBASENODE).BodyNode;
+            }
+            if (tree is ACCESSORNODE && (tree as ACCESSORNODE).BodyNode != null)
+            {
+                return (tree as ACCESSORNODE).BodyNode;
+            }
+            return tree;
+        }
+
+        private void RealizeAllGotos(EXPRSTMT stmt, ReachabilityChecker checker)
+        {
+            for (; stmt != null; stmt = stmt.NextStatement)
+            {
+                switch (stmt.Kind)
+                {
+                    case EXPRKIND.GOTO:
+                    case EXPRKIND.GOTOIF:
+                        if ((stmt.Flags & EXPRFLAG.UNREALIZEDGOTO) != 0 && (stmt.Flags & EXPRFLAG.LITERALCONST) == 0)
+                        {
+                            checker.RealizeGoto(stmt as EXPRGOTO, true);
+                        }
+                        break;
+                    case EXPRKIND.BLOCK:
+                        RealizeAllGotos((stmt as EXPRBLOCK).StatementsExpr, checker);
+                        break;
+                    case EXPRKIND.SWITCH:
+                        RealizeAllGotos((stmt as EXPRSWITCH).BodiesExpr, checker);
+                        break;
+                    case EXPRKIND.SWITCHLABEL:
+                        RealizeAllGotos((stmt as EXPRSWITCHLABEL).StatementsExpr, checker);
+                        break;
+                    case EXPRKIND.TRY:
+                        RealizeAllGotos((stmt as EXPRTRY).TryBlockExpr, checker);
+                        RealizeAllGotos((stmt as EXPRTRY).HandlersExpr, checker);
+                        break;
+                    case EXPRKIND.HANDLER:
+                        RealizeAllGotos((stmt as EXPRHANDLER).HandlerBlock, checker);
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Evaluates the value of a constant field or enum member (its initializer, or for an enum
+        /// member without one the previous member plus one). Reports ERR_CircConstValue on cycles.
+        /// Returns false when the value could not be computed.
+        /// </summary>
+        internal bool EvaluateConstant(MEMBVARSYM field)
+        {
+            if (!field.IsUnevaled)
+            {
+                return field.ConstVal != null;
+            }
+            if (field.IsEvaluating)
+            {
+                compiler.Error(field.ParseTreeNode, CSCERRID.ERR_CircConstValue, new ErrArg(field));
+                return false;
+            }
+            field.IsEvaluating = true;
+            FieldContext saved = SaveContext();
+            try
+            {
+                SetFieldContext(field);
+                evaluatingField = field;
+                CheckedContext.IsNormal = CheckedContext.IsConstant = true;
+                BASENODE valueNode = null;
+                ENUMMBRNODE enumNode = field.ParseTreeNode as ENUMMBRNODE;
+                if (enumNode != null)
+                {
+                    valueNode = enumNode.ValueNode;
+                }
+                else if (field.ParseTreeNode is VARDECLNODE)
+                {
+                    valueNode = (field.ParseTreeNode as VARDECLNODE).ArgumentsNode;
+                }
+                CONSTVAL value = null;
+                if (valueNode != null)
+                {
+                    EXPR expr = BindConstantValue(valueNode, field.TypeSym);
+                    if (expr != null)
+                    {
+                        value = (expr as EXPRCONSTANT).ConstVal;
+                    }
+                }
+                else if (enumNode != null)
+                {
+                    value = NextEnumValue(field, enumNode);
+                }
+                field.ConstVal = value;
+                field.IsUnevaled = false;
+                return value != null;
+            }
+            finally
+            {
+                field.IsEvaluating = false;
+                RestoreContext(saved);
+            }
+        }
+
+        private CONSTVAL NextEnumValue(MEMBVARSYM field, ENUMMBRNODE node)
+        {
+            TYPESYM underlying = field.TypeSym.UnderlyingType();
+            MEMBVARSYM prev = null;
+            for (BASENODE n = node.PrevNode; n != null && prev == null; n = n.PrevNode)
+            {
+                if (n.Kind == NODEKIND.ENUMMBR)
+                {
+                    prev = SymMgr.LookupAggMember((n as ENUMMBRNODE).NameNode.Name, parentAgg, SYMBMASK.MEMBVARSYM) as MEMBVARSYM;
+                }
+            }
+            if (prev == null)
+            {
+                return new CONSTVAL(ConvertConstValue(0, underlying, false));
+            }
+            if (!EvaluateConstant(prev))
+            {
+                return null;
+            }
+            object next = ConvertConstValue(prev.ConstVal.GetDecimal() + 1, underlying, true);
+            if (next == null)
+            {
+                compiler.Error(node, CSCERRID.ERR_EnumeratorOverflow, new ErrArg(field));
+                return new CONSTVAL(ConvertConstValue(0, underlying, false));
+            }
+            return new CONSTVAL(next);
+        }
+
+        /// <summary>
+        /// Binds an expression that must be constant and convertible to type; returns the
+        /// EXPRCONSTANT or null after reporting an error.
+        /// </summary>
+        private EXPR BindConstantValue(BASENODE node, TYPESYM type)
+        {
+            EXPR expr = BindExpr(node);
+            if (!expr.IsOK)
+            {
+                return null;
+            }
+            expr = MustConvert(expr, type, node);
+            if (!expr.IsOK)
+            {
+                return null;
+            }
+            if (expr.Kind != EXPRKIND.CONSTANT)
+            {
+                compiler.Error(node, CSCERRID.ERR_NotConstantExpression, new ErrArg(evaluatingField));
+                return null;
+            }
+            return expr;
+        }
+
+        //------------------------------------------------------------
+        // Context for binding outside a method body (constants, attributes, field initializers)
+        //------------------------------------------------------------
+
+        private class FieldContext
+        {
+            internal METHSYM MethSym;
+            internal METHINFO MethInfo;
+            internal AGGSYM ParentAgg;
+            internal DECLSYM ParentDecl;
+            internal SCOPESYM OuterScope, CurScope;
+            internal LOCVARSYM ThisPointer;
+            internal bool IsUnsafe, InFieldInit, CheckedNormal, CheckedConstant;
+            internal MEMBVARSYM EvaluatingField;
+        }
+
+        private FieldContext SaveContext()
+        {
+            FieldContext c = new FieldContext();
+            c.MethSym = methSym;
+            c.MethInfo = methInfo;
+            c.ParentAgg = parentAgg;
+            c.ParentDecl = parentDecl;
+            c.OuterScope = outerScope;
+            c.CurScope = curScope;
+            c.ThisPointer = thisPointer;
+            c.IsUnsafe = isUnsafe;
+            c.InFieldInit = inFieldInit;
+            c.CheckedNormal = CheckedContext.IsNormal;
+            c.CheckedConstant = CheckedContext.IsConstant;
+            c.EvaluatingField = evaluatingField;
+            return c;
+        }
+
+        private void RestoreContext(FieldContext c)
+        {
+            methSym = c.MethSym;
+            methInfo = c.MethInfo;
+            parentAgg = c.ParentAgg;
+            parentDecl = c.ParentDecl;
+            outerScope = c.OuterScope;
+            curScope = c.CurScope;
+            thisPointer = c.ThisPointer;
+            isUnsafe = c.IsUnsafe;
+            inFieldInit = c.InFieldInit;
+            CheckedContext.IsNormal = c.CheckedNormal;
+            CheckedContext.IsConstant = c.CheckedConstant;
+            evaluatingField = c.EvaluatingField;
+        }
+
+        /// <summary>
+        /// Binds in the context of a type member: no locals, no this.
+        /// </summary>
+        private void SetFieldContext(SYM member)
+        {
+            methSym = null;
+            AGGSYM agg = member as AGGSYM ?? member.ParentSym as AGGSYM;
+            parentAgg = agg;
+            DECLSYM decl = member.ContainingDeclaration();
+            parentDecl = decl;
+            outerScope = curScope = null;
+            thisPointer = null;
+            isUnsafe = IsUnsafeDecl(decl as DECLSYM);
+            inFieldInit = true;
+        }
+
+        //------------------------------------------------------------
+        // Node factories
+        //------------------------------------------------------------
+
+        private static T New<T>(EXPRKIND kind, BASENODE tree, TYPESYM type) where T : EXPR, new()
+        {
+            T expr = new T();
+            expr.Kind = kind;
+            expr.TreeNode = tree;
+            expr.TypeSym = type;
+            return expr;
+        }
+
+        private static EXPRBINOP NewBinop(EXPRKIND kind, TYPESYM type, EXPR op1, EXPR op2, BASENODE tree)
+        {
+            EXPRBINOP expr = New<EXPRBINOP>(kind, tree, type);
+            expr.Flags = EXPRFLAG.BINOP;
+            expr.Operand1 = op1;
+            expr.Operand2 = op2;
+            return expr;
+        }
+
+        private EXPRCONSTANT NewConst(TYPESYM type, object value, BASENODE tree)
+        {
+            EXPRCONSTANT expr = New<EXPRCONSTANT>(EXPRKIND.CONSTANT, tree, type);
+            expr.ConstVal = new CONSTVAL(value);
+            return expr;
+        }
+
+        private EXPR NewError(BASENODE tree)
+        {
+            return New<EXPRERROR>(EXPRKIND.ERROR, tree, SymMgr.GetErrorSym());
+        }
+
+        private static EXPR NewList(EXPR first, EXPR rest)
+        {
+            if (first == null)
+            {
+                return rest;
+            }
+            return rest == null ? first : NewBinop(EXPRKIND.LIST, null, first, rest, null);
+        }
+
+        private static EXPR MakeList(List<EXPR> items)
+        {
+            EXPR list = null;
+            for (int i = items.Count - 1; i >= 0; i--)
+            {
+                list = NewList(items[i], list);
+            }
+            return list;
+        }
+
+        private static List<EXPR> ListToArray(EXPR list)
+        {
+            List<EXPR> items = new List<EXPR>();
+            while (list != null)
+            {
+                if (list.Kind == EXPRKIND.LIST)
+                {
+                    items.Add(list.AsBIN.Operand1);
+                    list = list.AsBIN.Operand2;
+                }
+                else
+                {
+                    items.Add(list);
+                    list = null;
+                }
+            }
+            return items;
+        }
+
+        private AGGTYPESYM PT(PREDEFTYPE pt)
+        {
+            return compiler.GetReqPredefType(pt, true);
+        }
+
+        private EXPRCONSTANT NewBool(bool value, BASENODE tree)
+        {
+            return NewConst(PT(PREDEFTYPE.BOOL), value, tree);
+        }
+
+        private EXPRCONSTANT NewInt(int value, BASENODE tree)
+        {
+            return NewConst(PT(PREDEFTYPE.INT), value, tree);
+        }
+
+        private EXPRLOCAL NewLocalExpr(LOCVARSYM local, BASENODE tree)
+        {
+            EXPRLOCAL expr = New<EXPRLOCAL>(EXPRKIND.LOCAL, tree, local.TypeSym);
+            expr.LocVarSym = local;
+            return expr;
+        }
+
+        private EXPRSTMT NewStmtExpr(EXPR expr, BASENODE tree)
+        {
+            EXPRSTMTAS stmt = New<EXPRSTMTAS>(EXPRKIND.STMTAS, tree, null);
+            stmt.Expr = expr;
+            return stmt;
+        }
+
+        private EXPRSTMT NewGoto(EXPRLABEL target, BASENODE tree)
+        {
+            EXPRGOTO gt = New<EXPRGOTO>(EXPRKIND.GOTO, tree, null);
+            gt.LabelExpr = target;
+            gt.CurrentScopeSym = curScope;
+            gt.TargetScopeSym = target.ScopeSym;
+            return gt;
+        }
+
+        private EXPRSTMT NewGotoIf(EXPR cond, EXPRLABEL target, bool sense, BASENODE tree)
+        {
+            EXPRGOTOIF gt = New<EXPRGOTOIF>(EXPRKIND.GOTOIF, tree, null);
+            gt.LabelExpr = target;
+            gt.ConditionExpr = cond;
+            gt.HasSense = sense;
+            gt.CurrentScopeSym = curScope;
+            gt.TargetScopeSym = target.ScopeSym;
+            return gt;
+        }
+
+        private EXPRSTTMP NewTemp(EXPR value)
+        {
+            EXPRSTTMP st = New<EXPRSTTMP>(EXPRKIND.STTMP, value.TreeNode, value.TypeSym);
+            st.SourceExpr = value;
+            return st;
+        }
+
+        private static EXPRLDTMP LoadTemp(EXPRSTTMP st)
+        {
+            EXPRLDTMP ld = New<EXPRLDTMP>(EXPRKIND.LDTMP, st.TreeNode, st.TypeSym);
+            ld.TmpExpr = st;
+            return ld;
+        }
+
+        private static EXPR Seq(EXPR first, EXPR value)
+        {
+            return NewBinop(EXPRKIND.SEQUENCE, value.TypeSym, first, value, value.TreeNode);
+        }
+
+        private SCOPESYM NewScope(BASENODE tree, SCOPEFLAGS flags)
+        {
+            SCOPESYM scope = compiler.LocalSymbolManager.CreateLocalSym(SYMKIND.SCOPESYM, null, curScope) as SCOPESYM;
+            scope.TreeNode = tree;
+            scope.ScopeFlags = flags;
+            scope.NestingOrder = curScope == null ? 0 : curScope.NestingOrder + 1;
+            return scope;
+        }
+
+        private LOCVARSYM NewLocal(string name, TYPESYM type, BASENODE tree)
+        {
+            LOCVARSYM local = compiler.LocalSymbolManager.CreateLocalSym(SYMKIND.LOCVARSYM, name, curScope) as LOCVARSYM;
+            local.TypeSym = type;
+            local.ParseTreeNode = tree;
+            local.LocSlotInfo.TypeSym = type;
+            return local;
+        }
+
+        /// <summary>
+        /// A compiler-made local (foreach, using, lock, switch): always assigned, never reported.
+        /// </summary>
+        private LOCVARSYM NewTempLocal(TYPESYM type, TEMP_KIND kind)
+        {
+            LOCVARSYM local = NewLocal(null, type, null);
+            local.LocSlotInfo.IsTemporary = true;
+            local.LocSlotInfo.TempKind = kind;
+            local.IsReferenced = true;
+            return local;
+        }
+
+        private class StmtList
+        {
+            internal EXPRSTMT First, Last;
+
+            internal void Add(EXPRSTMT stmt)
+            {
+                if (stmt == null)
+                {
+                    return;
+                }
+                if (Last == null)
+                {
+                    First = stmt;
+                }
+                else
+                {
+                    Last.NextStatement = stmt;
+                }
+                Last = stmt;
+                while (Last.NextStatement != null)
+                {
+                    Last = Last.NextStatement;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The items of a right-leaning LIST node, or of a NextNode chain.
+        /// </summary>
+        private static IEnumerable<BASENODE> Items(BASENODE node)
+        {
+            while (node != null)
+            {
+                if (node.Kind == NODEKIND.LIST)
+                {
+                    BINOPNODE list = node as BINOPNODE;
+                    yield return list.Operand1;
+                    node = list.Operand2;
+                }
+                else
+                {
+                    BASENODE next = node.NextNode;
+                    yield return node;
+                    node = next;
+                }
+            }
+        }
+    }
+}

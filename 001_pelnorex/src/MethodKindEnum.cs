@@ -1,0 +1,7 @@
+namespace Pelnorex
+{
+    internal enum MethodKindEnum
+    {
+        Ordinary, Ctor, Dtor, PropAccessor, EventAccessor, ExplicitConv, ImplicitConv, Anonymous, Invoke
+    }
+}

@@ -1,0 +1,172 @@
+using System;
+using System.Reflection;
+using System.Reflection.Emit;
+
+namespace Pelnorex
+{
+    /// <summary>
+    /// Maps type and member symbols to the System.Type and MemberInfo objects that signatures and
+    /// IL refer to. Type variables of a type are taken from tvAggSym (the type whose definition is
+    /// being emitted; a nested type redeclares the variables of its outer types), and those of a
+    /// method from tvMethodSym; when these are null the owner of the variable is used.
+    /// </summary>
+    internal static class SymUtil
+    {
+        internal static Type GetSystemTypeFromSym(TYPESYM typeSym, AGGSYM tvAggSym, METHSYM tvMethodSym)
+        {
+            if (typeSym == null)
+            {
+                return null;
+            }
+            switch (typeSym.Kind)
+            {
+                case SYMKIND.AGGTYPESYM:
+                    {
+                        AGGTYPESYM ats = typeSym as AGGTYPESYM;
+                        AGGSYM agg = ats.GetAggregate();
+                        Type type = agg.TypeBuilder ?? agg.Type;
+                        if (type == null || ats.AllTypeArguments == null || ats.AllTypeArguments.Count == 0)
+                        {
+                            return type;
+                        }
+                        Type[] args = GetSystemTypes(ats.AllTypeArguments, tvAggSym, tvMethodSym);
+                        return args == null ? null : type.MakeGenericType(args);
+                    }
+
+                case SYMKIND.ARRAYSYM:
+                    {
+                        ARRAYSYM arr = typeSym as ARRAYSYM;
+                        Type elem = GetSystemTypeFromSym(arr.ElementTypeSym, tvAggSym, tvMethodSym);
+                        return elem == null ? null : (arr.Rank == 1 ? elem.MakeArrayType() : elem.MakeArrayType(arr.Rank));
+                    }
+
+                case SYMKIND.PTRSYM:
+                    {
+                        Type elem = GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym);
+                        return elem == null ? null : elem.MakePointerType();
+                    }
+
+                case SYMKIND.PARAMMODSYM:
+                    {
+                        Type elem = GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym);
+                        return elem == null ? null : elem.MakeByRefType();
+                    }
+
+                case SYMKIND.PINNEDSYM:
+                case SYMKIND.MODOPTTYPESYM:
+                    return GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym);
+
+                case SYMKIND.NUBSYM:
+                    return GetSystemTypeFromSym((typeSym as NUBSYM).GetAggTypeSym(), tvAggSym, tvMethodSym);
+
+                case SYMKIND.TYVARSYM:
+                    {
+                        TYVARSYM tv = typeSym as TYVARSYM;
+                        if (tv.IsMethodTypeVariable)
+                        {
+                            return tv.GetGenericParameterType(tvMethodSym ?? tv.ParentSym as METHSYM);
+                        }
+                        return tv.GetGenericParameterType(tvAggSym ?? tv.ParentSym as AGGSYM);
+                    }
+
+                case SYMKIND.VOIDSYM:
+                    return typeof(void);
+
+                case SYMKIND.NULLSYM:
+                    return typeof(object);
+
+                default:
+                    return null;
+            }
+        }
+
+        internal static Type[] GetSystemTypes(TypeArray types, AGGSYM tvAggSym, METHSYM tvMethodSym)
+        {
+            if (types == null || types.Count == 0)
+            {
+                return Type.EmptyTypes;
+            }
+            Type[] result = new Type[types.Count];
+            for (int i = 0; i < types.Count; ++i)
+            {
+                if ((result[i] = GetSystemTypeFromSym(types[i], tvAggSym, tvMethodSym)) == null)
+                {
+                    return null;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// True when the type is made only of types the runtime has loaded (no builders).
+        /// </summary>
+        internal static bool IsRuntimeType(Type type)
+        {
+            return type.GetType() == typeof(object).GetType();
+        }
+
+        /// <summary>
+        /// The method to call for meth as a member of aggTypeSym, instantiated with methTypeArgs.
+        /// </summary>
+        internal static MethodInfo GetMethodInfo(METHSYM meth, AGGTYPESYM aggTypeSym, TypeArray methTypeArgs, AGGSYM tvAggSym, METHSYM tvMethodSym)
+        {
+            MethodInfo info = meth.MethodInfo;
+            if (info == null)
+            {
+                return null;
+            }
+            Type declType = GetDeclaringType(aggTypeSym, tvAggSym, tvMethodSym);
+            if (declType != null)
+            {
+                info = IsRuntimeType(declType)
+                    ? (MethodInfo)MethodBase.GetMethodFromHandle(info.MethodHandle, declType.TypeHandle)
+                    : TypeBuilder.GetMethod(declType, info);
+            }
+            if (methTypeArgs != null && methTypeArgs.Count > 0)
+            {
+                Type[] args = GetSystemTypes(methTypeArgs, tvAggSym, tvMethodSym);
+                info = args == null ? null : info.MakeGenericMethod(args);
+            }
+            return info;
+        }
+
+        internal static ConstructorInfo GetConstructorInfo(METHSYM meth, AGGTYPESYM aggTypeSym, AGGSYM tvAggSym, METHSYM tvMethodSym)
+        {
+            ConstructorInfo info = meth.ConstructorInfo;
+            Type declType = info == null ? null : GetDeclaringType(aggTypeSym, tvAggSym, tvMethodSym);
+            if (declType == null)
+            {
+                return info;
+            }
+            return IsRuntimeType(declType)
+                ? (ConstructorInfo)MethodBase.GetMethodFromHandle(info.MethodHandle, declType.TypeHandle)
+                : TypeBuilder.GetConstructor(declType, info);
+        }
+
+        internal static FieldInfo GetFieldInfo(MEMBVARSYM field, AGGTYPESYM aggTypeSym, AGGSYM tvAggSym, METHSYM tvMethodSym)
+        {
+            FieldInfo info = field.FieldInfo;
+            Type declType = info == null ? null : GetDeclaringType(aggTypeSym, tvAggSym, tvMethodSym);
+            if (declType == null)
+            {
+                return info;
+            }
+            return IsRuntimeType(declType)
+                ? FieldInfo.GetFieldFromHandle(info.FieldHandle, declType.TypeHandle)
+                : TypeBuilder.GetField(declType, info);
+        }
+
+        /// <summary>
+        /// The instantiated type through which a member of a generic type is referred to, or null
+        /// when the type is not generic and the member's own info serves.
+        /// </summary>
+        private static Type GetDeclaringType(AGGTYPESYM aggTypeSym, AGGSYM tvAggSym, METHSYM tvMethodSym)
+        {
+            if (aggTypeSym == null || aggTypeSym.AllTypeArguments == null || aggTypeSym.AllTypeArguments.Count == 0)
+            {
+                return null;
+            }
+            return GetSystemTypeFromSym(aggTypeSym, tvAggSym, tvMethodSym);
+        }
+    }
+}

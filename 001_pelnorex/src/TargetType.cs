@@ -1,0 +1,11 @@
+namespace Pelnorex
+{
+    internal enum TargetType
+    {
+        None,
+        Exe,
+        WinExe,
+        Library,
+        Module,
+    }
+}

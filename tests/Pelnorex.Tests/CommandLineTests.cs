@@ -1,0 +1,64 @@
+using Xunit;
+
+namespace Pelnorex.Tests
+{
+    public class CommandLineTests
+    {
+        [Fact]
+        public void HelpPrintsBannerAndUsage()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                string output = run.Compile("/?");
+                Assert.Equal(0, run.ExitCode);
+                Assert.Contains("Compiler version", output);
+                Assert.Contains("/out:", output);
+                Assert.Contains("/reference:", output);
+                Assert.Equal(output, run.Compile("-help"));
+            }
+        }
+
+        [Fact]
+        public void NologoLeavesOutBanner()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                string output = run.Compile("/nologo");
+                Assert.DoesNotContain("Compiler version", output);
+                Assert.Contains("error CS2008:", output);
+                Assert.Equal(1, run.ExitCode);
+            }
+        }
+
+        [Theory]
+        [InlineData("/foo", "error CS2007:")]
+        [InlineData("/out:", "error CS2005:")]
+        [InlineData("/target:bogus", "error CS2019:")]
+        [InlineData("/warn:9", "error CS1900:")]
+        [InlineData("/platform:arm7", "error CS1672:")]
+        [InlineData("/langversion:9", "error CS1617:")]
+        [InlineData("missing.cs", "error CS2001:")]
+        [InlineData("@missing.rsp", "error CS2011:")]
+        public void CommandLineMistakesAreReported(string arg, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                string output = run.Compile("/nologo", arg);
+                Assert.Contains(expected, output);
+                Assert.Equal(1, run.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void ResponseFileIsRead()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("a.rsp", "# options\n/nologo \"/warn:7\"\n");
+                string output = run.Compile("@a.rsp");
+                Assert.DoesNotContain("Compiler version", output);
+                Assert.Contains("error CS1900:", output);
+            }
+        }
+    }
+}
