@@ -3,13 +3,12 @@ using System.Reflection.Emit;
 namespace Pelnorex
 {
     /// <summary>
-    /// A jump target of the method being generated: an ILGenerator label and whether it is marked.
+    /// A jump target of the method being generated: an ILGenerator label of that generator.
     /// </summary>
     internal class BBLOCK
     {
         internal ILGenerator Generator;
         internal Label Label;
-        internal bool IsMarked;
 
         internal BBLOCK(ILGenerator gen)
         {

@@ -67,6 +67,7 @@ namespace Pelnorex
         {
             excp = null;
             fileInfo = fi;
+            EmitDebugInfo = options != null && options.GenerateDebugInfo;
             try
             {
                 AssemblyName = new AssemblyName(name);

@@ -13,7 +13,10 @@ namespace Pelnorex
     {
         internal COptionManager OptionManager;
         internal ConsoleOutput ConsoleOutput;
+        internal CNameManager NameManager = new CNameManager();
+        internal COMPILER Compiler;
         internal bool SuppressErrors;
+        private Dictionary<string, CSourceModule> sourceModules = new Dictionary<string, CSourceModule>();
         private int countOfReportedErrors;
         private int countOfWarnsReportedAsErrors;
         private int countOfWarnings;
@@ -23,6 +26,20 @@ namespace Pelnorex
         {
             ConsoleOutput = output;
             OptionManager = new COptionManager(this);
+        }
+
+        /// <summary>
+        /// The one module of a source file, made on first use.
+        /// </summary>
+        internal CSourceModule GetSourceModule(FileInfo fileInfo, bool debug)
+        {
+            CSourceModule module;
+            if (!sourceModules.TryGetValue(fileInfo.FullName, out module))
+            {
+                module = new CSourceModule(this, fileInfo);
+                sourceModules.Add(fileInfo.FullName, module);
+            }
+            return module;
         }
 
         /// <summary>

@@ -58,6 +58,17 @@ namespace Pelnorex
             return key != null && this.cdataDictionary.TryGetValue(key, out data);
         }
 
+        /// <summary>
+        /// Adds every entry of src whose key is not here yet.
+        /// </summary>
+        internal void CopyContentsFrom(CDictionary<CDATA> src)
+        {
+            foreach (KeyValuePair<string, CDATA> pair in src.cdataDictionary)
+            {
+                Add(pair.Key, pair.Value);
+            }
+        }
+
         internal void Clear()
         {
             this.cdataDictionary.Clear();

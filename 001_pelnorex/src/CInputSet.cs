@@ -17,6 +17,6 @@ namespace Pelnorex
         internal FileInfo Win32IconFileInfo;
         internal string PDBFileName;
         internal ulong ImageBaseAddress;
-        internal int FileAlignment;
+        internal uint FileAlignment;
     }
 }

@@ -1,10 +1,8 @@
 namespace Pelnorex
 {
-    // Set on a method or accessor node once its body has been parsed; keeps the body's tree.
+    // The type of METHODBASENODE/ACCESSORNODE.InteriorNode. CParser parses member bodies with the top
+    // level, so no body is parsed later and no node carries one.
     internal class CInteriorNode
     {
-        internal readonly CInteriorTree Tree;
-
-        internal CInteriorNode(CInteriorTree tree) { Tree = tree; }
     }
 }

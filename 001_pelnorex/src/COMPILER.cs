@@ -556,7 +556,7 @@ namespace Pelnorex
             if (error == null) return;
 
             // If the error is fatal, end the compilation now.
-            bool fThrowFatal = ((error.Kind == CError.ErrorKind.ERROR) && error.ErrorID != CSCERRID.FTL_StackOverflow);
+            bool fThrowFatal = ((error.Kind == ERRORKIND.FATAL) && error.ErrorID != CSCERRID.FTL_StackOverflow);
 
             // Check for #pragma warning disable directive
             if (error.LocationCount > 0)
@@ -1654,7 +1654,7 @@ namespace Pelnorex
 
             // An explicit implementation with a known slot prints as the parent, followed by the
             // implemented member seen through the interface type after substitution.
-            if (methSym.IsExplicitImplementation && methSym.SlotSymWithType != null)
+            if (methSym.IsExplicitImplementation && methSym.SlotSymWithType.Sym != null)
             {
                 ErrAppendParentSym(methSym, context);
                 explicitType = MainSymbolManager.SubstType(methSym.SlotSymWithType.AggTypeSym, context);
@@ -3499,7 +3499,7 @@ namespace Pelnorex
 
                             case AggKindEnum.Class:
                             case AggKindEnum.Delegate:
-                                baseAggTypeSym = absBaseTypeSym = boundType as AGGTYPESYM;
+                                absBaseTypeSym = baseAggTypeSym = boundType as AGGTYPESYM;
                                 break;
 
                             case AggKindEnum.Struct:

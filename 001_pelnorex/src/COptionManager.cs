@@ -57,6 +57,29 @@ namespace Pelnorex
         }
 
         /// <summary>
+        /// /keyfile, /keycontainer and /delaysign become the assembly attributes that set the
+        /// assembly's key, as if the source had them.
+        /// </summary>
+        internal void AddAssemblyAttributes(COMPILER compiler)
+        {
+            if (KeyFile != null)
+                AddAssemblyAttribute(compiler, "System.Reflection.AssemblyKeyFileAttribute", KeyFile);
+            if (KeyContainer != null)
+                AddAssemblyAttribute(compiler, "System.Reflection.AssemblyKeyNameAttribute", KeyContainer);
+            if (DelaySignSet)
+                AddAssemblyAttribute(compiler, "System.Reflection.AssemblyDelaySignAttribute", DelaySign);
+        }
+
+        private static void AddAssemblyAttribute(COMPILER compiler, string attributeName, object value)
+        {
+            GLOBALATTRSYM attr = compiler.MainSymbolManager.CreateGlobalSym(SYMKIND.GLOBALATTRSYM, attributeName, null) as GLOBALATTRSYM;
+            attr.ElementKind = AttributeTargets.Assembly;
+            attr.AttributeName = attributeName;
+            attr.PositionalArguments = new object[] { value };
+            compiler.AddAssemblyAttribute(attr);
+        }
+
+        /// <summary>
         /// Reads every argument; each mistake is reported through the controller. Returns false when
         /// an error was reported.
         /// </summary>
@@ -230,7 +253,10 @@ namespace Pelnorex
                     else if (name == "unsafe")
                         Unsafe = on;
                     else if (name == "delaysign")
-                        DelaySign = DelaySignSet = on;
+                    {
+                        DelaySign = on;
+                        DelaySignSet = true;
+                    }
                     else
                         Optimize = on;
                     return;
@@ -389,7 +415,7 @@ namespace Pelnorex
                     else if (align < 512 || align > 8192 || (align & (align - 1)) != 0)
                         controller.ReportError(CSCERRID.ERR_BadFileAlignment, new ErrArg(value));
                     else
-                        InputSet.FileAlignment = align;
+                        InputSet.FileAlignment = (uint)align;
                     break;
             }
         }

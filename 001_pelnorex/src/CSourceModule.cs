@@ -49,10 +49,12 @@ namespace Pelnorex
             return true;
         }
 
+        // The compiler looks nodes up through symbols, so it keeps no table of keyed nodes.
         internal void AddToNodeTable(BASENODE node)
         {
         }
 
+        // CParser parses member bodies with the top level, so node already holds its body.
         internal CInteriorTree GetInteriorParseTree(CSourceData data, BASENODE node)
         {
             return new CInteriorTree(node);

@@ -79,7 +79,7 @@ namespace Pelnorex
         static bool IsHex(char c) { return IsDigit(c) || (c >= 'a' && c <= 'f') || (c >= 'A' && c <= 'F'); }
         static int HexValue(char c) { return IsDigit(c) ? c - '0' : (c | 0x20) - 'a' + 10; }
 
-        static bool IsIdentStart(char c)
+        internal static bool IsIdentStart(char c)
         {
             if (c < 128) return (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || c == '_';
             switch (char.GetUnicodeCategory(c))
@@ -91,7 +91,7 @@ namespace Pelnorex
             return false;
         }
 
-        static bool IsIdentPart(char c)
+        internal static bool IsIdentPart(char c)
         {
             if (IsIdentStart(c) || IsDigit(c)) return true;
             if (c < 128) return false;

@@ -23,7 +23,6 @@ namespace Pelnorex
         }
 
         private readonly COMPILER compiler;
-        private OUTFILESYM outfileSym;
         private readonly Dictionary<AGGSYM, List<MethodImpl>> methodImpls = new Dictionary<AGGSYM, List<MethodImpl>>();
         private readonly HashSet<AGGSYM> creating = new HashSet<AGGSYM>();
         private readonly HashSet<AGGSYM> hasDefaultMember = new HashSet<AGGSYM>();
@@ -36,7 +35,6 @@ namespace Pelnorex
         internal void Term()
         {
             AllocTypeMemberMap();
-            outfileSym = null;
         }
 
         internal void AllocTypeMemberMap()
@@ -48,7 +46,6 @@ namespace Pelnorex
 
         internal void BeginOutputFile(OUTFILESYM outfile)
         {
-            outfileSym = outfile;
             if (outfile.IsManifest && outfile.AssemblyBuilderEx != null)
             {
                 outfile.AssemblyBuilderEx.FileKind = outfile.Target == TargetType.Exe ? PEFileKinds.ConsoleApplication
@@ -58,14 +55,14 @@ namespace Pelnorex
 
         internal void EndOutputFile(bool writeFile)
         {
-            outfileSym = null;
         }
 
         internal void CreateGlobalType()
         {
-            if (outfileSym != null && outfileSym.ModuleBuilderEx != null)
+            OUTFILESYM outfile = compiler.CurrentOutfileSym;
+            if (outfile != null && outfile.ModuleBuilderEx != null)
             {
-                outfileSym.ModuleBuilderEx.CreateGlobalFunctions();
+                outfile.ModuleBuilderEx.CreateGlobalFunctions();
             }
         }
 
@@ -208,7 +205,7 @@ namespace Pelnorex
         {
             get
             {
-                OUTFILESYM outfile = outfileSym ?? compiler.CurrentOutfileSym;
+                OUTFILESYM outfile = compiler.CurrentOutfileSym;
                 return outfile == null || outfile.ModuleBuilderEx == null ? null : outfile.ModuleBuilderEx.ModuleBuilder;
             }
         }
@@ -627,26 +624,22 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// Gives parameter index (0 for the return value) its name and flags, and its default
-        /// value when hasDefault: the first item of blob, or null when etDefault is CLASS.
+        /// Defines parameter index (0 for the return value) of a method with its name and flags,
+        /// once; with hasDefault it gets its default value: the first item of blob, or null when
+        /// etDefault is CLASS. Constructor parameters go through DefineParameter.
         /// </summary>
         internal void EmitParamProp(MethodBuilder methodBuilder, int index, TYPESYM paramType, PARAMINFO info, bool hasDefault, int etDefault, List<object> blob)
         {
-            ParameterAttributes attrs = info.GetParameterAttributes();
-            if (paramType != null && paramType.IsPARAMMODSYM && (paramType as PARAMMODSYM).IsOut)
+            if (info.ParameterBuilder == null && methodBuilder != null && (index > 0 || hasDefault))
             {
-                attrs |= ParameterAttributes.Out;
+                ParameterAttributes attrs = info.GetParameterAttributes();
+                if (paramType != null && paramType.IsPARAMMODSYM && (paramType as PARAMMODSYM).IsOut)
+                {
+                    attrs |= ParameterAttributes.Out;
+                }
+                info.ParameterBuilder = methodBuilder.DefineParameter(index, attrs, index == 0 ? null : info.Name);
             }
-            if (hasDefault)
-            {
-                attrs |= ParameterAttributes.HasDefault | ParameterAttributes.Optional;
-            }
-            if (methodBuilder == null || (index == 0 && !hasDefault && info.ParameterBuilder == null))
-            {
-                return;
-            }
-            info.ParameterBuilder = methodBuilder.DefineParameter(index, attrs, index == 0 ? null : info.Name);
-            if (hasDefault)
+            if (hasDefault && info.ParameterBuilder != null)
             {
                 info.ParameterBuilder.SetConstant(etDefault == (int)ELEMENT_TYPE.CLASS || blob.Count == 0 ? null : blob[0]);
             }

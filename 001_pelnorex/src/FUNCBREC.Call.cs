@@ -227,7 +227,7 @@ namespace Pelnorex
             {
                 return 2;
             }
-            bool c12 = IsImplicitTypeConv(p1, p2), c21 = IsImplicitTypeConv(p2, p1);
+            bool c12 = IsImplicitTypeConv(p1, p2, true), c21 = IsImplicitTypeConv(p2, p1, true);
             if (c12 != c21)
             {
                 return c12 ? 1 : 2;
@@ -330,7 +330,7 @@ namespace Pelnorex
                         NoteAssigned((target as EXPRLOCAL).LocVarSym, arg);
                     }
                 }
-                else if (arg.Kind != EXPRKIND.WRAP)
+                else
                 {
                     arg = MustConvert(arg, best.ParameterTypes[i], arg.TreeNode ?? tree);
                 }
@@ -370,46 +370,99 @@ namespace Pelnorex
             {
                 return null;
             }
+            TypeArray pts = expanded ?? ps;
+            List<int> anons = new List<int>();
             for (int i = 0; i < args.Count; i++)
             {
                 TYPESYM argType = args[i].TypeSym;
-                if (argType == null || argType.IsNULLSYM || argType.IsMETHGRPSYM || argType.IsANONMETHSYM || argType.IsLAMBDAEXPRSYM || argType.IsERRORSYM)
+                if (argType.IsANONMETHSYM || argType.IsLAMBDAEXPRSYM)
                 {
-                    continue;
+                    anons.Add(i);
                 }
-                InferFrom((expanded ?? ps)[i], argType, bounds);
+                else if (argType != null && !argType.IsNULLSYM && !argType.IsMETHGRPSYM && !argType.IsERRORSYM)
+                {
+                    InferFrom(pts[i], argType, bounds);
+                }
             }
+            // Anonymous functions give their return types once their parameter types are known.
+            for (bool progress = true; progress && anons.Count > 0;)
+            {
+                progress = false;
+                TypeArray fixedArgs = FixBounds(meth, bounds, true);
+                foreach (int i in anons.ToArray())
+                {
+                    AGGTYPESYM del = pts[i] as AGGTYPESYM;
+                    METHSYM invoke = del == null || !del.IsDelegateType() ? null
+                        : SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                    if (invoke == null)
+                    {
+                        anons.Remove(i);
+                        continue;
+                    }
+                    TypeArray ips = SymMgr.SubstTypeArray(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), null, fixedArgs);
+                    if (HasMethodTypeVars(ips))
+                    {
+                        continue;
+                    }
+                    TYPESYM ret = InferAnonReturnType(args[i] as EXPRANONMETH, ips);
+                    anons.Remove(i);
+                    if (ret != null)
+                    {
+                        InferFrom(SymMgr.SubstType(invoke.ReturnTypeSym, del), ret, bounds);
+                        progress = true;
+                    }
+                }
+            }
+            return FixBounds(meth, bounds, false);
+        }
+
+        /// <summary>
+        /// The type argument each bound list gives: the one all others convert to; unfixed ones
+        /// are left as the type variable (partial) or fail the inference.
+        /// </summary>
+        private TypeArray FixBounds(METHSYM meth, List<TYPESYM>[] bounds, bool partial)
+        {
             List<TYPESYM> result = new List<TYPESYM>();
-            foreach (List<TYPESYM> b in bounds)
+            for (int j = 0; j < bounds.Length; j++)
             {
                 TYPESYM best = null;
-                foreach (TYPESYM candidate in b)
+                bool ambiguous = false;
+                foreach (TYPESYM candidate in bounds[j])
                 {
-                    bool all = true;
-                    foreach (TYPESYM other in b)
+                    if (bounds[j].TrueForAll(other => other == candidate || IsImplicitTypeConv(other, candidate)))
                     {
-                        if (other != candidate && !IsImplicitTypeConv(other, candidate))
-                        {
-                            all = false;
-                            break;
-                        }
-                    }
-                    if (all && (best == null || best == candidate))
-                    {
+                        ambiguous |= best != null && best != candidate;
                         best = candidate;
                     }
-                    else if (all)
+                }
+                if (best == null || ambiguous)
+                {
+                    if (!partial)
                     {
                         return null;
                     }
-                }
-                if (best == null)
-                {
-                    return null;
+                    best = meth.TypeVariables[j];
                 }
                 result.Add(best);
             }
             return SymMgr.AllocParams(result);
+        }
+
+        private static bool HasMethodTypeVars(TypeArray types)
+        {
+            for (int i = 0; i < TypeArray.Size(types); i++)
+            {
+                TYPESYM t = types[i];
+                while (t is ARRAYSYM || t is NUBSYM || t is PARAMMODSYM)
+                {
+                    t = t.ParentSym as TYPESYM;
+                }
+                if (t.IsTYVARSYM && (t as TYVARSYM).IsMethodTypeVariable || t.IsAGGTYPESYM && HasMethodTypeVars((t as AGGTYPESYM).AllTypeArguments))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private void InferFrom(TYPESYM param, TYPESYM arg, List<TYPESYM>[] bounds)

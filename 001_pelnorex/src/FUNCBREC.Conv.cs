@@ -68,6 +68,10 @@ namespace Pelnorex
             {
                 compiler.Error(tree, CSCERRID.ERR_MethGrpToNonDel, new ErrArg((expr as EXPRMEMGRP).Name), new ErrArg(type));
             }
+            else if (expr.TypeSym.IsANONMETHSYM || expr.TypeSym.IsLAMBDAEXPRSYM)
+            {
+                compiler.Error(tree, CSCERRID.ERR_AnonMethToNonDel, new ErrArg(expr.TypeSym), new ErrArg(type));
+            }
             else if (expr.Kind == EXPRKIND.CONSTANT && !isExplicit && expr.TypeSym.IsSimpleType() && type.IsSimpleType()
                 && Convert(expr, type, ConvFlags.Explicit | ConvFlags.NoError, tree) != null && !expr.TypeSym.IsPredefType(PREDEFTYPE.DOUBLE))
             {
@@ -92,11 +96,12 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// Whether a value of type from converts implicitly to type to.
+        /// Whether a value of type from converts implicitly to type to (standard: without
+        /// user-defined conversions).
         /// </summary>
-        private bool IsImplicitTypeConv(TYPESYM from, TYPESYM to)
+        private bool IsImplicitTypeConv(TYPESYM from, TYPESYM to, bool standard = false)
         {
-            return Convert(New<EXPR>(EXPRKIND.WRAP, null, from), to, ConvFlags.NoError, null) != null;
+            return Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, from), to, standard ? ConvFlags.NoError | ConvFlags.NoUD : ConvFlags.NoError, null) != null;
         }
 
         /// <summary>
@@ -119,6 +124,10 @@ namespace Pelnorex
             if (expr.Kind == EXPRKIND.MEMGRP)
             {
                 return to.IsDelegateType() ? MethodGroupToDelegate(expr as EXPRMEMGRP, to as AGGTYPESYM, flags, tree) : null;
+            }
+            if (from.IsANONMETHSYM || from.IsLAMBDAEXPRSYM)
+            {
+                return to.IsDelegateType() ? AnonToDelegate(expr as EXPRANONMETH, to as AGGTYPESYM, flags, tree) : null;
             }
             if (to.IsVOIDSYM || from.IsVOIDSYM || from.IsMETHGRPSYM)
             {
@@ -282,7 +291,11 @@ namespace Pelnorex
         /// </summary>
         private static object ConvertConstValue(object value, TYPESYM type, bool check)
         {
-            PREDEFTYPE pt = type.GetPredefType();
+            return ConvertConstValue(value, type.GetPredefType(), check);
+        }
+
+        private static object ConvertConstValue(object value, PREDEFTYPE pt, bool check)
+        {
             if (value is bool || pt == PREDEFTYPE.BOOL)
             {
                 return value is bool && pt == PREDEFTYPE.BOOL ? value : null;
@@ -434,7 +447,7 @@ namespace Pelnorex
             if (from.IsARRAYSYM && to.IsARRAYSYM && (from as ARRAYSYM).Rank == (to as ARRAYSYM).Rank)
             {
                 TYPESYM fe = (from as ARRAYSYM).ElementTypeSym, te = (to as ARRAYSYM).ElementTypeSym;
-                if (fe.IsReferenceType() && te.IsReferenceType() && ReferenceConvert(New<EXPR>(EXPRKIND.WRAP, null, fe), fe, te, true) != null)
+                if (fe.IsReferenceType() && te.IsReferenceType() && ReferenceConvert(New<EXPRWRAP>(EXPRKIND.WRAP, null, fe), fe, te, true) != null)
                 {
                     return NewCast(expr, to, EXPRFLAG.REFCHECK);
                 }
@@ -463,7 +476,7 @@ namespace Pelnorex
                     return inner == null ? null : WrapNullable(inner, to as NUBSYM, tree);
                 }
                 TYPESYM fromBase = (from as NUBSYM).BaseTypeSym;
-                if (Convert(New<EXPR>(EXPRKIND.WRAP, null, fromBase), toBase, flags | ConvFlags.NoUD | ConvFlags.NoError, tree) == null)
+                if (Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, fromBase), toBase, flags | ConvFlags.NoUD | ConvFlags.NoError, tree) == null)
                 {
                     return null;
                 }
@@ -478,7 +491,7 @@ namespace Pelnorex
             {
                 return compiler.IsBaseType(baseType, to) || compiler.IsBaseType((from as NUBSYM).GetAggTypeSym(), to) ? NewCast(expr, to, EXPRFLAG.BOX) : null;
             }
-            if (!isExplicit || Convert(New<EXPR>(EXPRKIND.WRAP, null, baseType), to, flags | ConvFlags.NoUD | ConvFlags.NoError, tree) == null)
+            if (!isExplicit || Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, baseType), to, flags | ConvFlags.NoUD | ConvFlags.NoError, tree) == null)
             {
                 return null;
             }
@@ -541,8 +554,8 @@ namespace Pelnorex
                         }
                         TYPESYM p = SymMgr.SubstType(m.ParameterTypes[0], ats), r = SymMgr.SubstType(m.ReturnTypeSym, ats);
                         bool inOk = Convert(expr, p, std, tree) != null || isExplicit && Convert(expr, p, std | ConvFlags.Explicit, tree) != null;
-                        bool outOk = Convert(New<EXPR>(EXPRKIND.WRAP, null, r), to, std, tree) != null
-                            || isExplicit && Convert(New<EXPR>(EXPRKIND.WRAP, null, r), to, std | ConvFlags.Explicit, tree) != null;
+                        bool outOk = Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, r), to, std, tree) != null
+                            || isExplicit && Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, r), to, std | ConvFlags.Explicit, tree) != null;
                         if (inOk && outOk)
                         {
                             cands.Add(new MethWithInst(m, ats, null));
@@ -601,7 +614,7 @@ namespace Pelnorex
                 bool all = true;
                 foreach (TYPESYM u in types)
                 {
-                    if (u != t && !(isSource ? IsImplicitTypeConv(t, u) : IsImplicitTypeConv(u, t)))
+                    if (u != t && !(isSource ? IsImplicitTypeConv(t, u, true) : IsImplicitTypeConv(u, t, true)))
                     {
                         all = false;
                         break;
@@ -634,7 +647,7 @@ namespace Pelnorex
             List<EXPR> args = new List<EXPR>();
             for (int i = 0; i < ps.Count; i++)
             {
-                args.Add(New<EXPR>(EXPRKIND.WRAP, null, ps[i]));
+                args.Add(New<EXPRWRAP>(EXPRKIND.WRAP, null, ps[i]));
             }
             MemberSet set = LookupMembers(grp.ParentTypeSym, grp.Name, TypeArray.Size(grp.TypeArguments), SYMBMASK.METHSYM, grp.ObjectExpr == null ? null : grp.ObjectExpr.TypeSym);
             METHLIST best = ResolveOverload(tree, set.Syms, args, grp.TypeArguments, grp.Name, false);
@@ -656,7 +669,7 @@ namespace Pelnorex
             }
             if ((flags & ConvFlags.NoError) != 0)
             {
-                return New<EXPR>(EXPRKIND.WRAP, tree, delType);
+                return New<EXPRWRAP>(EXPRKIND.WRAP, tree, delType);
             }
             EXPR obj = meth.IsStatic ? null : grp.ObjectExpr;
             if (!meth.IsStatic && obj == null)

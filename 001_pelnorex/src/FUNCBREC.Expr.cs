@@ -18,14 +18,13 @@ namespace Pelnorex
             {
                 case NODEKIND.NAME:
                 case NODEKIND.GENERICNAME:
-                    return BindSimpleName(node as NAMENODE, false);
                 case NODEKIND.DOT:
                 case NODEKIND.PREDEFINEDTYPE:
                 case NODEKIND.NAMEDTYPE:
                 case NODEKIND.ARRAYTYPE:
                 case NODEKIND.NULLABLETYPE:
                 case NODEKIND.POINTERTYPE:
-                    return BindName(node, false);
+                    return BindName(node);
                 case NODEKIND.CONSTVAL:
                     return BindLiteral(node as CONSTVALNODE);
                 case NODEKIND.OP:
@@ -43,6 +42,9 @@ namespace Pelnorex
                 case NODEKIND.ARRAYINIT:
                     compiler.Error(node, CSCERRID.ERR_ArrayInitInBadPlace);
                     return NewError(node);
+                case NODEKIND.ANONBLOCK:
+                case NODEKIND.LAMBDA:
+                    return BindAnonymous(node as ANONBLOCKNODE);
             }
             compiler.Error(node, CSCERRID.ERR_FeatureNYI, new ErrArg(node.Kind.ToString()));
             return NewError(node);
@@ -69,6 +71,12 @@ namespace Pelnorex
                         new ErrArg(ResNo.CSCSTR_SK_NAMESPACE), new ErrArg(ResNo.CSCSTR_SK_VARIABLE));
                     return NewError(expr.TreeNode);
                 case EXPRKIND.MEMGRP:
+                    if ((expr as EXPRMEMGRP).MethPropSym == null)
+                    {
+                        EXPRMEMGRP grp = expr as EXPRMEMGRP;
+                        compiler.Error(expr.TreeNode, CSCERRID.ERR_NoSuchMember, new ErrArg(grp.ParentTypeSym), new ErrArg(grp.Name));
+                        return NewError(expr.TreeNode);
+                    }
                     if ((expr as EXPRMEMGRP).SymKind == SYMKIND.PROPSYM)
                     {
                         compiler.Error(expr.TreeNode, CSCERRID.ERR_BadSKknown, new ErrArg((expr as EXPRMEMGRP).MethPropSym),
@@ -168,6 +176,7 @@ namespace Pelnorex
                 expr.Flags |= EXPRFLAG.BASECALL;
             }
             thisPointer.IsReferenced = true;
+            CheckCapture(thisPointer, node);
             return expr;
         }
 
@@ -360,9 +369,19 @@ namespace Pelnorex
         {
             TYPESYM qualifier = grp.ObjectExpr == null ? null : grp.ObjectExpr.TypeSym;
             MemberSet set = LookupMembers(grp.ParentTypeSym, grp.Name, TypeArray.Size(grp.TypeArguments), SYMBMASK.METHSYM, qualifier);
-            METHLIST best = ResolveOverload(tree, set.Syms, args, grp.TypeArguments, grp.Name, true);
+            METHLIST best = ResolveOverload(tree, set.Syms, args, grp.TypeArguments, grp.Name, false);
             if (best == null)
             {
+                EXPR ext = BindExtensionCall(tree, grp, args);
+                if (ext != null)
+                {
+                    return ext;
+                }
+                if (set.Syms.Count == 0)
+                {
+                    return ReportNotFound(grp.NameNode as NAMENODE ?? (grp.NameNode as BINOPNODE)?.Operand2 as NAMENODE, grp.ParentTypeSym, set, grp.Name);
+                }
+                ResolveOverload(tree, set.Syms, args, grp.TypeArguments, grp.Name, true);
                 return NewError(tree);
             }
             METHSYM meth = best.MethPropWithInst.Sym as METHSYM;
@@ -401,6 +420,8 @@ namespace Pelnorex
                 {
                     obj.Flags &= ~EXPRFLAG.BASECALL;
                     call.Flags |= EXPRFLAG.BASECALL;
+                    mwi = FindOverride(mwi, obj.TypeSym as AGGTYPESYM);
+                    call.MethodWithInst = mwi;
                 }
                 if ((obj.TypeSym.IsValueType() || obj.TypeSym.IsTYVARSYM) && meth.ClassSym != null && !meth.ClassSym.IsValueType && !obj.TypeSym.IsTYVARSYM)
                 {
@@ -414,6 +435,31 @@ namespace Pelnorex
             }
             call.ArgumentsExpr = args == null ? null : MakeList(args);
             return call;
+        }
+
+        /// <summary>
+        /// For a base call, the most derived override of the method in the base type's hierarchy.
+        /// </summary>
+        private MethWithInst FindOverride(MethWithInst mwi, AGGTYPESYM type)
+        {
+            METHSYM meth = mwi.MethSym;
+            if (!meth.IsVirtual && !meth.IsOverride || type == null)
+            {
+                return mwi;
+            }
+            TypeArray ps = SymMgr.SubstTypeArray(meth.ParameterTypes, mwi.AggTypeSym);
+            for (AGGTYPESYM t = type; t != null && t.GetAggregate() != meth.ClassSym; t = t.GetBaseClass())
+            {
+                for (SYM sym = SymMgr.LookupAggMember(meth.Name, t.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+                {
+                    METHSYM m = sym as METHSYM;
+                    if (m.IsOverride && TypeArray.Size(m.TypeVariables) == TypeArray.Size(meth.TypeVariables) && SymMgr.SubstTypeArray(m.ParameterTypes, t) == ps)
+                    {
+                        return new MethWithInst(m, t, mwi.TypeArguments);
+                    }
+                }
+            }
+            return mwi;
         }
 
         /// <summary>
@@ -513,7 +559,15 @@ namespace Pelnorex
 
         private EXPR BindNew(NEWNODE node)
         {
-            if (node.TypeNode == null || node.IsAnonymousObjectCreation || node.IsImplicitlyTypedArray)
+            if (node.IsImplicitlyTypedArray)
+            {
+                return BindImplicitArray(node);
+            }
+            if (node.IsAnonymousObjectCreation)
+            {
+                return BindAnonymousObject(node);
+            }
+            if (node.TypeNode == null)
             {
                 compiler.Error(node, CSCERRID.ERR_FeatureNYI, new ErrArg("new"));
                 return NewError(node);
@@ -552,8 +606,7 @@ namespace Pelnorex
             }
             if (result.IsOK && (node.HasObjectInitializer || node.HasCollectionInitializer))
             {
-                compiler.Error(node, CSCERRID.ERR_FeatureNYI, new ErrArg("initializer"));
-                return NewError(node);
+                result = BindObjectInitializer(node, result);
             }
             return result;
         }

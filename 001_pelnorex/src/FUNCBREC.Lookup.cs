@@ -26,76 +26,29 @@ namespace Pelnorex
         }
 
         //------------------------------------------------------------
-        // Types
+        // Types and names (types and namespaces are looked up through CLSDREC.BindName)
         //------------------------------------------------------------
 
-        internal TYPESYM BindType(TYPEBASENODE node)
+        /// <summary>
+        /// The context types and namespaces are seen from: the method, else the declaration.
+        /// </summary>
+        private PARENTSYM TypeContext
         {
-            switch (node.Kind)
+            get { return methSym != null ? (PARENTSYM)methSym : parentDecl; }
+        }
+
+        private TYPESYM BindType(TYPEBASENODE node)
+        {
+            if (node.Kind == NODEKIND.IMPLICITTYPE)
             {
-                case NODEKIND.PREDEFINEDTYPE:
-                    {
-                        PREDEFTYPE pt = (node as PREDEFINEDTYPENODE).Type;
-                        return pt == PREDEFTYPE.VOID ? (TYPESYM)SymMgr.GetVoid() : PT(pt);
-                    }
-                case NODEKIND.NAMEDTYPE:
-                    {
-                        EXPR expr = BindName((node as NAMEDTYPENODE).NameNode, true);
-                        if (expr.Kind == EXPRKIND.CLASS)
-                        {
-                            return expr.TypeSym;
-                        }
-                        if (expr.IsOK)
-                        {
-                            compiler.Error(node, CSCERRID.ERR_BadSKknown, new ErrArgNameNode((node as NAMEDTYPENODE).NameNode, ErrArgFlagsEnum.None),
-                                new ErrArg(ResNo.CSCSTR_SK_NAMESPACE), new ErrArg(ResNo.CSCSTR_SK_CLASS));
-                        }
-                        return SymMgr.GetErrorSym();
-                    }
-                case NODEKIND.ARRAYTYPE:
-                    {
-                        ARRAYTYPENODE array = node as ARRAYTYPENODE;
-                        TYPESYM elem = BindType(array.ElementTypeNode);
-                        if (elem.IsERRORSYM)
-                        {
-                            return elem;
-                        }
-                        if (elem.IsStaticClass())
-                        {
-                            compiler.Error(node, CSCERRID.ERR_ArrayOfStaticClass, new ErrArg(elem));
-                        }
-                        return SymMgr.GetArray(elem, array.Dimensions < 1 ? 1 : array.Dimensions);
-                    }
-                case NODEKIND.POINTERTYPE:
-                    {
-                        TYPESYM elem = BindType((node as POINTERTYPENODE).ElementTypeNode);
-                        if (!isUnsafe)
-                        {
-                            compiler.Error(node, CSCERRID.ERR_UnsafeNeeded);
-                        }
-                        return elem.IsERRORSYM ? elem : SymMgr.GetPtrType(elem);
-                    }
-                case NODEKIND.NULLABLETYPE:
-                    {
-                        TYPESYM elem = BindType((node as NULLABLETYPENODE).ElementTypeNode);
-                        if (elem.IsERRORSYM)
-                        {
-                            return elem;
-                        }
-                        if (!elem.IsNonNullableValueType())
-                        {
-                            compiler.Error(node, CSCERRID.ERR_BadTypeArgument, new ErrArg(elem));
-                            return SymMgr.GetErrorSym();
-                        }
-                        return SymMgr.GetNubType(elem);
-                    }
-                case NODEKIND.IMPLICITTYPE:
-                    return SymMgr.GetImplicitType();
-                case NODEKIND.TYPEWITHATTR:
-                    return BindType((node as TYPEWITHATTRNODE).TypeBaseNode);
+                return SymMgr.GetImplicitType();
             }
-            compiler.Error(node, CSCERRID.ERR_TypeExpected);
-            return SymMgr.GetErrorSym();
+            TYPESYM type = compiler.ClsDeclRec.BindType(node, TypeContext);
+            if (type.IsPTRSYM && !isUnsafe)
+            {
+                compiler.Error(node, CSCERRID.ERR_UnsafeNeeded);
+            }
+            return type;
         }
 
         private TypeArray BindTypeArgs(BASENODE nameNode)
@@ -113,79 +66,26 @@ namespace Pelnorex
             return SymMgr.AllocParams(types);
         }
 
-        //------------------------------------------------------------
-        // Names in expressions and types
-        //------------------------------------------------------------
-
         /// <summary>
-        /// Binds a name, dotted name or alias-qualified name. The result is an EXPRCLASS for a type,
-        /// an EXPRNSPACE for a namespace, or (unless typeOnly) a value, member group or error.
+        /// A type or namespace found by CLSDREC.BindName as an expression (CLASS or NSPACE).
         /// </summary>
-        private EXPR BindName(BASENODE node, bool typeOnly)
+        private EXPR SymToExpr(SYM sym, BASENODE node)
         {
-            switch (node.Kind)
+            if (sym == null)
             {
-                case NODEKIND.NAME:
-                case NODEKIND.GENERICNAME:
-                    return BindSimpleName(node as NAMENODE, typeOnly);
-                case NODEKIND.DOT:
-                    {
-                        BINOPNODE dot = node as BINOPNODE;
-                        EXPR left;
-                        if (dot.Operand1.Kind == NODEKIND.ALIASNAME)
-                        {
-                            left = BindAliasName(dot.Operand1 as NAMENODE);
-                        }
-                        else
-                        {
-                            left = typeOnly ? BindName(dot.Operand1, true) : BindDotLeft(dot.Operand1);
-                        }
-                        return BindDotRight(dot, left, typeOnly);
-                    }
-                case NODEKIND.PREDEFINEDTYPE:
-                case NODEKIND.NAMEDTYPE:
-                case NODEKIND.ARRAYTYPE:
-                case NODEKIND.NULLABLETYPE:
-                case NODEKIND.POINTERTYPE:
-                    {
-                        TYPESYM type = BindType(node as TYPEBASENODE);
-                        return type.IsERRORSYM ? NewError(node) : New<EXPRCLASS>(EXPRKIND.CLASS, node, type);
-                    }
-            }
-            if (typeOnly)
-            {
-                compiler.Error(node, CSCERRID.ERR_TypeExpected);
                 return NewError(node);
             }
-            return BindExpr(node);
-        }
-
-        private EXPR BindAliasName(NAMENODE node)
-        {
-            if (node.Name == compiler.NameManager.GetPredefinedName(PREDEFNAME.GLOBAL))
+            if (sym.IsNSAIDSYM)
             {
-                return NewNspace(SymMgr.GetRootNsAid(UAIDConstants.Global), node);
+                EXPRNSPACE expr = New<EXPRNSPACE>(EXPRKIND.NSPACE, node, null);
+                expr.NsAidSym = sym as NSAIDSYM;
+                return expr;
             }
-            for (NSDECLSYM decl = parentDecl == null ? null : parentDecl.GetNsDecl(); decl != null; decl = decl.ParentNsDeclSym)
+            if (sym.IsAGGTYPESYM)
             {
-                foreach (SYM sym in decl.UsingClauseSymList)
-                {
-                    ALIASSYM alias = sym as ALIASSYM;
-                    if (alias != null && alias.Name == node.Name && alias.NsAidSym != null)
-                    {
-                        return NewNspace(alias.NsAidSym, node);
-                    }
-                }
+                compiler.EnsureState(sym as AGGTYPESYM, AggStateEnum.Prepared);
             }
-            compiler.Error(node, CSCERRID.ERR_AliasNotFound, new ErrArg(node.Name));
-            return NewError(node);
-        }
-
-        private EXPR NewNspace(NSAIDSYM nsa, BASENODE tree)
-        {
-            EXPRNSPACE expr = New<EXPRNSPACE>(EXPRKIND.NSPACE, tree, null);
-            expr.NsAidSym = nsa;
-            return expr;
+            return sym is TYPESYM && !sym.IsERRORSYM ? NewClass(sym as TYPESYM, node) : NewError(node);
         }
 
         private EXPR NewClass(TYPESYM type, BASENODE tree)
@@ -193,13 +93,39 @@ namespace Pelnorex
             return New<EXPRCLASS>(EXPRKIND.CLASS, tree, type);
         }
 
-        private EXPR BindSimpleName(NAMENODE node, bool typeOnly)
+        /// <summary>
+        /// Binds a name, dotted name or alias-qualified name in an expression: a value, member
+        /// group, type (CLASS), namespace (NSPACE) or error.
+        /// </summary>
+        private EXPR BindName(BASENODE node)
+        {
+            switch (node.Kind)
+            {
+                case NODEKIND.NAME:
+                case NODEKIND.GENERICNAME:
+                    return BindSimpleName(node as NAMENODE);
+                case NODEKIND.DOT:
+                    {
+                        BINOPNODE dot = node as BINOPNODE;
+                        EXPR left = dot.Operand1.Kind == NODEKIND.ALIASNAME ? null : BindDotLeft(dot.Operand1);
+                        if (left == null || left.Kind == EXPRKIND.NSPACE)
+                        {
+                            return SymToExpr(compiler.ClsDeclRec.BindName(dot, TypeContext, null), node);
+                        }
+                        return BindDotRight(dot, left);
+                    }
+            }
+            TYPESYM type = BindType(node as TYPEBASENODE);
+            return type.IsERRORSYM ? NewError(node) : NewClass(type, node);
+        }
+
+        private EXPR BindSimpleName(NAMENODE node)
         {
             string name = node.Name;
             TypeArray typeArgs = BindTypeArgs(node);
             int arity = typeArgs.Count;
 
-            if (!typeOnly && arity == 0)
+            if (arity == 0)
             {
                 LOCVARSYM local = LookupLocal(name);
                 if (local != null)
@@ -207,46 +133,33 @@ namespace Pelnorex
                     return BindLocal(local, node);
                 }
             }
-            if (arity == 0 && methSym != null)
-            {
-                TYVARSYM tv = FindTypeVar(methSym.TypeVariables, name);
-                if (tv != null)
-                {
-                    return NewClass(tv, node);
-                }
-            }
             for (AGGSYM agg = parentAgg; agg != null; agg = agg.GetOuterAgg())
             {
-                if (arity == 0)
+                if (arity == 0 && (agg == parentAgg && methSym != null && FindTypeVar(methSym.TypeVariables, name) != null || FindTypeVar(agg.TypeVariables, name) != null))
                 {
-                    TYVARSYM tv = FindTypeVar(agg.TypeVariables, name);
-                    if (tv != null)
-                    {
-                        return NewClass(tv, node);
-                    }
+                    break;
                 }
                 AGGTYPESYM type = agg.GetThisType();
-                MemberSet set = LookupMembers(type, name, arity, typeOnly ? SYMBMASK.AGGSYM : MemberMask, null);
+                MemberSet set = LookupMembers(type, name, arity, MemberMask, null);
                 if (set.Syms.Count > 0)
                 {
                     if (set.First.Sym.IsAGGSYM)
                     {
-                        return NewClass(InstantiateNested(set.First, typeArgs), node);
+                        break;
                     }
                     EXPR obj = agg == parentAgg && thisPointer != null ? NewThis(node, true) : null;
                     return BindMemberSet(node, set, type, obj, typeArgs, agg != parentAgg);
                 }
             }
-            SYM found = LookupInNamespaces(node, name, arity);
-            if (found != null)
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors = true;
+            SYM found = compiler.ClsDeclRec.BindName(node, TypeContext, null);
+            compiler.Controller.SuppressErrors = suppressed;
+            if (found == null)
             {
-                return BindTypeOrNs(found, typeArgs, node);
+                compiler.Error(node, CSCERRID.ERR_NameNotInContext, new ErrArg(name));
             }
-            if (!compiler.IsCanceled)
-            {
-                compiler.Error(node, typeOnly ? CSCERRID.ERR_SingleTypeNameNotFound : CSCERRID.ERR_NameNotInContext, new ErrArg(name));
-            }
-            return NewError(node);
+            return SymToExpr(found, node);
         }
 
         private static TYVARSYM FindTypeVar(TypeArray vars, string name)
@@ -281,6 +194,7 @@ namespace Pelnorex
                 local.IsReferenced = true;
                 return local.ConstVal == null ? NewError(node) : NewConst(local.TypeSym, local.ConstVal.GetObject(), node);
             }
+            CheckCapture(local, node);
             return NewLocalExpr(local, node);
         }
 
@@ -300,108 +214,6 @@ namespace Pelnorex
             return SymMgr.GetInstAgg(agg, found.AggTypeSym, typeArgs, null);
         }
 
-        private EXPR BindTypeOrNs(SYM sym, TypeArray typeArgs, BASENODE node)
-        {
-            switch (sym.Kind)
-            {
-                case SYMKIND.NSAIDSYM:
-                    return NewNspace(sym as NSAIDSYM, node);
-                case SYMKIND.AGGSYM:
-                    {
-                        AGGSYM agg = sym as AGGSYM;
-                        compiler.EnsureState(agg, AggStateEnum.Prepared);
-                        return NewClass(SymMgr.GetInstAgg(agg, null, typeArgs, null), node);
-                    }
-                case SYMKIND.AGGTYPESYM:
-                case SYMKIND.ARRAYSYM:
-                case SYMKIND.NUBSYM:
-                case SYMKIND.TYVARSYM:
-                    return NewClass(sym as TYPESYM, node);
-            }
-            return NewError(node);
-        }
-
-        /// <summary>
-        /// Types and namespaces visible from the declaration context: each enclosing namespace
-        /// declaration, then its using aliases, then the types of its using namespaces.
-        /// </summary>
-        private SYM LookupInNamespaces(BASENODE node, string name, int arity)
-        {
-            for (NSDECLSYM decl = parentDecl == null ? null : parentDecl.GetNsDecl(); decl != null; decl = decl.ParentNsDeclSym)
-            {
-                SYM sym = LookupInNs(decl.NamespaceSym, UAIDConstants.Global, name, arity, SYMBMASK.AGGSYM | SYMBMASK.NSSYM);
-                if (sym != null)
-                {
-                    return sym;
-                }
-                if (arity == 0)
-                {
-                    foreach (SYM u in decl.UsingClauseSymList)
-                    {
-                        ALIASSYM alias = u as ALIASSYM;
-                        if (alias != null && alias.Name == name && alias.Sym != null)
-                        {
-                            return alias.Sym;
-                        }
-                    }
-                }
-                SYM result = null;
-                foreach (SYM u in decl.UsingClauseSymList)
-                {
-                    NSAIDSYM nsa = u as NSAIDSYM;
-                    if (nsa == null)
-                    {
-                        continue;
-                    }
-                    SYM type = LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), name, arity, SYMBMASK.AGGSYM);
-                    if (type != null && type != result)
-                    {
-                        if (result != null)
-                        {
-                            compiler.Error(node, CSCERRID.ERR_AmbigContext, new ErrArg(name), new ErrArg(result), new ErrArg(type));
-                            return result;
-                        }
-                        result = type;
-                    }
-                }
-                if (result != null)
-                {
-                    return result;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>
-        /// A type of the given arity, or a namespace (returned as its NSAIDSYM), named name in ns.
-        /// </summary>
-        private SYM LookupInNs(NSSYM ns, int aid, string name, int arity, SYMBMASK mask)
-        {
-            if (ns == null)
-            {
-                return null;
-            }
-            for (SYM sym = compiler.LookupInBagAid(name, ns, arity, aid, mask); sym != null; sym = compiler.LookupNextInAid(sym, aid, mask))
-            {
-                if (sym.IsNSSYM)
-                {
-                    if (arity == 0)
-                    {
-                        return SymMgr.GetNsAid(sym as NSSYM, aid);
-                    }
-                }
-                else if (sym.IsAGGSYM && TypeArray.Size((sym as AGGSYM).TypeVariables) == arity)
-                {
-                    if (!CanAccessType(sym as AGGSYM))
-                    {
-                        continue;
-                    }
-                    return sym;
-                }
-            }
-            return null;
-        }
-
         /// <summary>
         /// The left side of a dot in an expression: a value, type or namespace.
         /// </summary>
@@ -411,15 +223,14 @@ namespace Pelnorex
             {
                 case NODEKIND.NAME:
                 case NODEKIND.GENERICNAME:
-                    return BindSimpleName(node as NAMENODE, false);
                 case NODEKIND.DOT:
                 case NODEKIND.PREDEFINEDTYPE:
-                    return BindName(node, false);
+                    return BindName(node);
             }
             return BindExpr(node);
         }
 
-        private EXPR BindDotRight(BINOPNODE dot, EXPR left, bool typeOnly)
+        private EXPR BindDotRight(BINOPNODE dot, EXPR left)
         {
             NAMENODE nameNode = dot.Operand2 as NAMENODE;
             if (!left.IsOK || nameNode == null)
@@ -429,17 +240,6 @@ namespace Pelnorex
             string name = nameNode.Name;
             TypeArray typeArgs = BindTypeArgs(nameNode);
             int arity = typeArgs.Count;
-            if (left.Kind == EXPRKIND.NSPACE)
-            {
-                NSAIDSYM nsa = (left as EXPRNSPACE).NsAidSym;
-                SYM sym = LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), name, arity, SYMBMASK.AGGSYM | SYMBMASK.NSSYM);
-                if (sym == null)
-                {
-                    compiler.Error(nameNode, CSCERRID.ERR_DottedTypeNameNotFoundInNS, new ErrArg(name), new ErrArg(nsa.NamespaceSym));
-                    return NewError(dot);
-                }
-                return BindTypeOrNs(sym, typeArgs, dot);
-            }
             if (left.Kind == EXPRKIND.CLASS)
             {
                 TYPESYM type = left.TypeSym;
@@ -448,7 +248,7 @@ namespace Pelnorex
                     compiler.Error(dot, CSCERRID.ERR_LookupInTypeVariable, new ErrArg(type));
                     return NewError(dot);
                 }
-                MemberSet set = LookupMembers(type, name, arity, typeOnly ? SYMBMASK.AGGSYM : MemberMask, null);
+                MemberSet set = LookupMembers(type, name, arity, MemberMask, null);
                 if (set.Syms.Count == 0)
                 {
                     return ReportNotFound(nameNode, type, set, name);
@@ -458,11 +258,6 @@ namespace Pelnorex
                     return NewClass(InstantiateNested(set.First, typeArgs), dot);
                 }
                 return BindMemberSet(dot, set, type, null, typeArgs, false);
-            }
-            if (typeOnly)
-            {
-                compiler.Error(dot, CSCERRID.ERR_TypeExpected);
-                return NewError(dot);
             }
             left = CheckValue(left);
             if (!left.IsOK)
@@ -477,7 +272,18 @@ namespace Pelnorex
             MemberSet members = LookupMembers(left.TypeSym, name, arity, MemberMask, left.TypeSym);
             if (members.Syms.Count == 0)
             {
-                return ReportNotFound(nameNode, left.TypeSym, members, name);
+                if (members.Inaccessible != null)
+                {
+                    return ReportNotFound(nameNode, left.TypeSym, members, name);
+                }
+                EXPRMEMGRP grp = New<EXPRMEMGRP>(EXPRKIND.MEMGRP, dot, SymMgr.GetMethGrpType());
+                grp.Name = name;
+                grp.NameNode = nameNode;
+                grp.TypeArguments = typeArgs;
+                grp.SymKind = SYMKIND.METHSYM;
+                grp.ParentTypeSym = left.TypeSym;
+                grp.ObjectExpr = left;
+                return grp;
             }
             if (members.First.Sym.IsAGGSYM)
             {
@@ -587,7 +393,7 @@ namespace Pelnorex
                         continue;
                     }
                     METHPROPSYM mp = sym as METHPROPSYM;
-                    if (mp != null && (mp.IsOverride || sym.IsMETHSYM && ((sym as METHSYM).IsAnyAccessor || (sym as METHSYM).IsCtor)))
+                    if (mp != null && (mp.IsOverride || sym.IsMETHSYM && ((sym as METHSYM).IsAnyAccessor || (sym as METHSYM).IsCtor || (sym as METHSYM).IsInstanceExtensionMethod)))
                     {
                         continue;
                     }
@@ -721,19 +527,6 @@ namespace Pelnorex
         //------------------------------------------------------------
         // Accessibility
         //------------------------------------------------------------
-
-        private bool CanAccessType(AGGSYM agg)
-        {
-            switch (agg.Access)
-            {
-                case ACCESS.INTERNAL:
-                case ACCESS.PRIVATE:
-                case ACCESS.PROTECTED:
-                case ACCESS.INTERNALPROTECTED:
-                    return agg.IsSource || agg.IsNested && CheckAccess(agg, agg.GetOuterAgg().GetThisType(), null);
-            }
-            return true;
-        }
 
         /// <summary>
         /// Whether sym, found in type, is accessible from the code being bound; qualifier is the

@@ -158,6 +158,8 @@ namespace Pelnorex
                     return BindLock(node as LOOPSTMTNODE);
                 case NODEKIND.USINGSTMT:
                     return BindUsing(node as FORSTMTNODE);
+                case NODEKIND.YIELD:
+                    return BindYield(node as EXPRSTMTNODE);
             }
             compiler.Error(node, CSCERRID.ERR_FeatureNYI, new ErrArg(node.Kind.ToString()));
             return null;
@@ -206,7 +208,7 @@ namespace Pelnorex
                 return null;
             }
             EXPR expr = BindExpr(e, true);
-            if (expr == null)
+            if (expr.Kind == EXPRKIND.CALL && IsConditionalCallDropped((expr as EXPRCALL).MethodWithInst.MethSym))
             {
                 return null;
             }
@@ -825,7 +827,7 @@ namespace Pelnorex
             {
                 return key.ConstVal.IsNull ? "null" : "\"" + key.GetStringValue() + "\"";
             }
-            return Convert.ToString(key.ConstVal.GetObject(), System.Globalization.CultureInfo.InvariantCulture);
+            return System.Convert.ToString(key.ConstVal.GetObject(), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static EXPRSWITCHLABEL FindSwitchLabel(EXPRSWITCH sw, EXPRCONSTANT key)
@@ -949,7 +951,7 @@ namespace Pelnorex
         /// </summary>
         private bool MarkLeave(EXPRSTMT stmt, SCOPESYM target)
         {
-            for (SCOPESYM scope = curScope; scope != null && scope != target; scope = scope.ParentSym as SCOPESYM)
+            for (SCOPESYM scope = curScope; scope != null && scope != target && (scope.ScopeFlags & SCOPEFLAGS.NOEXIT) == 0; scope = scope.ParentSym as SCOPESYM)
             {
                 if ((scope.ScopeFlags & SCOPEFLAGS.FINALLYSCOPE) != 0)
                 {
@@ -972,7 +974,21 @@ namespace Pelnorex
         {
             EXPRRETURN ret = New<EXPRRETURN>(EXPRKIND.RETURN, node, null);
             ret.CurrentScopeSym = curScope;
-            TYPESYM retType = methSym.ReturnTypeSym;
+            if (curAnon == null && methInfo.IsIterator)
+            {
+                compiler.Error(node, CSCERRID.ERR_ReturnInIterator);
+                return null;
+            }
+            TYPESYM retType = curAnon != null ? curAnon.ReturnTypeSym : methSym.ReturnTypeSym;
+            if (curAnon != null && retType == null)
+            {
+                ret.ObjectExpr = node.ArgumentsNode == null ? null : BindRValue(node.ArgumentsNode);
+                if (ret.ObjectExpr != null)
+                {
+                    curAnon.ReturnExprList = NewList(ret.ObjectExpr, curAnon.ReturnExprList);
+                }
+                return ret;
+            }
             if (node.ArgumentsNode != null)
             {
                 EXPR value = BindRValue(node.ArgumentsNode);
@@ -980,7 +996,7 @@ namespace Pelnorex
                 {
                     if (value.IsOK)
                     {
-                        compiler.Error(node, CSCERRID.ERR_RetNoObjectRequired, new ErrArg(methSym));
+                        compiler.Error(node, CSCERRID.ERR_RetNoObjectRequired, new ErrArg((SYM)curAnon?.DelegateTypeSym ?? methSym));
                     }
                 }
                 else
@@ -993,7 +1009,7 @@ namespace Pelnorex
                 compiler.Error(node, CSCERRID.ERR_RetObjectRequired, new ErrArg(retType));
             }
             MarkLeave(ret, null);
-            if ((ret.Flags & EXPRFLAG.CTOR) != 0)
+            if ((ret.Flags & EXPRFLAG.CTOR) != 0 && curAnon == null)
             {
                 methInfo.HasReturnAsLeave = true;
             }
@@ -1020,7 +1036,7 @@ namespace Pelnorex
                 }
                 return th;
             }
-            for (SCOPESYM scope = curScope; scope != null; scope = scope.ParentSym as SCOPESYM)
+            for (SCOPESYM scope = curScope; scope != null && (scope.ScopeFlags & SCOPEFLAGS.NOEXIT) == 0; scope = scope.ParentSym as SCOPESYM)
             {
                 if ((scope.ScopeFlags & SCOPEFLAGS.FINALLYSCOPE) != 0)
                 {
@@ -1063,7 +1079,9 @@ namespace Pelnorex
             EXPRSTMT result;
             if (catches.Count > 0)
             {
+                tryWithCatchDepth++;
                 EXPRBLOCK tryBlock = BindBlock(node.BlockNode, SCOPEFLAGS.TRYSCOPE);
+                tryWithCatchDepth--;
                 EXPRTRY tryExpr = New<EXPRTRY>(EXPRKIND.TRY, node, null);
                 tryExpr.TryBlockExpr = tryBlock;
                 StmtList handlers = new StmtList();

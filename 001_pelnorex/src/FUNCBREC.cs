@@ -51,6 +51,11 @@ namespace Pelnorex
             userLocals.Clear();
             userLabels.Clear();
             assignedLocals.Clear();
+            outParams.Clear();
+            curAnon = null;
+            tryWithCatchDepth = 0;
+            anonMethods.Clear();
+            localOwner.Clear();
         }
 
         internal void SetUnsafe(bool unsafeContext)
@@ -120,6 +125,10 @@ namespace Pelnorex
                 body = (tree as ACCESSORNODE).BodyNode;
             }
 
+            if (ContainsYield(body))
+            {
+                SetupIterator();
+            }
             EXPRBLOCK block = New<EXPRBLOCK>(EXPRKIND.BLOCK, tree, null);
             block.ScopeSym = outerScope;
             curBlock = block;
@@ -138,16 +147,16 @@ namespace Pelnorex
             }
             if (body != null)
             {
-                list.Add(BindBlock(body));
+                list.Add(meth.IsDtor ? BindDestructorBody(body) : BindBlock(body));
             }
             block.StatementsExpr = list.First;
 
             FinishMethod(block);
-            if (compiler.ErrorCount() != errors)
+            if (compiler.ErrorCount() != errors || !LowerAnonymousMethods(block))
             {
                 return null;
             }
-            return block;
+            return info.IsIterator ? LowerIterator(block) : block;
         }
 
         private void InitMethod(METHSYM meth, METHINFO info)
@@ -221,7 +230,7 @@ namespace Pelnorex
             checker.SetReachability(block, true);
             RealizeAllGotos(block.StatementsExpr, checker);
             methInfo.HasReturnAsLeave = checker.HasReturnAsLeave;
-            if (block.ReachableEnd() && !methSym.ReturnTypeSym.IsVOIDSYM && methSym.ReturnTypeSym != null)
+            if (block.ReachableEnd() && methSym.ReturnTypeSym != null && !methSym.ReturnTypeSym.IsVOIDSYM && !methInfo.IsIterator)
             {
                 compiler.Error(EndNode(methSym.ParseTreeNode), CSCERRID.ERR_ReturnExpected, new ErrArg(methSym));
             }
@@ -625,6 +634,10 @@ namespace Pelnorex
             local.TypeSym = type;
             local.ParseTreeNode = tree;
             local.LocSlotInfo.TypeSym = type;
+            if (curAnon != null)
+            {
+                localOwner[local] = curAnon;
+            }
             return local;
         }
 
@@ -686,6 +699,182 @@ namespace Pelnorex
                     node = next;
                 }
             }
+        }
+
+        //------------------------------------------------------------
+        // Generated parts of bodies: constructor preamble, field initializers, accessors
+        //------------------------------------------------------------
+
+        /// <summary>
+        /// Field initializers (unless the constructor calls this(...)), then the base or this
+        /// constructor call; a static constructor gets the static field initializers.
+        /// </summary>
+        private void BindCtorPreamble(CTORMETHODNODE tree, StmtList list)
+        {
+            if (methSym.IsStatic)
+            {
+                BindFieldInitializers(true, list);
+                return;
+            }
+            CALLNODE call = tree == null ? null : tree.ThisOrBaseCallNode;
+            bool isThis = call != null && (call.Op == OPERATOR.THIS || call.Operand1 != null && call.Operand1.Op == OPERATOR.THIS);
+            if (!isThis)
+            {
+                BindFieldInitializers(false, list);
+            }
+            AGGTYPESYM thisType = parentAgg.GetThisType();
+            AGGTYPESYM target = isThis ? thisType : thisType.GetBaseClass();
+            if (parentAgg.IsStruct && !isThis)
+            {
+                if (call != null)
+                {
+                    compiler.Error(call, CSCERRID.ERR_StructWithBaseConstructorCall, new ErrArg(methSym));
+                }
+                return;
+            }
+            if (target == null || parentAgg.IsPredefAgg(PREDEFTYPE.OBJECT))
+            {
+                if (call != null)
+                {
+                    compiler.Error(call, CSCERRID.ERR_ObjectCallingBaseConstructor, new ErrArg(parentAgg));
+                }
+                return;
+            }
+            inCtorPreamble = true;
+            List<EXPR> args = call == null ? new List<EXPR>() : BindArgs(call.Operand2);
+            inCtorPreamble = false;
+            if (args == null)
+            {
+                return;
+            }
+            BASENODE errNode = call ?? (BASENODE)tree ?? methSym.ParseTreeNode;
+            List<SymWithType> ctors = new List<SymWithType>();
+            string ctorName = compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR);
+            compiler.EnsureState(target, AggStateEnum.Prepared);
+            for (SYM sym = SymMgr.LookupAggMember(ctorName, target.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            {
+                METHSYM ctor = sym as METHSYM;
+                if (!ctor.IsStatic && CheckAccess(ctor, target, null))
+                {
+                    ctors.Add(new MethPropWithInst(ctor, target, null));
+                }
+            }
+            if (ctors.Count == 0)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_NoConstructors, new ErrArg(target));
+                return;
+            }
+            METHLIST best = ResolveOverload(errNode, ctors, args, BSYMMGR.EmptyTypeArray, target.GetAggregate().Name, true);
+            if (best == null)
+            {
+                return;
+            }
+            if (best.MethPropWithInst.Sym == methSym)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_RecursiveConstructorCall, new ErrArg(methSym));
+                return;
+            }
+            list.Add(NewStmtExpr(BuildCall(errNode, best, NewThis(errNode, false), args, false), errNode));
+        }
+
+        /// <summary>
+        /// A destructor body runs in try, with the base class's Finalize in finally.
+        /// </summary>
+        private EXPRSTMT BindDestructorBody(BLOCKNODE body)
+        {
+            AGGTYPESYM baseType = parentAgg.GetThisType().GetBaseClass();
+            EXPRBLOCK tryBlock = OpenBlock(body, SCOPEFLAGS.TRYSCOPE);
+            StmtList list = new StmtList();
+            list.Add(BindBlock(body));
+            CloseBlock(tryBlock, list);
+            if (baseType == null)
+            {
+                return tryBlock;
+            }
+            EXPRLOCAL baseObj = NewLocalExpr(thisPointer, body);
+            baseObj.TypeSym = baseType;
+            baseObj.Flags |= EXPRFLAG.BASECALL;
+            EXPR call = BindPredefCall(body, baseType, compiler.NameManager.GetPredefinedName(PREDEFNAME.DTOR), baseObj, null, false);
+            return NewTryFinally(body, tryBlock, NewStmtExpr(call, null));
+        }
+
+        private void BindFieldInitializers(bool isStatic, StmtList list)
+        {
+            DECLSYM savedDecl = parentDecl;
+            bool savedUnsafe = isUnsafe;
+            for (SYM sym = parentAgg.FirstChildSym; sym != null; sym = sym.NextSym)
+            {
+                MEMBVARSYM field = sym as MEMBVARSYM;
+                VARDECLNODE decl = field == null ? null : field.ParseTreeNode as VARDECLNODE;
+                if (field == null || field.IsConst || field.IsStatic != isStatic || decl == null || decl.ArgumentsNode == null)
+                {
+                    continue;
+                }
+                parentDecl = field.ContainingAggDeclSym ?? savedDecl;
+                isUnsafe = savedUnsafe || field.IsUnsafe || IsUnsafeDecl(parentDecl);
+                inFieldInit = true;
+                EXPRFIELD target = New<EXPRFIELD>(EXPRKIND.FIELD, decl, field.TypeSym);
+                target.FieldWithType = new FieldWithType(field, parentAgg.GetThisType());
+                target.ObjectExpr = isStatic ? null : NewThis(decl, true);
+                LOCVARSYM savedThis = thisPointer;
+                thisPointer = null;
+                EXPR value = decl.ArgumentsNode.Kind == NODEKIND.ARRAYINIT
+                    ? (field.TypeSym.IsARRAYSYM ? BindArrayInit(decl.ArgumentsNode as UNOPNODE, field.TypeSym as ARRAYSYM, null) : NewError(decl))
+                    : MustConvert(BindRValue(decl.ArgumentsNode), field.TypeSym, decl.ArgumentsNode);
+                thisPointer = savedThis;
+                inFieldInit = false;
+                if (value.IsOK)
+                {
+                    list.Add(NewStmtExpr(Assign(target, value), decl));
+                }
+            }
+            parentDecl = savedDecl;
+            isUnsafe = savedUnsafe;
+        }
+
+        private EXPR BackingField(MEMBVARSYM field)
+        {
+            EXPRFIELD expr = New<EXPRFIELD>(EXPRKIND.FIELD, methSym.ParseTreeNode, field.TypeSym);
+            expr.FieldWithType = new FieldWithType(field, parentAgg.GetThisType());
+            expr.ObjectExpr = field.IsStatic ? null : NewThis(methSym.ParseTreeNode, true);
+            return expr;
+        }
+
+        private EXPR ValueParameter()
+        {
+            return NewLocalExpr(LookupLocal(compiler.NameManager.GetPredefinedName(PREDEFNAME.VALUE)), methSym.ParseTreeNode);
+        }
+
+        /// <summary>
+        /// get { return backingField; } or set { backingField = value; }.
+        /// </summary>
+        private EXPRSTMT BindAutoAccessor(BASENODE tree)
+        {
+            EXPR field = BackingField(methSym.PropertySym.BackFieldSym);
+            if (methSym.IsGetAccessor)
+            {
+                EXPRRETURN ret = New<EXPRRETURN>(EXPRKIND.RETURN, tree, null);
+                ret.CurrentScopeSym = curScope;
+                ret.ObjectExpr = field;
+                return ret;
+            }
+            return NewStmtExpr(Assign(field, ValueParameter()), tree);
+        }
+
+        /// <summary>
+        /// The add or remove accessor of a field-like event: the field combined with or without
+        /// value.
+        /// </summary>
+        private EXPRSTMT BindFieldLikeEventAccessor(BASENODE tree)
+        {
+            EVENTSYM evt = methSym.EventSym;
+            MEMBVARSYM backing = SymMgr.LookupAggMember(evt.Name, parentAgg, SYMBMASK.MEMBVARSYM) as MEMBVARSYM;
+            if (backing == null)
+            {
+                return null;
+            }
+            EXPR value = BindDelegateOperator(tree, methSym == evt.AddMethodSym ? EXPRKIND.ADD : EXPRKIND.SUB, BackingField(backing), ValueParameter());
+            return NewStmtExpr(Assign(BackingField(backing), value), tree);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics.SymbolStore;
 using System.Reflection;
 using System.Reflection.Emit;
 using static System.Reflection.Emit.OpCodes;
@@ -50,6 +51,8 @@ namespace Pelnorex
         private readonly HashSet<LOCSLOTINFO> declaredSlots = new HashSet<LOCSLOTINFO>();
         private readonly List<LocalBuilder> freeTemps = new List<LocalBuilder>();
         private readonly List<LocalBuilder> stmtTemps = new List<LocalBuilder>();
+        private readonly Dictionary<string, ISymbolDocumentWriter> documents = new Dictionary<string, ISymbolDocumentWriter>();
+        private ModuleBuilder documentsModule;
         private LocalBuilder retLocal;
         private Label? retLabel;
         private int lastMarkOffset;
@@ -91,6 +94,11 @@ namespace Pelnorex
             il = meth.MethodBuilder != null ? meth.MethodBuilder.GetILGenerator() : meth.ConstructorBuilder.GetILGenerator();
             module = classSym.TypeBuilder.Module as ModuleBuilder;
             debugInfo = compiler.OptionManager.GenerateDebugInfo && !info.NoDebugInfo;
+            if (documentsModule != module)
+            {
+                documents.Clear();
+                documentsModule = module;
+            }
             curRegion = null;
             retLocal = null;
             retLabel = null;
@@ -178,6 +186,10 @@ namespace Pelnorex
             {
                 return;
             }
+            if (debugInfo && stmt.TreeNode != null && stmt.Kind != EXPRKIND.BLOCK && !(stmt is EXPRLABEL))
+            {
+                MarkSequencePoint(stmt.TreeNode);
+            }
             switch (stmt.Kind)
             {
                 case EXPRKIND.BLOCK:
@@ -246,6 +258,26 @@ namespace Pelnorex
             }
             freeTemps.AddRange(stmtTemps);
             stmtTemps.Clear();
+        }
+
+        /// <summary>
+        /// Maps the code that follows to the source position of node (with /debug).
+        /// </summary>
+        private void MarkSequencePoint(BASENODE node)
+        {
+            ERRLOC loc = new ERRLOC(compiler.MainSymbolManager, node, true);
+            if (!loc.HasLocation)
+            {
+                return;
+            }
+            string file = loc.MappedLineIndex >= 0 ? loc.SourceMapFileName : loc.SourceFileName;
+            ISymbolDocumentWriter doc;
+            if (!documents.TryGetValue(file, out doc))
+            {
+                documents[file] = doc = module.DefineDocument(file, Guid.Empty, Guid.Empty, Guid.Empty);
+            }
+            int line = (loc.MappedLineIndex >= 0 ? loc.MappedLineIndex : loc.LineIndex) + 1;
+            il.MarkSequencePoint(doc, line, loc.CharIndex + 1, line, loc.CharIndex + 1 + loc.Extent);
         }
 
         private void GenReturn(EXPRRETURN ret)
@@ -475,7 +507,7 @@ namespace Pelnorex
                     EXPRFUNCPTR funcPtr = expr as EXPRFUNCPTR;
                     METHSYM target = funcPtr.MethWithInst.MethSym;
                     MethodInfo targetInfo = GetMethodInfo(target, funcPtr.MethWithInst.AggTypeSym, funcPtr.MethWithInst.TypeArguments);
-                    if (funcPtr.ObjectExpr != null && target.IsVirtual && (funcPtr.Flags & EXPRFLAG.BASECALL) == 0)
+                    if (funcPtr.ObjectExpr != null)
                     {
                         // The delegate's target object is the argument just pushed.
                         il.Emit(Dup);
@@ -582,13 +614,13 @@ namespace Pelnorex
                     Mark(endLabel);
                     return;
                 case EXPRKIND.IS:
-                    GenExpr(bin.Operand1, true);
+                    GenObjectRef(bin.Operand1);
                     il.Emit(Isinst, T(bin.Operand2.TypeSym));
                     il.Emit(Ldnull);
                     il.Emit(Cgt_Un);
                     break;
                 case EXPRKIND.AS:
-                    GenExpr(bin.Operand1, true);
+                    GenObjectRef(bin.Operand1);
                     il.Emit(Isinst, T(expr.TypeSym));
                     if (!expr.TypeSym.IsReferenceTypeInVerifier())
                     {
@@ -1150,8 +1182,9 @@ namespace Pelnorex
 
         private MethodInfo GetArrayMethod(ARRAYSYM arr, ARRAYMETHOD method)
         {
+            Type arrType = T(arr);
             MethodInfo info = arr.ArrayPseudoMethods[(int)method];
-            if (info == null)
+            if (info == null || info.DeclaringType != arrType)
             {
                 Type elem = T(arr.ElementTypeSym);
                 Type[] args = new Type[arr.Rank + (method == ARRAYMETHOD.Set ? 1 : 0)];
@@ -1160,7 +1193,7 @@ namespace Pelnorex
                     args[i] = i < arr.Rank ? typeof(int) : elem;
                 }
                 Type ret = method == ARRAYMETHOD.Get ? elem : method == ARRAYMETHOD.SetAddress ? elem.MakeByRefType() : typeof(void);
-                info = module.GetArrayMethod(T(arr), arrayMethodNames[(int)method], CallingConventions.HasThis, ret, args);
+                info = module.GetArrayMethod(arrType, arrayMethodNames[(int)method], CallingConventions.HasThis, ret, args);
                 arr.ArrayPseudoMethods[(int)method] = info;
             }
             return info;
@@ -1201,9 +1234,29 @@ namespace Pelnorex
             }
         }
 
+        /// <summary>
+        /// Pushes an object reference; a value of a type variable (one constrained to be a class)
+        /// is boxed, as isinst and castclass want.
+        /// </summary>
+        private void GenObjectRef(EXPR expr)
+        {
+            GenExpr(expr, true);
+            if (expr.TypeSym.IsTYVARSYM)
+            {
+                il.Emit(Box, T(expr.TypeSym));
+            }
+        }
+
         private void GenCast(EXPRCAST cast)
         {
-            GenExpr(cast.Operand, true);
+            if ((cast.Flags & (EXPRFLAG.UNBOX | EXPRFLAG.REFCHECK)) != 0)
+            {
+                GenObjectRef(cast.Operand);
+            }
+            else
+            {
+                GenExpr(cast.Operand, true);
+            }
             if ((cast.Flags & EXPRFLAG.BOX) != 0)
             {
                 il.Emit(Box, T(cast.Operand.TypeSym));
@@ -1397,7 +1450,7 @@ namespace Pelnorex
                     GenCondBranch(bin.Operand2, target, sense);
                     return;
                 case EXPRKIND.IS:
-                    GenExpr(bin.Operand1, true);
+                    GenObjectRef(bin.Operand1);
                     il.Emit(Isinst, T(bin.Operand2.TypeSym));
                     il.Emit(sense ? Brtrue : Brfalse, target);
                     return;

@@ -277,6 +277,7 @@ namespace Pelnorex
             agg.IsSealed = type.IsSealed;
             agg.IsComImport = type.IsImport;
             agg.Access = GetTypeAccess(type);
+            agg.deprecatedMessage = GetDeprecatedMessage(type);
             agg.AggKind = type.IsInterface ? AggKindEnum.Interface
                 : type.IsEnum ? AggKindEnum.Enum
                 : type.IsValueType ? AggKindEnum.Struct
@@ -649,6 +650,19 @@ namespace Pelnorex
             }
         }
 
+        /// <summary>
+        /// The message of an Obsolete attribute ("" without one), or null when there is none.
+        /// </summary>
+        private static string GetDeprecatedMessage(MemberInfo member)
+        {
+            if (!member.IsDefined(typeof(ObsoleteAttribute), false))
+            {
+                return null;
+            }
+            ObsoleteAttribute attr = Attribute.GetCustomAttribute(member, typeof(ObsoleteAttribute), false) as ObsoleteAttribute;
+            return attr == null || attr.Message == null ? "" : attr.Message;
+        }
+
         private static string GetDefaultMemberName(Type type)
         {
             DefaultMemberAttribute attr = Attribute.GetCustomAttribute(type, typeof(DefaultMemberAttribute), false) as DefaultMemberAttribute;
@@ -665,6 +679,7 @@ namespace Pelnorex
             sym.ContainingAggDeclSym = agg.FirstDeclSym;
             sym.Access = GetMemberAccess((MethodAttributes)(int)(field.Attributes & FieldAttributes.FieldAccessMask));
             sym.FieldInfo = field;
+            sym.deprecatedMessage = GetDeprecatedMessage(field);
             sym.IsStatic = field.IsStatic;
             sym.IsReadOnly = field.IsInitOnly;
             sym.IsVolatile = Array.IndexOf(field.GetRequiredCustomModifiers(), typeof(IsVolatile)) >= 0;
@@ -693,7 +708,8 @@ namespace Pelnorex
 
         /// <summary>
         /// Makes the METHSYM of a method or instance constructor. A static method marked as an
-        /// extension method also gets its instance form (StaticExtensionMethodSym).
+        /// extension method can also be called in instance form: its StaticExtensionMethodSym is
+        /// itself.
         /// </summary>
         private METHSYM ImportMethod(MethodBase method, AGGSYM agg, string name)
         {
@@ -708,6 +724,7 @@ namespace Pelnorex
             meth.IsVarargs = (method.CallingConvention & CallingConventions.VarArgs) != 0;
             meth.TypeVariables = BSYMMGR.EmptyTypeArray;
             meth.ImportedMemberInfo = method;
+            meth.deprecatedMessage = GetDeprecatedMessage(method);
 
             MethodInfo info = method as MethodInfo;
             if (info == null)
@@ -788,27 +805,8 @@ namespace Pelnorex
             meth.CheckedConditionalSymbols = true;
             if (meth.IsStatic && paramTypes.Count > 0 && agg.IsStatic && method.IsDefined(typeof(ExtensionAttribute), false))
             {
-                CreateInstanceExtensionMethod(meth);
+                meth.StaticExtensionMethodSym = meth;
             }
-            return meth;
-        }
-
-        /// <summary>
-        /// The instance form of a static extension method: the same method in the same class,
-        /// not static, without its first parameter, pointing to the static method.
-        /// </summary>
-        internal METHSYM CreateInstanceExtensionMethod(METHSYM staticMeth)
-        {
-            AGGSYM agg = staticMeth.ClassSym;
-            METHSYM meth = SymMgr.CreateGlobalSym(SYMKIND.METHSYM, staticMeth.Name, agg) as METHSYM;
-            staticMeth.CopyInto(meth, null, compiler);
-            meth.Access = staticMeth.Access;
-            meth.IsStatic = false;
-            meth.ParameterTypes = SymMgr.AllocParams(staticMeth.ParameterTypes.List.GetRange(1, staticMeth.ParameterTypes.Count - 1));
-            meth.IsParameterArray = staticMeth.IsParameterArray && meth.ParameterTypes.Count > 0;
-            meth.StaticExtensionMethodSym = staticMeth;
-            meth.CheckedConditionalSymbols = true;
-            meth.ConditionalSymbolNameList = staticMeth.ConditionalSymbolNameList;
             return meth;
         }
 
@@ -837,6 +835,7 @@ namespace Pelnorex
             sym.ContainingAggDeclSym = agg.FirstDeclSym;
             sym.PropertyInfo = prop;
             sym.ImportedMemberInfo = prop;
+            sym.deprecatedMessage = GetDeprecatedMessage(prop);
             sym.GetMethodSym = getter;
             sym.SetMethodSym = setter;
             sym.IsStatic = accessor.IsStatic;
@@ -875,7 +874,7 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// An event, with a property of the same name (IsEvent) standing for it in lookups.
+        /// An event with its add and remove accessors.
         /// </summary>
         private void ImportEvent(EventInfo evt, AGGSYM agg, Dictionary<MethodInfo, METHSYM> methods)
         {
@@ -888,6 +887,7 @@ namespace Pelnorex
             EVENTSYM sym = SymMgr.CreateGlobalSym(SYMKIND.EVENTSYM, evt.Name, agg) as EVENTSYM;
             sym.ContainingAggDeclSym = agg.FirstDeclSym;
             sym.EventInfo = evt;
+            sym.deprecatedMessage = GetDeprecatedMessage(evt);
             sym.Access = adder.Access;
             sym.IsStatic = adder.IsStatic;
             sym.IsOverride = adder.IsOverride;
@@ -897,18 +897,9 @@ namespace Pelnorex
             adder.MethodKind = remover.MethodKind = MethodKindEnum.EventAccessor;
             adder.EventSym = remover.EventSym = sym;
 
-            PROPSYM prop = SymMgr.CreateGlobalSym(SYMKIND.PROPSYM, evt.Name, agg) as PROPSYM;
-            prop.ContainingAggDeclSym = agg.FirstDeclSym;
-            prop.IsEvent = true;
-            prop.Access = sym.Access;
-            prop.IsStatic = sym.IsStatic;
-            prop.ReturnTypeSym = sym.TypeSym;
-            prop.ParameterTypes = BSYMMGR.EmptyTypeArray;
-            sym.EventImplementSym = prop;
             if (sym.TypeSym == null)
             {
                 sym.SetBogus(true);
-                prop.SetBogus(true);
             }
         }
 

@@ -118,7 +118,7 @@ namespace Pelnorex
 
                         string szOn = AttrUtil.BuildAttrTargetString(attributeTypeSym.GetAggregate().AttributeClass);
                         compiler.Error(attrNode.NameNode, CSCERRID.ERR_AttributeNotOnAccessor,
-                            new ErrArgNameNode(attrNode.NameNode), szOn);
+                            new ErrArgNameNode(attrNode.NameNode), new ErrArg(szOn));
                         break;
                     }
 

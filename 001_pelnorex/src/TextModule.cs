@@ -32,17 +32,21 @@ namespace Pelnorex
         // The file name errors carry, as ERRLOC gives it.
         internal string ErrorFileName { get { return OptionManager.FullPaths ? FileInfo.FullName : FileInfo.Name; } }
 
-        // Reads (BOM decides the encoding, else UTF-8) and lexes the file the first time it is needed.
+        // Reads (a BOM decides the encoding, else /codepage, else UTF-8) and lexes the file the first time
+        // it is needed.
         internal LEXDATABLOCK LexData
         {
             get
             {
                 if (lexData == null)
                 {
+                    ERRORCATEGORY saved = category;
+                    category = ERRORCATEGORY.TOKENIZATION;
                     string text = "";
                     try
                     {
-                        using (StreamReader reader = new StreamReader(FileInfo.FullName, Encoding.UTF8, true))
+                        using (StreamReader reader = new StreamReader(FileInfo.FullName,
+                            OptionManager.CodePage != 0 ? Encoding.GetEncoding(OptionManager.CodePage) : Encoding.UTF8, true))
                             text = reader.ReadToEnd();
                     }
                     catch (Exception ex)
@@ -52,8 +56,6 @@ namespace Pelnorex
                             AddError(err);
                     }
                     Symbols = new NAMETABLE(Controller.Compiler.CCSymbolTable);
-                    ERRORCATEGORY saved = category;
-                    category = ERRORCATEGORY.TOKENIZATION;
                     CTextLexer lexer = new CTextLexer(this);
                     lexer.SetInput(text, text.Length);
                     lexData = lexer.Lex();
@@ -147,7 +149,7 @@ namespace Pelnorex
         // Whether a conditional-compilation symbol is defined at the end of the file.
         internal bool IsSymbolDefined(string symbol)
         {
-            return LexData != null && Symbols.IsDefined(symbol);
+            return LexData != null && Symbols.IsDefined(symbol);     // LexData runs the preprocessor first
         }
     }
 }

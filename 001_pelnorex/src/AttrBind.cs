@@ -1,0 +1,635 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Security;
+using System.Security.Permissions;
+
+namespace Pelnorex
+{
+    /// <summary>
+    /// Binds the attribute sections of one symbol through FUNCBREC and emits each attribute with
+    /// a CustomAttributeBuilder. An early binder only records what later phases need (Obsolete,
+    /// CLSCompliant, Conditional, ...) and emits nothing. The subclasses pick the attributes they
+    /// bind (BindAttr), handle the predefined ones (VerifyAndEmitPredef) and say where an
+    /// attribute goes (EmitCustomAttribute). AttrBind itself serves types and fields.
+    /// </summary>
+    internal class AttrBind
+    {
+        protected COMPILER compiler;
+        protected bool isEarly;
+        protected SYM sym;
+        protected PARENTSYM contextSym;
+        protected AttributeTargets elementKind;
+        protected ATTRTARGET attrTarget;
+        protected ATTRNODE attrNode;
+        protected PREDEFATTR predefinedAttribute;
+        protected AGGTYPESYM attributeTypeSym;
+        protected EXPR ctorExpr;
+        protected EXPR namedArgumentsExpr;
+        protected bool hasLinkDemand;
+        protected bool addDefaultCharSet;
+        protected List<AGGTYPESYM> customAttributeList;
+        protected Dictionary<SecurityAction, PermissionSet> permissionSets;
+
+        protected AttrBind(COMPILER compiler, bool early)
+        {
+            this.compiler = compiler;
+            isEarly = early;
+        }
+
+        /// <summary>
+        /// Binds and emits the attributes of a type (all its declarations) or a field.
+        /// </summary>
+        internal static void CompileAndEmitSym(COMPILER compiler, SYM sym)
+        {
+            AttrBind binder = new AttrBind(compiler, false);
+            binder.Init(sym);
+            if (sym.IsAGGSYM)
+            {
+                for (AGGDECLSYM decl = (sym as AGGSYM).FirstDeclSym; decl != null; decl = decl.NextDeclSym)
+                {
+                    if (decl.GetAttributesNode() != null)
+                    {
+                        UnknownAttrBind.Compile(compiler, decl, decl.GetAttributesNode());
+                    }
+                }
+                binder.ProcessAll(sym as AGGSYM, null);
+                return;
+            }
+            BASENODE attrs = sym.GetAttributesNode();
+            if (attrs != null)
+            {
+                UnknownAttrBind.Compile(compiler, sym.ContainingDeclaration(), attrs);
+                binder.ProcessAll(attrs, null);
+            }
+        }
+
+        /// <summary>
+        /// The element kind and binding context come from the symbol.
+        /// </summary>
+        protected void Init(SYM sym)
+        {
+            this.sym = sym;
+            customAttributeList = null;
+            switch (sym.Kind)
+            {
+                case SYMKIND.AGGSYM:
+                    Init((sym as AGGSYM).GetElementKind(), (sym as AGGSYM).FirstDeclSym);
+                    break;
+                case SYMKIND.METHSYM:
+                    Init((sym as METHSYM).IsCtor ? AttributeTargets.Constructor : AttributeTargets.Method, sym as METHSYM);
+                    break;
+                case SYMKIND.PROPSYM:
+                    Init(AttributeTargets.Property, sym.ContainingDeclaration());
+                    break;
+                case SYMKIND.EVENTSYM:
+                    Init(AttributeTargets.Event, sym.ContainingDeclaration());
+                    break;
+                case SYMKIND.GLOBALATTRSYM:
+                    Init((sym as GLOBALATTRSYM).ElementKind, sym.ParentSym);
+                    break;
+                case SYMKIND.TYVARSYM:
+                    Init(AttributeTargets.GenericParameter, sym.ContainingDeclaration());
+                    break;
+                default:
+                    Init(AttributeTargets.Field, sym.ContainingDeclaration());
+                    break;
+            }
+        }
+
+        protected void Init(AttributeTargets kind, PARENTSYM context)
+        {
+            elementKind = kind;
+            contextSym = context;
+            customAttributeList = null;
+            hasLinkDemand = false;
+        }
+
+        //------------------------------------------------------------
+        // Walking the attribute sections
+        //------------------------------------------------------------
+
+        internal void ProcessAll(BASENODE attributes, Dictionary<SecurityAction, PermissionSet> permissions)
+        {
+            permissionSets = permissions;
+            IEnumerable<BASENODE> sections = sym != null && sym.IsGLOBALATTRSYM && attributes is ATTRDECLNODE ? new BASENODE[] { attributes } : CLSDREC.Nodes(attributes);
+            foreach (BASENODE section in sections)
+            {
+                ProcessSection(section as ATTRDECLNODE);
+            }
+            ValidateAttrs();
+        }
+
+        internal void ProcessAll(AGGSYM agg, Dictionary<SecurityAction, PermissionSet> permissions)
+        {
+            permissionSets = permissions;
+            for (AGGDECLSYM decl = agg.FirstDeclSym; decl != null; decl = decl.NextDeclSym)
+            {
+                contextSym = decl;
+                foreach (BASENODE section in CLSDREC.Nodes(decl.GetAttributesNode()))
+                {
+                    ProcessSection(section as ATTRDECLNODE);
+                }
+            }
+            ValidateAttrs();
+        }
+
+        protected void ProcessSection(ATTRDECLNODE section)
+        {
+            if (section == null)
+            {
+                return;
+            }
+            attrTarget = section.Target;
+            if (!TargetMatches(section))
+            {
+                return;
+            }
+            foreach (BASENODE node in CLSDREC.Nodes(section.AttributesNode))
+            {
+                attrNode = node as ATTRNODE;
+                ctorExpr = namedArgumentsExpr = null;
+                addDefaultCharSet = false;
+                bool suppressed = compiler.Controller.SuppressErrors;
+                compiler.Controller.SuppressErrors |= isEarly;
+                attributeTypeSym = compiler.FuncBRec.BindAttributeType(attrNode, contextSym ?? sym as PARENTSYM);
+                compiler.Controller.SuppressErrors = suppressed;
+                if (attributeTypeSym == null)
+                {
+                    continue;
+                }
+                predefinedAttribute = attributeTypeSym.IsPredefined() ? PredefType.InfoTable[(int)attributeTypeSym.GetPredefType()].attr : PREDEFATTR.UNKNOWN;
+                if (BindAttr(attrNode))
+                {
+                    VerifyAndEmitPredef(attrNode);
+                }
+            }
+        }
+
+        private static ATTRTARGET DefaultTarget(AttributeTargets kind)
+        {
+            switch (kind)
+            {
+                case AttributeTargets.Assembly: return ATTRTARGET.ASSEMBLY;
+                case AttributeTargets.Module: return ATTRTARGET.MODULE;
+                case AttributeTargets.Method: case AttributeTargets.Constructor: return ATTRTARGET.METHOD;
+                case AttributeTargets.Field: return ATTRTARGET.FIELD;
+                case AttributeTargets.Property: return ATTRTARGET.PROPERTY;
+                case AttributeTargets.Event: return ATTRTARGET.EVENT;
+                case AttributeTargets.Parameter: return ATTRTARGET.PARAMETER;
+                case AttributeTargets.ReturnValue: return ATTRTARGET.RETURN;
+                case AttributeTargets.GenericParameter: return ATTRTARGET.TYPEVAR;
+                default: return ATTRTARGET.TYPE;
+            }
+        }
+
+        /// <summary>
+        /// Whether the attributes of section apply to this binder's element. Return value
+        /// attributes need "return:"; a known target that suits no part of the declaration is
+        /// warned about once, by the late binder of the declaration itself.
+        /// </summary>
+        protected virtual bool TargetMatches(ATTRDECLNODE section)
+        {
+            ATTRTARGET target = section.Target, def = DefaultTarget(elementKind);
+            if (elementKind == AttributeTargets.ReturnValue || target == ATTRTARGET.UNKNOWN)
+            {
+                return target == ATTRTARGET.RETURN;
+            }
+            if (target == ATTRTARGET.NONE || target == def)
+            {
+                return true;
+            }
+            bool isMethodLike = def == ATTRTARGET.METHOD || (sym != null && sym.IsAGGSYM && (sym as AGGSYM).IsDelegate);
+            if (!isEarly && elementKind != AttributeTargets.Parameter && !(target == ATTRTARGET.RETURN && isMethodLike)
+                && !(sym != null && sym.IsEVENTSYM && (target == ATTRTARGET.FIELD || target == ATTRTARGET.METHOD)))
+            {
+                string valid = def.ToString().ToLowerInvariant() + (isMethodLike ? ", return" : "");
+                compiler.Error(section.NameNode ?? (BASENODE)section, CSCERRID.WRN_AttributeLocationOnBadDeclaration,
+                    new ErrArg(section.NameNode == null ? target.ToString().ToLowerInvariant() : section.NameNode.Name), new ErrArg(valid));
+            }
+            return false;
+        }
+
+        //------------------------------------------------------------
+        // Binding and checking one attribute
+        //------------------------------------------------------------
+
+        /// <summary>
+        /// Binds the constructor call and named arguments of the current attribute; false when it
+        /// is not to be processed further.
+        /// </summary>
+        protected virtual bool BindAttr(ATTRNODE attr)
+        {
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors |= isEarly;
+            ctorExpr = compiler.FuncBRec.BindAttribute(attr, attributeTypeSym, contextSym ?? sym as PARENTSYM, out namedArgumentsExpr);
+            compiler.Controller.SuppressErrors = suppressed;
+            return ctorExpr != null;
+        }
+
+        /// <summary>
+        /// Records what the predefined attributes mean for the symbol, then emits.
+        /// </summary>
+        protected virtual void VerifyAndEmitPredef(ATTRNODE attrNode)
+        {
+            bool onSym = sym != null && elementKind != AttributeTargets.Parameter && elementKind != AttributeTargets.ReturnValue;
+            EXPR first = FirstArg();
+            switch (predefinedAttribute)
+            {
+                case PREDEFATTR.OBSOLETE:
+                    if (onSym && isEarly)
+                    {
+                        string message = null;
+                        bool isError = false;
+                        if (first != null)
+                        {
+                            GetValue(first, out message);
+                        }
+                        EXPR second = ArgAt(1);
+                        if (second != null)
+                        {
+                            GetValue(second, out isError);
+                        }
+                        AttrUtil.SetObsolete(sym, message ?? "", isError);
+                    }
+                    break;
+                case PREDEFATTR.CLSCOMPLIANT:
+                    bool isCls;
+                    if (onSym && first != null && GetValue(first, out isCls))
+                    {
+                        sym.HasCLSAttribute = true;
+                        sym.IsCLS = isCls;
+                    }
+                    break;
+                case PREDEFATTR.CONDITIONAL:
+                    string name;
+                    if (isEarly && first != null && GetValue(first, out name))
+                    {
+                        if (compiler.CheckForValidIdentifier(name, true, first.TreeNode, CSCERRID.ERR_BadArgumentToAttribute, new ErrArg(attributeTypeSym)))
+                        {
+                            AddConditionalName(name);
+                        }
+                    }
+                    break;
+            }
+            VerifyAndEmitCore(attrNode);
+        }
+
+        /// <summary>
+        /// Checks where the attribute may go and how often, then emits it (a security attribute
+        /// goes into the permission sets instead).
+        /// </summary>
+        protected void VerifyAndEmitCore(ATTRNODE attrNode)
+        {
+            if (isEarly)
+            {
+                return;
+            }
+            AGGSYM attrAgg = attributeTypeSym.GetAggregate();
+            AttributeTargets valid = 0;
+            for (AGGSYM agg = attrAgg; agg != null && valid == 0; agg = agg.GetBaseAgg())
+            {
+                valid = agg.AttributeClass;
+            }
+            valid = valid == 0 ? AttributeTargets.All : valid;
+            if (predefinedAttribute == PREDEFATTR.ATTRIBUTEUSAGE && sym != null && sym.IsAGGSYM && !(sym as AGGSYM).IsAttribute)
+            {
+                compiler.Error(attrNode.NameNode, CSCERRID.ERR_AttributeUsageOnNonAttributeClass, new ErrArgNameNode(attrNode.NameNode, ErrArgFlagsEnum.None));
+                return;
+            }
+            if (elementKind != 0 && (valid & elementKind) == 0)
+            {
+                compiler.Error(attrNode.NameNode, CSCERRID.ERR_AttributeOnBadSymbolType, new ErrArgNameNode(attrNode.NameNode, ErrArgFlagsEnum.None),
+                    new ErrArg(AttrUtil.BuildAttrTargetString(valid)));
+                return;
+            }
+            if (customAttributeList == null)
+            {
+                customAttributeList = new List<AGGTYPESYM>();
+            }
+            if (customAttributeList.Contains(attributeTypeSym) && !attrAgg.IsMultipleAttribute)
+            {
+                compiler.Error(attrNode.NameNode, CSCERRID.ERR_DuplicateAttribute, new ErrArgNameNode(attrNode.NameNode, ErrArgFlagsEnum.None));
+                return;
+            }
+            customAttributeList.Add(attributeTypeSym);
+            EmitAttribute();
+        }
+
+        private void EmitAttribute()
+        {
+            try
+            {
+                if (attributeTypeSym.IsSecurityAttribute())
+                {
+                    AddPermission();
+                    return;
+                }
+                CustomAttributeBuilder builder = BuildCustomAttribute();
+                if (builder != null)
+                {
+                    EmitCustomAttribute(builder);
+                }
+            }
+            catch (Exception ex)
+            {
+                compiler.Error(attrNode, ERRORKIND.ERROR, ex);
+            }
+        }
+
+        private CustomAttributeBuilder BuildCustomAttribute()
+        {
+            METHSYM ctor = (ctorExpr as EXPRCALL).MethodWithInst.MethSym;
+            ConstructorInfo ctorInfo = ctor.ConstructorInfo;
+            if (ctorInfo == null)
+            {
+                return null;
+            }
+            List<PropertyInfo> props = new List<PropertyInfo>();
+            List<object> propValues = new List<object>(), fieldValues = new List<object>();
+            List<FieldInfo> fields = new List<FieldInfo>();
+            bool hasCharSet = false;
+            foreach (EXPR named in Items(namedArgumentsExpr))
+            {
+                EXPR target = named.AsBIN.Operand1;
+                object value = GetObjectValue(named.AsBIN.Operand2);
+                if (target.Kind == EXPRKIND.FIELD)
+                {
+                    FieldInfo field = (target as EXPRFIELD).FieldWithType.FieldSym.FieldInfo;
+                    hasCharSet |= field.Name == "CharSet";
+                    fields.Add(field);
+                    fieldValues.Add(value);
+                }
+                else
+                {
+                    props.Add((target as EXPRPROP).SlotPropWithType.PropSym.PropertyInfo);
+                    propValues.Add(value);
+                }
+            }
+            if (addDefaultCharSet && !hasCharSet)
+            {
+                OUTFILESYM outfile = compiler.CurrentOutfileSym;
+                FieldInfo charSet = ctorInfo.DeclaringType.GetField("CharSet");
+                if (outfile != null && charSet != null && outfile.DefaultCharSet != System.Runtime.InteropServices.CharSet.Ansi)
+                {
+                    fields.Add(charSet);
+                    fieldValues.Add(outfile.DefaultCharSet);
+                }
+            }
+            return new CustomAttributeBuilder(ctorInfo, Args(), props.ToArray(), propValues.ToArray(), fields.ToArray(), fieldValues.ToArray());
+        }
+
+        private object[] Args()
+        {
+            List<object> args = new List<object>();
+            foreach (EXPR arg in Items((ctorExpr as EXPRCALL).ArgumentsExpr))
+            {
+                args.Add(GetObjectValue(arg));
+            }
+            return args.ToArray();
+        }
+
+        /// <summary>
+        /// A security attribute is run (it must come from a referenced assembly) and its permission
+        /// is added to the set of its SecurityAction.
+        /// </summary>
+        private void AddPermission()
+        {
+            ConstructorInfo ctorInfo = (ctorExpr as EXPRCALL).MethodWithInst.MethSym.ConstructorInfo;
+            if (ctorInfo == null || ctorInfo is ConstructorBuilder)
+            {
+                return;
+            }
+            object[] args = Args();
+            SecurityAttribute attr = ctorInfo.Invoke(args) as SecurityAttribute;
+            foreach (EXPR named in Items(namedArgumentsExpr))
+            {
+                EXPR target = named.AsBIN.Operand1;
+                object value = GetObjectValue(named.AsBIN.Operand2);
+                if (target.Kind == EXPRKIND.FIELD)
+                {
+                    (target as EXPRFIELD).FieldWithType.FieldSym.FieldInfo.SetValue(attr, value);
+                }
+                else
+                {
+                    (target as EXPRPROP).SlotPropWithType.PropSym.PropertyInfo.SetValue(attr, value, null);
+                }
+            }
+            if (attr.Action == SecurityAction.LinkDemand)
+            {
+                hasLinkDemand = true;
+            }
+            if (permissionSets == null)
+            {
+                return;
+            }
+            PermissionSet set;
+            if (!permissionSets.TryGetValue(attr.Action, out set))
+            {
+                permissionSets.Add(attr.Action, set = new PermissionSet(PermissionState.None));
+            }
+            set.AddPermission(attr.CreatePermission());
+        }
+
+        /// <summary>
+        /// Puts an attribute made by the compiler (type, constructor call, named arguments) on
+        /// the symbol.
+        /// </summary>
+        internal void ProcessSynthAttr(AGGTYPESYM type, EXPR ctor, EXPR namedArgs)
+        {
+            if (type == null || ctor == null)
+            {
+                return;
+            }
+            attributeTypeSym = type;
+            ctorExpr = ctor;
+            namedArgumentsExpr = namedArgs;
+            predefinedAttribute = type.IsPredefined() ? PredefType.InfoTable[(int)type.GetPredefType()].attr : PREDEFATTR.UNKNOWN;
+            EmitAttribute();
+        }
+
+        /// <summary>
+        /// Marks a member the compiler made itself with CompilerGenerated.
+        /// </summary>
+        internal void CompileFabricatedAttr()
+        {
+            if (sym != null && sym.IsFabricated)
+            {
+                ProcessSynthAttr(compiler.GetOptPredefType(PREDEFTYPE.COMPILERGENERATED, true), compiler.FuncBRec.BindSimplePredefinedAttribute(PREDEFTYPE.COMPILERGENERATED), null);
+            }
+        }
+
+        /// <summary>
+        /// Gives a DllImport without CharSet the charset of the output file's DefaultCharSet.
+        /// </summary>
+        protected void AddDefaultCharSet()
+        {
+            addDefaultCharSet = true;
+        }
+
+        protected virtual void ValidateAttrs()
+        {
+        }
+
+        protected virtual void AddConditionalName(string name)
+        {
+        }
+
+        internal virtual void EmitCustomAttribute(CustomAttributeBuilder caBuilder)
+        {
+            Exception excp = null;
+            switch (sym.Kind)
+            {
+                case SYMKIND.AGGSYM:
+                    (sym as AGGSYM).SetCustomAttribute(caBuilder, out excp);
+                    break;
+                case SYMKIND.MEMBVARSYM:
+                    if ((sym as MEMBVARSYM).FieldBuilder != null)
+                    {
+                        (sym as MEMBVARSYM).FieldBuilder.SetCustomAttribute(caBuilder);
+                    }
+                    break;
+            }
+            if (excp != null)
+            {
+                compiler.Error(attrNode, ERRORKIND.ERROR, excp);
+            }
+        }
+
+        //------------------------------------------------------------
+        // Argument values
+        //------------------------------------------------------------
+
+        internal static IEnumerable<EXPR> Items(EXPR list)
+        {
+            while (list != null)
+            {
+                if (list.Kind == EXPRKIND.LIST)
+                {
+                    yield return list.AsBIN.Operand1;
+                    list = list.AsBIN.Operand2;
+                }
+                else
+                {
+                    yield return list;
+                    list = null;
+                }
+            }
+        }
+
+        private EXPR ArgAt(int index)
+        {
+            foreach (EXPR arg in Items(ctorExpr == null ? null : (ctorExpr as EXPRCALL).ArgumentsExpr))
+            {
+                if (index-- == 0)
+                {
+                    return arg;
+                }
+            }
+            return null;
+        }
+
+        private EXPR FirstArg()
+        {
+            return ArgAt(0);
+        }
+
+        private static EXPR StripCasts(EXPR expr)
+        {
+            while (expr != null && expr.Kind == EXPRKIND.CAST)
+            {
+                expr = (expr as EXPRCAST).Operand;
+            }
+            return expr;
+        }
+
+        protected bool GetValue(EXPR expr, out int value)
+        {
+            EXPRCONSTANT constant = StripCasts(expr) as EXPRCONSTANT;
+            value = constant == null || constant.ConstVal.IsNull ? 0 : constant.ConstVal.GetInt();
+            return constant != null;
+        }
+
+        protected bool GetValue(EXPR expr, out bool value)
+        {
+            EXPRCONSTANT constant = StripCasts(expr) as EXPRCONSTANT;
+            value = constant != null && !constant.ConstVal.IsNull && constant.ConstVal.GetBool();
+            return constant != null;
+        }
+
+        protected bool GetValue(EXPR expr, out string value)
+        {
+            EXPRCONSTANT constant = StripCasts(expr) as EXPRCONSTANT;
+            value = constant == null ? null : constant.ConstVal.GetString();
+            return constant != null;
+        }
+
+        protected bool GetValue(EXPR expr, out TYPESYM value)
+        {
+            expr = StripCasts(expr);
+            value = expr != null && expr.Kind == EXPRKIND.TYPEOF ? (expr as EXPRTYPEOF).SourceTypeSym : null;
+            return expr != null && (expr.Kind == EXPRKIND.TYPEOF || expr.Kind == EXPRKIND.CONSTANT);
+        }
+
+        protected string GetNamedArgumentName(EXPR arg)
+        {
+            EXPR target = arg.AsBIN.Operand1;
+            return target.Kind == EXPRKIND.FIELD ? (target as EXPRFIELD).FieldWithType.Sym.Name : (target as EXPRPROP).SlotPropWithType.Sym.Name;
+        }
+
+        protected EXPR GetNamedArgumentValue(EXPR arg)
+        {
+            return arg.AsBIN.Operand2;
+        }
+
+        protected string GetPredefName(PREDEFNAME name)
+        {
+            return compiler.NameManager.GetPredefinedName(name);
+        }
+
+        protected void AddAttrArg(EXPR arg, List<object> blob)
+        {
+            blob.Add(GetObjectValue(arg));
+        }
+
+        /// <summary>
+        /// The runtime value of an attribute argument: a constant (an enum one as a value of its
+        /// runtime enum type when there is one), a Type for typeof, or an array of these.
+        /// </summary>
+        private object GetObjectValue(EXPR expr)
+        {
+            switch (expr.Kind)
+            {
+                case EXPRKIND.CAST:
+                    return GetObjectValue((expr as EXPRCAST).Operand);
+                case EXPRKIND.TYPEOF:
+                    return SymUtil.GetSystemTypeFromSym((expr as EXPRTYPEOF).SourceTypeSym, null, null);
+                case EXPRKIND.ARRINIT:
+                    Type elementType = SymUtil.GetSystemTypeFromSym((expr.TypeSym as ARRAYSYM).ElementTypeSym, null, null);
+                    List<EXPR> items = new List<EXPR>(Items((expr as EXPRARRINIT).ArgumentsExpr));
+                    Array array = Array.CreateInstance(elementType is TypeBuilder ? typeof(object) : elementType, items.Count);
+                    for (int i = 0; i < items.Count; ++i)
+                    {
+                        array.SetValue(GetObjectValue(items[i]), i);
+                    }
+                    return array;
+            }
+            EXPRCONSTANT constant = expr as EXPRCONSTANT;
+            if (constant == null || constant.ConstVal.IsNull)
+            {
+                return null;
+            }
+            object value = constant.ConstVal.GetObject();
+            if (expr.TypeSym.IsEnumType())
+            {
+                Type enumType = SymUtil.GetSystemTypeFromSym(expr.TypeSym, null, null);
+                if (enumType != null && SymUtil.IsRuntimeType(enumType))
+                {
+                    return Enum.ToObject(enumType, value);
+                }
+            }
+            return value;
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace Pelnorex
+{
+    /// <summary>
+    /// Helpers for attributes: the text of a set of targets, and what [Obsolete] says about a symbol.
+    /// </summary>
+    internal static class AttrUtil
+    {
+        private static readonly ConditionalWeakTable<SYM, object> obsoleteErrors = new ConditionalWeakTable<SYM, object>();
+
+        /// <summary>
+        /// The targets as C# names them, e.g. "class, struct, method".
+        /// </summary>
+        internal static string BuildAttrTargetString(AttributeTargets targets)
+        {
+            List<string> names = new List<string>();
+            foreach (AttributeTargets target in Enum.GetValues(typeof(AttributeTargets)))
+            {
+                if (target != AttributeTargets.All && (targets & target) != 0)
+                {
+                    names.Add(target == AttributeTargets.ReturnValue ? "return" : target == AttributeTargets.GenericParameter ? "type parameter"
+                        : target.ToString().ToLowerInvariant());
+                }
+            }
+            return string.Join(", ", names.ToArray());
+        }
+
+        /// <summary>
+        /// Records [Obsolete(message, isError)] on sym: its deprecatedMessage becomes message ("" for none).
+        /// </summary>
+        internal static void SetObsolete(SYM sym, string message, bool isError)
+        {
+            switch (sym.Kind)
+            {
+                case SYMKIND.AGGSYM: (sym as AGGSYM).deprecatedMessage = message; break;
+                case SYMKIND.MEMBVARSYM: (sym as MEMBVARSYM).deprecatedMessage = message; break;
+                case SYMKIND.EVENTSYM: (sym as EVENTSYM).deprecatedMessage = message; break;
+                case SYMKIND.METHSYM: case SYMKIND.PROPSYM: (sym as METHPROPSYM).deprecatedMessage = message; break;
+                default: return;
+            }
+            if (isError)
+            {
+                obsoleteErrors.Remove(sym);
+                obsoleteErrors.Add(sym, null);
+            }
+        }
+
+        /// <summary>
+        /// Whether a use of the obsolete sym is an error rather than a warning.
+        /// </summary>
+        internal static bool IsObsoleteError(SYM sym)
+        {
+            object unused;
+            return obsoleteErrors.TryGetValue(sym, out unused);
+        }
+    }
+}
