@@ -2,8 +2,8 @@ namespace Pelnorex
 {
     // The base of every parse node. TokenIndex is the node's main token in the file's token list (for a
     // declaration its name, for an operator node the operator); Op is the operator of BINOP, UNOP and OP
-    // nodes. Lists are right-leaning LIST nodes (CListMaker) except members and statements, which chain
-    // through NextNode.
+    // nodes. Lists are right-leaning LIST nodes (CListMaker) except members, statements, namespace
+    // elements, usings, global attributes and query clauses, which chain through NextNode.
     internal class BASENODE
     {
         internal NODEKIND Kind;

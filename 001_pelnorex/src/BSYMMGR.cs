@@ -149,7 +149,8 @@ namespace Pelnorex
         private readonly Dictionary<(NSSYM, int), NSAIDSYM> nsAids = new Dictionary<(NSSYM, int), NSAIDSYM>();
         private readonly List<TYVARSYM> stdClassTypeVars = new List<TYVARSYM>();
         private readonly List<TYVARSYM> stdMethodTypeVars = new List<TYVARSYM>();
-        private readonly List<SYM> aidSyms = new List<SYM>();
+        private readonly Dictionary<int, SYM> aidSyms = new Dictionary<int, SYM>();
+        private int lastAliasID = UAIDConstants.FirstExternAlias - 1, lastFileID = UAIDConstants.ExternStart - 1;
         private readonly AGGSYM[] predefSyms = new AGGSYM[(int)PREDEFTYPE.COUNT];
         protected readonly List<INFILESYM> inFiles = new List<INFILESYM>();
 
@@ -376,10 +377,18 @@ namespace Pelnorex
         // Assembly ids and files
         //------------------------------------------------------------
 
+        /// <summary>
+        /// A new alias id for an extern alias, a new file id for anything else.
+        /// </summary>
         internal int AllocateAssemblyID(SYM sym)
         {
-            aidSyms.Add(sym);
-            return UAIDConstants.ExternStart + aidSyms.Count - 1;
+            int aid = sym.IsEXTERNALIASSYM ? ++lastAliasID : ++lastFileID;
+            if (lastAliasID >= UAIDConstants.ExternStart)
+            {
+                throw new InvalidOperationException("Too many extern aliases");
+            }
+            aidSyms.Add(aid, sym);
+            return aid;
         }
 
         /// <summary>
@@ -387,8 +396,8 @@ namespace Pelnorex
         /// </summary>
         internal SYM GetSymForAid(int aid)
         {
-            aid -= UAIDConstants.ExternStart;
-            return aid >= 0 && aid < aidSyms.Count ? aidSyms[aid] : null;
+            SYM sym;
+            return aidSyms.TryGetValue(aid, out sym) ? sym : null;
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Pelnorex
             BASENODE attrs = ParseAttributes();
             NODEFLAGS flags = ParseModifiers();
             MEMBERNODE m = ParseMemberCore(agg, attrs, flags, start);
-            if (m == null) return null;
+            if (m == null || HasMissingName(m)) return null;
             m.AttributesNode = attrs;
             m.Flags |= flags;
             m.StartTokenIndex = start;
@@ -86,6 +86,14 @@ namespace Pelnorex
             }
             TYPEBASENODE type = ParseReturnType();
             if (CurTok == TOKENID.OPERATOR) return ParseOperator(type);
+            if (CurTok != TOKENID.IDENTIFIER && CurTok != TOKENID.THIS
+                && !(tokens[cur].IsKeyword && System.Array.IndexOf(afterName, PeekTok(1)) >= 0))
+            {
+                ErrorAt(cur, CSCERRID.ERR_InvalidMemberDecl, new ErrArg(TokText(cur)));
+                while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE && !Check(TOKENID.SEMICOLON))
+                    if (CurTok == TOKENID.OPENCURLY) ParseBlock(); else NextTok();
+                return null;
+            }
             BASENODE memberName = CurTok == TOKENID.THIS ? null : ParseQualifiedName(NameContext.MemberName);
             if (CurTok == TOKENID.THIS || (CurTok == TOKENID.DOT && PeekTok(1) == TOKENID.THIS && memberName != null))
             {
@@ -122,6 +130,26 @@ namespace Pelnorex
                 return ParseAccessors(prop, false);
             }
             return ParseFields(NODEKIND.FIELD, type, memberName);
+        }
+
+        // A member or type whose own name is missing is left out (the error is reported).
+        static bool HasMissingName(BASENODE node)
+        {
+            switch (node.Kind)
+            {
+                case NODEKIND.NESTEDTYPE:
+                    BASENODE type = (node as NESTEDTYPENODE).TypeNode;
+                    return HasMissingName(type.Kind == NODEKIND.DELEGATE ? (type as DELEGATENODE).NameNode : type.AsAGGREGATE.NameNode);
+                case NODEKIND.METHOD: return HasMissingName((node as METHODNODE).NameNode);
+                case NODEKIND.PROPERTY: return HasMissingName((node as PROPERTYNODE).NameNode);
+                case NODEKIND.FIELD: case NODEKIND.CONST:
+                    BASENODE list = (node as FIELDNODE).DeclarationsNode;
+                    for (; list != null && list.Kind == NODEKIND.LIST; list = list.AsLIST.Operand2)
+                        if (HasMissingName((list.AsLIST.Operand1 as VARDECLNODE).NameNode)) return true;
+                    return list != null && HasMissingName((list as VARDECLNODE).NameNode);
+                case NODEKIND.DOT: return HasMissingName(node.AsDOT.Operand2);
+                default: return node.AsANYNAME != null && node.AsANYNAME.IsMissing;
+            }
         }
 
         NESTEDTYPENODE Nested(BASENODE type)
@@ -204,15 +232,15 @@ namespace Pelnorex
             string first = isEvent ? "add" : "get", second = isEvent ? "remove" : "set";
             while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE)
             {
-                int start = cur;
                 BASENODE attrs = ParseAttributes();
                 NODEFLAGS flags = ParseModifiers();
                 bool isFirst = CurIs(first);
                 if (!isFirst && !CurIs(second))
                 {
                     ErrorAt(cur, isEvent ? CSCERRID.ERR_AddOrRemoveExpected : CSCERRID.ERR_GetOrSetExpected);
+                    if (CurTok != TOKENID.OPENCURLY && CurTok != TOKENID.CLOSECURLY) NextTok();
                     if (CurTok == TOKENID.OPENCURLY) ParseBlock();
-                    else if (cur == start) NextTok();
+                    else Check(TOKENID.SEMICOLON);
                     continue;
                 }
                 ACCESSORNODE acc = Alloc<ACCESSORNODE>(NODEKIND.ACCESSOR, NextTok());

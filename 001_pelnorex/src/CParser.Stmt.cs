@@ -168,11 +168,13 @@ namespace Pelnorex
             return e;
         }
 
-        // A local declaration starts here: a type followed by an identifier.
+        // A local declaration starts here: a type followed by an identifier (or by a keyword used as a
+        // name, reported later).
         bool IsLocalDeclaration()
         {
             int end = ScanType(cur);
-            return end > 0 && Tok(end).TokenID == TOKENID.IDENTIFIER;
+            return end > 0 && (Tok(end).TokenID == TOKENID.IDENTIFIER
+                || Tok(end).IsKeyword && (Tok(end + 1).TokenID == TOKENID.EQUAL || Tok(end + 1).TokenID == TOKENID.SEMICOLON));
         }
 
         // The type of a local; "var" is IMPLICITTYPE.

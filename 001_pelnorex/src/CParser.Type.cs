@@ -16,15 +16,20 @@ namespace Pelnorex
             return node;
         }
 
-        // An identifier; when it is missing, an error and a NAMENODE marked IsMissing.
+        // An identifier; when it is missing, an error and a NAMENODE marked IsMissing (a keyword used
+        // as a name before = ; , ( ) { or : is passed over).
         NAMENODE ParseIdentifier()
         {
             if (CurTok == TOKENID.IDENTIFIER) return NewName(cur, tokens[NextTok()].Name);
             ErrorIdentifierExpected();
             NAMENODE missing = NewName(cur, NameManager.GetPredefinedName(PREDEFNAME.EMPTY));
+            if (tokens[cur].IsKeyword && System.Array.IndexOf(afterName, PeekTok(1)) >= 0) NextTok();
             missing.Flags |= NODEFLAGS.MOD_ABSTRACT;
             return missing;
         }
+
+ static readonly TOKENID[] afterName = {
+            TOKENID.EQUAL, TOKENID.SEMICOLON, TOKENID.COMMA, TOKENID.OPENPAREN, TOKENID.CLOSEPAREN, TOKENID.OPENCURLY, TOKENID.COLON };
 
         // identifier [<type arguments>]; "<>" and "<,>" give an OPENNAMENODE in types.
         NAMENODE ParseSimpleName(NameContext ctx)

@@ -13,8 +13,7 @@ namespace Pelnorex
         readonly LEXDATA lexData = new LEXDATA();
         CSTOKEN[] tokens = new CSTOKEN[0];
         int cur;                    // the current token
-        int lastErrorToken = -1;    // the token and id of the last syntax error, not repeated
-        CSCERRID lastErrorId;
+        readonly HashSet<long> reported = new HashSet<long>();  // token and id of each syntax error
 
         internal CParser(CNameManager nameManager) { NameManager = nameManager; }
 
@@ -34,7 +33,7 @@ namespace Pelnorex
             if (!GetLexData(lexData) || lexData.TokenCount == 0) return null;
             tokens = lexData.Tokens;
             cur = 0;
-            lastErrorToken = -1;
+            reported.Clear();
             BASENODE root = ParseCompilationUnit();
             SetParents(root);
             return root;
@@ -103,14 +102,8 @@ namespace Pelnorex
         // Reports an error at the current token (CSourceParser.ReportFeatureUse).
         internal void Error(CSCERRID id, params ErrArg[] args) { ErrorAt(cur, id, args); }
 
-        // Reports an error at token i, unless the same error was just reported there.
-        bool IsRepeated(int i, CSCERRID id)
-        {
-            if (i == lastErrorToken && id == lastErrorId) return true;
-            lastErrorToken = i;
-            lastErrorId = id;
-            return false;
-        }
+        // Whether error id was reported at token i already (recovery may meet a token twice).
+        bool IsRepeated(int i, CSCERRID id) { return !reported.Add(((long)i << 16) + (int)id); }
 
         void ErrorAt(int i, CSCERRID id, params ErrArg[] args)
         {

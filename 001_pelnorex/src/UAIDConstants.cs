@@ -1,9 +1,10 @@
 namespace Pelnorex
 {
     /// <summary>
-    /// Reserved assembly ids. Global is the global alias; Primary is the assembly being built
-    /// (source files and added modules). Ids from ExternStart on are handed out by
-    /// BSYMMGR.AllocateAssemblyID to referenced files, extern aliases and output files.
+    /// Assembly ids. Ids below ExternStart name aliases: Global, Primary (the assembly being
+    /// built: source files and added modules) and the extern aliases from FirstExternAlias on.
+    /// Ids from ExternStart on name single referenced files (and output files).
+    /// BSYMMGR.AllocateAssemblyID hands out both kinds.
     /// </summary>
     internal static class UAIDConstants
     {
@@ -11,6 +12,7 @@ namespace Pelnorex
         internal const int Global = 0;
         internal const int Unresolved = 1;
         internal const int Primary = 2;
-        internal const int ExternStart = 3;
+        internal const int FirstExternAlias = 3;
+        internal const int ExternStart = 256;
     }
 }
