@@ -143,12 +143,9 @@ namespace Pelnorex
         private readonly Dictionary<(TYPESYM, int), ARRAYSYM> arrays = new Dictionary<(TYPESYM, int), ARRAYSYM>();
         private readonly Dictionary<TYPESYM, PTRSYM> pointers = new Dictionary<TYPESYM, PTRSYM>();
         private readonly Dictionary<TYPESYM, NUBSYM> nullables = new Dictionary<TYPESYM, NUBSYM>();
-        private readonly Dictionary<TYPESYM, PINNEDSYM> pinneds = new Dictionary<TYPESYM, PINNEDSYM>();
         private readonly Dictionary<(TYPESYM, bool), PARAMMODSYM> paramMods = new Dictionary<(TYPESYM, bool), PARAMMODSYM>();
-        private readonly Dictionary<(PARENTSYM, string, TypeArray), ERRORSYM> errorTypes = new Dictionary<(PARENTSYM, string, TypeArray), ERRORSYM>();
         private readonly Dictionary<(NSSYM, int), NSAIDSYM> nsAids = new Dictionary<(NSSYM, int), NSAIDSYM>();
         private readonly List<TYVARSYM> stdClassTypeVars = new List<TYVARSYM>();
-        private readonly List<TYVARSYM> stdMethodTypeVars = new List<TYVARSYM>();
         private readonly Dictionary<int, SYM> aidSyms = new Dictionary<int, SYM>();
         private int lastAliasID = UAIDConstants.FirstExternAlias - 1, lastFileID = UAIDConstants.ExternStart - 1;
         private readonly AGGSYM[] predefSyms = new AGGSYM[(int)PREDEFTYPE.COUNT];
@@ -207,9 +204,7 @@ namespace Pelnorex
             arrays.Clear();
             pointers.Clear();
             nullables.Clear();
-            pinneds.Clear();
             paramMods.Clear();
-            errorTypes.Clear();
             nsAids.Clear();
             aidSyms.Clear();
             inFiles.Clear();
@@ -327,24 +322,6 @@ namespace Pelnorex
         internal SYM LookupGlobalSymCore(string name, PARENTSYM parent, SYMBMASK mask)
         {
             return table.Lookup(name, parent, mask);
-        }
-
-        /// <summary>
-        /// As above, but aggregates and methods must also have arity type parameters.
-        /// </summary>
-        internal SYM LookupGlobalSymCore(string name, PARENTSYM parent, SYMBMASK mask, int arity)
-        {
-            SYM sym = table.Lookup(name, parent, mask);
-            while (sym != null && Arity(sym) >= 0 && Arity(sym) != arity)
-            {
-                sym = SymbolTable.LookupNext(sym, mask);
-            }
-            return sym;
-        }
-
-        private static int Arity(SYM sym)
-        {
-            return sym.IsAGGSYM ? TypeArray.Size((sym as AGGSYM).TypeVariables) : sym.IsMETHSYM ? TypeArray.Size((sym as METHSYM).TypeVariables) : -1;
         }
 
         internal SYM LookupNextSym(SYM sym, SYMBMASK mask)
@@ -574,24 +551,11 @@ namespace Pelnorex
             return GetDerivedType(pointers, baseType, baseType);
         }
 
-        internal PINNEDSYM GetPinned(TYPESYM baseType)
-        {
-            return GetDerivedType(pinneds, baseType, baseType);
-        }
-
         internal NUBSYM GetNubType(TYPESYM baseType)
         {
             NUBSYM nub = GetDerivedType(nullables, baseType, baseType);
             nub.SymbolManager = this;
             return nub;
-        }
-
-        /// <summary>
-        /// T? for an instance Nullable&lt;T&gt;; null for any other type.
-        /// </summary>
-        internal NUBSYM GetNubFromNullable(AGGTYPESYM type)
-        {
-            return type.IsPredefType(PREDEFTYPE.G_OPTIONAL) ? GetNubType(type.TypeArguments[0]) : null;
         }
 
         internal PARAMMODSYM GetParamModifier(TYPESYM paramType, bool isOut)
@@ -600,30 +564,6 @@ namespace Pelnorex
             mod.IsOut = isOut;
             mod.IsRef = !isOut;
             return mod;
-        }
-
-        /// <summary>
-        /// The error type name&lt;typeArgs&gt; in parent, or the plain error type when parent is
-        /// null and there are no arguments.
-        /// </summary>
-        internal ERRORSYM GetErrorType(PARENTSYM parent, string name, TypeArray typeArgs)
-        {
-            typeArgs = AllocParams(typeArgs);
-            if (parent == null && name == null && typeArgs.Count == 0)
-            {
-                return errorSym;
-            }
-            ERRORSYM err;
-            if (!errorTypes.TryGetValue((parent, name, typeArgs), out err))
-            {
-                err = new ERRORSYM();
-                err.Name = err.ErrorName = name;
-                err.ParentSym = parent;
-                err.TypeArguments = typeArgs;
-                err.HasErrors = true;
-                errorTypes.Add((parent, name, typeArgs), err);
-            }
-            return err;
         }
 
         /// <summary>
@@ -722,43 +662,21 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// The standard type variable of position index (printed !index, or !!index for a method
-        /// type variable), as used in signatures that are not tied to a declaration.
+        /// The standard class type variable of position index (printed !index), as used in
+        /// signatures that are not tied to a declaration.
         /// </summary>
-        internal TYVARSYM GetStdTypeVar(int index, bool isMethod)
+        internal TYVARSYM GetStdClsTypeVar(int index)
         {
-            List<TYVARSYM> list = isMethod ? stdMethodTypeVars : stdClassTypeVars;
-            while (list.Count <= index)
+            while (stdClassTypeVars.Count <= index)
             {
                 TYVARSYM var = new TYVARSYM();
-                var.Index = var.TotalIndex = list.Count;
-                var.IsMethodTypeVariable = isMethod;
+                var.Index = var.TotalIndex = stdClassTypeVars.Count;
                 var.SetBounds(EmptyTypeArray);
                 var.AllInterfaces = EmptyTypeArray;
                 var.AggState = AggStateEnum.Compiled;
-                list.Add(var);
+                stdClassTypeVars.Add(var);
             }
-            return list[index];
-        }
-
-        internal TYVARSYM GetStdMethTypeVar(int index)
-        {
-            return GetStdTypeVar(index, true);
-        }
-
-        internal TYVARSYM GetStdClsTypeVar(int index)
-        {
-            return GetStdTypeVar(index, false);
-        }
-
-        internal TypeArray GetStdMethTyVarArray(int count)
-        {
-            List<TYPESYM> list = new List<TYPESYM>();
-            for (int i = 0; i < count; ++i)
-            {
-                list.Add(GetStdMethTypeVar(i));
-            }
-            return AllocParams(list);
+            return stdClassTypeVars[index];
         }
 
         /// <summary>
@@ -815,9 +733,9 @@ namespace Pelnorex
             return typeSrc == null ? type : SubstType(type, new SubstContext(typeSrc, null, SubstTypeFlagsEnum.NormNone));
         }
 
-        internal TYPESYM SubstType(TYPESYM type, TypeArray classTypes, TypeArray methodTypes = null, SubstTypeFlagsEnum flags = SubstTypeFlagsEnum.NormNone)
+        internal TYPESYM SubstType(TYPESYM type, TypeArray classTypes, TypeArray methodTypes = null)
         {
-            return SubstType(type, new SubstContext(classTypes, methodTypes, flags));
+            return SubstType(type, new SubstContext(classTypes, methodTypes, SubstTypeFlagsEnum.NormNone));
         }
 
         internal TypeArray SubstTypeArray(TypeArray types, SubstContext context)
@@ -835,14 +753,9 @@ namespace Pelnorex
             return typeSrc == null ? types : SubstTypeArray(types, new SubstContext(typeSrc, null, SubstTypeFlagsEnum.NormNone));
         }
 
-        internal TypeArray SubstTypeArray(TypeArray types, TypeArray classTypes, TypeArray methodTypes = null, SubstTypeFlagsEnum flags = SubstTypeFlagsEnum.NormNone)
+        internal TypeArray SubstTypeArray(TypeArray types, TypeArray classTypes, TypeArray methodTypes = null)
         {
-            return SubstTypeArray(types, new SubstContext(classTypes, methodTypes, flags));
-        }
-
-        internal bool SubstEqualTypes(TYPESYM typeDst, TYPESYM typeSrc, SubstContext context)
-        {
-            return typeDst == SubstType(typeSrc, context);
+            return SubstTypeArray(types, new SubstContext(classTypes, methodTypes, SubstTypeFlagsEnum.NormNone));
         }
 
         /// <summary>
@@ -861,7 +774,7 @@ namespace Pelnorex
             }
             for (int i = 0; i < count; ++i)
             {
-                if (!SubstEqualTypes(typesDst[i], typesSrc[i], context))
+                if (typesDst[i] != SubstType(typesSrc[i], context))
                 {
                     return false;
                 }
@@ -880,7 +793,6 @@ namespace Pelnorex
             {
                 case SYMKIND.ARRAYSYM:
                 case SYMKIND.PTRSYM:
-                case SYMKIND.PINNEDSYM:
                 case SYMKIND.NUBSYM:
                 case SYMKIND.PARAMMODSYM:
                     newInner = SubstTypeCore(inner, context);
@@ -892,7 +804,6 @@ namespace Pelnorex
                     {
                         case SYMKIND.ARRAYSYM: return GetArray(newInner, (type as ARRAYSYM).Rank);
                         case SYMKIND.PTRSYM: return GetPtrType(newInner);
-                        case SYMKIND.PINNEDSYM: return GetPinned(newInner);
                         case SYMKIND.NUBSYM: return GetNubType(newInner);
                         default: return GetParamModifier(newInner, (type as PARAMMODSYM).IsOut);
                     }
@@ -902,27 +813,11 @@ namespace Pelnorex
                     TypeArray args = SubstTypeArray(ats.AllTypeArguments, context);
                     return args == ats.AllTypeArguments ? type : GetInstAgg(ats.GetAggregate(), args);
 
-                case SYMKIND.ERRORSYM:
-                    ERRORSYM err = type as ERRORSYM;
-                    TypeArray errArgs = SubstTypeArray(err.TypeArguments, context);
-                    return errArgs == err.TypeArguments ? type : GetErrorType(err.ParentSym, err.ErrorName, errArgs);
-
                 case SYMKIND.TYVARSYM:
                     TYVARSYM var = type as TYVARSYM;
-                    if (var.IsMethodTypeVariable)
-                    {
-                        if (var.Index >= 0 && var.Index < TypeArray.Size(context.MethodTypes))
-                        {
-                            return context.MethodTypes[var.Index];
-                        }
-                        return (context.Flags & SubstTypeFlagsEnum.NormMeth) != 0 ? GetStdMethTypeVar(var.Index) : type;
-                    }
-                    int index = var.TotalIndex >= 0 ? var.TotalIndex : var.Index;
-                    if (index >= 0 && index < TypeArray.Size(context.ClassTypes))
-                    {
-                        return context.ClassTypes[index];
-                    }
-                    return (context.Flags & SubstTypeFlagsEnum.NormClass) != 0 ? GetStdClsTypeVar(index) : type;
+                    TypeArray varArgs = var.IsMethodTypeVariable ? context.MethodTypes : context.ClassTypes;
+                    int index = var.IsMethodTypeVariable || var.TotalIndex < 0 ? var.Index : var.TotalIndex;
+                    return index >= 0 && index < TypeArray.Size(varArgs) ? varArgs[index] : type;
 
                 default:
                     return type;

@@ -62,14 +62,6 @@ namespace Pelnorex
             }
         }
 
-        internal void ClearBitRange(int start, int count)
-        {
-            for (int i = start; i < start + count; ++i)
-            {
-                ClearBit(i);
-            }
-        }
-
         internal bool TestAllRange(int start, int count)
         {
             for (int i = start; i < start + count; ++i)
@@ -80,18 +72,6 @@ namespace Pelnorex
                 }
             }
             return true;
-        }
-
-        internal bool TestAnyRange(int start, int count)
-        {
-            for (int i = start; i < start + count; ++i)
-            {
-                if (TestBit(i))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         internal bool TestAnyBits()

@@ -1245,6 +1245,7 @@ namespace Pelnorex
                     else
                     {
                         TYPESYM type = BindType(b as TYPEBASENODE, ctx);
+                        compiler.EnsureState(type, AggStateEnum.Inheritance);
                         if (CheckBound(type, b, var, bounds, index == 0 || (index == 1 && special != 0)))
                         {
                             bounds.Add(type);

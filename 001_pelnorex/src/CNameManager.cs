@@ -50,11 +50,6 @@ namespace Pelnorex
             return name;
         }
 
-        internal bool Lookup(string str)
-        {
-            return str != null && names.ContainsKey(str);
-        }
-
         internal string GetPredefinedName(PREDEFNAME pn)
         {
             return predefinedNames[(int)pn];

@@ -52,7 +52,7 @@ namespace Pelnorex
                     MEMBERNODE member = ParseMember(null);
                     NESTEDTYPENODE nested = member as NESTEDTYPENODE;
                     if (nested != null) elements.Add(nested.TypeNode);
-                    else if (member != null) ErrorAt(member.StartTokenIndex, CSCERRID.ERR_NamespaceUnexpected);
+                    else if (member != null) ErrorAt(member.TokenIndex, CSCERRID.ERR_NamespaceUnexpected);
                 }
                 if (cur == start)
                 {
@@ -232,7 +232,7 @@ namespace Pelnorex
             node.Flags = flags;
             node.AttributesNode = attrs;
             node.StartTokenIndex = start;
-            node.ReturnTypeNode = ParseReturnType();
+            node.ReturnTypeNode = ParseType();
             node.TokenIndex = cur;
             node.NameNode = ParseIdentifier();
             if (CurTok == TOKENID.LESS) node.TypeParametersNode = ParseTypeParameters();

@@ -84,7 +84,7 @@ namespace Pelnorex
                 noType.NameNode = ParseIdentifier();
                 return ParseMethodRest(noType);
             }
-            TYPEBASENODE type = ParseReturnType();
+            TYPEBASENODE type = ParseType();
             if (CurTok == TOKENID.OPERATOR) return ParseOperator(type);
             if (CurTok != TOKENID.IDENTIFIER && CurTok != TOKENID.THIS
                 && !(tokens[cur].IsKeyword && System.Array.IndexOf(afterName, PeekTok(1)) >= 0))

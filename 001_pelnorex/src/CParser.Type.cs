@@ -104,8 +104,6 @@ namespace Pelnorex
             return node;
         }
 
-        TYPEBASENODE ParseReturnType() { return ParseType(); }
-
         // A type; in an expression (inExpr) a '?' that an expression follows is not taken as nullable.
         TYPEBASENODE ParseType(bool inExpr = false)
         {

@@ -48,7 +48,7 @@ namespace Pelnorex
         {
             bool report = (flags & ConvFlags.NoError) == 0;
             ANONBLOCKNODE node = src.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
-            METHSYM invoke = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            METHSYM invoke = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
             if (invoke == null)
             {
                 return null;
@@ -505,7 +505,7 @@ namespace Pelnorex
                 self.LocSlotInfo.IsParameter = true;
                 self.LocSlotInfo.Index = 0;
                 AGGTYPESYM obj = PT(PREDEFTYPE.OBJECT);
-                METHSYM objCtor = SymMgr.LookupAggMember(ctor.Name, obj.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                METHSYM objCtor = FindMember(ctor.Name, obj.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
                 EXPRBLOCK body = New<EXPRBLOCK>(EXPRKIND.BLOCK, null, null);
                 EXPR call = BuildCall(null, new MethWithInst(objCtor, obj, null), NewLocalExpr(self, null), null, false);
                 call.Flags |= EXPRFLAG.BASECALL;
@@ -655,7 +655,7 @@ namespace Pelnorex
         private EXPRSTMT DisplayCreation(Display d, Frame frame, EXPRSTMT rest)
         {
             StmtList list = new StmtList();
-            EXPR create = BuildCall(null, new MethWithInst(SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), d.Agg, SYMBMASK.METHSYM) as METHSYM, d.Type, null), null, null, false);
+            EXPR create = BuildCall(null, new MethWithInst(FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), d.Agg, SYMBMASK.METHSYM) as METHSYM, d.Type, null), null, null, false);
             create.Flags |= EXPRFLAG.NEWOBJCALL;
             create.TypeSym = d.Type;
             list.Add(NewStmtExpr(Assign(NewLocalExpr(d.Local, null), create), null));

@@ -54,7 +54,7 @@ namespace Pelnorex
             {
                 return NewError(node);
             }
-            METHSYM ctor = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM) as METHSYM;
+            METHSYM ctor = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM) as METHSYM;
             EXPR call = BuildCall(node, new MethWithInst(ctor, agg.GetThisType(), null), null, values, false);
             call.Flags |= EXPRFLAG.NEWOBJCALL;
             call.TypeSym = agg.GetThisType();
@@ -130,7 +130,7 @@ namespace Pelnorex
             ctor.Access = ACCESS.PUBLIC;
             ctor.MethodKind = MethodKindEnum.Ctor;
             StmtList ctorBody = new StmtList();
-            METHSYM objCtor = SymMgr.LookupAggMember(ctor.Name, obj.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            METHSYM objCtor = FindMember(ctor.Name, obj.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
             ctorBody.Add(NewStmtExpr(BuildCall(null, new MethWithInst(objCtor, obj, null), NewLocalExpr(self, null), null, false), null));
             for (int i = 0; i < names.Count; i++)
             {

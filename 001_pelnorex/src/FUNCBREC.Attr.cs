@@ -231,7 +231,7 @@ namespace Pelnorex
             List<EXPR> list = ListToArray(args);
             compiler.EnsureState(type, AggStateEnum.Prepared);
             List<SymWithType> ctors = new List<SymWithType>();
-            for (SYM sym = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), type.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            for (SYM sym = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), type.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
                 if (!(sym as METHSYM).IsStatic)
                 {
@@ -287,7 +287,7 @@ namespace Pelnorex
                 return null;
             }
             compiler.EnsureState(type, AggStateEnum.Prepared);
-            for (SYM sym = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), type.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            for (SYM sym = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), type.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
                 METHSYM ctor = sym as METHSYM;
                 if (TypeArray.Size(ctor.ParameterTypes) == 1 && ctor.ParameterTypes[0].IsEnumType())

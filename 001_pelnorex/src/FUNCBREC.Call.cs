@@ -393,7 +393,7 @@ namespace Pelnorex
                 {
                     AGGTYPESYM del = pts[i] as AGGTYPESYM;
                     METHSYM invoke = del == null || !del.IsDelegateType() ? null
-                        : SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                        : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
                     if (invoke == null)
                     {
                         anons.Remove(i);

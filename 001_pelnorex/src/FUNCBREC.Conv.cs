@@ -72,8 +72,8 @@ namespace Pelnorex
             {
                 compiler.Error(tree, CSCERRID.ERR_AnonMethToNonDel, new ErrArg(expr.TypeSym), new ErrArg(type));
             }
-            else if (expr.Kind == EXPRKIND.CONSTANT && !isExplicit && expr.TypeSym.IsSimpleType() && type.IsSimpleType()
-                && Convert(expr, type, ConvFlags.Explicit | ConvFlags.NoError, tree) != null && !expr.TypeSym.IsPredefType(PREDEFTYPE.DOUBLE))
+            else if (expr.Kind == EXPRKIND.CONSTANT && !isExplicit && expr.TypeSym.IsSimpleType() && type.IsSimpleType() && !expr.TypeSym.IsPredefType(PREDEFTYPE.DOUBLE)
+                && simpleConv[(int)expr.TypeSym.GetPredefType()][(int)type.GetPredefType()] == 'E')
             {
                 compiler.Error(tree, CSCERRID.ERR_ConstOutOfRange, new ErrArg(KeyText(expr as EXPRCONSTANT)), new ErrArg(type));
             }
@@ -264,7 +264,7 @@ namespace Pelnorex
             compiler.EnsureState(dec, AggStateEnum.Prepared);
             foreach (PREDEFNAME pn in new[] { PREDEFNAME.OPIMPLICITMN, PREDEFNAME.OPEXPLICITMN })
             {
-                for (SYM sym = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(pn), dec.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+                for (SYM sym = FindMember(compiler.NameManager.GetPredefinedName(pn), dec.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
                 {
                     METHSYM m = sym as METHSYM;
                     if (TypeArray.Size(m.ParameterTypes) == 1 && m.ParameterTypes[0] == expr.TypeSym && m.ReturnTypeSym == to)
@@ -503,7 +503,7 @@ namespace Pelnorex
         {
             AGGTYPESYM nullable = type.GetAggTypeSym();
             compiler.EnsureState(nullable, AggStateEnum.Prepared);
-            for (SYM sym = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), nullable.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            for (SYM sym = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), nullable.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
                 METHSYM ctor = sym as METHSYM;
                 if (!ctor.IsStatic && TypeArray.Size(ctor.ParameterTypes) == 1)
@@ -545,7 +545,7 @@ namespace Pelnorex
             {
                 foreach (PREDEFNAME pn in isExplicit ? new[] { PREDEFNAME.OPIMPLICITMN, PREDEFNAME.OPEXPLICITMN } : new[] { PREDEFNAME.OPIMPLICITMN })
                 {
-                    for (SYM sym = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(pn), ats.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+                    for (SYM sym = FindMember(compiler.NameManager.GetPredefinedName(pn), ats.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
                     {
                         METHSYM m = sym as METHSYM;
                         if (!m.IsConversionOperator || TypeArray.Size(m.ParameterTypes) != 1)
@@ -638,7 +638,7 @@ namespace Pelnorex
         /// </summary>
         private EXPR MethodGroupToDelegate(EXPRMEMGRP grp, AGGTYPESYM delType, ConvFlags flags, BASENODE tree)
         {
-            METHSYM invoke = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), delType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            METHSYM invoke = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), delType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
             if (invoke == null || grp.SymKind != SYMKIND.METHSYM)
             {
                 return null;
@@ -710,7 +710,7 @@ namespace Pelnorex
                 }
             }
             compiler.EnsureState(delType, AggStateEnum.Prepared);
-            for (SYM sym = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), delType.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            for (SYM sym = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), delType.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
                 METHSYM ctor = sym as METHSYM;
                 if (!ctor.IsStatic && TypeArray.Size(ctor.ParameterTypes) == 2)
@@ -745,7 +745,7 @@ namespace Pelnorex
             }
             if (arg.TypeSym.IsDelegateType())
             {
-                METHSYM invoke = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), arg.TypeSym.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                METHSYM invoke = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), arg.TypeSym.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
                 return NewDelegate(tree, delType, new MethWithInst(invoke, arg.TypeSym as AGGTYPESYM, null), arg);
             }
             compiler.Error(tree, CSCERRID.ERR_MethodNameExpected);

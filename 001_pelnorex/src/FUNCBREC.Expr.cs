@@ -201,6 +201,10 @@ namespace Pelnorex
                     return NewError(tree);
                 }
                 field.IsReferenced = true;
+                if (evaluatingField != null && evaluatingField.ClassSym == field.ClassSym && field.ClassSym.IsEnum)
+                {
+                    type = type.UnderlyingType();
+                }
                 if (type.IsPredefType(PREDEFTYPE.DECIMAL) || !type.IsReferenceType() || field.ConstVal.IsNull || type.IsPredefType(PREDEFTYPE.STRING))
                 {
                     return NewConst(type, field.ConstVal.GetObject(), tree);
@@ -247,7 +251,7 @@ namespace Pelnorex
             CheckObsolete(tree, evt);
             if (IsInside(evt.ClassSym))
             {
-                MEMBVARSYM backing = SymMgr.LookupAggMember(evt.Name, evt.ClassSym, SYMBMASK.MEMBVARSYM) as MEMBVARSYM;
+                MEMBVARSYM backing = FindMember(evt.Name, evt.ClassSym, SYMBMASK.MEMBVARSYM) as MEMBVARSYM;
                 if (backing != null && backing.IsEvent)
                 {
                     return BindField(tree, new FieldWithType(backing, ewt.AggTypeSym), obj);
@@ -316,7 +320,7 @@ namespace Pelnorex
             if (fn.TypeSym.IsDelegateType())
             {
                 AGGTYPESYM del = fn.TypeSym as AGGTYPESYM;
-                METHSYM invoke = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                METHSYM invoke = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
                 if (invoke != null)
                 {
                     List<SymWithType> cands = new List<SymWithType> { new MethPropWithInst(invoke, del, null) };
@@ -450,7 +454,7 @@ namespace Pelnorex
             TypeArray ps = SymMgr.SubstTypeArray(meth.ParameterTypes, mwi.AggTypeSym);
             for (AGGTYPESYM t = type; t != null && t.GetAggregate() != meth.ClassSym; t = t.GetBaseClass())
             {
-                for (SYM sym = SymMgr.LookupAggMember(meth.Name, t.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+                for (SYM sym = FindMember(meth.Name, t.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
                 {
                     METHSYM m = sym as METHSYM;
                     if (m.IsOverride && TypeArray.Size(m.TypeVariables) == TypeArray.Size(meth.TypeVariables) && SymMgr.SubstTypeArray(m.ParameterTypes, t) == ps)
@@ -626,7 +630,7 @@ namespace Pelnorex
             MemberSet set = LookupMembers(type, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), 0, SYMBMASK.METHSYM, null);
             List<SymWithType> ctors = new List<SymWithType>();
             compiler.EnsureState(agg, AggStateEnum.Prepared);
-            for (SYM sym = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            for (SYM sym = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
                 METHSYM ctor = sym as METHSYM;
                 if (ctor.IsStatic)
@@ -676,7 +680,7 @@ namespace Pelnorex
                 return NewError(tree);
             }
             string name = "CreateInstance";
-            for (SYM sym = SymMgr.LookupAggMember(name, activator.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            for (SYM sym = FindMember(name, activator.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
                 METHSYM m = sym as METHSYM;
                 if (TypeArray.Size(m.TypeVariables) == 1 && TypeArray.Size(m.ParameterTypes) == 0)
@@ -1345,7 +1349,7 @@ namespace Pelnorex
             AGGTYPESYM typeType = PT(PREDEFTYPE.TYPE);
             EXPRTYPEOF expr = New<EXPRTYPEOF>(EXPRKIND.TYPEOF, node, typeType);
             expr.SourceTypeSym = type;
-            expr.MethodSym = SymMgr.LookupAggMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.GETTYPEFROMHANDLE), typeType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            expr.MethodSym = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.GETTYPEFROMHANDLE), typeType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
             return expr;
         }
 

@@ -218,7 +218,7 @@ namespace Pelnorex
                     continue;
                 }
                 compiler.EnsureState(agg, AggStateEnum.Prepared);
-                for (SYM m = SymMgr.LookupAggMember(grp.Name, agg, SYMBMASK.METHSYM); m != null; m = SymMgr.LookupNextSym(m, SYMBMASK.METHSYM))
+                for (SYM m = FindMember(grp.Name, agg, SYMBMASK.METHSYM); m != null; m = SymMgr.LookupNextSym(m, SYMBMASK.METHSYM))
                 {
                     METHSYM meth = m as METHSYM;
                     if (meth.IsInstanceExtensionMethod && CheckAccess(meth.StaticExtensionMethodSym, agg.GetThisType(), null)

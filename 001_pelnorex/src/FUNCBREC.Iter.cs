@@ -234,7 +234,7 @@ namespace Pelnorex
             ic.Ctor = NewFabricatedMethod(ic.Agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), SymMgr.GetVoid(), SymMgr.AllocParams(intType), null);
             ic.Ctor.MethodKind = MethodKindEnum.Ctor;
             StmtList ctorBody = new StmtList();
-            METHSYM objCtor = SymMgr.LookupAggMember(ic.Ctor.Name, objType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            METHSYM objCtor = FindMember(ic.Ctor.Name, objType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
             EXPR baseCall = BuildCall(null, new MethWithInst(objCtor, objType, null), NewLocalExpr(ic.Self, null), null, false);
             ctorBody.Add(NewStmtExpr(baseCall, null));
             ctorBody.Add(NewStmtExpr(Assign(IterField(ic, ic.State), NewLocalExpr(stateArg, null)), null));
@@ -537,8 +537,8 @@ namespace Pelnorex
         {
             compiler.EnsureState(iface, AggStateEnum.Prepared);
             string text = compiler.NameManager.GetPredefinedName(name);
-            METHSYM slot = isProperty ? (SymMgr.LookupAggMember(text, iface.GetAggregate(), SYMBMASK.PROPSYM) as PROPSYM)?.GetMethodSym
-                : SymMgr.LookupAggMember(text, iface.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            METHSYM slot = isProperty ? (FindMember(text, iface.GetAggregate(), SYMBMASK.PROPSYM) as PROPSYM)?.GetMethodSym
+                : FindMember(text, iface.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
             if (slot == null)
             {
                 compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_MissingPredefinedMember, new ErrArg(iface), new ErrArg(text));

@@ -384,7 +384,7 @@ namespace Pelnorex
                 }
                 AGGSYM agg = t.GetAggregate();
                 bool addedHere = false;
-                for (SYM sym = SymMgr.LookupAggMember(name, agg, mask); sym != null; sym = SymMgr.LookupNextSym(sym, mask))
+                for (SYM sym = FindMember(name, agg, mask); sym != null; sym = SymMgr.LookupNextSym(sym, mask))
                 {
                     if (sym.IsAGGSYM ? TypeArray.Size((sym as AGGSYM).TypeVariables) != arity
                         : sym.IsMETHSYM ? arity != 0 && TypeArray.Size((sym as METHSYM).TypeVariables) != arity

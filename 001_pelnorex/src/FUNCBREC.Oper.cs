@@ -320,7 +320,7 @@ namespace Pelnorex
                 for (AGGTYPESYM ats = t.StripNubs() as AGGTYPESYM; ats != null; ats = ats.GetBaseClass())
                 {
                     compiler.EnsureState(ats, AggStateEnum.Prepared);
-                    for (SYM sym = SymMgr.LookupAggMember(opName, ats.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+                    for (SYM sym = FindMember(opName, ats.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
                     {
                         METHSYM m = sym as METHSYM;
                         if (m.IsOperator && m.IsStatic && !cands.Exists(c => c.Sym == m))

@@ -108,10 +108,15 @@ namespace Pelnorex
 
         /// <summary>
         /// Binds the body of a method, constructor, accessor or operator. Returns null when there is
-        /// nothing to generate or when binding reported errors.
+        /// nothing to generate (methods FUNCBREC made are compiled already) or when binding
+        /// reported errors.
         /// </summary>
         internal EXPRBLOCK CompileMethod(METHSYM meth, METHINFO info)
         {
+            if (meth.IsFabricated)
+            {
+                return null;
+            }
             int errors = compiler.ErrorCount();
             InitMethod(meth, info);
             BASENODE tree = meth.ParseTreeNode;
@@ -340,7 +345,7 @@ namespace Pelnorex
                 CONSTVAL value = null;
                 if (valueNode != null)
                 {
-                    EXPR expr = BindConstantValue(valueNode, field.TypeSym);
+                    EXPR expr = BindConstantValue(valueNode, enumNode != null ? field.TypeSym.UnderlyingType() : field.TypeSym);
                     if (expr != null)
                     {
                         value = (expr as EXPRCONSTANT).ConstVal;
@@ -369,7 +374,7 @@ namespace Pelnorex
             {
                 if (n.Kind == NODEKIND.ENUMMBR)
                 {
-                    prev = SymMgr.LookupAggMember((n as ENUMMBRNODE).NameNode.Name, parentAgg, SYMBMASK.MEMBVARSYM) as MEMBVARSYM;
+                    prev = FindMember((n as ENUMMBRNODE).NameNode.Name, parentAgg, SYMBMASK.MEMBVARSYM) as MEMBVARSYM;
                 }
             }
             if (prev == null)
@@ -549,6 +554,16 @@ namespace Pelnorex
                 }
             }
             return items;
+        }
+
+        /// <summary>
+        /// The first member named name of agg in mask (LookupNextSym gives the others); agg is
+        /// prepared first, which loads the members of an imported type.
+        /// </summary>
+        private SYM FindMember(string name, AGGSYM agg, SYMBMASK mask)
+        {
+            compiler.EnsureState(agg, AggStateEnum.Prepared);
+            return SymMgr.LookupAggMember(name, agg, mask);
         }
 
         private AGGTYPESYM PT(PREDEFTYPE pt)
@@ -751,7 +766,7 @@ namespace Pelnorex
             List<SymWithType> ctors = new List<SymWithType>();
             string ctorName = compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR);
             compiler.EnsureState(target, AggStateEnum.Prepared);
-            for (SYM sym = SymMgr.LookupAggMember(ctorName, target.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            for (SYM sym = FindMember(ctorName, target.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
                 METHSYM ctor = sym as METHSYM;
                 if (!ctor.IsStatic && CheckAccess(ctor, target, null))
@@ -868,7 +883,7 @@ namespace Pelnorex
         private EXPRSTMT BindFieldLikeEventAccessor(BASENODE tree)
         {
             EVENTSYM evt = methSym.EventSym;
-            MEMBVARSYM backing = SymMgr.LookupAggMember(evt.Name, parentAgg, SYMBMASK.MEMBVARSYM) as MEMBVARSYM;
+            MEMBVARSYM backing = FindMember(evt.Name, parentAgg, SYMBMASK.MEMBVARSYM) as MEMBVARSYM;
             if (backing == null)
             {
                 return null;

@@ -17,12 +17,10 @@ namespace Pelnorex
         internal bool IsReferenced, IsAssigned;
         internal bool IsUnevaled, IsEvaluating;
         internal bool IsFixed;
-        internal int FixedBufferSize;
         internal AGGSYM FixedAggSym;
         internal CONSTVAL ConstVal;
         internal BASENODE ParseTreeNode;
         internal AGGDECLSYM ContainingAggDeclSym;
-        internal int ImportedToken;
 
         internal AGGSYM ClassSym => ParentSym as AGGSYM;
 

@@ -11,7 +11,6 @@ namespace Pelnorex
         NOEXIT = 0x10,
         DISPOSESCOPE = 0x20,
         HASYIELDRETURN = 0x40,
-        UNSAFESCOPE = 0x80,
     }
 
     /// <summary>

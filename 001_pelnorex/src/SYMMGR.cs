@@ -9,12 +9,10 @@ namespace Pelnorex
     /// </summary>
     internal class SYMMGR : BSYMMGR
     {
-        private readonly CController controller;
         private OUTFILESYM lastOutFile;
 
         internal SYMMGR(CController controller, COMPILER compiler) : base(compiler)
         {
-            this.controller = controller;
         }
 
         internal OUTFILESYM CreateOutFile(string name, TargetType target, string mainClassName, FileInfo win32Resource, FileInfo win32Icon, string pdbFileName)

@@ -2,11 +2,46 @@ using Xunit;
 
 namespace Pelnorex.Tests
 {
-    /// <summary>
-    /// The warning options, on the warning a source file named twice gives (CS2002, level 1).
-    /// </summary>
     public class DiagnosticOptionTests
     {
+        [Fact]
+        public void ErrorsHaveNumberPlaceAndMessageAndLeaveNoOutput()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("e.cs", "class A\n{\n    static void Main()\n    {\n        int x = y + 1;\n        string s = 5;\n        int z;\n        System.Console.WriteLine(z);\n    }\n    int M() { }\n}\n");
+                string output = run.Compile("/nologo", "e.cs");
+                Assert.Contains("e.cs(5,17): error CS0103:", output);
+                Assert.Contains("'y'", output);
+                Assert.Contains("e.cs(6,20): error CS0029:", output);
+                Assert.Contains("e.cs(8,34): error CS0165:", output);
+                Assert.Contains("e.cs(10,13): error CS0161:", output);
+                Assert.Equal(1, run.ExitCode);
+                Assert.False(System.IO.File.Exists(System.IO.Path.Combine(run.Dir, "e.exe")));
+                run.Write("s.cs", "class A { static void Main() { int z = 1 } }");
+                Assert.Contains("s.cs(1,41): error CS1002:", run.Compile("/nologo", "s.cs"));
+            }
+        }
+
+        [Fact]
+        public void WarningLevelsDecideWhichWarningsShow()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("w.cs", "class A { static void Main() { int unused; return; System.Console.WriteLine(); } }");
+                string output = run.Compile("/nologo", "w.cs");
+                Assert.Contains("warning CS0162:", output);
+                Assert.Contains("warning CS0168:", output);
+                output = run.Compile("/nologo", "/warn:2", "w.cs");
+                Assert.Contains("warning CS0162:", output);
+                Assert.DoesNotContain("CS0168", output);
+                Assert.Equal(0, run.ExitCode);
+            }
+        }
+
+        /// <summary>
+        /// The warning options, on the warning a source file named twice gives (CS2002, level 1).
+        /// </summary>
         private static string Run(params string[] options)
         {
             using (CompilerRun run = new CompilerRun())
