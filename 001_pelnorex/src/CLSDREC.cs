@@ -1474,7 +1474,7 @@ namespace Pelnorex
             {
                 compiler.Error(errNode, CSCERRID.ERR_NewVirtualInSealed, new ErrArg(member), new ErrArg(agg));
             }
-            if (agg.IsStatic && !isStatic && !(member.IsMEMBVARSYM && (member as MEMBVARSYM).IsConst))
+            if (agg.IsStatic && !isStatic && !(member.IsMEMBVARSYM && (member as MEMBVARSYM).IsConst) && !(member.IsMETHSYM && (member as METHSYM).IsCtor))
             {
                 compiler.Error(errNode, CSCERRID.ERR_InstanceMemberInStaticClass, new ErrArg(member));
             }
@@ -3027,7 +3027,7 @@ namespace Pelnorex
                     TYPESYM type = sym.IsMEMBVARSYM ? (sym as MEMBVARSYM).TypeSym : (sym as EVENTSYM).TypeSym;
                     if (!(sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsEvent) && !compiler.IsCLS_Type(agg, type))
                     {
-                        compiler.ErrorRef(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadFieldPropType, new ErrArgRef(sym));
+                        compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadFieldPropType, new ErrArg(sym));
                     }
                     continue;
                 }
@@ -3038,13 +3038,13 @@ namespace Pelnorex
                 }
                 if (!compiler.IsCLS_Type(agg, mp.ReturnTypeSym))
                 {
-                    compiler.ErrorRef(ErrNodeOf(sym), mp.IsPROPSYM ? CSCERRID.WRN_CLS_BadFieldPropType : CSCERRID.WRN_CLS_BadReturnType, new ErrArgRef(sym));
+                    compiler.Error(ErrNodeOf(sym), mp.IsPROPSYM ? CSCERRID.WRN_CLS_BadFieldPropType : CSCERRID.WRN_CLS_BadReturnType, new ErrArg(sym));
                 }
                 for (int i = 0; i < TypeArray.Size(mp.ParameterTypes); ++i)
                 {
                     if (!compiler.IsCLS_Type(agg, mp.ParameterTypes[i]))
                     {
-                        compiler.ErrorRef(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadArgType, new ErrArgRef(mp.ParameterTypes[i]));
+                        compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadArgType, new ErrArg(mp.ParameterTypes[i]));
                     }
                 }
             }

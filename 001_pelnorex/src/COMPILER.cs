@@ -3487,6 +3487,7 @@ namespace Pelnorex
                     case SYMKIND.AGGTYPESYM:
                         // Interfaces are special.  They do not cover absBaseTypeSym ("object" is their base type),
                         // The base class is null, and they do not cover the "ifaceCntOpen" interface stuff.
+                        EnsureState(boundType, AggStateEnum.Inheritance);
                         switch (boundType.GetAggregate().AggKind)
                         {
                             case AggKindEnum.Interface:

@@ -523,7 +523,7 @@ namespace Pelnorex
             field.TypeSym = type;
             field.Access = ACCESS.INTERNAL;
             field.ContainingAggDeclSym = d.Agg.FirstDeclSym;
-            field.IsFabricated = true;
+            field.IsFabricated = field.IsAssigned = field.IsReferenced = true;
             compiler.Emitter.EmitMembVarDef(field);
             return field;
         }

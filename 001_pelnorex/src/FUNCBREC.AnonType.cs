@@ -116,7 +116,7 @@ namespace Pelnorex
                 prop.ParameterTypes = BSYMMGR.EmptyTypeArray;
                 prop.ContainingAggDeclSym = decl;
                 prop.IsFabricated = true;
-                METHSYM getter = NewFabricatedMethod(agg, "get_" + names[i], types[i], BSYMMGR.EmptyTypeArray, null);
+                METHSYM getter = NewFabricatedMethod(agg, "get_" + names[i], types[i], BSYMMGR.EmptyTypeArray, false);
                 getter.Access = ACCESS.PUBLIC;
                 getter.MethodKind = MethodKindEnum.PropAccessor;
                 getter.AccessorKind = AccessorKindEnum.Get;
@@ -126,7 +126,7 @@ namespace Pelnorex
                 compiler.Emitter.EmitPropertyDef(prop);
             }
 
-            METHSYM ctor = NewFabricatedMethod(agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), SymMgr.GetVoid(), SymMgr.AllocParams(types), null);
+            METHSYM ctor = NewFabricatedMethod(agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), SymMgr.GetVoid(), SymMgr.AllocParams(types), false);
             ctor.Access = ACCESS.PUBLIC;
             ctor.MethodKind = MethodKindEnum.Ctor;
             StmtList ctorBody = new StmtList();
@@ -189,7 +189,7 @@ namespace Pelnorex
 
         private void OverrideObjectMethod(AGGSYM agg, PREDEFNAME name, TYPESYM ret, TypeArray ps, EXPRSTMT body)
         {
-            METHSYM meth = NewFabricatedMethod(agg, compiler.NameManager.GetPredefinedName(name), ret, ps, null);
+            METHSYM meth = NewFabricatedMethod(agg, compiler.NameManager.GetPredefinedName(name), ret, ps, false);
             meth.Access = ACCESS.PUBLIC;
             meth.IsVirtual = meth.IsOverride = true;
             CompileFabricated(meth, body, false);

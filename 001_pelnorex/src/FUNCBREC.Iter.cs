@@ -231,7 +231,7 @@ namespace Pelnorex
             LOCVARSYM stateArg = NewTempLocal(intType, TEMP_KIND.SHORTLIVED);
             stateArg.LocSlotInfo.IsParameter = true;
             stateArg.LocSlotInfo.Index = 1;
-            ic.Ctor = NewFabricatedMethod(ic.Agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), SymMgr.GetVoid(), SymMgr.AllocParams(intType), null);
+            ic.Ctor = NewFabricatedMethod(ic.Agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), SymMgr.GetVoid(), SymMgr.AllocParams(intType), false);
             ic.Ctor.MethodKind = MethodKindEnum.Ctor;
             StmtList ctorBody = new StmtList();
             METHSYM objCtor = FindMember(ic.Ctor.Name, objType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
@@ -241,8 +241,7 @@ namespace Pelnorex
             CompileFabricated(ic.Ctor, ctorBody.First, false);
 
             // MoveNext
-            ic.MoveNext = NewFabricatedMethod(ic.Agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.MOVENEXT), boolType, BSYMMGR.EmptyTypeArray, null);
-            ic.MoveNext.Access = ACCESS.PUBLIC;
+            ic.MoveNext = NewFabricatedMethod(ic.Agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.MOVENEXT), boolType, BSYMMGR.EmptyTypeArray, true);
             StmtList move = new StmtList();
             Region top = new Region();
             EXPRSTMT lowered = IterStmts(body.StatementsExpr, ic, top);
@@ -530,7 +529,7 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// The explicit implementation of iface's method name (or of its property name's getter)
+        /// The implementation of iface's method name (or of its property name's getter)
         /// with body; returns the method.
         /// </summary>
         private METHSYM ImplementIface(IterClass ic, AGGTYPESYM iface, PREDEFNAME name, bool isProperty, EXPRSTMT body)
@@ -544,7 +543,7 @@ namespace Pelnorex
                 compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_MissingPredefinedMember, new ErrArg(iface), new ErrArg(text));
                 return null;
             }
-            METHSYM meth = NewFabricatedMethod(ic.Agg, null, SymMgr.SubstType(slot.ReturnTypeSym, iface), BSYMMGR.EmptyTypeArray, new SymWithType(slot, iface));
+            METHSYM meth = NewFabricatedMethod(ic.Agg, slot.Name, SymMgr.SubstType(slot.ReturnTypeSym, iface), BSYMMGR.EmptyTypeArray, true);
             CompileFabricated(meth, body, false);
             return meth;
         }
@@ -573,25 +572,25 @@ namespace Pelnorex
             field.TypeSym = type;
             field.Access = ACCESS.INTERNAL;
             field.ContainingAggDeclSym = agg.FirstDeclSym;
-            field.IsFabricated = true;
+            field.IsFabricated = field.IsAssigned = field.IsReferenced = true;
             compiler.Emitter.EmitMembVarDef(field);
             return field;
         }
 
-        private METHSYM NewFabricatedMethod(AGGSYM agg, string name, TYPESYM ret, TypeArray ps, SymWithType slot)
+        /// <summary>
+        /// A method FUNCBREC makes; an interface implementation (isImpl) is public, virtual and
+        /// final, and implements the interface method of its name and signature.
+        /// </summary>
+        private METHSYM NewFabricatedMethod(AGGSYM agg, string name, TYPESYM ret, TypeArray ps, bool isImpl)
         {
             METHSYM meth = SymMgr.CreateGlobalSym(SYMKIND.METHSYM, name, agg) as METHSYM;
-            meth.Access = slot != null ? ACCESS.PRIVATE : ACCESS.INTERNAL;
+            meth.Access = isImpl ? ACCESS.PUBLIC : ACCESS.INTERNAL;
             meth.ContainingAggDeclSym = agg.FirstDeclSym;
             meth.TypeVariables = BSYMMGR.EmptyTypeArray;
             meth.ParameterTypes = ps;
             meth.ReturnTypeSym = ret;
             meth.IsFabricated = true;
-            meth.IsMetadataVirtual = slot != null || name == compiler.NameManager.GetPredefinedName(PREDEFNAME.MOVENEXT);
-            if (slot != null)
-            {
-                meth.SlotSymWithType.Set(slot.Sym, slot.AggTypeSym);
-            }
+            meth.IsMetadataVirtual = isImpl;
             return meth;
         }
 

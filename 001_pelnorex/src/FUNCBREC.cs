@@ -840,6 +840,7 @@ namespace Pelnorex
                 inFieldInit = false;
                 if (value.IsOK)
                 {
+                    field.IsAssigned = true;
                     list.Add(NewStmtExpr(Assign(target, value), decl));
                 }
             }
