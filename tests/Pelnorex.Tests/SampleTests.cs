@@ -14,6 +14,9 @@ namespace Pelnorex.Tests
         [InlineData("stmts")]
         [InlineData("pp")]
         [InlineData("attrs")]
+        [InlineData("types")]
+        [InlineData("generics")]
+        [InlineData("lambdas")]
         public void SampleRunsWithExpectedOutput(string name, params string[] options)
         {
             string samples = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples");
