@@ -157,24 +157,26 @@ namespace Pelnorex
             curBlock = block;
             StmtList list = new StmtList();
             LAMBDAEXPRNODE lambda = node as LAMBDAEXPRNODE;
-            if (lambda != null && lambda.HasExpressionBody)
+            LETCLAUSENODE let = null;
+            if (lambda != null && (lambda.HasExpressionBody || queryOutputs.TryGetValue(lambda, out let)))
             {
+                BASENODE exprNode = lambda.ExpressionNode ?? lambda;
                 if (ret == null)
                 {
-                    EXPR e = BindRValue(lambda.ExpressionNode);
+                    EXPR e = lambda.HasExpressionBody ? BindRValue(exprNode) : QueryOutputBody(lambda, let);
                     info.ReturnTypeSym = e.TypeSym;
-                    list.Add(NewStmtExpr(e, lambda.ExpressionNode));
+                    list.Add(NewStmtExpr(e, exprNode));
                 }
                 else if (ret.IsVOIDSYM)
                 {
-                    EXPR e = BindExpr(lambda.ExpressionNode, true);
-                    list.Add(NewStmtExpr(e.Kind == EXPRKIND.MEMGRP || e.Kind == EXPRKIND.CLASS ? CheckValue(e) : e, lambda.ExpressionNode));
+                    EXPR e = lambda.HasExpressionBody ? BindExpr(exprNode, true) : QueryOutputBody(lambda, let);
+                    list.Add(NewStmtExpr(e.Kind == EXPRKIND.MEMGRP || e.Kind == EXPRKIND.CLASS ? CheckValue(e) : e, exprNode));
                 }
                 else
                 {
-                    EXPRRETURN r = New<EXPRRETURN>(EXPRKIND.RETURN, lambda.ExpressionNode, null);
+                    EXPRRETURN r = New<EXPRRETURN>(EXPRKIND.RETURN, exprNode, null);
                     r.CurrentScopeSym = curScope;
-                    r.ObjectExpr = MustConvert(BindRValue(lambda.ExpressionNode), ret, lambda.ExpressionNode);
+                    r.ObjectExpr = MustConvert(lambda.HasExpressionBody ? BindRValue(exprNode) : QueryOutputBody(lambda, let), ret, exprNode);
                     list.Add(r);
                 }
             }

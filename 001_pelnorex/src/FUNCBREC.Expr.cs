@@ -45,6 +45,8 @@ namespace Pelnorex
                 case NODEKIND.ANONBLOCK:
                 case NODEKIND.LAMBDA:
                     return BindAnonymous(node as ANONBLOCKNODE);
+                case NODEKIND.QUERYEXPR:
+                    return BindQuery(node as QUERYEXPRNODE);
             }
             compiler.Error(node, CSCERRID.ERR_FeatureNYI, new ErrArg(node.Kind.ToString()));
             return NewError(node);
@@ -302,7 +304,12 @@ namespace Pelnorex
 
         private EXPR BindCall(CALLNODE node)
         {
-            EXPR fn = BindExpr(node.Operand1);
+            BINOPNODE dot = node.Operand1.Kind == NODEKIND.DOT && node.Operand1.AsDOT.Operand1.Kind != NODEKIND.ALIASNAME ? node.Operand1.AsDOT : null;
+            EXPR fn = dot == null ? BindExpr(node.Operand1) : BindDotLeft(dot.Operand1);
+            if (dot != null)
+            {
+                fn = fn.Kind == EXPRKIND.NSPACE ? BindName(dot) : BindDotRight(dot, fn, true);
+            }
             List<EXPR> args = BindArgs(node.Operand2);
             if (!fn.IsOK || args == null)
             {

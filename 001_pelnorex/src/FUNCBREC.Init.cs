@@ -221,10 +221,13 @@ namespace Pelnorex
                 for (SYM m = FindMember(grp.Name, agg, SYMBMASK.METHSYM); m != null; m = SymMgr.LookupNextSym(m, SYMBMASK.METHSYM))
                 {
                     METHSYM meth = m as METHSYM;
-                    if (meth.IsInstanceExtensionMethod && CheckAccess(meth.StaticExtensionMethodSym, agg.GetThisType(), null)
-                        && (TypeArray.Size(grp.TypeArguments) == 0 || TypeArray.Size(meth.TypeVariables) == grp.TypeArguments.Count))
+                    METHODNODE decl = meth.ParseTreeNode as METHODNODE;
+                    METHSYM ext = meth.IsInstanceExtensionMethod ? meth.StaticExtensionMethodSym
+                        : meth.IsStatic && decl != null && decl.IsExtensionMethod && TypeArray.Size(meth.ParameterTypes) > 0 ? meth : null;
+                    if (ext != null && CheckAccess(ext, agg.GetThisType(), null) && !cands.Exists(c => c.Sym == ext)
+                        && (TypeArray.Size(grp.TypeArguments) == 0 || TypeArray.Size(ext.TypeVariables) == grp.TypeArguments.Count))
                     {
-                        cands.Add(new MethPropWithInst(meth.StaticExtensionMethodSym, agg.GetThisType(), null));
+                        cands.Add(new MethPropWithInst(ext, agg.GetThisType(), null));
                     }
                 }
             }

@@ -132,6 +132,11 @@ namespace Pelnorex
                 {
                     return BindLocal(local, node);
                 }
+                EXPR member = curAnon == null ? null : LookupTransparent(name, node);
+                if (member != null)
+                {
+                    return member;
+                }
             }
             for (AGGSYM agg = parentAgg; agg != null; agg = agg.GetOuterAgg())
             {
@@ -230,7 +235,11 @@ namespace Pelnorex
             return BindExpr(node);
         }
 
-        private EXPR BindDotRight(BINOPNODE dot, EXPR left)
+        /// <summary>
+        /// left.name; invoked: the member is called, so a member that cannot be called gives way
+        /// to extension methods.
+        /// </summary>
+        private EXPR BindDotRight(BINOPNODE dot, EXPR left, bool invoked = false)
         {
             NAMENODE nameNode = dot.Operand2 as NAMENODE;
             if (!left.IsOK || nameNode == null)
@@ -270,6 +279,10 @@ namespace Pelnorex
                 return NewError(dot);
             }
             MemberSet members = LookupMembers(left.TypeSym, name, arity, MemberMask, left.TypeSym);
+            if (invoked && members.Syms.Count > 0 && !members.IsGroup && !members.First.Sym.IsAGGSYM && !MemberType(members.First).IsDelegateType())
+            {
+                members = new MemberSet();
+            }
             if (members.Syms.Count == 0)
             {
                 if (members.Inaccessible != null)
@@ -291,6 +304,13 @@ namespace Pelnorex
                 return NewError(dot);
             }
             return BindMemberSet(dot, members, left.TypeSym, left, typeArgs, false);
+        }
+
+        private TYPESYM MemberType(SymWithType member)
+        {
+            SYM sym = member.Sym;
+            TYPESYM type = sym.IsMEMBVARSYM ? (sym as MEMBVARSYM).TypeSym : sym.IsPROPSYM ? (sym as PROPSYM).ReturnTypeSym : sym.IsEVENTSYM ? (sym as EVENTSYM).TypeSym : null;
+            return type == null ? SymMgr.GetVoid() : SymMgr.SubstType(type, member.AggTypeSym);
         }
 
         private EXPR ReportNotFound(NAMENODE node, TYPESYM type, MemberSet set, string name)

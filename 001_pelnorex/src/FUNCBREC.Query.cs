@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+
+namespace Pelnorex
+{
+    // Query expressions, translated clause by clause into calls (Where, Select, SelectMany, Join,
+    // GroupJoin, OrderBy, ThenBy, GroupBy, Cast) on the source, with the lambdas the parser made.
+    // A clause that adds a range variable makes a transparent identifier: an anonymous object of
+    // the old range variable and the new one, built by the clause's output lambda; a name inside
+    // a lambda whose parameter is such a product is its member.
+    internal partial class FUNCBREC
+    {
+        private readonly Dictionary<LAMBDAEXPRNODE, LETCLAUSENODE> queryOutputs = new Dictionary<LAMBDAEXPRNODE, LETCLAUSENODE>();
+
+        private EXPR BindQuery(QUERYEXPRNODE node)
+        {
+            EXPR current = BindQuerySource(node.FromNode);
+            return BindQueryBody(node.QueryBodyNode, current);
+        }
+
+        private EXPR BindQuerySource(FROMCLAUSENODE from)
+        {
+            EXPR source = BindRValue(from.ExpressionNode);
+            if (!source.IsOK || from.ParameterNode.TypeNode == null)
+            {
+                return source;
+            }
+            TYPESYM type = BindType(from.ParameterNode.TypeNode);
+            return type.IsERRORSYM ? NewError(from) : QueryCall(from, source, "Cast", SymMgr.AllocParams(type));
+        }
+
+        private EXPR BindQueryBody(BASENODE body, EXPR current)
+        {
+            for (BASENODE clause = body; clause != null && current.IsOK; clause = clause.NextNode)
+            {
+                switch (clause.Kind)
+                {
+                    case NODEKIND.FROMCLAUSE2:
+                        {
+                            FROMCLAUSENODE2 from = clause as FROMCLAUSENODE2;
+                            current = QueryCall(clause, current, "SelectMany", null, QueryLambda(from.ExpressionNode), QueryOutput(from.OutputLambdaExpressionNode, null));
+                            break;
+                        }
+                    case NODEKIND.LETCLAUSE:
+                        {
+                            LETCLAUSENODE let = clause as LETCLAUSENODE;
+                            current = QueryCall(clause, current, "Select", null, QueryOutput(let.OutputLambdaExpressionNode, let));
+                            break;
+                        }
+                    case NODEKIND.WHERECLAUSE:
+                        current = QueryCall(clause, current, "Where", null, QueryLambda((clause as WHERECLAUSENODE).LambdaExpressionNode));
+                        break;
+                    case NODEKIND.JOINCLAUSE:
+                        {
+                            JOINCLAUSENODE join = clause as JOINCLAUSENODE;
+                            EXPR inner = BindQuerySource(join.InNode);
+                            current = !inner.IsOK ? inner : QueryCall(clause, current, join.IsJoinIntoClause ? "GroupJoin" : "Join", null, inner,
+                                QueryLambda(join.EqualLeftLambdaExpressionNode), QueryLambda(join.EqualRightLambdaExpressionNode), QueryOutput(join.OutputLambdaExpressionNode, null));
+                            break;
+                        }
+                    case NODEKIND.ORDERBYCLAUSE:
+                        for (ORDERBYCLAUSENODE.Ordering o = (clause as ORDERBYCLAUSENODE).FirstOrdering; o != null && current.IsOK; o = o.Next)
+                        {
+                            string name = (o == (clause as ORDERBYCLAUSENODE).FirstOrdering ? "OrderBy" : "ThenBy") + (o.ByDesending ? "Descending" : "");
+                            current = QueryCall(clause, current, name, null, QueryLambda(o.LambdaExpressionNode));
+                        }
+                        break;
+                    case NODEKIND.SELECTCLAUSE:
+                        current = QueryCall(clause, current, "Select", null, QueryLambda((clause as SELECTCLAUSENODE).LambdaExpressionNode));
+                        break;
+                    case NODEKIND.GROUPCLAUSE:
+                        {
+                            GROUPCLAUSENODE group = clause as GROUPCLAUSENODE;
+                            current = QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode), QueryLambda(group.ElementExpressionNode));
+                            break;
+                        }
+                    case NODEKIND.QUERYCONTINUATION:
+                        current = BindQueryBody((clause as QUERYCONTINUATIONNODE).QueryBodyNode, current);
+                        break;
+                }
+            }
+            return current;
+        }
+
+        private EXPR QueryLambda(LAMBDAEXPRNODE node)
+        {
+            return BindAnonymous(node);
+        }
+
+        /// <summary>
+        /// The output lambda of a clause: its body is made by BindAnonBody (QueryOutputBody).
+        /// </summary>
+        private EXPR QueryOutput(LAMBDAEXPRNODE node, LETCLAUSENODE let)
+        {
+            queryOutputs[node] = let;
+            return BindAnonymous(node);
+        }
+
+        /// <summary>
+        /// source.name(args) by the query pattern: a method of the source's type or an extension
+        /// method; ERR_QueryPatternNotImplemented when there is none.
+        /// </summary>
+        private EXPR QueryCall(BASENODE tree, EXPR source, string name, TypeArray typeArgs, params EXPR[] args)
+        {
+            if (source.Kind == EXPRKIND.CLASS || source.Kind == EXPRKIND.NSPACE || source.TypeSym == null || source.TypeSym.IsNULLSYM)
+            {
+                compiler.Error(tree, CSCERRID.ERR_QueryPatternNotImplemented, new ErrArg(source.TypeSym ?? SymMgr.GetErrorSym()), new ErrArg(name));
+                return NewError(tree);
+            }
+            EXPRMEMGRP grp = New<EXPRMEMGRP>(EXPRKIND.MEMGRP, tree, SymMgr.GetMethGrpType());
+            grp.Name = name;
+            grp.NameNode = tree;
+            grp.TypeArguments = typeArgs ?? BSYMMGR.EmptyTypeArray;
+            grp.SymKind = SYMKIND.METHSYM;
+            grp.ParentTypeSym = source.TypeSym;
+            grp.ObjectExpr = source;
+            MemberSet set = LookupMembers(source.TypeSym, name, TypeArray.Size(typeArgs), SYMBMASK.METHSYM, source.TypeSym);
+            List<EXPR> list = new List<EXPR>(args);
+            if (set.Syms.Count == 0)
+            {
+                EXPR ext = BindExtensionCall(tree, grp, list);
+                if (ext == null)
+                {
+                    compiler.Error(tree, CSCERRID.ERR_QueryPatternNotImplemented, new ErrArg(source.TypeSym), new ErrArg(name));
+                    return NewError(tree);
+                }
+                return ext;
+            }
+            grp.MethPropSym = set.First.Sym as METHPROPSYM;
+            return BindMethodGroupCall(tree, grp, list);
+        }
+
+        /// <summary>
+        /// The anonymous object an output lambda returns: its parameters (and a let's value) under
+        /// their names.
+        /// </summary>
+        private EXPR QueryOutputBody(LAMBDAEXPRNODE node, LETCLAUSENODE let)
+        {
+            List<string> names = new List<string>();
+            List<EXPR> values = new List<EXPR>();
+            foreach (BASENODE p in Items(node.ArgumentsNode))
+            {
+                PARAMETERNODE param = p as PARAMETERNODE;
+                names.Add(param.NameNode.Name);
+                values.Add(BindLocal(LookupLocal(param.NameNode.Name), param));
+            }
+            if (let != null)
+            {
+                names.Add(let.NameNode.Name);
+                values.Add(BindRValue(let.ExpressionNode));
+            }
+            if (!values.TrueForAll(v => v.IsOK && !v.TypeSym.IsNULLSYM && !v.TypeSym.IsVOIDSYM))
+            {
+                return values.Find(v => !v.IsOK) ?? NewError(node);
+            }
+            AGGSYM agg = GetAnonymousType(names, values.ConvertAll(v => v.TypeSym), node);
+            if (agg == null)
+            {
+                return NewError(node);
+            }
+            METHSYM ctor = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM) as METHSYM;
+            EXPR call = BuildCall(node, new MethWithInst(ctor, agg.GetThisType(), null), null, values, false);
+            call.Flags |= EXPRFLAG.NEWOBJCALL;
+            call.TypeSym = agg.GetThisType();
+            return call;
+        }
+
+        /// <summary>
+        /// name as a member of a transparent identifier in scope (a lambda parameter whose name is
+        /// a parameter product); null when there is none.
+        /// </summary>
+        private EXPR LookupTransparent(string name, BASENODE node)
+        {
+            for (SCOPESYM scope = curScope; scope != null; scope = scope.ParentSym as SCOPESYM)
+            {
+                for (SYM sym = scope.FirstChildSym; sym != null; sym = sym.NextSym)
+                {
+                    LOCVARSYM local = sym as LOCVARSYM;
+                    if (local != null && IsProduct(local.Name))
+                    {
+                        EXPR found = FindInProduct(NewLocalExpr(local, node), local.Name, name, node);
+                        if (found != null)
+                        {
+                            return found;
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+
+        private static bool IsProduct(string name)
+        {
+            return name != null && name.StartsWith("<", StringComparison.Ordinal) && name.IndexOf(">ParameterProduct<", StringComparison.Ordinal) > 0;
+        }
+
+        private EXPR FindInProduct(EXPR obj, string product, string name, BASENODE node)
+        {
+            foreach (string part in ProductParts(product))
+            {
+                if (part != name && !IsProduct(part))
+                {
+                    continue;
+                }
+                MemberSet set = LookupMembers(obj.TypeSym, part, 0, SYMBMASK.PROPSYM, obj.TypeSym);
+                if (set.Syms.Count == 0)
+                {
+                    continue;
+                }
+                EXPR member = BindProperty(node, set.First as MethPropWithInst, obj, null);
+                EXPR found = part == name ? member : FindInProduct(member, part, name, node);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The names a parameter product joins: "&lt;a&gt;&lt;b&gt;ParameterProduct&lt;0&gt;" gives a and b;
+        /// a part may itself be a product.
+        /// </summary>
+        private static List<string> ProductParts(string product)
+        {
+            List<string> parts = new List<string>();
+            int depth = 0, start = 0;
+            for (int i = 0; i < product.Length; i++)
+            {
+                if (product[i] == '<')
+                {
+                    if (depth++ == 0)
+                    {
+                        start = i + 1;
+                    }
+                }
+                else if (product[i] == '>' && --depth == 0)
+                {
+                    parts.Add(product.Substring(start, i - start));
+                    if (product.Substring(i + 1).StartsWith("ParameterProduct", StringComparison.Ordinal))
+                    {
+                        break;
+                    }
+                }
+            }
+            return parts;
+        }
+    }
+}
