@@ -198,7 +198,7 @@ namespace Pelnorex
             }
             if (target == ATTRTARGET.NONE || target == def)
             {
-                return true;
+                return target == def || !(sym != null && sym.IsMETHSYM && (sym as METHSYM).ParseTreeNode is VARDECLNODE);
             }
             bool isMethodLike = def == ATTRTARGET.METHOD || (sym != null && sym.IsAGGSYM && (sym as AGGSYM).IsDelegate);
             if (!isEarly && elementKind != AttributeTargets.Parameter && !(target == ATTRTARGET.RETURN && isMethodLike)

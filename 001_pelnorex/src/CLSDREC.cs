@@ -1542,7 +1542,7 @@ namespace Pelnorex
             {
                 return;
             }
-            if (sym.Name == agg.Name && !sym.IsMETHSYM)
+            if (sym.Name == agg.Name)
             {
                 compiler.Error(errNode, CSCERRID.ERR_MemberNameSameAsType, new ErrArg(sym.Name), new ErrArg(agg));
                 return;
@@ -2358,6 +2358,10 @@ namespace Pelnorex
                 if (field != null && field.IsConst && field.IsUnevaled)
                 {
                     compiler.FuncBRec.EvaluateConstant(field);
+                }
+                else if (sym.IsAGGSYM)
+                {
+                    EvaluateConstants(sym as AGGSYM);
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace Pelnorex
                     case NODEKIND.FROMCLAUSE2:
                         {
                             FROMCLAUSENODE2 from = clause as FROMCLAUSENODE2;
-                            current = QueryCall(clause, current, "SelectMany", null, QueryLambda(from.ExpressionNode), QueryOutput(from.OutputLambdaExpressionNode, null));
+                            current = QueryCall(clause, current, "SelectMany", null, QueryLambda(from.ExpressionNode as LAMBDAEXPRNODE), QueryOutput(from.OutputLambdaExpressionNode, null));
                             break;
                         }
                     case NODEKIND.LETCLAUSE:

@@ -56,6 +56,7 @@ namespace Pelnorex
             tryWithCatchDepth = 0;
             anonMethods.Clear();
             localOwner.Clear();
+            queryOutputs.Clear();
         }
 
         internal void SetUnsafe(bool unsafeContext)

@@ -151,9 +151,18 @@ namespace Pelnorex
             {
                 return info;
             }
-            return IsRuntimeType(declType)
-                ? FieldInfo.GetFieldFromHandle(info.FieldHandle, declType.TypeHandle)
-                : TypeBuilder.GetField(declType, info);
+            if (!IsRuntimeType(declType))
+            {
+                return TypeBuilder.GetField(declType, info);
+            }
+            foreach (FieldInfo candidate in declType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
+            {
+                if (candidate.MetadataToken == info.MetadataToken && candidate.Module == info.Module)
+                {
+                    return candidate;
+                }
+            }
+            return null;
         }
 
         /// <summary>
