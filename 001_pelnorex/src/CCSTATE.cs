@@ -4,11 +4,10 @@ namespace Pelnorex
     internal class CCSTATE
     {
         internal int LineIndex;
-        internal int Depth;
         internal CCStateFlags Flags;
 
-        internal CCSTATE(int line, int depth, CCStateFlags flags) { LineIndex = line; Depth = depth; Flags = flags; }
+        internal CCSTATE(int line, CCStateFlags flags) { LineIndex = line; Flags = flags; }
 
-        internal CCSTATE Clone() { return new CCSTATE(LineIndex, Depth, Flags); }
+        internal CCSTATE Clone() { return new CCSTATE(LineIndex, Flags); }
     }
 }

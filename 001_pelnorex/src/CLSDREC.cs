@@ -754,7 +754,93 @@ namespace Pelnorex
             {
                 compiler.Error(errNode, CSCERRID.ERR_BadArity, new ErrArg(agg), new ErrArg(ResNo.CSCSTR_SK_CLASS), new ErrArg(TypeArray.Size(agg.TypeVariables)));
             }
-            return SymMgr.GetInstAgg(agg, outer, args, outer == null ? args : SymMgr.ConcatParams(outer.AllTypeArguments, args));
+            AGGTYPESYM type = SymMgr.GetInstAgg(agg, outer, args, outer == null ? args : SymMgr.ConcatParams(outer.AllTypeArguments, args));
+            if (args.Count > 0 && !(errNode is OPENNAMENODE))
+            {
+                if (compiler.CompilationPhase >= CompilerPhaseEnum.Prepare)
+                {
+                    CheckConstraints(type, errNode);
+                }
+                else
+                {
+                    pendingConstraintChecks.Add(new KeyValuePair<AGGTYPESYM, BASENODE>(type, errNode));
+                }
+            }
+            return type;
+        }
+
+        // Constructed types bound before the members of all types are known; checked in CheckForTypeErrors.
+        private readonly List<KeyValuePair<AGGTYPESYM, BASENODE>> pendingConstraintChecks = new List<KeyValuePair<AGGTYPESYM, BASENODE>>();
+
+        private bool CheckConstraints(AGGTYPESYM type, BASENODE errNode)
+        {
+            AGGSYM agg = type.GetAggregate();
+            compiler.EnsureState(agg, AggStateEnum.Bounds);
+            return CheckConstraints(agg, agg.TypeVariables, type.TypeArguments, type.AllTypeArguments, errNode);
+        }
+
+        /// <summary>
+        /// Whether args satisfy the constraints of the type variables vars of owner (a generic type
+        /// or method); each violation is reported at errNode. Bounds are seen through classArgs
+        /// (and, for a method, args).
+        /// </summary>
+        internal bool CheckConstraints(SYM owner, TypeArray vars, TypeArray args, TypeArray classArgs, BASENODE errNode)
+        {
+            bool ok = true;
+            for (int i = 0; i < TypeArray.Size(vars) && i < TypeArray.Size(args); ++i)
+            {
+                TYVARSYM var = vars.ItemAsTYVARSYM(i);
+                TYPESYM arg = args[i];
+                if (arg.IsERRORSYM || var.BoundArray == null)
+                {
+                    continue;
+                }
+                CSCERRID err = var.HasReferenceConstraint() && !arg.IsReferenceType() ? CSCERRID.ERR_RefConstraintNotSatisfied
+                    : var.HasValueConstraint() && !arg.IsNonNullableValueType() ? CSCERRID.ERR_ValConstraintNotSatisfied
+                    : var.HasNewConstraint() && !CanNew(arg) ? CSCERRID.ERR_NewConstraintNotSatisfied : CSCERRID.Invalid;
+                if (err != CSCERRID.Invalid)
+                {
+                    compiler.ErrorRef(errNode, err, new ErrArgRef(owner), new ErrArgRef(var), new ErrArgRef(arg));
+                    ok = false;
+                    continue;
+                }
+                for (int j = 0; j < var.BoundArray.Count; ++j)
+                {
+                    TYPESYM bound = SymMgr.SubstType(var.BoundArray[j], classArgs, owner.IsMETHSYM ? args : null);
+                    if (!bound.IsERRORSYM && !compiler.IsBaseType(arg, bound))
+                    {
+                        compiler.ErrorRef(errNode, CSCERRID.ERR_GenericConstraintNotSatisfied, new ErrArgRef(owner), new ErrArgRef(bound), new ErrArgRef(var), new ErrArgRef(arg));
+                        ok = false;
+                    }
+                }
+            }
+            return ok;
+        }
+
+        private bool CanNew(TYPESYM type)
+        {
+            if (type.IsTYVARSYM)
+            {
+                return (type as TYVARSYM).CanNew();
+            }
+            if (type.IsValueType())
+            {
+                return true;
+            }
+            AGGSYM agg = type.IsAGGTYPESYM ? type.GetAggregate() : null;
+            if (agg == null || !agg.IsClass || agg.IsAbstract)
+            {
+                return false;
+            }
+            compiler.EnsureState(agg, AggStateEnum.DefinedMembers);
+            for (SYM sym = SymMgr.LookupAggMember(PN(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
+            {
+                if (sym.Access == ACCESS.PUBLIC && (sym as METHSYM).ParameterTypes.Count == 0)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -2597,7 +2683,6 @@ namespace Pelnorex
             {
                 return;
             }
-            METHPROPSYM mp = hidden.Sym as METHPROPSYM;
             METHSYM accessor = hidden.Sym.IsPROPSYM ? ((hidden.Sym as PROPSYM).GetMethodSym ?? (hidden.Sym as PROPSYM).SetMethodSym) : hidden.Sym as METHSYM;
             bool isVirtual = accessor != null && accessor.IsVirtual && !agg.IsInterface && member.Kind == hidden.Sym.Kind;
             compiler.ErrorRef(ErrNodeOf(member), isVirtual ? CSCERRID.WRN_NewOrOverrideExpected : CSCERRID.WRN_NewRequired, new ErrArgRef(member), new ErrArgRef(hidden.Sym));
@@ -2766,8 +2851,8 @@ namespace Pelnorex
                 case SYMKIND.PROPSYM:
                     PROPSYM prop = member as PROPSYM, ifaceProp = found as PROPSYM;
                     prop.SlotSymWithType.Set(found, iface);
-                    SetExplicitAccessor(prop.GetMethodSym, ifaceProp.GetMethodSym, iface, prop);
-                    SetExplicitAccessor(prop.SetMethodSym, ifaceProp.SetMethodSym, iface, prop);
+                    SetExplicitAccessor(prop.GetMethodSym, ifaceProp.GetMethodSym, iface);
+                    SetExplicitAccessor(prop.SetMethodSym, ifaceProp.SetMethodSym, iface);
                     if ((prop.GetMethodSym == null) != (ifaceProp.GetMethodSym == null) || (prop.SetMethodSym == null) != (ifaceProp.SetMethodSym == null))
                     {
                         compiler.ErrorRef(ErrNodeOf(prop), CSCERRID.ERR_ExplicitPropertyMissingAccessor, new ErrArgRef(prop), new ErrArgRef(found));
@@ -2776,13 +2861,13 @@ namespace Pelnorex
                 case SYMKIND.EVENTSYM:
                     EVENTSYM evt = member as EVENTSYM, ifaceEvt = found as EVENTSYM;
                     evt.SlotEventWithType.Set(found, iface);
-                    SetExplicitAccessor(evt.AddMethodSym, ifaceEvt.AddMethodSym, iface, evt);
-                    SetExplicitAccessor(evt.RemoveMethodSym, ifaceEvt.RemoveMethodSym, iface, evt);
+                    SetExplicitAccessor(evt.AddMethodSym, ifaceEvt.AddMethodSym, iface);
+                    SetExplicitAccessor(evt.RemoveMethodSym, ifaceEvt.RemoveMethodSym, iface);
                     break;
             }
         }
 
-        private void SetExplicitAccessor(METHSYM accessor, METHSYM ifaceAccessor, AGGTYPESYM iface, SYM owner)
+        private static void SetExplicitAccessor(METHSYM accessor, METHSYM ifaceAccessor, AGGTYPESYM iface)
         {
             if (accessor != null && ifaceAccessor != null)
             {
@@ -2950,6 +3035,11 @@ namespace Pelnorex
 
         internal void CheckForTypeErrors(NSDECLSYM decl)
         {
+            foreach (KeyValuePair<AGGTYPESYM, BASENODE> pending in pendingConstraintChecks)
+            {
+                CheckConstraints(pending.Key, pending.Value);
+            }
+            pendingConstraintChecks.Clear();
             foreach (AGGSYM agg in AggsOf(decl))
             {
                 if (agg.IsStruct)

@@ -71,6 +71,7 @@ namespace Pelnorex
             USINGNODE node = Alloc<USINGNODE>(NODEKIND.USING, NextTok());
             if (Tok(node.TokenIndex).TokenID == TOKENID.EXTERN)
             {
+                ReportFeatureUse(ResNo.CSCSTR_FeatureExternAlias);
                 NextTok();
                 node.AliasNode = ParseIdentifier();
             }
@@ -160,7 +161,11 @@ namespace Pelnorex
                 int i = System.Array.IndexOf(modifierTokens, CurTok);
                 if (i >= 0) f = (NODEFLAGS)(1 << i);
                 else if (CurIs("partial") && (PeekTok(1) == TOKENID.CLASS || PeekTok(1) == TOKENID.STRUCT
-                    || PeekTok(1) == TOKENID.INTERFACE || PeekTok(1) == TOKENID.VOID)) f = NODEFLAGS.MOD_PARTIAL;
+                    || PeekTok(1) == TOKENID.INTERFACE || PeekTok(1) == TOKENID.VOID))
+                {
+                    f = NODEFLAGS.MOD_PARTIAL;
+                    ReportFeatureUse(ResNo.CSCSTR_FeaturePartialTypes);
+                }
                 else return flags;
                 if ((flags & f) != 0) ErrorAt(cur, CSCERRID.ERR_DuplicateModifier, new ErrArg(TokText(cur)));
                 flags |= f;
@@ -179,6 +184,7 @@ namespace Pelnorex
             agg.AttributesNode = attrs;
             agg.StartTokenIndex = start;
             agg.NameNode = ParseIdentifier();
+            if (kind == NODEKIND.CLASS && (flags & NODEFLAGS.MOD_STATIC) != 0) ReportFeatureUse(ResNo.CSCSTR_FeatureStaticClasses);
             if (CurTok == TOKENID.LESS) agg.TypeParametersNode = ParseTypeParameters();
             if (Check(TOKENID.COLON))
             {
@@ -249,6 +255,7 @@ namespace Pelnorex
         BASENODE ParseTypeParameters()
         {
             int open, close;
+            ReportFeatureUse(ResNo.CSCSTR_FeatureGenerics);
             return ParseTypeArguments(true, out open, out close);
         }
 

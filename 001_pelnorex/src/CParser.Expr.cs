@@ -183,6 +183,7 @@ namespace Pelnorex
                     Eat(TOKENID.CLOSEPAREN);
                     return NewUnop(NODEKIND.UNOP, tokens[tok].TokenID == TOKENID.CHECKED ? OPERATOR.CHECKED : OPERATOR.UNCHECKED, e, tok);
                 case TOKENID.DELEGATE:
+                    ReportFeatureUse(ResNo.CSCSTR_FeatureAnonDelegates);
                     ANONBLOCKNODE anon = Alloc<ANONBLOCKNODE>(NODEKIND.ANONBLOCK, NextTok());
                     anon.CloseParenIndex = -1;
                     if (CurTok == TOKENID.OPENPAREN)
@@ -307,6 +308,7 @@ namespace Pelnorex
             TYPEBASENODE type = ParseNonArrayType();
             if (CurTok == TOKENID.QUESTION)
             {
+                ReportFeatureUse(ResNo.CSCSTR_FeatureNullable);
                 NULLABLETYPENODE nullable = Alloc<NULLABLETYPENODE>(NODEKIND.NULLABLETYPE, NextTok());
                 nullable.ElementTypeNode = type;
                 type = nullable;

@@ -170,7 +170,11 @@ namespace Pelnorex
         FIELDNODE ParseFields(NODEKIND kind, TYPEBASENODE type, BASENODE firstName, bool fixedBuffer = false)
         {
             FIELDNODE field = Alloc<FIELDNODE>(kind, firstName != null ? firstName.TokenIndex : cur);
-            if (fixedBuffer) field.Flags |= NODEFLAGS.FIXED_BUFFER;
+            if (fixedBuffer)
+            {
+                field.Flags |= NODEFLAGS.FIXED_BUFFER;
+                ReportFeatureUse(ResNo.CSCSTR_FeatureFixedBuffer);
+            }
             field.TypeNode = type;
             CListMaker list = new CListMaker(this);
             do

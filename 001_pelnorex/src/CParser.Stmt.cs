@@ -126,6 +126,7 @@ namespace Pelnorex
                     }
                     if (CurIs("yield") && (PeekTok(1) == TOKENID.RETURN || PeekTok(1) == TOKENID.BREAK))
                     {
+                        ReportFeatureUse(ResNo.CSCSTR_FeatureIterators);
                         EXPRSTMTNODE yield = Alloc<EXPRSTMTNODE>(NODEKIND.YIELD, NextTok());
                         if (tokens[NextTok()].TokenID == TOKENID.RETURN) yield.ArgumentsNode = ParseExpr();
                         Eat(TOKENID.SEMICOLON);

@@ -48,6 +48,7 @@ namespace Pelnorex
                 open.CloseAngleIndex = Eat(TOKENID.GREATER);
                 return open;
             }
+            ReportFeatureUse(ResNo.CSCSTR_FeatureGenerics);
             GENERICNAMENODE g = Alloc<GENERICNAMENODE>(NODEKIND.GENERICNAME, name.TokenIndex);
             g.Name = name.Name;
             g.ParametersNode = ParseTypeArguments(ctx == NameContext.MemberName, out g.OpenAngleIndex, out g.CloseAngleIndex);
@@ -62,6 +63,7 @@ namespace Pelnorex
             if (CurTok == TOKENID.COLONCOLON)
             {
                 if (name.Kind == NODEKIND.NAME) name.Kind = NODEKIND.ALIASNAME;
+                if (TokText(name.TokenIndex) == "global") ReportFeatureUse(ResNo.CSCSTR_FeatureGlobalNamespace);
                 NextTok();
                 BASENODE right = ParseSimpleName(ctx);
                 name = NewBinop(NODEKIND.DOT, OPERATOR.NONE, name, right, right.TokenIndex);
@@ -110,6 +112,7 @@ namespace Pelnorex
             TYPEBASENODE type = ParseNonArrayType();
             if (CurTok == TOKENID.QUESTION && !(inExpr && CanStartExpression(PeekTok(1))))
             {
+                ReportFeatureUse(ResNo.CSCSTR_FeatureNullable);
                 NULLABLETYPENODE nullable = Alloc<NULLABLETYPENODE>(NODEKIND.NULLABLETYPE, NextTok());
                 nullable.ElementTypeNode = type;
                 type = nullable;

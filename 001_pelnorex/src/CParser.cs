@@ -99,6 +99,9 @@ namespace Pelnorex
         // Errors
         //------------------------------------------------------------
 
+        // A language feature newer than /langversion allows is reported by CSourceParser.
+        protected virtual void ReportFeatureUse(ResNo featureNo) { }
+
         // Reports an error at the current token (CSourceParser.ReportFeatureUse).
         internal void Error(CSCERRID id, params ErrArg[] args) { ErrorAt(cur, id, args); }
 

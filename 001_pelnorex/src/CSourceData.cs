@@ -14,6 +14,5 @@ namespace Pelnorex
 
         internal bool ParseTopLevel(out BASENODE node) { return module.ParseTopLevel(out node); }
         internal List<CError> GetErrors(ERRORCATEGORY category) { return module.GetErrors(category); }
-        internal CInteriorTree GetInteriorParseTree(BASENODE node) { return module.GetInteriorParseTree(this, node); }
     }
 }

@@ -2,8 +2,8 @@ using System.IO;
 
 namespace Pelnorex
 {
-    // A source file to parse: lexed once (TextModule), parsed once by a CSourceParser; the parse tree
-    // and its bodies are handed out through CSourceData.
+    // A source file to parse: lexed once (TextModule), parsed once, bodies included, by a CSourceParser;
+    // the compiler reaches it through CSourceData.
     internal class CSourceModule : TextModule
     {
         CSourceData sourceData;
@@ -26,7 +26,7 @@ namespace Pelnorex
             if (!parsed)
             {
                 parsed = true;
-                LEXDATABLOCK lex = LexData;
+                LEXDATABLOCK lex = LexData;    // lexing errors stay TOKENIZATION
                 category = ERRORCATEGORY.TOPLEVELPARSE;
                 tree = new CSourceParser(this).ParseSourceModule();
                 NAMESPACENODE ns = tree as NAMESPACENODE;

@@ -516,10 +516,8 @@ namespace Pelnorex
 
         void Transition()
         {
-            int depth = 0;
-            for (CCREC r = cc; r != null; r = r.PreviousRec) ++depth;
             data.TransitionLineList.Add(line);
-            data.CCStateList.Add(new CCSTATE(line, depth, cc == null ? CCStateFlags.NONE : cc.Flags));
+            data.CCStateList.Add(new CCSTATE(line, cc == null ? CCStateFlags.NONE : cc.Flags));
         }
 
         void ActiveDirective(string word, POSDATA hash)

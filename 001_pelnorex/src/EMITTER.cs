@@ -20,10 +20,12 @@ namespace Pelnorex
         {
             internal MethodBuilder Body;
             internal SymWithType Slot;
+            internal AGGSYM Agg;
         }
 
         private readonly COMPILER compiler;
         private readonly Dictionary<AGGSYM, List<MethodImpl>> methodImpls = new Dictionary<AGGSYM, List<MethodImpl>>();
+        private readonly List<MethodImpl> boundImpls = new List<MethodImpl>();
         private readonly HashSet<AGGSYM> creating = new HashSet<AGGSYM>();
         private readonly HashSet<AGGSYM> hasDefaultMember = new HashSet<AGGSYM>();
 
@@ -40,6 +42,7 @@ namespace Pelnorex
         internal void AllocTypeMemberMap()
         {
             methodImpls.Clear();
+            boundImpls.Clear();
             creating.Clear();
             hasDefaultMember.Clear();
         }
@@ -53,8 +56,41 @@ namespace Pelnorex
             }
         }
 
+        /// <summary>
+        /// The runtime writes a method implementation only when its declaration is a runtime
+        /// method; once the types are created, each declaration is replaced by the method of the
+        /// created type.
+        /// </summary>
         internal void EndOutputFile(bool writeFile)
         {
+            FieldInfo overrides = typeof(MethodBuilder).GetField("override_methods", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (MethodImpl impl in boundImpls)
+            {
+                MethodInfo decl = GetCreatedMethod(impl.Slot.Sym as METHSYM, SymUtil.GetSystemTypeFromSym(impl.Slot.AggTypeSym, impl.Agg, null, true));
+                if (decl != null && overrides != null)
+                {
+                    overrides.SetValue(impl.Body, new MethodInfo[] { decl });
+                }
+            }
+            boundImpls.Clear();
+        }
+
+        private static MethodInfo GetCreatedMethod(METHSYM meth, Type type)
+        {
+            MethodInfo info = meth.MethodInfo;
+            if (info == null || type == null || !SymUtil.IsRuntimeType(type))
+            {
+                return null;
+            }
+            int token = info is MethodBuilder ? (info as MethodBuilder).GetToken().Token : info.MetadataToken;
+            foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly))
+            {
+                if (method.MetadataToken == token)
+                {
+                    return method;
+                }
+            }
+            return null;
         }
 
         internal void CreateGlobalType()
@@ -395,6 +431,8 @@ namespace Pelnorex
                     {
                         agg.TypeBuilder.DefineMethodOverride(impl.Body,
                             SymUtil.GetMethodInfo(impl.Slot.Sym as METHSYM, impl.Slot.AggTypeSym, null, agg, null));
+                        impl.Agg = agg;
+                        boundImpls.Add(impl);
                     }
                     methodImpls.Remove(agg);
                 }

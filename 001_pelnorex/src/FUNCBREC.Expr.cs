@@ -396,6 +396,11 @@ namespace Pelnorex
                 return NewError(tree);
             }
             METHSYM meth = best.MethPropWithInst.Sym as METHSYM;
+            if (TypeArray.Size(meth.TypeVariables) > 0
+                && !compiler.ClsDeclRec.CheckConstraints(meth, meth.TypeVariables, best.MethPropWithInst.TypeArguments, best.MethPropWithInst.AggTypeSym.AllTypeArguments, tree))
+            {
+                return NewError(tree);
+            }
             EXPR obj = CheckStaticAccess(grp.NameNode, meth, grp.ObjectExpr, meth.IsStatic, false);
             if (obj != null && !obj.IsOK)
             {
@@ -972,7 +977,13 @@ namespace Pelnorex
 
         private EXPR BindAssignment(BINOPNODE node)
         {
+            LOCVARSYM target = node.Operand1 is NAMENODE ? LookupLocal((node.Operand1 as NAMENODE).Name) : null;
+            bool wasReferenced = target != null && target.IsReferenced;
             EXPR lhs = BindExpr(node.Operand1);
+            if (target != null)
+            {
+                target.IsReferenced = wasReferenced;
+            }
             EXPR rhs = BindRValue(node.Operand2);
             if (!lhs.IsOK || !rhs.IsOK)
             {

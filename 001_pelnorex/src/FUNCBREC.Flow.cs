@@ -437,7 +437,6 @@ namespace Pelnorex
             switch (expr.Kind)
             {
                 case EXPRKIND.LOCAL:
-                    (expr as EXPRLOCAL).LocVarSym.IsReferenced = true;
                     DAUse(expr, st);
                     return;
                 case EXPRKIND.FIELD:
@@ -445,12 +444,6 @@ namespace Pelnorex
                         int jbit, count;
                         if (GetVarBits(expr, out jbit, out count))
                         {
-                            EXPR root = expr;
-                            while (root.Kind == EXPRKIND.FIELD)
-                            {
-                                root = (root as EXPRFIELD).ObjectExpr;
-                            }
-                            (root as EXPRLOCAL).LocVarSym.IsReferenced = true;
                             DAUse(expr, st);
                         }
                         else

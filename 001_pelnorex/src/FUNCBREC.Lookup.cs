@@ -200,6 +200,7 @@ namespace Pelnorex
                 return local.ConstVal == null ? NewError(node) : NewConst(local.TypeSym, local.ConstVal.GetObject(), node);
             }
             CheckCapture(local, node);
+            local.IsReferenced = true;
             return NewLocalExpr(local, node);
         }
 

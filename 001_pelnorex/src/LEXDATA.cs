@@ -16,7 +16,6 @@ namespace Pelnorex
         internal CIdentDictionary IdentDictionary = new CIdentDictionary();
 
         internal int TokenCount { get { return Tokens.Length; } }
-        internal int LineCount { get { return LineList.Count; } }
 
         internal void InitTokens(CSTOKEN[] tokens) { Tokens = tokens; }
         internal void InitSource(string text) { SourceText = text; }

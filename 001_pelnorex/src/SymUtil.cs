@@ -8,11 +8,12 @@ namespace Pelnorex
     /// Maps type and member symbols to the System.Type and MemberInfo objects that signatures and
     /// IL refer to. Type variables of a type are taken from tvAggSym (the type whose definition is
     /// being emitted; a nested type redeclares the variables of its outer types), and those of a
-    /// method from tvMethodSym; when these are null the owner of the variable is used.
+    /// method from tvMethodSym; when these are null the owner of the variable is used. With
+    /// created, source types are taken as created by the runtime instead of as builders.
     /// </summary>
     internal static class SymUtil
     {
-        internal static Type GetSystemTypeFromSym(TYPESYM typeSym, AGGSYM tvAggSym, METHSYM tvMethodSym)
+        internal static Type GetSystemTypeFromSym(TYPESYM typeSym, AGGSYM tvAggSym, METHSYM tvMethodSym, bool created = false)
         {
             if (typeSym == null)
             {
@@ -24,40 +25,40 @@ namespace Pelnorex
                     {
                         AGGTYPESYM ats = typeSym as AGGTYPESYM;
                         AGGSYM agg = ats.GetAggregate();
-                        Type type = agg.TypeBuilder ?? agg.Type;
+                        Type type = created ? agg.Type : agg.TypeBuilder ?? agg.Type;
                         if (type == null || ats.AllTypeArguments == null || ats.AllTypeArguments.Count == 0)
                         {
                             return type;
                         }
-                        Type[] args = GetSystemTypes(ats.AllTypeArguments, tvAggSym, tvMethodSym);
+                        Type[] args = GetSystemTypes(ats.AllTypeArguments, tvAggSym, tvMethodSym, created);
                         return args == null ? null : type.MakeGenericType(args);
                     }
 
                 case SYMKIND.ARRAYSYM:
                     {
                         ARRAYSYM arr = typeSym as ARRAYSYM;
-                        Type elem = GetSystemTypeFromSym(arr.ElementTypeSym, tvAggSym, tvMethodSym);
+                        Type elem = GetSystemTypeFromSym(arr.ElementTypeSym, tvAggSym, tvMethodSym, created);
                         return elem == null ? null : (arr.Rank == 1 ? elem.MakeArrayType() : elem.MakeArrayType(arr.Rank));
                     }
 
                 case SYMKIND.PTRSYM:
                     {
-                        Type elem = GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym);
+                        Type elem = GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym, created);
                         return elem == null ? null : elem.MakePointerType();
                     }
 
                 case SYMKIND.PARAMMODSYM:
                     {
-                        Type elem = GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym);
+                        Type elem = GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym, created);
                         return elem == null ? null : elem.MakeByRefType();
                     }
 
                 case SYMKIND.PINNEDSYM:
                 case SYMKIND.MODOPTTYPESYM:
-                    return GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym);
+                    return GetSystemTypeFromSym(typeSym.ParentSym as TYPESYM, tvAggSym, tvMethodSym, created);
 
                 case SYMKIND.NUBSYM:
-                    return GetSystemTypeFromSym((typeSym as NUBSYM).GetAggTypeSym(), tvAggSym, tvMethodSym);
+                    return GetSystemTypeFromSym((typeSym as NUBSYM).GetAggTypeSym(), tvAggSym, tvMethodSym, created);
 
                 case SYMKIND.TYVARSYM:
                     {
@@ -66,7 +67,9 @@ namespace Pelnorex
                         {
                             return tv.GetGenericParameterType(tvMethodSym ?? tv.ParentSym as METHSYM);
                         }
-                        return tv.GetGenericParameterType(tvAggSym ?? tv.ParentSym as AGGSYM);
+                        AGGSYM owner = tvAggSym ?? tv.ParentSym as AGGSYM;
+                        return created && owner != null && owner.Type != null
+                            ? owner.Type.GetGenericArguments()[tv.TotalIndex] : tv.GetGenericParameterType(owner);
                     }
 
                 case SYMKIND.VOIDSYM:
@@ -80,7 +83,7 @@ namespace Pelnorex
             }
         }
 
-        internal static Type[] GetSystemTypes(TypeArray types, AGGSYM tvAggSym, METHSYM tvMethodSym)
+        internal static Type[] GetSystemTypes(TypeArray types, AGGSYM tvAggSym, METHSYM tvMethodSym, bool created = false)
         {
             if (types == null || types.Count == 0)
             {
@@ -89,7 +92,7 @@ namespace Pelnorex
             Type[] result = new Type[types.Count];
             for (int i = 0; i < types.Count; ++i)
             {
-                if ((result[i] = GetSystemTypeFromSym(types[i], tvAggSym, tvMethodSym)) == null)
+                if ((result[i] = GetSystemTypeFromSym(types[i], tvAggSym, tvMethodSym, created)) == null)
                 {
                     return null;
                 }

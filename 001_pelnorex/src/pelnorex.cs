@@ -351,7 +351,7 @@ namespace Pelnorex
 		/// errors and the module attribute location is a warning. If the resource string cannot be
 		/// loaded, nothing is reported.
 		/// </summary>
-		protected virtual void ReportFeatureUse(ResNo featureNo)
+		protected override void ReportFeatureUse(ResNo featureNo)
 		{
 			if(sourceModule.OptionManager.IsLangVersionDefault)
 				return;

@@ -60,5 +60,19 @@ namespace Pelnorex.Tests
                 Assert.Contains("error CS1900:", output);
             }
         }
+    
+        [Fact]
+        public void LangVersionIso1ReportsNewerFeatures()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("g.cs", "class G<T> { } class P { static void Main() { int? n = null; } }");
+                string output = run.Compile("/nologo", "/langversion:ISO-1", "g.cs");
+                Assert.Contains("g.cs(1,8): error CS1644:", output);
+                Assert.Contains("error CS1644:", output.Substring(output.IndexOf("CS1644") + 6));
+                run.Compile("/nologo", "/langversion:ISO-2", "g.cs");
+                Assert.Equal(0, run.ExitCode);
+            }
+        }
     }
 }
