@@ -73,6 +73,10 @@ namespace Pelnorex
                 AssemblyName = new AssemblyName(name);
                 if (initialAttrs != null)
                 {
+                    if (options != null && !SetSigningOptions(options, initialAttrs, out excp))
+                    {
+                        return false;
+                    }
                     initialAttrs.SetTo(AssemblyName);
                 }
                 string dir = fi != null ? fi.DirectoryName : Directory.GetCurrentDirectory();
@@ -98,6 +102,20 @@ namespace Pelnorex
                 AssemblyBuilder = null;
                 return false;
             }
+        }
+
+        /// <summary>
+        /// /keyfile, /keycontainer and /delaysign take the place of the matching attributes.
+        /// </summary>
+        private static bool SetSigningOptions(COptionManager options, CAssemblyInitialAttributes attrs, out Exception excp)
+        {
+            excp = null;
+            if (options.DelaySignSet)
+            {
+                attrs.SetDelaySign(options.DelaySign, out excp);
+            }
+            return (options.KeyContainer == null || attrs.SetKeyName(options.KeyContainer, out excp))
+                && (options.KeyFile == null || attrs.SetKeyFile(options.KeyFile, out excp));
         }
 
         internal CModuleBuilderEx CreateManifestModuleBuilderEx()

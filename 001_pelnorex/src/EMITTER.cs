@@ -410,11 +410,12 @@ namespace Pelnorex
 
         /// <summary>
         /// Completes the type of agg: its outer type and a base class from source are completed
-        /// first, and pending explicit interface implementations are bound.
+        /// first, and pending explicit interface implementations are bound. Nothing is done once
+        /// errors were reported, since no output is written then.
         /// </summary>
         internal bool CreateAggType(AGGSYM agg)
         {
-            if (agg == null || agg.TypeBuilder == null || agg.TypeCreated || creating.Contains(agg))
+            if (agg == null || agg.TypeBuilder == null || agg.TypeCreated || creating.Contains(agg) || compiler.FAbortOutFile())
             {
                 return true;
             }

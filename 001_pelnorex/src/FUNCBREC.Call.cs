@@ -391,7 +391,7 @@ namespace Pelnorex
                 TypeArray fixedArgs = FixBounds(meth, bounds, true);
                 foreach (int i in anons.ToArray())
                 {
-                    AGGTYPESYM del = pts[i] as AGGTYPESYM;
+                    AGGTYPESYM del = ExpressionTreeDelegate(pts[i]) ?? pts[i] as AGGTYPESYM;
                     METHSYM invoke = del == null || !del.IsDelegateType() ? null
                         : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
                     if (invoke == null)

@@ -125,6 +125,10 @@ namespace Pelnorex
             {
                 return to.IsDelegateType() ? MethodGroupToDelegate(expr as EXPRMEMGRP, to as AGGTYPESYM, flags, tree) : null;
             }
+            if (from.IsLAMBDAEXPRSYM && ExpressionTreeDelegate(to) != null)
+            {
+                return LambdaToExpressionTree(expr as EXPRANONMETH, to as AGGTYPESYM, flags, tree);
+            }
             if (from.IsANONMETHSYM || from.IsLAMBDAEXPRSYM)
             {
                 return to.IsDelegateType() ? AnonToDelegate(expr as EXPRANONMETH, to as AGGTYPESYM, flags, tree) : null;
@@ -152,6 +156,10 @@ namespace Pelnorex
             if (from.IsSimpleOrEnum() && to.IsSimpleOrEnum())
             {
                 return SimpleConvert(expr, from, to, flags, tree);
+            }
+            if (from.IsPTRSYM || to.IsPTRSYM)
+            {
+                return PointerConvert(expr, from, to, isExplicit);
             }
             if (to.IsNUBSYM || from.IsNUBSYM)
             {

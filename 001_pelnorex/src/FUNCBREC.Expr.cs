@@ -47,6 +47,10 @@ namespace Pelnorex
                     return BindAnonymous(node as ANONBLOCKNODE);
                 case NODEKIND.QUERYEXPR:
                     return BindQuery(node as QUERYEXPRNODE);
+                case NODEKIND.ARROW:
+                    return BindArrow(node as BINOPNODE);
+                case NODEKIND.STACKALLOC:
+                    return BindStackAlloc(node as NEWNODE);
             }
             compiler.Error(node, CSCERRID.ERR_FeatureNYI, new ErrArg(node.Kind.ToString()));
             return NewError(node);
@@ -531,6 +535,11 @@ namespace Pelnorex
                 }
                 return NewBinop(EXPRKIND.ARRINDEX, array.ElementTypeSym, obj, MakeList(args), node);
             }
+            if (obj.TypeSym.IsPTRSYM && args.Count == 1)
+            {
+                EXPR address = BindPointerOperator(node, EXPRKIND.ADD, obj, args[0]);
+                return address == null ? BadBinop(node, EXPRKIND.ADD, obj, args[0]) : address.IsOK ? Indirect(address, node) : address;
+            }
             MemberSet set = LookupMembers(obj.TypeSym, compiler.NameManager.GetPredefinedName(PREDEFNAME.INDEXERINTERNAL), 0, SYMBMASK.PROPSYM, obj.TypeSym);
             if (set.Syms.Count == 0)
             {
@@ -945,8 +954,6 @@ namespace Pelnorex
                 case EXPRKIND.ARRINDEX:
                 case EXPRKIND.INDIR:
                     return true;
-                case EXPRKIND.LDTMP:
-                    return expr.TypeSym.IsPARAMMODSYM;
                 case EXPRKIND.FIELD:
                     {
                         EXPRFIELD field = expr as EXPRFIELD;
@@ -1076,18 +1083,6 @@ namespace Pelnorex
             return LoadTemp(st);
         }
 
-        private EXPR SaveAddress(EXPR lvalue, List<EXPR> stores)
-        {
-            if (lvalue.TypeSym.IsValueType() && lvalue.Kind == EXPRKIND.ARRINDEX)
-            {
-                EXPR addr = NewBinop(EXPRKIND.ADDR, SymMgr.GetParamModifier(lvalue.TypeSym, false), lvalue, null, lvalue.TreeNode);
-                EXPRSTTMP st = NewTemp(addr);
-                stores.Add(st);
-                return LoadTemp(st);
-            }
-            return lvalue;
-        }
-
         private static EXPR WithStores(List<EXPR> stores, EXPR value)
         {
             for (int i = stores.Count - 1; i >= 0; i--)
@@ -1213,6 +1208,10 @@ namespace Pelnorex
         private EXPR BindIncDecValue(BASENODE tree, EXPR value, bool isInc)
         {
             TYPESYM type = value.TypeSym;
+            if (type.IsPTRSYM)
+            {
+                return PointerAdd(tree, isInc ? EXPRKIND.ADD : EXPRKIND.SUB, value, NewInt(1, null));
+            }
             if (type.IsPredefType(PREDEFTYPE.DECIMAL) || !type.IsSimpleOrEnum())
             {
                 EXPR ud = BindUserUnaryOperator(tree, isInc ? OPERATOR.PREINC : OPERATOR.PREDEC, value);
@@ -1352,6 +1351,10 @@ namespace Pelnorex
                         saved.Restore(this);
                         return expr;
                     }
+                case OPERATOR.INDIR:
+                    return BindIndirection(node);
+                case OPERATOR.ADDR:
+                    return BindAddressOf(node);
             }
             compiler.Error(node, CSCERRID.ERR_FeatureNYI, new ErrArg(node.Op.ToString()));
             return NewError(node);

@@ -106,6 +106,10 @@ namespace Pelnorex
             {
                 return BindLogical(tree, kind, a, b);
             }
+            if (ta.IsPTRSYM || tb.IsPTRSYM)
+            {
+                return BindPointerOperator(tree, kind, a, b) ?? BadBinop(tree, kind, a, b);
+            }
             if (HasUserOperators(ta) || HasUserOperators(tb))
             {
                 EXPR ud = BindUserBinaryOperator(tree, kind, a, b);

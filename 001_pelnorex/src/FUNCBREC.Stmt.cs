@@ -119,6 +119,10 @@ namespace Pelnorex
                     }
                 case NODEKIND.UNSAFE:
                     {
+                        if (!compiler.OptionManager.Unsafe)
+                        {
+                            compiler.Error(node, CSCERRID.ERR_IllegalUnsafe);
+                        }
                         SetUnsafe(true);
                         EXPRSTMT stmt = BindEmbedded((node as LABELSTMTNODE).StatementNode);
                         ResetUnsafe();
@@ -160,6 +164,8 @@ namespace Pelnorex
                     return BindUsing(node as FORSTMTNODE);
                 case NODEKIND.YIELD:
                     return BindYield(node as EXPRSTMTNODE);
+                case NODEKIND.FIXED:
+                    return BindFixed(node as FORSTMTNODE);
             }
             compiler.Error(node, CSCERRID.ERR_FeatureNYI, new ErrArg(node.Kind.ToString()));
             return null;

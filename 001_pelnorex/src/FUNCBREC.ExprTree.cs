@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+
+namespace Pelnorex
+{
+    // Lambdas converted to expression trees (Expression<D>): the bound body is rebuilt as calls of
+    // the System.Linq.Expressions.Expression factory methods. Members are named by string and found
+    // by the factory at run time; locals of the enclosing method are captured as constants.
+    internal partial class FUNCBREC
+    {
+        private Dictionary<LOCVARSYM, EXPR> treeParams;
+
+        /// <summary>
+        /// The delegate type D of Expression&lt;D&gt;, or null.
+        /// </summary>
+        private AGGTYPESYM ExpressionTreeDelegate(TYPESYM type)
+        {
+            AGGTYPESYM ats = type as AGGTYPESYM;
+            return ats != null && ats.IsPredefType(PREDEFTYPE.G_EXPRESSION) && ats.TypeArguments[0].IsDelegateType() ? ats.TypeArguments[0] as AGGTYPESYM : null;
+        }
+
+        private EXPR LambdaToExpressionTree(EXPRANONMETH src, AGGTYPESYM treeType, ConvFlags flags, BASENODE tree)
+        {
+            AGGTYPESYM del = ExpressionTreeDelegate(treeType);
+            LAMBDAEXPRNODE node = src.AnonymousMethodInfo.ParseTreeNode as LAMBDAEXPRNODE;
+            if (node == null || !node.HasExpressionBody)
+            {
+                if ((flags & ConvFlags.NoError) == 0)
+                {
+                    compiler.Error(tree, CSCERRID.ERR_CannotConvertToExprTree);
+                    return NewError(tree);
+                }
+                return null;
+            }
+            bool report = (flags & ConvFlags.NoError) == 0;
+            if (AnonToDelegate(src, del, flags | ConvFlags.NoError, tree) == null)
+            {
+                return report ? AnonToDelegate(src, del, flags, tree) ?? NewError(tree) : null;
+            }
+            if (!report)
+            {
+                return New<EXPRWRAP>(EXPRKIND.WRAP, tree, treeType);
+            }
+            METHSYM invoke = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            List<PARAMETERNODE> pnodes = new List<PARAMETERNODE>();
+            foreach (BASENODE p in Items(node.ArgumentsNode))
+            {
+                pnodes.Add(p as PARAMETERNODE);
+            }
+            AnonMethInfo info = NewAnonInfo(node);
+            info.ScopeSym = src.AnonymousMethodInfo.ScopeSym;
+            info.OuterInfo = src.AnonymousMethodInfo.OuterInfo;
+            TypeArray ps = SymMgr.SubstTypeArray(invoke.ParameterTypes, del);
+            if (!BindAnonBody(info, node, pnodes, ps, SymMgr.SubstType(invoke.ReturnTypeSym, del), false))
+            {
+                return NewError(tree);
+            }
+            AGGTYPESYM exprType = compiler.GetOptPredefTypeErr(PREDEFTYPE.EXPRESSION, true);
+            if (exprType == null)
+            {
+                return NewError(tree);
+            }
+            treeParams = new Dictionary<LOCVARSYM, EXPR>();
+            List<EXPR> stores = new List<EXPR>();
+            List<EXPR> paramExprs = new List<EXPR>();
+            for (SYM sym = info.ParametersScopeSym.FirstChildSym; sym != null; sym = sym.NextSym)
+            {
+                LOCVARSYM param = sym as LOCVARSYM;
+                if (param != null && param.LocSlotInfo.IsParameter)
+                {
+                    EXPRSTTMP st = NewTemp(Factory(tree, exprType, "Parameter", TypeOf(param.TypeSym, tree), NewConst(PT(PREDEFTYPE.STRING), param.Name, tree)));
+                    stores.Add(st);
+                    treeParams[param] = st;
+                    paramExprs.Add(LoadTemp(st));
+                }
+            }
+            EXPRSTMT body = info.BodyBlockExpr.StatementsExpr;
+            EXPR value = body is EXPRRETURN ? (body as EXPRRETURN).ObjectExpr : (body as EXPRSTMTAS).Expr;
+            EXPR treeBody = ToTree(value, exprType, tree);
+            if (!treeBody.IsOK)
+            {
+                return treeBody;
+            }
+            EXPRARRINIT array = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(ParameterExpressionType(exprType), 1));
+            array.DimSizes.Add(paramExprs.Count);
+            array.ArgumentsExpr = MakeList(paramExprs);
+            MemberSet set = LookupMembers(exprType, "Lambda", 1, SYMBMASK.METHSYM, null);
+            List<EXPR> args = new List<EXPR> { treeBody, array };
+            METHLIST best = ResolveOverload(tree, set.Syms, args, SymMgr.AllocParams(del), "Lambda", true);
+            return best == null ? NewError(tree) : WithStores(stores, BuildCall(tree, best, null, args, false));
+        }
+
+        private TYPESYM ParameterExpressionType(AGGTYPESYM exprType)
+        {
+            METHSYM parameter = FindMember("Parameter", exprType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            return parameter == null ? (TYPESYM)exprType : parameter.ReturnTypeSym;
+        }
+
+        private EXPR TypeOf(TYPESYM type, BASENODE tree)
+        {
+            AGGTYPESYM typeType = PT(PREDEFTYPE.TYPE);
+            EXPRTYPEOF expr = New<EXPRTYPEOF>(EXPRKIND.TYPEOF, tree, typeType);
+            expr.SourceTypeSym = type;
+            expr.MethodSym = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.GETTYPEFROMHANDLE), typeType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            return expr;
+        }
+
+        private EXPR Factory(BASENODE tree, AGGTYPESYM exprType, string name, params EXPR[] args)
+        {
+            return BindPredefCall(tree, exprType, name, null, new List<EXPR>(args), false);
+        }
+
+        private static string TreeOperator(EXPRKIND kind)
+        {
+            switch (kind)
+            {
+                case EXPRKIND.ADD: return "Add";
+                case EXPRKIND.SUB: return "Subtract";
+                case EXPRKIND.MUL: return "Multiply";
+                case EXPRKIND.DIV: return "Divide";
+                case EXPRKIND.MOD: return "Modulo";
+                case EXPRKIND.BITAND: return "And";
+                case EXPRKIND.BITOR: return "Or";
+                case EXPRKIND.BITXOR: return "ExclusiveOr";
+                case EXPRKIND.LSHIFT: return "LeftShift";
+                case EXPRKIND.RSHIFT: return "RightShift";
+                case EXPRKIND.EQ: return "Equal";
+                case EXPRKIND.NE: return "NotEqual";
+                case EXPRKIND.LT: return "LessThan";
+                case EXPRKIND.LE: return "LessThanOrEqual";
+                case EXPRKIND.GT: return "GreaterThan";
+                case EXPRKIND.GE: return "GreaterThanOrEqual";
+                case EXPRKIND.LOGAND: return "AndAlso";
+                case EXPRKIND.LOGOR: return "OrElse";
+                case EXPRKIND.NEG: return "Negate";
+                case EXPRKIND.LOGNOT: case EXPRKIND.BITNOT: return "Not";
+                case EXPRKIND.ARRINDEX: return "ArrayIndex";
+                case EXPRKIND.ARRLENGTH: return "ArrayLength";
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The factory calls that build the tree of a bound expression.
+        /// </summary>
+        private EXPR ToTree(EXPR expr, AGGTYPESYM exprType, BASENODE tree)
+        {
+            AGGTYPESYM str = PT(PREDEFTYPE.STRING), obj = PT(PREDEFTYPE.OBJECT);
+            switch (expr.Kind)
+            {
+                case EXPRKIND.LOCAL:
+                    {
+                        EXPR param;
+                        if (treeParams.TryGetValue((expr as EXPRLOCAL).LocVarSym, out param))
+                        {
+                            return LoadTemp(param as EXPRSTTMP);
+                        }
+                        return Factory(tree, exprType, "Constant", Convert(expr, obj, ConvFlags.None, tree), TypeOf(expr.TypeSym, tree));
+                    }
+                case EXPRKIND.CONSTANT:
+                    return Factory(tree, exprType, "Constant", expr.TypeSym.IsNULLSYM ? NewConst(obj, null, tree) : Convert(expr, obj, ConvFlags.None, tree), TypeOf(expr.TypeSym.IsNULLSYM ? obj : expr.TypeSym, tree));
+                case EXPRKIND.CAST:
+                    return Factory(tree, exprType, "Convert", ToTree((expr as EXPRCAST).Operand, exprType, tree), TypeOf(expr.TypeSym, tree));
+                case EXPRKIND.FIELD:
+                case EXPRKIND.PROP:
+                    {
+                        EXPR target = expr.Kind == EXPRKIND.FIELD ? (expr as EXPRFIELD).ObjectExpr : (expr as EXPRPROP).ObjectExpr;
+                        string name = expr.GetSymWithType().Sym.Name;
+                        string factory = expr.Kind == EXPRKIND.FIELD ? "Field" : "Property";
+                        return target == null ? Factory(tree, exprType, factory, NewConst(exprType, null, tree), TypeOf(expr.GetSymWithType().AggTypeSym, tree), NewConst(str, name, tree))
+                            : Factory(tree, exprType, factory, ToTree(target, exprType, tree), NewConst(str, name, tree));
+                    }
+                case EXPRKIND.CALL:
+                    {
+                        EXPRCALL call = expr as EXPRCALL;
+                        List<EXPR> args = ListToArray(call.ArgumentsExpr).ConvertAll(a => ToTree(a, exprType, tree));
+                        EXPRARRINIT argArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
+                        argArray.DimSizes.Add(args.Count);
+                        argArray.ArgumentsExpr = MakeList(args);
+                        if ((call.Flags & EXPRFLAG.NEWOBJCALL) != 0)
+                        {
+                            List<EXPR> types = new List<EXPR>();
+                            for (int i = 0; i < TypeArray.Size(call.MethodWithInst.MethSym.ParameterTypes); i++)
+                            {
+                                types.Add(TypeOf(SymMgr.SubstType(call.MethodWithInst.MethSym.ParameterTypes[i], call.MethodWithInst.AggTypeSym), tree));
+                            }
+                            EXPRARRINIT typeArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(PT(PREDEFTYPE.TYPE), 1));
+                            typeArray.DimSizes.Add(types.Count);
+                            typeArray.ArgumentsExpr = MakeList(types);
+                            EXPR ctor = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetConstructor", TypeOf(expr.TypeSym, tree), new List<EXPR> { typeArray }, false);
+                            return Factory(tree, exprType, "New", ctor, argArray);
+                        }
+                        EXPRARRINIT typeArgs = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(PT(PREDEFTYPE.TYPE), 1));
+                        List<EXPR> typeArgList = new List<EXPR>();
+                        for (int i = 0; i < TypeArray.Size(call.MethodWithInst.TypeArguments); i++)
+                        {
+                            typeArgList.Add(TypeOf(call.MethodWithInst.TypeArguments[i], tree));
+                        }
+                        typeArgs.DimSizes.Add(typeArgList.Count);
+                        typeArgs.ArgumentsExpr = MakeList(typeArgList);
+                        EXPR name = NewConst(str, call.MethodWithInst.MethSym.Name, tree);
+                        return call.ObjectExpr == null ? Factory(tree, exprType, "Call", TypeOf(call.MethodWithInst.AggTypeSym, tree), name, typeArgs, argArray)
+                            : Factory(tree, exprType, "Call", ToTree(call.ObjectExpr, exprType, tree), name, typeArgs, argArray);
+                    }
+                case EXPRKIND.QMARK:
+                    {
+                        EXPRBINOP colon = (expr as EXPRBINOP).Operand2 as EXPRBINOP;
+                        return Factory(tree, exprType, "Condition", ToTree((expr as EXPRBINOP).Operand1, exprType, tree), ToTree(colon.Operand1, exprType, tree), ToTree(colon.Operand2, exprType, tree));
+                    }
+                case EXPRKIND.IS:
+                case EXPRKIND.AS:
+                    return Factory(tree, exprType, expr.Kind == EXPRKIND.IS ? "TypeIs" : "TypeAs", ToTree((expr as EXPRBINOP).Operand1, exprType, tree), TypeOf((expr as EXPRBINOP).Operand2.TypeSym, tree));
+                case EXPRKIND.ASSG:
+                    compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_ExprTreeContainsAssignment);
+                    return NewError(tree);
+            }
+            string op = TreeOperator(expr.Kind);
+            EXPRBINOP bin = expr as EXPRBINOP;
+            if (op == null || bin == null)
+            {
+                compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
+                return NewError(tree);
+            }
+            return bin.Operand2 == null ? Factory(tree, exprType, op, ToTree(bin.Operand1, exprType, tree))
+                : Factory(tree, exprType, op, ToTree(bin.Operand1, exprType, tree), ToTree(bin.Operand2, exprType, tree));
+        }
+    }
+}

@@ -1,0 +1,344 @@
+using System;
+using System.Collections.Generic;
+
+namespace Pelnorex
+{
+    // Unsafe code: pointer indirection, address-of, ->, element access and arithmetic on pointers
+    // (offsets are scaled by the element size here), pointer conversions, fixed and stackalloc.
+    internal partial class FUNCBREC
+    {
+        private bool CheckUnsafe(BASENODE tree)
+        {
+            if (!isUnsafe)
+            {
+                compiler.Error(tree, CSCERRID.ERR_UnsafeNeeded);
+            }
+            return isUnsafe;
+        }
+
+        private EXPR BindIndirection(UNOPNODE node)
+        {
+            EXPR ptr = BindRValue(node.Operand);
+            if (!ptr.IsOK || !CheckUnsafe(node))
+            {
+                return NewError(node);
+            }
+            return Indirect(ptr, node);
+        }
+
+        private EXPR Indirect(EXPR ptr, BASENODE tree)
+        {
+            if (!ptr.TypeSym.IsPTRSYM)
+            {
+                compiler.Error(tree, CSCERRID.ERR_PtrExpected);
+                return NewError(tree);
+            }
+            TYPESYM elem = ptr.TypeSym.ParentSym as TYPESYM;
+            if (elem.IsVOIDSYM)
+            {
+                compiler.Error(tree, CSCERRID.ERR_VoidError);
+                return NewError(tree);
+            }
+            return NewBinop(EXPRKIND.INDIR, elem, ptr, null, tree);
+        }
+
+        /// <summary>
+        /// p->m is (*p).m.
+        /// </summary>
+        private EXPR BindArrow(BINOPNODE node)
+        {
+            EXPR ptr = BindRValue(node.Operand1);
+            if (!ptr.IsOK || !CheckUnsafe(node))
+            {
+                return NewError(node);
+            }
+            EXPR target = Indirect(ptr, node);
+            return target.IsOK ? BindDotRight(node, target) : target;
+        }
+
+        private EXPR BindAddressOf(UNOPNODE node)
+        {
+            EXPR target = BindExpr(node.Operand);
+            if (!target.IsOK || !CheckUnsafe(node))
+            {
+                return NewError(node);
+            }
+            if (!IsFixedVariable(target))
+            {
+                compiler.Error(node, target.Kind == EXPRKIND.LOCAL || target.Kind == EXPRKIND.FIELD || target.Kind == EXPRKIND.ARRINDEX
+                    ? CSCERRID.ERR_FixedNeeded : CSCERRID.ERR_InvalidAddrOp);
+                return NewError(node);
+            }
+            if (target.Kind == EXPRKIND.LOCAL)
+            {
+                NoteAssigned((target as EXPRLOCAL).LocVarSym, target);
+            }
+            return NewBinop(EXPRKIND.ADDR, SymMgr.GetPtrType(target.TypeSym), target, null, node);
+        }
+
+        /// <summary>
+        /// Locals, value parameters, pointer targets and the fields of these (for value types).
+        /// </summary>
+        private static bool IsFixedVariable(EXPR expr)
+        {
+            switch (expr.Kind)
+            {
+                case EXPRKIND.LOCAL:
+                    return !(expr as EXPRLOCAL).LocVarSym.LocSlotInfo.IsReferenceParameter;
+                case EXPRKIND.INDIR:
+                    return true;
+                case EXPRKIND.FIELD:
+                    {
+                        EXPRFIELD field = expr as EXPRFIELD;
+                        return field.ObjectExpr != null && field.ObjectExpr.TypeSym.IsValueType() && IsFixedVariable(field.ObjectExpr);
+                    }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// ptr + index (or - index): the index converted to a native integer and scaled by the
+        /// element size.
+        /// </summary>
+        private EXPR PointerAdd(BASENODE tree, EXPRKIND kind, EXPR ptr, EXPR index)
+        {
+            TYPESYM elem = ptr.TypeSym.ParentSym as TYPESYM;
+            if (elem.IsVOIDSYM)
+            {
+                compiler.Error(tree, CSCERRID.ERR_VoidError);
+                return NewError(tree);
+            }
+            EXPR offset = NewCast(index, ptr.TypeSym, 0);
+            EXPR size = ElementSize(elem, tree);
+            if (!(size.Kind == EXPRKIND.CONSTANT && (size as EXPRCONSTANT).ConstVal.GetInt() == 1))
+            {
+                offset = NewBinop(EXPRKIND.MUL, ptr.TypeSym, offset, size, tree);
+            }
+            return NewBinop(kind, ptr.TypeSym, ptr, offset, tree);
+        }
+
+        private EXPR ElementSize(TYPESYM type, BASENODE tree)
+        {
+            int size = PrimitiveSize(type);
+            if (size > 0)
+            {
+                return NewInt(size, tree);
+            }
+            EXPRSIZEOF expr = New<EXPRSIZEOF>(EXPRKIND.SIZEOF, tree, PT(PREDEFTYPE.INT));
+            expr.SourceTypeSym = type;
+            return expr;
+        }
+
+        private static int PrimitiveSize(TYPESYM type)
+        {
+            if (type.IsPTRSYM)
+            {
+                return 0;
+            }
+            switch (type.UnderlyingType().FundamentalType())
+            {
+                case FUNDTYPE.I1: case FUNDTYPE.U1: return 1;
+                case FUNDTYPE.I2: case FUNDTYPE.U2: return 2;
+                case FUNDTYPE.I4: case FUNDTYPE.U4: case FUNDTYPE.R4: return 4;
+                case FUNDTYPE.I8: case FUNDTYPE.U8: case FUNDTYPE.R8: return 8;
+            }
+            return type.IsPredefType(PREDEFTYPE.DECIMAL) ? 16 : 0;
+        }
+
+        /// <summary>
+        /// Pointer + integer, integer + pointer, pointer - integer, pointer - pointer (a long
+        /// count of elements) and comparisons of pointers; null for other operands.
+        /// </summary>
+        private EXPR BindPointerOperator(BASENODE tree, EXPRKIND kind, EXPR a, EXPR b)
+        {
+            TYPESYM ta = a.TypeSym, tb = b.TypeSym;
+            if (IsCompare(kind) && ta.IsPTRSYM && (tb.IsPTRSYM || tb.IsNULLSYM) || IsCompare(kind) && ta.IsNULLSYM && tb.IsPTRSYM)
+            {
+                return NewBinop(kind, PT(PREDEFTYPE.BOOL), Convert(a, ta.IsPTRSYM ? ta : tb, ConvFlags.None, tree), Convert(b, ta.IsPTRSYM ? ta : tb, ConvFlags.None, tree), tree);
+            }
+            if (kind == EXPRKIND.SUB && ta.IsPTRSYM && tb.IsPTRSYM)
+            {
+                if (ta != tb)
+                {
+                    return null;
+                }
+                AGGTYPESYM longType = PT(PREDEFTYPE.LONG);
+                EXPR diff = NewBinop(EXPRKIND.SUB, longType, NewCast(a, longType, 0), NewCast(b, longType, 0), tree);
+                EXPR size = ElementSize(ta.ParentSym as TYPESYM, tree);
+                return NewBinop(EXPRKIND.DIV, longType, diff, NewCast(size, longType, 0), tree);
+            }
+            if (kind != EXPRKIND.ADD && kind != EXPRKIND.SUB || kind == EXPRKIND.SUB && !ta.IsPTRSYM)
+            {
+                return null;
+            }
+            EXPR ptr = ta.IsPTRSYM ? a : b, index = ta.IsPTRSYM ? b : a;
+            foreach (PREDEFTYPE pt in new[] { PREDEFTYPE.INT, PREDEFTYPE.UINT, PREDEFTYPE.LONG, PREDEFTYPE.ULONG })
+            {
+                EXPR conv = Convert(index, PT(pt), ConvFlags.NoError, tree);
+                if (conv != null)
+                {
+                    return PointerAdd(tree, kind, ptr, conv);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Implicit: any pointer to void*. Explicit: pointer to pointer, pointer to and from the
+        /// integral types.
+        /// </summary>
+        private EXPR PointerConvert(EXPR expr, TYPESYM from, TYPESYM to, bool isExplicit)
+        {
+            if (to.IsPTRSYM && from.IsPTRSYM && ((to.ParentSym as TYPESYM).IsVOIDSYM || isExplicit))
+            {
+                return NewCast(expr, to, 0);
+            }
+            if (!isExplicit)
+            {
+                return null;
+            }
+            TYPESYM other = from.IsPTRSYM ? to : from;
+            FUNDTYPE ft = other.FundamentalType();
+            if (other.IsPredefined() && ft != FUNDTYPE.NONE && ft <= FUNDTYPE.LASTINTEGRAL && !other.IsPredefType(PREDEFTYPE.BOOL) && !other.IsPredefType(PREDEFTYPE.CHAR)
+                || other.IsPredefType(PREDEFTYPE.INTPTR) || other.IsPredefType(PREDEFTYPE.UINTPTR))
+            {
+                return NewCast(expr, to, CheckedContext.IsNormal ? EXPRFLAG.CHECKOVERFLOW : 0);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// fixed (T* p = array | string | &amp;v) body: the object is kept in a pinned local for
+        /// the body; p points to its first element (null for a null or empty array).
+        /// </summary>
+        private EXPRSTMT BindFixed(FORSTMTNODE node)
+        {
+            EXPRBLOCK block = OpenBlock(node, SCOPEFLAGS.NONE);
+            StmtList list = new StmtList();
+            DECLSTMTNODE declNode = node.InitialNode as DECLSTMTNODE;
+            if (declNode == null || !CheckUnsafe(node))
+            {
+                if (declNode == null)
+                {
+                    compiler.Error(node, CSCERRID.ERR_FixedMustInit);
+                }
+                return CloseBlock(block, list);
+            }
+            TYPESYM type = BindType(declNode.TypeNode);
+            if (!type.IsPTRSYM)
+            {
+                compiler.Error(declNode, CSCERRID.ERR_BadFixedInitType);
+                return CloseBlock(block, list);
+            }
+            foreach (BASENODE item in Items(declNode.VariablesNode))
+            {
+                VARDECLNODE v = item as VARDECLNODE;
+                LOCVARSYM local = DeclareLocal(v.NameNode, type, v);
+                if (local == null || v.ArgumentsNode == null)
+                {
+                    compiler.Error(v, CSCERRID.ERR_FixedMustInit);
+                    continue;
+                }
+                local.IsNonWriteable = true;
+                NoteAssigned(local, NewError(v));
+                EXPR init = BindExpr(v.ArgumentsNode);
+                if (!init.IsOK)
+                {
+                    continue;
+                }
+                EXPRDECL decl = New<EXPRDECL>(EXPRKIND.DECL, v, null);
+                decl.LocVarSym = local;
+                if (init.Kind == EXPRKIND.ADDR)
+                {
+                    EXPR target = (init as EXPRBINOP).Operand1;
+                    LOCVARSYM pin = NewTempLocal(SymMgr.GetParamModifier(target.TypeSym, false), TEMP_KIND.DURABLE);
+                    pin.LocSlotInfo.IsPinned = true;
+                    list.Add(NewStmtExpr(Assign(NewLocalExpr(pin, null), NewBinop(EXPRKIND.ADDR, pin.TypeSym, target, null, v)), v));
+                    decl.InitialExpr = MustCast(NewCast(NewLocalExpr(pin, null), SymMgr.GetPtrType(target.TypeSym), 0), type, v.ArgumentsNode);
+                    list.Add(decl);
+                }
+                else if (init.TypeSym.IsPredefType(PREDEFTYPE.STRING))
+                {
+                    LOCVARSYM pin = NewTempLocal(init.TypeSym, TEMP_KIND.FIXED_STRING);
+                    pin.LocSlotInfo.IsPinned = true;
+                    list.Add(NewStmtExpr(Assign(NewLocalExpr(pin, null), init), v));
+                    AGGTYPESYM helpers = compiler.GetOptPredefTypeErr(PREDEFTYPE.RUNTIMEHELPERS, true);
+                    EXPR offset = helpers == null ? NewInt(0, null)
+                        : BindPredefCall(v, helpers, compiler.NameManager.GetPredefinedName(PREDEFNAME.OFFSETTOSTRINGDATA), null, null, true);
+                    PTRSYM bytePtr = SymMgr.GetPtrType(PT(PREDEFTYPE.BYTE));
+                    EXPR start = NewBinop(EXPRKIND.ADD, bytePtr, NewCast(NewLocalExpr(pin, null), bytePtr, 0), offset, v);
+                    decl.InitialExpr = MustCast(start, type, v.ArgumentsNode);
+                    list.Add(decl);
+                }
+                else if (init.TypeSym.IsARRAYSYM)
+                {
+                    ARRAYSYM array = init.TypeSym as ARRAYSYM;
+                    LOCVARSYM arr = NewTempLocal(array, TEMP_KIND.SHORTLIVED);
+                    LOCVARSYM pin = NewTempLocal(SymMgr.GetParamModifier(array.ElementTypeSym, false), TEMP_KIND.DURABLE);
+                    pin.LocSlotInfo.IsPinned = true;
+                    EXPRLABEL isNull = NewExprLabel(), done = NewExprLabel();
+                    AGGTYPESYM boolType = PT(PREDEFTYPE.BOOL);
+                    list.Add(NewStmtExpr(Assign(NewLocalExpr(arr, null), init), v));
+                    list.Add(NewGotoIf(NewBinop(EXPRKIND.EQ, boolType, NewLocalExpr(arr, null), NewConst(array, null, null), null), isNull, true, null));
+                    list.Add(NewGotoIf(NewBinop(EXPRKIND.EQ, boolType, NewBinop(EXPRKIND.ARRLENGTH, PT(PREDEFTYPE.INT), NewLocalExpr(arr, null), null, null), NewInt(0, null), null), isNull, true, null));
+                    List<EXPR> zeros = new List<EXPR>();
+                    for (int i = 0; i < array.Rank; i++)
+                    {
+                        zeros.Add(NewInt(0, null));
+                    }
+                    EXPR first = NewBinop(EXPRKIND.ARRINDEX, array.ElementTypeSym, NewLocalExpr(arr, null), MakeList(zeros), v);
+                    list.Add(NewStmtExpr(Assign(NewLocalExpr(pin, null), NewBinop(EXPRKIND.ADDR, pin.TypeSym, first, null, v)), v));
+                    decl.InitialExpr = MustCast(NewCast(NewLocalExpr(pin, null), SymMgr.GetPtrType(array.ElementTypeSym), 0), type, v.ArgumentsNode);
+                    list.Add(decl);
+                    list.Add(NewGoto(done, null));
+                    list.Add(isNull);
+                    EXPRDECL nullDecl = New<EXPRDECL>(EXPRKIND.DECL, v, null);
+                    nullDecl.LocVarSym = local;
+                    nullDecl.InitialExpr = NewConst(type, null, null);
+                    list.Add(nullDecl);
+                    list.Add(done);
+                }
+                else
+                {
+                    compiler.Error(v.ArgumentsNode, CSCERRID.ERR_BadFixedInitType);
+                }
+            }
+            list.Add(BindEmbedded(node.StatementNode));
+            return CloseBlock(block, list);
+        }
+
+        /// <summary>
+        /// stackalloc T[n]: LOCALLOC of n * sizeof(T) bytes, typed T*.
+        /// </summary>
+        private EXPR BindStackAlloc(NEWNODE node)
+        {
+            TYPESYM elem = BindType(node.TypeNode);
+            EXPR count = BindRValue(node.ArgumentsNode);
+            if (elem.IsERRORSYM || !count.IsOK || !CheckUnsafe(node))
+            {
+                return NewError(node);
+            }
+            for (SCOPESYM scope = curScope; scope != null; scope = scope.ParentSym as SCOPESYM)
+            {
+                if ((scope.ScopeFlags & (SCOPEFLAGS.CATCHSCOPE | SCOPEFLAGS.FINALLYSCOPE)) != 0)
+                {
+                    compiler.Error(node, CSCERRID.ERR_StackallocInCatchFinally);
+                    return NewError(node);
+                }
+            }
+            count = MustConvert(count, PT(PREDEFTYPE.INT), node.ArgumentsNode);
+            if (!count.IsOK)
+            {
+                return count;
+            }
+            if (count.Kind == EXPRKIND.CONSTANT && (count as EXPRCONSTANT).ConstVal.GetInt() < 0)
+            {
+                compiler.Error(node.ArgumentsNode, CSCERRID.ERR_NegativeStackAllocSize);
+                return NewError(node);
+            }
+            EXPR bytes = NewBinop(EXPRKIND.MUL, PT(PREDEFTYPE.INT), count, ElementSize(elem, node), node);
+            bytes.Flags |= EXPRFLAG.CHECKOVERFLOW;
+            return NewBinop(EXPRKIND.LOCALLOC, SymMgr.GetPtrType(elem), bytes, null, node);
+        }
+    }
+}

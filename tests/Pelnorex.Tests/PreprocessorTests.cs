@@ -1,0 +1,40 @@
+using Xunit;
+
+namespace Pelnorex.Tests
+{
+    public class PreprocessorTests
+    {
+        [Fact]
+        public void ConditionsDefinesAndDiagnosticDirectives()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("p.cs", "#define X\n#if X && !(Y || Z)\n#warning seen here\n#else\n#error not seen\n#endif\n" +
+                    "class A { static void Main() {\n#if Q\nSystem.Console.WriteLine(\"Q\");\n#elif X\nSystem.Console.WriteLine(\"X\");\n#endif\n} }\n");
+                string output = run.Compile("/nologo", "/define:Q", "p.cs");
+                Assert.Contains("p.cs(3,1): warning CS1030:", output);
+                Assert.Contains("seen here", output);
+                Assert.DoesNotContain("CS1029", output);
+                Assert.Equal("Q\n", run.Mono("p.exe"));
+                run.Compile("/nologo", "p.cs");
+                Assert.Equal("X\n", run.Mono("p.exe"));
+            }
+        }
+
+        [Theory]
+        [InlineData("#if A\nclass C { }\n", "error CS1027:")]
+        [InlineData("class C { }\n#define B\n", "error CS1032:")]
+        [InlineData("#error stop\nclass C { }\n", "p.cs(1,1): error CS1029:")]
+        [InlineData("class C { string s = \"open\n; }\n", "error CS1010:")]
+        [InlineData("class C { int i = 99999999999999999999; }\n", "error CS1021:")]
+        public void DirectiveAndLiteralErrors(string source, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("p.cs", source);
+                Assert.Contains(expected, run.Compile("/nologo", "/t:library", "p.cs"));
+                Assert.Equal(1, run.ExitCode);
+            }
+        }
+    }
+}
