@@ -2354,6 +2354,15 @@ namespace Pelnorex
         /// </summary>
         /// <param name="fileName">Must never be null.</param>
         /// <param name="fileInfo">Can be null.</param>
+        /// <summary>
+        /// Loads a framework assembly by name: Mono's copies of these hold no public types, and a
+        /// typeof of a type they lack would stop FindSpecialMetadataFile from compiling at run time.
+        /// </summary>
+        private static Assembly LoadFrameworkAssembly(string name)
+        {
+            return Assembly.Load(name + ", Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
+        }
+
         private bool FindSpecialMetadataFile(string fileName, out FileInfo fileInfo)
         {
             // Maps a known framework file name to the location of an assembly already loaded in
@@ -2377,7 +2386,7 @@ namespace Pelnorex
                 case "system.data.datasetextensions.dll": assembly = Assembly.GetAssembly(typeof(System.Data.DataTableExtensions)); break;
                 case "system.data.linq.dll": assembly = Assembly.GetAssembly(typeof(System.Data.Linq.DataContext)); break;
                 case "system.data.oracleclient.dll": assembly = Assembly.GetAssembly(typeof(System.Data.OracleClient.OracleConnection)); break;
-                case "system.deployment.dll": assembly = Assembly.GetAssembly(typeof(System.Deployment.Application.DeploymentServiceCom)); break;
+                case "system.deployment.dll": assembly = LoadFrameworkAssembly("System.Deployment"); break;
                 case "system.design.dll": break;
                 case "system.directoryservices.dll": assembly = Assembly.GetAssembly(typeof(System.DirectoryServices.DirectoryEntry)); break;
                 case "system.dll": assembly = Assembly.GetAssembly(typeof(System.Text.RegularExpressions.Regex)); break;
@@ -2397,13 +2406,13 @@ namespace Pelnorex
                 case "system.web.dll": assembly = Assembly.GetAssembly(typeof(System.Web.HttpApplication)); break;
                 case "system.web.extensions.design.dll": break;
                 case "system.web.extensions.dll": break;
-                case "system.web.mobile.dll": assembly = Assembly.GetAssembly(typeof(System.Web.Mobile.MobileCapabilities)); break;
-                case "system.web.regularexpressions.dll": assembly = Assembly.GetAssembly(typeof(System.Web.RegularExpressions.TagRegex)); break;
+                case "system.web.mobile.dll": assembly = LoadFrameworkAssembly("System.Web.Mobile"); break;
+                case "system.web.regularexpressions.dll": assembly = LoadFrameworkAssembly("System.Web.RegularExpressions"); break;
                 case "system.web.services.dll": assembly = Assembly.GetAssembly(typeof(System.Web.Services.WebService)); break;
                 case "system.windows.forms.dll": assembly = Assembly.GetAssembly(typeof(System.Windows.Forms.Form)); break;
-                case "system.workflow.activities.dll": assembly = Assembly.GetAssembly(typeof(System.Workflow.Activities.WorkflowRole)); break;
-                case "system.workflow.componentmodel.dll": assembly = Assembly.GetAssembly(typeof(System.Workflow.ComponentModel.CompositeActivity)); break;
-                case "system.workflow.runtime.dll": assembly = Assembly.GetAssembly(typeof(System.Workflow.Runtime.WorkflowRuntime)); break;
+                case "system.workflow.activities.dll": assembly = LoadFrameworkAssembly("System.Workflow.Activities"); break;
+                case "system.workflow.componentmodel.dll": assembly = LoadFrameworkAssembly("System.Workflow.ComponentModel"); break;
+                case "system.workflow.runtime.dll": assembly = LoadFrameworkAssembly("System.Workflow.Runtime"); break;
                 case "system.xml.dll": assembly = Assembly.GetAssembly(typeof(System.Xml.XmlDocument)); break;
                 case "system.xml.linq.dll": assembly = Assembly.GetAssembly(typeof(System.Xml.Linq.XDocument)); break;
                 default: return false;

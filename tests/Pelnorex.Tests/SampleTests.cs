@@ -17,6 +17,8 @@ namespace Pelnorex.Tests
         [InlineData("types")]
         [InlineData("generics")]
         [InlineData("lambdas")]
+        [InlineData("linq")]
+        [InlineData("unsafe", "/unsafe")]
         public void SampleRunsWithExpectedOutput(string name, params string[] options)
         {
             string samples = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples");
