@@ -54,7 +54,12 @@ namespace Pelnorex
                         UnknownAttrBind.Compile(compiler, decl, decl.GetAttributesNode());
                     }
                 }
-                binder.ProcessAll(sym as AGGSYM, null);
+                Dictionary<SecurityAction, PermissionSet> permissions = new Dictionary<SecurityAction, PermissionSet>();
+                binder.ProcessAll(sym as AGGSYM, permissions);
+                foreach (KeyValuePair<SecurityAction, PermissionSet> pair in permissions)
+                {
+                    (sym as AGGSYM).TypeBuilder.AddDeclarativeSecurity(pair.Key, pair.Value);
+                }
                 return;
             }
             BASENODE attrs = sym.GetAttributesNode();
@@ -334,7 +339,7 @@ namespace Pelnorex
             }
             catch (Exception ex)
             {
-                compiler.Error(attrNode, ERRORKIND.ERROR, ex);
+                compiler.Error(attrNode, ERRORKIND.ERROR, ex); System.Console.Error.WriteLine(ex); //DBG
             }
         }
 

@@ -87,9 +87,9 @@ namespace Pelnorex
 
         internal bool CloseAssembly(uint assemblyID)
         {
-            bool ok = assemblyBuilderEx != null;
+            // A module-only build has no assembly to close.
             assemblyBuilderEx = null;
-            return ok;
+            return true;
         }
 
         private void Error(ALERRID id, params object[] args)

@@ -75,7 +75,7 @@ namespace Pelnorex
                 {
                     if (options != null && !SetSigningOptions(options, initialAttrs, out excp))
                     {
-                        return false;
+                        controller.Compiler.Error(CSCERRID.ERR_CryptoFailed, new ErrArg(fi != null ? fi.Name : name), new ErrArg(excp.Message));
                     }
                     initialAttrs.SetTo(AssemblyName);
                 }
@@ -147,6 +147,16 @@ namespace Pelnorex
         }
 
         /// <summary>
+        /// An added module joins the runtime's loaded modules, which Save writes to the file and
+        /// exported type tables.
+        /// </summary>
+        internal void AddModule(Module module)
+        {
+            FieldInfo field = typeof(AssemblyBuilder).GetField("loaded_modules", BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(AssemblyBuilder, new List<Module>((Module[])field.GetValue(AssemblyBuilder) ?? new Module[0]) { module }.ToArray());
+        }
+
+        /// <summary>
         /// Attributes given before the assembly is defined are kept and applied when it is.
         /// </summary>
         internal void SetCustomAttribute(CustomAttributeBuilder caBuilder)
@@ -207,20 +217,66 @@ namespace Pelnorex
             }
         }
 
-        internal void DefineUnmanagedEmbeddedResources(FileInfo fi)
+        /// <summary>
+        /// A /win32res file is copied in whole. Otherwise a version resource is made from the
+        /// assembly attributes, with the /win32icon images (RT_ICON 3) and their directory
+        /// (RT_GROUP_ICON 14, whose entries hold an id where the file holds an offset).
+        /// </summary>
+        internal void DefineUnmanagedEmbeddedResources(FileInfo fi, FileInfo icon)
         {
-            if (AssemblyBuilder == null || fi == null)
+            if (AssemblyBuilder == null)
             {
                 return;
             }
+            FileInfo file = fi ?? icon;
             try
             {
-                AssemblyBuilder.DefineUnmanagedResource(fi.FullName);
+                // A .res file starts with an empty entry of 32 bytes, an icon file with 0, 1.
+                byte[] ico = file == null ? new byte[6] : File.ReadAllBytes(file.FullName);
+                if (file != null && (ico.Length < 8 || (fi != null ? BitConverter.ToInt64(ico, 0) != 0x2000000000L : BitConverter.ToInt32(ico, 0) != 0x10000)))
+                {
+                    controller.Compiler.Error(CSCERRID.ERR_BadWin32Res, new ErrArg(file.FullName));
+                    return;
+                }
+                if (fi != null)
+                {
+                    AssemblyBuilder.DefineUnmanagedResource(fi.FullName);
+                    return;
+                }
+                AssemblyBuilder.DefineVersionInfoResource();
+                int count = BitConverter.ToUInt16(ico, 4);
+                byte[] group = new byte[6 + 14 * count];
+                Array.Copy(ico, group, 6);
+                for (int i = 0; i < count; ++i)
+                {
+                    int entry = 6 + 16 * i;
+                    Array.Copy(ico, entry, group, 6 + 14 * i, 12);
+                    BitConverter.GetBytes((ushort)(i + 1)).CopyTo(group, 18 + 14 * i);
+                    byte[] image = new byte[BitConverter.ToInt32(ico, entry + 8)];
+                    Array.Copy(ico, BitConverter.ToInt32(ico, entry + 12), image, 0, image.Length);
+                    AddUnmanagedResource(3, i + 1, image);
+                }
+                if (count > 0)
+                {
+                    AddUnmanagedResource(14, 1, group);
+                }
             }
             catch (Exception ex)
             {
-                controller.Compiler.Error(CSCERRID.ERR_CantOpenWin32Res, new ErrArg(fi.FullName), new ErrArg(ex.Message));
+                controller.Compiler.Error(CSCERRID.ERR_CantOpenWin32Res, new ErrArg(file.FullName), new ErrArg(ex.Message));
             }
+        }
+
+        /// <summary>
+        /// The runtime's writer keeps the Win32 resources as its Win32EncodedResource objects.
+        /// </summary>
+        private void AddUnmanagedResource(int type, int id, byte[] data)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            Type nameOrId = typeof(object).Assembly.GetType("System.Resources.NameOrId");
+            object resource = Activator.CreateInstance(typeof(object).Assembly.GetType("System.Resources.Win32EncodedResource"), flags, null,
+                new object[] { Activator.CreateInstance(nameOrId, flags, null, new object[] { type }, null), Activator.CreateInstance(nameOrId, flags, null, new object[] { id }, null), 0, data }, null);
+            typeof(AssemblyBuilder).GetMethod("AddUnmanagedResource", flags).Invoke(AssemblyBuilder, new object[] { resource });
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace Pelnorex
 
         /// <summary>
         /// Positions count from 0. The mapped place, set by #line, is the one printed when it is
-        /// initialized.
+        /// initialized. A place equal to one already added is dropped.
         /// </summary>
         internal bool AddLocation(string fileName, POSDATA start, POSDATA end, string mapFileName, POSDATA mapStart, POSDATA mapEnd)
         {
@@ -53,7 +53,10 @@ namespace Pelnorex
             loc.MapFileName = mapFileName;
             loc.MapStart = mapStart;
             loc.MapEnd = mapEnd;
-            locations.Add(loc);
+            if (!locations.Exists(l => Place(l) == Place(loc)))
+            {
+                locations.Add(loc);
+            }
             return true;
         }
 

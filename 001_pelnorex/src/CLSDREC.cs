@@ -135,6 +135,10 @@ namespace Pelnorex
                     compiler.Error(errNode, CSCERRID.ERR_BadMemberFlag, new ErrArg(text));
                 }
             }
+            if ((flags & allowed & NODEFLAGS.MOD_UNSAFE) != 0 && !compiler.OptionManager.Unsafe)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_IllegalUnsafe);
+            }
             return flags & (allowed | ~NODEFLAGS.MOD_ALL);
         }
 
@@ -935,7 +939,7 @@ namespace Pelnorex
         /// </summary>
         private SYM LookupInNs(NSSYM ns, int aid, string name, TypeArray args, BASENODE errNode, SYMBMASK mask = SYMBMASK.AGGSYM | SYMBMASK.NSSYM)
         {
-            AGGSYM found = null;
+            AGGSYM found = null, hidden = null;
             for (SYM sym = compiler.LookupInBagAid(name, ns, args.Count, aid, mask); sym != null; sym = compiler.LookupNextInAid(sym, aid, mask))
             {
                 if (sym.IsNSSYM && args.Count == 0)
@@ -943,10 +947,19 @@ namespace Pelnorex
                     return SymMgr.GetNsAid(sym as NSSYM, aid);
                 }
                 AGGSYM agg = sym as AGGSYM;
-                if (agg != null && TypeArray.Size(agg.TypeVariables) == args.Count && (found == null || (agg.IsSource && !found.IsSource)))
+                if (agg != null && TypeArray.Size(agg.TypeVariables) == args.Count && SymUtil.IsHiddenImport(agg))
+                {
+                    hidden = agg;
+                }
+                else if (agg != null && TypeArray.Size(agg.TypeVariables) == args.Count && (found == null || (agg.IsSource && !found.IsSource)))
                 {
                     found = agg;
                 }
+            }
+            if (found == null && hidden != null)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_BadAccess, new ErrArg(hidden));
+                found = hidden;
             }
             if (found == null)
             {
@@ -1061,11 +1074,24 @@ namespace Pelnorex
             {
                 compiler.ErrorRef(errNode, err, new ErrArgRef(sym), new ErrArgRef(type));
             }
+            if (type != null && type.IsUnsafe() && !(sym is MEMBVARSYM ? (sym as MEMBVARSYM).IsUnsafe : sym is METHPROPSYM ? (sym as METHPROPSYM).IsUnsafe
+                : sym is EVENTSYM ? (sym as EVENTSYM).IsUnsafe : sym is AGGSYM && (sym as AGGSYM).FirstDeclSym.IsUnsafe))
+            {
+                compiler.Error(errNode, CSCERRID.ERR_UnsafeNeeded);
+            }
         }
 
         //------------------------------------------------------------
         // Inheritance and bounds
         //------------------------------------------------------------
+
+        /// <summary>
+        /// Whether a depends on target through its base classes or the types it is nested in.
+        /// </summary>
+        private static bool DependsOn(AGGSYM a, AGGSYM target)
+        {
+            return a != null && (a == target || DependsOn(a.GetBaseAgg(), target) || DependsOn(a.GetOuterAgg(), target));
+        }
 
         internal void ResolveInheritance(NSDECLSYM decl)
         {
@@ -1133,7 +1159,7 @@ namespace Pelnorex
                     }
                     AGGTYPESYM ats = type as AGGTYPESYM;
                     AGGSYM baseAgg = ats.GetAggregate();
-                    if (!ResolveInheritanceRec(baseAgg) || (baseAgg.IsSource && baseAgg.FindBaseAgg(agg)))
+                    if (!ResolveInheritanceRec(baseAgg) || (baseAgg.IsSource && DependsOn(baseAgg, agg)))
                     {
                         compiler.ErrorRef(node, CSCERRID.ERR_CircularBase, new ErrArgRef(baseAgg), new ErrArgRef(agg));
                         continue;
@@ -1651,7 +1677,7 @@ namespace Pelnorex
                             (m1.HasNoBody ? m1 : m2).PartialMethodImplSym = m1.HasNoBody ? m2 : m1;
                             continue;
                         }
-                        compiler.Error(errNode, refOut ? CSCERRID.ERR_OverloadRefOut : CSCERRID.ERR_MemberAlreadyExists, new ErrArg(sym.Name), new ErrArg(agg));
+                        compiler.Error(errNode, refOut ? CSCERRID.ERR_OverloadRefOut : m1 != null && m1.IsPartialMethod && m2.IsPartialMethod && !m1.HasNoBody && !m2.HasNoBody ? CSCERRID.ERR_MultiplePartialMethodImplementation : CSCERRID.ERR_MemberAlreadyExists, new ErrArg(sym.Name), new ErrArg(agg));
                         return;
                     }
                     continue;
@@ -1728,6 +1754,10 @@ namespace Pelnorex
                 field.IsUnsafe = decl.IsUnsafe || (flags & NODEFLAGS.MOD_UNSAFE) != 0;
                 field.ParseTreeNode = var;
                 field.ContainingAggDeclSym = decl;
+                if ((node.Flags & NODEFLAGS.FIXED_BUFFER) != 0)
+                {
+                    compiler.FuncBRec.DefineFixedBuffer(field, decl, var.NameNode);
+                }
                 CheckDuplicate(field, agg, var.NameNode);
                 CheckMemberFlags(field, agg, var.NameNode, flags);
                 if (type.IsVOIDSYM)
@@ -1742,7 +1772,7 @@ namespace Pelnorex
                 {
                     compiler.Error(var.NameNode, field.IsReadOnly ? CSCERRID.ERR_VolatileAndReadonly : CSCERRID.ERR_VolatileStruct, new ErrArg(field), new ErrArg(type));
                 }
-                else if (agg.IsStruct && !field.IsStatic && var.ArgumentsNode != null)
+                else if (agg.IsStruct && !field.IsStatic && !field.IsFixed && var.ArgumentsNode != null)
                 {
                     compiler.Error(var.NameNode, CSCERRID.ERR_FieldInitializerInStruct, new ErrArg(field));
                 }
@@ -1988,6 +2018,28 @@ namespace Pelnorex
             meth.IsOperator = node.Kind == NODEKIND.OPERATOR;
             meth.IsPartialMethod = (flags & NODEFLAGS.MOD_PARTIAL) != 0;
             meth.HasNoBody = node.BodyNode == null;
+            bool firstParam = true;
+            foreach (BASENODE p in Nodes(node.ParametersNode))
+            {
+                if ((p.Flags & NODEFLAGS.PARAM_THIS) != 0 && !firstParam)
+                {
+                    compiler.Error(p, CSCERRID.ERR_ThisModifierNotOnFirstParam, new ErrArg(name));
+                }
+                if (meth.IsPartialMethod && (p.Flags & NODEFLAGS.PARAM_OUT) != 0)
+                {
+                    compiler.Error(p, CSCERRID.ERR_PartialMethodHasOutParameter);
+                }
+                firstParam = false;
+            }
+            if (meth.IsPartialMethod && (flags & (NODEFLAGS.MOD_ACCESSMODIFIERS | VirtualFlags | NODEFLAGS.MOD_NEW)) != 0)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_BadModifierForPartialMethod);
+            }
+            if ((node as METHODNODE)?.IsExtensionMethod == true && (!meth.IsStatic || !agg.IsStatic || TypeArray.Size(agg.TypeVariables) > 0 || agg.ParentSym.IsAGGSYM))
+            {
+                compiler.Error(errNode, !meth.IsStatic ? CSCERRID.ERR_NonStaticExtensionMethod : agg.ParentSym.IsAGGSYM && agg.IsStatic ? CSCERRID.ERR_ExtensionMethodInNestedClass
+                    : CSCERRID.ERR_ExtensionMethodInImproperClass, new ErrArg(agg));
+            }
             if (generic != null)
             {
                 List<TYPESYM> vars = new List<TYPESYM>();
@@ -2103,6 +2155,13 @@ namespace Pelnorex
                 case OPERATOR.IMPLICIT:
                 case OPERATOR.EXPLICIT:
                     agg.HasConversion = true;
+                    for (METHSYM c = agg.FirstConversionMethSym; c != null; c = c.NextConvertMethSym)
+                    {
+                        if (c.Name != meth.Name && c.ReturnTypeSym == meth.ReturnTypeSym && c.ParameterTypes == meth.ParameterTypes)
+                        {
+                            compiler.Error(errNode, CSCERRID.ERR_DuplicateConversionInClass, new ErrArg(agg));
+                        }
+                    }
                     meth.NextConvertMethSym = agg.FirstConversionMethSym;
                     agg.FirstConversionMethSym = meth;
                     if (ps.Count != 1)
@@ -2254,7 +2313,7 @@ namespace Pelnorex
             SetVirtualFlags(prop, flags, inIface);
             prop.IsUnsafe = decl.IsUnsafe || (flags & NODEFLAGS.MOD_UNSAFE) != 0;
             prop.IsOperator = isIndexer;
-            if (isIndexer)
+            if (isIndexer && iface == null)
             {
                 (prop as INDEXERSYM).RealName = PN(PREDEFNAME.INDEXER);
             }
@@ -2441,7 +2500,7 @@ namespace Pelnorex
             for (SYM sym = agg.FirstChildSym; sym != null; sym = sym.NextSym)
             {
                 MEMBVARSYM field = sym as MEMBVARSYM;
-                if (field != null && field.IsConst && field.IsUnevaled)
+                if (field != null && field.IsUnevaled)
                 {
                     compiler.FuncBRec.EvaluateConstant(field);
                 }
@@ -3097,8 +3156,17 @@ namespace Pelnorex
         {
             if (!agg.HasExternalAccess() || !compiler.CheckSymForCLS(agg, false))
             {
+                if (agg.HasCLSAttribute && agg.IsCLS && !agg.HasExternalAccess())
+                {
+                    compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_MeaninglessOnPrivateType, new ErrArg(agg));
+                }
                 return;
             }
+            if (agg.Name.StartsWith("_", StringComparison.Ordinal))
+            {
+                compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadIdentifier, new ErrArg(agg.Name));
+            }
+            Dictionary<string, SYM> names = new Dictionary<string, SYM>();
             if (agg.BaseClassSym != null && !compiler.IsCLS_Type(agg, agg.BaseClassSym))
             {
                 compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadBase, new ErrArgRef(agg), new ErrArgRef(agg.BaseClassSym));
@@ -3112,9 +3180,26 @@ namespace Pelnorex
             }
             for (SYM sym = agg.FirstChildSym; sym != null; sym = sym.NextSym)
             {
+                if (!sym.IsFabricated && !sym.IsAGGSYM && sym.HasCLSAttribute && sym.IsCLS && !sym.HasExternalAccess())
+                {
+                    compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_MeaninglessOnPrivateType, new ErrArg(sym));
+                }
                 if (sym.IsFabricated || sym.IsAGGSYM || !sym.HasExternalAccess() || (sym.HasCLSAttribute && !sym.IsCLS))
                 {
                     continue;
+                }
+                SYM same;
+                if (sym.Name != null && !(sym.IsMETHSYM && ((sym as METHSYM).IsAnyAccessor || (sym as METHSYM).IsCtor)))
+                {
+                    if (sym.Name.StartsWith("_", StringComparison.Ordinal))
+                    {
+                        compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadIdentifier, new ErrArg(sym.Name));
+                    }
+                    if (names.TryGetValue(sym.Name.ToUpperInvariant(), out same) && same.Name != sym.Name)
+                    {
+                        compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadIdentifierCase, new ErrArg(sym));
+                    }
+                    names[sym.Name.ToUpperInvariant()] = sym;
                 }
                 if (sym.IsMEMBVARSYM || sym.IsEVENTSYM)
                 {
@@ -3318,7 +3403,9 @@ namespace Pelnorex
             {
                 return;
             }
+            compiler.SetLocation(meth);
             EXPRBLOCK block = compiler.FuncBRec.CompileMethod(meth, info);
+            compiler.PopLocation();
             if (block != null)
             {
                 compiler.IlGenRec.Compile(meth, info, block);

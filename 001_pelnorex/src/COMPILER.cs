@@ -448,6 +448,11 @@ namespace Pelnorex
                     endMappingPosition.CharIndex = startMappingPosition.CharIndex + errLoc.Extent;
                 }
             }
+            else
+            {
+                startPosition.SetUninitialized();
+                startMappingPosition.SetUninitialized();
+            }
 
             // Failure to attach a location is treated as catastrophic and not ignored.
             if (!error.AddLocation(errLoc.SourceFileName, startPosition, endPosition, errLoc.SourceMapFileName, startMappingPosition, endMappingPosition))
@@ -474,6 +479,7 @@ namespace Pelnorex
                     case SYMKIND.AGGSYM:
                         if ((sym as AGGSYM).IsUnresolved)
                         {
+                            if ((sym as AGGSYM).AsUnresolved().ModuleErr != null)
                             AddLocationToError(err, new ERRLOC((sym as AGGSYM).AsUnresolved().ModuleErr.GetInputFile(), null, OptionManager.FullPaths));
                             return;
                         }
@@ -2080,9 +2086,12 @@ namespace Pelnorex
 
                 result = true;
             }
+            catch (CSException)
+            {
+            }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message);
+                Console.WriteLine(e.ToString()); //DBG
             }
             finally
             {
@@ -2246,6 +2255,12 @@ namespace Pelnorex
             INFILESYM sourceFile;
             RESFILESYM resourceFile;
 
+            if (inputSet.Win32ResourceFileInfo != null && inputSet.Win32IconFileInfo != null)
+            {
+                this.Error(CSCERRID.ERR_CantHaveWin32ResAndIcon);
+                return false;
+            }
+
             // Create the output files.
             assembly = GlobalSymbolManager.CreateOutFile(inputSet.OutputFileName, inputSet.Target, inputSet.MainClassName, inputSet.Win32ResourceFileInfo, inputSet.Win32IconFileInfo, inputSet.PDBFileName);
             assembly.SetFileInfo(inputSet.OutputFileInfo);
@@ -2334,9 +2349,8 @@ namespace Pelnorex
                 }
             }
 
-            // An attributes value of -1 means the file does not exist, so a directory error is
-            // reported only for a real directory. Everything else reports a missing file.
-            if (fileInfo != null && fileInfo.Attributes != (FileAttributes)(-1) && (fileInfo.Attributes & FileAttributes.Directory) != 0)
+            // A directory gets its own error; everything else reports a missing file.
+            if (Directory.Exists(file))
             {
                 this.Error(CSCERRID.ERR_CantIncludeDirectory, new ErrArg[] { new ErrArg(file) });
             }
@@ -4555,8 +4569,12 @@ namespace Pelnorex
             }
             else
             {
-                // Building without an assembly manifest is not supported and always throws.
-                throw new NotImplementedException("initialize the assembly manifest emitter");
+                // A module-only build: its assembly builder writes no manifest.
+                outFileSym.AssemblyBuilderFlags |= AssemblyFlagsEnum.ModuleOnly;
+                if (!outFileSym.BeginAssemblyOutputFile(this) || !outFileSym.DefineAssembly(this.OptionManager, this.AssemblyInitialAttributes, null, null, null, out ex) || !outFileSym.CreateManifestModuleBuilder())
+                {
+                    this.Error(CSCERRID.ERR_ALinkFailed, new ErrArg(ex != null ? ex.Message : outFileSym.Name));
+                }
             }
 
             if (this.FAbortEarly(origErrorCount, sup))
@@ -4601,11 +4619,15 @@ namespace Pelnorex
                 }
             } while (outFileSym != null);
 
-            // Global attributes are bound a second time, fully this time, only when the loop above
-            // finished with outFileSym equal to the assembly output.
-            if (this.AssemblyOutfileSym == outFileSym)
+            // Global attributes are bound a second time, fully this time, once the loop above has
+            // emitted the tokens of every output (it leaves with outFileSym null).
+            if (this.AssemblyOutfileSym != null)
             {
                 GlobalAttrBind.Compile(this, this.AssemblyOutfileSym, this.AssemblyAttributes, false, null);
+                for (OUTFILESYM outfile = this.GetFirstOutFile(); outfile != null; outfile = outfile.NextOutputFile())
+                {
+                    GlobalAttrBind.Compile(this, outfile, outfile.AttributesSym, true, null);
+                }
                 UnknownAttrBind.Compile(this, this.UnknownGlobalAttributes);
 
                 if (this.BuildAssembly)
@@ -5787,9 +5809,9 @@ namespace Pelnorex
                     // Search dir
                     sb.Length = 0;
                     sb.Append(dir.FullName);
-                    if (sb[sb.Length - 1] != '\\')
+                    if (sb[sb.Length - 1] != Path.DirectorySeparatorChar)
                     {
-                        sb.Append('\\');
+                        sb.Append(Path.DirectorySeparatorChar);
                     }
                     sb.Append(file);
                     if (IOUtil.CreateFileInfo(sb.ToString(), out fileInfo, out err) && IsValidInputFile(fileInfo))

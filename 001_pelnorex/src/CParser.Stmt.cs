@@ -128,7 +128,8 @@ namespace Pelnorex
                     {
                         ReportFeatureUse(ResNo.CSCSTR_FeatureIterators);
                         EXPRSTMTNODE yield = Alloc<EXPRSTMTNODE>(NODEKIND.YIELD, NextTok());
-                        if (tokens[NextTok()].TokenID == TOKENID.RETURN) yield.ArgumentsNode = ParseExpr();
+                        if (tokens[NextTok()].TokenID == TOKENID.RETURN && CurTok == TOKENID.SEMICOLON) ErrorAt(cur, CSCERRID.ERR_EmptyYield);
+                        else if (tokens[cur - 1].TokenID == TOKENID.RETURN) yield.ArgumentsNode = ParseExpr();
                         Eat(TOKENID.SEMICOLON);
                         return yield;
                     }

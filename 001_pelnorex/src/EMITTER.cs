@@ -346,9 +346,9 @@ namespace Pelnorex
                 {
                     builder.SetParent(GetType(agg.BaseClassSym, agg, null));
                 }
-                for (int i = 0; i < TypeArray.Size(agg.Interfaces); ++i)
+                for (int i = 0; i < TypeArray.Size(agg.AllInterfaces); ++i)
                 {
-                    builder.AddInterfaceImplementation(GetType(agg.Interfaces[i], agg, null));
+                    builder.AddInterfaceImplementation(GetType(agg.AllInterfaces[i], agg, null));
                 }
                 EmitTypeVarBounds(agg.AllTypeVariables, agg.GenericParameterTypes, agg, null);
                 agg.IsBasesEmitted = true;
@@ -507,6 +507,10 @@ namespace Pelnorex
                         typeof(System.Runtime.CompilerServices.DecimalConstantAttribute).GetConstructor(new Type[] { typeof(byte), typeof(byte), typeof(uint), typeof(uint), typeof(uint) }),
                         new object[] { (byte)((bits[3] >> 16) & 0xFF), (byte)(bits[3] < 0 ? 1 : 0), (uint)bits[2], (uint)bits[1], (uint)bits[0] }));
                 }
+                if (field.IsFixed && field.ConstVal != null)
+                {
+                    EmitFixedBuffer(field, builder);
+                }
                 field.FieldBuilder = builder;
                 return true;
             }
@@ -515,6 +519,24 @@ namespace Pelnorex
                 EmitError(field, ex);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// FixedBuffer(element type, length) on a fixed-size buffer field; its nested struct gets
+        /// the size of the buffer, CompilerGenerated and UnsafeValueType.
+        /// </summary>
+        private void EmitFixedBuffer(MEMBVARSYM field, FieldBuilder builder)
+        {
+            TYPESYM elem = (field.TypeSym as PTRSYM).BaseTypeSym;
+            int length = field.ConstVal.GetInt();
+            builder.SetCustomAttribute(new CustomAttributeBuilder(typeof(System.Runtime.CompilerServices.FixedBufferAttribute).GetConstructor(new Type[] { typeof(Type), typeof(int) }),
+                new object[] { GetType(elem, field.ClassSym, null), length }));
+            Type layout = typeof(System.Runtime.InteropServices.StructLayoutAttribute);
+            TypeBuilder buffer = field.FixedAggSym.TypeBuilder;
+            buffer.SetCustomAttribute(new CustomAttributeBuilder(layout.GetConstructor(new Type[] { typeof(System.Runtime.InteropServices.LayoutKind) }),
+                new object[] { System.Runtime.InteropServices.LayoutKind.Sequential }, new FieldInfo[] { layout.GetField("Size") }, new object[] { length * FUNCBREC.PrimitiveSize(elem) }));
+            buffer.SetCustomAttribute(new CustomAttributeBuilder(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute).GetConstructor(Type.EmptyTypes), new object[0]));
+            buffer.SetCustomAttribute(new CustomAttributeBuilder(typeof(System.Runtime.CompilerServices.UnsafeValueTypeAttribute).GetConstructor(Type.EmptyTypes), new object[0]));
         }
 
         private static FieldAttributes GetFieldAccess(ACCESS access)

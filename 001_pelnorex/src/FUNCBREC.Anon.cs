@@ -137,7 +137,7 @@ namespace Pelnorex
             SCOPESYM paramScope = NewScope(node, SCOPEFLAGS.NOEXIT);
             info.ParametersScopeSym = paramScope;
             curScope = paramScope;
-            LoopLabels = null;
+            LoopLabels = savedLoop == null ? null : new LOOPLABELS();
             curSwitch = null;
             for (int i = 0; i < pnodes.Count; i++)
             {
@@ -354,6 +354,7 @@ namespace Pelnorex
             if (needThisDisplay)
             {
                 GetDisplay(outerScope);
+                anonMethods.FindAll(i => i.UsesThis).ForEach(i => anonUses[i].Add(outerScope));
             }
             List<Display> all = new List<Display>(displays.Values);
             foreach (Display d in all)
@@ -369,6 +370,10 @@ namespace Pelnorex
                 if (d.Parent != null)
                 {
                     d.Outer = NewDisplayField(d, "<>outer", d.Parent.Type);
+                    for (AnonMethInfo f = d.Owner; f != null && f != d.Parent.Owner; f = f.OuterInfo)
+                    {
+                        anonUses[f].Add(d.Parent.Scope);
+                    }
                 }
             }
             if (needThisDisplay)
@@ -626,11 +631,11 @@ namespace Pelnorex
             {
                 EXPRBLOCK block = stmt as EXPRBLOCK;
                 Display d;
+                ForEachChild(stmt, c => Rewrite(c, frame), s => RewriteStmts(s, frame));
                 if (block != null && block.ScopeSym != null && displays.TryGetValue(block.ScopeSym, out d))
                 {
                     block.StatementsExpr = DisplayCreation(d, frame, block.StatementsExpr);
                 }
-                ForEachChild(stmt, c => Rewrite(c, frame), s => RewriteStmts(s, frame));
                 EXPRDECL decl = stmt as EXPRDECL;
                 if (decl != null && decl.InitialExpr != null && IsCaptured(decl.LocVarSym))
                 {

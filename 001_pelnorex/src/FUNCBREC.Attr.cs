@@ -235,6 +235,10 @@ namespace Pelnorex
             {
                 if (!(sym as METHSYM).IsStatic)
                 {
+                    for (int i = 0; i < TypeArray.Size((sym as METHSYM).ParameterTypes); ++i)
+                    {
+                        compiler.EnsureState((sym as METHSYM).ParameterTypes[i], AggStateEnum.Prepared);
+                    }
                     ctors.Add(new MethPropWithInst(sym as METHSYM, type, null));
                 }
             }
@@ -255,6 +259,7 @@ namespace Pelnorex
         internal EXPR BindSkipVerifyArgs()
         {
             AGGTYPESYM action = compiler.GetOptPredefType(PREDEFTYPE.SECURITYACTION, true);
+            if (action != null) compiler.EnsureState(action, AggStateEnum.Prepared);
             return action == null ? null : NewConst(action, ConvertConstValue(8, action.UnderlyingType(), false), null);
         }
 
@@ -292,6 +297,7 @@ namespace Pelnorex
                 METHSYM ctor = sym as METHSYM;
                 if (TypeArray.Size(ctor.ParameterTypes) == 1 && ctor.ParameterTypes[0].IsEnumType())
                 {
+                    compiler.EnsureState(ctor.ParameterTypes[0], AggStateEnum.Prepared);
                     int modes = 2 | (compiler.OptionManager.GenerateDebugInfo ? 1 : 0) | (compiler.OptionManager.Optimize ? 0 : 256);
                     return NewConst(ctor.ParameterTypes[0], ConvertConstValue(modes, ctor.ParameterTypes[0].UnderlyingType(), false), null);
                 }

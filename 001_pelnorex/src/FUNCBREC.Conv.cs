@@ -416,6 +416,7 @@ namespace Pelnorex
                 {
                     return NewCast(expr, to, EXPRFLAG.BOX);
                 }
+                return NewCast(expr, to, EXPRFLAG.UNBOX);
             }
             if (!isExplicit)
             {
@@ -657,7 +658,7 @@ namespace Pelnorex
             {
                 args.Add(New<EXPRWRAP>(EXPRKIND.WRAP, null, ps[i]));
             }
-            MemberSet set = LookupMembers(grp.ParentTypeSym, grp.Name, TypeArray.Size(grp.TypeArguments), SYMBMASK.METHSYM, grp.ObjectExpr == null ? null : grp.ObjectExpr.TypeSym);
+            MemberSet set = LookupMembers(grp.ParentTypeSym, grp.Name, TypeArray.Size(grp.TypeArguments), SYMBMASK.METHSYM, grp.ObjectExpr == null || IsBase(grp.ObjectExpr) ? null : grp.ObjectExpr.TypeSym);
             METHLIST best = ResolveOverload(tree, set.Syms, args, grp.TypeArguments, grp.Name, false);
             if (best == null || best.IsExpanded)
             {

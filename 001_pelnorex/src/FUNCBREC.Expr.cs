@@ -221,9 +221,17 @@ namespace Pelnorex
                 obj.Flags &= ~EXPRFLAG.BASECALL;
             }
             field.IsReferenced = true;
+            if (IsErrorType(type))
+            {
+                return NewError(tree);
+            }
             EXPRFIELD expr = New<EXPRFIELD>(EXPRKIND.FIELD, tree, type);
             expr.FieldWithType = fwt;
             expr.ObjectExpr = obj;
+            if (field.FixedAggSym != null)
+            {
+                return BindFixedBuffer(expr);
+            }
             return expr;
         }
 
@@ -235,7 +243,7 @@ namespace Pelnorex
             expr.SlotPropWithType.Set(prop, pwt.AggTypeSym);
             expr.ObjectExpr = obj;
             expr.ArgumentsExpr = args;
-            TYPESYM qualifier = obj == null ? null : obj.TypeSym;
+            TYPESYM qualifier = obj == null || IsBase(obj) ? null : obj.TypeSym;
             if (prop.GetMethodSym != null && CheckAccess(prop.GetMethodSym, pwt.AggTypeSym, qualifier))
             {
                 expr.GetMethodWithType.Set(prop.GetMethodSym, pwt.AggTypeSym);
@@ -275,13 +283,13 @@ namespace Pelnorex
                 : sym is EVENTSYM ? (sym as EVENTSYM).deprecatedMessage : sym is AGGSYM ? (sym as AGGSYM).deprecatedMessage : null;
             if (message != null && !IsInsideObsolete())
             {
-                if (message.Length == 0)
+                if (message.Length == 0 && !AttrUtil.IsObsoleteError(sym))
                 {
                     compiler.Error(tree, CSCERRID.WRN_DeprecatedSymbol, new ErrArg(sym));
                 }
                 else
                 {
-                    compiler.Error(tree, CSCERRID.WRN_DeprecatedSymbolStr, new ErrArg(sym), new ErrArg(message));
+                    compiler.Error(tree, AttrUtil.IsObsoleteError(sym) ? CSCERRID.ERR_DeprecatedSymbolStr : CSCERRID.WRN_DeprecatedSymbolStr, new ErrArg(sym), new ErrArg(message));
                 }
             }
         }
@@ -382,7 +390,7 @@ namespace Pelnorex
 
         private EXPR BindMethodGroupCall(BASENODE tree, EXPRMEMGRP grp, List<EXPR> args)
         {
-            TYPESYM qualifier = grp.ObjectExpr == null ? null : grp.ObjectExpr.TypeSym;
+            TYPESYM qualifier = grp.ObjectExpr == null || IsBase(grp.ObjectExpr) ? null : grp.ObjectExpr.TypeSym;
             MemberSet set = LookupMembers(grp.ParentTypeSym, grp.Name, TypeArray.Size(grp.TypeArguments), SYMBMASK.METHSYM, qualifier);
             METHLIST best = ResolveOverload(tree, set.Syms, args, grp.TypeArguments, grp.Name, false);
             if (best == null)
@@ -540,7 +548,7 @@ namespace Pelnorex
                 EXPR address = BindPointerOperator(node, EXPRKIND.ADD, obj, args[0]);
                 return address == null ? BadBinop(node, EXPRKIND.ADD, obj, args[0]) : address.IsOK ? Indirect(address, node) : address;
             }
-            MemberSet set = LookupMembers(obj.TypeSym, compiler.NameManager.GetPredefinedName(PREDEFNAME.INDEXERINTERNAL), 0, SYMBMASK.PROPSYM, obj.TypeSym);
+            MemberSet set = LookupMembers(obj.TypeSym, compiler.NameManager.GetPredefinedName(PREDEFNAME.INDEXERINTERNAL), 0, SYMBMASK.PROPSYM, IsBase(obj) ? null : obj.TypeSym);
             if (set.Syms.Count == 0)
             {
                 compiler.Error(node, CSCERRID.ERR_BadIndexLHS, new ErrArg(obj.TypeSym));
@@ -910,6 +918,7 @@ namespace Pelnorex
                             compiler.Error(tree, CSCERRID.WRN_VolatileByRef, new ErrArg(sym));
                         }
                         sym.IsAssigned = true;
+                        for (EXPR o = field.ObjectExpr; o is EXPRFIELD && o.TypeSym.IsValueType(); o = (o as EXPRFIELD).ObjectExpr) (o as EXPRFIELD).FieldWithType.FieldSym.IsAssigned = true;
                         return true;
                     }
                 case EXPRKIND.ARRINDEX:
@@ -1212,6 +1221,11 @@ namespace Pelnorex
             {
                 return PointerAdd(tree, isInc ? EXPRKIND.ADD : EXPRKIND.SUB, value, NewInt(1, null));
             }
+            if (type.IsNUBSYM && (type as NUBSYM).BaseTypeSym.IsSimpleOrEnum())
+            {
+                EXPR r = BindBinaryOperator(tree, isInc ? EXPRKIND.ADD : EXPRKIND.SUB, value, NewInt(1, null));
+                return r.IsOK ? MustCast(r, type, tree) : r;
+            }
             if (type.IsPredefType(PREDEFTYPE.DECIMAL) || !type.IsSimpleOrEnum())
             {
                 EXPR ud = BindUserUnaryOperator(tree, isInc ? OPERATOR.PREINC : OPERATOR.PREDEC, value);
@@ -1400,6 +1414,10 @@ namespace Pelnorex
             if (!isUnsafe)
             {
                 compiler.Error(node, CSCERRID.ERR_SizeofUnsafe, new ErrArg(type));
+                return NewError(node);
+            }
+            if (!CheckManaged(type, node))
+            {
                 return NewError(node);
             }
             EXPRSIZEOF expr = New<EXPRSIZEOF>(EXPRKIND.SIZEOF, node, PT(PREDEFTYPE.INT));

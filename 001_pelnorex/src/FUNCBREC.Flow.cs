@@ -463,7 +463,7 @@ namespace Pelnorex
                 case EXPRKIND.ADDR:
                     {
                         EXPR target = (expr as EXPRBINOP).Operand1;
-                        if (expr.TypeSym.IsPARAMMODSYM && (expr.TypeSym as PARAMMODSYM).IsOut)
+                        if (expr.TypeSym.IsPTRSYM || expr.TypeSym.IsPARAMMODSYM && (expr.TypeSym as PARAMMODSYM).IsOut)
                         {
                             DATargetParts(target, ref st);
                             DAAssign(target, st);

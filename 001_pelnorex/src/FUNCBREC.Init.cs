@@ -244,6 +244,10 @@ namespace Pelnorex
         private bool IsConditionalCallDropped(METHSYM meth)
         {
             List<string> symbols = meth.ConditionalSymbolNameList;
+            if (meth.IsPartialMethod && meth.HasNoBody)
+            {
+                return true;
+            }
             if (symbols == null || symbols.Count == 0)
             {
                 return false;

@@ -99,6 +99,7 @@ namespace Pelnorex
             if (yieldType == null)
             {
                 compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_BadIteratorReturn, new ErrArg(methSym), new ErrArg(ret));
+                methInfo.YieldTypeSym = SymMgr.GetErrorSym();
                 return;
             }
             for (int i = 0; i < TypeArray.Size(methSym.ParameterTypes); i++)
@@ -108,6 +109,10 @@ namespace Pelnorex
                     compiler.Error(methInfo.ParameterInfos.Count > i ? (BASENODE)methInfo.ParameterInfos[i].ParameterNode : methSym.ParseTreeNode, CSCERRID.ERR_BadIteratorArgType);
                 }
             }
+            if (methSym.IsUnsafe)
+            {
+                compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_IllegalInnerUnsafe);
+            }
             methInfo.YieldTypeSym = yieldType;
             methInfo.IteratorInfo = new IterInfo();
             methInfo.IteratorInfo.IsEnumerable = isEnumerable;
@@ -116,9 +121,12 @@ namespace Pelnorex
 
         private EXPRSTMT BindYield(EXPRSTMTNODE node)
         {
-            if (curAnon != null || methInfo.YieldTypeSym == null)
+            if (curAnon != null || methInfo.IteratorInfo == null)
             {
-                compiler.Error(node, CSCERRID.ERR_YieldInAnonMeth);
+                if (curAnon != null)
+                {
+                    compiler.Error(node, CSCERRID.ERR_YieldInAnonMeth);
+                }
                 return null;
             }
             for (SCOPESYM scope = curScope; scope != null; scope = scope.ParentSym as SCOPESYM)
@@ -487,10 +495,10 @@ namespace Pelnorex
                         }
                         list.Add(IterReturn(NewBool(true, null), region.InTry, ic));
                         list.Add(resume);
+                        list.Add(NewStmtExpr(Assign(IterField(ic, ic.State), NewInt(-1, null)), null));
                         list.Add(NewGotoIf(IterField(ic, ic.Disposing), cont, false, null));
                         list.Add(IterReturn(NewBool(false, null), region.InTry, ic));
                         list.Add(cont);
-                        list.Add(NewStmtExpr(Assign(IterField(ic, ic.State), NewInt(-1, null)), null));
                         return list.First;
                     }
                 case EXPRKIND.DECL:

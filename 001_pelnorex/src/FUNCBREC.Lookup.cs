@@ -44,10 +44,7 @@ namespace Pelnorex
                 return SymMgr.GetImplicitType();
             }
             TYPESYM type = compiler.ClsDeclRec.BindType(node, TypeContext);
-            if (type.IsPTRSYM && !isUnsafe)
-            {
-                compiler.Error(node, CSCERRID.ERR_UnsafeNeeded);
-            }
+            CheckPointerType(type, node);
             return type;
         }
 
@@ -83,7 +80,9 @@ namespace Pelnorex
             }
             if (sym.IsAGGTYPESYM)
             {
+                compiler.SetLocation(node);
                 compiler.EnsureState(sym as AGGTYPESYM, AggStateEnum.Prepared);
+                compiler.PopLocation();
             }
             return sym is TYPESYM && !sym.IsERRORSYM ? NewClass(sym as TYPESYM, node) : NewError(node);
         }
@@ -164,6 +163,10 @@ namespace Pelnorex
             {
                 compiler.Error(node, CSCERRID.ERR_NameNotInContext, new ErrArg(name));
             }
+            else if (found.IsAGGTYPESYM && SymUtil.IsHiddenImport((found as AGGTYPESYM).GetAggregate()))
+            {
+                compiler.Error(node, CSCERRID.ERR_BadAccess, new ErrArg(found));
+            }
             return SymToExpr(found, node);
         }
 
@@ -201,7 +204,19 @@ namespace Pelnorex
             }
             CheckCapture(local, node);
             local.IsReferenced = true;
-            return NewLocalExpr(local, node);
+            return IsErrorType(local.TypeSym) ? NewError(node) : NewLocalExpr(local, node);
+        }
+
+        /// <summary>
+        /// A type whose error was reported where it was written (so uses of it report nothing).
+        /// </summary>
+        private static bool IsErrorType(TYPESYM type)
+        {
+            while (type != null && (type.IsARRAYSYM || type.IsNUBSYM || type.IsPTRSYM))
+            {
+                type = type.ParentSym as TYPESYM;
+            }
+            return type != null && type.IsERRORSYM;
         }
 
         private EXPR NewThis(BASENODE tree, bool implicitThis)
@@ -270,7 +285,7 @@ namespace Pelnorex
                 return BindMemberSet(dot, set, type, null, typeArgs, false);
             }
             left = CheckValue(left);
-            if (!left.IsOK)
+            if (!left.IsOK || left.TypeSym.IsERRORSYM)
             {
                 return left;
             }
@@ -279,7 +294,7 @@ namespace Pelnorex
                 compiler.Error(dot, CSCERRID.ERR_BadUnaryOp, new ErrArg("."), new ErrArg(left.TypeSym));
                 return NewError(dot);
             }
-            MemberSet members = LookupMembers(left.TypeSym, name, arity, MemberMask, left.TypeSym);
+            MemberSet members = LookupMembers(left.TypeSym, name, arity, MemberMask, IsBase(left) ? null : left.TypeSym);
             if (invoked && members.Syms.Count > 0 && !members.IsGroup && !members.First.Sym.IsAGGSYM && !MemberType(members.First).IsDelegateType())
             {
                 members = new MemberSet();
@@ -414,7 +429,7 @@ namespace Pelnorex
                         continue;
                     }
                     METHPROPSYM mp = sym as METHPROPSYM;
-                    if (mp != null && (mp.IsOverride || sym.IsMETHSYM && ((sym as METHSYM).IsAnyAccessor || (sym as METHSYM).IsCtor || (sym as METHSYM).IsInstanceExtensionMethod)))
+                    if (mp != null && (mp.IsOverride || sym.IsMETHSYM && ((sym as METHSYM).IsAnyAccessor || (sym as METHSYM).IsCtor || (sym as METHSYM).IsInstanceExtensionMethod || (sym as METHSYM).PartialMethodImplSym != null)))
                     {
                         continue;
                     }
@@ -564,9 +579,9 @@ namespace Pelnorex
                 case ACCESS.PRIVATE:
                     return IsInside(owner);
                 case ACCESS.INTERNAL:
-                    return owner.IsSource || IsInside(owner);
+                    return owner.IsSource || owner.InternalsVisibleTo(UAIDConstants.Primary) || IsInside(owner);
                 case ACCESS.INTERNALPROTECTED:
-                    if (owner.IsSource)
+                    if (owner.IsSource || owner.InternalsVisibleTo(UAIDConstants.Primary))
                     {
                         return true;
                     }

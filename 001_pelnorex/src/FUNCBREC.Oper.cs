@@ -483,7 +483,17 @@ namespace Pelnorex
             EXPR hasA = has(ta), hasB = has(tb);
             EXPR both = hasA == null ? hasB : hasB == null ? hasA : NewBinop(EXPRKIND.LOGAND, boolType, hasA, hasB, tree);
             EXPR result;
-            if (kind == EXPRKIND.EQ || kind == EXPRKIND.NE)
+            if (ua.IsPredefType(PREDEFTYPE.BOOL) && ub.IsPredefType(PREDEFTYPE.BOOL) && (kind == EXPRKIND.BITAND || kind == EXPRKIND.BITOR))
+            {
+                bool isOr = kind == EXPRKIND.BITOR;
+                NUBSYM nb = SymMgr.GetNubType(boolType);
+                Func<EXPR, EXPR> isFalse = t => NewBinop(EXPRKIND.LOGAND, boolType, has(t) ?? NewConst(boolType, true, tree), NewBinop(EXPRKIND.LOGNOT, boolType, value(t), null, tree), tree);
+                Func<bool, EXPR> c = v => WrapNullable(NewConst(boolType, v, tree), nb, tree);
+                EXPR decisive = NewBinop(EXPRKIND.LOGOR, boolType, isOr ? value(ta) : isFalse(ta), isOr ? value(tb) : isFalse(tb), tree);
+                result = NewBinop(EXPRKIND.QMARK, nb, decisive, NewBinop(EXPRKIND.COLON, nb, c(isOr), NewBinop(EXPRKIND.QMARK, nb, both,
+                    NewBinop(EXPRKIND.COLON, nb, c(!isOr), New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nb), null), tree), null), tree);
+            }
+            else if (kind == EXPRKIND.EQ || kind == EXPRKIND.NE)
             {
                 result = hasA == null || hasB == null ? NewBinop(EXPRKIND.LOGAND, boolType, both, op, tree)
                     : NewBinop(EXPRKIND.LOGAND, boolType, NewBinop(EXPRKIND.EQ, boolType, has(ta), has(tb), tree),

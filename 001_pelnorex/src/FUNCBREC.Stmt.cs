@@ -123,6 +123,10 @@ namespace Pelnorex
                         {
                             compiler.Error(node, CSCERRID.ERR_IllegalUnsafe);
                         }
+                        else if (methInfo.IteratorInfo != null)
+                        {
+                            compiler.Error(node, CSCERRID.ERR_IllegalInnerUnsafe);
+                        }
                         SetUnsafe(true);
                         EXPRSTMT stmt = BindEmbedded((node as LABELSTMTNODE).StatementNode);
                         ResetUnsafe();
@@ -145,7 +149,7 @@ namespace Pelnorex
                         EXPRLABEL target = LoopLabels == null ? null : node.Kind == NODEKIND.BREAK ? LoopLabels.BreakLabel : LoopLabels.ContinueLabel;
                         if (target == null)
                         {
-                            compiler.Error(node, CSCERRID.ERR_NoBreakOrCont);
+                            compiler.Error(node, LoopLabels != null ? CSCERRID.ERR_BadDelegateLeave : CSCERRID.ERR_NoBreakOrCont);
                             return null;
                         }
                         return NewGoto(target, node);
@@ -814,7 +818,7 @@ namespace Pelnorex
             {
                 sw.Flags |= EXPRFLAG.INDEXER;
             }
-            if (sw.LabelCount == 0)
+            if (sw.LabelCount == 0 && govern != null)
             {
                 compiler.Error(node, CSCERRID.WRN_EmptySwitch);
             }
@@ -929,7 +933,7 @@ namespace Pelnorex
             if (curSwitch == null)
             {
                 compiler.Error(node, CSCERRID.ERR_InvalidGotoCase);
-                return null;
+                return New<EXPRTHROW>(EXPRKIND.THROW, node, null);
             }
             EXPRCONSTANT key = null;
             string text = "default:";
@@ -938,7 +942,7 @@ namespace Pelnorex
                 key = curSwitchGovern == null ? null : BindSwitchKey(node.ArgumentsNode, curSwitchGovern) as EXPRCONSTANT;
                 if (key == null)
                 {
-                    return null;
+                    return New<EXPRTHROW>(EXPRKIND.THROW, node, null);
                 }
                 text = "case " + KeyText(key) + ":";
             }
@@ -946,7 +950,7 @@ namespace Pelnorex
             if (target == null)
             {
                 compiler.Error(node, CSCERRID.ERR_LabelNotFound, new ErrArg(text));
-                return null;
+                return New<EXPRTHROW>(EXPRKIND.THROW, node, null);
             }
             return NewGoto(target, node);
         }

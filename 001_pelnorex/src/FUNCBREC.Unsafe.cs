@@ -7,6 +7,8 @@ namespace Pelnorex
     // (offsets are scaled by the element size here), pointer conversions, fixed and stackalloc.
     internal partial class FUNCBREC
     {
+        private bool fixedInit;     // binding the initializer of a fixed statement: & and fixed buffers may take movable variables
+
         private bool CheckUnsafe(BASENODE tree)
         {
             if (!isUnsafe)
@@ -58,22 +60,164 @@ namespace Pelnorex
 
         private EXPR BindAddressOf(UNOPNODE node)
         {
+            bool fixing = fixedInit;
+            fixedInit = false;
             EXPR target = BindExpr(node.Operand);
-            if (!target.IsOK || !CheckUnsafe(node))
+            if (!target.IsOK || !CheckUnsafe(node) || !CheckManaged(target.TypeSym, node))
             {
                 return NewError(node);
             }
-            if (!IsFixedVariable(target))
+            CSCERRID? err = IsFixedVariable(target) ? (fixing ? CSCERRID.ERR_FixedNotNeeded : (CSCERRID?)null)
+                : target.Kind != EXPRKIND.LOCAL && target.Kind != EXPRKIND.FIELD && target.Kind != EXPRKIND.ARRINDEX ? CSCERRID.ERR_InvalidAddrOp
+                : fixing ? (CSCERRID?)null : CSCERRID.ERR_FixedNeeded;
+            if (err != null)
             {
-                compiler.Error(node, target.Kind == EXPRKIND.LOCAL || target.Kind == EXPRKIND.FIELD || target.Kind == EXPRKIND.ARRINDEX
-                    ? CSCERRID.ERR_FixedNeeded : CSCERRID.ERR_InvalidAddrOp);
+                compiler.Error(node, err.Value);
                 return NewError(node);
             }
             if (target.Kind == EXPRKIND.LOCAL)
             {
                 NoteAssigned((target as EXPRLOCAL).LocVarSym, target);
             }
+            MarkAddressTaken(target);
             return NewBinop(EXPRKIND.ADDR, SymMgr.GetPtrType(target.TypeSym), target, null, node);
+        }
+
+        /// <summary>
+        /// s.A for a fixed-size buffer A: the address of its first element (FixedElementField of
+        /// the buffer struct); s must be fixed, or movable in the initializer of a fixed statement.
+        /// </summary>
+        private EXPR BindFixedBuffer(EXPRFIELD buffer)
+        {
+            bool fixing = fixedInit;
+            fixedInit = false;
+            if (!CheckUnsafe(buffer.TreeNode))
+            {
+                return NewError(buffer.TreeNode);
+            }
+            if (IsFixedVariable(buffer.ObjectExpr) == fixing)
+            {
+                compiler.Error(buffer.TreeNode, fixing ? CSCERRID.ERR_FixedNotNeeded : CSCERRID.ERR_FixedBufferNotFixed);
+                return NewError(buffer.TreeNode);
+            }
+            PTRSYM ptr = buffer.TypeSym as PTRSYM;
+            AGGTYPESYM type = buffer.FixedAgg().GetThisType();
+            buffer.TypeSym = type;
+            EXPRFIELD first = New<EXPRFIELD>(EXPRKIND.FIELD, buffer.TreeNode, ptr.BaseTypeSym);
+            first.FieldWithType = new FieldWithType(FindMember("FixedElementField", type.GetAggregate(), SYMBMASK.MEMBVARSYM) as MEMBVARSYM, type);
+            first.ObjectExpr = buffer;
+            MarkAddressTaken(buffer);
+            return NewBinop(EXPRKIND.ADDR, ptr, first, null, buffer.TreeNode);
+        }
+
+        /// <summary>
+        /// Fields whose address is taken count as assigned.
+        /// </summary>
+        private static void MarkAddressTaken(EXPR target)
+        {
+            for (EXPR e = target; e != null && e.Kind == EXPRKIND.FIELD; e = (e as EXPRFIELD).ObjectExpr)
+            {
+                (e as EXPRFIELD).FieldWithType.FieldSym.IsAssigned = true;
+            }
+        }
+
+        /// <summary>
+        /// fixed T name[n] in a struct: the binder types the field T*; in metadata it is a nested
+        /// struct "&lt;name&gt;e__FixedBuffer" holding FixedElementField. n is evaluated with the
+        /// constants (EvaluateConstant, CheckFixedLength).
+        /// </summary>
+        internal void DefineFixedBuffer(MEMBVARSYM field, AGGDECLSYM decl, BASENODE node)
+        {
+            TYPESYM elem = field.TypeSym;
+            field.IsFixed = true;
+            field.TypeSym = SymMgr.GetPtrType(elem);
+            if (!decl.AggSym.IsStruct || !elem.IsPredefined() || PrimitiveSize(elem) == 0 || elem.IsPredefType(PREDEFTYPE.DECIMAL) || !field.IsUnsafe)
+            {
+                compiler.Error(node, !decl.AggSym.IsStruct ? CSCERRID.ERR_FixedNotInStruct : field.IsUnsafe ? CSCERRID.ERR_IllegalFixedType : CSCERRID.ERR_UnsafeNeeded);
+                return;
+            }
+            AGGSYM agg = SymMgr.CreateAgg("<" + field.Name + ">e__FixedBuffer", decl);
+            AGGDECLSYM aggDecl = SymMgr.CreateAggDecl(agg, decl);
+            agg.AggKind = AggKindEnum.Struct;
+            agg.Access = ACCESS.PUBLIC;
+            agg.IsSealed = agg.IsFabricated = agg.IsFixedBufferStruct = true;
+            agg.TypeVariables = BSYMMGR.EmptyTypeArray;
+            agg.AllTypeVariables = decl.AggSym.AllTypeVariables ?? BSYMMGR.EmptyTypeArray;
+            agg.Interfaces = agg.AllInterfaces = BSYMMGR.EmptyTypeArray;
+            compiler.SetBaseType(agg, PT(PREDEFTYPE.VALUE));
+            agg.AggState = AggStateEnum.Prepared;
+            MEMBVARSYM first = SymMgr.CreateGlobalSym(SYMKIND.MEMBVARSYM, "FixedElementField", agg) as MEMBVARSYM;
+            first.TypeSym = elem;
+            first.Access = ACCESS.PUBLIC;
+            first.ContainingAggDeclSym = aggDecl;
+            first.IsFabricated = first.IsAssigned = first.IsReferenced = true;
+            field.FixedAggSym = agg;
+            field.IsUnevaled = field.IsAssigned = true;
+        }
+
+        private CONSTVAL CheckFixedLength(MEMBVARSYM field, BASENODE node, CONSTVAL length)
+        {
+            TYPESYM elem = (field.TypeSym as PTRSYM).BaseTypeSym;
+            if (length != null && (length.GetInt() <= 0 || (long)length.GetInt() * PrimitiveSize(elem) > int.MaxValue))
+            {
+                compiler.Error(node, length.GetInt() <= 0 ? CSCERRID.ERR_InvalidFixedArraySize : CSCERRID.ERR_FixedOverflow, new ErrArg(length.GetInt()), new ErrArg(elem));
+                return null;
+            }
+            return length;
+        }
+
+        /// <summary>
+        /// Pointer types (also as array elements) need an unsafe context and an unmanaged element type.
+        /// </summary>
+        private void CheckPointerType(TYPESYM type, BASENODE node)
+        {
+            while (type.IsARRAYSYM)
+            {
+                type = (type as ARRAYSYM).ElementTypeSym;
+            }
+            if (type.IsPTRSYM && CheckUnsafe(node))
+            {
+                CheckManaged((type as PTRSYM).GetMostBaseType(), node);
+            }
+        }
+
+        /// <summary>
+        /// Reports ERR_ManagedAddr for a managed type: reference types, type parameters, constructed
+        /// types and structs with a field of a managed type.
+        /// </summary>
+        private bool CheckManaged(TYPESYM type, BASENODE node)
+        {
+            if (!IsManaged(type))
+            {
+                return true;
+            }
+            compiler.Error(node, CSCERRID.ERR_ManagedAddr, new ErrArg(type));
+            return false;
+        }
+
+        private bool IsManaged(TYPESYM type)
+        {
+            if (type.IsPTRSYM || type.IsVOIDSYM || type.IsERRORSYM || type.IsSimpleOrEnum())
+            {
+                return false;
+            }
+            AGGSYM agg = type.IsAGGTYPESYM && type.IsValueType() && TypeArray.Size((type as AGGTYPESYM).AllTypeArguments) == 0 ? type.GetAggregate() : null;
+            if (agg == null || agg.IsManagedStruct || agg.IsUnmanagedStruct)
+            {
+                return agg == null || agg.IsManagedStruct;
+            }
+            compiler.EnsureState(agg, AggStateEnum.Prepared);
+            agg.IsUnmanagedStruct = true;
+            for (SYM sym = agg.FirstChildSym; sym != null; sym = sym.NextSym)
+            {
+                MEMBVARSYM field = sym as MEMBVARSYM;
+                if (field != null && !field.IsStatic && IsManaged(field.TypeSym))
+                {
+                    agg.IsUnmanagedStruct = false;
+                    return agg.IsManagedStruct = true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -129,7 +273,7 @@ namespace Pelnorex
             return expr;
         }
 
-        private static int PrimitiveSize(TYPESYM type)
+        internal static int PrimitiveSize(TYPESYM type)
         {
             if (type.IsPTRSYM)
             {
@@ -241,7 +385,9 @@ namespace Pelnorex
                 }
                 local.IsNonWriteable = true;
                 NoteAssigned(local, NewError(v));
+                fixedInit = true;
                 EXPR init = BindExpr(v.ArgumentsNode);
+                fixedInit = false;
                 if (!init.IsOK)
                 {
                     continue;
@@ -314,7 +460,7 @@ namespace Pelnorex
         {
             TYPESYM elem = BindType(node.TypeNode);
             EXPR count = BindRValue(node.ArgumentsNode);
-            if (elem.IsERRORSYM || !count.IsOK || !CheckUnsafe(node))
+            if (elem.IsERRORSYM || !count.IsOK || !CheckUnsafe(node) || !CheckManaged(elem, node))
             {
                 return NewError(node);
             }

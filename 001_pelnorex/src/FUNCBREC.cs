@@ -238,7 +238,7 @@ namespace Pelnorex
             methInfo.HasReturnAsLeave = checker.HasReturnAsLeave;
             if (block.ReachableEnd() && methSym.ReturnTypeSym != null && !methSym.ReturnTypeSym.IsVOIDSYM && !methInfo.IsIterator)
             {
-                compiler.Error(EndNode(methSym.ParseTreeNode), CSCERRID.ERR_ReturnExpected, new ErrArg(methSym));
+                compiler.Error(methSym.ParseTreeNode is METHODNODE ? (methSym.ParseTreeNode as METHODNODE).NameNode : EndNode(methSym.ParseTreeNode), CSCERRID.ERR_ReturnExpected, new ErrArg(methSym));
             }
             CheckDefiniteAssignment(block);
             foreach (EXPRLABEL label in userLabels)
@@ -346,7 +346,7 @@ namespace Pelnorex
                 CONSTVAL value = null;
                 if (valueNode != null)
                 {
-                    EXPR expr = BindConstantValue(valueNode, enumNode != null ? field.TypeSym.UnderlyingType() : field.TypeSym);
+                    EXPR expr = BindConstantValue(valueNode, enumNode != null ? field.TypeSym.UnderlyingType() : field.IsFixed ? PT(PREDEFTYPE.INT) : field.TypeSym);
                     if (expr != null)
                     {
                         value = (expr as EXPRCONSTANT).ConstVal;
@@ -356,7 +356,7 @@ namespace Pelnorex
                 {
                     value = NextEnumValue(field, enumNode);
                 }
-                field.ConstVal = value;
+                field.ConstVal = field.IsFixed ? CheckFixedLength(field, valueNode, value) : value;
                 field.IsUnevaled = false;
                 return value != null;
             }

@@ -59,13 +59,8 @@ namespace Pelnorex
 				}
 				hadDebuggable = binder.HadDebuggable;
 			}
-			// A caller that collects permission sets wants only the user attributes; synthesized
-			// attributes are added just in the other call.
-			if (permissionSets != null)
-			{
-				return;
-			}
 			binder = new GlobalAttrBind(compiler, isModule, contextSym);
+			binder.permissionSets = permissionSets;
 			if (compiler.OptionManager.Unsafe)
 			{
 				// A module gets the bare unverifiable-code attribute; an assembly instead gets a
@@ -78,12 +73,13 @@ namespace Pelnorex
 						binder.ProcessSynthAttr(compiler.GetOptPredefType(PREDEFTYPE.UNVERIFCODEATTRIBUTE, true), compiler.FuncBRec.BindSimplePredefinedAttribute(PREDEFTYPE.UNVERIFCODEATTRIBUTE), null);
 					}
 				}
-				else if (compiler.GetOptPredefType(PREDEFTYPE.UNVERIFCODEATTRIBUTE, false) != null && compiler.GetOptPredefType(PREDEFTYPE.SECURITYPERMATTRIBUTE, false) != null && compiler.GetOptPredefType(PREDEFTYPE.SECURITYACTION, false) != null)
+				else if (permissionSets != null && compiler.GetOptPredefType(PREDEFTYPE.UNVERIFCODEATTRIBUTE, false) != null && compiler.GetOptPredefType(PREDEFTYPE.SECURITYPERMATTRIBUTE, false) != null && compiler.GetOptPredefType(PREDEFTYPE.SECURITYACTION, false) != null)
 				{
 					binder.ProcessSynthAttr(compiler.GetOptPredefType(PREDEFTYPE.SECURITYPERMATTRIBUTE, true), compiler.FuncBRec.BindSimplePredefinedAttribute(PREDEFTYPE.SECURITYPERMATTRIBUTE, compiler.FuncBRec.BindSkipVerifyArgs()), compiler.FuncBRec.BindSkipVerifyNamedArgs());
 				}
 			}
-			if (!isModule)
+			// A caller that collects permission sets gets only those; the other attributes are added in the other call.
+			if (!isModule && permissionSets == null)
 			{
 				// A Debuggable attribute written by the user takes the place of the generated one.
 				if (!hadDebuggable && compiler.BuildAssembly)
@@ -117,6 +113,11 @@ namespace Pelnorex
 			HadDebuggable = false;
 			this.isModule = isModule;
 			Init(this.isModule ? AttributeTargets.Module : AttributeTargets.Assembly, context);
+		}
+		// The pass before the assembly is defined gathers only the permission sets; the later one binds the rest.
+		protected override bool BindAttr(ATTRNODE attr)
+		{
+			return (permissionSets != null) == attributeTypeSym.IsSecurityAttribute() && base.BindAttr(attr);
 		}
 		protected override void VerifyAndEmitPredef(ATTRNODE attrNode)
 		{
@@ -214,7 +215,7 @@ namespace Pelnorex
 			OUTFILESYM outFileSym;
 			// A namespace declaration context reaches its output file through its input file; any
 			// other context must be the output file itself.
-			if (contextSym.Kind == SYMKIND.NSDECLSYM)
+			if (contextSym != null && contextSym.Kind == SYMKIND.NSDECLSYM)
 			{
 				outFileSym = contextSym.GetInputFile().GetOutFileSym();
 			}
@@ -222,11 +223,14 @@ namespace Pelnorex
 			{
 				outFileSym = contextSym as OUTFILESYM;
 			}
-			if (outFileSym == null || outFileSym.AssemblyBuilderEx == null)
+			if (isModule && outFileSym != null && outFileSym.ModuleBuilderEx != null)
 			{
-				return;
+				outFileSym.ModuleBuilderEx.ModuleBuilder.SetCustomAttribute(caBuilder);
 			}
-			outFileSym.AssemblyBuilderEx.SetCustomAttribute(caBuilder);
+			else if (!isModule && outFileSym != null && outFileSym.AssemblyBuilderEx != null)
+			{
+				outFileSym.AssemblyBuilderEx.SetCustomAttribute(caBuilder);
+			}
 		}
 		internal void ProcessAssemblyAttribute(string attrName, object[] posArgs)
 		{

@@ -1269,6 +1269,10 @@ namespace Pelnorex
             {
                 il.Emit(Castclass, T(cast.TypeSym));
             }
+            else if (cast.TypeSym.IsPTRSYM && cast.Operand.TypeSym.IsReferenceType())
+            {
+                il.Emit(Conv_U);
+            }
             else
             {
                 GenConversion(cast.Operand.TypeSym.FundamentalType(), cast.TypeSym.FundamentalType(), (cast.Flags & EXPRFLAG.CHECKOVERFLOW) != 0);

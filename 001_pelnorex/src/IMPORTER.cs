@@ -23,6 +23,7 @@ namespace Pelnorex
         private readonly CAssemblySet assemblySet = new CAssemblySet();
         private readonly Dictionary<Type, AGGSYM> typeToAgg = new Dictionary<Type, AGGSYM>();
         private readonly Dictionary<Assembly, INFILESYM> assemblyToFile = new Dictionary<Assembly, INFILESYM>();
+        private Assembly moduleStub;
         private readonly Dictionary<Assembly, INFILESYM> unresolvedFiles = new Dictionary<Assembly, INFILESYM>();
         private readonly Dictionary<(NSSYM, INFILESYM), NSDECLSYM> nsDecls = new Dictionary<(NSSYM, INFILESYM), NSDECLSYM>();
 
@@ -72,8 +73,7 @@ namespace Pelnorex
             string path = infile.FileInfo != null ? infile.FileInfo.FullName : infile.Name;
             if (infile.IsModule)
             {
-                compiler.Error(CSCERRID.FTL_MetadataCantOpenFile, new ErrArg(path), new ErrArg("a module cannot be loaded without its assembly by this runtime"));
-                return false;
+                return OpenModule(infile, path, outputName);
             }
             Exception excp;
             Assembly asm = CAssemblyEx.LoadFrom(CAssemblyEx.LoadMethod.LoadFrom, path, out excp);
@@ -106,6 +106,52 @@ namespace Pelnorex
                     infile.AddInternalsVisibleTo(UAIDConstants.Primary);
                     compiler.RecordAssemblyRefToOutput(friend.AssemblyName, infile, true);
                 }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The added modules are loaded together when the first is opened (CModuleEx.LoadModules).
+        /// </summary>
+        private bool OpenModule(INFILESYM infile, string path, string outputName)
+        {
+            try
+            {
+                AssemblyName.GetAssemblyName(path);
+                compiler.Error(CSCERRID.ERR_AddModuleAssembly, new ErrArg(path));
+                return false;
+            }
+            catch (Exception)
+            {
+            }
+            Exception excp = null;
+            if (moduleStub == null)
+            {
+                List<string> paths = new List<string>();
+                InFileIterator files = new InFileIterator();
+                for (INFILESYM file = files.Reset(SymMgr.MetadataFileRootSym); file != null; file = files.Next())
+                {
+                    if (file.IsModule && file.FileInfo != null)
+                    {
+                        paths.Add(file.FileInfo.FullName);
+                    }
+                }
+                moduleStub = CModuleEx.LoadModules(outputName ?? "stub", paths, out excp);
+            }
+            Module mod = moduleStub == null ? null : moduleStub.GetModule(Path.GetFileName(path));
+            if (mod == null)
+            {
+                compiler.Error(CSCERRID.FTL_MetadataCantOpenFile, new ErrArg(path), new ErrArg(excp == null ? "" : excp.Message));
+                return false;
+            }
+            CModuleEx moduleEx = new CModuleEx(compiler.Controller);
+            moduleEx.Module = mod;
+            moduleEx.SetName(Path.GetFileNameWithoutExtension(path));
+            moduleEx.SetFile(new FileInfo(path));
+            infile.SetMetadataFile(moduleEx);
+            if (!assemblyToFile.ContainsKey(mod.Assembly))
+            {
+                assemblyToFile.Add(mod.Assembly, infile);
             }
             return true;
         }

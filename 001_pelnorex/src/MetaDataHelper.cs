@@ -75,11 +75,11 @@ namespace Pelnorex
                     }
                     else if (agg.ParentSym.IsNSSYM)
                     {
-                        int start = sb.Length;
-                        (agg.ParentSym as NSSYM).GetQualifiedName(sb);
-                        if (sb.Length > start)
+                        StringBuilder ns = new StringBuilder();
+                        (agg.ParentSym as NSSYM).GetQualifiedName(ns);
+                        if (ns.Length > 0)
                         {
-                            sb.Append('.');
+                            sb.Append(ns).Append('.');
                         }
                     }
                     sb.Append(agg.Name);

@@ -214,9 +214,7 @@ namespace Pelnorex
         {
             if (this.AssemblyBuilderEx == null)
                 return;
-            // Win32 resources are only added when a resource file was given.
-            if (this.Win32ResourceFileInfo != null)
-                this.AssemblyBuilderEx.DefineUnmanagedEmbeddedResources(this.Win32ResourceFileInfo);
+            this.AssemblyBuilderEx.DefineUnmanagedEmbeddedResources(this.Win32ResourceFileInfo, this.Win32IconFileInfo);
         }
     }
 }

@@ -212,6 +212,8 @@ namespace Pelnorex
         }
         protected void EmitParamProps()
         {
+            if (paramInfo.ParameterBuilder == null && methodSym.MethodBuilder == null && methodSym.ConstructorBuilder != null && index > 0)
+                paramInfo.ParameterBuilder = methodSym.ConstructorBuilder.DefineParameter(index, paramInfo.GetParameterAttributes(), paramInfo.Name);
             compiler.Emitter.EmitParamProp(methodSym.MethodBuilder, index, paramTypeSym, paramInfo, hasDefaultValue, etDefaultValue, blob);
         }
         protected void EmitPredefAttrs()

@@ -63,7 +63,7 @@ namespace Pelnorex
             new Info("System.ValueType", true, 0, FUNDTYPE.REF, "", null, 0, PREDEFATTR.UNKNOWN),
             new Info("System.Enum", true, 0, FUNDTYPE.REF, "", null, 0, PREDEFATTR.UNKNOWN),
             new Info("System.Security.Permissions.SecurityAttribute", false, 0, FUNDTYPE.REF, "", null, 0, PREDEFATTR.UNKNOWN),
-            new Info("System.Security.Permissions.CodeAccessSecurityAttribute", false, 0, FUNDTYPE.REF, "", null, 0, PREDEFATTR.UNKNOWN),
+            new Info("System.Security.Permissions.SecurityPermissionAttribute", false, 0, FUNDTYPE.REF, "", null, 0, PREDEFATTR.UNKNOWN),
             new Info("System.Security.UnverifiableCodeAttribute", false, 0, FUNDTYPE.REF, "", null, 0, PREDEFATTR.UNKNOWN),
             new Info("System.Diagnostics.DebuggableAttribute", false, 0, FUNDTYPE.REF, "", null, 0, PREDEFATTR.DEBUGGABLE),
             new Info("System.MarshalByRefObject", false, 0, FUNDTYPE.REF, "", null, 0, PREDEFATTR.UNKNOWN),

@@ -13,6 +13,14 @@ namespace Pelnorex
     /// </summary>
     internal static class SymUtil
     {
+        /// <summary>
+        /// An imported internal type that the output may not see (no InternalsVisibleTo names it).
+        /// </summary>
+        internal static bool IsHiddenImport(AGGSYM agg)
+        {
+            return !agg.IsSource && agg.Access == ACCESS.INTERNAL && !agg.InternalsVisibleTo(UAIDConstants.Primary);
+        }
+
         internal static Type GetSystemTypeFromSym(TYPESYM typeSym, AGGSYM tvAggSym, METHSYM tvMethodSym, bool created = false)
         {
             if (typeSym == null)
@@ -26,7 +34,7 @@ namespace Pelnorex
                         AGGTYPESYM ats = typeSym as AGGTYPESYM;
                         AGGSYM agg = ats.GetAggregate();
                         Type type = created ? agg.Type : agg.TypeBuilder ?? agg.Type;
-                        if (type == null || ats.AllTypeArguments == null || ats.AllTypeArguments.Count == 0)
+                        if (type == null || ats.AllTypeArguments == null || ats.AllTypeArguments.Count == 0 || ats.AllTypeArguments[0].IsTYVARSYM && ats.AllTypeArguments[0].ParentSym == null)
                         {
                             return type;
                         }

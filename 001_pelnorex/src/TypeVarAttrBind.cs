@@ -19,6 +19,9 @@ namespace Pelnorex
             {
                 TYVARSYM typeVar = typeVariables.ItemAsTYVARSYM(i);
                 TypeVarAttrBind binder = new TypeVarAttrBind(compiler, typeVar, null);
+                Type[] builders = firstDeclSym is METHSYM ? (firstDeclSym as METHSYM).GenericParameterTypes : typeVar.ClassSym.GenericParameterTypes;
+                int at = typeVar.IsMethodTypeVariable ? typeVar.Index : typeVar.TotalIndex;
+                binder.TypeParameterBuilder = builders != null && at >= 0 && at < builders.Length ? builders[at] as GenericTypeParameterBuilder : null;
 
                 foreach (ATTRINFO attr in typeVar.AttributeList)
                 {

@@ -21,6 +21,22 @@ namespace Pelnorex.Tests
             }
         }
 
+        [Fact]
+        public void PragmaWarningAndLineDirectives()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("w.cs", "class A { static void Main() {\nint a;\n#pragma warning disable 168\nint b;\n#pragma warning restore 168\nint c;\n" +
+                    "#line 100 \"other.cs\"\nint x = \"s\";\n#line default\nint y = \"t\";\n} }\n");
+                string output = run.Compile("/nologo", "w.cs");
+                Assert.Contains("w.cs(2,5): warning CS0168:", output);
+                Assert.DoesNotContain("w.cs(4,", output);
+                Assert.Contains("w.cs(6,5): warning CS0168:", output);
+                Assert.Contains("other.cs(100,9): error CS0029:", output);
+                Assert.Contains("w.cs(10,9): error CS0029:", output);
+            }
+        }
+
         [Theory]
         [InlineData("#if A\nclass C { }\n", "error CS1027:")]
         [InlineData("class C { }\n#define B\n", "error CS1032:")]

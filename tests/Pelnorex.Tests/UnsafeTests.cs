@@ -1,0 +1,57 @@
+using Xunit;
+
+namespace Pelnorex.Tests
+{
+    public class UnsafeTests
+    {
+        [Fact]
+        public void FixedBuffersSizeofAndPointersRun()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("u.cs", @"using System;
+unsafe struct FB { public fixed int A[4]; public int B; }
+struct S { public int X; public long Y; }
+class H { public FB F; }
+class P
+{
+    unsafe static void Main()
+    {
+        FB f = new FB(); f.A[2] = 7; f.B = 1;
+        H h = new H(); int n; fixed (int* p = h.F.A) { p[3] = 5; n = p[3]; }
+        S s; S* ps = &s; ps->X = 3; (*ps).Y = 4;
+        int* a = stackalloc int[3]; int* b = a + 2; void* v = b;
+        const int k = sizeof(int);
+        Console.WriteLine(""{0} {1} {2} {3} {4} {5} {6} {7}"", f.A[2] + f.B + n, sizeof(FB), sizeof(S), k, s.X + s.Y, b - a, b > a, (int*)(long)v == b);
+        Console.WriteLine(typeof(FB).GetField(""A"").FieldType.Name);
+    }
+}
+");
+                Assert.DoesNotContain("error", run.Compile("/nologo", "/unsafe", "u.cs"));
+                Assert.Equal("13 20 16 4 7 2 True True\n<A>e__FixedBuffer\n", run.Mono("u.exe"));
+            }
+        }
+
+        [Theory]
+        [InlineData("/nologo", "unsafe class C { }", "u.cs(1,14): error CS0227:")]
+        [InlineData("/nologo", "class C { void M() { unsafe { } } }", "u.cs(1,22): error CS0227:")]
+        [InlineData("/unsafe", "class C { void M() { int* p = null; } }", "error CS0214:")]
+        [InlineData("/unsafe", "class C { int* f; }", "error CS0214:")]
+        [InlineData("/unsafe", "unsafe class C { void M() { string* p = null; } }", "error CS0208:")]
+        [InlineData("/unsafe", "unsafe class C { int f; void M() { int* p = &f; } }", "error CS0212:")]
+        [InlineData("/unsafe", "unsafe class C { void M() { int x = 1; fixed (int* p = &x) { } } }", "error CS0213:")]
+        [InlineData("/unsafe", "unsafe class C { fixed int A[4]; }", "error CS1642:")]
+        [InlineData("/unsafe", "unsafe struct S { fixed int A[0]; }", "error CS1665:")]
+        [InlineData("/unsafe", "unsafe struct S { fixed int A[2]; int M() { return A[0]; } }", "error CS1666:")]
+        public void UnsafeMistakesAreReported(string option, string source, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("u.cs", source);
+                string output = run.Compile(option, "/nologo", "/t:library", "u.cs");
+                Assert.Contains(expected, output);
+                Assert.Equal(1, output.Split(new[] { " error " }, System.StringSplitOptions.None).Length - 1);
+            }
+        }
+    }
+}
