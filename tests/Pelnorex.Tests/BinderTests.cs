@@ -64,14 +64,14 @@ namespace Pelnorex.Tests
         }
 
         [Theory]
-        [InlineData("static void T() { CRef<int> x = null; }", "(5,19): error CS0452")]
-        [InlineData("static void T() { CVal<string> x = null; }", "(5,19): error CS0453")]
-        [InlineData("static void T() { CVal<int?> x = null; }", "(5,19): error CS0453")]
-        [InlineData("static void T() { CNew<NoCtor> x = null; }", "(5,19): error CS0310")]
-        [InlineData("static void T() { CBase<string> x = null; }", "(5,19): error CS0309")]
-        [InlineData("static void T() { G<int>(); }", "(5,19): error CS0309")]
-        [InlineData("static void T() { Pair(1, \"s\"); }", "(5,19): error CS0411")]
-        [InlineData("static void T() { Make(); }", "(5,19): error CS0411")]
+        [InlineData("static void T() { CRef<int> x = null; }", "(6,19): error CS0452")]
+        [InlineData("static void T() { CVal<string> x = null; }", "(6,19): error CS0453")]
+        [InlineData("static void T() { CVal<int?> x = null; }", "(6,19): error CS0453")]
+        [InlineData("static void T() { CNew<NoCtor> x = null; }", "(6,19): error CS0310")]
+        [InlineData("static void T() { CBase<string> x = null; }", "(6,19): error CS0309")]
+        [InlineData("static void T() { G<int>(); }", "(6,19): error CS0309")]
+        [InlineData("static void T() { Pair(1, \"s\"); }", "(6,19): error CS0411")]
+        [InlineData("static void T() { Make(); }", "(6,19): error CS0411")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"

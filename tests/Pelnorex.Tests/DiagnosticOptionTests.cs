@@ -15,7 +15,7 @@ namespace Pelnorex.Tests
                 Assert.Contains("'y'", output);
                 Assert.Contains("e.cs(6,20): error CS0029:", output);
                 Assert.Contains("e.cs(8,34): error CS0165:", output);
-                Assert.Contains("e.cs(10,13): error CS0161:", output);
+                Assert.Contains("e.cs(10,9): error CS0161:", output);
                 Assert.Equal(1, run.ExitCode);
                 Assert.False(System.IO.File.Exists(System.IO.Path.Combine(run.Dir, "e.exe")));
                 run.Write("s.cs", "class A { static void Main() { int z = 1 } }");
