@@ -339,7 +339,7 @@ namespace Pelnorex
             }
             catch (Exception ex)
             {
-                compiler.Error(attrNode, ERRORKIND.ERROR, ex); System.Console.Error.WriteLine(ex); //DBG
+                compiler.Error(attrNode, ERRORKIND.ERROR, ex);
             }
         }
 

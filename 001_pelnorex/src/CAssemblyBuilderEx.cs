@@ -290,7 +290,12 @@ namespace Pelnorex
             }
             try
             {
-                AssemblyBuilder.Save(fileInfo.Name, PEKind, Machine);
+                bool wide = (PEKind & PortableExecutableKinds.PE32Plus) != 0;
+                AssemblyBuilder.Save(fileInfo.Name, wide ? PortableExecutableKinds.ILOnly : PEKind, wide ? ImageFileMachine.I386 : Machine);
+                if (wide)
+                {
+                    WidenToPE32Plus(fileInfo.FullName);
+                }
                 return true;
             }
             catch (Exception ex)
@@ -298,6 +303,37 @@ namespace Pelnorex
                 controller.Compiler.Error(CSCERRID.ERR_OutputWriteFailed, new ErrArg(fileInfo.FullName), new ErrArg(ex.Message));
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The runtime's writer makes only 32-bit images, so the optional header is rewritten as
+        /// PE32+ (8-byte image base and stack and heap sizes, no base of data): 16 bytes longer,
+        /// with the section table moved into the padding before the first section.
+        /// </summary>
+        private void WidenToPE32Plus(string path)
+        {
+            byte[] b = File.ReadAllBytes(path);
+            int pe = BitConverter.ToInt32(b, 0x3c), opt = pe + 24, tail = 132 + 40 * BitConverter.ToUInt16(b, pe + 6);
+            if (opt + 108 + tail > BitConverter.ToInt32(b, opt + 60))
+            {
+                throw new NotSupportedException(PEKind.ToString());
+            }
+            byte[] wide = new byte[108 + tail];
+            Array.Copy(b, opt, wide, 0, 24);
+            Array.Copy(b, opt + 28, wide, 24, 4);
+            Array.Copy(b, opt + 32, wide, 32, 44);
+            for (int i = 0; i < 4; ++i)
+            {
+                Array.Copy(b, opt + 76 + 4 * i, wide, 76 + 8 * i, 4);
+            }
+            Array.Copy(b, opt + 92, wide, 108, tail);
+            wide[0] = 0x0b;
+            wide[1] = 0x02;
+            wide.CopyTo(b, opt);
+            BitConverter.GetBytes((ushort)Machine).CopyTo(b, pe + 4);
+            BitConverter.GetBytes((ushort)240).CopyTo(b, pe + 20);
+            BitConverter.GetBytes((ushort)(BitConverter.ToUInt16(b, pe + 22) & ~0x100 | 0x20)).CopyTo(b, pe + 22);
+            File.WriteAllBytes(path, b);
         }
 
         private void ReportError(Exception ex)

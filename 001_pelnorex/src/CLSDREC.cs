@@ -572,6 +572,10 @@ namespace Pelnorex
                 foreach (BASENODE arg in Nodes(generic.ParametersNode))
                 {
                     args.Add(BindType(arg as TYPEBASENODE, ctx));
+                    if (args[args.Count - 1].IsPTRSYM)
+                    {
+                        compiler.Error(arg, CSCERRID.ERR_BadTypeArgument, new ErrArg(args[args.Count - 1]));
+                    }
                 }
             }
             else if (name is OPENNAMENODE)
@@ -1072,7 +1076,7 @@ namespace Pelnorex
         {
             if (type != null && !IsAtLeastAsVisible(type, sym))
             {
-                compiler.ErrorRef(errNode, err, new ErrArgRef(sym), new ErrArgRef(type));
+                compiler.ErrorRef(ErrNodeOf(sym.IsAGGSYM ? (sym as AGGSYM).FirstDeclSym : sym) ?? errNode, err, new ErrArgRef(sym), new ErrArgRef(type));
             }
             if (type != null && type.IsUnsafe() && !(sym is MEMBVARSYM ? (sym as MEMBVARSYM).IsUnsafe : sym is METHPROPSYM ? (sym as METHPROPSYM).IsUnsafe
                 : sym is EVENTSYM ? (sym as EVENTSYM).IsUnsafe : sym is AGGSYM && (sym as AGGSYM).FirstDeclSym.IsUnsafe))
@@ -1178,7 +1182,10 @@ namespace Pelnorex
                         {
                             compiler.Error(node, CSCERRID.ERR_StaticClassInterfaceImpl, new ErrArg(ats), new ErrArg(agg));
                         }
-                        CheckVisible(ats, agg, node, CSCERRID.ERR_BadVisBaseInterface);
+                        if (agg.IsInterface)
+                        {
+                            CheckVisible(ats, agg, node, CSCERRID.ERR_BadVisBaseInterface);
+                        }
                         ifaces.Add(ats);
                     }
                     else if (!agg.IsClass)
@@ -1661,7 +1668,8 @@ namespace Pelnorex
             }
             for (SYM other = SymMgr.LookupAggMember(sym.Name, agg, SYMBMASK.ALL); other != null && other != sym; other = other.NextSameNameSym)
             {
-                if ((other.IsMEMBVARSYM && (other as MEMBVARSYM).IsEvent) || (sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsEvent))
+                if ((other.IsMEMBVARSYM && (other as MEMBVARSYM).IsEvent) || (sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsEvent)
+                    || (sym.IsMETHSYM && other.IsMETHSYM && (sym as METHSYM).IsAnyAccessor && (other as METHSYM).IsAnyAccessor))
                 {
                     continue;
                 }
@@ -1677,7 +1685,7 @@ namespace Pelnorex
                             (m1.HasNoBody ? m1 : m2).PartialMethodImplSym = m1.HasNoBody ? m2 : m1;
                             continue;
                         }
-                        compiler.Error(errNode, refOut ? CSCERRID.ERR_OverloadRefOut : m1 != null && m1.IsPartialMethod && m2.IsPartialMethod && !m1.HasNoBody && !m2.HasNoBody ? CSCERRID.ERR_MultiplePartialMethodImplementation : CSCERRID.ERR_MemberAlreadyExists, new ErrArg(sym.Name), new ErrArg(agg));
+                        compiler.Error(errNode, refOut ? CSCERRID.ERR_OverloadRefOut : m1 != null && m1.IsPartialMethod && m2.IsPartialMethod && !m1.HasNoBody && !m2.HasNoBody ? CSCERRID.ERR_MultiplePartialMethodImplementation : CSCERRID.ERR_MemberAlreadyExists, new ErrArg(sym.IsPROPSYM ? "this" : sym.Name), new ErrArg(agg));
                         return;
                     }
                     continue;
@@ -3350,7 +3358,7 @@ namespace Pelnorex
         private void CompileAggregate(AGGSYM agg)
         {
             AttrBind.CompileAndEmitSym(compiler, agg);
-            if (agg.TypeVariables.Count > 0)
+            if (agg.TypeVariables.Count > 0 && !agg.IsFabricated)
             {
                 TypeVarAttrBind.CompileParamList(compiler, agg.FirstDeclSym, agg.TypeVariables);
             }

@@ -40,7 +40,8 @@ namespace Pelnorex
             }
             catch (Exception ex)
             {
-                excp = ex;
+                // A file that is no module fails with an empty message.
+                excp = ex.Message.Length > 0 ? ex : new BadImageFormatException();
                 return null;
             }
             finally

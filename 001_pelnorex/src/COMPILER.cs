@@ -2091,7 +2091,7 @@ namespace Pelnorex
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.ToString()); //DBG
+                Console.WriteLine(e.Message);
             }
             finally
             {
@@ -5701,10 +5701,9 @@ namespace Pelnorex
                     confLibPathList = new List<string>();
                 }
 
-                if (Config.AdditionalLibPaths.Length != 0)
-                {
-                    confLibPathList.AddRange(Config.AdditionalLibPaths);
-                }
+                int optionCount = confLibPathList.Count;
+                confLibPathList = new List<string>(confLibPathList);
+                confLibPathList.AddRange(Config.AdditionalLibPaths);
 
                 for (int i = 0; i < confLibPathList.Count; ++i)
                 {
@@ -5712,6 +5711,11 @@ namespace Pelnorex
                         dirInfo != null && dirInfo.Exists)
                     {
                         libPathList.Add(dirInfo);
+                    }
+                    else
+                    {
+                        Error(CSCERRID.WRN_InvalidSearchPathDir, new ErrArg(confLibPathList[i]), new ErrArg(i < optionCount ? ResNo.CSCSTR_LIB_OPTION : ResNo.CSCSTR_LIB_ENV),
+                            exception != null ? new ErrArg(exception.Message) : new ErrArg(ResNo.CSCSTR_DirectoryNotFound));
                     }
                 }
 

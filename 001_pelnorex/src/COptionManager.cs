@@ -520,7 +520,7 @@ namespace Pelnorex
                 return;
             if (!info.Exists)
             {
-                controller.ReportError(CSCERRID.ERR_FileNotFound, new ErrArg(parts[0]));
+                controller.ReportError(CSCERRID.ERR_CantReadResource, new ErrArg(parts[0]), new ErrArg(new FileNotFoundException().Message));
                 return;
             }
             string logicalName = parts.Length > 1 && parts[1].Length > 0 ? parts[1] : info.Name;

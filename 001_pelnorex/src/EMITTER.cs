@@ -593,6 +593,10 @@ namespace Pelnorex
                     EmitTypeVarBounds(meth.TypeVariables, meth.GenericParameterTypes, agg, meth);
                 }
                 meth.MethodBuilder = builder;
+                if ((meth.GetParseTree() as METHODNODE)?.IsExtensionMethod == true)
+                {
+                    builder.SetCustomAttribute(new CustomAttributeBuilder(typeof(System.Runtime.CompilerServices.ExtensionAttribute).GetConstructor(Type.EmptyTypes), new object[0]));
+                }
                 builder.SetSignature(GetType(meth.ReturnTypeSym, agg, meth), null, null, GetParamTypes(meth, agg), null, null);
                 if (agg.IsDelegate)
                 {

@@ -284,6 +284,7 @@ namespace Pelnorex
             {
                 return;
             }
+            NoteCaptured(local, tree);
             if (local.IsThis && parentAgg.IsStruct)
             {
                 compiler.Error(tree, CSCERRID.ERR_ThisStructNotInAnonMeth);
@@ -329,11 +330,6 @@ namespace Pelnorex
             if (anonMethods.Count == 0)
             {
                 return true;
-            }
-            if (TypeArray.Size(methSym.TypeVariables) > 0)
-            {
-                compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_FeatureNYI, new ErrArg("anonymous functions in generic methods"));
-                return false;
             }
             displays.Clear();
             anonUses.Clear();
@@ -484,8 +480,7 @@ namespace Pelnorex
             agg.IsSealed = true;
             agg.IsFabricated = true;
             agg.SymbolManager = SymMgr;
-            agg.TypeVariables = BSYMMGR.EmptyTypeArray;
-            agg.AllTypeVariables = parentAgg.AllTypeVariables ?? BSYMMGR.EmptyTypeArray;
+            SetFabricatedTypeVars(agg);
             agg.Interfaces = agg.AllInterfaces = BSYMMGR.EmptyTypeArray;
             compiler.SetBaseType(agg, PT(PREDEFTYPE.OBJECT));
             agg.AggState = AggStateEnum.Prepared;
@@ -556,7 +551,7 @@ namespace Pelnorex
             meth.ContainingAggDeclSym = hostAgg.FirstDeclSym;
             meth.IsStatic = frame.Host == null && !info.UsesThis;
             meth.MethodKind = MethodKindEnum.Anonymous;
-            meth.TypeVariables = BSYMMGR.EmptyTypeArray;
+            meth.TypeVariables = frame.Host != null ? BSYMMGR.EmptyTypeArray : methSym.TypeVariables;
             meth.ParameterTypes = info.ParameterArray;
             meth.ReturnTypeSym = info.ReturnTypeSym;
             meth.ParseTreeNode = info.ParseTreeNode;
@@ -714,7 +709,7 @@ namespace Pelnorex
                         AnonMethInfo info = (expr as EXPRANONMETH).AnonymousMethodInfo;
                         Frame target = frames[info];
                         EXPR obj = target.Host != null ? DisplayFrom(frame, target.Host) : info.MethodSym.IsStatic ? null : ThisFrom(frame);
-                        return NewDelegate(expr.TreeNode, info.DelegateTypeSym, new MethWithInst(info.MethodSym, target.Host != null ? target.Host.Type : parentAgg.GetThisType(), null), obj);
+                        return NewDelegate(expr.TreeNode, info.DelegateTypeSym, new MethWithInst(info.MethodSym, target.Host != null ? target.Host.Type : parentAgg.GetThisType(), info.MethodSym.TypeVariables), obj);
                     }
             }
             ForEachChild(expr, e => Rewrite(e, frame), st => RewriteStmts(st, frame));

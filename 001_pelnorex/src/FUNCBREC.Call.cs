@@ -400,7 +400,7 @@ namespace Pelnorex
                         continue;
                     }
                     TypeArray ips = SymMgr.SubstTypeArray(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), null, fixedArgs);
-                    if (HasMethodTypeVars(ips))
+                    if (HasMethodTypeVars(ips, meth.TypeVariables))
                     {
                         continue;
                     }
@@ -448,7 +448,7 @@ namespace Pelnorex
             return SymMgr.AllocParams(result);
         }
 
-        private static bool HasMethodTypeVars(TypeArray types)
+        private static bool HasMethodTypeVars(TypeArray types, TypeArray of = null)
         {
             for (int i = 0; i < TypeArray.Size(types); i++)
             {
@@ -457,7 +457,7 @@ namespace Pelnorex
                 {
                     t = t.ParentSym as TYPESYM;
                 }
-                if (t.IsTYVARSYM && (t as TYVARSYM).IsMethodTypeVariable || t.IsAGGTYPESYM && HasMethodTypeVars((t as AGGTYPESYM).AllTypeArguments))
+                if (t.IsTYVARSYM && (t as TYVARSYM).IsMethodTypeVariable && (of == null || of.List.Contains(t)) || t.IsAGGTYPESYM && HasMethodTypeVars((t as AGGTYPESYM).AllTypeArguments, of))
                 {
                     return true;
                 }

@@ -220,6 +220,7 @@ namespace Pelnorex
             {
                 obj.Flags &= ~EXPRFLAG.BASECALL;
             }
+            unrefField = field.IsReferenced ? null : field;
             field.IsReferenced = true;
             if (IsErrorType(type))
             {
@@ -647,6 +648,11 @@ namespace Pelnorex
         private EXPR BindNewObject(BASENODE tree, AGGTYPESYM type, List<EXPR> args)
         {
             AGGSYM agg = type.GetAggregate();
+            if (agg.IsInterface && agg.IsComImport && agg.UnderlyingTypeSym is AGGTYPESYM)
+            {
+                EXPR made = BindNewObject(tree, agg.UnderlyingTypeSym as AGGTYPESYM, args);
+                return made.IsOK ? MustCast(made, type, tree) : made;
+            }
             if (agg.IsAbstract || agg.IsInterface)
             {
                 compiler.Error(tree, agg.IsStatic ? CSCERRID.ERR_InstantiatingStaticClass : CSCERRID.ERR_NoNewAbstract, new ErrArg(type));
@@ -999,6 +1005,10 @@ namespace Pelnorex
             if (target != null)
             {
                 target.IsReferenced = wasReferenced;
+            }
+            if (lhs is EXPRFIELD && (lhs as EXPRFIELD).FieldWithType.FieldSym == unrefField)
+            {
+                unrefField.IsReferenced = false;
             }
             EXPR rhs = BindRValue(node.Operand2);
             if (!lhs.IsOK || !rhs.IsOK)

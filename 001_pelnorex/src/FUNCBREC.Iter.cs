@@ -187,9 +187,9 @@ namespace Pelnorex
         /// </summary>
         private EXPRBLOCK LowerIterator(EXPRBLOCK body)
         {
-            if (TypeArray.Size(methSym.TypeVariables) > 0 || anonMethods.Count > 0)
+            if (anonMethods.Count > 0)
             {
-                compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_FeatureNYI, new ErrArg("iterators that are generic methods or contain anonymous functions"));
+                compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_FeatureNYI, new ErrArg("iterators that contain anonymous functions"));
                 return null;
             }
             IterInfo ii = methInfo.IteratorInfo;
@@ -565,13 +565,22 @@ namespace Pelnorex
             agg.Access = ACCESS.PRIVATE;
             agg.IsSealed = true;
             agg.IsFabricated = true;
-            agg.AllTypeVariables = parentAgg.AllTypeVariables ?? BSYMMGR.EmptyTypeArray;
+            SetFabricatedTypeVars(agg);
             agg.Interfaces = agg.AllInterfaces = ifaces;
             compiler.SetBaseType(agg, PT(PREDEFTYPE.OBJECT));
             agg.AggState = AggStateEnum.Prepared;
             compiler.Emitter.EmitAggregateDef(agg);
             compiler.Emitter.EmitAggregateBases(agg);
             return agg;
+        }
+
+        /// <summary>
+        /// A class made for the method takes its type parameters (SymUtil maps them to the class's).
+        /// </summary>
+        private void SetFabricatedTypeVars(AGGSYM agg)
+        {
+            agg.TypeVariables = methSym.TypeVariables ?? BSYMMGR.EmptyTypeArray;
+            agg.AllTypeVariables = SymMgr.ConcatParams(parentAgg.AllTypeVariables ?? BSYMMGR.EmptyTypeArray, agg.TypeVariables);
         }
 
         private MEMBVARSYM NewFabricatedField(AGGSYM agg, string name, TYPESYM type)

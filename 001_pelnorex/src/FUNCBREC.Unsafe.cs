@@ -9,6 +9,19 @@ namespace Pelnorex
     {
         private bool fixedInit;     // binding the initializer of a fixed statement: & and fixed buffers may take movable variables
 
+        private readonly HashSet<LOCVARSYM> addressTaken = new HashSet<LOCVARSYM>(), captured = new HashSet<LOCVARSYM>();
+
+        /// <summary>
+        /// A local used in an anonymous method cannot have its address taken (ERR_LocalCantBeFixedAndHoisted).
+        /// </summary>
+        private void NoteCaptured(LOCVARSYM local, BASENODE tree)
+        {
+            if (captured.Add(local) && addressTaken.Contains(local))
+            {
+                compiler.Error(tree, CSCERRID.ERR_LocalCantBeFixedAndHoisted, new ErrArg(local.Name));
+            }
+        }
+
         private bool CheckUnsafe(BASENODE tree)
         {
             if (!isUnsafe)
@@ -79,8 +92,7 @@ namespace Pelnorex
             {
                 NoteAssigned((target as EXPRLOCAL).LocVarSym, target);
             }
-            MarkAddressTaken(target);
-            return NewBinop(EXPRKIND.ADDR, SymMgr.GetPtrType(target.TypeSym), target, null, node);
+            return MarkAddressTaken(target, node) ? NewBinop(EXPRKIND.ADDR, SymMgr.GetPtrType(target.TypeSym), target, null, node) : NewError(node);
         }
 
         /// <summary>
@@ -106,19 +118,31 @@ namespace Pelnorex
             EXPRFIELD first = New<EXPRFIELD>(EXPRKIND.FIELD, buffer.TreeNode, ptr.BaseTypeSym);
             first.FieldWithType = new FieldWithType(FindMember("FixedElementField", type.GetAggregate(), SYMBMASK.MEMBVARSYM) as MEMBVARSYM, type);
             first.ObjectExpr = buffer;
-            MarkAddressTaken(buffer);
-            return NewBinop(EXPRKIND.ADDR, ptr, first, null, buffer.TreeNode);
+            return MarkAddressTaken(buffer, buffer.TreeNode) ? NewBinop(EXPRKIND.ADDR, ptr, first, null, buffer.TreeNode) : NewError(buffer.TreeNode);
         }
 
         /// <summary>
-        /// Fields whose address is taken count as assigned.
+        /// Fields whose address is taken count as assigned; a local under them must not be used in
+        /// an anonymous method.
         /// </summary>
-        private static void MarkAddressTaken(EXPR target)
+        private bool MarkAddressTaken(EXPR target, BASENODE tree)
         {
-            for (EXPR e = target; e != null && e.Kind == EXPRKIND.FIELD; e = (e as EXPRFIELD).ObjectExpr)
+            EXPR e = target;
+            for (; e != null && e.Kind == EXPRKIND.FIELD; e = (e as EXPRFIELD).ObjectExpr)
             {
                 (e as EXPRFIELD).FieldWithType.FieldSym.IsAssigned = true;
             }
+            LOCVARSYM local = e != null && e.Kind == EXPRKIND.LOCAL && IsFixedVariable(target) ? (e as EXPRLOCAL).LocVarSym : null;
+            if (local != null && captured.Contains(local))
+            {
+                compiler.Error(tree, CSCERRID.ERR_LocalCantBeFixedAndHoisted, new ErrArg(local.Name));
+                return false;
+            }
+            if (local != null)
+            {
+                addressTaken.Add(local);
+            }
+            return true;
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace Pelnorex
         private TYPESYM curSwitchGovern;
         private bool isUnsafe;
         private bool inFieldInit, inCtorPreamble;
-        private MEMBVARSYM evaluatingField;
+        private MEMBVARSYM evaluatingField, unrefField;
         private readonly Stack<bool> unsafeStack = new Stack<bool>();
         private readonly List<LOCVARSYM> userLocals = new List<LOCVARSYM>();
         private readonly List<EXPRLABEL> userLabels = new List<EXPRLABEL>();

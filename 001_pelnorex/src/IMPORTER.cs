@@ -141,7 +141,7 @@ namespace Pelnorex
             Module mod = moduleStub == null ? null : moduleStub.GetModule(Path.GetFileName(path));
             if (mod == null)
             {
-                compiler.Error(CSCERRID.FTL_MetadataCantOpenFile, new ErrArg(path), new ErrArg(excp == null ? "" : excp.Message));
+                compiler.Error(CSCERRID.FTL_MetadataCantOpenFile, new ErrArg(path), new ErrArg((excp ?? new BadImageFormatException()).Message));
                 return false;
             }
             CModuleEx moduleEx = new CModuleEx(compiler.Controller);
@@ -149,6 +149,8 @@ namespace Pelnorex
             moduleEx.SetName(Path.GetFileNameWithoutExtension(path));
             moduleEx.SetFile(new FileInfo(path));
             infile.SetMetadataFile(moduleEx);
+            infile.AddInternalsVisibleTo(UAIDConstants.Primary);
+            SymMgr.GlobalAssemblyBitset.SetBit(UAIDConstants.Primary);
             if (!assemblyToFile.ContainsKey(mod.Assembly))
             {
                 assemblyToFile.Add(mod.Assembly, infile);

@@ -731,6 +731,7 @@ namespace Pelnorex
         CSCSTR_IsAlwaysFalse,
         CSCSTR_IsAlwaysTrue,
         CSCSTR_LIB_ENV,
+        CSCSTR_DirectoryNotFound,
         CSCSTR_LIB_OPTION,
         CSCSTR_LabelNotFound,
         CSCSTR_LabelShadow,

@@ -71,6 +71,11 @@ namespace Pelnorex
                 case SYMKIND.TYVARSYM:
                     {
                         TYVARSYM tv = typeSym as TYVARSYM;
+                        int hoisted = tv.IsMethodTypeVariable && tvAggSym != null && tvAggSym.IsFabricated && tvAggSym.AllTypeVariables != null ? tvAggSym.AllTypeVariables.List.IndexOf(tv) : -1;
+                        if (hoisted >= 0)
+                        {
+                            return created ? tvAggSym.Type.GetGenericArguments()[hoisted] : tvAggSym.GenericParameterTypes[hoisted];
+                        }
                         if (tv.IsMethodTypeVariable)
                         {
                             return tv.GetGenericParameterType(tvMethodSym ?? tv.ParentSym as METHSYM);

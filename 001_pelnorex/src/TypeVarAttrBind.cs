@@ -18,6 +18,8 @@ namespace Pelnorex
             for (int i = 0; i < typeVariables.Count; i++)
             {
                 TYVARSYM typeVar = typeVariables.ItemAsTYVARSYM(i);
+                if (typeVar.AttributeList.Count == 0)
+                    continue;
                 TypeVarAttrBind binder = new TypeVarAttrBind(compiler, typeVar, null);
                 Type[] builders = firstDeclSym is METHSYM ? (firstDeclSym as METHSYM).GenericParameterTypes : typeVar.ClassSym.GenericParameterTypes;
                 int at = typeVar.IsMethodTypeVariable ? typeVar.Index : typeVar.TotalIndex;

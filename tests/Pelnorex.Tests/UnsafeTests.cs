@@ -43,6 +43,8 @@ class P
         [InlineData("/unsafe", "unsafe class C { fixed int A[4]; }", "error CS1642:")]
         [InlineData("/unsafe", "unsafe struct S { fixed int A[0]; }", "error CS1665:")]
         [InlineData("/unsafe", "unsafe struct S { fixed int A[2]; int M() { return A[0]; } }", "error CS1666:")]
+        [InlineData("/unsafe", "unsafe class C { void M() { int x = 1; int* p = &x; System.Action a = () => x++; } }", "error CS1686:")]
+        [InlineData("/unsafe", "unsafe class C { System.Collections.Generic.List<int*> l; }", "error CS0306:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())

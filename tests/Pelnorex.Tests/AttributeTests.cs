@@ -1,0 +1,126 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Pelnorex.Tests
+{
+    /// <summary>
+    /// Attributes: values read back by reflection on every kind of target, the predefined
+    /// attributes' effects and the rules the compiler applies to them.
+    /// </summary>
+    public class AttributeTests
+    {
+        private const string Targets = @"using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+[assembly: AssemblyVersion(""1.2.3.4"")]
+[assembly: AssemblyTitle(""title"")]
+[module: Tag(""mod"")]
+[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+public class TagAttribute : Attribute {
+  public string S; public object V; public Type T; public int[] A;
+  public TagAttribute(string s) { S = s; }
+  public AttributeTargets On { get { return AttributeTargets.Field; } set { S += value; } }
+}
+[Tag(""gen"")] class G<[Tag(""T"")] T> { public void M<[Tag(""U"")] U>() { } }
+class P {
+  [Tag(""f"", V = 3, T = typeof(string), A = new int[] { 1, 2 }, On = AttributeTargets.Enum)] public int F = 0;
+  [Tag(""p"")] public int Prop { get { return 0; } }
+  [Tag(""e""), Tag(""e2"")] public event EventHandler E { add { } remove { } }
+  [return: Tag(""ret"")] public static int R([Tag(""par"")] int x, [Optional, DefaultParameterValue(5)] int y, [In, Out] ref int z, params int[] rest) { return x; }
+  public P(int alpha) { }
+  static string S(object[] a) { string r = """"; foreach (object t in a) r += t is TagAttribute ? ((TagAttribute)t).S + "";"" : """"; return r; }
+  static void Main() {
+    Type p = typeof(P);
+    TagAttribute f = (TagAttribute)p.GetField(""F"").GetCustomAttributes(false)[0];
+    Console.WriteLine(f.S + "" "" + f.V + "" "" + f.T + "" "" + f.A[1]);
+    Console.WriteLine(S(p.GetProperty(""Prop"").GetCustomAttributes(false)) + S(p.GetEvent(""E"").GetCustomAttributes(false)));
+    MethodInfo r = p.GetMethod(""R"");
+    ParameterInfo[] ps = r.GetParameters();
+    Console.WriteLine(S(r.ReturnParameter.GetCustomAttributes(false)) + S(ps[0].GetCustomAttributes(false)) + ps[0].Name);
+    Console.WriteLine(ps[1].IsOptional + "" "" + ps[1].DefaultValue + "" "" + ps[2].IsIn + ps[2].IsOut + "" "" + ps[3].IsDefined(typeof(ParamArrayAttribute), false));
+    Console.WriteLine(p.GetConstructors()[0].GetParameters()[0].Name);
+    Console.WriteLine(S(typeof(G<>).GetCustomAttributes(false)) + S(typeof(G<>).GetGenericArguments()[0].GetCustomAttributes(false)) + S(typeof(G<>).GetMethod(""M"").GetGenericArguments()[0].GetCustomAttributes(false)));
+    Console.WriteLine(S(p.Module.GetCustomAttributes(false)) + "" "" + p.Assembly.GetName().Version);
+    foreach (Type t in new Type[] { typeof(AssemblyTitleAttribute), typeof(System.Runtime.CompilerServices.RuntimeCompatibilityAttribute) })
+      Console.Write(p.Assembly.GetCustomAttributes(t, false).Length);
+    Console.WriteLine();
+  }
+}
+";
+
+        [Fact]
+        public void AttributeValuesAreReadBackOnEveryTarget()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("t.cs", Targets);
+                Assert.Equal("", run.Compile("/nologo", "t.cs"));
+                Assert.Equal("fEnum 3 System.String 2\np;e;e2;\nret;par;x\nTrue 5 TrueTrue True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11\n", run.Mono("t.exe"));
+            }
+        }
+
+        private const string Uses = @"using System;
+using System.Diagnostics;
+class P {
+  [Obsolete(""soft"")] static void W() { }
+  [Obsolete] static int N;
+  [Obsolete(""hard"", true)] static void H() { }
+  [Conditional(""TRACE_ON"")] static void Trace(string s) { Console.WriteLine(s); }
+  static void Main() {
+    W(); N = 1;
+#if HARD
+    H();
+#endif
+    Trace(""traced""); Console.WriteLine(""done"");
+  }
+}
+";
+
+        [Fact]
+        public void ObsoleteWarnsOrFailsAndConditionalCallsVanish()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("u.cs", Uses);
+                string output = run.Compile("/nologo", "u.cs");
+                Assert.Contains("u.cs(9,5): warning CS0618: 'P.W()' is obsolete: 'soft'", output);
+                Assert.Contains("u.cs(9,10): warning CS0612: 'P.N' is obsolete", output);
+                Assert.Equal("done\n", run.Mono("u.exe"));
+                run.Compile("/nologo", "/define:TRACE_ON", "u.cs");
+                Assert.Equal("traced\ndone\n", run.Mono("u.exe"));
+                Assert.Contains("u.cs(11,5): error CS0619: 'P.H()' is obsolete: 'hard'", run.Compile("/nologo", "/define:HARD", "u.cs"));
+            }
+        }
+
+        [Theory]
+        [InlineData("", "[A(v)] void M() { }", "(5,4): error CS0182")]
+        [InlineData("", "[A(1, RO = 2)] void M() { }", "(5,7): error CS0617")]
+        [InlineData("", "[Unknown] void M() { }", "(5,2): error CS0246")]
+        [InlineData("", "[MOnly] int f;", "(5,2): error CS0592")]
+        [InlineData("", "[Obsolete, Obsolete] void M() { }", "(5,12): error CS0579")]
+        [InlineData("", "[AttributeUsage(AttributeTargets.All)] class N { }", "(5,2): error CS0641")]
+        [InlineData("", "[Conditional(\"X\")] int M() { return 0; }", "(5,2): error CS0578")]
+        [InlineData("", "[IndexerName(\"a b\")] int this[int i] { get { return i; } }", "(5,14): error CS0633")]
+        [InlineData("", "[DllImport(\"libc\")] void M() { }", "(5,2): error CS0601")]
+        [InlineData("", "void M([DefaultParameterValue(\"s\")] int x) { }", "(5,9): error CS1908")]
+        [InlineData("", "void M([In] out int x) { x = 0; }", "(5,9): error CS0036")]
+        [InlineData("", "void M([ParamArray] int[] x) { }", "(5,9): error CS0674")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public uint U; public void M(sbyte s) { } public ushort R() { return 0; }", "(5,13): warning CS3003")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public uint U; public void M(sbyte s) { } public ushort R() { return 0; }", "(5,28): warning CS3001")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public uint U; public void M(sbyte s) { } public ushort R() { return 0; }", "(5,57): warning CS3002")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,35): warning CS3005")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,56): warning CS3008")]
+        public void AttributeRuleIsReported(string header, string member, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("x.cs", "using System; using System.Diagnostics; using System.Runtime.InteropServices; using System.Runtime.CompilerServices;\n" + header
+                    + "\nclass A : Attribute { public A(int x) { } public int RO { get { return 0; } } } [AttributeUsage(AttributeTargets.Method)] class MOnly : Attribute { }\n"
+                    + "public class C { static int v = 1; static void Main() { }\n" + member + "\n}\n");
+                string output = run.Compile("/nologo", "x.cs");
+                Assert.Contains("x.cs" + expected, output);
+                Assert.Equal(expected.Contains("error") ? 1 : 0, Regex.Matches(output, " error ").Count);
+            }
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using Xunit;
+
+namespace Pelnorex.Tests
+{
+    /// <summary>
+    /// Delegates, closures and iterators (jobs 9, 10) and the C# 3 features (job 11).
+    /// </summary>
+    public class LambdaTests
+    {
+        private static string CompileAndRun(string source, params string[] options)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("x.cs", source);
+                string[] args = new string[options.Length + 2];
+                args[0] = "/nologo";
+                options.CopyTo(args, 1);
+                args[args.Length - 1] = "x.cs";
+                string output = run.Compile(args);
+                return run.ExitCode != 0 ? output : run.Mono("x.exe");
+            }
+        }
+
+        [Fact]
+        public void ClosuresDelegatesEventsAndIteratorFinally()
+        {
+            string source = @"using System; using System.Collections.Generic;
+delegate void Act();
+class C {
+    int n = 1;
+    EventHandler h;
+    public event EventHandler E { add { Console.Write(""+""); h += value; } remove { Console.Write(""-""); h -= value; } }
+    public void Fire() { if (h != null) h(this, null); }
+    public Func<int, Func<int>> Nested() { return a => () => a + n++; }
+    static IEnumerable<int> Gen(int n) {
+        try { for (int i = 0; i < n; i++) for (int j = 0; j < 2; j++) { if (j > i) break; yield return i * 10 + j; } }
+        finally { Console.Write(""F""); }
+    }
+    static void Main() {
+        List<Act> acts = new List<Act>();
+        foreach (int i in new int[] { 1, 2 }) acts.Add(() => Console.Write(i));
+        for (int i = 0; i < 2; i++) { int j = i * 5; acts.Add(delegate { Console.Write(j); }); }
+        Act all = null; foreach (Act a in acts) all += a;
+        all -= acts[0]; all();
+        C c = new C(); Func<int, Func<int>> f = c.Nested(); Console.Write("" "" + f(10)() + f(20)());
+        Func<int, Func<int, Func<int, int>>> add = x => y => z => x + y + z; Console.Write("" "" + add(1)(2)(3));
+        EventHandler h = delegate { Console.Write(""!""); }; c.E += h; c.Fire(); c.E -= h; c.Fire();
+        Console.WriteLine();
+        foreach (int v in Gen(3)) { Console.Write(v + "",""); if (v == 11) break; }
+        IEnumerator<int> e = Gen(2).GetEnumerator(); e.MoveNext(); e.Dispose(); Console.WriteLine(e.MoveNext());
+    }
+}";
+            Assert.Equal("205 1122 6+!-\n0,10,11,FFFalse\n", CompileAndRun(source));
+        }
+
+        [Fact]
+        public void QueriesAnonymousTypesExpressionTreesAndPartialMethods()
+        {
+            string source = @"using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;
+static class Ext { public static string Join<T>(this IEnumerable<T> s) { return string.Join("","", s.Select(x => x.ToString()).ToArray()); } }
+partial class E {
+    public string Name { get; private set; } public int Dept;
+    public E(string n) { Name = n; Hook(); Missing(); }
+    partial void Hook(); partial void Missing();
+    partial void Hook() { Console.Write(""h""); }
+}
+class P {
+    static void Main() {
+        var es = new List<E> { new E(""ann"") { Dept = 1 }, new E(""bob"") { Dept = 2 }, new E(""cy"") { Dept = 1 } };
+        var ds = new Dictionary<int, string> { { 1, ""dev"" }, { 2, ""ops"" }, { 3, ""hr"" } };
+        Console.WriteLine();
+        var q = from d in ds join e in es on d.Key equals e.Dept into g select new { d.Value, N = g.Count() };
+        Console.WriteLine(q.Join());
+        var r = from e in es group e.Name by e.Dept into g let c = g.Count() orderby c descending, g.Key select g.Key + "":"" + g.Join();
+        Console.WriteLine(r.Join());
+        var s = from e in es from d in ds where d.Key == e.Dept orderby e.Name descending select e.Name + d.Value;
+        Console.WriteLine(s.Join());
+        var a = new { X = 1, Y = ""y"" };
+        Console.WriteLine(a.Equals(new { X = 1, Y = ""y"" }) + "" "" + a.Equals(new { X = 2, Y = ""y"" }) + "" "" + (a.GetHashCode() == new { X = 1, Y = ""y"" }.GetHashCode()) + "" "" + a);
+        Expression<Func<E, int, bool>> t = (e, k) => e.Name.Length + Math.Abs(k) > 3 ? e.Name.StartsWith(""a"") : k == 0;
+        Console.WriteLine(t.Compile()(es[0], 1) + "" "" + t.Compile()(es[1], 0) + "" "" + t.Body.NodeType);
+    }
+}";
+            Assert.Equal("hhh\n{ Value = dev, N = 2 },{ Value = ops, N = 1 },{ Value = hr, N = 0 }\n1:ann,cy,2:bob\ncydev,bobops,anndev\nTrue False True { X = 1, Y = y }\nTrue True Conditional\n",
+                CompileAndRun(source));
+        }
+
+        [Theory]
+        [InlineData("static void F(ref int a) { Action x = () => Console.Write(a); }", "(3,59): error CS1628:")]
+        [InlineData("static void F() { while (true) { Action x = () => { break; }; } }", "(3,53): error CS1632:")]
+        [InlineData("static IEnumerable F() { try { yield return 1; } catch { } }", "(3,32): error CS1626:")]
+        [InlineData("static IEnumerable F() { try { } finally { yield return 1; } }", "(3,44): error CS1625:")]
+        [InlineData("static int F() { yield return 1; }", "(3,12): error CS1624:")]
+        [InlineData("static IEnumerable F() { yield return 1; return null; }", "(3,42): error CS1622:")]
+        [InlineData("static IEnumerable F() { Action a = () => { yield break; }; yield break; }", "(3,45): error CS1621:")]
+        [InlineData("static IEnumerable F() { yield return; }", "(3,38): error CS1627:")]
+        [InlineData("static IEnumerable F() { unsafe { } yield break; }", "(3,26): error CS1629:")]
+        [InlineData("static void F(int x, this int y) { }", "(3,31): error CS1100:")]
+        [InlineData("void F(this int y) { }", "(3,6): error CS1105:")]
+        [InlineData("static void F() { var a = null; }", "(3,23): error CS0815:")]
+        [InlineData("static void F() { var a; }", "(3,23): error CS0818:")]
+        [InlineData("static void F() { var a = 1, b = 2; }", "(3,19): error CS0819:")]
+        [InlineData("static void F() { var a = new[] { 1, \"x\" }; }", "(3,27): error CS0826:")]
+        [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
+        [InlineData("static void F() { Expression<Func<int, int>> e = x => { return x; }; }", "(3,52): error CS0834:")]
+        [InlineData("int X; static void F() { Expression<Action<C>> e = c => c.X = 1; }", "(3,61): error CS0832:")]
+        [InlineData("static void F() { var a = new { F }; }", "(3,33): error CS0746:")]
+        [InlineData("static void F() { var a = new C { 1 }; }", "(3,33): error CS1922:")]
+        [InlineData("partial void F(); partial void F() { } partial void F() { }", "(3,53): error CS0757:")]
+        [InlineData("public partial void F();", "(3,21): error CS0750:")]
+        public void ErrorIsReported(string member, string expected)
+        {
+            string source = "using System; using System.Collections; using System.Linq.Expressions;\npartial class C {\n" + member + "\n}\n";
+            Assert.Contains("x.cs" + expected, CompileAndRun(source, "/t:library", "/unsafe"));
+        }
+    }
+}
