@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Security;
@@ -382,7 +384,113 @@ namespace Pelnorex
                     fieldValues.Add(outfile.DefaultCharSet);
                 }
             }
-            return new CustomAttributeBuilder(ctorInfo, Args(), props.ToArray(), propValues.ToArray(), fields.ToArray(), fieldValues.ToArray());
+            needBlob = false;
+            byte[] blob = Blob();
+            ConstructorInfo raw = needBlob ? typeof(CustomAttributeBuilder).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { typeof(ConstructorInfo), typeof(byte[]) }, null) : null;
+            return raw != null ? (CustomAttributeBuilder)raw.Invoke(new object[] { ctorInfo, blob })
+                : new CustomAttributeBuilder(ctorInfo, Args(), props.ToArray(), propValues.ToArray(), fields.ToArray(), fieldValues.ToArray());
+        }
+
+        private bool needBlob;
+
+        /// <summary>
+        /// The attribute's blob (prolog, fixed arguments, named arguments) written here, as
+        /// CustomAttributeBuilder cannot encode an enum of this compilation that is not created
+        /// yet; needBlob tells whether one was met.
+        /// </summary>
+        private byte[] Blob()
+        {
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(stream);
+            w.Write((ushort)1);
+            EXPRCALL call = ctorExpr as EXPRCALL;
+            int i = 0;
+            foreach (EXPR arg in Items(call.ArgumentsExpr))
+            {
+                WriteValue(w, call.MethodWithInst.MethSym.ParameterTypes[i++], arg);
+            }
+            List<EXPR> named = new List<EXPR>(Items(namedArgumentsExpr));
+            w.Write((ushort)named.Count);
+            foreach (EXPR arg in named)
+            {
+                EXPR target = arg.AsBIN.Operand1;
+                w.Write((byte)(target.Kind == EXPRKIND.FIELD ? 0x53 : 0x54));
+                WriteTypeTag(w, target.TypeSym);
+                WriteString(w, GetNamedArgumentName(arg));
+                WriteValue(w, target.TypeSym, arg.AsBIN.Operand2);
+            }
+            return stream.ToArray();
+        }
+
+        private void WriteValue(BinaryWriter w, TYPESYM type, EXPR value)
+        {
+            value = StripCasts(value);
+            EXPRCONSTANT constant = value as EXPRCONSTANT;
+            if (type.IsPredefType(PREDEFTYPE.OBJECT))
+            {
+                type = (value.TypeSym.IsAGGTYPESYM && !value.TypeSym.IsPredefType(PREDEFTYPE.OBJECT)) || value.TypeSym.IsARRAYSYM ? value.TypeSym : compiler.GetReqPredefType(PREDEFTYPE.STRING, false);
+                WriteTypeTag(w, type);
+            }
+            if (type.IsARRAYSYM)
+            {
+                List<EXPR> items = new List<EXPR>(Items(value.Kind == EXPRKIND.ARRINIT ? (value as EXPRARRINIT).ArgumentsExpr : null));
+                w.Write(value.Kind == EXPRKIND.ARRINIT ? items.Count : -1);
+                items.ForEach(item => WriteValue(w, (type as ARRAYSYM).ElementTypeSym, item));
+            }
+            else if (type.IsPredefType(PREDEFTYPE.TYPE) || type.IsPredefType(PREDEFTYPE.STRING))
+            {
+                WriteString(w, value.Kind == EXPRKIND.TYPEOF ? TypeName((value as EXPRTYPEOF).SourceTypeSym) : constant.ConstVal.IsNull ? null : constant.ConstVal.GetString());
+            }
+            else
+            {
+                needBlob |= type.IsEnumType() && type.GetAggregate().IsSource;
+                object v = Convert.ChangeType(constant.ConstVal.GetObject(), SymUtil.GetSystemTypeFromSym(type.UnderlyingType(), null, null));
+                if (v is bool || v is float || v is double)
+                {
+                    w.Write(v is bool ? BitConverter.GetBytes((bool)v) : v is float ? BitConverter.GetBytes((float)v) : BitConverter.GetBytes((double)v));
+                    return;
+                }
+                ulong bits = v is ulong ? (ulong)v : v is char ? (char)v : (ulong)Convert.ToInt64(v);
+                for (int i = 0; i < (v is char ? 2 : Marshal.SizeOf(v.GetType())); ++i)
+                {
+                    w.Write((byte)(bits >> (8 * i)));
+                }
+            }
+        }
+
+        private void WriteTypeTag(BinaryWriter w, TYPESYM type)
+        {
+            if (type.IsARRAYSYM)
+            {
+                w.Write((byte)0x1D);
+                WriteTypeTag(w, (type as ARRAYSYM).ElementTypeSym);
+            }
+            else if (type.IsEnumType())
+            {
+                needBlob |= type.GetAggregate().IsSource;
+                w.Write((byte)0x55);
+                WriteString(w, TypeName(type));
+            }
+            else
+            {
+                w.Write((byte)(type.IsPredefType(PREDEFTYPE.OBJECT) ? 0x51 : type.IsPredefType(PREDEFTYPE.TYPE) ? 0x50 : compiler.MainSymbolManager.GetElementType(type as AGGTYPESYM)));
+            }
+        }
+
+        private static string TypeName(TYPESYM type)
+        {
+            Type t = SymUtil.GetSystemTypeFromSym(type, null, null);
+            return t is TypeBuilder ? t.FullName : t.AssemblyQualifiedName;
+        }
+
+        private static void WriteString(BinaryWriter w, string s)
+        {
+            byte[] bytes = s == null ? null : System.Text.Encoding.UTF8.GetBytes(s);
+            int n = bytes == null ? 0 : bytes.Length;
+            byte[] size = bytes == null ? new byte[] { 0xFF } : n < 0x80 ? new byte[] { (byte)n } : n < 0x4000 ? new byte[] { (byte)(0x80 | n >> 8), (byte)n }
+                : new byte[] { (byte)(0xC0 | n >> 24), (byte)(n >> 16), (byte)(n >> 8), (byte)n };
+            w.Write(size);
+            w.Write(bytes ?? size, 0, n);
         }
 
         private object[] Args()

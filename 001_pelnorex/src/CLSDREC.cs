@@ -531,7 +531,9 @@ namespace Pelnorex
                             new ErrArg(ResNo.CSCSTR_SK_NAMESPACE), new ErrArg(ResNo.CSCSTR_SK_CLASS));
                         sym = null;
                     }
-                    return sym == null ? SymMgr.GetErrorSym() : sym as TYPESYM;
+                    AGGTYPESYM nullable = sym as AGGTYPESYM;
+                    return sym == null ? SymMgr.GetErrorSym() : nullable != null && nullable.GetAggregate() == SymMgr.GetNullable() && node.Kind == NODEKIND.NAMEDTYPE
+                        ? SymMgr.GetNubType(nullable.TypeArguments[0]) : sym as TYPESYM;
                 case NODEKIND.ARRAYTYPE:
                     ARRAYTYPENODE array = node as ARRAYTYPENODE;
                     TYPESYM elem = BindType(array.ElementTypeNode, ctx);
@@ -1076,7 +1078,7 @@ namespace Pelnorex
         {
             if (type != null && !IsAtLeastAsVisible(type, sym))
             {
-                compiler.ErrorRef(ErrNodeOf(sym.IsAGGSYM ? (sym as AGGSYM).FirstDeclSym : sym) ?? errNode, err, new ErrArgRef(sym), new ErrArgRef(type));
+                compiler.ErrorRef(ErrNodeOf(sym) ?? errNode, err, new ErrArgRef(sym), new ErrArgRef(type));
             }
             if (type != null && type.IsUnsafe() && !(sym is MEMBVARSYM ? (sym as MEMBVARSYM).IsUnsafe : sym is METHPROPSYM ? (sym as METHPROPSYM).IsUnsafe
                 : sym is EVENTSYM ? (sym as EVENTSYM).IsUnsafe : sym is AGGSYM && (sym as AGGSYM).FirstDeclSym.IsUnsafe))
@@ -1548,6 +1550,11 @@ namespace Pelnorex
 
         private const NODEFLAGS VirtualFlags = NODEFLAGS.MOD_VIRTUAL | NODEFLAGS.MOD_ABSTRACT | NODEFLAGS.MOD_OVERRIDE | NODEFLAGS.MOD_SEALED | NODEFLAGS.MOD_EXTERN;
 
+        private static NODEFLAGS VirtualFlagsOf(AGGSYM agg)
+        {
+            return agg.IsStruct ? NODEFLAGS.MOD_OVERRIDE | NODEFLAGS.MOD_EXTERN : VirtualFlags;
+        }
+
         /// <summary>
         /// Reports the modifier combinations a member cannot have in agg; flags are already checked
         /// against the allowed set.
@@ -1685,7 +1692,7 @@ namespace Pelnorex
                             (m1.HasNoBody ? m1 : m2).PartialMethodImplSym = m1.HasNoBody ? m2 : m1;
                             continue;
                         }
-                        compiler.Error(errNode, refOut ? CSCERRID.ERR_OverloadRefOut : m1 != null && m1.IsPartialMethod && m2.IsPartialMethod && !m1.HasNoBody && !m2.HasNoBody ? CSCERRID.ERR_MultiplePartialMethodImplementation : CSCERRID.ERR_MemberAlreadyExists, new ErrArg(sym.IsPROPSYM ? "this" : sym.Name), new ErrArg(agg));
+                        compiler.Error(errNode, refOut ? CSCERRID.ERR_OverloadRefOut : m1 != null && m1.IsPartialMethod && m2.IsPartialMethod && !m1.HasNoBody && !m2.HasNoBody ? CSCERRID.ERR_MultiplePartialMethodImplementation : CSCERRID.ERR_MemberAlreadyExists, new ErrArg(sym.IsPROPSYM ? "this" : m1 != null && m1.IsCtor ? agg.Name : sym.Name), new ErrArg(agg));
                         return;
                     }
                     continue;
@@ -1938,7 +1945,7 @@ namespace Pelnorex
             BASENODE iface = null;
             GENERICNAMENODE generic = null;
             MethodKindEnum kind = MethodKindEnum.Ordinary;
-            NODEFLAGS allowed = MemberFlags(agg) | (inIface ? 0 : VirtualFlags | NODEFLAGS.MOD_PARTIAL);
+            NODEFLAGS allowed = MemberFlags(agg) | (inIface ? 0 : VirtualFlagsOf(agg) | NODEFLAGS.MOD_PARTIAL);
             switch (node.Kind)
             {
                 case NODEKIND.METHOD:
@@ -2307,7 +2314,7 @@ namespace Pelnorex
                 compiler.Error(errNode, CSCERRID.ERR_ExplicitInterfaceImplementationInNonClassOrStruct, new ErrArgNameNode(errNode, ErrArgFlagsEnum.None));
                 return;
             }
-            NODEFLAGS allowed = iface != null ? NODEFLAGS.MOD_EXTERN | NODEFLAGS.MOD_UNSAFE : MemberFlags(agg) | (inIface ? 0 : VirtualFlags);
+            NODEFLAGS allowed = iface != null ? NODEFLAGS.MOD_EXTERN | NODEFLAGS.MOD_UNSAFE : MemberFlags(agg) | (inIface ? 0 : VirtualFlagsOf(agg));
             if (isIndexer)
             {
                 allowed &= ~NODEFLAGS.MOD_STATIC;
@@ -2456,7 +2463,7 @@ namespace Pelnorex
                 compiler.Error(node.NameNode, CSCERRID.ERR_EventPropertyInInterface, new ErrArgNameNode(node.NameNode, ErrArgFlagsEnum.None));
                 return;
             }
-            NODEFLAGS flags = CheckFlags(node.NameNode, iface != null ? NODEFLAGS.MOD_UNSAFE : MemberFlags(agg) | VirtualFlags, node.Flags);
+            NODEFLAGS flags = CheckFlags(node.NameNode, iface != null ? NODEFLAGS.MOD_UNSAFE : MemberFlags(agg) | VirtualFlagsOf(agg), node.Flags);
             TYPESYM type = BindType(node.TypeNode, decl);
             EVENTSYM evt = NewEvent(iface != null ? null : nameNode.AsANYNAME.Name, node, decl, flags, type, node.NameNode);
             if (node.GetNode == null || node.SetNode == null)
@@ -2471,7 +2478,7 @@ namespace Pelnorex
         private void DefineFieldEvents(FIELDNODE node, AGGDECLSYM decl)
         {
             AGGSYM agg = decl.AggSym;
-            NODEFLAGS flags = CheckFlags(node.TypeNode, MemberFlags(agg) | (agg.IsInterface ? 0 : VirtualFlags), node.Flags);
+            NODEFLAGS flags = CheckFlags(node.TypeNode, MemberFlags(agg) | (agg.IsInterface ? 0 : VirtualFlagsOf(agg)), node.Flags);
             TYPESYM type = BindType(node.TypeNode, decl);
             TypeArray ps = SymMgr.AllocParams(type);
             foreach (BASENODE item in Nodes(node.DeclarationsNode))
@@ -2637,7 +2644,7 @@ namespace Pelnorex
 
         private BASENODE ErrNodeOf(SYM sym)
         {
-            BASENODE tree = sym.GetParseTree();
+            BASENODE tree = (sym.IsAGGSYM ? (sym as AGGSYM).FirstDeclSym : sym).GetParseTree();
             return tree == null ? null : NameOf(tree);
         }
 
@@ -2793,7 +2800,7 @@ namespace Pelnorex
             else if (SubstReturn(member, hidden) != member.ReturnTypeSym)
             {
                 compiler.ErrorRef(errNode, member.IsMETHSYM ? CSCERRID.ERR_CantChangeReturnTypeOnOverride : CSCERRID.ERR_CantChangeTypeOnOverride,
-                    new ErrArgRef(member), new ErrArgRef(baseMember), new ErrArgRef(SubstReturn(member, hidden)));
+                    new ErrArgRef(member), new ErrArgRef(baseMember), new ErrArgRef(SubstReturn(member, hidden)) { ErrorArgumentFlags = ErrArgFlagsEnum.None });
             }
             member.SlotSymWithType.Set(hidden.Sym, hidden.AggTypeSym);
             return hidden;
@@ -3001,8 +3008,14 @@ namespace Pelnorex
                     {
                         continue;
                     }
-                    SYM impl = FindImplicitImpl(agg, sym, iface);
-                    if (impl == null)
+                    SYM close;
+                    SYM impl = FindImplicitImpl(agg, sym, iface, out close);
+                    if (impl == null && close != null)
+                    {
+                        compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_CloseUnimplementedInterfaceMember, new ErrArgRef(agg), new ErrArgRef(sym), new ErrArgRef(close));
+                        continue;
+                    }
+                    else if (impl == null)
                     {
                         compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_UnimplementedInterfaceMember, new ErrArgRef(agg), new ErrArgRef(sym));
                         continue;
@@ -3055,15 +3068,20 @@ namespace Pelnorex
             return false;
         }
 
-        private SYM FindImplicitImpl(AGGSYM agg, SYM ifaceMember, AGGTYPESYM iface)
+        /// <summary>
+        /// The public instance member of agg or its bases implementing ifaceMember; else close is
+        /// one of the same signature that is static, not public or of another return type.
+        /// </summary>
+        private SYM FindImplicitImpl(AGGSYM agg, SYM ifaceMember, AGGTYPESYM iface, out SYM close)
         {
+            close = null;
             string name = ifaceMember.Name;
             for (AGGTYPESYM t = agg.GetThisType(); t != null; t = t.GetBaseClass())
             {
                 PrepareBase(t.GetAggregate());
                 for (SYM sym = SymMgr.LookupAggMember(name, t.GetAggregate(), SYMBMASK.METHSYM | SYMBMASK.PROPSYM | SYMBMASK.EVENTSYM); sym != null; sym = sym.NextSameNameSym)
                 {
-                    if (sym.Kind != ifaceMember.Kind || sym.Access != ACCESS.PUBLIC)
+                    if (sym.Kind != ifaceMember.Kind || (sym.IsEVENTSYM && sym.Access != ACCESS.PUBLIC))
                     {
                         continue;
                     }
@@ -3076,7 +3094,7 @@ namespace Pelnorex
                         }
                         continue;
                     }
-                    if (mp.IsStatic || (mp.IsMETHSYM && (mp as METHSYM).IsAnyAccessor))
+                    if (mp.IsMETHSYM && (mp as METHSYM).IsAnyAccessor)
                     {
                         continue;
                     }
@@ -3086,10 +3104,13 @@ namespace Pelnorex
                     {
                         continue;
                     }
-                    if (SymMgr.SubstTypeArray(mp.ParameterTypes, t.AllTypeArguments, methodVars) == SymMgr.SubstTypeArray(other.ParameterTypes, iface.AllTypeArguments, methodVars)
-                        && SymMgr.SubstType(mp.ReturnTypeSym, t.AllTypeArguments, methodVars) == SymMgr.SubstType(other.ReturnTypeSym, iface.AllTypeArguments, methodVars))
+                    if (SymMgr.SubstTypeArray(mp.ParameterTypes, t.AllTypeArguments, methodVars) == SymMgr.SubstTypeArray(other.ParameterTypes, iface.AllTypeArguments, methodVars))
                     {
-                        return sym;
+                        if (!mp.IsStatic && mp.Access == ACCESS.PUBLIC && SymMgr.SubstType(mp.ReturnTypeSym, t.AllTypeArguments, methodVars) == SymMgr.SubstType(other.ReturnTypeSym, iface.AllTypeArguments, methodVars))
+                        {
+                            return sym;
+                        }
+                        close = close ?? sym;
                     }
                 }
             }

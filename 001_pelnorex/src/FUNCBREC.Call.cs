@@ -359,6 +359,7 @@ namespace Pelnorex
         private TypeArray InferTypeArgs(METHSYM meth, AGGTYPESYM type, List<EXPR> args)
         {
             int count = meth.TypeVariables.Count;
+            inferMeth = meth;
             List<TYPESYM>[] bounds = new List<TYPESYM>[count];
             for (int i = 0; i < count; i++)
             {
@@ -406,6 +407,7 @@ namespace Pelnorex
                     }
                     TYPESYM ret = InferAnonReturnType(args[i] as EXPRANONMETH, ips);
                     anons.Remove(i);
+                    inferMeth = meth;
                     if (ret != null)
                     {
                         InferFrom(SymMgr.SubstType(invoke.ReturnTypeSym, del), ret, bounds);
@@ -465,6 +467,8 @@ namespace Pelnorex
             return false;
         }
 
+        private METHSYM inferMeth;
+
         private void InferFrom(TYPESYM param, TYPESYM arg, List<TYPESYM>[] bounds)
         {
             switch (param.Kind)
@@ -472,7 +476,7 @@ namespace Pelnorex
                 case SYMKIND.TYVARSYM:
                     {
                         TYVARSYM tv = param as TYVARSYM;
-                        if (tv.IsMethodTypeVariable && tv.Index >= 0 && tv.Index < bounds.Length && !bounds[tv.Index].Contains(arg))
+                        if (tv.IsMethodTypeVariable && tv.ParentSym == inferMeth && tv.Index >= 0 && tv.Index < bounds.Length && !bounds[tv.Index].Contains(arg))
                         {
                             bounds[tv.Index].Add(arg);
                         }

@@ -637,6 +637,10 @@ namespace Pelnorex
             else
             {
                 result = BindNewObject(node, type.IsNUBSYM ? (type as NUBSYM).GetAggTypeSym() : type as AGGTYPESYM, args);
+                if (result.IsOK && type.IsNUBSYM)
+                {
+                    result.TypeSym = type;
+                }
             }
             if (result.IsOK && (node.HasObjectInitializer || node.HasCollectionInitializer))
             {

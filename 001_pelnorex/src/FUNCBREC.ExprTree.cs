@@ -61,6 +61,14 @@ namespace Pelnorex
                 return NewError(tree);
             }
             treeParams = new Dictionary<LOCVARSYM, EXPR>();
+            return TreeLambda(info, del, exprType, tree);
+        }
+
+        /// <summary>
+        /// Expression.Lambda&lt;del&gt;(body, parameters) for a bound lambda with an expression body.
+        /// </summary>
+        private EXPR TreeLambda(AnonMethInfo info, AGGTYPESYM del, AGGTYPESYM exprType, BASENODE tree)
+        {
             List<EXPR> stores = new List<EXPR>();
             List<EXPR> paramExprs = new List<EXPR>();
             for (SYM sym = info.ParametersScopeSym.FirstChildSym; sym != null; sym = sym.NextSym)
@@ -213,6 +221,20 @@ namespace Pelnorex
                 case EXPRKIND.ASSG:
                     compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_ExprTreeContainsAssignment);
                     return NewError(tree);
+                case EXPRKIND.ZEROINIT:
+                    return Factory(tree, exprType, "Default", TypeOf(expr.TypeSym, tree));
+                case EXPRKIND.DBLQMARK:
+                    return Factory(tree, exprType, "Coalesce", ToTree((expr as EXPRDBLQMARK).TestExpr, exprType, tree), ToTree((expr as EXPRDBLQMARK).ElseExpr, exprType, tree));
+                case EXPRKIND.ANONMETH:
+                    {
+                        AnonMethInfo inner = (expr as EXPRANONMETH).AnonymousMethodInfo;
+                        anonMethods.Remove(inner);
+                        if ((inner.ParseTreeNode as LAMBDAEXPRNODE)?.HasExpressionBody == true)
+                        {
+                            return TreeLambda(inner, inner.DelegateTypeSym, exprType, tree);
+                        }
+                        break;
+                    }
             }
             string op = TreeOperator(expr.Kind);
             EXPRBINOP bin = expr as EXPRBINOP;

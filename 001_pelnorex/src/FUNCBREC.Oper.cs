@@ -456,11 +456,12 @@ namespace Pelnorex
             TYPESYM ua = a.TypeSym.StripNubs(), ub = b.TypeSym.StripNubs();
             if (a.TypeSym.IsNULLSYM || b.TypeSym.IsNULLSYM)
             {
+                EXPR nub = a.TypeSym.IsNULLSYM ? b : a;
                 if (kind != EXPRKIND.EQ && kind != EXPRKIND.NE)
                 {
-                    return null;
+                    EXPR none = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nub.TypeSym);
+                    return nub.TypeSym.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
                 }
-                EXPR nub = a.TypeSym.IsNULLSYM ? b : a;
                 EXPR hasValue = BindNubMember(tree, nub, PREDEFNAME.HASVALUE, true);
                 return kind == EXPRKIND.NE ? hasValue : NewBinop(EXPRKIND.LOGNOT, PT(PREDEFTYPE.BOOL), hasValue, null, tree);
             }

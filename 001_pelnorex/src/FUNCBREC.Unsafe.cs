@@ -107,9 +107,11 @@ namespace Pelnorex
             {
                 return NewError(buffer.TreeNode);
             }
-            if (IsFixedVariable(buffer.ObjectExpr) == fixing)
+            EXPRKIND kind = buffer.ObjectExpr.Kind;
+            bool isVariable = kind == EXPRKIND.LOCAL || kind == EXPRKIND.FIELD || kind == EXPRKIND.ARRINDEX || kind == EXPRKIND.INDIR;
+            if (!isVariable || IsFixedVariable(buffer.ObjectExpr) == fixing)
             {
-                compiler.Error(buffer.TreeNode, fixing ? CSCERRID.ERR_FixedNotNeeded : CSCERRID.ERR_FixedBufferNotFixed);
+                compiler.Error(buffer.TreeNode, !isVariable ? CSCERRID.ERR_FixedNeedsLvalue : fixing ? CSCERRID.ERR_FixedNotNeeded : CSCERRID.ERR_FixedBufferNotFixed);
                 return NewError(buffer.TreeNode);
             }
             PTRSYM ptr = buffer.TypeSym as PTRSYM;

@@ -495,7 +495,7 @@ namespace Pelnorex
                     }
                     list.Add(argSym);
                 }
-                return SymMgr.GetInstAgg(def, SymMgr.AllocParams(list));
+                return def == SymMgr.GetNullable() ? SymMgr.GetNubType(list[0]) as TYPESYM : SymMgr.GetInstAgg(def, SymMgr.AllocParams(list));
             }
             return GetAggSym(type).GetThisType();
         }
@@ -736,6 +736,14 @@ namespace Pelnorex
             {
                 sym.SetBogus(true);
                 return;
+            }
+            FixedBufferAttribute buffer = Attribute.GetCustomAttribute(field, typeof(FixedBufferAttribute), false) as FixedBufferAttribute;
+            if (buffer != null && sym.TypeSym.IsAGGTYPESYM && ImportType(buffer.ElementType, agg, null) != null)
+            {
+                sym.IsFixed = true;
+                sym.FixedAggSym = sym.TypeSym.GetAggregate();
+                sym.TypeSym = SymMgr.GetPtrType(ImportType(buffer.ElementType, agg, null));
+                sym.ConstVal = new CONSTVAL(buffer.Length);
             }
             if (field.IsLiteral)
             {

@@ -114,6 +114,7 @@ class Box { public S s; public S[] arr = new S[2]; }
 class K<A, B> where B : A { public A Up(B b) { return b; } }
 class P {
   static string B(bool? b) { return b.HasValue ? b.Value.ToString() : ""null""; }
+  static List<U> Map<T, U>(List<T> l, Converter<T, U> f) { return l.ConvertAll(f); }
   static void Main() {
     Box o = new Box(); o.s.X += 2; o.s.P *= 5; o.s[1] += 3; o.arr[1].X++; ++o.arr[1].P; o.arr[0][2] -= 1;
     Console.WriteLine(o.s.X + "" "" + o.arr[1].X + "" "" + o.arr[0].X);
@@ -121,11 +122,12 @@ class P {
     Console.WriteLine(B(t & n) + B(f & n) + B(t | n) + B(f | n) + B(n ^ t));
     int? i = 4, z = null; i++; Console.Write(i); i += z; Console.WriteLine(i == null);
     Console.WriteLine(new K<object, string>().Up(""up"") + typeof(Dictionary<,>).Name);
+    Nullable<int> e = 2; Console.WriteLine((e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0]);
   }
 }
 ");
                 Assert.Equal("", run.Compile("/nologo", "h.cs"));
-                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\n", run.Mono("h.exe"));
+                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\nTrue False 4.5\n", run.Mono("h.exe"));
             }
         }
     }

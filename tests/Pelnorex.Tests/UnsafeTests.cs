@@ -32,6 +32,18 @@ class P
             }
         }
 
+        [Fact]
+        public void FixedBufferOfLibraryIsUsed()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("lib.cs", "public unsafe struct FB { public fixed long A[3]; }");
+                run.Write("u.cs", "class P { unsafe static void Main() { FB f = new FB(); f.A[2] = 40; System.Console.WriteLine(f.A[2] + sizeof(FB)); } }");
+                Assert.DoesNotContain("error", run.Compile("/nologo", "/unsafe", "/t:library", "lib.cs") + run.Compile("/nologo", "/unsafe", "/r:lib.dll", "u.cs"));
+                Assert.Equal("64\n", run.Mono("u.exe"));
+            }
+        }
+
         [Theory]
         [InlineData("/nologo", "unsafe class C { }", "u.cs(1,14): error CS0227:")]
         [InlineData("/nologo", "class C { void M() { unsafe { } } }", "u.cs(1,22): error CS0227:")]
@@ -43,6 +55,7 @@ class P
         [InlineData("/unsafe", "unsafe class C { fixed int A[4]; }", "error CS1642:")]
         [InlineData("/unsafe", "unsafe struct S { fixed int A[0]; }", "error CS1665:")]
         [InlineData("/unsafe", "unsafe struct S { fixed int A[2]; int M() { return A[0]; } }", "error CS1666:")]
+        [InlineData("/unsafe", "unsafe struct S { public fixed int A[2]; S Get() { return this; } int M() { return Get().A[0]; } }", "error CS1708:")]
         [InlineData("/unsafe", "unsafe class C { void M() { int x = 1; int* p = &x; System.Action a = () => x++; } }", "error CS1686:")]
         [InlineData("/unsafe", "unsafe class C { System.Collections.Generic.List<int*> l; }", "error CS0306:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)

@@ -1,0 +1,156 @@
+using Xunit;
+
+namespace Pelnorex.Tests
+{
+    /// <summary>
+    /// Types and members (job 6): declaration errors with their number, place and message, the
+    /// unused field warnings, and members the types sample does not run.
+    /// </summary>
+    public class DeclarationTests
+    {
+        [Theory]
+        [InlineData("class A { } class A { }", "d.cs(1,19): error CS0101: The namespace '<global namespace>' already has a definition of 'A'")]
+        [InlineData("class B { int x; int x; void M() { } void M() { } void M(ref int a) { } void M(out int a) { a = 0; } int this[int i] { get { return 0; } } int this[int j] { get { return 0; } } }",
+            "d.cs(1,22): error CS0102: The type 'B' already contains a definition for 'x'\nd.cs(1,43): error CS0111: The type 'B' already defines a member named 'M' with the same parameter types\n"
+            + "d.cs(1,78): error CS0663: 'M' cannot define overloads that differ only in ref and out\nd.cs(1,147): error CS0111: The type 'B' already defines a member named 'this' with the same parameter types")]
+        [InlineData("class C { public private int x; static virtual void G() { } private virtual void V() { } } struct S { public virtual void M() { } }",
+            "d.cs(1,26): error CS0107: Only one protection modifier is allowed\nd.cs(1,53): error CS0112: The static member 'C.G()' cannot be marked override, virtual or abstract\n"
+            + "d.cs(1,82): error CS0621: 'C.V()': a virtual or abstract member cannot be private\nd.cs(1,123): error CS0106: The modifier 'virtual' is not allowed on this item")]
+        [InlineData("class E { public virtual void V() { } public void N() { } public virtual int R() { return 0; } } class F : E { public override void N() { } protected override void V() { } public override void R() { } public override void X() { } } class G : E { public sealed override void V() { } } class H : G { public override void V() { } }",
+            "d.cs(1,133): error CS0506: 'F.N()': the inherited member 'E.N()' is not virtual, abstract or override and cannot be overridden\nd.cs(1,51): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,165): error CS0507: 'F.V()': the access modifiers must stay the same when overriding the 'public' inherited member 'E.V()'\nd.cs(1,31): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,194): error CS0508: 'F.R()': the return type must be 'int' to match the overridden member 'E.R()'\nd.cs(1,78): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,223): error CS0115: 'F.X()': there is no suitable method to override\n"
+            + "d.cs(1,320): error CS0239: 'H.V()': the inherited member 'G.V()' is sealed and cannot be overridden\nd.cs(1,275): (Location of the symbol related to the previous error)")]
+        [InlineData("interface I { void M(); int P { get; } } class J : I { void M() { } } abstract class K { public abstract void A(); } class L : K { }",
+            "d.cs(1,48): error CS0536: 'J' does not implement the interface member 'I.M()'; 'J.M()' is static, not public or has the wrong return type\n"
+            + "d.cs(1,20): (Location of the symbol related to the previous error)\nd.cs(1,61): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,48): error CS0535: 'J' does not implement the interface member 'I.P'\nd.cs(1,29): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,124): error CS0534: 'L' does not implement the inherited abstract member 'K.A()'\nd.cs(1,111): (Location of the symbol related to the previous error)")]
+        [InlineData("abstract class K { } interface I { } class C { object k = new K(), i = new I(); }",
+            "d.cs(1,60): error CS0144: No instance can be created of the abstract class or interface 'K'\nd.cs(1,73): error CS0144: No instance can be created of the abstract class or interface 'I'")]
+        [InlineData("class N1 : N2 { } class N2 : N1 { } class X : X.Y { public class Y { } } class O { const int A = B; const int B = A; }",
+            "d.cs(1,30): error CS0146: Circular base class dependency between 'N1' and 'N2'\nd.cs(1,7): (Location of the symbol related to the previous error)\nd.cs(1,25): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,48): error CS0146: Circular base class dependency between 'X.Y' and 'X'\nd.cs(1,67): (Location of the symbol related to the previous error)\nd.cs(1,43): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,95): error CS0110: The value of the constant 'O.A' depends on itself")]
+        [InlineData("struct S1 { S2 s; } struct S2 { S1 s; }",
+            "d.cs(1,16): error CS0523: The struct member 'S1.s' of type 'S2' makes the struct layout circular\nd.cs(1,36): error CS0523: The struct member 'S2.s' of type 'S1' makes the struct layout circular")]
+        [InlineData("sealed class Sd { } class Q : Sd { } static class St { } class R : St { } static class St2 : Q { }",
+            "d.cs(1,31): error CS0509: 'Q': cannot derive from the sealed type 'Sd'\nd.cs(1,68): error CS0709: 'R': cannot derive from the static class 'St'\n"
+            + "d.cs(1,94): error CS0713: The static class 'St2' cannot derive from the type 'Q'; static classes must derive from object")]
+        [InlineData("static class SC { int x; public SC() { } ~SC() { } protected static void M() { } }",
+            "d.cs(1,23): error CS0708: 'SC.x': a static class cannot declare instance members\nd.cs(1,33): error CS0710: A static class cannot have instance constructors\n"
+            + "d.cs(1,43): error CS0711: A static class cannot have a destructor\nd.cs(1,74): error CS1057: 'SC.M()': a static class cannot contain protected members")]
+        [InlineData("class E { public virtual void V() { } public void N() { } } class T : E { public void N() { } public void V() { } public new void W() { } }",
+            "d.cs(1,87): warning CS0108: 'T.N()' hides the inherited member 'E.N()'; add the new keyword if hiding is intended\nd.cs(1,51): (Location of the symbol related to the previous warning)\n"
+            + "d.cs(1,107): warning CS0114: 'T.V()' hides the inherited member 'E.V()'; add the override keyword to override it, or the new keyword to hide it\nd.cs(1,31): (Location of the symbol related to the previous warning)\n"
+            + "d.cs(1,131): warning CS0109: The member 'T.W()' hides no inherited member, so the new keyword is not needed")]
+        [InlineData("class X { public static implicit operator int(X a) { return 0; } public static explicit operator int(X a) { return 0; } public static bool operator ==(X a, X b) { return true; } public X operator +(X a) { return a; } }",
+            "d.cs(1,80): error CS0557: The type 'X' defines the same user-defined conversion twice\nd.cs(1,188): error CS0558: The user-defined operator 'X.operator +(X)' must be declared static and public\n"
+            + "d.cs(1,140): error CS0216: The operator 'X.operator ==(X, X)' needs the matching operator '!=' to be defined too")]
+        public void DeclarationErrorsAreReported(string source, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("d.cs", source + "\n");
+                Assert.Equal(expected, run.Compile("/nologo", "/t:library", "d.cs").Trim().Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void UnusedFieldWarningsSkipInitializedFields()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("w.cs", "using System;\nclass A\n{\n    int a = 1; static int s = 2; readonly int[] r = { 3 }; static readonly string t = \"t\";\n"
+                    + "    int never; int unused; int written;\n    public A() { written = 4; }\n    public int Sum() { return a + s + r[0] + t.Length + never; }\n}\n"
+                    + "static class S { static int f = 5; public static int G() { return f; } }\n"
+                    + "class P { static void Main() { Console.WriteLine(new A().Sum() + S.G()); } }\n");
+                Assert.Equal("w.cs(5,9): warning CS0649: The field 'A.never' is never assigned and always keeps its default value 0\n"
+                    + "w.cs(5,20): warning CS0169: The field 'A.unused' is never used\n"
+                    + "w.cs(5,32): warning CS0414: The private field 'A.written' is assigned but its value is never used",
+                    run.Compile("/nologo", "/warn:4", "w.cs").Trim().Replace("\r", ""));
+                Assert.Equal("12\n", run.Mono("w.exe"));
+            }
+        }
+
+        [Fact]
+        public void MembersRun()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("m.cs", @"using System;
+using System.Collections;
+using System.Collections.Generic;
+public partial class Part { int a = 1; partial class In { } }
+public partial class Part { partial class In { public int Z = 3; } public int Sum() { return a + new In().Z; } }
+class Ev
+{
+    EventHandler h;
+    public event EventHandler E { add { h += value; Console.Write(""+""); } remove { h -= value; Console.Write(""-""); } }
+    public static event EventHandler S;
+    public void Fire() { if (h != null) h(this, null); if (S != null) S(null, null); }
+}
+struct Money
+{
+    public readonly int C;
+    public Money(int c) { C = c; }
+    public Money(int a, int b) : this(a) { C += b; }
+    public static Money operator &(Money a, Money b) { return new Money(a.C & b.C); }
+    public static bool operator true(Money a) { return a.C != 0; }
+    public static bool operator false(Money a) { return a.C == 0; }
+    public static Money operator ++(Money a) { return new Money(a.C + 1); }
+    public static implicit operator int(Money m) { return m.C; }
+    public static explicit operator Money(int c) { return new Money(c); }
+}
+interface IA { int M(); int P { get; set; } event EventHandler E; int this[int i] { get; } }
+interface IB { int M(); }
+interface IG<T> { T Get(); }
+class Impl : IA, IB, IG<string>, IG<int>
+{
+    int p;
+    int IA.M() { return 1; }
+    int IB.M() { return 2; }
+    int IA.P { get { return p; } set { p = value; } }
+    event EventHandler IA.E { add { Console.Write(""e""); } remove { } }
+    int IA.this[int i] { get { return i * 10; } }
+    string IG<string>.Get() { return ""s""; }
+    int IG<int>.Get() { return 9; }
+}
+class Box<T> : IEnumerable<T>
+{
+    public interface IPeek { T Peek(); }
+    public class Peeker : IPeek { T t; public Peeker(T t) { this.t = t; } public T Peek() { return t; } }
+    List<T> l = new List<T>();
+    public void Add(T t) { l.Add(t); }
+    public IEnumerator<T> GetEnumerator() { return l.GetEnumerator(); }
+    IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+}
+abstract class AP { public abstract int P { get; set; } public virtual int this[string s] { get { return s.Length; } } public int F = 1; public virtual string S() { return ""AP""; } }
+class CP : AP { int p; public override int P { get { return p; } set { p = value * 2; } } public override int this[string s] { get { return base[s] * 10; } } public new int F = 2; public sealed override string S() { return ""CP"" + base.S(); } }
+enum Flags : byte { A = 1, B = A << 1, C = A | B, D }
+class P
+{
+    static void Main()
+    {
+        Console.WriteLine(new Part().Sum());
+        Ev ev = new Ev(); EventHandler h = delegate { Console.Write(""!""); };
+        ev.E += h; Ev.S += h; ev.Fire(); ev.E -= h; Console.WriteLine();
+        Money m = new Money(3, 4), z = (Money)0; m++; int i = m;
+        Console.WriteLine(i + "" "" + (z ? ""t"" : ""f"") + "" "" + (m && z ? ""t"" : ""f""));
+        Impl im = new Impl(); IA ia = im; ia.P = 8; ia.E += h;
+        Console.WriteLine("" "" + ia.M() + ((IB)im).M() + ia.P + ia[4] + ((IG<string>)im).Get() + ((IG<int>)im).Get());
+        Box<int> b = new Box<int>(); b.Add(1); b.Add(2); foreach (int x in b) Console.Write(x);
+        Box<string>.IPeek pk = new Box<string>.Peeker(""pk""); Console.WriteLine(pk.Peek());
+        CP cp = new CP(); AP ap = cp; ap.P = 4;
+        Console.WriteLine(ap.P + "" "" + ap[""abc""] + "" "" + ap.F + cp.F + "" "" + ap.S());
+        Console.WriteLine(Flags.C + "" "" + (int)Flags.D + "" "" + (Flags.A | Flags.B));
+    }
+}
+");
+                Assert.Equal("", run.Compile("/nologo", "m.cs"));
+                Assert.Equal("4\n+!!-\n8 f f\ne 12840s9\n12pk\n8 30 12 CPAP\nC 4 C\n", run.Mono("m.exe"));
+            }
+        }
+    }
+}
