@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace Pelnorex
@@ -54,7 +55,15 @@ namespace Pelnorex
         internal static bool IsObsoleteError(SYM sym)
         {
             object unused;
-            return obsoleteErrors.TryGetValue(sym, out unused);
+            AGGSYM owner = sym as AGGSYM ?? sym.ParentSym as AGGSYM;
+            if (obsoleteErrors.TryGetValue(sym, out unused) || owner == null || owner.IsSource)
+            {
+                return obsoleteErrors.TryGetValue(sym, out unused);
+            }
+            MemberInfo info = sym is AGGSYM ? owner.Type : sym is METHSYM ? ((sym as METHSYM).MethodInfo ?? (MemberInfo)(sym as METHSYM).ConstructorInfo)
+                : sym is MEMBVARSYM ? (sym as MEMBVARSYM).FieldInfo : sym is PROPSYM ? (sym as PROPSYM).PropertyInfo : (MemberInfo)(sym as EVENTSYM).EventInfo;
+            ObsoleteAttribute attr = info == null ? null : Attribute.GetCustomAttribute(info, typeof(ObsoleteAttribute), false) as ObsoleteAttribute;
+            return attr != null && attr.IsError;
         }
     }
 }

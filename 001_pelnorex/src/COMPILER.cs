@@ -2250,6 +2250,12 @@ namespace Pelnorex
                 this.Error(CSCERRID.ERR_OutputNeedsName, new ErrArg[0]);
                 return false;
             }
+            // The runtime writes no file without an extension (nor one named like a directory).
+            if (inputSet.OutputFileInfo != null && !Path.HasExtension(inputSet.OutputFileName))
+            {
+                this.Error(CSCERRID.ERR_OutputFileNameTooLong, new ErrArg(inputSet.OutputFileInfo.FullName));
+                return false;
+            }
 
             OUTFILESYM assembly;
             INFILESYM sourceFile;

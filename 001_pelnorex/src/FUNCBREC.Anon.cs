@@ -327,11 +327,11 @@ namespace Pelnorex
         /// </summary>
         private bool LowerAnonymousMethods(EXPRBLOCK block)
         {
+            displays.Clear();
             if (anonMethods.Count == 0)
             {
                 return true;
             }
-            displays.Clear();
             anonUses.Clear();
             frames.Clear();
             foreach (AnonMethInfo info in anonMethods)

@@ -62,6 +62,7 @@ namespace Pelnorex
                     compiler.Error(name, CSCERRID.ERR_AbstractAttributeClass, new ErrArg(type));
                     return null;
                 }
+                CheckObsolete(name, type.GetAggregate());
                 return type;
             }
             finally

@@ -116,6 +116,10 @@ namespace Pelnorex
                 return expr;
             }
             AGGTYPESYM boolType = PT(PREDEFTYPE.BOOL);
+            if (expr.Kind == EXPRKIND.ASSG && expr.AsBIN.Operand2.Kind == EXPRKIND.CONSTANT && expr.TypeSym == boolType)
+            {
+                compiler.Error(node, CSCERRID.WRN_IncorrectBooleanAssg);
+            }
             EXPR conv = Convert(expr, boolType, ConvFlags.None, node);
             if (conv != null)
             {

@@ -187,11 +187,6 @@ namespace Pelnorex
         /// </summary>
         private EXPRBLOCK LowerIterator(EXPRBLOCK body)
         {
-            if (anonMethods.Count > 0)
-            {
-                compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_FeatureNYI, new ErrArg("iterators that contain anonymous functions"));
-                return null;
-            }
             IterInfo ii = methInfo.IteratorInfo;
             TYPESYM yt = methInfo.YieldTypeSym;
             AGGTYPESYM intType = PT(PREDEFTYPE.INT), boolType = PT(PREDEFTYPE.BOOL), objType = PT(PREDEFTYPE.OBJECT);
@@ -230,6 +225,13 @@ namespace Pelnorex
                 ic.This = NewFabricatedField(ic.Agg, "<>4__this", thisPointer.TypeSym);
             }
             HoistLocals(outerScope, ic);
+            foreach (Display d in displays.Values)
+            {
+                if (d.Owner == null)
+                {
+                    ic.Fields[d.Local] = NewFabricatedField(ic.Agg, "<>8__locals" + (++fabricatedCount), d.Type);
+                }
+            }
 
             ic.Self = NewFabricatedThis(ic.Type);
             ic.Suspended = NewTempLocal(boolType, TEMP_KIND.SHORTLIVED);
@@ -349,11 +351,11 @@ namespace Pelnorex
             for (SYM sym = scope.FirstChildSym; sym != null; sym = sym.NextSym)
             {
                 LOCVARSYM local = sym as LOCVARSYM;
-                if (sym.IsSCOPESYM)
+                if (sym.IsSCOPESYM && !anonMethods.Exists(a => a.ParametersScopeSym == sym))
                 {
                     HoistLocals(sym as SCOPESYM, ic);
                 }
-                else if (local != null && !local.IsThis && !local.IsConst)
+                else if (local != null && !local.IsThis && !local.IsConst && (!IsCaptured(local) || local.LocSlotInfo.IsParameter))
                 {
                     ic.Fields[local] = NewFabricatedField(ic.Agg, "<" + (local.Name ?? "t") + ">5__" + ic.Fields.Count, local.TypeSym);
                     if (local.LocSlotInfo.IsParameter && methInfo.IteratorInfo.IsEnumerable)

@@ -45,6 +45,10 @@ namespace Pelnorex
             }
             TYPESYM type = compiler.ClsDeclRec.BindType(node, TypeContext);
             CheckPointerType(type, node);
+            if (type.IsAGGTYPESYM)
+            {
+                CheckObsolete(node, type.GetAggregate());
+            }
             return type;
         }
 
@@ -83,6 +87,7 @@ namespace Pelnorex
                 compiler.SetLocation(node);
                 compiler.EnsureState(sym as AGGTYPESYM, AggStateEnum.Prepared);
                 compiler.PopLocation();
+                CheckObsolete(node, (sym as AGGTYPESYM).GetAggregate());
             }
             return sym is TYPESYM && !sym.IsERRORSYM ? NewClass(sym as TYPESYM, node) : NewError(node);
         }

@@ -134,6 +134,13 @@ namespace Pelnorex
             {
                 return BindDelegateOperator(tree, kind, a, b);
             }
+            TYPESYM vt = ta.IsNULLSYM ? tb : tb.IsNULLSYM ? ta : null;
+            if ((kind == EXPRKIND.EQ || kind == EXPRKIND.NE) && vt != null && vt.IsValueType() && !vt.IsNUBSYM && !vt.IsTYVARSYM
+                && (vt.IsSimpleOrEnum() || HasUserOperators(vt) && UserOperators(vt, null, PREDEFNAME.OPEQUALITY).Count > 0))
+            {
+                compiler.Error(tree, CSCERRID.WRN_NubExprIsConstBool, new ErrArg(kind == EXPRKIND.NE ? "true" : "false"), new ErrArg(vt), new ErrArg(SymMgr.GetNubType(vt)));
+                return NewBinop(EXPRKIND.SEQUENCE, PT(PREDEFTYPE.BOOL), ta.IsNULLSYM ? b : a, NewBool(kind == EXPRKIND.NE, tree), tree);
+            }
             if (ta.IsNUBSYM || tb.IsNUBSYM)
             {
                 EXPR lifted = BindLiftedBinop(tree, kind, a, b);
@@ -220,6 +227,11 @@ namespace Pelnorex
             if (ta.IsNULLSYM && tb.IsNULLSYM)
             {
                 return NewBool(kind == EXPRKIND.EQ, tree);
+            }
+            bool userA = HasUserOperators(ta) && UserOperators(ta, null, PREDEFNAME.OPEQUALITY).Count > 0, userB = HasUserOperators(tb) && UserOperators(tb, null, PREDEFNAME.OPEQUALITY).Count > 0;
+            if (userA != userB && ta != tb && !ta.IsNULLSYM && !tb.IsNULLSYM)
+            {
+                compiler.Error(tree, userB ? CSCERRID.WRN_BadRefCompareLeft : CSCERRID.WRN_BadRefCompareRight, new ErrArg(userB ? tb : ta));
             }
             AGGTYPESYM obj = PT(PREDEFTYPE.OBJECT);
             return NewBinop(kind, PT(PREDEFTYPE.BOOL), ta.IsTYVARSYM || ta.IsNULLSYM ? Convert(a, obj, ConvFlags.None, tree) : a,

@@ -15,15 +15,16 @@ using System.Runtime.InteropServices;
 [assembly: AssemblyVersion(""1.2.3.4"")]
 [assembly: AssemblyTitle(""title"")]
 [module: Tag(""mod"")]
+public enum Kind { A, B }
 [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
 public class TagAttribute : Attribute {
-  public string S; public object V; public Type T; public int[] A;
+  public string S; public object V; public Type T; public int[] A; public Kind K;
   public TagAttribute(string s) { S = s; }
   public AttributeTargets On { get { return AttributeTargets.Field; } set { S += value; } }
 }
 [Tag(""gen"")] class G<[Tag(""T"")] T> { public void M<[Tag(""U"")] U>() { } }
 class P {
-  [Tag(""f"", V = 3, T = typeof(string), A = new int[] { 1, 2 }, On = AttributeTargets.Enum)] public int F = 0;
+  [Tag(""f"", V = 3, T = typeof(string), A = new int[] { 1, 2 }, On = AttributeTargets.Enum, K = Kind.B)] public int F = 0;
   [Tag(""p"")] public int Prop { get { return 0; } }
   [Tag(""e""), Tag(""e2"")] public event EventHandler E { add { } remove { } }
   [return: Tag(""ret"")] public static int R([Tag(""par"")] int x, [Optional, DefaultParameterValue(5)] int y, [In, Out] ref int z, params int[] rest) { return x; }
@@ -32,7 +33,7 @@ class P {
   static void Main() {
     Type p = typeof(P);
     TagAttribute f = (TagAttribute)p.GetField(""F"").GetCustomAttributes(false)[0];
-    Console.WriteLine(f.S + "" "" + f.V + "" "" + f.T + "" "" + f.A[1]);
+    Console.WriteLine(f.S + "" "" + f.V + "" "" + f.T + "" "" + f.A[1] + f.K);
     Console.WriteLine(S(p.GetProperty(""Prop"").GetCustomAttributes(false)) + S(p.GetEvent(""E"").GetCustomAttributes(false)));
     MethodInfo r = p.GetMethod(""R"");
     ParameterInfo[] ps = r.GetParameters();
@@ -55,7 +56,7 @@ class P {
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2\np;e;e2;\nret;par;x\nTrue 5 TrueTrue True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;\nret;par;x\nTrue 5 TrueTrue True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11\n", run.Mono("t.exe"));
             }
         }
 
@@ -67,13 +68,14 @@ class P {
   [Obsolete(""hard"", true)] static void H() { }
   [Conditional(""TRACE_ON"")] static void Trace(string s) { Console.WriteLine(s); }
   static void Main() {
-    W(); N = 1;
+    W(); N = 1; object o = new OldT();
 #if HARD
     H();
 #endif
     Trace(""traced""); Console.WriteLine(""done"");
   }
 }
+[Obsolete(""type"")] class OldT { }
 ";
 
         [Fact]
@@ -85,6 +87,7 @@ class P {
                 string output = run.Compile("/nologo", "u.cs");
                 Assert.Contains("u.cs(9,5): warning CS0618: 'P.W()' is obsolete: 'soft'", output);
                 Assert.Contains("u.cs(9,10): warning CS0612: 'P.N' is obsolete", output);
+                Assert.Contains("u.cs(9,32): warning CS0618: 'OldT' is obsolete: 'type'", output);
                 Assert.Equal("done\n", run.Mono("u.exe"));
                 run.Compile("/nologo", "/define:TRACE_ON", "u.cs");
                 Assert.Equal("traced\ndone\n", run.Mono("u.exe"));

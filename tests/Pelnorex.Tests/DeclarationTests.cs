@@ -12,7 +12,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { } class A { }", "d.cs(1,19): error CS0101: The namespace '<global namespace>' already has a definition of 'A'")]
         [InlineData("class B { int x; int x; void M() { } void M() { } void M(ref int a) { } void M(out int a) { a = 0; } int this[int i] { get { return 0; } } int this[int j] { get { return 0; } } }",
             "d.cs(1,22): error CS0102: The type 'B' already contains a definition for 'x'\nd.cs(1,43): error CS0111: The type 'B' already defines a member named 'M' with the same parameter types\n"
-            + "d.cs(1,78): error CS0663: 'M' cannot define overloads that differ only in ref and out\nd.cs(1,147): error CS0111: The type 'B' already defines a member named 'this' with the same parameter types")]
+            + "d.cs(1,78): error CS0663: 'M' cannot define overloads that differ only in ref and out\nd.cs(1,144): error CS0111: The type 'B' already defines a member named 'this' with the same parameter types")]
         [InlineData("class C { public private int x; static virtual void G() { } private virtual void V() { } } struct S { public virtual void M() { } }",
             "d.cs(1,26): error CS0107: Only one protection modifier is allowed\nd.cs(1,53): error CS0112: The static member 'C.G()' cannot be marked override, virtual or abstract\n"
             + "d.cs(1,82): error CS0621: 'C.V()': a virtual or abstract member cannot be private\nd.cs(1,123): error CS0106: The modifier 'virtual' is not allowed on this item")]
@@ -28,11 +28,11 @@ namespace Pelnorex.Tests
             + "d.cs(1,48): error CS0535: 'J' does not implement the interface member 'I.P'\nd.cs(1,29): (Location of the symbol related to the previous error)\n"
             + "d.cs(1,124): error CS0534: 'L' does not implement the inherited abstract member 'K.A()'\nd.cs(1,111): (Location of the symbol related to the previous error)")]
         [InlineData("abstract class K { } interface I { } class C { object k = new K(), i = new I(); }",
-            "d.cs(1,60): error CS0144: No instance can be created of the abstract class or interface 'K'\nd.cs(1,73): error CS0144: No instance can be created of the abstract class or interface 'I'")]
+            "d.cs(1,59): error CS0144: No instance can be created of the abstract class or interface 'K'\nd.cs(1,72): error CS0144: No instance can be created of the abstract class or interface 'I'")]
         [InlineData("class N1 : N2 { } class N2 : N1 { } class X : X.Y { public class Y { } } class O { const int A = B; const int B = A; }",
             "d.cs(1,30): error CS0146: Circular base class dependency between 'N1' and 'N2'\nd.cs(1,7): (Location of the symbol related to the previous error)\nd.cs(1,25): (Location of the symbol related to the previous error)\n"
-            + "d.cs(1,48): error CS0146: Circular base class dependency between 'X.Y' and 'X'\nd.cs(1,67): (Location of the symbol related to the previous error)\nd.cs(1,43): (Location of the symbol related to the previous error)\n"
-            + "d.cs(1,95): error CS0110: The value of the constant 'O.A' depends on itself")]
+            + "d.cs(1,47): error CS0146: Circular base class dependency between 'X.Y' and 'X'\nd.cs(1,66): (Location of the symbol related to the previous error)\nd.cs(1,43): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,94): error CS0110: The value of the constant 'O.A' depends on itself")]
         [InlineData("struct S1 { S2 s; } struct S2 { S1 s; }",
             "d.cs(1,16): error CS0523: The struct member 'S1.s' of type 'S2' makes the struct layout circular\nd.cs(1,36): error CS0523: The struct member 'S2.s' of type 'S1' makes the struct layout circular")]
         [InlineData("sealed class Sd { } class Q : Sd { } static class St { } class R : St { } static class St2 : Q { }",

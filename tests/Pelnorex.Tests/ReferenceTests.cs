@@ -109,6 +109,7 @@ class H { static void Main(int x) { } }
                 Directory.CreateDirectory(Path.Combine(run.Dir, "out"));
                 Assert.Equal("", run.Compile("/nologo", "/target:winexe", "/out:out/prog.exe", "a.cs", "b.cs"));
                 Assert.Equal("ab\n", run.Mono("out/prog.exe"));
+                Assert.Contains("error CS1561", run.Compile("/nologo", "/out:out", "a.cs", "b.cs"));
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "a.cs", "b.cs"));
                 Assert.True(File.Exists(Path.Combine(run.Dir, "a.dll")));
             }
