@@ -196,6 +196,13 @@ namespace Pelnorex
             }
             if (best != null)
             {
+                EXPR k = a.Kind == EXPRKIND.CONSTANT ? a : b, v = k == a ? b : a;
+                if (IsCompare(kind) && k.Kind == EXPRKIND.CONSTANT && v.Kind != EXPRKIND.CONSTANT && v.TypeSym != best && v.TypeSym.IsSimpleType()
+                    && v.TypeSym.FundamentalType() <= FUNDTYPE.LASTINTEGRAL && k.TypeSym.FundamentalType() <= FUNDTYPE.LASTINTEGRAL
+                    && ConvertConstValue((k as EXPRCONSTANT).ConstVal.GetObject(), v.TypeSym, true) == null)
+                {
+                    compiler.Error(tree, CSCERRID.WRN_VacuousIntegralComp, new ErrArg(v.TypeSym));
+                }
                 return BuildPredefBinop(tree, kind, best, Convert(a, best, ConvFlags.None, tree), Convert(b, isShift ? PT(PREDEFTYPE.INT) : best, ConvFlags.None, tree));
             }
             if ((kind == EXPRKIND.EQ || kind == EXPRKIND.NE) && IsRefComparable(ta) && IsRefComparable(tb))

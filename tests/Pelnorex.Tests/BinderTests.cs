@@ -50,6 +50,10 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { byte b = (byte)-1; }", "(5,28): error CS0221")]
         [InlineData("static void T() { for (;;) { try { } finally { break; } } }", "(5,48): error CS0157")]
         [InlineData("static void T() { Foo f = null; f.Bar(); f++; int i = f + 1; switch (f) { case 1: break; } }", "(5,19): error CS0246")]
+        [InlineData("static void T(string s, object o) { if (o == s) { } }", "(5,43): warning CS0252")]
+        [InlineData("static void T(bool b) { if (b = true) { } }", "(5,31): warning CS0665")]
+        [InlineData("static bool T(int i) { return i == null; }", "(5,33): warning CS0472")]
+        [InlineData("static bool T(byte b) { return b == 300; }", "(5,34): warning CS0652")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
