@@ -58,6 +58,13 @@ namespace Pelnorex
                 }
                 Dictionary<SecurityAction, PermissionSet> permissions = new Dictionary<SecurityAction, PermissionSet>();
                 binder.ProcessAll(sym as AGGSYM, permissions);
+                for (SYM field = explicitLayouts.Contains(sym) ? (sym as AGGSYM).FirstChildSym : null; field != null; field = field.NextSym)
+                {
+                    if (field.IsMEMBVARSYM && !(field as MEMBVARSYM).IsStatic && !(field as MEMBVARSYM).IsConst && !field.IsFabricated && !binder.HasAttribute(field, PREDEFTYPE.FIELDOFFSET))
+                    {
+                        compiler.ErrorRef(null, CSCERRID.ERR_MissingStructOffset, new ErrArgRef(field));
+                    }
+                }
                 foreach (KeyValuePair<SecurityAction, PermissionSet> pair in permissions)
                 {
                     (sym as AGGSYM).TypeBuilder.AddDeclarativeSecurity(pair.Key, pair.Value);
@@ -267,6 +274,20 @@ namespace Pelnorex
                     {
                         sym.HasCLSAttribute = true;
                         sym.IsCLS = isCls;
+                    }
+                    break;
+                case PREDEFATTR.STRUCTLAYOUT:
+                    int layout;
+                    if (!isEarly && first != null && GetValue(first, out layout) && layout == (int)LayoutKind.Explicit)
+                    {
+                        explicitLayouts.Add(sym);
+                    }
+                    break;
+                case PREDEFATTR.FIELDOFFSET:
+                    if (!isEarly && sym.IsMEMBVARSYM && !explicitLayouts.Contains(sym.ParentSym))
+                    {
+                        compiler.Error(attrNode.NameNode, CSCERRID.ERR_StructOffsetOnBadStruct);
+                        return;
                     }
                     break;
                 case PREDEFATTR.CONDITIONAL:
@@ -579,6 +600,27 @@ namespace Pelnorex
         protected void AddDefaultCharSet()
         {
             addDefaultCharSet = true;
+        }
+
+        private static readonly HashSet<SYM> explicitLayouts = new HashSet<SYM>();
+
+        /// <summary>
+        /// Whether one of the attributes of member is of predefined type pt (only their types are bound).
+        /// </summary>
+        private bool HasAttribute(SYM member, PREDEFTYPE pt)
+        {
+            bool suppressed = compiler.Controller.SuppressErrors, found = false;
+            compiler.Controller.SuppressErrors = true;
+            foreach (BASENODE section in CLSDREC.Nodes(member.GetAttributesNode()))
+            {
+                foreach (BASENODE node in CLSDREC.Nodes((section as ATTRDECLNODE).AttributesNode))
+                {
+                    AGGTYPESYM type = compiler.FuncBRec.BindAttributeType(node as ATTRNODE, member.ContainingDeclaration());
+                    found |= type != null && type.IsPredefType(pt);
+                }
+            }
+            compiler.Controller.SuppressErrors = suppressed;
+            return found;
         }
 
         protected virtual void ValidateAttrs()

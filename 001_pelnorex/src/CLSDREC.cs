@@ -3356,7 +3356,7 @@ namespace Pelnorex
             for (SYM sym = agg.FirstChildSym; sym != null; sym = sym.NextSym)
             {
                 MEMBVARSYM field = sym as MEMBVARSYM;
-                if (field != null && !field.IsConst && field.TypeSym.IsAGGTYPESYM && field.TypeSym.GetAggregate().IsStruct && field.TypeSym.GetAggregate().IsSource)
+                if (field != null && field.TypeSym.IsAGGTYPESYM && (field.TypeSym.GetAggregate().IsStruct || field.TypeSym.GetAggregate().IsEnum) && field.TypeSym.GetAggregate().IsSource)
                 {
                     CreateType(field.TypeSym.GetAggregate(), visited);
                 }

@@ -420,7 +420,10 @@ namespace Pelnorex
                 return true;
             }
             creating.Add(agg);
-            CreateAggType(agg.GetOuterAgg());
+            if (!agg.IsEnum)
+            {
+                CreateAggType(agg.GetOuterAgg());
+            }
             CreateAggType(agg.GetBaseAgg());
             Exception excp = null;
             try

@@ -104,12 +104,13 @@ namespace Pelnorex
             }
             for (int i = 0; i < TypeArray.Size(methSym.ParameterTypes); i++)
             {
-                if (methSym.ParameterTypes[i].IsPARAMMODSYM)
+                if (methSym.ParameterTypes[i].IsPARAMMODSYM || methSym.ParameterTypes[i].IsUnsafe())
                 {
-                    compiler.Error(methInfo.ParameterInfos.Count > i ? (BASENODE)methInfo.ParameterInfos[i].ParameterNode : methSym.ParseTreeNode, CSCERRID.ERR_BadIteratorArgType);
+                    compiler.Error(methInfo.ParameterInfos.Count > i ? (BASENODE)methInfo.ParameterInfos[i].ParameterNode : methSym.ParseTreeNode,
+                        methSym.ParameterTypes[i].IsPARAMMODSYM ? CSCERRID.ERR_BadIteratorArgType : CSCERRID.ERR_UnsafeIteratorArgType);
                 }
             }
-            if (methSym.IsUnsafe)
+            if ((methSym.ParseTreeNode.Flags & NODEFLAGS.MOD_UNSAFE) != 0)
             {
                 compiler.Error(methSym.ParseTreeNode, CSCERRID.ERR_IllegalInnerUnsafe);
             }

@@ -24,11 +24,12 @@ namespace Pelnorex
 
         private bool CheckUnsafe(BASENODE tree)
         {
-            if (!isUnsafe)
+            bool inIterator = isUnsafe && methInfo != null && methInfo.IteratorInfo != null;
+            if (!isUnsafe || inIterator)
             {
-                compiler.Error(tree, CSCERRID.ERR_UnsafeNeeded);
+                compiler.Error(tree, inIterator ? CSCERRID.ERR_IllegalInnerUnsafe : CSCERRID.ERR_UnsafeNeeded);
             }
-            return isUnsafe;
+            return isUnsafe && !inIterator;
         }
 
         private EXPR BindIndirection(UNOPNODE node)

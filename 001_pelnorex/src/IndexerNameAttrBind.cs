@@ -15,12 +15,18 @@
         internal static void Compile(COMPILER compiler, INDEXERSYM indexerSym)
         {
             BASENODE attrs = indexerSym.GetAttributesNode();
-            // With no attributes node there is nothing to bind.
-            if (attrs == null)
-                return;
+            if (attrs != null)
+                new IndexerNameAttrBind(compiler, indexerSym).ProcessAll(attrs, null);
 
-            IndexerNameAttrBind binder = new IndexerNameAttrBind(compiler, indexerSym);
-            binder.ProcessAll(attrs, null);
+            // Every indexer of the type (those before it are named already) must have its name.
+            for (SYM other = indexerSym.ClassSym.FirstChildSym; other != null && other != indexerSym; other = other.NextSym)
+            {
+                if (other.IsPROPSYM && (other as PROPSYM).IsIndexer && !(other as PROPSYM).IsExplicitImplementation && (other as INDEXERSYM).RealName != indexerSym.RealName)
+                {
+                    compiler.ErrorRef(null, CSCERRID.ERR_InconsistantIndexerNames, new ErrArgRef(indexerSym));
+                    break;
+                }
+            }
         }
         
         protected IndexerNameAttrBind

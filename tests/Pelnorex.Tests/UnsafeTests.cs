@@ -58,6 +58,8 @@ class P
         [InlineData("/unsafe", "unsafe struct S { public fixed int A[2]; S Get() { return this; } int M() { return Get().A[0]; } }", "error CS1708:")]
         [InlineData("/unsafe", "unsafe class C { void M() { int x = 1; int* p = &x; System.Action a = () => x++; } }", "error CS1686:")]
         [InlineData("/unsafe", "unsafe class C { System.Collections.Generic.List<int*> l; }", "error CS0306:")]
+        [InlineData("/unsafe", "unsafe class C { System.Collections.IEnumerable M() { int* p = null; yield break; } }", "u.cs(1,58): error CS1629:")]
+        [InlineData("/unsafe", "unsafe class C { System.Collections.IEnumerable M(int* p) { yield break; } }", "error CS1637:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
