@@ -403,9 +403,10 @@ namespace Pelnorex
                         }
                         agg.IsAbstract = agg.IsSealed = true;
                     }
-                    else if ((flags & NODEFLAGS.MOD_ABSTRACT) != 0 && (flags & NODEFLAGS.MOD_SEALED) != 0)
+                    else if (((flags & NODEFLAGS.MOD_ABSTRACT) != 0 || (agg.IsAbstract && !agg.IsStatic)) && ((flags & NODEFLAGS.MOD_SEALED) != 0 || (agg.IsSealed && !agg.IsStatic)))
                     {
                         compiler.Error(nameNode, CSCERRID.ERR_AbstractSealedStatic, new ErrArg(agg));
+                        break;
                     }
                     agg.IsAbstract |= (flags & NODEFLAGS.MOD_ABSTRACT) != 0;
                     agg.IsSealed |= (flags & NODEFLAGS.MOD_SEALED) != 0;
@@ -2341,6 +2342,10 @@ namespace Pelnorex
                 {
                     compiler.Error(errNode, CSCERRID.ERR_IndexerNeedsParam);
                 }
+                else if (prop.ParameterTypes.List.Exists(t => t.IsPARAMMODSYM))
+                {
+                    compiler.Error(errNode, CSCERRID.ERR_IllegalRefParam);
+                }
             }
             CheckDuplicate(prop, agg, errNode);
             CheckMemberFlags(prop, agg, errNode, flags);
@@ -2372,6 +2377,10 @@ namespace Pelnorex
             setParams.Add(prop.ReturnTypeSym);
             prop.GetMethodSym = DefineAccessor(node.GetNode, prop, "get_", AccessorKindEnum.Get, prop.ReturnTypeSym, prop.ParameterTypes, flags, decl, auto);
             prop.SetMethodSym = DefineAccessor(node.SetNode, prop, "set_", AccessorKindEnum.Set, SymMgr.GetVoid(), SymMgr.AllocParams(setParams), flags, decl, auto);
+            if (auto && (prop.GetMethodSym == null || prop.SetMethodSym == null))
+            {
+                compiler.Error(errNode, CSCERRID.ERR_PropertyAccessorHasNoBody, new ErrArg(prop.GetMethodSym ?? prop.SetMethodSym));
+            }
             if (prop.GetMethodSym != null && prop.SetMethodSym != null && (node.GetNode.Flags & NODEFLAGS.MOD_ACCESSMODIFIERS) != 0 && (node.SetNode.Flags & NODEFLAGS.MOD_ACCESSMODIFIERS) != 0)
             {
                 compiler.Error(errNode, CSCERRID.ERR_DuplicatePropertyAccessMods, new ErrArg(prop));
@@ -2420,6 +2429,10 @@ namespace Pelnorex
                     else if (access == owner.Access || (AccessBits(access) & ~AccessBits(owner.Access)) != 0)
                     {
                         compiler.Error(node, CSCERRID.ERR_InvalidPropertyAccessMod, new ErrArg(meth), new ErrArg(owner));
+                    }
+                    else if (access == ACCESS.PRIVATE && (flags & NODEFLAGS.MOD_ABSTRACT) != 0)
+                    {
+                        compiler.Error(node, CSCERRID.ERR_PrivateAbstractAccessor, new ErrArg(meth));
                     }
                     else
                     {

@@ -27,6 +27,7 @@ namespace Pelnorex
         private readonly Dictionary<AGGSYM, List<MethodImpl>> methodImpls = new Dictionary<AGGSYM, List<MethodImpl>>();
         private readonly List<MethodImpl> boundImpls = new List<MethodImpl>();
         private readonly HashSet<AGGSYM> creating = new HashSet<AGGSYM>();
+        private readonly HashSet<Module> numbered = new HashSet<Module>();
         private readonly HashSet<AGGSYM> hasDefaultMember = new HashSet<AGGSYM>();
 
         internal EMITTER(COMPILER compiler)
@@ -44,6 +45,7 @@ namespace Pelnorex
             methodImpls.Clear();
             boundImpls.Clear();
             creating.Clear();
+            numbered.Clear();
             hasDefaultMember.Clear();
         }
 
@@ -420,6 +422,10 @@ namespace Pelnorex
                 return true;
             }
             creating.Add(agg);
+            if (numbered.Add(agg.TypeBuilder.Module))
+            {
+                ReflectionUtil.NumberMethodsAsWritten(agg.TypeBuilder.Module as ModuleBuilder);
+            }
             if (!agg.IsEnum)
             {
                 CreateAggType(agg.GetOuterAgg());

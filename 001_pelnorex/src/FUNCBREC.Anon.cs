@@ -626,6 +626,10 @@ namespace Pelnorex
             {
                 EXPRBLOCK block = stmt as EXPRBLOCK;
                 Display d;
+                if (stmt.Kind == EXPRKIND.HANDLER && IsCaptured((stmt as EXPRHANDLER).ParameterSym))
+                {
+                    SpillCatchParameter(stmt as EXPRHANDLER);
+                }
                 ForEachChild(stmt, c => Rewrite(c, frame), s => RewriteStmts(s, frame));
                 if (block != null && block.ScopeSym != null && displays.TryGetValue(block.ScopeSym, out d))
                 {
@@ -644,10 +648,22 @@ namespace Pelnorex
             }
         }
 
+        /// <summary>
+        /// The exception goes to a temporary; the handler's first statement assigns the variable.
+        /// </summary>
+        private void SpillCatchParameter(EXPRHANDLER handler)
+        {
+            LOCVARSYM tmp = NewTempLocal(handler.ParameterSym.TypeSym, TEMP_KIND.SHORTLIVED);
+            EXPRSTMT assign = NewStmtExpr(Assign(NewLocalExpr(handler.ParameterSym, null), NewLocalExpr(tmp, null)), null);
+            assign.NextStatement = handler.HandlerBlock.StatementsExpr;
+            handler.HandlerBlock.StatementsExpr = assign;
+            handler.ParameterSym = tmp;
+        }
+
         private bool IsCaptured(LOCVARSYM local)
         {
             Display d;
-            return local.ParentSym is SCOPESYM && displays.TryGetValue(local.ParentSym as SCOPESYM, out d) && d.Fields.ContainsKey(local);
+            return local != null && local.ParentSym is SCOPESYM && displays.TryGetValue(local.ParentSym as SCOPESYM, out d) && d.Fields.ContainsKey(local);
         }
 
         /// <summary>

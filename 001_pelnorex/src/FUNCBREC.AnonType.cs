@@ -49,37 +49,30 @@ namespace Pelnorex
             {
                 return NewError(node);
             }
-            AGGSYM agg = GetAnonymousType(names, values.ConvertAll(v => v.TypeSym), node);
-            if (agg == null)
-            {
-                return NewError(node);
-            }
-            METHSYM ctor = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM) as METHSYM;
-            EXPR call = BuildCall(node, new MethWithInst(ctor, agg.GetThisType(), null), null, values, false);
+            return NewAnonymousObject(names, values, node);
+        }
+
+        private EXPR NewAnonymousObject(List<string> names, List<EXPR> values, BASENODE node)
+        {
+            AGGTYPESYM type = GetAnonymousType(names, values.ConvertAll(v => v.TypeSym));
+            METHSYM ctor = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), type.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            EXPR call = BuildCall(node, new MethWithInst(ctor, type, null), null, values, false);
             call.Flags |= EXPRFLAG.NEWOBJCALL;
-            call.TypeSym = agg.GetThisType();
+            call.TypeSym = type;
             return call;
         }
 
         /// <summary>
-        /// The anonymous class for these member names and types, made and compiled the first time.
+        /// The anonymous class for these member names (generic over the member types, made and
+        /// compiled the first time) instantiated with these types.
         /// </summary>
-        private AGGSYM GetAnonymousType(List<string> names, List<TYPESYM> types, BASENODE tree)
+        private AGGTYPESYM GetAnonymousType(List<string> names, List<TYPESYM> types)
         {
-            string key = "";
-            for (int i = 0; i < names.Count; i++)
-            {
-                if (HasMethodTypeVars(SymMgr.AllocParams(types[i])) || types[i].IsTYVARSYM)
-                {
-                    compiler.Error(tree, CSCERRID.ERR_FeatureNYI, new ErrArg("anonymous types of type parameters"));
-                    return null;
-                }
-                key += names[i] + ":" + types[i].SymID + ";";
-            }
+            string key = string.Join(";", names.ToArray());
             AGGSYM agg;
             if (anonTypes.TryGetValue(key, out agg))
             {
-                return agg;
+                return SymMgr.GetInstAgg(agg, SymMgr.AllocParams(types));
             }
             NSDECLSYM root = parentDecl.GetNsDecl();
             while (root.ParentNsDeclSym != null)
@@ -93,6 +86,18 @@ namespace Pelnorex
             agg.IsSealed = true;
             agg.IsFabricated = true;
             agg.Interfaces = agg.AllInterfaces = BSYMMGR.EmptyTypeArray;
+            List<TYPESYM> vars = new List<TYPESYM>();
+            for (int i = 0; i < names.Count; i++)
+            {
+                TYVARSYM var = SymMgr.CreateGlobalSym(SYMKIND.TYVARSYM, "<" + names[i] + ">j__TPar", agg) as TYVARSYM;
+                var.Index = var.TotalIndex = i;
+                var.Access = ACCESS.PRIVATE;
+                var.AggState = AggStateEnum.Declared;
+                compiler.SetBounds(var, BSYMMGR.EmptyTypeArray, false);
+                compiler.ResolveBounds(var, false);
+                vars.Add(var);
+            }
+            agg.TypeVariables = agg.AllTypeVariables = SymMgr.AllocParams(vars);
             compiler.SetBaseType(agg, PT(PREDEFTYPE.OBJECT));
             agg.AggState = AggStateEnum.Prepared;
             anonTypes[key] = agg;
@@ -106,17 +111,17 @@ namespace Pelnorex
             List<MEMBVARSYM> fields = new List<MEMBVARSYM>();
             for (int i = 0; i < names.Count; i++)
             {
-                MEMBVARSYM field = NewFabricatedField(agg, "<" + names[i] + ">i__Field", types[i]);
+                MEMBVARSYM field = NewFabricatedField(agg, "<" + names[i] + ">i__Field", vars[i]);
                 field.Access = ACCESS.PRIVATE;
                 field.IsReadOnly = true;
                 fields.Add(field);
                 PROPSYM prop = SymMgr.CreateGlobalSym(SYMKIND.PROPSYM, names[i], agg) as PROPSYM;
                 prop.Access = ACCESS.PUBLIC;
-                prop.ReturnTypeSym = types[i];
+                prop.ReturnTypeSym = vars[i];
                 prop.ParameterTypes = BSYMMGR.EmptyTypeArray;
                 prop.ContainingAggDeclSym = decl;
                 prop.IsFabricated = true;
-                METHSYM getter = NewFabricatedMethod(agg, "get_" + names[i], types[i], BSYMMGR.EmptyTypeArray, false);
+                METHSYM getter = NewFabricatedMethod(agg, "get_" + names[i], vars[i], BSYMMGR.EmptyTypeArray, false);
                 getter.Access = ACCESS.PUBLIC;
                 getter.MethodKind = MethodKindEnum.PropAccessor;
                 getter.AccessorKind = AccessorKindEnum.Get;
@@ -126,7 +131,7 @@ namespace Pelnorex
                 compiler.Emitter.EmitPropertyDef(prop);
             }
 
-            METHSYM ctor = NewFabricatedMethod(agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), SymMgr.GetVoid(), SymMgr.AllocParams(types), false);
+            METHSYM ctor = NewFabricatedMethod(agg, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), SymMgr.GetVoid(), SymMgr.AllocParams(vars), false);
             ctor.Access = ACCESS.PUBLIC;
             ctor.MethodKind = MethodKindEnum.Ctor;
             StmtList ctorBody = new StmtList();
@@ -134,7 +139,7 @@ namespace Pelnorex
             ctorBody.Add(NewStmtExpr(BuildCall(null, new MethWithInst(objCtor, obj, null), NewLocalExpr(self, null), null, false), null));
             for (int i = 0; i < names.Count; i++)
             {
-                LOCVARSYM arg = NewTempLocal(types[i], TEMP_KIND.SHORTLIVED);
+                LOCVARSYM arg = NewTempLocal(vars[i], TEMP_KIND.SHORTLIVED);
                 arg.LocSlotInfo.IsParameter = true;
                 arg.LocSlotInfo.Index = i + 1;
                 ctorBody.Add(NewStmtExpr(Assign(FieldOf(NewLocalExpr(self, null), fields[i], type), NewLocalExpr(arg, null)), null));
@@ -184,7 +189,7 @@ namespace Pelnorex
             OverrideObjectMethod(agg, PREDEFNAME.GETHASHCODE, intType, BSYMMGR.EmptyTypeArray, IterReturn(hash, false, null));
             RestoreContext(saved);
             FabricatedAggs.Add(agg);
-            return agg;
+            return SymMgr.GetInstAgg(agg, SymMgr.AllocParams(types));
         }
 
         private void OverrideObjectMethod(AGGSYM agg, PREDEFNAME name, TYPESYM ret, TypeArray ps, EXPRSTMT body)

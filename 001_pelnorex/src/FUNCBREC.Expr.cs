@@ -922,6 +922,15 @@ namespace Pelnorex
                             compiler.Error(tree, id);
                             return false;
                         }
+                        for (EXPRFIELD o = field.ObjectExpr as EXPRFIELD; o != null && o.TypeSym.IsValueType(); o = o.ObjectExpr as EXPRFIELD)
+                        {
+                            if (o.FieldWithType.FieldSym.IsReadOnly && !CanAssignReadonly(o))
+                            {
+                                compiler.Error(tree, o.FieldWithType.FieldSym.IsStatic ? (isRefOut ? CSCERRID.ERR_RefReadonlyStatic2 : CSCERRID.ERR_AssgReadonlyStatic2)
+                                    : (isRefOut ? CSCERRID.ERR_RefReadonly2 : CSCERRID.ERR_AssgReadonly2), new ErrArg(o.FieldWithType.FieldSym));
+                                return false;
+                            }
+                        }
                         if (field.ObjectExpr != null && field.ObjectExpr.TypeSym.IsValueType() && !IsVariable(field.ObjectExpr))
                         {
                             compiler.Error(tree, CSCERRID.ERR_ReturnNotLValue, new ErrArg(field.ObjectExpr.GetSymWithType() != null ? field.ObjectExpr.GetSymWithType().Sym : field.FieldWithType.Sym));

@@ -440,6 +440,10 @@ namespace Pelnorex
                         return stmt;
                     }
                 case EXPRKIND.HANDLER:
+                    if ((stmt as EXPRHANDLER).ParameterSym != null && ic.Fields.ContainsKey((stmt as EXPRHANDLER).ParameterSym))
+                    {
+                        SpillCatchParameter(stmt as EXPRHANDLER);
+                    }
                     (stmt as EXPRHANDLER).HandlerBlock.StatementsExpr = IterStmts((stmt as EXPRHANDLER).HandlerBlock.StatementsExpr, ic, region);
                     return stmt;
                 case EXPRKIND.TRY:

@@ -153,16 +153,7 @@ namespace Pelnorex
             {
                 return values.Find(v => !v.IsOK) ?? NewError(node);
             }
-            AGGSYM agg = GetAnonymousType(names, values.ConvertAll(v => v.TypeSym), node);
-            if (agg == null)
-            {
-                return NewError(node);
-            }
-            METHSYM ctor = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM) as METHSYM;
-            EXPR call = BuildCall(node, new MethWithInst(ctor, agg.GetThisType(), null), null, values, false);
-            call.Flags |= EXPRFLAG.NEWOBJCALL;
-            call.TypeSym = agg.GetThisType();
-            return call;
+            return NewAnonymousObject(names, values, node);
         }
 
         /// <summary>

@@ -728,6 +728,15 @@ namespace Pelnorex
         private EXPRSTMT BindSwitch(SWITCHSTMTNODE node)
         {
             EXPR arg = BindRValue(node.ExpressionNode);
+            LOCVARSYM nub = null;
+            EXPR nubArg = null;
+            EXPRSWITCHLABEL nullLabel = null;
+            if (arg.IsOK && arg.TypeSym.IsNUBSYM && IsSwitchType((arg.TypeSym as NUBSYM).BaseTypeSym))
+            {
+                nub = NewTempLocal(arg.TypeSym, TEMP_KIND.SHORTLIVED);
+                nubArg = arg;
+                arg = BindNubMember(node, NewLocalExpr(nub, null), PREDEFNAME.GETVALUEORDEFAULT, false);
+            }
             TYPESYM govern = arg.IsOK ? SwitchGoverningType(node.ExpressionNode, ref arg) : null;
             EXPRSWITCH sw = New<EXPRSWITCH>(EXPRKIND.SWITCH, node, null);
             LOOPLABELS saved = LoopLabels;
@@ -762,6 +771,17 @@ namespace Pelnorex
                         }
                         hasDefault = true;
                         text = "default:";
+                    }
+                    else if (nub != null && keyNode.Kind == NODEKIND.CONSTVAL && (keyNode as CONSTVALNODE).Value.IsNull)
+                    {
+                        if (nullLabel != null)
+                        {
+                            compiler.Error(l, CSCERRID.ERR_DuplicateCaseLabel, new ErrArg("case null:"));
+                        }
+                        label.LabelSym = compiler.LocalSymbolManager.CreateLocalSym(SYMKIND.LABELSYM, "case null:", curScope) as LABELSYM;
+                        label.LabelSym.LabelExpr = label;
+                        section.Add(nullLabel = label);
+                        continue;
                     }
                     else
                     {
@@ -823,6 +843,11 @@ namespace Pelnorex
                 compiler.Error(node, CSCERRID.WRN_EmptySwitch);
             }
             StmtList list = new StmtList();
+            if (nub != null)
+            {
+                list.Add(NewStmtExpr(Assign(NewLocalExpr(nub, null), nubArg), node));
+                list.Add(NewGotoIf(BindNubMember(node, NewLocalExpr(nub, null), PREDEFNAME.HASVALUE, true), nullLabel ?? FindSwitchLabel(sw, null) ?? sw.BreakLabelExpr, false, node));
+            }
             list.Add(sw);
             CloseBlock(block, list);
             StmtList result = new StmtList();

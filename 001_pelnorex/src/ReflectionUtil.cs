@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
 
@@ -34,6 +35,48 @@ namespace Pelnorex
             catch (ArgumentException)
             {
                 return null;
+            }
+        }
+
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        private static T Get<T>(object obj, string name)
+        {
+            FieldInfo field = obj.GetType().GetField(name, Private);
+            return field == null ? default(T) : (T)field.GetValue(obj);
+        }
+
+        private static void Collect(TypeBuilder type, List<TypeBuilder> types)
+        {
+            types.Add(type);
+            Array.ForEach(Get<TypeBuilder[]>(type, "subtypes") ?? new TypeBuilder[0], sub => Collect(sub, types));
+        }
+
+        /// <summary>
+        /// The runtime numbers methods as they are defined, but writes them type by type (ctors
+        /// first), and a created method keeps its first number, which method implementations
+        /// then refer to. Giving every method its written number before any type is created
+        /// keeps them right when a method (an anonymous method) was added to a type late.
+        /// </summary>
+        internal static void NumberMethodsAsWritten(ModuleBuilder module)
+        {
+            List<TypeBuilder> types = new List<TypeBuilder>();
+            TypeBuilder[] top = Get<TypeBuilder[]>(module, "types");
+            for (int i = 0; top != null && i < Get<int>(module, "num_types"); i++)
+            {
+                Collect(top[i], types);
+            }
+            types.Sort((a, b) => Get<int>(a, "table_idx").CompareTo(Get<int>(b, "table_idx")));
+            int index = 1 + (Get<MethodBuilder[]>(module, "global_methods") ?? new MethodBuilder[0]).Length;
+            FieldInfo ctorIndex = typeof(ConstructorBuilder).GetField("table_idx", Private), methIndex = typeof(MethodBuilder).GetField("table_idx", Private);
+            foreach (TypeBuilder type in types)
+            {
+                Array.ForEach(Get<ConstructorBuilder[]>(type, "ctors") ?? new ConstructorBuilder[0], ctor => ctorIndex.SetValue(ctor, index++));
+                MethodBuilder[] methods = Get<MethodBuilder[]>(type, "methods");
+                for (int i = 0; methods != null && methIndex != null && i < Get<int>(type, "num_methods"); i++)
+                {
+                    methIndex.SetValue(methods[i], index++);
+                }
             }
         }
     }

@@ -50,6 +50,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { byte b = (byte)-1; }", "(5,28): error CS0221")]
         [InlineData("static void T() { for (;;) { try { } finally { break; } } }", "(5,48): error CS0157")]
         [InlineData("static void T() { Foo f = null; f.Bar(); f++; int i = f + 1; switch (f) { case 1: break; } }", "(5,19): error CS0246")]
+        [InlineData("struct Q { public int X; } static readonly Q P; static void T() { P.X = 1; }", "(5,69): error CS1650")]
         [InlineData("static void T(string s, object o) { if (o == s) { } }", "(5,43): warning CS0252")]
         [InlineData("static void T(bool b) { if (b = true) { } }", "(5,31): warning CS0665")]
         [InlineData("static bool T(int i) { return i == null; }", "(5,33): warning CS0472")]
@@ -118,6 +119,7 @@ class Box { public S s; public S[] arr = new S[2]; }
 class K<A, B> where B : A { public A Up(B b) { return b; } }
 class P {
   static string B(bool? b) { return b.HasValue ? b.Value.ToString() : ""null""; }
+  static string N(int? n) { switch (n) { case 1: return ""one""; case null: return ""null""; default: return ""other""; } }
   static List<U> Map<T, U>(List<T> l, Converter<T, U> f) { return l.ConvertAll(f); }
   static void Main() {
     Box o = new Box(); o.s.X += 2; o.s.P *= 5; o.s[1] += 3; o.arr[1].X++; ++o.arr[1].P; o.arr[0][2] -= 1;
@@ -126,12 +128,12 @@ class P {
     Console.WriteLine(B(t & n) + B(f & n) + B(t | n) + B(f | n) + B(n ^ t));
     int? i = 4, z = null; i++; Console.Write(i); i += z; Console.WriteLine(i == null);
     Console.WriteLine(new K<object, string>().Up(""up"") + typeof(Dictionary<,>).Name);
-    Nullable<int> e = 2; Console.WriteLine((e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0]);
+    Nullable<int> e = 2; Console.WriteLine((e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0] + N(1) + N(null) + N(5));
   }
 }
 ");
                 Assert.Equal("", run.Compile("/nologo", "h.cs"));
-                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\nTrue False 4.5\n", run.Mono("h.exe"));
+                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\nTrue False 4.5onenullother\n", run.Mono("h.exe"));
             }
         }
     }

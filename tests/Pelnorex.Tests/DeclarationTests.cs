@@ -13,9 +13,13 @@ namespace Pelnorex.Tests
         [InlineData("class B { int x; int x; void M() { } void M() { } void M(ref int a) { } void M(out int a) { a = 0; } int this[int i] { get { return 0; } } int this[int j] { get { return 0; } } }",
             "d.cs(1,22): error CS0102: The type 'B' already contains a definition for 'x'\nd.cs(1,43): error CS0111: The type 'B' already defines a member named 'M' with the same parameter types\n"
             + "d.cs(1,78): error CS0663: 'M' cannot define overloads that differ only in ref and out\nd.cs(1,144): error CS0111: The type 'B' already defines a member named 'this' with the same parameter types")]
-        [InlineData("class C { public private int x; static virtual void G() { } private virtual void V() { } } struct S { public virtual void M() { } }",
+        [InlineData("class C { public private int x; static virtual void G() { } private virtual void V() { } } struct S { public virtual void M() { } } abstract class B { public abstract int P { get; private set; } int Q { get; } public int this[ref int i] { get { return 0; } } }",
             "d.cs(1,26): error CS0107: Only one protection modifier is allowed\nd.cs(1,53): error CS0112: The static member 'C.G()' cannot be marked override, virtual or abstract\n"
-            + "d.cs(1,82): error CS0621: 'C.V()': a virtual or abstract member cannot be private\nd.cs(1,123): error CS0106: The modifier 'virtual' is not allowed on this item")]
+            + "d.cs(1,82): error CS0621: 'C.V()': a virtual or abstract member cannot be private\nd.cs(1,123): error CS0106: The modifier 'virtual' is not allowed on this item\n"
+            + "d.cs(1,189): error CS0442: 'B.P.set': an abstract property cannot have private accessors\n"
+            + "d.cs(1,200): error CS0840: 'B.Q.get' must have a body because it is not abstract or extern; an automatically implemented property must have both a get and a set accessor\n"
+            + "d.cs(1,222): error CS0631: ref and out are not allowed here")]
+        [InlineData("abstract partial class X { } sealed partial class X { }", "d.cs(1,51): error CS0418: 'X': an abstract class cannot be sealed or static")]
         [InlineData("class E { public virtual void V() { } public void N() { } public virtual int R() { return 0; } } class F : E { public override void N() { } protected override void V() { } public override void R() { } public override void X() { } } class G : E { public sealed override void V() { } } class H : G { public override void V() { } }",
             "d.cs(1,133): error CS0506: 'F.N()': the inherited member 'E.N()' is not virtual, abstract or override and cannot be overridden\nd.cs(1,51): (Location of the symbol related to the previous error)\n"
             + "d.cs(1,165): error CS0507: 'F.V()': the access modifiers must stay the same when overriding the 'public' inherited member 'E.V()'\nd.cs(1,31): (Location of the symbol related to the previous error)\n"

@@ -28,6 +28,12 @@ namespace Lib {
     }
     public struct Pair<K, V> where K : IComparable<K> { public K Key; public V Value; public Pair(K k, V v) { Key = k; Value = v; } }
     public static class Ext { public static int Twice(this int x) { return 2 * x; } }
+    public class Holder : IShape {
+        public enum Mode { Off, On }
+        public const Mode Default = Mode.On;
+        double IShape.Area { get { Func<double> f = delegate { return 2; }; return f(); } }
+        T IShape.Pick<T>(T a, T b) { return b; }
+    }
 }
 ";
 
@@ -49,6 +55,7 @@ class Prog {
         IShape i = s; Console.WriteLine(i.Pick<string>(""a"", ""b"") + s.Pick(1, 2) + new Shape.Nested().Hi());
         int x, y = 1; Shape.Fill(out x, ref y, 4, 5, 6); Console.WriteLine(x + "" "" + y);
         Pair<string, int> p = new Pair<string, int>(""k"", 9); Console.WriteLine(p.Key + p.Value + 21.Twice());
+        IShape h = new Holder(); Console.WriteLine(h.Area + h.Pick(1, 2) + "" "" + Holder.Default);
     }
 }
 ";
@@ -62,7 +69,7 @@ class Prog {
                 run.Write("user.cs", User);
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "lib.cs"));
                 Assert.Equal("", run.Compile("/nologo", "/r:lib.dll", "user.cs"));
-                Assert.Equal("changed 7\nsquare/shape 10 4 0shapeGreen5\na1nested\n3 4\nk942\n", run.Mono("user.exe"));
+                Assert.Equal("changed 7\nsquare/shape 10 4 0shapeGreen5\na1nested\n3 4\nk942\n4 On\n", run.Mono("user.exe"));
             }
         }
 
