@@ -283,6 +283,12 @@ namespace Pelnorex
                         explicitLayouts.Add(sym);
                     }
                     break;
+                case PREDEFATTR.FIXED:
+                    if (!isEarly)
+                    {
+                        compiler.Error(attrNode.NameNode, CSCERRID.ERR_DoNotUseFixedBufferAttr);
+                    }
+                    return;
                 case PREDEFATTR.FIELDOFFSET:
                     if (!isEarly && sym.IsMEMBVARSYM && !explicitLayouts.Contains(sym.ParentSym))
                     {
@@ -342,7 +348,28 @@ namespace Pelnorex
                 return;
             }
             customAttributeList.Add(attributeTypeSym);
-            EmitAttribute();
+            if (!IsConditionallyOmitted(attrAgg))
+            {
+                EmitAttribute();
+            }
+        }
+
+        /// <summary>
+        /// An attribute class with [Conditional] is left out unless one of its symbols is defined
+        /// in the file of the use.
+        /// </summary>
+        private bool IsConditionallyOmitted(AGGSYM attrAgg)
+        {
+            List<string> names = attrAgg.IsSource ? attrAgg.ConditionalSymbolNameList : new List<string>();
+            if (!attrAgg.IsSource && attrAgg.Type != null)
+            {
+                foreach (System.Diagnostics.ConditionalAttribute c in attrAgg.Type.GetCustomAttributes(typeof(System.Diagnostics.ConditionalAttribute), false))
+                {
+                    names.Add(c.ConditionString);
+                }
+            }
+            INFILESYM file = (contextSym ?? sym).GetInputFile();
+            return names != null && names.Count > 0 && file != null && file.SourceData != null && !names.Exists(file.IsSymbolDefined);
         }
 
         private void EmitAttribute()
@@ -362,7 +389,7 @@ namespace Pelnorex
             }
             catch (Exception ex)
             {
-                compiler.Error(attrNode, ERRORKIND.ERROR, ex);
+                compiler.Error(attrNode, CSCERRID.ERR_CustomAttributeError, new ErrArg(attributeTypeSym), new ErrArg(ex.Message));
             }
         }
 

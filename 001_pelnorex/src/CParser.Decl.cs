@@ -19,7 +19,6 @@ namespace Pelnorex
             NAMESPACENODE ns = Alloc<NAMESPACENODE>(NODEKIND.NAMESPACE, cur);
             ns.NameNode = ParseQualifiedName(NameContext.Plain);
             ns.OpenCurlyIndex = Eat(TOKENID.OPENCURLY);
-            if (ns.OpenCurlyIndex < 0) return ns;
             ParseNamespaceBody(ns, false);
             ns.CloseCurlyIndex = Eat(TOKENID.CLOSECURLY);
             Check(TOKENID.SEMICOLON);
@@ -194,7 +193,6 @@ namespace Pelnorex
             }
             agg.ConstraintsNode = ParseConstraints();
             agg.OpenCurlyIndex = Eat(TOKENID.OPENCURLY);
-            if (agg.OpenCurlyIndex < 0) return agg;
             Chain<MEMBERNODE> members = new Chain<MEMBERNODE>();
             while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE)
             {

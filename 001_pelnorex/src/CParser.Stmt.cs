@@ -175,7 +175,7 @@ namespace Pelnorex
         bool IsLocalDeclaration()
         {
             int end = ScanType(cur);
-            return end > 0 && (Tok(end).TokenID == TOKENID.IDENTIFIER
+            return end > 0 && (Tok(end).TokenID == TOKENID.IDENTIFIER || Tok(end).TokenID != TOKENID.DOT && GetTokenInfo(CurTok).PredefinedType != PREDEFTYPE.UNDEFINED
                 || Tok(end).IsKeyword && (Tok(end + 1).TokenID == TOKENID.EQUAL || Tok(end + 1).TokenID == TOKENID.SEMICOLON));
         }
 

@@ -14,6 +14,7 @@ namespace Pelnorex
         CSTOKEN[] tokens = new CSTOKEN[0];
         int cur;                    // the current token
         readonly HashSet<long> reported = new HashSet<long>();  // token and id of each syntax error
+        bool recovering;            // after an error, until a ';', '{' or '}' is passed: no more errors
 
         internal CParser(CNameManager nameManager) { NameManager = nameManager; }
 
@@ -34,6 +35,7 @@ namespace Pelnorex
             tokens = lexData.Tokens;
             cur = 0;
             reported.Clear();
+            recovering = (tokens[0].TokenFlags & TOKFLAGS.AFTERERROR) != 0;
             BASENODE root = ParseCompilationUnit();
             SetParents(root);
             return root;
@@ -52,6 +54,9 @@ namespace Pelnorex
         {
             int i = cur;
             if (cur < tokens.Length - 1) ++cur;
+            TOKENID t = tokens[i].TokenID;
+            if (t == TOKENID.SEMICOLON || t == TOKENID.OPENCURLY || t == TOKENID.CLOSECURLY) recovering = false;
+            if ((tokens[cur].TokenFlags & (TOKFLAGS.AFTERERROR | TOKFLAGS.UNTERMINATED)) != 0) recovering = true;
             return i;
         }
 
@@ -67,6 +72,9 @@ namespace Pelnorex
         string TokText(int i)
         {
             CSTOKEN t = Tok(i);
+            POSDATA e = t.StopPosition();
+            if (t.TokenID >= TOKENID.NUMBER && t.TokenID <= TOKENID.CHARLIT && e.LineIndex == t.LineIndex)
+                return lexData.SourceText.Substring(lexData.LineList[t.LineIndex] + t.CharIndex, e.CharIndex - t.CharIndex);
             return t.TokenID == TOKENID.IDENTIFIER ? t.Name : GetTokenInfo(t.TokenID).Text;
         }
 
@@ -103,10 +111,22 @@ namespace Pelnorex
         protected virtual void ReportFeatureUse(ResNo featureNo) { }
 
         // Reports an error at the current token (CSourceParser.ReportFeatureUse).
-        internal void Error(CSCERRID id, params ErrArg[] args) { ErrorAt(cur, id, args); }
+        internal void Error(CSCERRID id, params ErrArg[] args)
+        {
+            bool r = recovering;
+            recovering = false;
+            ErrorAt(cur, id, args);
+            recovering = r;
+        }
 
-        // Whether error id was reported at token i already (recovery may meet a token twice).
-        bool IsRepeated(int i, CSCERRID id) { return !reported.Add(((long)i << 16) + (int)id); }
+        // Whether error id at token i is to be left out: reported there already (recovery may meet a
+        // token twice) or following another error. An error at or after the previous token starts recovery.
+        bool IsRepeated(int i, CSCERRID id)
+        {
+            if (recovering || !reported.Add(((long)i << 16) + (int)id)) return true;
+            recovering = i >= cur - 1;
+            return false;
+        }
 
         void ErrorAt(int i, CSCERRID id, params ErrArg[] args)
         {

@@ -12,7 +12,7 @@ namespace Pelnorex
         readonly TextModule module;
         string text = "";
         int length, pos, line, lineStart;
-        bool tokenSeen, ppError;
+        bool tokenSeen, ppError, lexError;  // lexError: the next token follows a lexing error
         CCREC cc;   // innermost open #if or #region
         List<CSTOKEN> tokens;
         List<int> lines;
@@ -32,7 +32,7 @@ namespace Pelnorex
             tokens = new List<CSTOKEN>();
             lines = new List<int> { 0 };
             pos = line = lineStart = 0;
-            tokenSeen = false;
+            tokenSeen = lexError = false;
             cc = null;
             bool first = true;  // only white space so far on this line
             while (pos < length)
@@ -47,13 +47,14 @@ namespace Pelnorex
                     first = false;
                     if (c == '/' && Peek(1) == '/') SkipLine();
                     else if (c == '/' && Peek(1) == '*') BlockComment();
-                    else if (c == '#') { Error(CSCERRID.ERR_BadDirectivePlacement, Pos()); SkipLine(); }
+                    else if (c == '#') { Error(CSCERRID.ERR_BadDirectivePlacement, Pos()); SkipLine(); lexError = true; }
                     else ScanToken();
                 }
             }
             if (cc != null)
                 Error((cc.Flags & CCStateFlags.REGION) != 0 ? CSCERRID.ERR_EndRegionDirectiveExpected : CSCERRID.ERR_EndifDirectiveExpected, Pos());
             CSTOKEN end = NewToken();
+            if (lexError) end.TokenFlags = TOKFLAGS.AFTERERROR;
             end.TokenID = TOKENID.ENDFILE;
             end.Length = 0;
             tokens.Add(end);
@@ -140,10 +141,14 @@ namespace Pelnorex
             else if (IsDigit(c) || (c == '.' && IsDigit(Peek(1)))) Number(tok);
             else if (!((c == '@' || c == '\\' || IsIdentStart(c)) && Identifier(tok)) && !Punctuation(tok))
             {
-                Error(CSCERRID.ERR_UnexpectedCharacter, Pos(), new ErrArg(c.ToString()));
+                if (c == '@') Error(CSCERRID.ERR_ExpectedVerbatimLiteral, Pos());
+                else Error(CSCERRID.ERR_UnexpectedCharacter, Pos(), new ErrArg(c.ToString()));
                 ++pos;
+                lexError = true;
                 return;
             }
+            if (lexError) tok.TokenFlags |= TOKFLAGS.AFTERERROR;
+            lexError = false;
             tokens.Add(tok);
             tokenSeen = true;
         }
@@ -362,7 +367,7 @@ namespace Pelnorex
             {
                 if (pos >= length || IsNewLine(text[pos]))
                 {
-                    Error(CSCERRID.ERR_NewlineInConst, Pos());
+                    Error(CSCERRID.ERR_NewlineInConst, tok);
                     tok.TokenFlags = TOKFLAGS.UNTERMINATED;
                     break;
                 }
@@ -392,7 +397,7 @@ namespace Pelnorex
             }
             else
             {
-                Error(CSCERRID.ERR_NewlineInConst, Pos());
+                Error(CSCERRID.ERR_NewlineInConst, tok);
                 tok.TokenFlags = TOKFLAGS.UNTERMINATED;
             }
             tok.TokenID = TOKENID.CHARLIT;
@@ -437,7 +442,7 @@ namespace Pelnorex
             pos += 2;
             for (;;)
             {
-                if (pos >= length) { Error(CSCERRID.ERR_OpenEndedComment, at); return; }
+                if (pos >= length) { Error(CSCERRID.ERR_OpenEndedComment, at); lexError = true; return; }
                 if (text[pos] == '*' && Peek(1) == '/') { pos += 2; return; }
                 if (IsNewLine(text[pos])) NewLine();
                 else ++pos;
@@ -584,9 +589,10 @@ namespace Pelnorex
                 EndDirective(CSCERRID.ERR_EndOfPPLineExpected);
                 return;
             }
+            POSDATA wordAt = Pos();
             string word = Word();
             if (word == "default") module.AddLineMap(line + 1, -1, null);
-            else if (word != "hidden") { Error(CSCERRID.ERR_InvalidLineNumber, Pos()); return; }
+            else if (word != "hidden") { Error(CSCERRID.ERR_InvalidLineNumber, wordAt); return; }
             EndDirective(CSCERRID.ERR_EndOfPPLineExpected);
         }
 

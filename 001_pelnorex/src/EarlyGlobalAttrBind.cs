@@ -159,16 +159,7 @@ namespace Pelnorex
 					}
 					if (!succeeded)
 					{
-						if (exception != null)
-						{
-							compiler.Error(errorNode, ERRORKIND.ERROR, exception);
-						}
-						else
-						{
-							// A failed setter with no exception, or an argument of the wrong kind,
-							// ends in this generic error.
-							compiler.Error(errorNode, ERRORKIND.ERROR, "internal compiler error");
-						}
+						compiler.Error(errorNode ?? attr, CSCERRID.ERR_CustomAttributeError, new ErrArg(attributeTypeSym), new ErrArg(exception != null ? exception.Message : "invalid argument"));
 					}
 				}
 			}

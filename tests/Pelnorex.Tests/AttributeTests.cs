@@ -62,7 +62,7 @@ class P {
 
         private const string Uses = @"using System;
 using System.Diagnostics;
-class P {
+[Mark] class P {
   [Obsolete(""soft"")] static void W() { }
   [Obsolete] static int N;
   [Obsolete(""hard"", true)] static void H() { }
@@ -72,10 +72,11 @@ class P {
 #if HARD
     H();
 #endif
-    Trace(""traced""); Console.WriteLine(""done"");
+    Trace(""traced""); Console.WriteLine(""done "" + typeof(P).IsDefined(typeof(MarkAttribute), false));
   }
 }
 [Obsolete(""type"")] class OldT { }
+[Conditional(""TRACE_ON"")] class MarkAttribute : Attribute { }
 ";
 
         [Fact]
@@ -88,9 +89,9 @@ class P {
                 Assert.Contains("u.cs(9,5): warning CS0618: 'P.W()' is obsolete: 'soft'", output);
                 Assert.Contains("u.cs(9,10): warning CS0612: 'P.N' is obsolete", output);
                 Assert.Contains("u.cs(9,32): warning CS0618: 'OldT' is obsolete: 'type'", output);
-                Assert.Equal("done\n", run.Mono("u.exe"));
+                Assert.Equal("done False\n", run.Mono("u.exe"));
                 run.Compile("/nologo", "/define:TRACE_ON", "u.cs");
-                Assert.Equal("traced\ndone\n", run.Mono("u.exe"));
+                Assert.Equal("traced\ndone True\n", run.Mono("u.exe"));
                 Assert.Contains("u.cs(11,5): error CS0619: 'P.H()' is obsolete: 'hard'", run.Compile("/nologo", "/define:HARD", "u.cs"));
             }
         }

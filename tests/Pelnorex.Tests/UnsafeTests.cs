@@ -60,6 +60,7 @@ class P
         [InlineData("/unsafe", "unsafe class C { System.Collections.Generic.List<int*> l; }", "error CS0306:")]
         [InlineData("/unsafe", "unsafe class C { System.Collections.IEnumerable M() { int* p = null; yield break; } }", "u.cs(1,58): error CS1629:")]
         [InlineData("/unsafe", "unsafe class C { System.Collections.IEnumerable M(int* p) { yield break; } }", "error CS1637:")]
+        [InlineData("/unsafe", "struct S { [System.Runtime.CompilerServices.FixedBuffer(typeof(int), 4)] public int A; }", "error CS1716:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
