@@ -77,7 +77,7 @@ namespace Pelnorex
                         new ErrArg(ResNo.CSCSTR_SK_NAMESPACE), new ErrArg(ResNo.CSCSTR_SK_VARIABLE));
                     return NewError(expr.TreeNode);
                 case EXPRKIND.MEMGRP:
-                    if ((expr as EXPRMEMGRP).MethPropSym == null)
+                    if ((expr as EXPRMEMGRP).MethPropSym == null && !HasExtensionCandidates(expr as EXPRMEMGRP))
                     {
                         EXPRMEMGRP grp = expr as EXPRMEMGRP;
                         compiler.Error(expr.TreeNode, CSCERRID.ERR_NoSuchMember, new ErrArg(grp.ParentTypeSym), new ErrArg(grp.Name));
