@@ -348,6 +348,15 @@ namespace Pelnorex
                 return;
             }
             customAttributeList.Add(attributeTypeSym);
+            SYM owner = sym;
+            while (owner != null && !owner.IsAGGSYM)
+            {
+                owner = owner.ParentSym;
+            }
+            if (owner != null && owner != attrAgg && attrAgg.IsSource)
+            {
+                AttrUtil.AttributeClassesUsedBy(owner as AGGSYM).Add(attrAgg);
+            }
             if (!IsConditionallyOmitted(attrAgg))
             {
                 EmitAttribute();

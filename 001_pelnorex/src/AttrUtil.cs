@@ -49,6 +49,17 @@ namespace Pelnorex
             }
         }
 
+        private static readonly ConditionalWeakTable<AGGSYM, List<AGGSYM>> attributeClassesUsed = new ConditionalWeakTable<AGGSYM, List<AGGSYM>>();
+
+        /// <summary>
+        /// The source attribute classes whose attributes are put on agg or its members; they are
+        /// created before it.
+        /// </summary>
+        internal static List<AGGSYM> AttributeClassesUsedBy(AGGSYM agg)
+        {
+            return attributeClassesUsed.GetOrCreateValue(agg);
+        }
+
         /// <summary>
         /// Whether a use of the obsolete sym is an error rather than a warning.
         /// </summary>

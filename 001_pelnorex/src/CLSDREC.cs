@@ -3374,6 +3374,10 @@ namespace Pelnorex
                     CreateType(field.TypeSym.GetAggregate(), visited);
                 }
             }
+            foreach (AGGSYM used in AttrUtil.AttributeClassesUsedBy(agg))
+            {
+                CreateType(used, visited); // the runtime reads the attributes of a type when it is created
+            }
             compiler.Emitter.CreateAggType(agg);
         }
 

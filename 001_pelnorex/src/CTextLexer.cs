@@ -598,10 +598,12 @@ namespace Pelnorex
 
         void PragmaDirective()
         {
+            SkipSpaces();
             POSDATA at = Pos();
             string word = Word();
             if (word == "checksum") return;     // only debug information would use it
             if (word != "warning") { Error(CSCERRID.WRN_IllegalPragma, at); return; }
+            SkipSpaces();
             at = Pos();
             string action = Word();
             if (action != "disable" && action != "restore") { Error(CSCERRID.WRN_IllegalPPWarning, at); return; }

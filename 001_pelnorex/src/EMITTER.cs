@@ -27,7 +27,6 @@ namespace Pelnorex
         private readonly Dictionary<AGGSYM, List<MethodImpl>> methodImpls = new Dictionary<AGGSYM, List<MethodImpl>>();
         private readonly List<MethodImpl> boundImpls = new List<MethodImpl>();
         private readonly HashSet<AGGSYM> creating = new HashSet<AGGSYM>();
-        private readonly HashSet<Module> numbered = new HashSet<Module>();
         private readonly HashSet<AGGSYM> hasDefaultMember = new HashSet<AGGSYM>();
 
         internal EMITTER(COMPILER compiler)
@@ -45,7 +44,6 @@ namespace Pelnorex
             methodImpls.Clear();
             boundImpls.Clear();
             creating.Clear();
-            numbered.Clear();
             hasDefaultMember.Clear();
         }
 
@@ -68,7 +66,8 @@ namespace Pelnorex
             FieldInfo overrides = typeof(MethodBuilder).GetField("override_methods", BindingFlags.Instance | BindingFlags.NonPublic);
             foreach (MethodImpl impl in boundImpls)
             {
-                MethodInfo decl = GetCreatedMethod(impl.Slot.Sym as METHSYM, SymUtil.GetSystemTypeFromSym(impl.Slot.AggTypeSym, impl.Agg, null, true));
+                MethodInfo decl = ReflectionUtil.MethodWrittenAs((impl.Slot.Sym as METHSYM).MethodInfo as MethodBuilder)
+                    ?? GetCreatedMethod(impl.Slot.Sym as METHSYM, SymUtil.GetSystemTypeFromSym(impl.Slot.AggTypeSym, impl.Agg, null, true));
                 if (decl != null && overrides != null)
                 {
                     overrides.SetValue(impl.Body, new MethodInfo[] { decl });
@@ -422,10 +421,6 @@ namespace Pelnorex
                 return true;
             }
             creating.Add(agg);
-            if (numbered.Add(agg.TypeBuilder.Module))
-            {
-                ReflectionUtil.NumberMethodsAsWritten(agg.TypeBuilder.Module as ModuleBuilder);
-            }
             if (!agg.IsEnum)
             {
                 CreateAggType(agg.GetOuterAgg());

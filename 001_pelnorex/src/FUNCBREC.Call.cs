@@ -227,6 +227,21 @@ namespace Pelnorex
             {
                 return 2;
             }
+            if (arg is EXPRANONMETH)
+            {
+                AGGTYPESYM d1 = ExpressionTreeDelegate(p1) ?? p1 as AGGTYPESYM, d2 = ExpressionTreeDelegate(p2) ?? p2 as AGGTYPESYM;
+                string invoke = compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE);
+                METHSYM i1 = d1 != null && d1.IsDelegateType() ? FindMember(invoke, d1.GetAggregate(), SYMBMASK.METHSYM) as METHSYM : null;
+                METHSYM i2 = d2 != null && d2.IsDelegateType() ? FindMember(invoke, d2.GetAggregate(), SYMBMASK.METHSYM) as METHSYM : null;
+                TypeArray ps = i1 == null || i2 == null ? null : SymMgr.SubstTypeArray(i1.ParameterTypes, d1);
+                TYPESYM x = ps == null || ps != SymMgr.SubstTypeArray(i2.ParameterTypes, d2) ? null : InferAnonReturnType(arg as EXPRANONMETH, ps);
+                if (x == null)
+                {
+                    return 0;
+                }
+                TYPESYM r1 = SymMgr.SubstType(i1.ReturnTypeSym, d1), r2 = SymMgr.SubstType(i2.ReturnTypeSym, d2);
+                return r1.IsVOIDSYM != r2.IsVOIDSYM ? (r1.IsVOIDSYM ? 2 : 1) : r1.IsVOIDSYM ? 0 : BetterConversion(New<EXPRWRAP>(EXPRKIND.WRAP, null, x), r1, r2);
+            }
             bool c12 = IsImplicitTypeConv(p1, p2, true), c21 = IsImplicitTypeConv(p2, p1, true);
             if (c12 != c21)
             {

@@ -660,6 +660,10 @@ namespace Pelnorex
             }
             MemberSet set = LookupMembers(grp.ParentTypeSym, grp.Name, TypeArray.Size(grp.TypeArguments), SYMBMASK.METHSYM, grp.ObjectExpr == null || IsBase(grp.ObjectExpr) ? null : grp.ObjectExpr.TypeSym);
             METHLIST best = ResolveOverload(tree, set.Syms, args, grp.TypeArguments, grp.Name, false);
+            if (best == null && set.Syms.Count == 0)
+            {
+                return ExtensionToDelegate(grp, delType, SymMgr.SubstType(invoke.ReturnTypeSym, delType), args, flags, tree);
+            }
             if (best == null || best.IsExpanded)
             {
                 return null;

@@ -169,16 +169,7 @@ namespace Pelnorex
             allArgs.AddRange(args);
             for (NSDECLSYM decl = parentDecl == null ? null : parentDecl.GetNsDecl(); decl != null; decl = decl.ParentNsDeclSym)
             {
-                List<SymWithType> cands = new List<SymWithType>();
-                AddExtensionCandidates(decl.NamespaceSym, UAIDConstants.Global, grp, cands);
-                foreach (SYM u in decl.UsingClauseSymList)
-                {
-                    NSAIDSYM nsa = u as NSAIDSYM;
-                    if (nsa != null)
-                    {
-                        AddExtensionCandidates(nsa.NamespaceSym, nsa.GetAssemblyID(), grp, cands);
-                    }
-                }
+                List<SymWithType> cands = ExtensionCandidates(decl, grp);
                 if (cands.Count == 0)
                 {
                     continue;
@@ -195,6 +186,50 @@ namespace Pelnorex
                 return BuildCall(tree, best, null, allArgs, false);
             }
             return null;
+        }
+
+        /// <summary>
+        /// A delegate bound to an extension method with its receiver as the target; the receiver
+        /// must be of a reference type.
+        /// </summary>
+        private EXPR ExtensionToDelegate(EXPRMEMGRP grp, AGGTYPESYM delType, TYPESYM delRet, List<EXPR> args, ConvFlags flags, BASENODE tree)
+        {
+            EXPRCALL call = BindExtensionCall(tree, grp, args) as EXPRCALL;
+            if (call == null || !grp.ObjectExpr.TypeSym.IsReferenceType() || call.TypeSym != delRet && !(call.TypeSym.IsReferenceType() && IsImplicitTypeConv(call.TypeSym, delRet)))
+            {
+                return null;
+            }
+            return (flags & ConvFlags.NoError) != 0 ? New<EXPRWRAP>(EXPRKIND.WRAP, tree, delType) : NewDelegate(tree, delType, call.MethodWithInst, grp.ObjectExpr);
+        }
+
+        private List<SymWithType> ExtensionCandidates(NSDECLSYM decl, EXPRMEMGRP grp)
+        {
+            List<SymWithType> cands = new List<SymWithType>();
+            AddExtensionCandidates(decl.NamespaceSym, UAIDConstants.Global, grp, cands);
+            foreach (SYM u in decl.UsingClauseSymList)
+            {
+                NSAIDSYM nsa = u as NSAIDSYM;
+                if (nsa != null)
+                {
+                    AddExtensionCandidates(nsa.NamespaceSym, nsa.GetAssemblyID(), grp, cands);
+                }
+            }
+            return cands;
+        }
+
+        /// <summary>
+        /// Whether an extension method of grp's name is in scope (an empty group may still convert).
+        /// </summary>
+        private bool HasExtensionCandidates(EXPRMEMGRP grp)
+        {
+            for (NSDECLSYM decl = parentDecl == null || grp.ObjectExpr == null ? null : parentDecl.GetNsDecl(); decl != null; decl = decl.ParentNsDeclSym)
+            {
+                if (ExtensionCandidates(decl, grp).Count > 0)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private bool IsExtensionReceiver(EXPR obj, TYPESYM param)

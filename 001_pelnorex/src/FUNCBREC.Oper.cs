@@ -91,7 +91,7 @@ namespace Pelnorex
                 return NewError(tree);
             }
             TYPESYM ta = a.TypeSym, tb = b.TypeSym;
-            if (ta.IsVOIDSYM || tb.IsVOIDSYM || a.Kind == EXPRKIND.MEMGRP || b.Kind == EXPRKIND.MEMGRP)
+            if (ta.IsVOIDSYM || tb.IsVOIDSYM || a.Kind == EXPRKIND.MEMGRP || b.Kind == EXPRKIND.MEMGRP && !ta.IsDelegateType())
             {
                 return BadBinop(tree, kind, a, b);
             }
@@ -130,7 +130,8 @@ namespace Pelnorex
             {
                 return BindConcat(tree, a, b);
             }
-            if ((kind == EXPRKIND.ADD || kind == EXPRKIND.SUB) && ta.IsDelegateType() && (tb == ta || tb.IsNULLSYM))
+            if ((kind == EXPRKIND.ADD || kind == EXPRKIND.SUB) && ta.IsDelegateType() && (tb == ta || tb.IsNULLSYM
+                || (b.Kind == EXPRKIND.MEMGRP || tb.IsANONMETHSYM || tb.IsLAMBDAEXPRSYM) && Convert(b, ta, ConvFlags.NoError, tree) != null))
             {
                 return BindDelegateOperator(tree, kind, a, b);
             }
@@ -461,7 +462,7 @@ namespace Pelnorex
         private EXPR BindDelegateOperator(BASENODE tree, EXPRKIND kind, EXPR a, EXPR b)
         {
             AGGTYPESYM del = PT(PREDEFTYPE.DELEGATE);
-            List<EXPR> args = new List<EXPR> { Convert(a, del, ConvFlags.None, tree), Convert(b, del, ConvFlags.None, tree) };
+            List<EXPR> args = new List<EXPR> { Convert(a, del, ConvFlags.None, tree), Convert(Convert(b, a.TypeSym, ConvFlags.None, tree), del, ConvFlags.None, tree) };
             EXPR call = BindPredefCall(tree, del, compiler.NameManager.GetPredefinedName(kind == EXPRKIND.ADD ? PREDEFNAME.COMBINE : PREDEFNAME.REMOVE), null, args, false);
             return call.IsOK ? NewCast(call, a.TypeSym, EXPRFLAG.REFCHECK) : call;
         }

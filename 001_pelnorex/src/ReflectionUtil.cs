@@ -53,31 +53,43 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// The runtime numbers methods as they are defined, but writes them type by type (ctors
-        /// first), and a created method keeps its first number, which method implementations
-        /// then refer to. Giving every method its written number before any type is created
-        /// keeps them right when a method (an anonymous method) was added to a type late.
+        /// The runtime numbers methods as they are defined but writes them type by type (ctors
+        /// first), while a method implementation is written with the first number of its created
+        /// declaration. When a method was added late (an anonymous method), the created method
+        /// whose first number is the written number of decl stands in for it; null when decl is
+        /// not a method of a non-generic type of this module.
         /// </summary>
-        internal static void NumberMethodsAsWritten(ModuleBuilder module)
+        internal static MethodInfo MethodWrittenAs(MethodBuilder decl)
         {
+            ModuleBuilder module = decl == null || decl.DeclaringType.IsGenericType ? null : decl.Module as ModuleBuilder;
             List<TypeBuilder> types = new List<TypeBuilder>();
-            TypeBuilder[] top = Get<TypeBuilder[]>(module, "types");
+            TypeBuilder[] top = module == null ? null : Get<TypeBuilder[]>(module, "types");
             for (int i = 0; top != null && i < Get<int>(module, "num_types"); i++)
             {
                 Collect(top[i], types);
             }
             types.Sort((a, b) => Get<int>(a, "table_idx").CompareTo(Get<int>(b, "table_idx")));
-            int index = 1 + (Get<MethodBuilder[]>(module, "global_methods") ?? new MethodBuilder[0]).Length;
-            FieldInfo ctorIndex = typeof(ConstructorBuilder).GetField("table_idx", Private), methIndex = typeof(MethodBuilder).GetField("table_idx", Private);
+            int index = 1 + (module == null ? 0 : (Get<MethodBuilder[]>(module, "global_methods") ?? new MethodBuilder[0]).Length), token = 0;
             foreach (TypeBuilder type in types)
             {
-                Array.ForEach(Get<ConstructorBuilder[]>(type, "ctors") ?? new ConstructorBuilder[0], ctor => ctorIndex.SetValue(ctor, index++));
+                index += (Get<ConstructorBuilder[]>(type, "ctors") ?? new ConstructorBuilder[0]).Length;
                 MethodBuilder[] methods = Get<MethodBuilder[]>(type, "methods");
-                for (int i = 0; methods != null && methIndex != null && i < Get<int>(type, "num_methods"); i++)
+                for (int i = 0; methods != null && i < Get<int>(type, "num_methods"); i++, index++)
                 {
-                    methIndex.SetValue(methods[i], index++);
+                    token = methods[i] == decl ? 0x06000000 | index : token;
                 }
             }
+            foreach (TypeBuilder type in token == 0 ? new List<TypeBuilder>() : types)
+            {
+                foreach (MethodInfo method in type.IsCreated() ? type.CreateType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly) : new MethodInfo[0])
+                {
+                    if (method.MetadataToken == token)
+                    {
+                        return method;
+                    }
+                }
+            }
+            return null;
         }
     }
 }

@@ -26,11 +26,13 @@ namespace Pelnorex.Tests
         {
             string source = @"using System; using System.Collections.Generic;
 delegate void Act();
+static class X { public static string Up(this string s) { return s.ToUpper(); } }
 class C {
     int n = 1;
     EventHandler h;
     public event EventHandler E { add { Console.Write(""+""); h += value; } remove { Console.Write(""-""); h -= value; } }
     public void Fire() { if (h != null) h(this, null); }
+    static void Fire0() { Console.Write(""0""); }
     public Func<int, Func<int>> Nested() { return a => () => a + n++; }
     static IEnumerable<int> Gen(int n) {
         try { for (int i = 0; i < n; i++) for (int j = 0; j < 2; j++) { if (j > i) break; yield return i * 10 + j; } }
@@ -41,7 +43,7 @@ class C {
         foreach (int i in new int[] { 1, 2 }) acts.Add(() => Console.Write(i));
         for (int i = 0; i < 2; i++) { int j = i * 5; acts.Add(delegate { Console.Write(j); }); }
         Act all = null; foreach (Act a in acts) all += a;
-        all -= acts[0]; all();
+        all -= acts[0]; all += () => Console.Write(""L""); all += Fire0; all(); Func<string> up = ""u"".Up; Console.Write(up());
         C c = new C(); Func<int, Func<int>> f = c.Nested(); Console.Write("" "" + f(10)() + f(20)());
         Func<int, Func<int, Func<int, int>>> add = x => y => z => x + y + z; Console.Write("" "" + add(1)(2)(3));
         EventHandler h = delegate { Console.Write(""!""); }; c.E += h; c.Fire(); c.E -= h; c.Fire();
@@ -50,7 +52,7 @@ class C {
         IEnumerator<int> e = Gen(2).GetEnumerator(); e.MoveNext(); e.Dispose(); Console.WriteLine(e.MoveNext());
     }
 }";
-            Assert.Equal("205 1122 6+!-\n0,10,11,FFFalse\n", CompileAndRun(source));
+            Assert.Equal("205L0U 1122 6+!-\n0,10,11,FFFalse\n", CompileAndRun(source));
         }
 
         [Fact]

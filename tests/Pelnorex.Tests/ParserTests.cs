@@ -1,0 +1,117 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Pelnorex.Tests
+{
+    public class ParserTests
+    {
+        const string HardCases = @"extern alias lib;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+[assembly: System.Reflection.AssemblyTitle(""t"")]
+class A { public static int operator -(A a) { return 5; } public int V = 0; }
+class @class { public int @int = 3; }
+class Pt { public int X, Y; public List<int> L = new List<int>(); }
+class P
+{
+    [method: Obsolete] [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I4)]
+    static int R() { return 1; }
+    static bool F(bool a, bool b) { return a && !b; }
+    static int G<T, U>(int x) { return x + 1; }
+    static unsafe void Main()
+    {
+        int a = 3, b = 2, c = 1, d = 0;
+        A aa = new A();
+        object o = 1;
+        Console.WriteLine(F(a < b, c > d) + """" + G<int, int>(4) + (int)-1 + ((a)+b) + ((a)-b) + -(A)aa + ((A)(aa)).V);
+        Console.WriteLine((o is int? ? 1 : 2) + (o is List<int> ? ""L"" : ""N"") + typeof(Dictionary<,>).Name + (o as int? ?? 0));
+        Func<int, int, int> f2 = (x, y) => x - y;
+        Func<int, Func<int, int>> cur = x => y => x * 10 + y;
+        Func<int, int> f1 = (int x) => x * 2;
+        Action f0 = () => { }, dm = delegate { Console.Write(""anon ""); };
+        f0(); dm();
+        Console.WriteLine(f2(5, 3) + "" "" + cur(1)(2) + "" "" + f1(4));
+        var from = 1; int select = 2, where = 3, group = 4, into = 5, orderby = 6;
+        Console.WriteLine(from + select + where + group + into + orderby);
+        foreach (int i in from x in new int[] { 1, 2, 3 } where x > 1 select x * 2) Console.Write(i);
+        Pt p = new Pt { X = 1, Y = 2, L = { 7, 8 } };
+        var dic = new Dictionary<string, int> { { ""a"", 1 }, { ""b"", 2 } };
+        Console.WriteLine("" "" + (p.X + p.Y + p.L.Count) + dic[""b""] + new List<int> { 1, 2, 3 }.Count);
+        global::System.Console.Write(lib::N.T.S);
+        @class k = new @class(); int \u0061bc = 9; Console.WriteLine(k.@int + abc);
+        int* q = &a; int m = a * b; Console.WriteLine(m + *q);
+        Console.WriteLine(0xFF + 0x10L + 10UL + 3LU + 5uL + 2u + "" "" + (1.5e3 + 2E-1 + 1e+2f + .5 + 1d));
+        Console.WriteLine((int)'\x41' + "" "" + '\u0042' + '\U00000043' + ""\x41\u0042\U00000043"" + '\'' + ""\t|\0|"".Length + @""a""""b\n"");
+    }
+}
+";
+
+        [Fact]
+        public void GrammarHardCasesParseAsCSharpSays()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("l.cs", "namespace N { public class T { public static string S = \"lib \"; } }");
+                run.Compile("/nologo", "/t:library", "l.cs");
+                run.Write("h.cs", HardCases);
+                Assert.DoesNotContain("error", run.Compile("/nologo", "/unsafe", "/r:lib=l.dll", "h.cs"));
+                Assert.Equal("False5-15150\n1NDictionary`21\nanon 2 12 8\n21\n46 523\nlib 12\n9\n291 1601.7\n65 BCABC'4a\"b\\n\n",
+                    run.Mono("h.exe"));
+            }
+        }
+
+        // The only error is the expected one (no cascade after it).
+        static void AssertOnly(string source, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("s.cs", source);
+                string output = run.Compile("/nologo", "/t:library", "s.cs");
+                Assert.Contains("s.cs" + expected, output);
+                Assert.Single(Regex.Matches(output, "(error|warning) CS"));
+            }
+        }
+
+        [Theory]
+        [InlineData("class C { void M() { int x = 1 } }", "(1,31): error CS1002: ; expected")]
+        [InlineData("class C { void M() { int x = 1\n int y = 2; y++; } }", "(1,31): error CS1002")]
+        [InlineData("class C { void M() { M(1 2); } }", "(1,26): error CS1026: ) expected")]
+        [InlineData("class C { void M() { int x = (1 + 2; } }", "(1,36): error CS1026")]
+        [InlineData("class C { int x = 1 + ; }", "(1,23): error CS1525: ';' cannot")]
+        [InlineData("class C { void M() { switch (1) { case 1 break; } } }", "(1,42): error CS1003: Syntax error: ':' expected")]
+        [InlineData("enum E { A B }", "(1,12): error CS1003: Syntax error: ','")]
+        [InlineData("class C { void M() { if (true) { } ", "(1,35): error CS1513: } expected")]
+        [InlineData("class C int x; }", "(1,9): error CS1514: { expected")]
+        [InlineData("class C { 5 }", "(1,11): error CS1519: The token '5'")]
+        [InlineData("class C { void M() { int = 5; } }", "(1,26): error CS1001: Identifier expected")]
+        [InlineData("class C { void M(int a, ) { } }", "(1,25): error CS1031: Type expected")]
+        [InlineData("class C { void M() { int class = 5; } }", "(1,26): error CS1041: Identifier expected; 'class' is a keyword")]
+        [InlineData("class C { int[] a = new int[; }", "(1,29): error CS1525")]
+        [InlineData("class C { void M() { try { } } }", "(1,30): error CS1524")]
+        public void SyntaxErrorIsReportedOnceAtItsPlace(string source, string expected)
+        {
+            AssertOnly(source, expected);
+        }
+
+        [Theory]
+        [InlineData("class C { char c = 'ab'; }", "(1,20): error CS1012: Too many characters")]
+        [InlineData("class C { char c = 'a; }", "(1,20): error CS1010: Newline in a constant")]
+        [InlineData("class C { string s = \"\\q\"; }", "(1,23): error CS1009")]
+        [InlineData("class C { int x = 1 ` 2; }", "(1,21): error CS1056: Unexpected character '`'")]
+        [InlineData("class C { int @; }", "(1,15): error CS1646")]
+        [InlineData("class C { int x = 0x; }", "(1,19): error CS1013")]
+        [InlineData("class C { /* open\n", "(1,11): error CS1035")]
+        [InlineData("class C { int x = 1; #define X\n}", "(1,22): error CS1040")]
+        [InlineData("#if (A\n#endif\nclass C {}", "(1,7): error CS1517: Invalid preprocessor expression")]
+        [InlineData("#if A\n#else\n#elif B\n#endif\nclass C {}", "(3,1): error CS1028")]
+        [InlineData("#region r\nclass C {}", "(2,11): error CS1038: #endregion directive expected")]
+        [InlineData("#pragma foo\nclass C {}", "(1,9): warning CS1633")]
+        [InlineData("#pragma warning foo\nclass C {}", "(1,17): warning CS1634")]
+        [InlineData("#line foo\nclass C {}", "(1,7): error CS1576")]
+        public void LexerAndPreprocessorErrorIsReportedOnce(string source, string expected)
+        {
+            AssertOnly(source, expected);
+        }
+    }
+}
