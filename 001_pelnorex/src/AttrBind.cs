@@ -673,6 +673,11 @@ namespace Pelnorex
             switch (sym.Kind)
             {
                 case SYMKIND.AGGSYM:
+                    if (attributeTypeSym.GetAggregate() == sym)
+                    {
+                        AttrUtil.SelfApplied(sym as AGGSYM).Add(caBuilder);
+                        break;
+                    }
                     (sym as AGGSYM).SetCustomAttribute(caBuilder, out excp);
                     break;
                 case SYMKIND.MEMBVARSYM:

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 
 namespace Pelnorex
@@ -58,6 +59,17 @@ namespace Pelnorex
         internal static List<AGGSYM> AttributeClassesUsedBy(AGGSYM agg)
         {
             return attributeClassesUsed.GetOrCreateValue(agg);
+        }
+
+        private static readonly ConditionalWeakTable<AGGSYM, List<CustomAttributeBuilder>> selfApplied = new ConditionalWeakTable<AGGSYM, List<CustomAttributeBuilder>>();
+
+        /// <summary>
+        /// The attributes of an attribute class applied to itself, put on it once it is created
+        /// (the runtime cannot create a type that carries its own constructor's attribute).
+        /// </summary>
+        internal static List<CustomAttributeBuilder> SelfApplied(AGGSYM agg)
+        {
+            return selfApplied.GetOrCreateValue(agg);
         }
 
         /// <summary>

@@ -3379,6 +3379,10 @@ namespace Pelnorex
                 CreateType(used, visited); // the runtime reads the attributes of a type when it is created
             }
             compiler.Emitter.CreateAggType(agg);
+            foreach (System.Reflection.Emit.CustomAttributeBuilder self in AttrUtil.SelfApplied(agg))
+            {
+                agg.TypeBuilder.SetCustomAttribute(self);
+            }
         }
 
         //------------------------------------------------------------

@@ -74,6 +74,8 @@ namespace Pelnorex
                 }
                 return null;
             }
+            Func<METHLIST, AGGSYM> owner = m => m.MethPropWithInst.AggTypeSym.GetAggregate();
+            applicable.RemoveAll(m => applicable.Exists(o => owner(o) != owner(m) && !(o.MethPropWithInst.Sym as METHPROPSYM).IsOverride && compiler.IsBaseAggregate(owner(o), owner(m))));
             METHLIST best = applicable[0];
             for (int i = 1; i < applicable.Count; i++)
             {

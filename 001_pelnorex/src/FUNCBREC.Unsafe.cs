@@ -412,22 +412,29 @@ namespace Pelnorex
                 }
                 local.IsNonWriteable = true;
                 NoteAssigned(local, NewError(v));
-                fixedInit = true;
-                EXPR init = BindExpr(v.ArgumentsNode);
+                EXPRDECL decl = New<EXPRDECL>(EXPRKIND.DECL, v, null);
+                decl.LocVarSym = local;
+                bool isCast = (v.ArgumentsNode as BINOPNODE)?.Op == OPERATOR.CAST;
+                if (isCast)
+                {
+                    compiler.Error(v.ArgumentsNode, CSCERRID.ERR_BadCastInFixed);
+                }
+                fixedInit = !isCast;
+                EXPR init = isCast ? NewError(v) : BindExpr(v.ArgumentsNode);
                 fixedInit = false;
                 if (!init.IsOK)
                 {
+                    decl.InitialExpr = init;
+                    list.Add(decl);
                     continue;
                 }
-                EXPRDECL decl = New<EXPRDECL>(EXPRKIND.DECL, v, null);
-                decl.LocVarSym = local;
                 if (init.Kind == EXPRKIND.ADDR)
                 {
                     EXPR target = (init as EXPRBINOP).Operand1;
                     LOCVARSYM pin = NewTempLocal(SymMgr.GetParamModifier(target.TypeSym, false), TEMP_KIND.DURABLE);
                     pin.LocSlotInfo.IsPinned = true;
                     list.Add(NewStmtExpr(Assign(NewLocalExpr(pin, null), NewBinop(EXPRKIND.ADDR, pin.TypeSym, target, null, v)), v));
-                    decl.InitialExpr = MustCast(NewCast(NewLocalExpr(pin, null), SymMgr.GetPtrType(target.TypeSym), 0), type, v.ArgumentsNode);
+                    decl.InitialExpr = MustConvert(NewCast(NewLocalExpr(pin, null), SymMgr.GetPtrType(target.TypeSym), 0), type, v.ArgumentsNode);
                     list.Add(decl);
                 }
                 else if (init.TypeSym.IsPredefType(PREDEFTYPE.STRING))
@@ -440,7 +447,7 @@ namespace Pelnorex
                         : BindPredefCall(v, helpers, compiler.NameManager.GetPredefinedName(PREDEFNAME.OFFSETTOSTRINGDATA), null, null, true);
                     PTRSYM bytePtr = SymMgr.GetPtrType(PT(PREDEFTYPE.BYTE));
                     EXPR start = NewBinop(EXPRKIND.ADD, bytePtr, NewCast(NewLocalExpr(pin, null), bytePtr, 0), offset, v);
-                    decl.InitialExpr = MustCast(start, type, v.ArgumentsNode);
+                    decl.InitialExpr = MustConvert(NewCast(start, SymMgr.GetPtrType(PT(PREDEFTYPE.CHAR)), 0), type, v.ArgumentsNode);
                     list.Add(decl);
                 }
                 else if (init.TypeSym.IsARRAYSYM)
@@ -461,7 +468,7 @@ namespace Pelnorex
                     }
                     EXPR first = NewBinop(EXPRKIND.ARRINDEX, array.ElementTypeSym, NewLocalExpr(arr, null), MakeList(zeros), v);
                     list.Add(NewStmtExpr(Assign(NewLocalExpr(pin, null), NewBinop(EXPRKIND.ADDR, pin.TypeSym, first, null, v)), v));
-                    decl.InitialExpr = MustCast(NewCast(NewLocalExpr(pin, null), SymMgr.GetPtrType(array.ElementTypeSym), 0), type, v.ArgumentsNode);
+                    decl.InitialExpr = MustConvert(NewCast(NewLocalExpr(pin, null), SymMgr.GetPtrType(array.ElementTypeSym), 0), type, v.ArgumentsNode);
                     list.Add(decl);
                     list.Add(NewGoto(done, null));
                     list.Add(isNull);
@@ -474,6 +481,8 @@ namespace Pelnorex
                 else
                 {
                     compiler.Error(v.ArgumentsNode, CSCERRID.ERR_BadFixedInitType);
+                    decl.InitialExpr = NewError(v);
+                    list.Add(decl);
                 }
             }
             list.Add(BindEmbedded(node.StatementNode));

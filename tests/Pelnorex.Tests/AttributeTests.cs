@@ -16,14 +16,14 @@ using System.Runtime.InteropServices;
 [assembly: AssemblyTitle(""title"")]
 [module: Tag(""mod"")]
 public enum Kind { A, B }
-[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+[AttributeUsage(AttributeTargets.All, AllowMultiple = true), Tag(""self"")]
 public class TagAttribute : Attribute {
   public string S; public object V; public Type T; public int[] A; public Kind K;
   public TagAttribute(string s) { S = s; }
   public AttributeTargets On { get { return AttributeTargets.Field; } set { S += value; } }
 }
 [Tag(""gen"")] class G<[Tag(""T"")] T> { public void M<[Tag(""U"")] U>() { } }
-class P {
+[Late] class P {
   [Tag(""f"", V = 3, T = typeof(string), A = new int[] { 1, 2 }, On = AttributeTargets.Enum, K = Kind.B)] public int F = 0;
   [Tag(""p"")] public int Prop { get { return 0; } }
   [Tag(""e""), Tag(""e2"")] public event EventHandler E { add { } remove { } }
@@ -44,9 +44,10 @@ class P {
     Console.WriteLine(S(p.Module.GetCustomAttributes(false)) + "" "" + p.Assembly.GetName().Version);
     foreach (Type t in new Type[] { typeof(AssemblyTitleAttribute), typeof(System.Runtime.CompilerServices.RuntimeCompatibilityAttribute) })
       Console.Write(p.Assembly.GetCustomAttributes(t, false).Length);
-    Console.WriteLine();
+    Console.WriteLine(S(typeof(TagAttribute).GetCustomAttributes(false)) + p.IsDefined(typeof(LateAttribute), false));
   }
 }
+class LateAttribute : Attribute { }
 ";
 
         [Fact]
@@ -56,7 +57,7 @@ class P {
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;\nret;par;x\nTrue 5 TrueTrue True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;\nret;par;x\nTrue 5 TrueTrue True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
             }
         }
 

@@ -61,6 +61,8 @@ class P
         [InlineData("/unsafe", "unsafe class C { System.Collections.IEnumerable M() { int* p = null; yield break; } }", "u.cs(1,58): error CS1629:")]
         [InlineData("/unsafe", "unsafe class C { System.Collections.IEnumerable M(int* p) { yield break; } }", "error CS1637:")]
         [InlineData("/unsafe", "struct S { [System.Runtime.CompilerServices.FixedBuffer(typeof(int), 4)] public int A; }", "error CS1716:")]
+        [InlineData("/unsafe", "unsafe class C { int f; void M() { fixed (int* p = (int*)&f) { *p = 1; } } }", "error CS0254:")]
+        [InlineData("/unsafe", "unsafe class C { void M(int[] a) { fixed (long* p = a) { } } }", "error CS0266:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
