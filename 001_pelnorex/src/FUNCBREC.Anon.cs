@@ -66,13 +66,13 @@ namespace Pelnorex
                 {
                     if (ps[i].IsPARAMMODSYM && (ps[i] as PARAMMODSYM).IsOut)
                     {
-                        return AnonError(report, tree, CSCERRID.ERR_CantConvAnonMethNoParams, del);
+                        return AnonError(report, tree, CSCERRID.ERR_CantConvAnonMethNoParams, new ErrArg(del));
                     }
                 }
             }
             else if (pnodes.Count != ps.Count)
             {
-                return AnonError(report, tree, CSCERRID.ERR_BadDelArgCount, del);
+                return AnonError(report, tree, CSCERRID.ERR_BadDelArgCount, new ErrArg(del), new ErrArg(pnodes.Count));
             }
             else
             {
@@ -84,13 +84,14 @@ namespace Pelnorex
                     if ((mod == null ? isRef || isOut : mod.IsOut != isOut || mod.IsRef != isRef)
                         || declared != null && declared != (mod == null ? ps[i] : mod.ParamTypeSym))
                     {
-                        return AnonError(report, tree, CSCERRID.ERR_CantConvAnonMethParams, del);
+                        return AnonError(report, tree, CSCERRID.ERR_CantConvAnonMethParams, new ErrArg(src.TypeSym), new ErrArg(del));
                     }
                 }
             }
             AnonMethInfo info = NewAnonInfo(node);
             info.ScopeSym = src.AnonymousMethodInfo.ScopeSym;
             info.OuterInfo = src.AnonymousMethodInfo.OuterInfo;
+            info.DelegateTypeSym = del;
             if (!BindAnonBody(info, node, pnodes, ps, SymMgr.SubstType(invoke.ReturnTypeSym, del), !report))
             {
                 return report ? NewError(tree) : null;
@@ -106,11 +107,11 @@ namespace Pelnorex
             return result;
         }
 
-        private EXPR AnonError(bool report, BASENODE tree, CSCERRID id, AGGTYPESYM del)
+        private EXPR AnonError(bool report, BASENODE tree, CSCERRID id, params ErrArg[] args)
         {
             if (report)
             {
-                compiler.Error(tree, id, new ErrArg(del));
+                compiler.Error(tree, id, args);
                 return NewError(tree);
             }
             return null;
@@ -190,7 +191,7 @@ namespace Pelnorex
             RealizeAllGotos(block.StatementsExpr, checker);
             if (block.ReachableEnd() && ret != null && !ret.IsVOIDSYM)
             {
-                compiler.Error(node, CSCERRID.ERR_AnonymousReturnExpected, new ErrArg(info.DelegateTypeSym ?? ret));
+                compiler.Error(node, CSCERRID.ERR_AnonymousReturnExpected, new ErrArg(node.Kind == NODEKIND.LAMBDA ? SymMgr.GetLambdaExprType() : SymMgr.GetAnonMethType()), new ErrArg(info.DelegateTypeSym ?? ret));
             }
             info.HasReturnAsLeave = checker.HasReturnAsLeave;
             info.BodyBlockExpr = block;

@@ -82,6 +82,10 @@ namespace Pelnorex
                 }
                 if (assg.Operand2.Kind == NODEKIND.ARRAYINIT)
                 {
+                    if (lhs.Kind == EXPRKIND.FIELD)
+                    {
+                        (lhs as EXPRFIELD).FieldWithType.FieldSym.IsAssigned = true;
+                    }
                     bool nestedCollection = false;
                     foreach (BASENODE sub in InitializerItems(assg.Operand2))
                     {
