@@ -946,7 +946,7 @@ namespace Pelnorex
         /// </summary>
         private SYM LookupInNs(NSSYM ns, int aid, string name, TypeArray args, BASENODE errNode, SYMBMASK mask = SYMBMASK.AGGSYM | SYMBMASK.NSSYM)
         {
-            AGGSYM found = null, hidden = null;
+            AGGSYM found = null, hidden = null, clash = null;
             for (SYM sym = compiler.LookupInBagAid(name, ns, args.Count, aid, mask); sym != null; sym = compiler.LookupNextInAid(sym, aid, mask))
             {
                 if (sym.IsNSSYM && args.Count == 0)
@@ -958,10 +958,16 @@ namespace Pelnorex
                 {
                     hidden = agg;
                 }
-                else if (agg != null && TypeArray.Size(agg.TypeVariables) == args.Count && (found == null || (agg.IsSource && !found.IsSource)))
+                else if (agg != null && TypeArray.Size(agg.TypeVariables) == args.Count)
                 {
-                    found = agg;
+                    clash = found != null && !(agg.IsSource && found.IsSource) ? (agg.IsSource ? found : agg) : clash;
+                    found = found == null || (agg.IsSource && !found.IsSource) ? agg : found;
                 }
+            }
+            if (clash != null)
+            {
+                compiler.Error(errNode, found.IsSource ? CSCERRID.WRN_SameFullNameThisAggAgg : CSCERRID.ERR_SameFullNameAggAgg,
+                    new ErrArg(found.GetSomeInputFile().Name), new ErrArg(found), new ErrArg(clash.GetSomeInputFile().Name), new ErrArg(clash));
             }
             if (found == null && hidden != null)
             {
@@ -1746,10 +1752,6 @@ namespace Pelnorex
                 return;
             }
             NODEFLAGS allowed = MemberFlags(agg) | (isConst ? 0 : NODEFLAGS.MOD_READONLY | NODEFLAGS.MOD_VOLATILE);
-            if (isConst)
-            {
-                allowed &= ~NODEFLAGS.MOD_STATIC;
-            }
             if (isConst && (node.Flags & NODEFLAGS.MOD_STATIC) != 0)
             {
                 compiler.Error(node.TypeNode, CSCERRID.ERR_StaticConstant);
@@ -2880,7 +2882,8 @@ namespace Pelnorex
             EVENTSYM baseEvt = hidden == null ? null : hidden.Sym as EVENTSYM;
             if (baseEvt == null)
             {
-                compiler.Error(ErrNodeOf(evt), hidden == null ? CSCERRID.ERR_OverrideNotExpected : CSCERRID.ERR_CantOverrideNonEvent, new ErrArg(evt));
+                if (hidden == null) compiler.Error(ErrNodeOf(evt), CSCERRID.ERR_OverrideNotExpected, new ErrArg(evt));
+                else compiler.Error(ErrNodeOf(evt), CSCERRID.ERR_CantOverrideNonEvent, new ErrArg(evt), new ErrArg(hidden.Sym));
                 return;
             }
             evt.SlotEventWithType.Set(baseEvt, hidden.AggTypeSym);
@@ -3017,12 +3020,16 @@ namespace Pelnorex
                 PrepareBase(ifaceAgg);
                 for (SYM sym = ifaceAgg.FirstChildSym; sym != null; sym = sym.NextSym)
                 {
-                    if (!(sym.IsMETHSYM || sym.IsPROPSYM || sym.IsEVENTSYM) || (sym.IsMETHSYM && (sym as METHSYM).IsAnyAccessor) || HasExplicitImpl(agg, sym, iface))
+                    if (!(sym.IsMETHSYM || sym.IsPROPSYM || sym.IsEVENTSYM) || (sym.IsMETHSYM && (sym as METHSYM).IsAnyAccessor))
                     {
                         continue;
                     }
                     SYM close;
                     SYM impl = FindImplicitImpl(agg, sym, iface, out close);
+                    if (impl == sym)
+                    {
+                        continue;
+                    }
                     if (impl == null && close != null)
                     {
                         compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_CloseUnimplementedInterfaceMember, new ErrArgRef(agg), new ErrArgRef(sym), new ErrArgRef(close));
@@ -3064,26 +3071,33 @@ namespace Pelnorex
             }
         }
 
-        private bool HasExplicitImpl(AGGSYM agg, SYM ifaceMember, AGGTYPESYM iface)
+        /// <summary>
+        /// Whether class t implements ifaceMember explicitly; an imported class is taken to
+        /// implement every interface it has.
+        /// </summary>
+        private bool HasExplicitImpl(AGGTYPESYM t, SYM ifaceMember, AGGTYPESYM iface)
         {
-            for (AGGSYM cls = agg; cls != null && cls.IsSource; cls = cls.GetBaseAgg())
+            AGGSYM cls = t.GetAggregate();
+            if (!cls.IsSource)
             {
-                for (SYM sym = cls.FirstChildSym; sym != null; sym = sym.NextSym)
+                return SymMgr.SubstTypeArray(cls.AllInterfaces, t).List.Contains(iface);
+            }
+            for (SYM sym = cls.FirstChildSym; sym != null; sym = sym.NextSym)
+            {
+                SymWithType slot = sym.IsEVENTSYM ? (sym as EVENTSYM).SlotEventWithType : sym is METHPROPSYM ? (sym as METHPROPSYM).SlotSymWithType : null;
+                if (slot != null && slot.Sym == ifaceMember && SymMgr.SubstType(slot.AggTypeSym, t) == iface
+                    && (sym.IsEVENTSYM ? (sym as EVENTSYM).IsExpImpl : (sym as METHPROPSYM).IsExplicitImplementation))
                 {
-                    SymWithType slot = sym.IsEVENTSYM ? (sym as EVENTSYM).SlotEventWithType : sym is METHPROPSYM ? (sym as METHPROPSYM).SlotSymWithType : null;
-                    if (slot != null && slot.Sym == ifaceMember && slot.AggTypeSym == iface
-                        && (sym.IsEVENTSYM ? (sym as EVENTSYM).IsExpImpl : (sym as METHPROPSYM).IsExplicitImplementation))
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
             return false;
         }
 
         /// <summary>
-        /// The public instance member of agg or its bases implementing ifaceMember; else close is
-        /// one of the same signature that is static, not public or of another return type.
+        /// The public instance member of agg or its bases implementing ifaceMember (ifaceMember
+        /// itself when a class on the way implements it explicitly); else close is one of the same
+        /// signature that is static, not public or of another return type.
         /// </summary>
         private SYM FindImplicitImpl(AGGSYM agg, SYM ifaceMember, AGGTYPESYM iface, out SYM close)
         {
@@ -3092,6 +3106,10 @@ namespace Pelnorex
             for (AGGTYPESYM t = agg.GetThisType(); t != null; t = t.GetBaseClass())
             {
                 PrepareBase(t.GetAggregate());
+                if (HasExplicitImpl(t, ifaceMember, iface))
+                {
+                    return ifaceMember;
+                }
                 for (SYM sym = SymMgr.LookupAggMember(name, t.GetAggregate(), SYMBMASK.METHSYM | SYMBMASK.PROPSYM | SYMBMASK.EVENTSYM); sym != null; sym = sym.NextSameNameSym)
                 {
                     if (sym.Kind != ifaceMember.Kind || (sym.IsEVENTSYM && sym.Access != ACCESS.PUBLIC))

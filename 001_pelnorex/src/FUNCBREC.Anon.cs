@@ -100,7 +100,6 @@ namespace Pelnorex
             {
                 return New<EXPRWRAP>(EXPRKIND.WRAP, tree, del);
             }
-            info.DelegateTypeSym = del;
             anonMethods.Add(info);
             EXPRANONMETH result = New<EXPRANONMETH>(EXPRKIND.ANONMETH, src.TreeNode, del);
             result.AnonymousMethodInfo = info;

@@ -168,9 +168,9 @@ namespace Pelnorex
             {
                 compiler.Error(node, CSCERRID.ERR_NameNotInContext, new ErrArg(name));
             }
-            else if (found.IsAGGTYPESYM && SymUtil.IsHiddenImport((found as AGGTYPESYM).GetAggregate()))
+            else
             {
-                compiler.Error(node, CSCERRID.ERR_BadAccess, new ErrArg(found));
+                found = compiler.ClsDeclRec.BindName(node, TypeContext, null); // again, with its errors
             }
             return SymToExpr(found, node);
         }

@@ -169,6 +169,10 @@ namespace Pelnorex
             {
                 return path.EndsWith(".netmodule", StringComparison.OrdinalIgnoreCase);
             }
+            catch (ArgumentException)
+            {
+                return true; // Mono: a module has no manifest
+            }
             catch (Exception)
             {
                 return false;

@@ -121,6 +121,8 @@ class Impl : IA, IB, IG<string>, IG<int>
     string IG<string>.Get() { return ""s""; }
     int IG<int>.Get() { return 9; }
 }
+class RB : IB { int IB.M() { return 3; } }
+class RB2 : RB, IB { public int M() { return 4; } }
 class Box<T> : IEnumerable<T>
 {
     public interface IPeek { T Peek(); }
@@ -143,7 +145,7 @@ class P
         Money m = new Money(3, 4), z = (Money)0; m++; int i = m;
         Console.WriteLine(i + "" "" + (z ? ""t"" : ""f"") + "" "" + (m && z ? ""t"" : ""f""));
         Impl im = new Impl(); IA ia = im; ia.P = 8; ia.E += h;
-        Console.WriteLine("" "" + ia.M() + ((IB)im).M() + ia.P + ia[4] + ((IG<string>)im).Get() + ((IG<int>)im).Get());
+        Console.WriteLine("" "" + ia.M() + ((IB)im).M() + ia.P + ia[4] + ((IG<string>)im).Get() + ((IG<int>)im).Get() + ((IB)new RB2()).M());
         Box<int> b = new Box<int>(); b.Add(1); b.Add(2); foreach (int x in b) Console.Write(x);
         Box<string>.IPeek pk = new Box<string>.Peeker(""pk""); Console.WriteLine(pk.Peek());
         CP cp = new CP(); AP ap = cp; ap.P = 4;
@@ -153,7 +155,7 @@ class P
 }
 ");
                 Assert.Equal("", run.Compile("/nologo", "m.cs"));
-                Assert.Equal("4\n+!!-\n8 f f\ne 12840s9\n12pk\n8 30 12 CPAP\nC 4 C\n", run.Mono("m.exe"));
+                Assert.Equal("4\n+!!-\n8 f f\ne 12840s94\n12pk\n8 30 12 CPAP\nC 4 C\n", run.Mono("m.exe"));
             }
         }
     }

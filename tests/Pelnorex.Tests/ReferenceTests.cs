@@ -160,16 +160,36 @@ class H { static void Main(int x) { } }
             }
         }
 
+        [Fact]
+        public void SameTypeInTwoPlacesIsAmbiguousOrTheSourceOneWins()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("a.cs", "public class Dup { public static string W = \"a\"; }\n");
+                run.Write("b.cs", "public class Dup { public static string W = \"b\"; }\n");
+                run.Write("p.cs", "class P { static void Main() { System.Console.WriteLine(Dup.W); } }\n");
+                run.Write("q.cs", "class Dup { public static string W = \"q\"; }\nclass P { static void Main() { System.Console.WriteLine(Dup.W); } }\n");
+                run.Compile("/nologo", "/t:library", "a.cs");
+                run.Compile("/nologo", "/t:library", "b.cs");
+                Assert.Contains("p.cs(1,57): error CS0433: The type 'Dup' exists both in 'a.dll' and in 'b.dll'", run.Compile("/nologo", "/r:a.dll", "/r:b.dll", "p.cs"));
+                Assert.Contains("q.cs(2,57): warning CS0436", run.Compile("/nologo", "/r:a.dll", "q.cs"));
+                Assert.Equal("q\n", run.Mono("q.exe"));
+            }
+        }
+
         [Theory]
         [InlineData("/r:missing.dll", "error CS0006: The metadata file 'missing.dll' was not found")]
         [InlineData("/r:text.dll", "fatal error CS0009: The metadata file")]
         [InlineData("/r:dir.dll", "error CS1541: 'dir.dll' is a directory")]
+        [InlineData("/r:m.netmodule", "error CS1509: The module")]
         public void BadReferencesAreReported(string option, string expected)
         {
             using (CompilerRun run = new CompilerRun())
             {
                 run.Write("text.dll", "not an assembly");
                 Directory.CreateDirectory(Path.Combine(run.Dir, "dir.dll"));
+                run.Write("m.cs", "class M { }\n");
+                run.Compile("/nologo", "/t:module", "m.cs");
                 run.Write("p.cs", "class P { static void Main() { } }\n");
                 string output = run.Compile("/nologo", option, "p.cs");
                 Assert.Contains(expected, output);
