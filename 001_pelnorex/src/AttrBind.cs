@@ -274,6 +274,10 @@ namespace Pelnorex
                     {
                         sym.HasCLSAttribute = true;
                         sym.IsCLS = isCls;
+                        if (!isEarly && !compiler.CheckForCLS && compiler.AllowCLSErrors() && sym.HasExternalAccess() && !sym.IsGLOBALATTRSYM)
+                        {
+                            compiler.ErrorRef(null, isCls ? CSCERRID.WRN_CLS_AssemblyNotCLS : CSCERRID.WRN_CLS_AssemblyNotCLS2, new ErrArgRef(sym));
+                        }
                     }
                     break;
                 case PREDEFATTR.STRUCTLAYOUT:

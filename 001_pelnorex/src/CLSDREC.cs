@@ -2653,8 +2653,40 @@ namespace Pelnorex
             if (agg.IsClass || agg.IsStruct)
             {
                 CheckInterfaces(agg);
+                CheckEqualsOverrides(agg);
             }
             agg.AggState = AggStateEnum.Prepared;
+        }
+
+        /// <summary>
+        /// Warns when Equals(object) is overridden without GetHashCode, or == / != is defined
+        /// without overriding both.
+        /// </summary>
+        private void CheckEqualsOverrides(AGGSYM agg)
+        {
+            bool equals = false, hash = false, eqOp = false;
+            for (SYM sym = agg.FirstChildSym; sym != null; sym = sym.NextSym)
+            {
+                METHSYM m = sym as METHSYM;
+                if (m != null)
+                {
+                    equals |= m.IsOverride && m.Name == "Equals" && m.ParameterTypes.Count == 1 && m.ParameterTypes[0].IsPredefType(PREDEFTYPE.OBJECT);
+                    hash |= m.IsOverride && m.Name == "GetHashCode" && m.ParameterTypes.Count == 0;
+                    eqOp |= m.IsOperator && (m.Name == "op_Equality" || m.Name == "op_Inequality");
+                }
+            }
+            if (equals && !hash)
+            {
+                compiler.Error(ErrNodeOf(agg), CSCERRID.WRN_EqualsWithoutGetHashCode, new ErrArg(agg));
+            }
+            if (eqOp && !equals)
+            {
+                compiler.Error(ErrNodeOf(agg), CSCERRID.WRN_EqualityOpWithoutEquals, new ErrArg(agg));
+            }
+            if (eqOp && !hash)
+            {
+                compiler.Error(ErrNodeOf(agg), CSCERRID.WRN_EqualityOpWithoutGetHashCode, new ErrArg(agg));
+            }
         }
 
         private BASENODE ErrNodeOf(SYM sym)
@@ -3180,8 +3212,7 @@ namespace Pelnorex
             for (SYM sym = agg.FirstChildSym; sym != null; sym = sym.NextSym)
             {
                 MEMBVARSYM field = sym as MEMBVARSYM;
-                if (field != null && !field.IsStatic && field.TypeSym.IsStructType() && field.TypeSym.IsAGGTYPESYM
-                    && ContainsStruct(field.TypeSym.GetAggregate(), agg, new HashSet<AGGSYM>()))
+                if (field != null && !field.IsStatic && ContainsStruct(field.TypeSym, agg, new HashSet<TYPESYM>()))
                 {
                     compiler.Error(ErrNodeOf(field), CSCERRID.ERR_StructLayoutCycle, new ErrArg(field), new ErrArg(field.TypeSym));
                     agg.LayoutErrorOccurred = true;
@@ -3190,21 +3221,29 @@ namespace Pelnorex
             agg.LayoutChecked = true;
         }
 
-        private static bool ContainsStruct(AGGSYM outer, AGGSYM inner, HashSet<AGGSYM> seen)
+        /// <summary>
+        /// Whether a value of type holds an inner struct through instance fields (type arguments
+        /// and nullable types substituted).
+        /// </summary>
+        private bool ContainsStruct(TYPESYM type, AGGSYM inner, HashSet<TYPESYM> seen)
         {
-            if (outer == inner)
-            {
-                return true;
-            }
-            if (!outer.IsSource || !seen.Add(outer))
+            AGGTYPESYM outer = type.StripNubs() as AGGTYPESYM;
+            if (outer == null || !outer.GetAggregate().IsStruct)
             {
                 return false;
             }
-            for (SYM sym = outer.FirstChildSym; sym != null; sym = sym.NextSym)
+            if (outer.GetAggregate() == inner)
+            {
+                return true;
+            }
+            if (!outer.GetAggregate().IsSource || seen.Count > 64 || !seen.Add(outer))
+            {
+                return false;
+            }
+            for (SYM sym = outer.GetAggregate().FirstChildSym; sym != null; sym = sym.NextSym)
             {
                 MEMBVARSYM field = sym as MEMBVARSYM;
-                if (field != null && !field.IsStatic && field.TypeSym.IsAGGTYPESYM && field.TypeSym.GetAggregate().IsStruct
-                    && ContainsStruct(field.TypeSym.GetAggregate(), inner, seen))
+                if (field != null && !field.IsStatic && ContainsStruct(SymMgr.SubstType(field.TypeSym, outer), inner, seen))
                 {
                     return true;
                 }
@@ -3219,6 +3258,13 @@ namespace Pelnorex
                 if (agg.HasCLSAttribute && agg.IsCLS && !agg.HasExternalAccess())
                 {
                     compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_MeaninglessOnPrivateType, new ErrArg(agg));
+                }
+                for (SYM sym = agg.HasExternalAccess() ? agg.FirstChildSym : null; sym != null; sym = sym.NextSym)
+                {
+                    if (!sym.IsAGGSYM && sym.HasCLSAttribute && sym.IsCLS && sym.HasExternalAccess())
+                    {
+                        compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_IllegalTrueInFalse, new ErrArg(sym), new ErrArg(agg));
+                    }
                 }
                 return;
             }
@@ -3243,6 +3289,10 @@ namespace Pelnorex
                 if (!sym.IsFabricated && !sym.IsAGGSYM && sym.HasCLSAttribute && sym.IsCLS && !sym.HasExternalAccess())
                 {
                     compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_MeaninglessOnPrivateType, new ErrArg(sym));
+                }
+                if (!sym.IsFabricated && sym.HasCLSAttribute && !sym.IsCLS && sym.HasExternalAccess() && (agg.IsInterface || (sym.IsMETHSYM && (sym as METHSYM).IsAbstract)))
+                {
+                    compiler.Error(ErrNodeOf(sym), agg.IsInterface ? CSCERRID.WRN_CLS_BadInterfaceMember : CSCERRID.WRN_CLS_NoAbstractMembers, new ErrArg(sym));
                 }
                 if (sym.IsFabricated || sym.IsAGGSYM || !sym.HasExternalAccess() || (sym.HasCLSAttribute && !sym.IsCLS))
                 {
@@ -3466,6 +3516,15 @@ namespace Pelnorex
                 {
                     meth.ConstructorBuilder.AddDeclarativeSecurity(pair.Key, pair.Value);
                 }
+            }
+            MethodBuilder builder = meth.MethodBuilder;
+            if (meth.IsExternal && builder != null && (builder.Attributes & System.Reflection.MethodAttributes.PinvokeImpl) == 0)
+            {
+                if (info.AttributesNode == null)
+                {
+                    compiler.Error(ErrNodeOf(meth), CSCERRID.WRN_ExternMethodNoImplementation, new ErrArg(meth));
+                }
+                builder.SetImplementationFlags(builder.GetMethodImplementationFlags() | System.Reflection.MethodImplAttributes.InternalCall);
             }
             if (meth.IsAbstract || meth.IsExternal || meth.ClassSym.IsDelegate || meth.ClassSym.IsInterface)
             {

@@ -167,6 +167,11 @@ namespace Pelnorex
                     sym == null ? new ErrArg[] { new ErrArg(type), new ErrArg(name.Name) } : new ErrArg[] { new ErrArg(name.Name) });
                 return null;
             }
+            if (!IsAttributeParamType(target.TypeSym))
+            {
+                compiler.Error(name, CSCERRID.ERR_BadNamedAttributeArgumentType, new ErrArg(name.Name));
+                return null;
+            }
             EXPR value = BindRValue(valueNode);
             value = value.IsOK ? MustConvert(value, target.TypeSym, valueNode) : value;
             if (!value.IsOK || !CheckAttributeArg(value))
@@ -176,6 +181,20 @@ namespace Pelnorex
             EXPR assg = Assign(target, value);
             assg.TreeNode = name;
             return assg;
+        }
+
+        /// <summary>
+        /// The simple types but decimal, string, object, Type, enums and one-dimensional arrays of them.
+        /// </summary>
+        private static bool IsAttributeParamType(TYPESYM type)
+        {
+            ARRAYSYM array = type as ARRAYSYM;
+            if (array != null)
+            {
+                return array.Rank == 1 && !array.ElementTypeSym.IsARRAYSYM && IsAttributeParamType(array.ElementTypeSym);
+            }
+            PREDEFTYPE pt = type.IsAGGTYPESYM && (type as AGGTYPESYM).IsPredefined() ? type.GetPredefType() : PREDEFTYPE.DECIMAL;
+            return type.IsEnumType() || (pt <= PREDEFTYPE.ULONG && pt != PREDEFTYPE.DECIMAL) || pt == PREDEFTYPE.OBJECT || pt == PREDEFTYPE.STRING || pt == PREDEFTYPE.TYPE;
         }
 
         /// <summary>

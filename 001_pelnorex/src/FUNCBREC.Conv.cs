@@ -190,6 +190,11 @@ namespace Pelnorex
         private EXPR SimpleConvert(EXPR expr, TYPESYM from, TYPESYM to, ConvFlags flags, BASENODE tree)
         {
             bool isExplicit = (flags & ConvFlags.Explicit) != 0;
+            if (from.IsEnumType() || to.IsEnumType())
+            {
+                compiler.EnsureState(from, AggStateEnum.Prepared);
+                compiler.EnsureState(to, AggStateEnum.Prepared);
+            }
             TYPESYM f = from.UnderlyingType(), t = to.UnderlyingType();
             char kind = simpleConv[(int)f.GetPredefType()][(int)t.GetPredefType()];
             bool isConst = expr.Kind == EXPRKIND.CONSTANT;

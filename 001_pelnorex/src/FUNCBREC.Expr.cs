@@ -80,6 +80,7 @@ namespace Pelnorex
                     if ((expr as EXPRMEMGRP).MethPropSym == null && !HasExtensionCandidates(expr as EXPRMEMGRP))
                     {
                         EXPRMEMGRP grp = expr as EXPRMEMGRP;
+                        if (!HasUnresolvedBase(grp.ParentTypeSym as AGGTYPESYM))
                         compiler.Error(expr.TreeNode, CSCERRID.ERR_NoSuchMember, new ErrArg(grp.ParentTypeSym), new ErrArg(grp.Name));
                         return NewError(expr.TreeNode);
                     }

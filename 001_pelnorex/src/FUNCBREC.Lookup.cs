@@ -340,11 +340,26 @@ namespace Pelnorex
             {
                 compiler.Error(node, CSCERRID.ERR_BadAccess, new ErrArg(set.Inaccessible.Sym));
             }
-            else
+            else if (!HasUnresolvedBase(type as AGGTYPESYM))
             {
                 compiler.Error(node, CSCERRID.ERR_NoSuchMember, new ErrArg(type), new ErrArg(name));
             }
             return NewError(node);
+        }
+
+        /// <summary>
+        /// A base from an assembly that is not referenced was reported (CS0012); its members are unknown.
+        /// </summary>
+        internal static bool HasUnresolvedBase(AGGTYPESYM type)
+        {
+            for (; type != null; type = type.GetBaseClass())
+            {
+                if (type.GetAggregate().IsUnresolved)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         //------------------------------------------------------------

@@ -1254,7 +1254,7 @@ namespace Pelnorex
                         compiler.Error(v, CSCERRID.ERR_FixedMustInit);
                     }
                     list.Add(BindLocalInit(local, v.ArgumentsNode, v));
-                    local.IsNonWriteable = true;
+                    local.IsNonWriteable = local.IsUsed = true;
                     resources.Add(local);
                 }
             }

@@ -500,6 +500,11 @@ namespace Pelnorex
             {
                 return NewError(node);
             }
+            if (!(node.ParentNode is VARDECLNODE) || inFieldInit)
+            {
+                compiler.Error(node, CSCERRID.ERR_InvalidExprTerm, new ErrArg("stackalloc"));
+                return NewError(node);
+            }
             for (SCOPESYM scope = curScope; scope != null; scope = scope.ParentSym as SCOPESYM)
             {
                 if ((scope.ScopeFlags & (SCOPEFLAGS.CATCHSCOPE | SCOPEFLAGS.FINALLYSCOPE)) != 0)

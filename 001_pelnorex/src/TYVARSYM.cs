@@ -171,7 +171,7 @@ namespace Pelnorex
         /// </summary>
         internal bool CanNew()
         {
-            return (Constraints & (SpecialConstraintEnum.New | SpecialConstraintEnum.Reference)) != 0 || HasValueBound;
+            return (Constraints & (SpecialConstraintEnum.New | SpecialConstraintEnum.Value)) != 0 || HasValueBound;
         }
 
         /// <summary>

@@ -100,6 +100,7 @@ using System.Diagnostics;
         [Theory]
         [InlineData("", "[A(v)] void M() { }", "(5,4): error CS0182")]
         [InlineData("", "[A(1, RO = 2)] void M() { }", "(5,7): error CS0617")]
+        [InlineData("", "[A(1, D = 1m)] void M() { }", "(5,7): error CS0655")]
         [InlineData("", "[Unknown] void M() { }", "(5,2): error CS0246")]
         [InlineData("", "[MOnly] int f;", "(5,2): error CS0592")]
         [InlineData("", "[Obsolete, Obsolete] void M() { }", "(5,12): error CS0579")]
@@ -118,12 +119,13 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public uint U; public void M(sbyte s) { } public ushort R() { return 0; }", "(5,57): warning CS3002")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,35): warning CS3005")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,56): warning CS3008")]
+        [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
             {
                 run.Write("x.cs", "using System; using System.Diagnostics; using System.Runtime.InteropServices; using System.Runtime.CompilerServices;\n" + header
-                    + "\nclass A : Attribute { public A(int x) { } public int RO { get { return 0; } } } [AttributeUsage(AttributeTargets.Method)] class MOnly : Attribute { }\n"
+                    + "\nclass A : Attribute { public A(int x) { } public int RO { get { return 0; } } public decimal D; } [AttributeUsage(AttributeTargets.Method)] class MOnly : Attribute { }\n"
                     + "public class C { static int v = 1; static void Main() { }\n" + member + "\n}\n");
                 string output = run.Compile("/nologo", "x.cs");
                 Assert.Contains("x.cs" + expected, output);

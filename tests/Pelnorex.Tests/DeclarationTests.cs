@@ -37,8 +37,9 @@ namespace Pelnorex.Tests
             "d.cs(1,30): error CS0146: Circular base class dependency between 'N1' and 'N2'\nd.cs(1,7): (Location of the symbol related to the previous error)\nd.cs(1,25): (Location of the symbol related to the previous error)\n"
             + "d.cs(1,47): error CS0146: Circular base class dependency between 'X.Y' and 'X'\nd.cs(1,66): (Location of the symbol related to the previous error)\nd.cs(1,43): (Location of the symbol related to the previous error)\n"
             + "d.cs(1,94): error CS0110: The value of the constant 'O.A' depends on itself")]
-        [InlineData("struct S1 { S2 s; } struct S2 { S1 s; }",
-            "d.cs(1,16): error CS0523: The struct member 'S1.s' of type 'S2' makes the struct layout circular\nd.cs(1,36): error CS0523: The struct member 'S2.s' of type 'S1' makes the struct layout circular")]
+        [InlineData("struct S1 { S2 s; } struct S2 { S1 s; } struct N { N? n; } struct A<T> { T t; } struct U { A<U> a; }",
+            "d.cs(1,16): error CS0523: The struct member 'S1.s' of type 'S2' makes the struct layout circular\nd.cs(1,36): error CS0523: The struct member 'S2.s' of type 'S1' makes the struct layout circular\n"
+            + "d.cs(1,55): error CS0523: The struct member 'N.n' of type 'N?' makes the struct layout circular\nd.cs(1,97): error CS0523: The struct member 'U.a' of type 'A<U>' makes the struct layout circular")]
         [InlineData("sealed class Sd { } class Q : Sd { } static class St { } class R : St { } static class St2 : Q { }",
             "d.cs(1,31): error CS0509: 'Q': cannot derive from the sealed type 'Sd'\nd.cs(1,68): error CS0709: 'R': cannot derive from the static class 'St'\n"
             + "d.cs(1,94): error CS0713: The static class 'St2' cannot derive from the type 'Q'; static classes must derive from object")]
@@ -52,6 +53,11 @@ namespace Pelnorex.Tests
         [InlineData("class X { public static implicit operator int(X a) { return 0; } public static explicit operator int(X a) { return 0; } public static bool operator ==(X a, X b) { return true; } public X operator +(X a) { return a; } }",
             "d.cs(1,80): error CS0557: The type 'X' defines the same user-defined conversion twice\nd.cs(1,188): error CS0558: The user-defined operator 'X.operator +(X)' must be declared static and public\n"
             + "d.cs(1,140): error CS0216: The operator 'X.operator ==(X, X)' needs the matching operator '!=' to be defined too")]
+        [InlineData("class X { public override bool Equals(object o) { return true; } extern void M(); } class Y { public static bool operator ==(Y a, Y b) { return true; } public static bool operator !=(Y a, Y b) { return false; } }",
+            "d.cs(1,7): warning CS0659: 'X' overrides Object.Equals(object o) but not Object.GetHashCode()\n"
+            + "d.cs(1,91): warning CS0660: 'Y' defines operator == or operator != but does not override Object.Equals(object o)\n"
+            + "d.cs(1,91): warning CS0661: 'Y' defines operator == or operator != but does not override Object.GetHashCode()\n"
+            + "d.cs(1,78): warning CS0626: The method, operator or accessor 'X.M()' is extern but has no attributes; add a DllImport attribute to name the external implementation")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())

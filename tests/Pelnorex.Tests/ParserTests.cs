@@ -113,5 +113,14 @@ class P
         {
             AssertOnly(source, expected);
         }
+
+        [Theory]
+        [InlineData("class B { public int E; } class D : B { public override event System.EventHandler E; }", "(1,83): error CS0072: 'D.E': cannot override, because 'B.E' is not an event")]
+        [InlineData("class C { static const int X = 1; }", "(1,24): error CS0504: A constant cannot be marked static")]
+        [InlineData("interface I {} static class S : I {}", "(1,33): error CS0714: 'S': a static class cannot implement the interface 'I'")]
+        public void MessageNamesItsArguments(string source, string expected)
+        {
+            AssertOnly(source, expected);
+        }
     }
 }

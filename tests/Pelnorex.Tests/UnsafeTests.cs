@@ -63,6 +63,7 @@ class P
         [InlineData("/unsafe", "struct S { [System.Runtime.CompilerServices.FixedBuffer(typeof(int), 4)] public int A; }", "error CS1716:")]
         [InlineData("/unsafe", "unsafe class C { int f; void M() { fixed (int* p = (int*)&f) { *p = 1; } } }", "error CS0254:")]
         [InlineData("/unsafe", "unsafe class C { void M(int[] a) { fixed (long* p = a) { } } }", "error CS0266:")]
+        [InlineData("/unsafe", "unsafe class C { int* M() { int* p = null; p = stackalloc int[2]; return p; } }", "error CS1525:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
