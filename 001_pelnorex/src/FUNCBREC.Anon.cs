@@ -165,7 +165,7 @@ namespace Pelnorex
                 {
                     EXPR e = lambda.HasExpressionBody ? BindRValue(exprNode) : QueryOutputBody(lambda, let);
                     info.ReturnTypeSym = e.TypeSym;
-                    list.Add(NewStmtExpr(e, exprNode));
+                    list.Add(NewStmtExpr(e.Kind == EXPRKIND.MEMGRP || e.TypeSym.IsNULLSYM || e.TypeSym.IsANONMETHSYM || e.TypeSym.IsLAMBDAEXPRSYM ? NewError(exprNode) : e, exprNode));
                 }
                 else if (ret.IsVOIDSYM)
                 {

@@ -121,13 +121,77 @@ namespace Pelnorex
                 EXPR ext = BindExtensionCall(tree, grp, list);
                 if (ext == null)
                 {
-                    compiler.Error(tree, CSCERRID.ERR_QueryPatternNotImplemented, new ErrArg(source.TypeSym), new ErrArg(name));
+                    bool exists = HasExtensionCandidates(grp);
+                    if (!exists || !ReportLambdaErrors(source, list))
+                    {
+                        compiler.Error(tree, exists ? CSCERRID.ERR_QueryTypeInferenceFailed : CSCERRID.ERR_QueryPatternNotImplemented,
+                            exists ? new ErrArg(ClauseName(tree)) : new ErrArg(source.TypeSym), new ErrArg(name));
+                    }
                     return NewError(tree);
                 }
                 return ext;
             }
             grp.MethPropSym = set.First.Sym as METHPROPSYM;
+            if (ResolveOverload(tree, set.Syms, list, grp.TypeArguments, name, false) == null && !ReportLambdaErrors(source, list))
+            {
+                compiler.Error(tree, CSCERRID.ERR_QueryTypeInferenceFailed, new ErrArg(ClauseName(tree)), new ErrArg(name));
+                return NewError(tree);
+            }
             return BindMethodGroupCall(tree, grp, list);
+        }
+
+        /// <summary>
+        /// Binds the one-parameter lambdas of a failed query call with the element type of their
+        /// source (the inner source for a join's right key), reporting the errors of their bodies.
+        /// </summary>
+        private bool ReportLambdaErrors(EXPR source, List<EXPR> args)
+        {
+            int errors = compiler.ErrorCount();
+            for (int i = 0; i < args.Count && compiler.ErrorCount() == errors; i++)
+            {
+                EXPRANONMETH anon = args[i] as EXPRANONMETH;
+                ANONBLOCKNODE node = anon == null ? null : anon.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
+                TYPESYM elem = QueryElementType(i == 2 && node != null && node.ParentNode is JOINCLAUSENODE ? args[0].TypeSym : source.TypeSym);
+                if (node != null && elem != null && node.ArgumentsNode != null && node.ArgumentsNode.Kind == NODEKIND.PARAMETER)
+                {
+                    AnonMethInfo info = NewAnonInfo(node);
+                    info.ScopeSym = anon.AnonymousMethodInfo.ScopeSym;
+                    info.OuterInfo = anon.AnonymousMethodInfo.OuterInfo;
+                    BindAnonBody(info, node, new List<PARAMETERNODE> { node.ArgumentsNode as PARAMETERNODE }, SymMgr.AllocParams(elem), null, false);
+                }
+            }
+            return compiler.ErrorCount() != errors;
+        }
+
+        private TYPESYM QueryElementType(TYPESYM type)
+        {
+            if (type.IsARRAYSYM)
+            {
+                return (type as ARRAYSYM).ElementTypeSym;
+            }
+            AGGTYPESYM ats = type as AGGTYPESYM;
+            if (ats == null)
+            {
+                return null;
+            }
+            List<TYPESYM> all = new List<TYPESYM> { ats };
+            all.AddRange(SymMgr.SubstTypeArray(ats.GetAggregate().AllInterfaces, ats).List);
+            TYPESYM found = all.Find(t => t.IsAGGTYPESYM && (t as AGGTYPESYM).IsPredefType(PREDEFTYPE.G_IENUMERABLE));
+            return found == null ? null : (found as AGGTYPESYM).TypeArguments[0];
+        }
+
+        private static string ClauseName(BASENODE clause)
+        {
+            switch (clause.Kind)
+            {
+                case NODEKIND.WHERECLAUSE: return "where";
+                case NODEKIND.SELECTCLAUSE: return "select";
+                case NODEKIND.JOINCLAUSE: return "join";
+                case NODEKIND.ORDERBYCLAUSE: return "orderby";
+                case NODEKIND.GROUPCLAUSE: return "group";
+                case NODEKIND.LETCLAUSE: return "let";
+                default: return "from";
+            }
         }
 
         /// <summary>
@@ -146,6 +210,10 @@ namespace Pelnorex
             }
             if (let != null)
             {
+                if (names.Contains(let.NameNode.Name))
+                {
+                    compiler.Error(let.NameNode, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(let.NameNode.Name));
+                }
                 names.Add(let.NameNode.Name);
                 values.Add(BindRValue(let.ExpressionNode));
             }
