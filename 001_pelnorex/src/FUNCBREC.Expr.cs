@@ -1592,15 +1592,16 @@ namespace Pelnorex
             if (ta.IsNUBSYM)
             {
                 TYPESYM underlying = (ta as NUBSYM).BaseTypeSym;
-                TYPESYM type = Convert(b, underlying, ConvFlags.NoError, node) != null ? underlying : ta;
-                if (type == ta && Convert(b, ta, ConvFlags.NoError, node) == null)
+                TYPESYM type = Convert(b, underlying, ConvFlags.NoError, node) != null ? underlying : Convert(b, ta, ConvFlags.NoError, node) != null ? ta
+                    : IsImplicitTypeConv(underlying, b.TypeSym) ? b.TypeSym : null;
+                if (type == null)
                 {
                     compiler.Error(node, CSCERRID.ERR_BadBinaryOps, new ErrArg("??"), new ErrArg(ta), new ErrArg(b.TypeSym));
                     return NewError(node);
                 }
                 EXPRSTTMP st = NewTemp(a);
                 EXPR hasValue = BindNubMember(node, LoadTemp(st), PREDEFNAME.HASVALUE, true);
-                EXPR value = type == ta ? (EXPR)LoadTemp(st) : BindNubMember(node, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false);
+                EXPR value = type == ta ? (EXPR)LoadTemp(st) : Convert(BindNubMember(node, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false), type, ConvFlags.None, node);
                 EXPR other = Convert(b, type, ConvFlags.None, node);
                 return Seq(st, NewBinop(EXPRKIND.QMARK, type, hasValue, NewBinop(EXPRKIND.COLON, type, value, other, null), node));
             }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -116,6 +117,8 @@ class H { static void Main(int x) { } }
                 Directory.CreateDirectory(Path.Combine(run.Dir, "out"));
                 Assert.Equal("", run.Compile("/nologo", "/target:winexe", "/out:out/prog.exe", "a.cs", "b.cs"));
                 Assert.Equal("ab\n", run.Mono("out/prog.exe"));
+                byte[] pe = File.ReadAllBytes(Path.Combine(run.Dir, "out/prog.exe"));
+                Assert.Equal(2, pe[BitConverter.ToInt32(pe, 0x3c) + 24 + 68]); // the Windows GUI subsystem
                 Assert.Contains("error CS1561", run.Compile("/nologo", "/out:out", "a.cs", "b.cs"));
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "a.cs", "b.cs"));
                 Assert.True(File.Exists(Path.Combine(run.Dir, "a.dll")));
@@ -158,6 +161,18 @@ class H { static void Main(int x) { } }
                 File.Copy(Path.Combine(run.Dir, "libs/l1.dll"), Path.Combine(run.Dir, "l1.dll"));
                 File.Copy(Path.Combine(run.Dir, "libs/l2.dll"), Path.Combine(run.Dir, "l2.dll"));
                 Assert.Equal("L1\n", run.Mono("u.exe"));
+            }
+        }
+
+        [Fact]
+        public void NoStdLibNeedsAnExplicitMscorlib()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("h.cs", "class H { static void Main() { System.Console.WriteLine(\"hi\"); } }\n");
+                Assert.Contains("error CS0518: The predefined type 'System.Object'", run.Compile("/nologo", "/nostdlib", "h.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/nostdlib+", "/r:mscorlib.dll", "h.cs"));
+                Assert.Equal("hi\n", run.Mono("h.exe"));
             }
         }
 
