@@ -74,7 +74,8 @@ namespace Pelnorex
             BASENODE attrs = sym.GetAttributesNode();
             if (attrs != null)
             {
-                UnknownAttrBind.Compile(compiler, sym.ContainingDeclaration(), attrs);
+                if (!(sym as MEMBVARSYM).IsEvent)
+                    UnknownAttrBind.Compile(compiler, sym.ContainingDeclaration(), attrs);
                 binder.ProcessAll(attrs, null);
             }
         }
@@ -210,13 +211,17 @@ namespace Pelnorex
             {
                 return target == ATTRTARGET.RETURN;
             }
+            // The field and accessors of a field-like event take only the sections aimed at them.
+            bool eventPart = (sym is MEMBVARSYM && (sym as MEMBVARSYM).IsEvent) || (sym is METHSYM && (sym as METHSYM).ParseTreeNode is VARDECLNODE);
             if (target == ATTRTARGET.NONE || target == def)
             {
-                return target == def || !(sym != null && sym.IsMETHSYM && (sym as METHSYM).ParseTreeNode is VARDECLNODE);
+                return target == def || !eventPart;
             }
+            METHSYM meth = sym as METHSYM;
             bool isMethodLike = def == ATTRTARGET.METHOD || (sym != null && sym.IsAGGSYM && (sym as AGGSYM).IsDelegate);
-            if (!isEarly && elementKind != AttributeTargets.Parameter && !(target == ATTRTARGET.RETURN && isMethodLike)
-                && !(sym != null && sym.IsEVENTSYM && (target == ATTRTARGET.FIELD || target == ATTRTARGET.METHOD)))
+            bool hasValue = meth != null && (meth.IsEventAccessor || (meth.IsPropertyAccessor && meth.PropertySym.SetMethodSym == meth));
+            if (!isEarly && elementKind != AttributeTargets.Parameter && !(target == ATTRTARGET.RETURN && isMethodLike) && !eventPart && !(target == ATTRTARGET.PARAMETER && hasValue)
+                && !(sym is EVENTSYM && (sym as EVENTSYM).ParseTreeNode is VARDECLNODE && (target == ATTRTARGET.FIELD || target == ATTRTARGET.METHOD)))
             {
                 string valid = def.ToString().ToLowerInvariant() + (isMethodLike ? ", return" : "");
                 compiler.Error(section.NameNode ?? (BASENODE)section, CSCERRID.WRN_AttributeLocationOnBadDeclaration,

@@ -1092,6 +1092,10 @@ namespace Pelnorex
             {
                 compiler.Error(errNode, CSCERRID.ERR_UnsafeNeeded);
             }
+            else if (type != null && FUNCBREC.ManagedPointerTarget(type) != null)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_ManagedAddr, new ErrArg(FUNCBREC.ManagedPointerTarget(type)));
+            }
         }
 
         //------------------------------------------------------------
@@ -2858,6 +2862,7 @@ namespace Pelnorex
             if (meth.IsExplicitImplementation)
             {
                 PrepareExplicitImpl(meth, agg, (meth.ParseTreeNode as METHODNODE).NameNode);
+                InheritBounds(meth);
                 return;
             }
             if (meth.IsCtor || meth.IsOperator || meth.ClassSym.IsDelegate || meth.ParseTreeNode == null || meth.IsCompilerGeneratedCtor)
@@ -2865,6 +2870,26 @@ namespace Pelnorex
                 return;
             }
             PrepareOverride(meth, agg, meth.IsOverride);
+            InheritBounds(meth);
+        }
+
+        /// <summary>
+        /// An override or explicit implementation takes the constraints of the method it implements.
+        /// </summary>
+        private void InheritBounds(METHSYM meth)
+        {
+            METHSYM baseMeth = meth.SlotSymWithType == null ? null : meth.SlotSymWithType.Sym as METHSYM;
+            if (baseMeth == null || !(meth.IsOverride || meth.IsExplicitImplementation) || TypeArray.Size(meth.TypeVariables) == 0 || TypeArray.Size(baseMeth.TypeVariables) != meth.TypeVariables.Count)
+            {
+                return;
+            }
+            for (int i = 0; i < meth.TypeVariables.Count; ++i)
+            {
+                TYVARSYM var = meth.TypeVariables.ItemAsTYVARSYM(i), baseVar = baseMeth.TypeVariables.ItemAsTYVARSYM(i);
+                var.Constraints = baseVar.Constraints;
+                compiler.SetBounds(var, SymMgr.SubstTypeArray(baseVar.BoundArray ?? BSYMMGR.EmptyTypeArray, meth.SlotSymWithType.AggTypeSym.AllTypeArguments, meth.TypeVariables), false);
+            }
+            ResolveTypeVars(meth.TypeVariables);
         }
 
         private void PrepareProperty(PROPSYM prop, AGGSYM agg)
@@ -2880,8 +2905,19 @@ namespace Pelnorex
                 return;
             }
             PROPSYM baseProp = slot.Sym as PROPSYM;
-            SetAccessorSlot(prop.GetMethodSym, baseProp.GetMethodSym, slot.AggTypeSym, CSCERRID.ERR_NoGetToOverride, prop, baseProp);
-            SetAccessorSlot(prop.SetMethodSym, baseProp.SetMethodSym, slot.AggTypeSym, CSCERRID.ERR_NoSetToOverride, prop, baseProp);
+            for (int i = 0; i < 2; ++i)
+            {
+                // An accessor the overridden property leaves out is found where that one overrides.
+                PROPSYM p = baseProp;
+                AGGTYPESYM type = slot.AggTypeSym;
+                while ((i == 0 ? p.GetMethodSym : p.SetMethodSym) == null && p.IsOverride && p.SlotSymWithType.Sym is PROPSYM)
+                {
+                    type = SymMgr.SubstType(p.SlotSymWithType.AggTypeSym, type) as AGGTYPESYM;
+                    p = p.SlotSymWithType.Sym as PROPSYM;
+                }
+                SetAccessorSlot(i == 0 ? prop.GetMethodSym : prop.SetMethodSym, i == 0 ? p.GetMethodSym : p.SetMethodSym, type,
+                    i == 0 ? CSCERRID.ERR_NoGetToOverride : CSCERRID.ERR_NoSetToOverride, prop, baseProp);
+            }
         }
 
         private void SetAccessorSlot(METHSYM accessor, METHSYM baseAccessor, AGGTYPESYM type, CSCERRID err, SYM owner, SYM baseOwner)
@@ -3477,7 +3513,7 @@ namespace Pelnorex
                 switch (sym.Kind)
                 {
                     case SYMKIND.MEMBVARSYM:
-                        if (!sym.IsFabricated && !(sym as MEMBVARSYM).IsEvent)
+                        if (!sym.IsFabricated || (sym as MEMBVARSYM).IsEvent)
                         {
                             AttrBind.CompileAndEmitSym(compiler, sym);
                         }

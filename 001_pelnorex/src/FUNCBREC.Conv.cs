@@ -72,7 +72,7 @@ namespace Pelnorex
             {
                 compiler.Error(tree, CSCERRID.ERR_AnonMethToNonDel, new ErrArg(expr.TypeSym), new ErrArg(type));
             }
-            else if (expr.Kind == EXPRKIND.CONSTANT && !isExplicit && expr.TypeSym.IsSimpleType() && type.IsSimpleType() && !expr.TypeSym.IsPredefType(PREDEFTYPE.DOUBLE)
+            else if (expr.Kind == EXPRKIND.CONSTANT && !isExplicit && expr.TypeSym.IsSimpleType() && type.IsSimpleType() && expr.TypeSym.FundamentalType() <= FUNDTYPE.LASTINTEGRAL
                 && simpleConv[(int)expr.TypeSym.GetPredefType()][(int)type.GetPredefType()] == 'E')
             {
                 compiler.Error(tree, CSCERRID.ERR_ConstOutOfRange, new ErrArg(KeyText(expr as EXPRCONSTANT)), new ErrArg(type));

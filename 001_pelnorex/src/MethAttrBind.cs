@@ -53,7 +53,8 @@ namespace Pelnorex
                 // If we have attributes, emit them
                 if (attrs != null)
                 {
-                    UnknownAttrBind.Compile(cmp, meth.ContainingDeclaration() as PARENTSYM, attrs);
+                    if (!(meth.ParseTreeNode is VARDECLNODE))
+                        UnknownAttrBind.Compile(cmp, meth.ContainingDeclaration() as PARENTSYM, attrs);
                     binder.ProcessAll(attrs, permissionSets);
                 }
 

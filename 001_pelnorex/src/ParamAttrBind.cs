@@ -52,6 +52,15 @@ namespace Pelnorex
                     binder.ProcessAll(pInfo.AttrBaseNode, null);
                 }
 
+                // [param:] on a set, add or remove accessor is for its value parameter.
+                METHSYM meth = methodInfo.MethodSym;
+                if (i == infos.Count - 1 && methodInfo.AttributesNode != null && !(meth.ParseTreeNode is VARDECLNODE)
+                    && (meth.IsEventAccessor || (meth.IsPropertyAccessor && meth.PropertySym.SetMethodSym == meth)))
+                {
+                    binder.valueOnly = true;
+                    binder.ProcessAll(methodInfo.AttributesNode, null);
+                    binder.valueOnly = false;
+                }
                 binder.EmitPredefAttrs();
             }
         }
@@ -87,6 +96,13 @@ namespace Pelnorex
             // Properties are emitted once here without a default value. EmitPredefAttrs emits them
             // again only if one was found.
             EmitParamProps();
+        }
+
+        private bool valueOnly;
+
+        protected override bool TargetMatches(ATTRDECLNODE section)
+        {
+            return valueOnly ? section.Target == ATTRTARGET.PARAMETER : base.TargetMatches(section);
         }
 
         protected override void VerifyAndEmitPredef(ATTRNODE attrNode)

@@ -25,7 +25,8 @@ public class TagAttribute : Attribute {
 [Tag(""gen"")] class G<[Tag(""T"")] T> { public void M<[Tag(""U"")] U>() { } }
 [Late] class P {
   [Tag(""f"", V = 3, T = typeof(string), A = new int[] { 1, 2 }, On = AttributeTargets.Enum, K = Kind.B)] public int F = 0;
-  [Tag(""p"")] public int Prop { get { return 0; } }
+  [Tag(""p"")] public int Prop { get { return 0; } [param: Tag(""val"")] set { } }
+  [field: Tag(""bf"")] public event EventHandler FE;
   [Tag(""e""), Tag(""e2"")] public event EventHandler E { add { } remove { } }
   [return: Tag(""ret"")] public static int R([Tag(""par"")] int x, [Optional, DefaultParameterValue(5)] int y, [In, Out] ref int z, params int[] rest) { return x; }
   public P(int alpha) { }
@@ -34,7 +35,9 @@ public class TagAttribute : Attribute {
     Type p = typeof(P);
     TagAttribute f = (TagAttribute)p.GetField(""F"").GetCustomAttributes(false)[0];
     Console.WriteLine(f.S + "" "" + f.V + "" "" + f.T + "" "" + f.A[1] + f.K);
-    Console.WriteLine(S(p.GetProperty(""Prop"").GetCustomAttributes(false)) + S(p.GetEvent(""E"").GetCustomAttributes(false)));
+    Console.WriteLine(S(p.GetProperty(""Prop"").GetCustomAttributes(false)) + S(p.GetEvent(""E"").GetCustomAttributes(false))
+      + S(p.GetProperty(""Prop"").GetSetMethod().GetParameters()[0].GetCustomAttributes(false)) + S(p.GetField(""FE"", BindingFlags.NonPublic | BindingFlags.Instance).GetCustomAttributes(false)));
+    new P(1).FE += null;
     MethodInfo r = p.GetMethod(""R"");
     ParameterInfo[] ps = r.GetParameters();
     Console.WriteLine(S(r.ReturnParameter.GetCustomAttributes(false)) + S(ps[0].GetCustomAttributes(false)) + ps[0].Name);
@@ -57,7 +60,7 @@ class LateAttribute : Attribute { }
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;\nret;par;x\nTrue 5 TrueTrue True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;x\nTrue 5 TrueTrue True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
             }
         }
 
