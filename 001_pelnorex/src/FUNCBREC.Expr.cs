@@ -261,6 +261,14 @@ namespace Pelnorex
             if (IsBase(obj))
             {
                 expr.Flags |= EXPRFLAG.BASECALL;
+                foreach (MethWithType accessor in new MethWithType[] { expr.GetMethodWithType, expr.SetMethodWithType })
+                {
+                    if (accessor.Sym != null)
+                    {
+                        MethWithInst found = FindOverride(new MethWithInst(accessor.MethSym, accessor.AggTypeSym, null), obj.TypeSym as AGGTYPESYM);
+                        accessor.Set(found.MethSym, found.AggTypeSym);
+                    }
+                }
             }
             return expr;
         }

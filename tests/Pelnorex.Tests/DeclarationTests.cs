@@ -141,6 +141,9 @@ class Box<T> : IEnumerable<T>
 abstract class AP { public abstract int P { get; set; } public virtual int this[string s] { get { return s.Length; } } public int F = 1; public virtual string S() { return ""AP""; } }
 class CP : AP { int p; public override int P { get { return p; } set { p = value * 2; } } public override int this[string s] { get { return base[s] * 10; } } public new int F = 2; public sealed override string S() { return ""CP"" + base.S(); } }
 enum Flags : byte { A = 1, B = A << 1, C = A | B, D }
+class PA { public virtual int P { get { return 1; } set { } } }
+class PB : PA { public override int P { get { return 2; } } }
+class PC : PB { public override int P { get { return base.P + 10; } set { } } }
 class P
 {
     static void Main()
@@ -156,12 +159,12 @@ class P
         Box<string>.IPeek pk = new Box<string>.Peeker(""pk""); Console.WriteLine(pk.Peek());
         CP cp = new CP(); AP ap = cp; ap.P = 4;
         Console.WriteLine(ap.P + "" "" + ap[""abc""] + "" "" + ap.F + cp.F + "" "" + ap.S());
-        Console.WriteLine(Flags.C + "" "" + (int)Flags.D + "" "" + (Flags.A | Flags.B));
+        Console.WriteLine(Flags.C + "" "" + (int)Flags.D + "" "" + (Flags.A | Flags.B) + "" "" + new PC().P);
     }
 }
 ");
                 Assert.Equal("", run.Compile("/nologo", "m.cs"));
-                Assert.Equal("4\n+!!-\n8 f f\ne 12840s94\n12pk\n8 30 12 CPAP\nC 4 C\n", run.Mono("m.exe"));
+                Assert.Equal("4\n+!!-\n8 f f\ne 12840s94\n12pk\n8 30 12 CPAP\nC 4 C 12\n", run.Mono("m.exe"));
             }
         }
     }
