@@ -330,12 +330,12 @@ namespace Pelnorex
                 return;
             }
             AGGSYM attrAgg = attributeTypeSym.GetAggregate();
-            AttributeTargets valid = 0;
-            for (AGGSYM agg = attrAgg; agg != null && valid == 0; agg = agg.GetBaseAgg())
+            AGGSYM usage = attrAgg;
+            while (usage.GetBaseAgg() != null && usage.AttributeClass == 0)
             {
-                valid = agg.AttributeClass;
+                usage = usage.GetBaseAgg();
             }
-            valid = valid == 0 ? AttributeTargets.All : valid;
+            AttributeTargets valid = usage.AttributeClass == 0 ? AttributeTargets.All : usage.AttributeClass;
             if (predefinedAttribute == PREDEFATTR.ATTRIBUTEUSAGE && sym != null && sym.IsAGGSYM && !(sym as AGGSYM).IsAttribute)
             {
                 compiler.Error(attrNode.NameNode, CSCERRID.ERR_AttributeUsageOnNonAttributeClass, new ErrArgNameNode(attrNode.NameNode, ErrArgFlagsEnum.None));
@@ -351,7 +351,7 @@ namespace Pelnorex
             {
                 customAttributeList = new List<AGGTYPESYM>();
             }
-            if (customAttributeList.Contains(attributeTypeSym) && !attrAgg.IsMultipleAttribute)
+            if (customAttributeList.Contains(attributeTypeSym) && !usage.IsMultipleAttribute)
             {
                 compiler.Error(attrNode.NameNode, CSCERRID.ERR_DuplicateAttribute, new ErrArgNameNode(attrNode.NameNode, ErrArgFlagsEnum.None));
                 return;

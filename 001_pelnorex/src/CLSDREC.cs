@@ -556,6 +556,16 @@ namespace Pelnorex
             return SymMgr.GetErrorSym();
         }
 
+        private TYPESYM BindNonStaticType(TYPEBASENODE node, PARENTSYM ctx, CSCERRID err)
+        {
+            TYPESYM type = BindType(node, ctx);
+            if (type.IsStaticClass())
+            {
+                compiler.Error(node, err, new ErrArg(type));
+            }
+            return type;
+        }
+
         private static DECLSYM DeclOf(PARENTSYM ctx)
         {
             if (ctx is METHPROPSYM)
@@ -574,7 +584,7 @@ namespace Pelnorex
             {
                 foreach (BASENODE arg in Nodes(generic.ParametersNode))
                 {
-                    args.Add(BindType(arg as TYPEBASENODE, ctx));
+                    args.Add(BindNonStaticType(arg as TYPEBASENODE, ctx, CSCERRID.ERR_GenericArgIsStaticClass));
                     if (args[args.Count - 1].IsPTRSYM)
                     {
                         compiler.Error(arg, CSCERRID.ERR_BadTypeArgument, new ErrArg(args[args.Count - 1]));
@@ -1762,7 +1772,7 @@ namespace Pelnorex
             }
             NODEFLAGS flags = CheckFlags(node.TypeNode, allowed, node.Flags);
             ACCESS access = GetAccess(node.TypeNode, flags, ACCESS.PRIVATE);
-            TYPESYM type = BindType(node.TypeNode, decl);
+            TYPESYM type = BindNonStaticType(node.TypeNode, decl, CSCERRID.ERR_VarDeclIsStaticClass);
             foreach (BASENODE item in Nodes(node.DeclarationsNode))
             {
                 VARDECLNODE var = item as VARDECLNODE;
@@ -1833,7 +1843,7 @@ namespace Pelnorex
             TYPESYM objectType = compiler.GetReqPredefType(PREDEFTYPE.OBJECT, false);
             METHSYM invoke = NewMethod(PN(PREDEFNAME.INVOKE), decl, node, MethodKindEnum.Invoke);
             invoke.IsVirtual = invoke.IsMetadataVirtual = true;
-            invoke.ReturnTypeSym = BindType(node.ReturnTypeNode, invoke);
+            invoke.ReturnTypeSym = BindNonStaticType(node.ReturnTypeNode, invoke, CSCERRID.ERR_ReturnTypeIsStaticClass);
             DefineParams(invoke, node.ParametersNode, invoke);
             CheckVisible(invoke.ReturnTypeSym, agg, node.ReturnTypeNode, CSCERRID.ERR_BadVisDelegateReturn);
             CheckParamsVisible(invoke, agg, node.ParametersNode, CSCERRID.ERR_BadVisDelegateParam);
@@ -1885,7 +1895,7 @@ namespace Pelnorex
             for (int i = 0; i < nodes.Count; ++i)
             {
                 PARAMETERNODE node = nodes[i] as PARAMETERNODE;
-                TYPESYM type = BindType(node.TypeNode, ctx);
+                TYPESYM type = BindNonStaticType(node.TypeNode, ctx, CSCERRID.ERR_ParameterIsStaticClass);
                 if (type.IsVOIDSYM)
                 {
                     compiler.Error(node.TypeNode, CSCERRID.ERR_IllegalVarArgs);
@@ -2088,7 +2098,7 @@ namespace Pelnorex
                 }
                 meth.TypeVariables = SymMgr.AllocParams(vars);
             }
-            meth.ReturnTypeSym = node.ReturnTypeNode == null ? SymMgr.GetVoid() : BindType(node.ReturnTypeNode, meth);
+            meth.ReturnTypeSym = node.ReturnTypeNode == null ? SymMgr.GetVoid() : BindNonStaticType(node.ReturnTypeNode, meth, CSCERRID.ERR_ReturnTypeIsStaticClass);
             DefineParams(meth, node.ParametersNode, meth);
             if (generic != null)
             {
@@ -2339,7 +2349,7 @@ namespace Pelnorex
             {
                 (prop as INDEXERSYM).RealName = PN(PREDEFNAME.INDEXER);
             }
-            prop.ReturnTypeSym = BindType(node.TypeNode, prop);
+            prop.ReturnTypeSym = BindNonStaticType(node.TypeNode, prop, CSCERRID.ERR_ReturnTypeIsStaticClass);
             prop.ParameterTypes = BSYMMGR.EmptyTypeArray;
             if (isIndexer)
             {

@@ -61,6 +61,7 @@ namespace Pelnorex
                     FORSTMTNODE each = Alloc<FORSTMTNODE>(NODEKIND.FOREACH, NextTok());
                     Eat(TOKENID.OPENPAREN);
                     DECLSTMTNODE decl = Alloc<DECLSTMTNODE>(NODEKIND.DECLSTMT, cur);
+                    if (PeekTok(1) == TOKENID.IN) ErrorAt(cur, CSCERRID.ERR_BadForeachDecl);
                     decl.TypeNode = ParseLocalType();
                     VARDECLNODE v = Alloc<VARDECLNODE>(NODEKIND.VARDECL, cur);
                     v.NameNode = ParseIdentifier();

@@ -14,7 +14,8 @@ namespace Pelnorex
         CSTOKEN[] tokens = new CSTOKEN[0];
         int cur;                    // the current token
         readonly HashSet<long> reported = new HashSet<long>();  // token and id of each syntax error
-        bool recovering;            // after an error, until a ';', '{' or '}' is passed: no more errors
+        bool recovering;            // after an error, until a ';', '{' or '}' is passed or a later line reached: no more errors
+        int errorLine;              // the line of the current token at the error (lexing errors: none)
 
         internal CParser(CNameManager nameManager) { NameManager = nameManager; }
 
@@ -36,6 +37,7 @@ namespace Pelnorex
             cur = 0;
             reported.Clear();
             recovering = (tokens[0].TokenFlags & TOKFLAGS.AFTERERROR) != 0;
+            errorLine = int.MaxValue;
             BASENODE root = ParseCompilationUnit();
             SetParents(root);
             return root;
@@ -55,8 +57,12 @@ namespace Pelnorex
             int i = cur;
             if (cur < tokens.Length - 1) ++cur;
             TOKENID t = tokens[i].TokenID;
-            if (t == TOKENID.SEMICOLON || t == TOKENID.OPENCURLY || t == TOKENID.CLOSECURLY) recovering = false;
-            if ((tokens[cur].TokenFlags & (TOKFLAGS.AFTERERROR | TOKFLAGS.UNTERMINATED)) != 0) recovering = true;
+            if (t == TOKENID.SEMICOLON || t == TOKENID.OPENCURLY || t == TOKENID.CLOSECURLY || tokens[cur].LineIndex > errorLine) recovering = false;
+            if ((tokens[cur].TokenFlags & (TOKFLAGS.AFTERERROR | TOKFLAGS.UNTERMINATED)) != 0)
+            {
+                recovering = true;
+                errorLine = int.MaxValue;
+            }
             return i;
         }
 
@@ -124,7 +130,7 @@ namespace Pelnorex
         bool IsRepeated(int i, CSCERRID id)
         {
             if (recovering || !reported.Add(((long)i << 16) + (int)id)) return true;
-            recovering = i >= cur - 1;
+            if (recovering = i >= cur - 1) errorLine = tokens[cur].LineIndex;
             return false;
         }
 

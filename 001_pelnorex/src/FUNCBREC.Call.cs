@@ -167,7 +167,7 @@ namespace Pelnorex
             }
             METHSYM ma = a.MethPropWithInst.Sym as METHSYM, mb = b.MethPropWithInst.Sym as METHSYM;
             int ga = ma == null ? 0 : TypeArray.Size(ma.TypeVariables), gb = mb == null ? 0 : TypeArray.Size(mb.TypeVariables);
-            if (ga != gb)
+            if (ga != gb && (ga == 0 || gb == 0))
             {
                 return ga == 0;
             }
@@ -203,10 +203,7 @@ namespace Pelnorex
             int count = 0;
             for (int i = 0; i < TypeArray.Size(types); i++)
             {
-                if (types[i].IsTYVARSYM)
-                {
-                    count++;
-                }
+                count += types[i].IsTYVARSYM ? 1 : types[i].IsAGGTYPESYM ? CountTypeVars((types[i] as AGGTYPESYM).TypeArguments) : 0;
             }
             return count;
         }

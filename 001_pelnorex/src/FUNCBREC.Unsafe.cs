@@ -222,6 +222,21 @@ namespace Pelnorex
             return false;
         }
 
+        /// <summary>
+        /// The target of a pointer type (also under arrays and ref) of a member signature when it is
+        /// certainly managed; non-generic structs are checked where bodies use them.
+        /// </summary>
+        internal static TYPESYM ManagedPointerTarget(TYPESYM type)
+        {
+            while (type.IsARRAYSYM || type.IsPARAMMODSYM || type.IsPTRSYM && (type.ParentSym as TYPESYM).IsPTRSYM)
+            {
+                type = type.ParentSym as TYPESYM;
+            }
+            TYPESYM target = type.IsPTRSYM ? type.ParentSym as TYPESYM : null;
+            return target != null && !target.IsVOIDSYM && !target.IsERRORSYM && (!target.IsValueType() || !target.IsAGGTYPESYM
+                || TypeArray.Size((target as AGGTYPESYM).AllTypeArguments) > 0) ? target : null;
+        }
+
         private bool IsManaged(TYPESYM type)
         {
             if (type.IsPTRSYM || type.IsVOIDSYM || type.IsERRORSYM || type.IsSimpleOrEnum())

@@ -34,6 +34,7 @@ namespace Pelnorex.Tests
         [InlineData("static int T(int k) { if (k > 0) return 1; }", "(5,12): error CS0161")]
         [InlineData("static void T() { int i = \"s\"; }", "(5,27): error CS0029")]
         [InlineData("static void T() { long l = 5; int i = l; }", "(5,39): error CS0266")]
+        [InlineData("static void T() { double d = 1.5m; }", "(5,30): error CS0266")]
         [InlineData("static void T() { bool b = 1 + true; }", "(5,30): error CS0019")]
         [InlineData("static void T() { inst = 3; }", "(5,19): error CS0120")]
         [InlineData("static void T() { Console.WriteLine(missing); }", "(5,37): error CS0103")]
@@ -133,12 +134,12 @@ class P {
     Console.WriteLine(B(t & n) + B(f & n) + B(t | n) + B(f | n) + B(n ^ t));
     int? i = 4, z = null; i++; Console.Write(i); i += z; Console.WriteLine(i == null);
     Console.WriteLine(new K<object, string>().Up(""up"") + typeof(Dictionary<,>).Name);
-    Nullable<int> e = 2; Console.WriteLine((e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0] + N(1) + N(null) + N(5) + new D0().F(1) + L(() => 1) + L(() => 1.5));
+    Nullable<int> e = 2; long? l2 = 7; Console.WriteLine((z ?? l2) + "" "" + (e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0] + N(1) + N(null) + N(5) + new D0().F(1) + L(() => 1) + L(() => 1.5));
   }
 }
 ");
                 Assert.Equal("", run.Compile("/nologo", "h.cs"));
-                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\nTrue False 4.5onenullotherDid\n", run.Mono("h.exe"));
+                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\n7 True False 4.5onenullotherDid\n", run.Mono("h.exe"));
             }
         }
     }

@@ -43,9 +43,11 @@ namespace Pelnorex.Tests
         [InlineData("sealed class Sd { } class Q : Sd { } static class St { } class R : St { } static class St2 : Q { }",
             "d.cs(1,31): error CS0509: 'Q': cannot derive from the sealed type 'Sd'\nd.cs(1,68): error CS0709: 'R': cannot derive from the static class 'St'\n"
             + "d.cs(1,94): error CS0713: The static class 'St2' cannot derive from the type 'Q'; static classes must derive from object")]
-        [InlineData("static class SC { int x; public SC() { } ~SC() { } protected static void M() { } }",
+        [InlineData("static class SC { int x; public SC() { } ~SC() { } protected static void M() { } } class U { SC f; SC M(SC p) { return null; } System.Collections.Generic.List<SC> l; }",
             "d.cs(1,23): error CS0708: 'SC.x': a static class cannot declare instance members\nd.cs(1,33): error CS0710: A static class cannot have instance constructors\n"
-            + "d.cs(1,43): error CS0711: A static class cannot have a destructor\nd.cs(1,74): error CS1057: 'SC.M()': a static class cannot contain protected members")]
+            + "d.cs(1,43): error CS0711: A static class cannot have a destructor\nd.cs(1,74): error CS1057: 'SC.M()': a static class cannot contain protected members\n"
+            + "d.cs(1,94): error CS0723: A variable of the static type 'SC' cannot be declared\nd.cs(1,100): error CS0722: 'SC': a return type cannot be a static type\n"
+            + "d.cs(1,105): error CS0721: 'SC': a parameter cannot have a static type\nd.cs(1,160): error CS0718: 'SC': a static type cannot be a type argument")]
         [InlineData("class E { public virtual void V() { } public void N() { } } class T : E { public void N() { } public void V() { } public new void W() { } }",
             "d.cs(1,87): warning CS0108: 'T.N()' hides the inherited member 'E.N()'; add the new keyword if hiding is intended\nd.cs(1,51): (Location of the symbol related to the previous warning)\n"
             + "d.cs(1,107): warning CS0114: 'T.V()' hides the inherited member 'E.V()'; add the override keyword to override it, or the new keyword to hide it\nd.cs(1,31): (Location of the symbol related to the previous warning)\n"

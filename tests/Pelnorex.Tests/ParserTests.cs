@@ -61,21 +61,24 @@ class P
             }
         }
 
-        // The only error is the expected one (no cascade after it).
+        // The only errors are the expected ones, separated by '|' (no cascade after them).
         static void AssertOnly(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
             {
                 run.Write("s.cs", source);
                 string output = run.Compile("/nologo", "/t:library", "s.cs");
-                Assert.Contains("s.cs" + expected, output);
-                Assert.Single(Regex.Matches(output, "(error|warning) CS"));
+                string[] parts = expected.Split('|');
+                foreach (string part in parts) Assert.Contains("s.cs" + part, output);
+                Assert.Equal(parts.Length, Regex.Matches(output, "(error|warning) CS").Count);
             }
         }
 
         [Theory]
         [InlineData("class C { void M() { int x = 1 } }", "(1,31): error CS1002: ; expected")]
         [InlineData("class C { void M() { int x = 1\n int y = 2; y++; } }", "(1,31): error CS1002")]
+        [InlineData("class C {\n int x = 1\n int y = 2\n}", "(2,11): error CS1002|(3,11): error CS1002")]
+        [InlineData("class C { void M() { M(1 2)\n M(3 4); } }", "(1,26): error CS1026|(2,6): error CS1026")]
         [InlineData("class C { void M() { M(1 2); } }", "(1,26): error CS1026: ) expected")]
         [InlineData("class C { void M() { int x = (1 + 2; } }", "(1,36): error CS1026")]
         [InlineData("class C { int x = 1 + ; }", "(1,23): error CS1525: ';' cannot")]
@@ -89,6 +92,8 @@ class P
         [InlineData("class C { void M() { int class = 5; } }", "(1,26): error CS1041: Identifier expected; 'class' is a keyword")]
         [InlineData("class C { int[] a = new int[; }", "(1,29): error CS1525")]
         [InlineData("class C { void M() { try { } } }", "(1,30): error CS1524")]
+        [InlineData("class C { void M(int[] y) { foreach (x in y) { } } }", "(1,38): error CS0230")]
+        [InlineData("class C { void M() { object o = new C; } }", "(1,38): error CS1526")]
         public void SyntaxErrorIsReportedOnceAtItsPlace(string source, string expected)
         {
             AssertOnly(source, expected);
