@@ -37,6 +37,28 @@ namespace Pelnorex
         internal void Init()
         {
             Term();
+            AppDomain.CurrentDomain.AssemblyResolve -= ResolveReference;
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveReference;
+        }
+
+        /// <summary>
+        /// A referenced assembly asks for another one given with /reference (from another folder).
+        /// </summary>
+        private Assembly ResolveReference(object sender, ResolveEventArgs args)
+        {
+            string name = new AssemblyName(args.Name).Name;
+            foreach (Assembly asm in assemblyToFile.Keys)
+            {
+                if (string.Equals(asm.GetName().Name, name, StringComparison.OrdinalIgnoreCase))
+                {
+                    return asm;
+                }
+            }
+            // One that is not referenced is still read from the search path, so that the types
+            // needing it are imported and their uses reported (CS0012).
+            FileInfo file;
+            Exception excp;
+            return COMPILER.SearchPathDual(compiler.GetSearchPath(), name + ".dll", out file) ? CAssemblyEx.LoadFrom(CAssemblyEx.LoadMethod.LoadFrom, file.FullName, out excp) : null;
         }
 
         internal void Term()
@@ -58,14 +80,17 @@ namespace Pelnorex
         internal void ImportAllTypes()
         {
             string outputName = GetOutputSimpleName();
+            List<INFILESYM> opened = new List<INFILESYM>();
             InFileIterator files = new InFileIterator();
             for (INFILESYM infile = files.Reset(SymMgr.MetadataFileRootSym); infile != null; infile = files.Next())
             {
                 if (!infile.IsMetadataLoaded && OpenMetadataFile(infile, outputName))
                 {
-                    DeclareNamespaces(infile);
+                    opened.Add(infile);
                 }
             }
+            // All are loaded before any types are read, since one may need another given later.
+            opened.ForEach(DeclareNamespaces);
         }
 
         private bool OpenMetadataFile(INFILESYM infile, string outputName)

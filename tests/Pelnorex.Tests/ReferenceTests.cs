@@ -152,15 +152,16 @@ class H { static void Main(int x) { } }
             using (CompilerRun run = new CompilerRun())
             {
                 Directory.CreateDirectory(Path.Combine(run.Dir, "libs"));
+                Directory.CreateDirectory(Path.Combine(run.Dir, "one"));
                 run.Write("l1.cs", "public class L1 { public static string Hi() { return \"L1\"; } }\n");
                 run.Write("l2.cs", "public class L2 : L1 { }\n");
                 run.Write("u.cs", "class U { static void Main() { System.Console.WriteLine(L2.Hi()); } }\n");
-                Assert.Equal("", run.Compile("/nologo", "/t:library", "/out:libs/l1.dll", "l1.cs"));
-                Assert.Equal("", run.Compile("/nologo", "/t:library", "/lib:libs", "/r:l1.dll", "/out:libs/l2.dll", "l2.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "/out:one/l1.dll", "l1.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "/lib:one", "/r:l1.dll", "/out:libs/l2.dll", "l2.cs"));
                 Assert.Contains("u.cs(1,57): error CS0012: The type 'L1'", run.Compile("/nologo", "/lib:libs", "/r:l2.dll", "u.cs"));
                 Assert.DoesNotContain("CS0117", run.Output);
-                Assert.Contains("warning CS1668: The search path 'none'", run.Compile("/nologo", "/lib:none,libs", "/r:l1.dll;l2.dll", "u.cs"));
-                File.Copy(Path.Combine(run.Dir, "libs/l1.dll"), Path.Combine(run.Dir, "l1.dll"));
+                Assert.Contains("warning CS1668: The search path 'none'", run.Compile("/nologo", "/lib:none,libs", "/r:l2.dll;one/l1.dll", "u.cs"));
+                File.Copy(Path.Combine(run.Dir, "one/l1.dll"), Path.Combine(run.Dir, "l1.dll"));
                 File.Copy(Path.Combine(run.Dir, "libs/l2.dll"), Path.Combine(run.Dir, "l2.dll"));
                 Assert.Equal("L1\n", run.Mono("u.exe"));
             }
