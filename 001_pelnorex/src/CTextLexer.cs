@@ -65,6 +65,7 @@ namespace Pelnorex
         }
 
         bool Skipping { get { return cc != null && (cc.Flags & CCStateFlags.SKIP) != 0; } }
+        bool InRegion { get { return cc != null && (cc.Flags & CCStateFlags.REGION) != 0; } }
 
         char Peek(int k) { return pos + k < length ? text[pos + k] : '\0'; }
 
@@ -492,7 +493,7 @@ namespace Pelnorex
                 case "else":
                     if (cc == null || (cc.Flags & (CCStateFlags.REGION | CCStateFlags.ELSE)) != 0)
                     {
-                        Error(CSCERRID.ERR_UnexpectedDirective, hash);
+                        Error(InRegion ? CSCERRID.ERR_EndRegionDirectiveExpected : CSCERRID.ERR_UnexpectedDirective, hash);
                         break;
                     }
                     bool on = word == "else" || Expression();
@@ -503,9 +504,9 @@ namespace Pelnorex
                     Transition();
                     break;
                 case "endif":
-                    if (cc == null || (cc.Flags & CCStateFlags.REGION) != 0)
+                    if (cc == null || InRegion)
                     {
-                        Error(CSCERRID.ERR_UnexpectedDirective, hash);
+                        Error(InRegion ? CSCERRID.ERR_EndRegionDirectiveExpected : CSCERRID.ERR_UnexpectedDirective, hash);
                         break;
                     }
                     cc = cc.PreviousRec;
@@ -543,7 +544,7 @@ namespace Pelnorex
                     data.RegionStartList.Add(line);
                     return;
                 case "endregion":
-                    if (cc == null || (cc.Flags & CCStateFlags.REGION) == 0) { Error(CSCERRID.ERR_UnexpectedDirective, hash); return; }
+                    if (cc == null || !InRegion) { Error(cc == null ? CSCERRID.ERR_UnexpectedDirective : CSCERRID.ERR_EndifDirectiveExpected, hash); return; }
                     cc = cc.PreviousRec;
                     data.RegionEndList.Add(line);
                     return;

@@ -103,7 +103,8 @@ namespace Pelnorex
                         return expr;
                     }
                 case EXPRKIND.EVENT:
-                    compiler.Error(expr.TreeNode, CSCERRID.ERR_BadEventUsage, new ErrArg((expr as EXPREVENT).EventWithType.Sym), new ErrArg(expr.TypeSym));
+                    EVENTSYM evt = (expr as EXPREVENT).EventWithType.Sym as EVENTSYM;
+                    compiler.Error(expr.TreeNode, evt.ParseTreeNode is PROPERTYNODE ? CSCERRID.ERR_BadEventUsageNoField : CSCERRID.ERR_BadEventUsage, new ErrArg(evt), new ErrArg(evt.ClassSym));
                     return NewError(expr.TreeNode);
             }
             return expr;
@@ -413,6 +414,14 @@ namespace Pelnorex
                 if (ext != null)
                 {
                     return ext;
+                }
+                MemberSet other = set.Syms.Count == 0 ? LookupMembers(grp.ParentTypeSym, grp.Name, 0, MemberMask, qualifier) : set;
+                if (other.Syms.Count > 0 && set.Syms.Count == 0)
+                {
+                    SYM sym = other.First.Sym;
+                    compiler.Error(grp.NameNode, CSCERRID.ERR_BadSKknown, new ErrArg(sym), new ErrArg(sym.IsPROPSYM ? ResNo.CSCSTR_SK_PROPERTY : sym.IsEVENTSYM ? ResNo.CSCSTR_SK_EVENT : ResNo.CSCSTR_SK_FIELD),
+                        new ErrArg(ResNo.CSCSTR_SK_METHOD));
+                    return NewError(tree);
                 }
                 if (set.Syms.Count == 0)
                 {
@@ -906,7 +915,13 @@ namespace Pelnorex
                         LOCVARSYM local = (expr as EXPRLOCAL).LocVarSym;
                         if (local.IsNonWriteable)
                         {
-                            compiler.Error(tree, isRefOut ? CSCERRID.ERR_RefReadonlyLocal : CSCERRID.ERR_AssgReadonlyLocal, new ErrArg(local.Name));
+                            BASENODE p = local.ParseTreeNode;
+                            while (p != null && p.Kind != NODEKIND.FOREACH && p.Kind != NODEKIND.USINGSTMT && p.Kind != NODEKIND.FIXED)
+                            {
+                                p = p.ParentNode;
+                            }
+                            compiler.Error(tree, isRefOut ? CSCERRID.ERR_RefReadonlyLocalCause : CSCERRID.ERR_AssgReadonlyLocalCause, new ErrArg(local.Name),
+                                new ErrArg(p == null || p.Kind == NODEKIND.FOREACH ? ResNo.CSCSTR_FOREACHLOCAL : p.Kind == NODEKIND.USINGSTMT ? ResNo.CSCSTR_USINGLOCAL : ResNo.CSCSTR_FIXEDLOCAL));
                             return false;
                         }
                         if (local.IsThis && !parentAgg.IsValueType)
@@ -978,6 +993,9 @@ namespace Pelnorex
                         return true;
                     }
                 case EXPRKIND.ERROR:
+                    return false;
+                case EXPRKIND.MEMGRP:
+                    compiler.Error(tree, isRefOut ? CSCERRID.ERR_RefReadonlyLocalCause : CSCERRID.ERR_AssgReadonlyLocalCause, new ErrArg((expr as EXPRMEMGRP).Name), new ErrArg(ResNo.CSCSTR_MethodGroup));
                     return false;
             }
             compiler.Error(tree, isRefOut ? CSCERRID.ERR_RefLvalueExpected : CSCERRID.ERR_AssgLvalueExpected);

@@ -121,7 +121,7 @@ namespace Pelnorex
                 EXPR ext = BindExtensionCall(tree, grp, list);
                 if (ext == null)
                 {
-                    bool exists = HasExtensionCandidates(grp);
+                    bool exists = QueryElementType(source.TypeSym) != null && HasExtensionCandidates(grp);
                     if (!exists || !ReportLambdaErrors(source, list))
                     {
                         compiler.Error(tree, exists ? CSCERRID.ERR_QueryTypeInferenceFailed : CSCERRID.ERR_QueryPatternNotImplemented,

@@ -55,7 +55,9 @@ namespace Pelnorex
 					{
 						break;
 					}
+					List<AGGTYPESYM> seen = binder.customAttributeList;
 					binder.Init(globalAttrSym);
+					binder.customAttributeList = seen; // duplicates are looked for over all the sections
 				}
 				hadDebuggable = binder.HadDebuggable;
 			}

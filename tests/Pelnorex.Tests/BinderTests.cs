@@ -36,6 +36,8 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { long l = 5; int i = l; }", "(5,39): error CS0266")]
         [InlineData("static void T() { double d = 1.5m; }", "(5,30): error CS0266")]
         [InlineData("static void T() { bool b = 1 + true; }", "(5,30): error CS0019")]
+        [InlineData("static void T(int[] a) { foreach (int i in a) { i = 2; } }", "(5,49): error CS1656")]
+        [InlineData("static void T(string s) { s.Length(); }", "(5,29): error CS0118")]
         [InlineData("static void T() { inst = 3; }", "(5,19): error CS0120")]
         [InlineData("static void T() { Console.WriteLine(missing); }", "(5,37): error CS0103")]
         [InlineData("static void T() { M(1, 2); }", "(5,19): error CS1501")]

@@ -76,14 +76,14 @@ class P {
         var r = from e in es group e.Name by e.Dept into g let c = g.Count() orderby c descending, g.Key select g.Key + "":"" + g.Join();
         Console.WriteLine(r.Join());
         var s = from e in es from d in ds where d.Key == e.Dept orderby e.Name descending select e.Name + d.Value;
-        Console.WriteLine(s.Join());
+        Console.WriteLine(s.Join() + "" "" + es.Max(e => e.Dept) + es.Min(e => e.Name));
         var a = new { X = 1, Y = ""y"" };
         Console.WriteLine(a.Equals(new { X = 1, Y = ""y"" }) + "" "" + a.Equals(new { X = 2, Y = ""y"" }) + "" "" + (a.GetHashCode() == new { X = 1, Y = ""y"" }.GetHashCode()) + "" "" + a);
         Expression<Func<E, int, bool>> t = (e, k) => e.Name.Length + Math.Abs(k) > 3 ? e.Name.StartsWith(""a"") : k == 0;
         Console.WriteLine(t.Compile()(es[0], 1) + "" "" + t.Compile()(es[1], 0) + "" "" + t.Body.NodeType);
     }
 }";
-            Assert.Equal("hhh\n{ Value = dev, N = 2 },{ Value = ops, N = 1 },{ Value = hr, N = 0 }\n1:ann,cy,2:bob\ncydev,bobops,anndev\nTrue False True { X = 1, Y = y }\nTrue True Conditional\n",
+            Assert.Equal("hhh\n{ Value = dev, N = 2 },{ Value = ops, N = 1 },{ Value = hr, N = 0 }\n1:ann,cy,2:bob\ncydev,bobops,anndev 2ann\nTrue False True { X = 1, Y = y }\nTrue True Conditional\n",
                 CompileAndRun(source));
         }
 
@@ -104,6 +104,8 @@ class P {
         [InlineData("static void F() { var a = 1, b = 2; }", "(3,19): error CS0819:")]
         [InlineData("static void F() { var a = new[] { 1, \"x\" }; }", "(3,27): error CS0826:")]
         [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
+        [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
+        [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
         [InlineData("static void F() { Expression<Func<int, int>> e = x => { return x; }; }", "(3,52): error CS0834:")]
         [InlineData("int X; static void F() { Expression<Action<C>> e = c => c.X = 1; }", "(3,61): error CS0832:")]
         [InlineData("static void F() { var a = new { F }; }", "(3,33): error CS0746:")]
@@ -112,7 +114,7 @@ class P {
         [InlineData("public partial void F();", "(3,21): error CS0750:")]
         public void ErrorIsReported(string member, string expected)
         {
-            string source = "using System; using System.Collections; using System.Linq.Expressions;\npartial class C {\n" + member + "\n}\n";
+            string source = "using System; using System.Collections; using System.Linq; using System.Linq.Expressions;\npartial class C {\n" + member + "\n}\n";
             Assert.Contains("x.cs" + expected, CompileAndRun(source, "/t:library", "/unsafe"));
         }
     }

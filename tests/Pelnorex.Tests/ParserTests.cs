@@ -111,6 +111,8 @@ class P
         [InlineData("#if (A\n#endif\nclass C {}", "(1,7): error CS1517: Invalid preprocessor expression")]
         [InlineData("#if A\n#else\n#elif B\n#endif\nclass C {}", "(3,1): error CS1028")]
         [InlineData("#region r\nclass C {}", "(2,11): error CS1038: #endregion directive expected")]
+        [InlineData("#region r\n#endif\n#endregion\nclass C {}", "(2,1): error CS1038")]
+        [InlineData("#if true\n#endregion\n#endif\nclass C {}", "(2,1): error CS1027")]
         [InlineData("#pragma foo\nclass C {}", "(1,9): warning CS1633")]
         [InlineData("#pragma warning foo\nclass C {}", "(1,17): warning CS1634")]
         [InlineData("#line foo\nclass C {}", "(1,7): error CS1576")]

@@ -158,7 +158,7 @@ class H { static void Main(int x) { } }
                 run.Write("u.cs", "class U { static void Main() { System.Console.WriteLine(L2.Hi()); } }\n");
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "/out:one/l1.dll", "l1.cs"));
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "/lib:one", "/r:l1.dll", "/out:libs/l2.dll", "l2.cs"));
-                Assert.Contains("u.cs(1,57): error CS0012: The type 'L1'", run.Compile("/nologo", "/lib:libs", "/r:l2.dll", "u.cs"));
+                Assert.Contains("u.cs(1,57): error CS0012: The type 'L1'", run.Compile("/nologo", "/lib:libs,one", "/r:l2.dll", "u.cs"));
                 Assert.DoesNotContain("CS0117", run.Output);
                 Assert.Contains("warning CS1668: The search path 'none'", run.Compile("/nologo", "/lib:none,libs", "/r:l2.dll;one/l1.dll", "u.cs"));
                 File.Copy(Path.Combine(run.Dir, "one/l1.dll"), Path.Combine(run.Dir, "l1.dll"));
