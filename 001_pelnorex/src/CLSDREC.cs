@@ -652,6 +652,7 @@ namespace Pelnorex
                             {
                                 compiler.Error(right, CSCERRID.ERR_DottedTypeNameNotFoundInAgg, new ErrArg(right.Name), new ErrArg(left));
                             }
+                            CheckNestedAccess(sym, ctx, right);
                         }
                         else
                         {
@@ -895,6 +896,7 @@ namespace Pelnorex
                 SYM nested = LookupNested(agg.GetThisType(), name, args, node);
                 if (nested != null)
                 {
+                    CheckNestedAccess(nested, ctx, node);
                     return nested;
                 }
             }
@@ -993,6 +995,31 @@ namespace Pelnorex
                 compiler.EnsureState(found, AggStateEnum.Declared);
             }
             return Instantiate(found, null, args, errNode);
+        }
+
+        /// <summary>
+        /// CS0122 for a nested type that cannot be named from ctx (its outer types were checked
+        /// when they were bound). Inside a type whose bases are not known yet, protected is allowed.
+        /// </summary>
+        private void CheckNestedAccess(SYM sym, PARENTSYM ctx, BASENODE errNode)
+        {
+            AGGSYM nested = sym is AGGTYPESYM ? (sym as AGGTYPESYM).GetAggregate() : null;
+            if (nested == null || nested.Access == ACCESS.PUBLIC || !nested.IsNested)
+            {
+                return;
+            }
+            bool inside = false, derived = false, assembly = nested.IsSource || nested.InternalsVisibleTo(UAIDConstants.Primary);
+            for (DECLSYM decl = DeclOf(ctx); decl != null; decl = decl.ParentDeclSym)
+            {
+                AGGSYM agg = decl.IsAGGDECLSYM ? (decl as AGGDECLSYM).AggSym : null;
+                inside |= agg == nested.GetOuterAgg();
+                derived |= agg != null && (agg.AggState < AggStateEnum.Inheritance || compiler.IsBaseAggregate(agg, nested.GetOuterAgg()));
+            }
+            if (!(inside || nested.Access == ACCESS.INTERNAL && assembly || (nested.Access == ACCESS.PROTECTED || nested.Access == ACCESS.INTERNALPROTECTED) && derived
+                || nested.Access == ACCESS.INTERNALPROTECTED && assembly))
+            {
+                compiler.Error(errNode, CSCERRID.ERR_BadAccess, new ErrArg(sym));
+            }
         }
 
         /// <summary>
