@@ -253,6 +253,21 @@ namespace Pelnorex
             return null;
         }
 
+        /// <summary>
+        /// The return type of the method a group gives for arguments of types ps (type inference).
+        /// </summary>
+        private TYPESYM MethodGroupReturnType(EXPRMEMGRP grp, TypeArray ps)
+        {
+            List<EXPR> args = new List<EXPR>();
+            foreach (TYPESYM p in ps.List)
+            {
+                args.Add(New<EXPRWRAP>(EXPRKIND.WRAP, null, p));
+            }
+            MemberSet set = LookupMembers(grp.ParentTypeSym, grp.Name, TypeArray.Size(grp.TypeArguments), SYMBMASK.METHSYM, grp.ObjectExpr == null || IsBase(grp.ObjectExpr) ? null : grp.ObjectExpr.TypeSym);
+            METHLIST best = grp.SymKind == SYMKIND.METHSYM ? ResolveOverload(null, set.Syms, args, grp.TypeArguments, grp.Name, false) : null;
+            return best == null ? null : SymMgr.SubstType((best.MethPropWithInst.Sym as METHSYM).ReturnTypeSym, best.MethPropWithInst.AggTypeSym.AllTypeArguments, best.MethPropWithInst.TypeArguments);
+        }
+
         private static bool ContainsError(EXPR expr)
         {
             if (expr == null)

@@ -390,7 +390,7 @@ namespace Pelnorex
             for (int i = 0; i < args.Count; i++)
             {
                 TYPESYM argType = args[i].TypeSym;
-                if (argType.IsANONMETHSYM || argType.IsLAMBDAEXPRSYM)
+                if (argType.IsANONMETHSYM || argType.IsLAMBDAEXPRSYM || args[i].Kind == EXPRKIND.MEMGRP)
                 {
                     anons.Add(i);
                 }
@@ -419,7 +419,7 @@ namespace Pelnorex
                     {
                         continue;
                     }
-                    TYPESYM ret = InferAnonReturnType(args[i] as EXPRANONMETH, ips);
+                    TYPESYM ret = args[i].Kind == EXPRKIND.MEMGRP ? MethodGroupReturnType(args[i] as EXPRMEMGRP, ips) : InferAnonReturnType(args[i] as EXPRANONMETH, ips);
                     anons.Remove(i);
                     inferMeth = meth;
                     if (ret != null)
