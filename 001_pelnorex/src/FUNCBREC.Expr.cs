@@ -1470,7 +1470,7 @@ namespace Pelnorex
                 compiler.Error(node, CSCERRID.ERR_SizeofUnsafe, new ErrArg(type));
                 return NewError(node);
             }
-            if (!CheckManaged(type, node))
+            if (!CheckElementType(type, node))
             {
                 return NewError(node);
             }
