@@ -73,15 +73,19 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// Whether a use of the obsolete sym is an error rather than a warning.
+        /// Whether a use of the obsolete sym is an error rather than a warning (an imported one says so in its Obsolete attribute).
         /// </summary>
         internal static bool IsObsoleteError(SYM sym)
         {
             object unused;
-            AGGSYM owner = sym as AGGSYM ?? sym.ParentSym as AGGSYM;
-            if (obsoleteErrors.TryGetValue(sym, out unused) || owner == null || owner.IsSource)
+            if (obsoleteErrors.TryGetValue(sym, out unused))
             {
-                return obsoleteErrors.TryGetValue(sym, out unused);
+                return true;
+            }
+            AGGSYM owner = sym as AGGSYM ?? sym.ParentSym as AGGSYM;
+            if (owner == null || owner.IsSource)
+            {
+                return false;
             }
             MemberInfo info = sym is AGGSYM ? owner.Type : sym is METHSYM ? ((sym as METHSYM).MethodInfo ?? (MemberInfo)(sym as METHSYM).ConstructorInfo)
                 : sym is MEMBVARSYM ? (sym as MEMBVARSYM).FieldInfo : sym is PROPSYM ? (sym as PROPSYM).PropertyInfo : (MemberInfo)(sym as EVENTSYM).EventInfo;

@@ -135,7 +135,7 @@ namespace Pelnorex
                             args.Add(arg, cur);
                         } while (Check(TOKENID.COMMA));
                     attr.ArgumentsNode = args.GetList(attr);
-                    attr.CloseParenIndex = Eat(TOKENID.CLOSEPAREN);
+                    attr.CloseParenIndex = EatClose(TOKENID.CLOSEPAREN);
                 }
                 list.Add(attr, cur);
             } while (Check(TOKENID.COMMA));
@@ -327,7 +327,7 @@ namespace Pelnorex
                     }
                     list.Add(p, cur);
                 } while (Check(TOKENID.COMMA));
-            close = Eat(closeTok);
+            close = EatClose(closeTok);
             return list.GetList(null);
         }
     }

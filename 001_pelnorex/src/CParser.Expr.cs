@@ -134,7 +134,7 @@ namespace Pelnorex
             }
             NextTok();
             BASENODE e = ParseExpr();
-            Eat(TOKENID.CLOSEPAREN);
+            EatClose(TOKENID.CLOSEPAREN);
             return ParsePostfix(e);
         }
 
@@ -283,7 +283,7 @@ namespace Pelnorex
                     else if (Check(TOKENID.OUT)) list.Add(NewUnop(NODEKIND.UNOP, OPERATOR.OUT, ParseExpr(), tok), cur);
                     else list.Add(ParseExpr(), cur);
                 } while (Check(TOKENID.COMMA));
-            close = Eat(closeTok);
+            close = EatClose(closeTok);
             return list.GetList(null);
         }
 
@@ -380,7 +380,7 @@ namespace Pelnorex
                 else list.Add(ParseVariableInitializer(), cur);
             } while (Check(TOKENID.COMMA));
             init.Operand = list.GetList(init);
-            Eat(TOKENID.CLOSECURLY);
+            EatClose(TOKENID.CLOSECURLY);
             return init;
         }
 

@@ -18,7 +18,7 @@ namespace Pelnorex
         {
             Chain<STATEMENTNODE> list = new Chain<STATEMENTNODE>();
             while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE
-                && !(inSwitch && (CurTok == TOKENID.CASE || CurTok == TOKENID.DEFAULT && PeekTok(1) == TOKENID.COLON)))
+                && !(inSwitch && (CurTok == TOKENID.CASE || CurTok == TOKENID.DEFAULT && PeekTok(1) != TOKENID.OPENPAREN)))
             {
                 int start = cur;
                 list.Add(ParseStatement());
@@ -70,7 +70,7 @@ namespace Pelnorex
                     each.InitialNode = decl;
                     each.InKeyword = Eat(TOKENID.IN);
                     each.ExpressionNode = ParseExpr();
-                    each.CloseParenIndex = Eat(TOKENID.CLOSEPAREN);
+                    each.CloseParenIndex = EatClose(TOKENID.CLOSEPAREN);
                     each.StatementNode = ParseEmbedded(true);
                     return each;
                 case TOKENID.SWITCH: return ParseSwitch();
@@ -106,7 +106,7 @@ namespace Pelnorex
                     Eat(TOKENID.OPENPAREN);
                     if (IsLocalDeclaration()) use.InitialNode = ParseDeclaration(false);
                     else use.ExpressionNode = ParseExpr();
-                    use.CloseParenIndex = Eat(TOKENID.CLOSEPAREN);
+                    use.CloseParenIndex = EatClose(TOKENID.CLOSEPAREN);
                     use.StatementNode = ParseEmbedded(true);
                     return use;
                 case TOKENID.CONST:
@@ -167,7 +167,7 @@ namespace Pelnorex
         {
             Eat(TOKENID.OPENPAREN);
             BASENODE e = ParseExpr();
-            Eat(TOKENID.CLOSEPAREN);
+            EatClose(TOKENID.CLOSEPAREN);
             return e;
         }
 
@@ -222,7 +222,7 @@ namespace Pelnorex
             if (CurTok != TOKENID.SEMICOLON) node.ExpressionNode = ParseExpr();
             Eat(TOKENID.SEMICOLON);
             if (CurTok != TOKENID.CLOSEPAREN) node.IncrementNode = ParseExprList();
-            node.CloseParenIndex = Eat(TOKENID.CLOSEPAREN);
+            node.CloseParenIndex = EatClose(TOKENID.CLOSEPAREN);
             node.StatementNode = ParseEmbedded(true);
             return node;
         }
@@ -247,7 +247,7 @@ namespace Pelnorex
             {
                 CASENODE section = Alloc<CASENODE>(NODEKIND.CASE, cur);
                 CListMaker labels = new CListMaker(this);
-                while (CurTok == TOKENID.CASE || CurTok == TOKENID.DEFAULT && PeekTok(1) == TOKENID.COLON)
+                while (CurTok == TOKENID.CASE || CurTok == TOKENID.DEFAULT && PeekTok(1) != TOKENID.OPENPAREN)
                 {
                     int tok = cur;
                     BASENODE key = tokens[NextTok()].TokenID == TOKENID.CASE ? ParseExpr() : null;

@@ -109,6 +109,23 @@ namespace Pelnorex
             return -1;
         }
 
+        // Eats the token that closes a list; after junk, reports it missing and skips to it over nested
+        // brackets, but not past ';', '{' or '}' (nor past '{' or ';' when close is '}').
+        int EatClose(TOKENID close)
+        {
+            int end = cur, depth = 0;
+            for (TOKENID t; (t = Tok(end).TokenID) != close || depth > 0; end++)
+            {
+                if (t == TOKENID.OPENPAREN || t == TOKENID.OPENSQUARE || t == TOKENID.OPENCURLY && close == TOKENID.CLOSECURLY) depth++;
+                else if ((t == TOKENID.CLOSEPAREN || t == TOKENID.CLOSESQUARE || t == TOKENID.CLOSECURLY) && depth > 0) depth--;
+                else if (t == TOKENID.SEMICOLON || t == TOKENID.OPENCURLY || t == TOKENID.CLOSECURLY || t == TOKENID.ENDFILE) break;
+            }
+            int i = Eat(close);
+            if (i >= 0 || Tok(end).TokenID != close) return i;
+            while (cur < end) NextTok();
+            return NextTok();
+        }
+
         //------------------------------------------------------------
         // Errors
         //------------------------------------------------------------
@@ -150,7 +167,10 @@ namespace Pelnorex
             if (prevEnd == null || (id != CSCERRID.ERR_SemicolonExpected && CurTok != TOKENID.ENDFILE && tokens[cur].LineIndex == prevEnd.LineIndex))
                 ErrorAt(cur, id, args);
             else if (!IsRepeated(cur, id))
+            {
+                errorLine = prevEnd.LineIndex;
                 CreateNewError(id, new POSDATA(prevEnd.LineIndex, prevEnd.CharIndex), new POSDATA(prevEnd.LineIndex, prevEnd.CharIndex), args);
+            }
         }
 
         void ErrorIdentifierExpected()

@@ -535,7 +535,10 @@ namespace Pelnorex
                     DAExpr((expr as EXPRARRINIT).ArgumentsExpr, ref st);
                     return;
                 case EXPRKIND.ZEROINIT:
-                    DAExpr((expr as EXPRZEROINIT).Operand, ref st);
+                    if ((expr as EXPRZEROINIT).Operand != null)
+                    {
+                        DAAssign((expr as EXPRZEROINIT).Operand, st);
+                    }
                     return;
                 case EXPRKIND.ANONMETH:
                     {

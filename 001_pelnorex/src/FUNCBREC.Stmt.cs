@@ -1201,7 +1201,7 @@ namespace Pelnorex
         private EXPRSTMT BindLock(LOOPSTMTNODE node)
         {
             EXPR obj = BindRValue(node.ExpressionNode);
-            if (obj.IsOK && !obj.TypeSym.IsReferenceType())
+            if (obj.IsOK && (!obj.TypeSym.IsReferenceType() || obj.TypeSym.IsNULLSYM))
             {
                 compiler.Error(node.ExpressionNode, CSCERRID.ERR_LockNeedsReference, new ErrArg(obj.TypeSym));
                 obj = NewError(node);

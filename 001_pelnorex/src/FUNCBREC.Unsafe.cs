@@ -237,6 +237,19 @@ namespace Pelnorex
                 || TypeArray.Size((target as AGGTYPESYM).AllTypeArguments) > 0) ? target : null;
         }
 
+        /// <summary>
+        /// The type of sizeof and the element type of stackalloc: neither void nor managed.
+        /// </summary>
+        private bool CheckElementType(TYPESYM type, BASENODE node)
+        {
+            if (type.IsVOIDSYM)
+            {
+                compiler.Error(node, CSCERRID.ERR_NoVoidHere);
+                return false;
+            }
+            return CheckManaged(type, node);
+        }
+
         private bool IsManaged(TYPESYM type)
         {
             if (type.IsPTRSYM || type.IsVOIDSYM || type.IsERRORSYM || type.IsSimpleOrEnum())
@@ -511,7 +524,7 @@ namespace Pelnorex
         {
             TYPESYM elem = BindType(node.TypeNode);
             EXPR count = BindRValue(node.ArgumentsNode);
-            if (elem.IsERRORSYM || !count.IsOK || !CheckUnsafe(node) || !CheckManaged(elem, node))
+            if (elem.IsERRORSYM || !count.IsOK || !CheckUnsafe(node) || !CheckElementType(elem, node))
             {
                 return NewError(node);
             }

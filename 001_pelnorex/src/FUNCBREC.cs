@@ -763,6 +763,14 @@ namespace Pelnorex
             {
                 return;
             }
+            if (parentAgg.IsStruct && args.Count == 0)
+            {
+                // this() of a struct clears it.
+                EXPRZEROINIT zero = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, call, thisType);
+                zero.Operand = NewThis(call, false);
+                list.Add(NewStmtExpr(zero, call));
+                return;
+            }
             BASENODE errNode = call ?? (BASENODE)tree ?? methSym.ParseTreeNode;
             List<SymWithType> ctors = new List<SymWithType>();
             string ctorName = compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR);

@@ -97,6 +97,10 @@ using System.Diagnostics;
                 run.Compile("/nologo", "/define:TRACE_ON", "u.cs");
                 Assert.Equal("traced\ndone True\n", run.Mono("u.exe"));
                 Assert.Contains("u.cs(11,5): error CS0619: 'P.H()' is obsolete: 'hard'", run.Compile("/nologo", "/define:HARD", "u.cs"));
+                run.Write("l.cs", "public class L { [System.Obsolete(\"no\", true)] public static void H() { } }");
+                run.Write("m.cs", "class M { static void Main() { L.H(); } }");
+                run.Compile("/nologo", "/t:library", "l.cs");
+                Assert.Contains("m.cs(1,34): error CS0619: 'L.H()' is obsolete: 'no'", run.Compile("/nologo", "/r:l.dll", "m.cs"));
             }
         }
 

@@ -48,10 +48,11 @@ namespace Pelnorex.Tests
             + "d.cs(1,43): error CS0711: A static class cannot have a destructor\nd.cs(1,74): error CS1057: 'SC.M()': a static class cannot contain protected members\n"
             + "d.cs(1,94): error CS0723: A variable of the static type 'SC' cannot be declared\nd.cs(1,100): error CS0722: 'SC': a return type cannot be a static type\n"
             + "d.cs(1,105): error CS0721: 'SC': a parameter cannot have a static type\nd.cs(1,160): error CS0718: 'SC': a static type cannot be a type argument")]
-        [InlineData("class E { public virtual void V() { } public void N() { } } class T : E { public void N() { } public void V() { } public new void W() { } }",
+        [InlineData("class E { public virtual void V() { } public void N() { } } class T : E { public void N() { } public void V() { } public new void W() { } } class VE { public virtual event System.EventHandler X { add { } remove { } } } class VE2 : VE { public event System.EventHandler X { add { } remove { } } }",
             "d.cs(1,87): warning CS0108: 'T.N()' hides the inherited member 'E.N()'; add the new keyword if hiding is intended\nd.cs(1,51): (Location of the symbol related to the previous warning)\n"
             + "d.cs(1,107): warning CS0114: 'T.V()' hides the inherited member 'E.V()'; add the override keyword to override it, or the new keyword to hide it\nd.cs(1,31): (Location of the symbol related to the previous warning)\n"
-            + "d.cs(1,131): warning CS0109: The member 'T.W()' hides no inherited member, so the new keyword is not needed")]
+            + "d.cs(1,131): warning CS0109: The member 'T.W()' hides no inherited member, so the new keyword is not needed\n"
+            + "d.cs(1,270): warning CS0114: 'VE2.X' hides the inherited member 'VE.X'; add the override keyword to override it, or the new keyword to hide it\nd.cs(1,193): (Location of the symbol related to the previous warning)")]
         [InlineData("class X { public static implicit operator int(X a) { return 0; } public static explicit operator int(X a) { return 0; } public static bool operator ==(X a, X b) { return true; } public X operator +(X a) { return a; } }",
             "d.cs(1,80): error CS0557: The type 'X' defines the same user-defined conversion twice\nd.cs(1,188): error CS0558: The user-defined operator 'X.operator +(X)' must be declared static and public\n"
             + "d.cs(1,140): error CS0216: The operator 'X.operator ==(X, X)' needs the matching operator '!=' to be defined too")]
@@ -110,6 +111,7 @@ struct Money
     public readonly int C;
     public Money(int c) { C = c; }
     public Money(int a, int b) : this(a) { C += b; }
+    public Money(string s) : this() { C = s.Length; }
     public static Money operator &(Money a, Money b) { return new Money(a.C & b.C); }
     public static bool operator true(Money a) { return a.C != 0; }
     public static bool operator false(Money a) { return a.C == 0; }
@@ -155,7 +157,7 @@ class P
         Console.WriteLine(new Part().Sum());
         Ev ev = new Ev(); EventHandler h = delegate { Console.Write(""!""); };
         ev.E += h; Ev.S += h; ev.Fire(); ev.E -= h; Console.WriteLine();
-        Money m = new Money(3, 4), z = (Money)0; m++; int i = m;
+        Money m = new Money(3, 4), z = (Money)0; m++; int i = m + new Money(""xy"").C;
         Console.WriteLine(i + "" "" + (z ? ""t"" : ""f"") + "" "" + (m && z ? ""t"" : ""f""));
         Impl im = new Impl(); IA ia = im; ia.P = 8; ia.E += h;
         Console.WriteLine("" "" + ia.M() + ((IB)im).M() + ia.P + ia[4] + ((IG<string>)im).Get() + ((IG<int>)im).Get() + ((IB)new RB2()).M());
@@ -168,7 +170,7 @@ class P
 }
 ");
                 Assert.Equal("", run.Compile("/nologo", "m.cs"));
-                Assert.Equal("4\n+!!-\n8 f f\ne 12840s94\n12pk\n8 30 12 CPAP\nC 4 C 12\n", run.Mono("m.exe"));
+                Assert.Equal("4\n+!!-\n10 f f\ne 12840s94\n12pk\n8 30 12 CPAP\nC 4 C 12\n", run.Mono("m.exe"));
             }
         }
     }

@@ -65,6 +65,7 @@ class P
         [InlineData("/unsafe", "unsafe class C { void M(int[] a) { fixed (long* p = a) { } } }", "error CS0266:")]
         [InlineData("/unsafe", "unsafe class C { int* M() { int* p = null; p = stackalloc int[2]; return p; } }", "error CS1525:")]
         [InlineData("/unsafe", "unsafe class C { void M(object* p) { } }", "u.cs(1,33): error CS0208:")]
+        [InlineData("/unsafe", "unsafe class C { int M() { return sizeof(void); } }", "error CS1547:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
