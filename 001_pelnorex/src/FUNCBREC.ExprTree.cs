@@ -9,6 +9,7 @@ namespace Pelnorex
     internal partial class FUNCBREC
     {
         private Dictionary<LOCVARSYM, EXPR> treeParams;
+        private readonly Dictionary<EXPRSTTMP, EXPR> treeTemps = new Dictionary<EXPRSTTMP, EXPR>();
 
         /// <summary>
         /// The delegate type D of Expression&lt;D&gt;, or null.
@@ -185,18 +186,25 @@ namespace Pelnorex
                         EXPRARRINIT argArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
                         argArray.DimSizes.Add(args.Count);
                         argArray.ArgumentsExpr = MakeList(args);
+                        List<EXPR> types = new List<EXPR>();
+                        for (int i = 0; i < TypeArray.Size(call.MethodWithInst.MethSym.ParameterTypes); i++)
+                        {
+                            types.Add(TypeOf(SymMgr.SubstType(call.MethodWithInst.MethSym.ParameterTypes[i], call.MethodWithInst.AggTypeSym), tree));
+                        }
+                        EXPRARRINIT typeArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(PT(PREDEFTYPE.TYPE), 1));
+                        typeArray.DimSizes.Add(types.Count);
+                        typeArray.ArgumentsExpr = MakeList(types);
                         if ((call.Flags & EXPRFLAG.NEWOBJCALL) != 0)
                         {
-                            List<EXPR> types = new List<EXPR>();
-                            for (int i = 0; i < TypeArray.Size(call.MethodWithInst.MethSym.ParameterTypes); i++)
-                            {
-                                types.Add(TypeOf(SymMgr.SubstType(call.MethodWithInst.MethSym.ParameterTypes[i], call.MethodWithInst.AggTypeSym), tree));
-                            }
-                            EXPRARRINIT typeArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(PT(PREDEFTYPE.TYPE), 1));
-                            typeArray.DimSizes.Add(types.Count);
-                            typeArray.ArgumentsExpr = MakeList(types);
                             EXPR ctor = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetConstructor", TypeOf(expr.TypeSym, tree), new List<EXPR> { typeArray }, false);
                             return Factory(tree, exprType, "New", ctor, argArray);
+                        }
+                        if (TypeArray.Size(call.MethodWithInst.TypeArguments) == 0 && call.MethodWithInst.MethSym.Access == ACCESS.PUBLIC)
+                        {
+                            // a public method is found by its parameter types, so overloads cannot be confused
+                            EXPR info = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetMethod", TypeOf(call.MethodWithInst.AggTypeSym, tree),
+                                new List<EXPR> { NewConst(str, call.MethodWithInst.MethSym.Name, tree), typeArray }, false);
+                            return Factory(tree, exprType, "Call", call.ObjectExpr == null ? NewConst(exprType, null, tree) : ToTree(call.ObjectExpr, exprType, tree), info, argArray);
                         }
                         EXPRARRINIT typeArgs = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(PT(PREDEFTYPE.TYPE), 1));
                         List<EXPR> typeArgList = new List<EXPR>();
@@ -223,6 +231,41 @@ namespace Pelnorex
                     return NewError(tree);
                 case EXPRKIND.ZEROINIT:
                     return Factory(tree, exprType, "Default", TypeOf(expr.TypeSym, tree));
+                case EXPRKIND.TYPEOF:
+                    return Factory(tree, exprType, "Constant", expr, TypeOf(PT(PREDEFTYPE.TYPE), tree));
+                case EXPRKIND.ARRINIT:
+                case EXPRKIND.NEWARRAY:
+                    {
+                        ARRAYSYM array = expr.TypeSym as ARRAYSYM;
+                        List<EXPR> items = ListToArray(expr.Kind == EXPRKIND.ARRINIT ? (expr as EXPRARRINIT).ArgumentsExpr : (expr as EXPRBINOP).Operand1);
+                        if (array.Rank != 1 && expr.Kind == EXPRKIND.ARRINIT)
+                        {
+                            break;
+                        }
+                        EXPRARRINIT elems = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
+                        elems.DimSizes.Add(items.Count);
+                        elems.ArgumentsExpr = MakeList(items.ConvertAll(e => ToTree(e, exprType, tree)));
+                        return Factory(tree, exprType, expr.Kind == EXPRKIND.ARRINIT ? "NewArrayInit" : "NewArrayBounds", TypeOf(array.ElementTypeSym, tree), elems);
+                    }
+                case EXPRKIND.SEQUENCE:
+                    {
+                        EXPRSTTMP st = (expr as EXPRBINOP).Operand1 as EXPRSTTMP;
+                        if (st == null)
+                        {
+                            break;
+                        }
+                        treeTemps[st] = ToTree(st.SourceExpr, exprType, tree);
+                        return ToTree((expr as EXPRBINOP).Operand2, exprType, tree);
+                    }
+                case EXPRKIND.LDTMP:
+                    {
+                        EXPR value;
+                        if (treeTemps.TryGetValue((expr as EXPRLDTMP).TmpExpr, out value))
+                        {
+                            return value;
+                        }
+                        break;
+                    }
                 case EXPRKIND.DBLQMARK:
                     return Factory(tree, exprType, "Coalesce", ToTree((expr as EXPRDBLQMARK).TestExpr, exprType, tree), ToTree((expr as EXPRDBLQMARK).ElseExpr, exprType, tree));
                 case EXPRKIND.ANONMETH:
@@ -238,6 +281,10 @@ namespace Pelnorex
             }
             string op = TreeOperator(expr.Kind);
             EXPRBINOP bin = expr as EXPRBINOP;
+            if ((expr.Flags & EXPRFLAG.CHECKOVERFLOW) != 0 && (op == "Add" || op == "Subtract" || op == "Multiply" || op == "Negate"))
+            {
+                op += "Checked";
+            }
             if (op == null || bin == null)
             {
                 compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
