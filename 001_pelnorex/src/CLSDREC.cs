@@ -3149,6 +3149,10 @@ namespace Pelnorex
                     if (impl.IsMETHSYM)
                     {
                         MakeImplVirtual(impl as METHSYM, agg);
+                        if ((impl as METHSYM).ConditionalSymbolNameList != null && (impl as METHSYM).ConditionalSymbolNameList.Count > 0)
+                        {
+                            compiler.ErrorRef(ErrNodeOf(impl) ?? ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_InterfaceImplementedByConditional, new ErrArgRef(impl), new ErrArgRef(sym), new ErrArgRef(agg));
+                        }
                     }
                     else if (impl.IsPROPSYM)
                     {

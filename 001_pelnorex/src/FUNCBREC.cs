@@ -250,7 +250,7 @@ namespace Pelnorex
             }
             foreach (LOCVARSYM local in userLocals)
             {
-                if (!local.IsReferenced && !local.IsConst)
+                if (!local.IsReferenced && !local.IsConst && !IsErrorType(local.TypeSym))
                 {
                     if (!assignedLocals.Contains(local))
                     {
