@@ -3037,6 +3037,16 @@ namespace Pelnorex
                 compiler.Error(NameOf(member.GetParseTree()), CSCERRID.ERR_InterfaceMemberNotFound, new ErrArg(member));
                 return;
             }
+            for (SYM other = agg.FirstChildSym; other != null && other != member; other = other.NextSym)
+            {
+                SymWithType slot = other.IsEVENTSYM ? (other as EVENTSYM).SlotEventWithType : other is METHPROPSYM ? (other as METHPROPSYM).SlotSymWithType : null;
+                if (slot != null && slot.Sym == found && slot.AggTypeSym == iface)
+                {
+                    compiler.Error(NameOf(member.GetParseTree()), found.IsMETHSYM || found is INDEXERSYM ? CSCERRID.ERR_MemberAlreadyExists : CSCERRID.ERR_DuplicateNameInClass,
+                        new ErrArg(MetaDataHelper.GetTypeName(iface) + "." + (found is INDEXERSYM ? "this" : found.Name)), new ErrArg(agg));
+                    return;
+                }
+            }
             switch (member.Kind)
             {
                 case SYMKIND.METHSYM:

@@ -338,7 +338,18 @@ namespace Pelnorex
                 node.BodyNode = ParseBlock();
                 if (CurTok == TOKENID.SEMICOLON) ErrorAt(NextTok(), CSCERRID.ERR_UnexpectedSemicolon);
             }
-            else if (!Check(TOKENID.SEMICOLON)) ErrorExpected(CSCERRID.ERR_SemiOrLBraceExpected);
+            else if (!Check(TOKENID.SEMICOLON))
+            {
+                ErrorExpected(CSCERRID.ERR_SemiOrLBraceExpected);
+                // Statements (not a member) follow: they are the body, up to its '}'.
+                int end = ScanType(cur);
+                if (IsMemberKeyword() || CurTok == TOKENID.CLOSECURLY || CurTok == TOKENID.OPENSQUARE || CurTok == TOKENID.TILDE
+                    || end > 0 && Tok(end).TokenID == TOKENID.IDENTIFIER || CurTok == TOKENID.CONST || CurTok == TOKENID.EVENT) return node;
+                node.OpenIndex = cur;
+                node.BodyNode = Alloc<BLOCKNODE>(NODEKIND.BLOCK, cur);
+                node.BodyNode.StatementsNode = ParseStatementList(false);
+                node.BodyNode.CloseCurlyIndex = Eat(TOKENID.CLOSECURLY);
+            }
             return node;
         }
     }

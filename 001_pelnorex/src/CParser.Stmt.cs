@@ -17,7 +17,7 @@ namespace Pelnorex
         STATEMENTNODE ParseStatementList(bool inSwitch)
         {
             Chain<STATEMENTNODE> list = new Chain<STATEMENTNODE>();
-            while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE
+            while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE && !IsMemberKeyword()
                 && !(inSwitch && (CurTok == TOKENID.CASE || CurTok == TOKENID.DEFAULT && PeekTok(1) != TOKENID.OPENPAREN)))
             {
                 int start = cur;
@@ -29,6 +29,14 @@ namespace Pelnorex
                 }
             }
             return list.First;
+        }
+
+        // A keyword that starts a member or type and no statement: a block before it lacks its '}'.
+        bool IsMemberKeyword()
+        {
+            TOKENID t = CurTok;
+            return t != TOKENID.NEW && t != TOKENID.UNSAFE && System.Array.IndexOf(modifierTokens, t) >= 0
+                || t == TOKENID.CLASS || t == TOKENID.STRUCT || t == TOKENID.INTERFACE || t == TOKENID.ENUM || t == TOKENID.NAMESPACE;
         }
 
         STATEMENTNODE ParseStatement()

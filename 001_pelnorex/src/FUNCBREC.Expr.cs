@@ -419,6 +419,10 @@ namespace Pelnorex
                 if (other.Syms.Count > 0 && set.Syms.Count == 0)
                 {
                     SYM sym = other.First.Sym;
+                    if (sym.IsMETHSYM)
+                    {
+                        return ReportArity(grp.NameNode, sym as METHSYM);
+                    }
                     compiler.Error(grp.NameNode, CSCERRID.ERR_BadSKknown, new ErrArg(sym), new ErrArg(sym.IsPROPSYM ? ResNo.CSCSTR_SK_PROPERTY : sym.IsEVENTSYM ? ResNo.CSCSTR_SK_EVENT : ResNo.CSCSTR_SK_FIELD),
                         new ErrArg(ResNo.CSCSTR_SK_METHOD));
                     return NewError(tree);

@@ -164,6 +164,11 @@ namespace Pelnorex
             compiler.Controller.SuppressErrors = true;
             SYM found = compiler.ClsDeclRec.BindName(node, TypeContext, null);
             compiler.Controller.SuppressErrors = suppressed;
+            MemberSet methods = found == null && arity > 0 && parentAgg != null ? LookupMembers(parentAgg.GetThisType(), name, 0, SYMBMASK.METHSYM, null) : null;
+            if (methods != null && methods.Syms.Count > 0)
+            {
+                return ReportArity(node, methods.First.Sym as METHSYM);
+            }
             if (found == null)
             {
                 compiler.Error(node, CSCERRID.ERR_NameNotInContext, new ErrArg(name));
@@ -279,6 +284,11 @@ namespace Pelnorex
                     return NewError(dot);
                 }
                 MemberSet set = LookupMembers(type, name, arity, MemberMask, null);
+                MemberSet methods = set.Syms.Count == 0 && arity > 0 ? LookupMembers(type, name, 0, SYMBMASK.METHSYM, null) : set;
+                if (methods.Syms.Count > 0 && set.Syms.Count == 0)
+                {
+                    return ReportArity(nameNode, methods.First.Sym as METHSYM);
+                }
                 if (set.Syms.Count == 0)
                 {
                     return ReportNotFound(nameNode, type, set, name);
@@ -332,6 +342,16 @@ namespace Pelnorex
             SYM sym = member.Sym;
             TYPESYM type = sym.IsMEMBVARSYM ? (sym as MEMBVARSYM).TypeSym : sym.IsPROPSYM ? (sym as PROPSYM).ReturnTypeSym : sym.IsEVENTSYM ? (sym as EVENTSYM).TypeSym : null;
             return type == null ? SymMgr.GetVoid() : SymMgr.SubstType(type, member.AggTypeSym);
+        }
+
+        /// <summary>
+        /// CS0305 or CS0308: meth was named with a number of type arguments it does not take.
+        /// </summary>
+        private EXPR ReportArity(BASENODE node, METHSYM meth)
+        {
+            int n = TypeArray.Size(meth.TypeVariables);
+            compiler.Error(node, n > 0 ? CSCERRID.ERR_BadArity : CSCERRID.ERR_HasNoTypeVars, new ErrArg(meth), new ErrArg(ResNo.CSCSTR_SK_METHOD), new ErrArg(n));
+            return NewError(node);
         }
 
         private EXPR ReportNotFound(NAMENODE node, TYPESYM type, MemberSet set, string name)

@@ -77,16 +77,19 @@ namespace Pelnorex
             bool fixing = fixedInit;
             fixedInit = false;
             EXPR target = BindExpr(node.Operand);
-            if (!target.IsOK || !CheckUnsafe(node) || !CheckManaged(target.TypeSym, node))
+            if (!target.IsOK || !CheckUnsafe(node))
             {
                 return NewError(node);
             }
             CSCERRID? err = IsFixedVariable(target) ? (fixing ? CSCERRID.ERR_FixedNotNeeded : (CSCERRID?)null)
                 : target.Kind != EXPRKIND.LOCAL && target.Kind != EXPRKIND.FIELD && target.Kind != EXPRKIND.ARRINDEX ? CSCERRID.ERR_InvalidAddrOp
                 : fixing ? (CSCERRID?)null : CSCERRID.ERR_FixedNeeded;
-            if (err != null)
+            if (err != null || !CheckManaged(target.TypeSym, node))
             {
-                compiler.Error(node, err.Value);
+                if (err != null)
+                {
+                    compiler.Error(node, err.Value);
+                }
                 return NewError(node);
             }
             if (target.Kind == EXPRKIND.LOCAL)

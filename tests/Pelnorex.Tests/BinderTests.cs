@@ -38,6 +38,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { bool b = 1 + true; }", "(5,30): error CS0019")]
         [InlineData("static void T(int[] a) { foreach (int i in a) { i = 2; } }", "(5,49): error CS1656")]
         [InlineData("static void T(string s) { s.Length(); }", "(5,29): error CS0118")]
+        [InlineData("static void T() { M<int>(1); }", "(5,19): error CS0308")]
         [InlineData("static void T() { inst = 3; }", "(5,19): error CS0120")]
         [InlineData("static void T() { Console.WriteLine(missing); }", "(5,37): error CS0103")]
         [InlineData("static void T() { M(1, 2); }", "(5,19): error CS1501")]
@@ -81,6 +82,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T<U>() where U : class { CNew<U> x = null; }", "(6,38): error CS0310")]
         [InlineData("static void T() { Pair(1, \"s\"); }", "(6,19): error CS0411")]
         [InlineData("static void T() { Make(); }", "(6,19): error CS0411")]
+        [InlineData("static void T() { Make<int, int>(); }", "(6,19): error CS0305")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"

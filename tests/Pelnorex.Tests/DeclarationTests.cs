@@ -26,11 +26,12 @@ namespace Pelnorex.Tests
             + "d.cs(1,194): error CS0508: 'F.R()': the return type must be 'int' to match the overridden member 'E.R()'\nd.cs(1,78): (Location of the symbol related to the previous error)\n"
             + "d.cs(1,223): error CS0115: 'F.X()': there is no suitable method to override\n"
             + "d.cs(1,320): error CS0239: 'H.V()': the inherited member 'G.V()' is sealed and cannot be overridden\nd.cs(1,275): (Location of the symbol related to the previous error)")]
-        [InlineData("interface I { void M(); int P { get; } } class J : I { void M() { } } abstract class K { public abstract void A(); } class L : K { }",
+        [InlineData("interface I { void M(); int P { get; } } class J : I { void M() { } } abstract class K { public abstract void A(); } class L : K { } interface I2 { void N(); } class X : I2 { void I2.N() { } void I2.N() { } }",
             "d.cs(1,48): error CS0536: 'J' does not implement the interface member 'I.M()'; 'J.M()' is static, not public or has the wrong return type\n"
             + "d.cs(1,20): (Location of the symbol related to the previous error)\nd.cs(1,61): (Location of the symbol related to the previous error)\n"
             + "d.cs(1,48): error CS0535: 'J' does not implement the interface member 'I.P'\nd.cs(1,29): (Location of the symbol related to the previous error)\n"
-            + "d.cs(1,124): error CS0534: 'L' does not implement the inherited abstract member 'K.A()'\nd.cs(1,111): (Location of the symbol related to the previous error)")]
+            + "d.cs(1,124): error CS0534: 'L' does not implement the inherited abstract member 'K.A()'\nd.cs(1,111): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,200): error CS0111: The type 'X' already defines a member named 'I2.N' with the same parameter types")]
         [InlineData("abstract class K { } interface I { } class C { object k = new K(), i = new I(); }",
             "d.cs(1,59): error CS0144: No instance can be created of the abstract class or interface 'K'\nd.cs(1,72): error CS0144: No instance can be created of the abstract class or interface 'I'")]
         [InlineData("class N1 : N2 { } class N2 : N1 { } class X : X.Y { public class Y { } } class O { const int A = B; const int B = A; }",
