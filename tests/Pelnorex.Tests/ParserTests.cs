@@ -89,6 +89,8 @@ class P
         [InlineData("enum E { A B }", "(1,12): error CS1003: Syntax error: ','")]
         [InlineData("class C { void M() { if (true) { } ", "(1,35): error CS1513: } expected")]
         [InlineData("class C int x; }", "(1,9): error CS1514: { expected")]
+        [InlineData("class C { void M() { if (true) { M(); } static void N() { } }", "(1,41): error CS1513")]
+        [InlineData("class C {\n void M()\n M();\n }\n void N() { }\n}", "(2,10): error CS1043")]
         [InlineData("class C { 5 }", "(1,11): error CS1519: The token '5'")]
         [InlineData("class C { void M() { int = 5; } }", "(1,26): error CS1001: Identifier expected")]
         [InlineData("class C { void M(int a, ) { } }", "(1,25): error CS1031: Type expected")]

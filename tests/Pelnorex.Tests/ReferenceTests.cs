@@ -133,7 +133,7 @@ class H { static void Main(int x) { } }
             using (CompilerRun run = new CompilerRun())
             {
                 run.Write("f.cs", "[assembly: System.Runtime.CompilerServices.InternalsVisibleTo(\"friend\")]\n" +
-                    "public class F { internal static string Secret() { return \"secret\"; } }\ninternal class Hidden { public static string S = \"hidden\"; }\n");
+                    "public class F { internal static string Secret() { return \"secret\"; } internal class In { } private class Pv { } }\ninternal class Hidden { public static string S = \"hidden\"; }\n");
                 string user = "class P { static void Main() { System.Console.WriteLine(F.Secret() + Hidden.S); } }\n";
                 run.Write("friend.cs", user);
                 run.Write("other.cs", user);
@@ -143,6 +143,11 @@ class H { static void Main(int x) { } }
                 string output = run.Compile("/nologo", "/r:f.dll", "other.cs");
                 Assert.Contains("other.cs(1,59): error CS0122: 'F.Secret()'", output);
                 Assert.Contains("other.cs(1,70): error CS0122: 'Hidden'", output);
+                run.Write("n.cs", "class N { F.In a; F.Pv b; static void Main() { } }\n");
+                output = run.Compile("/nologo", "/r:f.dll", "n.cs");
+                Assert.Contains("n.cs(1,13): error CS0122: 'F.In'", output);
+                Assert.Contains("n.cs(1,21): error CS0122: 'F.Pv'", output);
+                Assert.DoesNotContain("'F.In'", run.Compile("/nologo", "/r:f.dll", "/out:friend.exe", "n.cs"));
             }
         }
 
