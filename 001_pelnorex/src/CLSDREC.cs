@@ -616,8 +616,22 @@ namespace Pelnorex
                     {
                         NAMENODE name = node as NAMENODE;
                         TypeArray args = BindTypeArgs(node, ctx);
-                        SYM sym = LookupSimple(name, args, ctx, skipUsings);
-                        if (sym == null)
+                        SYM sym = LookupSimple(name, args, ctx, skipUsings), other = null;
+                        bool suppressed = compiler.Controller.SuppressErrors;
+                        compiler.Controller.SuppressErrors = true;
+                        for (int n = 0; sym == null && other == null && n < 5; n++)
+                        {
+                            TYPESYM[] vars = new TYPESYM[n];
+                            for (int i = 0; i < n; i++) vars[i] = SymMgr.GetStdClsTypeVar(i);
+                            other = n == args.Count ? null : LookupSimple(name, SymMgr.AllocParams(vars), ctx, skipUsings) as AGGTYPESYM;
+                        }
+                        compiler.Controller.SuppressErrors = suppressed;
+                        if (other != null)
+                        {
+                            AGGSYM agg = (other as AGGTYPESYM).GetAggregate();
+                            compiler.Error(node, TypeArray.Size(agg.TypeVariables) > 0 ? CSCERRID.ERR_BadArity : CSCERRID.ERR_HasNoTypeVars, new ErrArg(agg), new ErrArg(ResNo.CSCSTR_SK_CLASS), new ErrArg(TypeArray.Size(agg.TypeVariables)));
+                        }
+                        else if (sym == null)
                         {
                             compiler.Error(node, CSCERRID.ERR_SingleTypeNameNotFound, new ErrArg(name.Name));
                         }
