@@ -2660,6 +2660,10 @@ namespace Pelnorex
                         if (indexer != null && !indexer.IsExplicitImplementation)
                         {
                             IndexerNameAttrBind.Compile(compiler, indexer);
+                            if (SymMgr.LookupAggMember(indexer.RealName, agg, SYMBMASK.ALL) != null)
+                            {
+                                compiler.Error(ErrNodeOf(indexer), CSCERRID.ERR_DuplicateNameInClass, new ErrArg(indexer.RealName), new ErrArg(agg));
+                            }
                             if (indexer.GetMethodSym != null)
                             {
                                 indexer.GetMethodSym.Name = "get_" + indexer.RealName;

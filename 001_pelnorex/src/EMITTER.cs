@@ -283,6 +283,10 @@ namespace Pelnorex
                 }
                 if (agg.IsEnum && agg.UnderlyingTypeSym != null)
                 {
+                    if (agg.BaseClassSym != null)
+                    {
+                        builder.SetParent(GetType(agg.BaseClassSym, agg, null)); // value__ is taken as the underlying type once the type is an enum
+                    }
                     builder.DefineField("value__", GetType(agg.UnderlyingTypeSym, agg, null),
                         FieldAttributes.Public | FieldAttributes.SpecialName | FieldAttributes.RTSpecialName);
                 }

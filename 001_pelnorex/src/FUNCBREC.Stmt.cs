@@ -616,6 +616,7 @@ namespace Pelnorex
             }
             AGGTYPESYM iface = null;
             AGGSYM genEnumerable = compiler.GetOptPredefAgg(PREDEFTYPE.G_IENUMERABLE, true);
+            compiler.EnsureState(collType, AggStateEnum.Prepared);
             TypeArray ifaces = collType.IsAGGTYPESYM ? (collType as AGGTYPESYM).GetIfacesAll() : collType.IsTYVARSYM ? (collType as TYVARSYM).AllInterfaces : null;
             List<AGGTYPESYM> all = new List<AGGTYPESYM>();
             if (collType.IsInterfaceType())

@@ -28,7 +28,7 @@ public class TagAttribute : Attribute {
   [Tag(""p"")] public int Prop { get { return 0; } [param: Tag(""val"")] set { } }
   [field: Tag(""bf"")] public event EventHandler FE;
   [Tag(""e""), Tag(""e2"")] public event EventHandler E { add { } remove { } }
-  [return: Tag(""ret"")] public static int R([Tag(""par"")] int x, [Optional, DefaultParameterValue(5)] int y, [In, Out] ref int z, params int[] rest) { return x; }
+  [return: Tag(""ret"")] public static int R([Tag(""par"")] int x, [Optional, DefaultParameterValue(5)] int y, [In, Out] ref int z, [Optional, DefaultParameterValue(Kind.B)] Kind k, params int[] rest) { return x; }
   public P(int alpha) { }
   static string S(object[] a) { string r = """"; foreach (object t in a) r += t is TagAttribute ? ((TagAttribute)t).S + "";"" : """"; return r; }
   static void Main() {
@@ -41,7 +41,7 @@ public class TagAttribute : Attribute {
     MethodInfo r = p.GetMethod(""R"");
     ParameterInfo[] ps = r.GetParameters();
     Console.WriteLine(S(r.ReturnParameter.GetCustomAttributes(false)) + S(ps[0].GetCustomAttributes(false)) + ps[0].Name);
-    Console.WriteLine(ps[1].IsOptional + "" "" + ps[1].DefaultValue + "" "" + ps[2].IsIn + ps[2].IsOut + "" "" + ps[3].IsDefined(typeof(ParamArrayAttribute), false));
+    Console.WriteLine(ps[1].IsOptional + "" "" + ps[1].DefaultValue + "" "" + ps[2].IsIn + ps[2].IsOut + "" "" + ps[3].DefaultValue + "" "" + ps[4].IsDefined(typeof(ParamArrayAttribute), false));
     Console.WriteLine(p.GetConstructors()[0].GetParameters()[0].Name);
     Console.WriteLine(S(typeof(G<>).GetCustomAttributes(false)) + S(typeof(G<>).GetGenericArguments()[0].GetCustomAttributes(false)) + S(typeof(G<>).GetMethod(""M"").GetGenericArguments()[0].GetCustomAttributes(false)));
     Console.WriteLine(S(p.Module.GetCustomAttributes(false)) + "" "" + p.Assembly.GetName().Version);
@@ -60,7 +60,7 @@ class LateAttribute : Attribute { }
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;x\nTrue 5 TrueTrue True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;x\nTrue 5 TrueTrue B True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
             }
         }
 

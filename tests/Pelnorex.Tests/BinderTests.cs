@@ -24,8 +24,9 @@ namespace Pelnorex.Tests
 
         private static void AssertOnly(string expected, string output)
         {
-            Assert.Contains("x.cs" + expected, output);
-            Assert.Equal(expected.Contains("error") ? 1 : 0, Regex.Matches(output, " error ").Count);
+            foreach (string e in expected.Split('|'))
+                Assert.Contains("x.cs" + e, output);
+            Assert.Equal(Regex.Matches(expected, "error").Count, Regex.Matches(output, " error ").Count);
         }
 
         [Theory]
@@ -83,6 +84,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { Pair(1, \"s\"); }", "(6,19): error CS0411")]
         [InlineData("static void T() { Make(); }", "(6,19): error CS0411")]
         [InlineData("static void T() { Make<int, int>(); }", "(6,19): error CS0305")]
+        [InlineData("static void T() { CRef x = null; G0<int> y = null; }", "(6,19): error CS0305|(6,34): error CS0308")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"

@@ -64,6 +64,7 @@ namespace Pelnorex.Tests
             + "d.cs(1,78): warning CS0626: The method, operator or accessor 'X.M()' is extern but has no attributes; add a DllImport attribute to name the external implementation")]
         [InlineData("class A { public event System.EventHandler F; public event System.EventHandler E { add { } remove { } } void M() { E(null, null); } } class B { void M(A a) { a.F(null, null); } }",
             "d.cs(1,116): error CS0079: The event 'A.E' may only appear on the left of += or -=\nd.cs(1,161): error CS0070: The event 'A.F' may only appear on the left of += or -= (except inside the type 'A')")]
+        [InlineData("class X { int this[int a] { get { return 0; } } int Item; }", "d.cs(1,15): error CS0102: The type 'X' already contains a definition for 'Item'")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
