@@ -343,7 +343,7 @@ namespace Pelnorex
         private bool LowerAnonymousMethods(EXPRBLOCK block)
         {
             displays.Clear();
-            if (anonMethods.Count == 0)
+            if (anonMethods.Count == 0 && treeCaptures.Count == 0)
             {
                 return true;
             }
@@ -356,6 +356,15 @@ namespace Pelnorex
             foreach (AnonMethInfo info in anonMethods)
             {
                 FindCaptures(info.BodyBlockExpr, info);
+            }
+            foreach (TreeCapture c in treeCaptures)
+            {
+                LOCVARSYM local = c.Marker.LocVarSym;
+                GetDisplay(local.ParentSym as SCOPESYM).Fields[local] = null;
+                for (AnonMethInfo f = c.User; f != null && f != OwnerOf(local); f = f.OuterInfo)
+                {
+                    anonUses[f].Add(local.ParentSym as SCOPESYM);
+                }
             }
             bool needThisDisplay = false;
             foreach (AnonMethInfo info in anonMethods)
@@ -725,6 +734,12 @@ namespace Pelnorex
                         if (local.IsThis && local == thisPointer)
                         {
                             return frame.Info == null ? expr : ThisFrom(frame);
+                        }
+                        TreeCapture capture = treeCaptures.Find(c => c.Marker == expr);
+                        if (capture != null)
+                        {
+                            capture.Type.SourceTypeSym = displays[local.ParentSym as SCOPESYM].Type;
+                            return DisplayFrom(frame, displays[local.ParentSym as SCOPESYM]);
                         }
                         if (IsCaptured(local))
                         {

@@ -999,6 +999,8 @@ namespace Pelnorex
                 case EXPRKIND.ERROR:
                     return false;
                 case EXPRKIND.MEMGRP:
+                    if ((expr as EXPRMEMGRP).MethPropSym == null && !HasExtensionCandidates(expr as EXPRMEMGRP))
+                        return CheckValue(expr) == null; // CS0117
                     compiler.Error(tree, isRefOut ? CSCERRID.ERR_RefReadonlyLocalCause : CSCERRID.ERR_AssgReadonlyLocalCause, new ErrArg((expr as EXPRMEMGRP).Name), new ErrArg(ResNo.CSCSTR_MethodGroup));
                     return false;
             }

@@ -12,6 +12,20 @@ namespace Pelnorex
         private readonly Dictionary<EXPRSTTMP, EXPR> treeTemps = new Dictionary<EXPRSTTMP, EXPR>();
 
         /// <summary>
+        /// A local of the enclosing code used in a tree: the tree reads its field in the display
+        /// (Field(Constant(display), name)); lowering puts the local in a display and fills in
+        /// the marker (its display) and the typeof (the display's type).
+        /// </summary>
+        private class TreeCapture
+        {
+            internal EXPRLOCAL Marker;
+            internal EXPRTYPEOF Type;
+            internal AnonMethInfo User;
+        }
+
+        private readonly List<TreeCapture> treeCaptures = new List<TreeCapture>();
+
+        /// <summary>
         /// The delegate type D of Expression&lt;D&gt;, or null.
         /// </summary>
         private AGGTYPESYM ExpressionTreeDelegate(TYPESYM type)
@@ -160,11 +174,19 @@ namespace Pelnorex
                 case EXPRKIND.LOCAL:
                     {
                         EXPR param;
-                        if (treeParams.TryGetValue((expr as EXPRLOCAL).LocVarSym, out param))
+                        LOCVARSYM local = (expr as EXPRLOCAL).LocVarSym;
+                        if (treeParams.TryGetValue(local, out param))
                         {
                             return LoadTemp(param as EXPRSTTMP);
                         }
-                        return Factory(tree, exprType, "Constant", Convert(expr, obj, ConvFlags.None, tree), TypeOf(expr.TypeSym, tree));
+                        if (local.IsThis)
+                        {
+                            return Factory(tree, exprType, "Constant", Convert(expr, obj, ConvFlags.None, tree), TypeOf(expr.TypeSym, tree));
+                        }
+                        TreeCapture capture = new TreeCapture { Marker = NewLocalExpr(local, tree) as EXPRLOCAL, Type = TypeOf(obj, tree) as EXPRTYPEOF, User = curAnon };
+                        capture.Marker.TypeSym = obj;
+                        treeCaptures.Add(capture);
+                        return Factory(tree, exprType, "Field", Factory(tree, exprType, "Constant", capture.Marker, capture.Type), NewConst(str, local.Name, tree));
                     }
                 case EXPRKIND.CONSTANT:
                     return Factory(tree, exprType, "Constant", expr.TypeSym.IsNULLSYM ? NewConst(obj, null, tree) : Convert(expr, obj, ConvFlags.None, tree), TypeOf(expr.TypeSym.IsNULLSYM ? obj : expr.TypeSym, tree));

@@ -171,7 +171,7 @@ namespace Pelnorex
             }
             if (found == null)
             {
-                compiler.Error(node, CSCERRID.ERR_NameNotInContext, new ErrArg(name));
+                compiler.Error(node, arity == 0 && DeclaredLater(node, name) ? CSCERRID.ERR_VariableNotDeclared : CSCERRID.ERR_NameNotInContext, new ErrArg(name));
             }
             else
             {
@@ -190,6 +190,19 @@ namespace Pelnorex
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// Whether a block around node declares a local name further on (CS0841).
+        /// </summary>
+        private static bool DeclaredLater(BASENODE node, string name)
+        {
+            for (BASENODE p = node.ParentNode; p != null; p = p.ParentNode)
+                for (STATEMENTNODE s = p.Kind == NODEKIND.BLOCK ? (p as BLOCKNODE).StatementsNode : null; s != null; s = s.NextStatementNode)
+                    foreach (BASENODE v in s.Kind == NODEKIND.DECLSTMT ? Items((s as DECLSTMTNODE).VariablesNode) : new BASENODE[0])
+                        if ((v as VARDECLNODE).NameNode.Name == name)
+                            return true;
+            return false;
         }
 
         private LOCVARSYM LookupLocal(string name)

@@ -57,6 +57,7 @@ namespace Pelnorex
             anonMethods.Clear();
             localOwner.Clear();
             queryOutputs.Clear();
+            treeCaptures.Clear();
         }
 
         internal void SetUnsafe(bool unsafeContext)

@@ -30,10 +30,12 @@ namespace Pelnorex
             // Returning here also skips every parameter, so none of them are emitted.
             if (methodInfo.MethodSym.ClassSym.HadAttributeError)
                 return;    // member is bogus!!
-            if (methodInfo.AttributesNode != null)
+            // [return:] on a delegate is for its Invoke method.
+            BASENODE returnAttrs = methodInfo.AttributesNode ?? (methodInfo.MethodSym.IsInvoke ? methodInfo.MethodSym.ClassSym.GetAttributesNode() : null);
+            if (returnAttrs != null)
             {
                 binder.Init(methodInfo.MethodSym.ReturnTypeSym, methodInfo.ReturnValueInfo, 0);
-                binder.ProcessAll(methodInfo.AttributesNode, null);
+                binder.ProcessAll(returnAttrs, null);
             }
             List<PARAMINFO> infos = methodInfo.ParameterInfos;
             for (int i = 0; i < infos.Count; i++)

@@ -23,6 +23,7 @@ public class TagAttribute : Attribute {
   public AttributeTargets On { get { return AttributeTargets.Field; } set { S += value; } }
 }
 [Tag(""gen"")] class G<[Tag(""T"")] T> { public void M<[Tag(""U"")] U>() { } }
+[return: Tag(""dr"")] public delegate int Dl(int x);
 [Late] class P {
   [Tag(""f"", V = 3, T = typeof(string), A = new int[] { 1, 2 }, On = AttributeTargets.Enum, K = Kind.B)] public int F = 0;
   [Tag(""p"")] public int Prop { get { return 0; } [param: Tag(""val"")] set { } }
@@ -40,7 +41,7 @@ public class TagAttribute : Attribute {
     new P(1).FE += null;
     MethodInfo r = p.GetMethod(""R"");
     ParameterInfo[] ps = r.GetParameters();
-    Console.WriteLine(S(r.ReturnParameter.GetCustomAttributes(false)) + S(ps[0].GetCustomAttributes(false)) + ps[0].Name);
+    Console.WriteLine(S(r.ReturnParameter.GetCustomAttributes(false)) + S(ps[0].GetCustomAttributes(false)) + ps[0].Name + S(typeof(Dl).GetMethod(""Invoke"").ReturnParameter.GetCustomAttributes(false)));
     Console.WriteLine(ps[1].IsOptional + "" "" + ps[1].DefaultValue + "" "" + ps[2].IsIn + ps[2].IsOut + "" "" + ps[3].DefaultValue + "" "" + ps[4].IsDefined(typeof(ParamArrayAttribute), false));
     Console.WriteLine(p.GetConstructors()[0].GetParameters()[0].Name);
     Console.WriteLine(S(typeof(G<>).GetCustomAttributes(false)) + S(typeof(G<>).GetGenericArguments()[0].GetCustomAttributes(false)) + S(typeof(G<>).GetMethod(""M"").GetGenericArguments()[0].GetCustomAttributes(false)));
@@ -60,7 +61,7 @@ class LateAttribute : Attribute { }
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;x\nTrue 5 TrueTrue B True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
             }
         }
 

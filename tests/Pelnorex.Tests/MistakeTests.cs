@@ -1,0 +1,24 @@
+using System.IO;
+using Xunit;
+
+namespace Pelnorex.Tests
+{
+    public class MistakeTests
+    {
+        [Theory]
+        [InlineData("class A { event System.EventHandler E; static void Main() { A a = new A(); a.F += null; } }", "(1,78): error CS0117")]
+        [InlineData("class A { static void Main() { x = 1; int x = 2; } }", "(1,32): error CS0841")]
+        public void MistakeReportedOnce(string source, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("x.cs", source);
+                string output = run.Compile("/nologo", "x.cs");
+                Assert.Equal(1, run.ExitCode);
+                Assert.StartsWith("x.cs" + expected, output);
+                Assert.DoesNotContain("   at ", output);
+                Assert.False(File.Exists(Path.Combine(run.Dir, "x.exe")));
+            }
+        }
+    }
+}
