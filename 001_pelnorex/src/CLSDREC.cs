@@ -1391,12 +1391,9 @@ namespace Pelnorex
                     compiler.Error(node.NameNode, CSCERRID.ERR_TyVarNotFoundInConstraint, new ErrArg(node.NameNode.Name), new ErrArg(owner));
                     continue;
                 }
-                if (var.SeenWhere)
+                bool again = var.SeenWhere && owner.IsAGGSYM && (ctx as AGGDECLSYM) != (owner as AGGSYM).FirstDeclSym;
+                if (var.SeenWhere && !again)
                 {
-                    if (owner.IsAGGSYM && (ctx as AGGDECLSYM) != (owner as AGGSYM).FirstDeclSym)
-                    {
-                        continue;
-                    }
                     compiler.Error(node.NameNode, CSCERRID.ERR_DuplicateConstraintClause, new ErrArg(var));
                     continue;
                 }
@@ -1439,6 +1436,15 @@ namespace Pelnorex
                 if ((special & SpecialConstraintEnum.Value) != 0 && (special & SpecialConstraintEnum.New) != 0)
                 {
                     compiler.Error(node, CSCERRID.ERR_NewBoundWithVal, new ErrArg(var));
+                }
+                if (again)
+                {
+                    // Another part of a partial type must give the same constraints.
+                    if (special != var.Constraints || bounds.Count != TypeArray.Size(var.BoundArray) || !bounds.TrueForAll(b => var.BoundArray.List.Contains(b)))
+                    {
+                        compiler.Error(ErrNodeOf(owner), CSCERRID.ERR_PartialWrongConstraints, new ErrArg(owner), new ErrArg(var));
+                    }
+                    continue;
                 }
                 var.Constraints = special;
                 compiler.SetBounds(var, SymMgr.AllocParams(bounds), false);

@@ -415,7 +415,7 @@ namespace Pelnorex
             {
                 if (fromRef && (toRef || toVar))
                 {
-                    return NewCast(expr, to, 0);
+                    return NewCast(expr, to, fromVar && !toVar ? EXPRFLAG.BOX : 0);
                 }
                 if (!fromRef && (toRef || !toVar))
                 {

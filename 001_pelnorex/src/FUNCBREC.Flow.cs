@@ -586,6 +586,17 @@ namespace Pelnorex
                         f = Meet(af, bf);
                         return;
                     }
+                case EXPRKIND.QMARK:
+                    {
+                        BitSet ct, cf, at, af, bt, bf;
+                        EXPRBINOP colon = (expr as EXPRBINOP).Operand2 as EXPRBINOP;
+                        DACond((expr as EXPRBINOP).Operand1, st, out ct, out cf);
+                        DACond(colon.Operand1, ct, out at, out af);
+                        DACond(colon.Operand2, cf, out bt, out bf);
+                        t = Meet(at, bt);
+                        f = Meet(af, bf);
+                        return;
+                    }
                 case EXPRKIND.LOGOR:
                     {
                         BitSet at, af, bt, bf;

@@ -572,6 +572,10 @@ namespace Pelnorex
                     Label haveValue = il.DefineLabel();
                     GenExpr(dbl.TestExpr, true);
                     il.Emit(Dup);
+                    if (dbl.TestExpr.TypeSym.IsTYVARSYM)
+                    {
+                        il.Emit(Box, T(dbl.TestExpr.TypeSym));
+                    }
                     il.Emit(Brtrue, haveValue);
                     il.Emit(Pop);
                     GenExpr(dbl.ElseExpr, true);

@@ -140,7 +140,7 @@ class P {
     Console.WriteLine(B(t & n) + B(f & n) + B(t | n) + B(f | n) + B(n ^ t));
     int? i = 4, z = null; i++; Console.Write(i); i += z; Console.WriteLine(i == null);
     Console.WriteLine(new K<object, string>().Up(""up"") + typeof(Dictionary<,>).Name);
-    Nullable<int> e = 2; long? l2 = 7; Console.WriteLine((z ?? l2) + "" "" + (e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0] + N(1) + N(null) + N(5) + new D0().F(1) + L(() => 1) + L(() => 1.5));
+    Nullable<int> e = 2; long? l2 = 7; int da; if (e != null ? (da = 1) > 0 : false) da++; Console.WriteLine((z ?? l2) + "" "" + (e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0] + N(1) + N(null) + N(5) + new D0().F(1) + L(() => 1) + L(() => 1.5));
   }
 }
 ");

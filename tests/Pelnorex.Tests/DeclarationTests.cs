@@ -65,6 +65,8 @@ namespace Pelnorex.Tests
         [InlineData("class A { public event System.EventHandler F; public event System.EventHandler E { add { } remove { } } void M() { E(null, null); } } class B { void M(A a) { a.F(null, null); } }",
             "d.cs(1,116): error CS0079: The event 'A.E' may only appear on the left of += or -=\nd.cs(1,161): error CS0070: The event 'A.F' may only appear on the left of += or -= (except inside the type 'A')")]
         [InlineData("class X { int this[int a] { get { return 0; } } int Item; }", "d.cs(1,15): error CS0102: The type 'X' already contains a definition for 'Item'")]
+        [InlineData("partial class X<T> where T : class { } partial class X<T> where T : struct { } partial class Y<T> where T : System.IComparable, System.IDisposable { } partial class Y<T> where T : System.IDisposable, System.IComparable { }",
+            "d.cs(1,15): error CS0265: The partial declarations of 'X<T>' have different constraints for the type parameter 'T'")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())

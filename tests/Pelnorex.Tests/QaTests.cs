@@ -10,6 +10,11 @@ namespace Pelnorex.Tests
         [Theory]
         [InlineData("foreach over a method result of an imported interface type", @"using System; using System.Linq; using System.Collections.Generic;
 class P { static void Main() { foreach (var x in new List<int> { 3, 1, 2 }.OrderBy(i => i)) Console.Write(x); } }", "123")]
+        [InlineData("a class-constrained type parameter is boxed for null tests, ?? and conversions to object", @"using System;
+class R<T> where T : class {
+    public static string A(T v, T w) { object o = v; return (v == null) + "" "" + (v != null) + "" "" + (v ?? w) + (o == null); }
+}
+class P { static void Main() { Console.Write(R<string>.A(null, ""w"")); } }", "True False wTrue")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
@@ -17,7 +22,7 @@ class P { static void Main() { foreach (var x in new List<int> { 3, 1, 2 }.Order
                 run.Write("x.cs", source);
                 string output = run.Compile("/nologo", "x.cs");
                 Assert.True(run.ExitCode == 0, what + ": " + output);
-                Assert.Equal(expected, run.Mono("x.exe"));
+                Assert.Equal(expected, run.Mono("--verify-all", "x.exe"));
             }
         }
     }
