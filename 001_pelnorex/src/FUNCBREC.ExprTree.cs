@@ -113,6 +113,61 @@ namespace Pelnorex
             return best == null ? NewError(tree) : WithStores(stores, BuildCall(tree, best, null, args, false));
         }
 
+        /// <summary>
+        /// An object or collection initializer (tmp = new T(), assignments or Add calls on tmp, tmp)
+        /// as MemberInit (Bind of each field or property) or ListInit (ElementInit of each Add).
+        /// </summary>
+        private EXPR InitializerTree(EXPRBINOP seq, AGGTYPESYM exprType, BASENODE tree)
+        {
+            EXPRBINOP create = seq.Operand1 as EXPRBINOP;
+            EXPRLOCAL tmp = create == null || create.Kind != EXPRKIND.ASSG ? null : create.Operand1 as EXPRLOCAL;
+            List<EXPR> items = new List<EXPR>();
+            bool isList = false;
+            AGGTYPESYM typeType = PT(PREDEFTYPE.TYPE), str = PT(PREDEFTYPE.STRING);
+            EXPR rest = seq.Operand2;
+            for (; tmp != null && rest.Kind == EXPRKIND.SEQUENCE; rest = (rest as EXPRBINOP).Operand2)
+            {
+                EXPR item = (rest as EXPRBINOP).Operand1;
+                EXPRCALL add = item as EXPRCALL;
+                EXPR lhs = item.Kind == EXPRKIND.ASSG ? (item as EXPRBINOP).Operand1 : null;
+                EXPR obj = add != null ? add.ObjectExpr : lhs is EXPRFIELD ? (lhs as EXPRFIELD).ObjectExpr : lhs is EXPRPROP ? (lhs as EXPRPROP).ObjectExpr : null;
+                if (!(obj is EXPRLOCAL) || (obj as EXPRLOCAL).LocVarSym != tmp.LocVarSym)
+                {
+                    tmp = null;
+                    break;
+                }
+                isList = add != null;
+                if (add != null)
+                {
+                    List<EXPR> args = ListToArray(add.ArgumentsExpr).ConvertAll(a => ToTree(a, exprType, tree));
+                    EXPRARRINIT array = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
+                    array.DimSizes.Add(args.Count);
+                    array.ArgumentsExpr = MakeList(args);
+                    List<EXPR> types = ListToArray(add.ArgumentsExpr).ConvertAll(a => TypeOf(a.TypeSym, tree));
+                    EXPRARRINIT typeArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(typeType, 1));
+                    typeArray.DimSizes.Add(types.Count);
+                    typeArray.ArgumentsExpr = MakeList(types);
+                    EXPR method = BindPredefCall(tree, typeType, "GetMethod", TypeOf(add.MethodWithInst.AggTypeSym, tree), new List<EXPR> { NewConst(str, add.MethodWithInst.MethSym.Name, tree), typeArray }, false);
+                    items.Add(Factory(tree, exprType, "ElementInit", method, array));
+                }
+                else
+                {
+                    EXPR member = BindPredefCall(tree, typeType, lhs is EXPRFIELD ? "GetField" : "GetProperty", TypeOf(lhs.GetSymWithType().AggTypeSym, tree),
+                        new List<EXPR> { NewConst(str, lhs.GetSymWithType().Sym.Name, tree) }, false);
+                    items.Add(Factory(tree, exprType, "Bind", member, ToTree((item as EXPRBINOP).Operand2, exprType, tree)));
+                }
+            }
+            if (tmp == null || !(rest is EXPRLOCAL) || items.Count == 0 || !items.TrueForAll(i => i.IsOK))
+            {
+                compiler.Error(seq.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
+                return NewError(tree);
+            }
+            EXPRARRINIT list = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(items[0].TypeSym, 1));
+            list.DimSizes.Add(items.Count);
+            list.ArgumentsExpr = MakeList(items);
+            return Factory(tree, exprType, isList ? "ListInit" : "MemberInit", ToTree(create.Operand2, exprType, tree), list);
+        }
+
         private TYPESYM ParameterExpressionType(AGGTYPESYM exprType)
         {
             METHSYM parameter = FindMember("Parameter", exprType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
@@ -274,7 +329,7 @@ namespace Pelnorex
                         EXPRSTTMP st = (expr as EXPRBINOP).Operand1 as EXPRSTTMP;
                         if (st == null)
                         {
-                            break;
+                            return InitializerTree(expr as EXPRBINOP, exprType, tree);
                         }
                         treeTemps[st] = ToTree(st.SourceExpr, exprType, tree);
                         return ToTree((expr as EXPRBINOP).Operand2, exprType, tree);
