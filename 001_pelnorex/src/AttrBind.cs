@@ -366,7 +366,7 @@ namespace Pelnorex
             {
                 AttrUtil.AttributeClassesUsedBy(owner as AGGSYM).Add(attrAgg);
             }
-            if (!IsConditionallyOmitted(attrAgg))
+            if (!IsConditionallyOmitted(attrAgg) && !attrNode.Emitted)
             {
                 EmitAttribute();
             }

@@ -370,7 +370,7 @@ namespace Pelnorex
         /// Infers the type arguments of a generic method from the argument types; null when a
         /// type parameter gets no bound or no single best one.
         /// </summary>
-        private TypeArray InferTypeArgs(METHSYM meth, AGGTYPESYM type, List<EXPR> args)
+        private TypeArray InferTypeArgs(METHSYM meth, AGGTYPESYM type, List<EXPR> args, bool expand = false)
         {
             int count = meth.TypeVariables.Count;
             inferMeth = meth;
@@ -380,7 +380,7 @@ namespace Pelnorex
                 bounds[i] = new List<TYPESYM>();
             }
             TypeArray ps = SymMgr.SubstTypeArray(meth.ParameterTypes, type);
-            TypeArray expanded = args.Count == ps.Count ? null : ExpandParams(meth, ps, args.Count);
+            TypeArray expanded = args.Count == ps.Count && !expand ? null : ExpandParams(meth, ps, args.Count);
             if (expanded == null && args.Count != ps.Count)
             {
                 return null;
@@ -429,7 +429,7 @@ namespace Pelnorex
                     }
                 }
             }
-            return FixBounds(meth, bounds, false);
+            return FixBounds(meth, bounds, false) ?? (!expand && args.Count == ps.Count && ExpandParams(meth, ps, args.Count) != null ? InferTypeArgs(meth, type, args, true) : null);
         }
 
         /// <summary>

@@ -81,6 +81,10 @@ namespace Pelnorex
             {
                 compiler.Error(tree, CSCERRID.ERR_LiteralDoubleCast, new ErrArg(type.IsPredefType(PREDEFTYPE.FLOAT) ? "F" : "M"), new ErrArg(type));
             }
+            else if (expr.TypeSym.IsNULLSYM && type.IsTYVARSYM)
+            {
+                compiler.Error(tree, CSCERRID.ERR_TypeVarCantBeNull, new ErrArg(type));
+            }
             else if (!isExplicit && Convert(expr, type, ConvFlags.Explicit | ConvFlags.NoError, tree) != null)
             {
                 compiler.Error(tree, CSCERRID.ERR_NoImplicitConvCast, new ErrArg(expr.TypeSym), new ErrArg(type));

@@ -429,6 +429,7 @@ namespace Pelnorex
                 }
                 if (set.Syms.Count == 0)
                 {
+                    if (HasExtensionCandidates(grp)) return BindExtensionCall(tree, grp, args, true) ?? NewError(tree);
                     return ReportNotFound(grp.NameNode as NAMENODE ?? (grp.NameNode as BINOPNODE)?.Operand2 as NAMENODE, grp.ParentTypeSym, set, grp.Name);
                 }
                 ResolveOverload(tree, set.Syms, args, grp.TypeArguments, grp.Name, true);
@@ -998,9 +999,12 @@ namespace Pelnorex
                     }
                 case EXPRKIND.ERROR:
                     return false;
+                case EXPRKIND.EVENT:
+                    CheckValue(expr);
+                    return false;
                 case EXPRKIND.MEMGRP:
                     if ((expr as EXPRMEMGRP).MethPropSym == null && !HasExtensionCandidates(expr as EXPRMEMGRP))
-                        return CheckValue(expr) == null; // CS0117
+                        goto case EXPRKIND.EVENT; // CS0117
                     compiler.Error(tree, isRefOut ? CSCERRID.ERR_RefReadonlyLocalCause : CSCERRID.ERR_AssgReadonlyLocalCause, new ErrArg((expr as EXPRMEMGRP).Name), new ErrArg(ResNo.CSCSTR_MethodGroup));
                     return false;
             }

@@ -162,7 +162,7 @@ namespace Pelnorex
         /// obj.name(args) through the extension methods of the static classes in the enclosing
         /// namespaces and their using namespaces, innermost first; null when none applies.
         /// </summary>
-        private EXPR BindExtensionCall(BASENODE tree, EXPRMEMGRP grp, List<EXPR> args)
+        private EXPR BindExtensionCall(BASENODE tree, EXPRMEMGRP grp, List<EXPR> args, bool report = false)
         {
             EXPR obj = grp.ObjectExpr;
             if (obj == null || (obj.Flags & EXPRFLAG.IMPLICITTHIS) != 0 || obj.TypeSym.IsNULLSYM)
@@ -178,9 +178,10 @@ namespace Pelnorex
                 {
                     continue;
                 }
-                METHLIST best = ResolveOverload(tree, cands, allArgs, grp.TypeArguments, grp.Name, false);
+                METHLIST best = ResolveOverload(tree, cands, allArgs, grp.TypeArguments, grp.Name, report);
                 if (best == null)
                 {
+                    if (report) return NewError(tree);
                     continue;
                 }
                 if (!IsExtensionReceiver(obj, best.ParameterTypes[0]))

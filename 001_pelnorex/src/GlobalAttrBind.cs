@@ -201,12 +201,9 @@ namespace Pelnorex
 					compiler.Error(nameNode, CSCERRID.WRN_UseSwitchInsteadOfAttribute, new ErrArg(optionName), new ErrArgNameNode(nameNode, ErrArgFlagsEnum.None));
 				}
 			}
-			// Attributes already applied in the early pass, such as culture or version, are not
-			// emitted a second time.
-			if (!attrNode.Emitted)
-			{
-				base.VerifyAndEmitPredef(attrNode);
-			}
+			// Attributes already applied in the early pass, such as culture or version, are only
+			// checked, not emitted a second time.
+			base.VerifyAndEmitPredef(attrNode);
 		}
 		internal override void EmitCustomAttribute(CustomAttributeBuilder caBuilder)
 		{
