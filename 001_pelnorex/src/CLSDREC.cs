@@ -3131,7 +3131,7 @@ namespace Pelnorex
                 for (SYM sym = cls.FirstChildSym; sym != null; sym = sym.NextSym)
                 {
                     METHSYM meth = sym as METHSYM;
-                    if (meth != null && meth.IsOverride && !meth.IsAbstract)
+                    if (meth != null && meth.IsOverride)
                     {
                         if (meth.SlotSymWithType.Sym != null)
                         {

@@ -446,9 +446,10 @@ namespace Pelnorex
             {
                 return obj;
             }
-            if (IsBase(obj) && meth.IsAbstract)
+            METHSYM impl = IsBase(obj) ? FindOverride(new MethWithInst(meth, best.MethPropWithInst.AggTypeSym, null), obj.TypeSym as AGGTYPESYM).MethSym : null;
+            if (impl != null && impl.IsAbstract)
             {
-                compiler.Error(tree, CSCERRID.ERR_AbstractBaseCall, new ErrArg(meth));
+                compiler.Error(tree, CSCERRID.ERR_AbstractBaseCall, new ErrArg(impl));
             }
             return BuildCall(tree, best, obj, args, IsBase(obj));
         }

@@ -774,6 +774,7 @@ namespace Pelnorex
             }
             BASENODE errNode = call ?? (BASENODE)tree ?? methSym.ParseTreeNode;
             List<SymWithType> ctors = new List<SymWithType>();
+            METHSYM hidden = null;
             string ctorName = compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR);
             compiler.EnsureState(target, AggStateEnum.Prepared);
             for (SYM sym = FindMember(ctorName, target.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
@@ -783,10 +784,14 @@ namespace Pelnorex
                 {
                     ctors.Add(new MethPropWithInst(ctor, target, null));
                 }
+                else if (!ctor.IsStatic)
+                {
+                    hidden = ctor;
+                }
             }
             if (ctors.Count == 0)
             {
-                compiler.Error(errNode, CSCERRID.ERR_NoConstructors, new ErrArg(target));
+                compiler.Error(errNode, hidden != null ? CSCERRID.ERR_BadAccess : CSCERRID.ERR_NoConstructors, hidden != null ? new ErrArg(hidden) : new ErrArg(target));
                 return;
             }
             METHLIST best = ResolveOverload(errNode, ctors, args, BSYMMGR.EmptyTypeArray, target.GetAggregate().Name, true);

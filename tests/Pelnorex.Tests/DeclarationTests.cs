@@ -67,6 +67,7 @@ namespace Pelnorex.Tests
         [InlineData("class X { int this[int a] { get { return 0; } } int Item; }", "d.cs(1,15): error CS0102: The type 'X' already contains a definition for 'Item'")]
         [InlineData("partial class X<T> where T : class { } partial class X<T> where T : struct { } partial class Y<T> where T : System.IComparable, System.IDisposable { } partial class Y<T> where T : System.IDisposable, System.IComparable { }",
             "d.cs(1,15): error CS0265: The partial declarations of 'X<T>' have different constraints for the type parameter 'T'")]
+        [InlineData("class B { B(int x) { } } class X : B { }", "d.cs(1,32): error CS0122: 'B.B(int)' is not accessible because of its protection level")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
