@@ -281,6 +281,10 @@ namespace Pelnorex
                             // a public method is found by its parameter types, so overloads cannot be confused
                             EXPR info = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetMethod", TypeOf(call.MethodWithInst.AggTypeSym, tree),
                                 new List<EXPR> { NewConst(str, call.MethodWithInst.MethSym.Name, tree), typeArray }, false);
+                            if (call.MethodWithInst.AggTypeSym == str && call.MethodWithInst.MethSym.Name == "Concat" && args.Count == 2)
+                            {
+                                return Factory(tree, exprType, "Add", args[0], args[1], info);
+                            }
                             return Factory(tree, exprType, "Call", call.ObjectExpr == null ? NewConst(exprType, null, tree) : ToTree(call.ObjectExpr, exprType, tree), info, argArray);
                         }
                         EXPRARRINIT typeArgs = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(PT(PREDEFTYPE.TYPE), 1));

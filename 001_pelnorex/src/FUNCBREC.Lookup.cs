@@ -266,12 +266,48 @@ namespace Pelnorex
             switch (node.Kind)
             {
                 case NODEKIND.NAME:
+                    return BindColorColor(node as NAMENODE) ?? BindName(node);
                 case NODEKIND.GENERICNAME:
                 case NODEKIND.DOT:
                 case NODEKIND.PREDEFINEDTYPE:
                     return BindName(node);
             }
             return BindExpr(node);
+        }
+
+        /// <summary>
+        /// E.I where the simple name E is a local or member whose type is also named E: the type
+        /// when I names only static members (or types), else null (E is the value).
+        /// </summary>
+        private EXPR BindColorColor(NAMENODE node)
+        {
+            NAMENODE right = (node.ParentNode as BINOPNODE)?.Operand2 as NAMENODE;
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors = true;
+            AGGTYPESYM type = right == null ? null : compiler.ClsDeclRec.BindName(node, TypeContext, null) as AGGTYPESYM;
+            compiler.Controller.SuppressErrors = suppressed;
+            LOCVARSYM local = type == null ? null : LookupLocal(node.Name);
+            TYPESYM valueType = local != null ? local.TypeSym : null;
+            for (AGGSYM agg = parentAgg; type != null && local == null && valueType == null && agg != null; agg = agg.GetOuterAgg())
+            {
+                MemberSet found = LookupMembers(agg.GetThisType(), node.Name, 0, MemberMask, null);
+                valueType = found.Syms.Count > 0 ? MemberType(found.First) : null;
+            }
+            if (valueType != type || type == null)
+            {
+                return null;
+            }
+            MemberSet set = LookupMembers(type, right.Name, 0, MemberMask, null);
+            foreach (SymWithType swt in set.Syms)
+            {
+                SYM s = swt.Sym;
+                if (!(s.IsAGGSYM || s.IsMETHSYM && (s as METHSYM).IsStatic || s.IsMEMBVARSYM && ((s as MEMBVARSYM).IsStatic || (s as MEMBVARSYM).IsConst)
+                    || s.IsPROPSYM && (s as PROPSYM).IsStatic || s.IsEVENTSYM && (s as EVENTSYM).IsStatic))
+                {
+                    return null;
+                }
+            }
+            return set.Syms.Count > 0 ? SymToExpr(type, node) : null;
         }
 
         /// <summary>
@@ -602,7 +638,7 @@ namespace Pelnorex
                 }
                 else
                 {
-                    compiler.Error(tree, CSCERRID.ERR_ObjectRequired, new ErrArg(sym));
+                    compiler.Error(tree, inFieldInit && methSym != null && !methSym.IsStatic ? CSCERRID.ERR_FieldInitRefNonstatic : CSCERRID.ERR_ObjectRequired, new ErrArg(sym));
                 }
                 return NewError(tree);
             }

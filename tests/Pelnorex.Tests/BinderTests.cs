@@ -41,6 +41,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T(string s) { s.Length(); }", "(5,29): error CS0118")]
         [InlineData("static void T() { M<int>(1); }", "(5,19): error CS0308")]
         [InlineData("static void T() { inst = 3; }", "(5,19): error CS0120")]
+        [InlineData("int f = inst + 1;", "(5,9): error CS0236")]
         [InlineData("static void T() { Console.WriteLine(missing); }", "(5,37): error CS0103")]
         [InlineData("static void T() { M(1, 2); }", "(5,19): error CS1501")]
         [InlineData("static void T() { Amb(1, 1); }", "(5,19): error CS0121")]

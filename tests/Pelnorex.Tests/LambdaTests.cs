@@ -81,11 +81,11 @@ class P {
         Console.WriteLine(a.Equals(new { X = 1, Y = ""y"" }) + "" "" + a.Equals(new { X = 2, Y = ""y"" }) + "" "" + (a.GetHashCode() == new { X = 1, Y = ""y"" }.GetHashCode()) + "" "" + a);
         Expression<Func<E, int, bool>> t = (e, k) => e.Name.Length + Math.Abs(k) > 3 ? e.Name.StartsWith(""a"") : k == 0;
         int lim = 1; Expression<Func<int, bool>> big = v => v > lim; lim = 5;
-        Expression<Func<string, string[]>> u = x => new[] { x + ""!"", checked(x.Length + 1).ToString(), big.Compile()(3).ToString() };
+        Expression<Func<string, string[]>> u = x => new[] { x + ""!"", checked(x.Length + 1).ToString(), big.Compile()(3).ToString(), new List<int> { x.Length, 0 }.Count.ToString() };
         Console.WriteLine(t.Compile()(es[0], 1) + "" "" + t.Compile()(es[1], 0) + "" "" + t.Body.NodeType + "" "" + string.Join("","", u.Compile()(""ab"")));
     }
 }";
-            Assert.Equal("hhh\n{ Value = dev, N = 2 },{ Value = ops, N = 1 },{ Value = hr, N = 0 }\n1:ann,cy,2:bob\ncydev,bobops,anndev 2ann\nTrue False True { X = 1, Y = y }\nTrue True Conditional ab!,3,False\n",
+            Assert.Equal("hhh\n{ Value = dev, N = 2 },{ Value = ops, N = 1 },{ Value = hr, N = 0 }\n1:ann,cy,2:bob\ncydev,bobops,anndev 2ann\nTrue False True { X = 1, Y = y }\nTrue True Conditional ab!,3,False,2\n",
                 CompileAndRun(source));
         }
 

@@ -15,6 +15,20 @@ class R<T> where T : class {
     public static string A(T v, T w) { object o = v; return (v == null) + "" "" + (v != null) + "" "" + (v ?? w) + (o == null); }
 }
 class P { static void Main() { Console.Write(R<string>.A(null, ""w"")); } }", "True False wTrue")]
+        [InlineData("base calls reach the override of an abstract method; an abstract override is implemented further down", @"using System;
+abstract class A { public abstract string F(); }
+abstract class B : A { public abstract override string F(); }
+class C : B { public override string F() { return ""c""; } }
+class D : C { public override string F() { return base.F() + ""d""; } }
+class P { static void Main() { Console.Write(new D().F()); } }", "cd")]
+        [InlineData("a member named like its own type (Color Color) gives access to the type's static members", @"using System;
+enum Color { Red, Green }
+class Pen {
+    public Color Color { get { return Color.Green; } }
+    Color other = Color.Red;
+    static string M(Color Color) { return Color.ToString() + Color.Green; }
+    static void Main() { Pen p = new Pen(); Console.Write(p.Color + "" "" + p.other + M(Color.Red)); }
+}", "Green RedRedGreen")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
