@@ -82,7 +82,7 @@ namespace Pelnorex
                     bool isRef = (pnodes[i].Flags & NODEFLAGS.PARAM_REF) != 0, isOut = (pnodes[i].Flags & NODEFLAGS.PARAM_OUT) != 0;
                     TYPESYM declared = pnodes[i].TypeNode == null ? null : BindType(pnodes[i].TypeNode);
                     if ((mod == null ? isRef || isOut : mod.IsOut != isOut || mod.IsRef != isRef)
-                        || declared != null && declared != (mod == null ? ps[i] : mod.ParamTypeSym))
+                        || declared != null && !declared.IsERRORSYM && declared != (mod == null ? ps[i] : mod.ParamTypeSym))
                     {
                         return AnonError(report, tree, CSCERRID.ERR_CantConvAnonMethParams, new ErrArg(src.TypeSym), new ErrArg(del));
                     }

@@ -564,7 +564,7 @@ namespace Pelnorex
             foreach (SymWithType s in set.Syms)
             {
                 METHPROPSYM other = s.Sym as METHPROPSYM;
-                if (s.AggTypeSym != t && other.Kind == mp.Kind
+                if (s.AggTypeSym != t && other.Kind == mp.Kind && (!t.IsInterfaceType() || s.AggTypeSym.GetIfacesAll().List.Contains(t))
                     && TypeArray.Size((other as METHSYM)?.TypeVariables) == TypeArray.Size((mp as METHSYM)?.TypeVariables)
                     && SymMgr.SubstTypeArray(other.ParameterTypes, s.AggTypeSym) == ps)
                 {

@@ -11,6 +11,7 @@ namespace Pelnorex.Tests
         [InlineData("using System; class A { public event EventHandler E; } class B { static void Main() { A a = new A(); a.E = null; } }", "(1,104): error CS0070")]
         [InlineData("using System.Linq; class A { static void Main() { int[] q = { 1 }; q.Select(v => v.Nope()); } }", "(1,70): error CS0411")]
         [InlineData("class G<T> { T M() { return null; } } class P { static void Main() { } }", "(1,29): error CS0403")]
+        [InlineData("using System; class P { static void Main() { Func<int, int> f = (Nope x) => 1; } }", "(1,66): error CS0246")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
@@ -19,6 +20,7 @@ namespace Pelnorex.Tests
                 string output = run.Compile("/nologo", "x.cs");
                 Assert.Equal(1, run.ExitCode);
                 Assert.StartsWith("x.cs" + expected, output);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "error CS"));
                 Assert.DoesNotContain("   at ", output);
                 Assert.False(File.Exists(Path.Combine(run.Dir, "x.exe")));
             }
