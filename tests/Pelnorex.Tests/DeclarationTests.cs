@@ -68,6 +68,8 @@ namespace Pelnorex.Tests
         [InlineData("partial class X<T> where T : class { } partial class X<T> where T : struct { } partial class Y<T> where T : System.IComparable, System.IDisposable { } partial class Y<T> where T : System.IDisposable, System.IComparable { }",
             "d.cs(1,15): error CS0265: The partial declarations of 'X<T>' have different constraints for the type parameter 'T'")]
         [InlineData("class B { B(int x) { } } class X : B { }", "d.cs(1,32): error CS0122: 'B.B(int)' is not accessible because of its protection level")]
+        [InlineData("interface IA { int M(); } interface IB { int M(); } interface ID : IA, IB { } class C { static void F(ID d) { d.M(); } }",
+            "d.cs(1,113): error CS0121: The call is ambiguous between these methods or properties: 'IA.M()' and 'IB.M()'")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
