@@ -297,7 +297,7 @@ namespace Pelnorex
                         continue;
                     }
                 }
-                compiler.Error(tree, CSCERRID.ERR_BadArgTypes, new ErrArg(mp));
+                compiler.Error(tree, CSCERRID.ERR_BadArgTypes, new ErrArg(swt));
                 for (int i = 0; i < args.Count; i++)
                 {
                     if (IsArgConvertible(args[i], ps[i]))

@@ -39,5 +39,15 @@ class Pen {
                 Assert.Equal(expected, run.Mono("--verify-all", "x.exe"));
             }
         }
+
+        [Fact]
+        public void BadArgumentsNameTheConstructedMethod()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("x.cs", "class P { static void Main() { new System.Collections.Generic.List<int>().Add(\"x\"); } }");
+                Assert.Contains("error CS1502: The best overloaded match for 'System.Collections.Generic.List<int>.Add(int)'", run.Compile("/nologo", "x.cs"));
+            }
+        }
     }
 }
