@@ -127,7 +127,7 @@ namespace Pelnorex
             LOOPLABELS savedLoop = LoopLabels;
             EXPRSWITCH savedSwitch = curSwitch;
             AnonMethInfo savedAnon = curAnon;
-            int savedLocals = userLocals.Count, savedLabels = userLabels.Count, errors = compiler.ErrorCount();
+            int savedLocals = userLocals.Count, savedLabels = userLabels.Count, savedAnons = anonMethods.Count, errors = compiler.ErrorCount();
             bool suppressed = compiler.Controller.SuppressErrors;
             compiler.Controller.SuppressErrors |= trial;
             curScope = info.ScopeSym;
@@ -206,6 +206,7 @@ namespace Pelnorex
                 info.ScopeSym.RemoveFromChildList(paramScope);
                 userLocals.RemoveRange(savedLocals, userLocals.Count - savedLocals);
                 userLabels.RemoveRange(savedLabels, userLabels.Count - savedLabels);
+                anonMethods.RemoveRange(savedAnons, anonMethods.Count - savedAnons);
             }
             return ok;
         }

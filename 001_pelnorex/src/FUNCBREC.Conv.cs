@@ -73,7 +73,7 @@ namespace Pelnorex
                 compiler.Error(tree, CSCERRID.ERR_AnonMethToNonDel, new ErrArg(expr.TypeSym), new ErrArg(type));
             }
             else if (expr.Kind == EXPRKIND.CONSTANT && !isExplicit && expr.TypeSym.IsSimpleType() && type.IsSimpleType() && expr.TypeSym.FundamentalType() <= FUNDTYPE.LASTINTEGRAL
-                && simpleConv[(int)expr.TypeSym.GetPredefType()][(int)type.GetPredefType()] == 'E')
+                && simpleConv[(int)expr.TypeSym.GetPredefType()][(int)type.GetPredefType()] == 'E' && (expr.TypeSym.FundamentalType() <= FUNDTYPE.LASTNONLONG || type.FundamentalType() == FUNDTYPE.U8))
             {
                 compiler.Error(tree, CSCERRID.ERR_ConstOutOfRange, new ErrArg(KeyText(expr as EXPRCONSTANT)), new ErrArg(type));
             }
@@ -85,7 +85,7 @@ namespace Pelnorex
             {
                 compiler.Error(tree, CSCERRID.ERR_TypeVarCantBeNull, new ErrArg(type));
             }
-            else if (!isExplicit && Convert(expr, type, ConvFlags.Explicit | ConvFlags.NoError, tree) != null)
+            else if (!isExplicit && Convert(expr.Kind == EXPRKIND.CONSTANT ? New<EXPRWRAP>(EXPRKIND.WRAP, null, expr.TypeSym) : expr, type, ConvFlags.Explicit | ConvFlags.NoError, tree) != null)
             {
                 compiler.Error(tree, CSCERRID.ERR_NoImplicitConvCast, new ErrArg(expr.TypeSym), new ErrArg(type));
             }
