@@ -355,6 +355,11 @@ namespace Pelnorex
             {
                 AGGTYPESYM del = fn.TypeSym as AGGTYPESYM;
                 METHSYM invoke = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                if (invoke != null && args.Count != invoke.ParameterTypes.Count && !invoke.IsParameterArray)
+                {
+                    compiler.Error(node, CSCERRID.ERR_BadDelArgCount, new ErrArg(del), new ErrArg(args.Count));
+                    return NewError(node);
+                }
                 if (invoke != null)
                 {
                     List<SymWithType> cands = new List<SymWithType> { new MethPropWithInst(invoke, del, null) };

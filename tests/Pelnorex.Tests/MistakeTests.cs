@@ -13,6 +13,7 @@ namespace Pelnorex.Tests
         [InlineData("class G<T> { T M() { return null; } } class P { static void Main() { } }", "(1,29): error CS0403")]
         [InlineData("using System; class P { static void Main() { Func<int, int> f = (Nope x) => 1; } }", "(1,66): error CS0246")]
         [InlineData("class P { static void Main() { int y = 5000000000L; } }", "(1,40): error CS0266")]
+        [InlineData("class P { static void Main() { System.Action<int> a = null; a(); } }", "(1,61): error CS1593")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
