@@ -492,7 +492,8 @@ namespace Pelnorex
         /// </summary>
         internal static string GetNiceName(AGGSYM agg)
         {
-            return agg.IsPredefinedType ? PredefType.InfoTable[(int)agg.PredefinedTypeID].niceName : null;
+            return agg.IsPredefinedType ? PredefType.InfoTable[(int)agg.PredefinedTypeID].niceName
+                : agg.IsFabricated && agg.Name.StartsWith("<>f__AnonymousType") ? "AnonymousType#" + (int.Parse(agg.Name.Substring(18)) + 1) : null;
         }
 
         internal static string GetNiceName(PREDEFTYPE pt)

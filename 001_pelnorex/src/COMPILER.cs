@@ -1153,7 +1153,7 @@ namespace Pelnorex
 
                             ErrAppendName((sym as AGGTYPESYM).GetAggregate().Name);
                         }
-                        ErrAppendTypeParameters((sym as AGGTYPESYM).TypeArguments, context, true);
+                        if (!(sym as AGGTYPESYM).GetAggregate().IsFabricated) ErrAppendTypeParameters((sym as AGGTYPESYM).TypeArguments, context, true);
                     }
                     break;
 

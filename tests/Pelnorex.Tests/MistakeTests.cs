@@ -14,6 +14,7 @@ namespace Pelnorex.Tests
         [InlineData("using System; class P { static void Main() { Func<int, int> f = (Nope x) => 1; } }", "(1,66): error CS0246")]
         [InlineData("class P { static void Main() { int y = 5000000000L; } }", "(1,40): error CS0266")]
         [InlineData("class P { static void Main() { System.Action<int> a = null; a(); } }", "(1,61): error CS1593")]
+        [InlineData("class P { static void Main() { var a = new { X = 1 }; int y = a.Y; } }", "(1,65): error CS0117: 'AnonymousType#1' has no definition for 'Y'")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
