@@ -193,15 +193,23 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// Whether a block around node declares a local name further on (CS0841).
+        /// Whether a block around node declares a local name further on (CS0841), or (CS0136) a
+        /// block around the declaration self other than its own.
         /// </summary>
-        private static bool DeclaredLater(BASENODE node, string name)
+        private static bool DeclaredLater(BASENODE node, string name, BASENODE self = null)
         {
             for (BASENODE p = node.ParentNode; p != null; p = p.ParentNode)
+            {
+                bool found = false, own = false;
                 for (STATEMENTNODE s = p.Kind == NODEKIND.BLOCK ? (p as BLOCKNODE).StatementsNode : null; s != null; s = s.NextStatementNode)
                     foreach (BASENODE v in s.Kind == NODEKIND.DECLSTMT ? Items((s as DECLSTMTNODE).VariablesNode) : new BASENODE[0])
-                        if ((v as VARDECLNODE).NameNode.Name == name)
-                            return true;
+                    {
+                        own |= v == self;
+                        found |= v != self && (v as VARDECLNODE).NameNode.Name == name;
+                    }
+                if (found && !own)
+                    return true;
+            }
             return false;
         }
 

@@ -273,6 +273,10 @@ namespace Pelnorex
                     return null;
                 }
             }
+            else if (DeclaredLater(name, name.Name, tree))
+            {
+                compiler.Error(name, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(name.Name));
+            }
             LOCVARSYM local = NewLocal(name.Name, type, name);
             userLocals.Add(local);
             return local;
