@@ -142,7 +142,7 @@ namespace Pelnorex
             for (int i = 0; i < pnodes.Count; i++)
             {
                 TYPESYM type = ps[i].IsPARAMMODSYM ? (ps[i] as PARAMMODSYM).ParamTypeSym : ps[i];
-                if (LookupLocal(pnodes[i].NameNode.Name) != null)
+                if (LookupLocal(pnodes[i].NameNode.Name) != null || DeclaredLater(pnodes[i], pnodes[i].NameNode.Name))
                 {
                     compiler.Error(pnodes[i].NameNode, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(pnodes[i].NameNode.Name));
                 }

@@ -16,6 +16,7 @@ namespace Pelnorex.Tests
         [InlineData("class P { static void Main() { System.Action<int> a = null; a(); } }", "(1,61): error CS1593")]
         [InlineData("class P { static void Main() { var a = new { X = 1 }; int y = a.Y; } }", "(1,65): error CS0117: 'AnonymousType#1' has no definition for 'Y'")]
         [InlineData("class P { static void Main() { { int y = 1; } int y = 2; System.Console.WriteLine(y); } }", "(1,38): error CS0136")]
+        [InlineData("class P { static void Main() { System.Func<int, int> f = y => y; int y = 2; f(y); } }", "(1,58): error CS0136")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
