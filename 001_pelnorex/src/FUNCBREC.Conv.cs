@@ -151,10 +151,6 @@ namespace Pelnorex
                 {
                     return New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, expr.TreeNode, to);
                 }
-                if (to.IsTYVARSYM && isExplicit && !to.IsValueType())
-                {
-                    return NewCast(NewConst(PT(PREDEFTYPE.OBJECT), null, expr.TreeNode), to, EXPRFLAG.UNBOX);
-                }
                 return null;
             }
             if (from.IsSimpleOrEnum() && to.IsSimpleOrEnum())
