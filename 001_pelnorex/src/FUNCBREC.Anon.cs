@@ -156,6 +156,7 @@ namespace Pelnorex
             block.OwingBlockExpr = savedBlock;
             curBlock = block;
             StmtList list = new StmtList();
+            int errorCount = compiler.ErrorCount();
             LAMBDAEXPRNODE lambda = node as LAMBDAEXPRNODE;
             LETCLAUSENODE let = null;
             if (lambda != null && (lambda.HasExpressionBody || queryOutputs.TryGetValue(lambda, out let)))
@@ -188,7 +189,7 @@ namespace Pelnorex
             ReachabilityChecker checker = new ReachabilityChecker(compiler);
             checker.SetReachability(block, !trial);
             RealizeAllGotos(block.StatementsExpr, checker);
-            if (block.ReachableEnd() && ret != null && !ret.IsVOIDSYM)
+            if (block.ReachableEnd() && ret != null && !ret.IsVOIDSYM && errorCount == compiler.ErrorCount())
             {
                 compiler.Error(node, CSCERRID.ERR_AnonymousReturnExpected, new ErrArg(node.Kind == NODEKIND.LAMBDA ? SymMgr.GetLambdaExprType() : SymMgr.GetAnonMethType()), new ErrArg(info.DelegateTypeSym ?? ret));
             }
