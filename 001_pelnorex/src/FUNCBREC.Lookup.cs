@@ -132,6 +132,11 @@ namespace Pelnorex
             if (arity == 0)
             {
                 LOCVARSYM local = LookupLocal(name);
+                if (local != null && local.TypeSym != null && local.TypeSym.IsIMPLICITTYPESYM)
+                {
+                    compiler.Error(node, CSCERRID.ERR_VariableNotDeclared, new ErrArg(name));
+                    return NewError(node);
+                }
                 if (local != null)
                 {
                     return BindLocal(local, node);
