@@ -18,6 +18,7 @@ namespace Pelnorex
         {
             internal List<SymWithType> Syms = new List<SymWithType>();
             internal SymWithType Inaccessible;
+            internal TYPESYM ProtectedQualifier;
             internal SymWithType First { get { return Syms.Count > 0 ? Syms[0] : null; } }
             internal bool IsGroup
             {
@@ -418,7 +419,11 @@ namespace Pelnorex
 
         private EXPR ReportNotFound(NAMENODE node, TYPESYM type, MemberSet set, string name)
         {
-            if (set.Inaccessible != null)
+            if (set.ProtectedQualifier != null)
+            {
+                compiler.Error(node, CSCERRID.ERR_BadProtectedAccess, new ErrArg(set.Inaccessible.Sym), new ErrArg(set.ProtectedQualifier), new ErrArg(parentAgg.GetThisType()));
+            }
+            else if (set.Inaccessible != null)
             {
                 compiler.Error(node, CSCERRID.ERR_BadAccess, new ErrArg(set.Inaccessible.Sym));
             }
@@ -544,6 +549,7 @@ namespace Pelnorex
                         if (set.Inaccessible == null)
                         {
                             set.Inaccessible = new SymWithType(sym, t);
+                            set.ProtectedQualifier = qualifier != null && CheckAccess(sym, t, null) ? qualifier : null;
                         }
                         continue;
                     }
