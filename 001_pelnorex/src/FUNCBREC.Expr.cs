@@ -839,7 +839,7 @@ namespace Pelnorex
                         compiler.Error(sizes[i].TreeNode, CSCERRID.ERR_ConstantExpected);
                         ok = false;
                     }
-                    else if ((sizes[i] as EXPRCONSTANT).ConstVal.GetLong() != expr.DimSizes[i])
+                    else if (i < expr.DimSizes.Count && (sizes[i] as EXPRCONSTANT).ConstVal.GetLong() != expr.DimSizes[i])
                     {
                         compiler.Error(init, CSCERRID.ERR_InvalidArray, new ErrArg(expr.DimSizes[i]));
                         ok = false;
@@ -850,6 +850,10 @@ namespace Pelnorex
             {
                 return NewError(init);
             }
+            while (expr.DimSizes.Count < array.Rank)
+            {
+                expr.DimSizes.Add(sizes != null && sizes.Count > 0 ? (sizes[expr.DimSizes.Count] as EXPRCONSTANT).ConstVal.GetInt() : 0);
+            }
             expr.ArgumentsExpr = MakeList(elems);
             return expr;
         }
@@ -858,6 +862,10 @@ namespace Pelnorex
         {
             int count = 0;
             bool ok = true;
+            if (dims.Count <= dim)
+            {
+                dims.Add(-1);
+            }
             foreach (BASENODE item in Items(init.Operand))
             {
                 count++;
@@ -891,9 +899,9 @@ namespace Pelnorex
                     elems.Add(elem);
                 }
             }
-            if (dims.Count <= dim)
+            if (dims[dim] < 0)
             {
-                dims.Add(count);
+                dims[dim] = count;
             }
             else if (dims[dim] != count)
             {
