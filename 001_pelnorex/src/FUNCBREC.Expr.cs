@@ -487,7 +487,16 @@ namespace Pelnorex
                 }
                 if ((obj.TypeSym.IsValueType() || obj.TypeSym.IsTYVARSYM) && meth.ClassSym != null && !meth.ClassSym.IsValueType && !obj.TypeSym.IsTYVARSYM)
                 {
-                    obj = NewCast(obj, mwi.AggTypeSym, EXPRFLAG.BOX);
+                    // A struct's own override is called on the value itself.
+                    MethWithInst own = FindOverride(mwi, obj.TypeSym.AsATSorNUBSYM());
+                    if (own.MethSym.ClassSym == obj.TypeSym.AsATSorNUBSYM().GetAggregate())
+                    {
+                        call.MethodWithInst = own;
+                    }
+                    else
+                    {
+                        obj = NewCast(obj, mwi.AggTypeSym, EXPRFLAG.BOX);
+                    }
                 }
                 else if (meth.IsCtor)
                 {
