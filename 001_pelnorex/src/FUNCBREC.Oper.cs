@@ -485,7 +485,10 @@ namespace Pelnorex
                 EXPR hasValue = BindNubMember(tree, nub, PREDEFNAME.HASVALUE, true);
                 return kind == EXPRKIND.NE ? hasValue : NewBinop(EXPRKIND.LOGNOT, PT(PREDEFTYPE.BOOL), hasValue, null, tree);
             }
-            EXPR probe = BindBinaryOperator(tree, kind, New<EXPRWRAP>(EXPRKIND.WRAP, tree, ua), New<EXPRWRAP>(EXPRKIND.WRAP, tree, ub));
+            // A constant stays in the probe of an enum operator: it may convert to the underlying type (Dir? + 1).
+            bool isEnum = ua.IsEnumType() || ub.IsEnumType();
+            EXPR probe = BindBinaryOperator(tree, kind, isEnum && a.Kind == EXPRKIND.CONSTANT ? a : New<EXPRWRAP>(EXPRKIND.WRAP, tree, ua),
+                isEnum && b.Kind == EXPRKIND.CONSTANT ? b : New<EXPRWRAP>(EXPRKIND.WRAP, tree, ub));
             if (!probe.IsOK || probe.Kind == EXPRKIND.CALL && !HasUserOperators(ua) && !HasUserOperators(ub) && !ua.IsPredefType(PREDEFTYPE.DECIMAL))
             {
                 return null;
