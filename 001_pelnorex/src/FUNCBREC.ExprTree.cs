@@ -251,6 +251,15 @@ namespace Pelnorex
                 case EXPRKIND.PROP:
                     {
                         EXPR target = expr.Kind == EXPRKIND.FIELD ? (expr as EXPRFIELD).ObjectExpr : (expr as EXPRPROP).ObjectExpr;
+                        if (expr.Kind == EXPRKIND.PROP && (expr as EXPRPROP).ArgumentsExpr != null)
+                        {
+                            // an indexer: a call of its getter
+                            EXPRCALL get = New<EXPRCALL>(EXPRKIND.CALL, tree, expr.TypeSym);
+                            get.ObjectExpr = target;
+                            get.ArgumentsExpr = (expr as EXPRPROP).ArgumentsExpr;
+                            get.MethodWithInst.Set((expr as EXPRPROP).GetMethodWithType.MethSym, (expr as EXPRPROP).GetMethodWithType.AggTypeSym, null);
+                            return ToTree(get, exprType, tree);
+                        }
                         string name = expr.GetSymWithType().Sym.Name;
                         string factory = expr.Kind == EXPRKIND.FIELD ? "Field" : "Property";
                         return target == null ? Factory(tree, exprType, factory, NewConst(exprType, null, tree), TypeOf(expr.GetSymWithType().AggTypeSym, tree), NewConst(str, name, tree))

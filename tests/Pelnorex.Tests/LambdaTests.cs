@@ -90,6 +90,14 @@ class P {
         }
 
         [Theory]
+        [InlineData("", "Expression<Func<List<int>, int>> e = l => l[0] + l[1]; Expression<Func<string, char>> s = x => x[1]; Console.Write(e.Compile()(new List<int> { 3, 4 }) + \"\" + s.Compile()(\"xyz\"));", "7y")]
+        public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
+        {
+            string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
+            Assert.Equal(expected, CompileAndRun(source));
+        }
+
+        [Theory]
         [InlineData("static void F(ref int a) { Action x = () => Console.Write(a); }", "(3,59): error CS1628:")]
         [InlineData("static void F() { while (true) { Action x = () => { break; }; } }", "(3,53): error CS1632:")]
         [InlineData("static IEnumerable F() { try { yield return 1; } catch { } }", "(3,32): error CS1626:")]
