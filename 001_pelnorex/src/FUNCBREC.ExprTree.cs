@@ -356,6 +356,17 @@ namespace Pelnorex
                         }
                         break;
                     }
+                case EXPRKIND.ARRINDEX:
+                    if ((expr as EXPRBINOP).Operand2.Kind == EXPRKIND.LIST)
+                    {
+                        // an element of a rectangular array: ArrayIndex(array, indexes)
+                        List<EXPR> indexes = ListToArray((expr as EXPRBINOP).Operand2);
+                        EXPRARRINIT indexArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
+                        indexArray.DimSizes.Add(indexes.Count);
+                        indexArray.ArgumentsExpr = MakeList(indexes.ConvertAll(e => ToTree(e, exprType, tree)));
+                        return Factory(tree, exprType, "ArrayIndex", ToTree((expr as EXPRBINOP).Operand1, exprType, tree), indexArray);
+                    }
+                    break;
                 case EXPRKIND.DBLQMARK:
                     return Factory(tree, exprType, "Coalesce", ToTree((expr as EXPRDBLQMARK).TestExpr, exprType, tree), ToTree((expr as EXPRDBLQMARK).ElseExpr, exprType, tree));
                 case EXPRKIND.ANONMETH:

@@ -91,6 +91,7 @@ class P {
 
         [Theory]
         [InlineData("", "Expression<Func<List<int>, int>> e = l => l[0] + l[1]; Expression<Func<string, char>> s = x => x[1]; Console.Write(e.Compile()(new List<int> { 3, 4 }) + \"\" + s.Compile()(\"xyz\"));", "7y")]
+        [InlineData("", "Expression<Func<int[,], int>> e = a => a[1, 0]; Console.Write(e.Compile()(new int[,] { { 1, 2 }, { 3, 4 } }));", "3")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
