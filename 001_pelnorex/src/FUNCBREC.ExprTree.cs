@@ -122,20 +122,70 @@ namespace Pelnorex
             EXPRBINOP create = seq.Operand1 as EXPRBINOP;
             EXPRLOCAL tmp = create == null || create.Kind != EXPRKIND.ASSG ? null : create.Operand1 as EXPRLOCAL;
             List<EXPR> items = new List<EXPR>();
-            bool isList = false;
-            AGGTYPESYM typeType = PT(PREDEFTYPE.TYPE), str = PT(PREDEFTYPE.STRING);
             EXPR rest = seq.Operand2;
-            for (; tmp != null && rest.Kind == EXPRKIND.SEQUENCE; rest = (rest as EXPRBINOP).Operand2)
+            for (; rest.Kind == EXPRKIND.SEQUENCE; rest = (rest as EXPRBINOP).Operand2)
             {
-                EXPR item = (rest as EXPRBINOP).Operand1;
+                items.Add((rest as EXPRBINOP).Operand1);
+            }
+            int next = 0;
+            bool isList = false;
+            EXPR list = tmp == null || !(rest is EXPRLOCAL) ? null : InitializerBindings(items, tmp.LocVarSym, new List<EXPR>(), ref next, out isList, exprType, tree);
+            if (list == null || next < items.Count)
+            {
+                compiler.Error(seq.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
+                return NewError(tree);
+            }
+            return Factory(tree, exprType, isList ? "ListInit" : "MemberInit", ToTree(create.Operand2, exprType, tree), list);
+        }
+
+        /// <summary>
+        /// The array of the ElementInit or MemberBinding of the items from items[next] on that act on
+        /// the member chain prefix of tmp; the items on a longer chain as the ListBind or MemberBind
+        /// of a nested initializer. Null when an item is not on tmp or one fails.
+        /// </summary>
+        private EXPR InitializerBindings(List<EXPR> items, LOCVARSYM tmp, List<EXPR> prefix, ref int next, out bool isList, AGGTYPESYM exprType, BASENODE tree)
+        {
+            List<EXPR> inits = new List<EXPR>();
+            isList = false;
+            AGGTYPESYM typeType = PT(PREDEFTYPE.TYPE), str = PT(PREDEFTYPE.STRING);
+            Func<EXPR, EXPR> member = m => BindPredefCall(tree, typeType, m is EXPRFIELD ? "GetField" : "GetProperty", TypeOf(m.GetSymWithType().AggTypeSym, tree),
+                new List<EXPR> { NewConst(str, m.GetSymWithType().Sym.Name, tree) }, false);
+            while (next < items.Count)
+            {
+                EXPR item = items[next];
                 EXPRCALL add = item as EXPRCALL;
                 EXPR lhs = item.Kind == EXPRKIND.ASSG ? (item as EXPRBINOP).Operand1 : null;
                 EXPR obj = add != null ? add.ObjectExpr : lhs is EXPRFIELD ? (lhs as EXPRFIELD).ObjectExpr : lhs is EXPRPROP ? (lhs as EXPRPROP).ObjectExpr : null;
-                if (!(obj is EXPRLOCAL) || (obj as EXPRLOCAL).LocVarSym != tmp.LocVarSym)
+                List<EXPR> path = new List<EXPR>();
+                for (; obj is EXPRFIELD || obj is EXPRPROP && (obj as EXPRPROP).ArgumentsExpr == null; obj = obj is EXPRFIELD ? (obj as EXPRFIELD).ObjectExpr : (obj as EXPRPROP).ObjectExpr)
                 {
-                    tmp = null;
+                    path.Insert(0, obj);
+                }
+                if (!(obj is EXPRLOCAL) || (obj as EXPRLOCAL).LocVarSym != tmp)
+                {
+                    return null;
+                }
+                int same = 0;
+                while (same < prefix.Count && same < path.Count && prefix[same].GetSymWithType().Sym == path[same].GetSymWithType().Sym)
+                {
+                    same++;
+                }
+                if (same < prefix.Count)
+                {
                     break;
                 }
+                if (path.Count > prefix.Count)
+                {
+                    bool nestedList;
+                    EXPR nested = InitializerBindings(items, tmp, path.GetRange(0, prefix.Count + 1), ref next, out nestedList, exprType, tree);
+                    if (nested == null)
+                    {
+                        return null;
+                    }
+                    inits.Add(Factory(tree, exprType, nestedList ? "ListBind" : "MemberBind", member(path[prefix.Count]), nested));
+                    continue;
+                }
+                next++;
                 isList = add != null;
                 if (add != null)
                 {
@@ -148,24 +198,22 @@ namespace Pelnorex
                     typeArray.DimSizes.Add(types.Count);
                     typeArray.ArgumentsExpr = MakeList(types);
                     EXPR method = BindPredefCall(tree, typeType, "GetMethod", TypeOf(add.MethodWithInst.AggTypeSym, tree), new List<EXPR> { NewConst(str, add.MethodWithInst.MethSym.Name, tree), typeArray }, false);
-                    items.Add(Factory(tree, exprType, "ElementInit", method, array));
+                    inits.Add(Factory(tree, exprType, "ElementInit", method, array));
                 }
                 else
                 {
-                    EXPR member = BindPredefCall(tree, typeType, lhs is EXPRFIELD ? "GetField" : "GetProperty", TypeOf(lhs.GetSymWithType().AggTypeSym, tree),
-                        new List<EXPR> { NewConst(str, lhs.GetSymWithType().Sym.Name, tree) }, false);
-                    items.Add(Factory(tree, exprType, "Bind", member, ToTree((item as EXPRBINOP).Operand2, exprType, tree)));
+                    inits.Add(Factory(tree, exprType, "Bind", member(lhs), ToTree((item as EXPRBINOP).Operand2, exprType, tree)));
                 }
             }
-            if (tmp == null || !(rest is EXPRLOCAL) || items.Count == 0 || !items.TrueForAll(i => i.IsOK))
+            if (inits.Count == 0 || !inits.TrueForAll(i => i.IsOK))
             {
-                compiler.Error(seq.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
-                return NewError(tree);
+                return null;
             }
-            EXPRARRINIT list = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(items[0].TypeSym, 1));
-            list.DimSizes.Add(items.Count);
-            list.ArgumentsExpr = MakeList(items);
-            return Factory(tree, exprType, isList ? "ListInit" : "MemberInit", ToTree(create.Operand2, exprType, tree), list);
+            // the bindings of a member initializer are of their common base type MemberBinding
+            EXPRARRINIT list = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(isList ? inits[0].TypeSym : (inits[0].TypeSym as AGGTYPESYM).GetBaseClass(), 1));
+            list.DimSizes.Add(inits.Count);
+            list.ArgumentsExpr = MakeList(inits);
+            return list;
         }
 
         private TYPESYM ParameterExpressionType(AGGTYPESYM exprType)
