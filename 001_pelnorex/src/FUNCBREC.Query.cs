@@ -66,8 +66,16 @@ namespace Pelnorex
                         }
                         break;
                     case NODEKIND.SELECTCLAUSE:
-                        current = QueryCall(clause, current, "Select", null, QueryLambda((clause as SELECTCLAUSENODE).LambdaExpressionNode));
-                        break;
+                        {
+                            LAMBDAEXPRNODE select = (clause as SELECTCLAUSENODE).LambdaExpressionNode;
+                            // a select of the range variable alone after other clauses is left out
+                            if (clause != body && select.ExpressionNode.Kind == NODEKIND.NAME && (select.ExpressionNode as NAMENODE).Name == (select.ArgumentsNode as PARAMETERNODE).NameNode.Name)
+                            {
+                                break;
+                            }
+                            current = QueryCall(clause, current, "Select", null, QueryLambda(select));
+                            break;
+                        }
                     case NODEKIND.GROUPCLAUSE:
                         {
                             GROUPCLAUSENODE group = clause as GROUPCLAUSENODE;

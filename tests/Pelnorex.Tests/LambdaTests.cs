@@ -94,6 +94,7 @@ class P {
         [InlineData("", "Expression<Func<int[,], int>> e = a => a[1, 0]; Console.Write(e.Compile()(new int[,] { { 1, 2 }, { 3, 4 } }));", "3")]
         [InlineData("class Node { public int V; public Node Next; public List<int> L = new List<int>(); }", "Expression<Func<Node>> e = () => new Node { V = 1, Next = new Node(), L = { 4, 5 } }, f = () => new Node { Next = { V = 5 } }; Console.Write(e.Compile()().L[1] + \" \" + e.Body + \" \" + f.Body);",
             "5 new Node() {V = 1, Next = new Node(), L = {Void Add(Int32)(4), Void Add(Int32)(5)}} new Node() {Next = {V = 5}}")]
+        [InlineData("", "Console.Write(string.Join(\",\", (from x in new[] { 3, 1, 2, 4 } orderby x % 2 select x).ThenBy(x => x).Select(x => x.ToString()).ToArray()));", "2,4,1,3")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
