@@ -105,7 +105,13 @@ namespace Pelnorex
                 else break;
             }
             int end = cur;
-            if (CurIs("select"))
+            if (CurIs("select") && body.Last is FROMCLAUSENODE2)
+            {
+                // from x2 in e2 select v: one SelectMany, whose output lambda (x1, x2) => v is the select
+                NextTok();
+                (body.Last as FROMCLAUSENODE2).OutputLambdaExpressionNode.ExpressionNode = ParseExpr();
+            }
+            else if (CurIs("select"))
             {
                 SELECTCLAUSENODE select = Alloc<SELECTCLAUSENODE>(NODEKIND.SELECTCLAUSE, NextTok());
                 select.LambdaExpressionNode = QueryLambda(end, ParseExpr(), range);

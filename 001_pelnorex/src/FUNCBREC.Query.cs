@@ -150,22 +150,31 @@ namespace Pelnorex
 
         /// <summary>
         /// Binds the one-parameter lambdas of a failed query call with the element type of their
-        /// source (the inner source for a join's right key), reporting the errors of their bodies.
+        /// source (the inner source for a join's right key), reporting the errors of their bodies;
+        /// the output lambda of a second from also takes the element of its collection.
         /// </summary>
         private bool ReportLambdaErrors(EXPR source, List<EXPR> args)
         {
             int errors = compiler.ErrorCount();
+            TYPESYM collection = null;
             for (int i = 0; i < args.Count && compiler.ErrorCount() == errors; i++)
             {
                 EXPRANONMETH anon = args[i] as EXPRANONMETH;
                 ANONBLOCKNODE node = anon == null ? null : anon.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
                 TYPESYM elem = QueryElementType(i == 2 && node != null && node.ParentNode is JOINCLAUSENODE ? args[0].TypeSym : source.TypeSym);
-                if (node != null && elem != null && node.ArgumentsNode != null && node.ArgumentsNode.Kind == NODEKIND.PARAMETER)
+                TYPESYM second = i == 1 && collection != null && node != null && node.ParentNode is FROMCLAUSENODE2 ? QueryElementType(collection) : null;
+                if (node != null && elem != null && node.ArgumentsNode != null && (node.ArgumentsNode.Kind == NODEKIND.PARAMETER || second != null))
                 {
                     AnonMethInfo info = NewAnonInfo(node);
                     info.ScopeSym = anon.AnonymousMethodInfo.ScopeSym;
                     info.OuterInfo = anon.AnonymousMethodInfo.OuterInfo;
-                    BindAnonBody(info, node, new List<PARAMETERNODE> { node.ArgumentsNode as PARAMETERNODE }, SymMgr.AllocParams(elem), null, false);
+                    List<PARAMETERNODE> pnodes = new List<PARAMETERNODE>();
+                    foreach (BASENODE p in Items(node.ArgumentsNode))
+                    {
+                        pnodes.Add(p as PARAMETERNODE);
+                    }
+                    BindAnonBody(info, node, pnodes, second != null ? SymMgr.AllocParams(elem, second) : SymMgr.AllocParams(elem), null, false);
+                    collection = info.ReturnTypeSym;
                 }
             }
             return compiler.ErrorCount() != errors;

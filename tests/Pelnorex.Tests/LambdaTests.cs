@@ -95,6 +95,8 @@ class P {
         [InlineData("class Node { public int V; public Node Next; public List<int> L = new List<int>(); }", "Expression<Func<Node>> e = () => new Node { V = 1, Next = new Node(), L = { 4, 5 } }, f = () => new Node { Next = { V = 5 } }; Console.Write(e.Compile()().L[1] + \" \" + e.Body + \" \" + f.Body);",
             "5 new Node() {V = 1, Next = new Node(), L = {Void Add(Int32)(4), Void Add(Int32)(5)}} new Node() {Next = {V = 5}}")]
         [InlineData("", "Console.Write(string.Join(\",\", (from x in new[] { 3, 1, 2, 4 } orderby x % 2 select x).ThenBy(x => x).Select(x => x.ToString()).ToArray()));", "2,4,1,3")]
+        [InlineData("class S { public int[] I; public S(params int[] i) { I = i; } public S SelectMany(Func<int, S> f, Func<int, int, int> r) { List<int> l = new List<int>(); foreach (int t in I) foreach (int c in f(t).I) l.Add(r(t, c)); return new S(l.ToArray()); } }",
+            "S s = from x in new S(1, 2) from y in new S(10, 20) select x + y; Console.Write(string.Join(\",\", Array.ConvertAll(s.I, i => i.ToString())));", "11,21,12,22")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
