@@ -79,7 +79,11 @@ namespace Pelnorex
                     case NODEKIND.GROUPCLAUSE:
                         {
                             GROUPCLAUSENODE group = clause as GROUPCLAUSENODE;
-                            current = QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode), QueryLambda(group.ElementExpressionNode));
+                            LAMBDAEXPRNODE element = group.ElementExpressionNode;
+                            // group x by k of the range variable x: GroupBy(x => k)
+                            current = element.ExpressionNode.Kind == NODEKIND.NAME && (element.ExpressionNode as NAMENODE).Name == (element.ArgumentsNode as PARAMETERNODE).NameNode.Name
+                                ? QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode))
+                                : QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode), QueryLambda(element));
                             break;
                         }
                     case NODEKIND.QUERYCONTINUATION:
