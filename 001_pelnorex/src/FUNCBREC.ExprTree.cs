@@ -38,7 +38,7 @@ namespace Pelnorex
         {
             AGGTYPESYM del = ExpressionTreeDelegate(treeType);
             LAMBDAEXPRNODE node = src.AnonymousMethodInfo.ParseTreeNode as LAMBDAEXPRNODE;
-            if (node == null || !node.HasExpressionBody)
+            if (node == null || !node.HasExpressionBody && !queryOutputs.ContainsKey(node))
             {
                 if ((flags & ConvFlags.NoError) == 0)
                 {
@@ -421,7 +421,8 @@ namespace Pelnorex
                     {
                         AnonMethInfo inner = (expr as EXPRANONMETH).AnonymousMethodInfo;
                         anonMethods.Remove(inner);
-                        if ((inner.ParseTreeNode as LAMBDAEXPRNODE)?.HasExpressionBody == true)
+                        LAMBDAEXPRNODE lambda = inner.ParseTreeNode as LAMBDAEXPRNODE;
+                        if (lambda != null && (lambda.HasExpressionBody || queryOutputs.ContainsKey(lambda)))
                         {
                             return TreeLambda(inner, inner.DelegateTypeSym, exprType, tree);
                         }
