@@ -66,12 +66,24 @@ namespace Pelnorex
                         }
                         break;
                     case NODEKIND.SELECTCLAUSE:
-                        current = QueryCall(clause, current, "Select", null, QueryLambda((clause as SELECTCLAUSENODE).LambdaExpressionNode));
-                        break;
+                        {
+                            LAMBDAEXPRNODE select = (clause as SELECTCLAUSENODE).LambdaExpressionNode;
+                            // a select of the range variable alone after other clauses is left out
+                            if (clause != body && select.ExpressionNode.Kind == NODEKIND.NAME && (select.ExpressionNode as NAMENODE).Name == (select.ArgumentsNode as PARAMETERNODE).NameNode.Name)
+                            {
+                                break;
+                            }
+                            current = QueryCall(clause, current, "Select", null, QueryLambda(select));
+                            break;
+                        }
                     case NODEKIND.GROUPCLAUSE:
                         {
                             GROUPCLAUSENODE group = clause as GROUPCLAUSENODE;
-                            current = QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode), QueryLambda(group.ElementExpressionNode));
+                            LAMBDAEXPRNODE element = group.ElementExpressionNode;
+                            // group x by k of the range variable x: GroupBy(x => k)
+                            current = element.ExpressionNode.Kind == NODEKIND.NAME && (element.ExpressionNode as NAMENODE).Name == (element.ArgumentsNode as PARAMETERNODE).NameNode.Name
+                                ? QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode))
+                                : QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode), QueryLambda(element));
                             break;
                         }
                     case NODEKIND.QUERYCONTINUATION:
@@ -142,22 +154,31 @@ namespace Pelnorex
 
         /// <summary>
         /// Binds the one-parameter lambdas of a failed query call with the element type of their
-        /// source (the inner source for a join's right key), reporting the errors of their bodies.
+        /// source (the inner source for a join's right key), reporting the errors of their bodies;
+        /// the output lambda of a second from also takes the element of its collection.
         /// </summary>
         private bool ReportLambdaErrors(EXPR source, List<EXPR> args)
         {
             int errors = compiler.ErrorCount();
+            TYPESYM collection = null;
             for (int i = 0; i < args.Count && compiler.ErrorCount() == errors; i++)
             {
                 EXPRANONMETH anon = args[i] as EXPRANONMETH;
                 ANONBLOCKNODE node = anon == null ? null : anon.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
                 TYPESYM elem = QueryElementType(i == 2 && node != null && node.ParentNode is JOINCLAUSENODE ? args[0].TypeSym : source.TypeSym);
-                if (node != null && elem != null && node.ArgumentsNode != null && node.ArgumentsNode.Kind == NODEKIND.PARAMETER)
+                TYPESYM second = i == 1 && collection != null && node != null && node.ParentNode is FROMCLAUSENODE2 ? QueryElementType(collection) : null;
+                if (node != null && elem != null && node.ArgumentsNode != null && (node.ArgumentsNode.Kind == NODEKIND.PARAMETER || second != null))
                 {
                     AnonMethInfo info = NewAnonInfo(node);
                     info.ScopeSym = anon.AnonymousMethodInfo.ScopeSym;
                     info.OuterInfo = anon.AnonymousMethodInfo.OuterInfo;
-                    BindAnonBody(info, node, new List<PARAMETERNODE> { node.ArgumentsNode as PARAMETERNODE }, SymMgr.AllocParams(elem), null, false);
+                    List<PARAMETERNODE> pnodes = new List<PARAMETERNODE>();
+                    foreach (BASENODE p in Items(node.ArgumentsNode))
+                    {
+                        pnodes.Add(p as PARAMETERNODE);
+                    }
+                    BindAnonBody(info, node, pnodes, second != null ? SymMgr.AllocParams(elem, second) : SymMgr.AllocParams(elem), null, false);
+                    collection = info.ReturnTypeSym;
                 }
             }
             return compiler.ErrorCount() != errors;

@@ -90,6 +90,22 @@ class P {
         }
 
         [Theory]
+        [InlineData("", "Expression<Func<List<int>, int>> e = l => l[0] + l[1]; Expression<Func<string, char>> s = x => x[1]; Console.Write(e.Compile()(new List<int> { 3, 4 }) + \"\" + s.Compile()(\"xyz\"));", "7y")]
+        [InlineData("", "Expression<Func<int[,], int>> e = a => a[1, 0]; Console.Write(e.Compile()(new int[,] { { 1, 2 }, { 3, 4 } }));", "3")]
+        [InlineData("class Node { public int V; public Node Next; public List<int> L = new List<int>(); }", "Expression<Func<Node>> e = () => new Node { V = 1, Next = new Node(), L = { 4, 5 } }, f = () => new Node { Next = { V = 5 } }; Console.Write(e.Compile()().L[1] + \" \" + e.Body + \" \" + f.Body);",
+            "5 new Node() {V = 1, Next = new Node(), L = {Void Add(Int32)(4), Void Add(Int32)(5)}} new Node() {Next = {V = 5}}")]
+        [InlineData("", "Console.Write(string.Join(\",\", (from x in new[] { 3, 1, 2, 4 } orderby x % 2 select x).ThenBy(x => x).Select(x => x.ToString()).ToArray()));", "2,4,1,3")]
+        [InlineData("class S { public int[] I; public S(params int[] i) { I = i; } public S SelectMany(Func<int, S> f, Func<int, int, int> r) { List<int> l = new List<int>(); foreach (int t in I) foreach (int c in f(t).I) l.Add(r(t, c)); return new S(l.ToArray()); } }",
+            "S s = from x in new S(1, 2) from y in new S(10, 20) select x + y; Console.Write(string.Join(\",\", Array.ConvertAll(s.I, i => i.ToString())));", "11,21,12,22")]
+        [InlineData("class S { public string GroupBy(Func<int, int> k) { return \"G\" + k(7); } }", "string g = from x in new S() group x by x % 4; Console.Write(g);", "G3")]
+        [InlineData("", "IQueryable<int> q = new[] { 1, 2, 3 }.AsQueryable(), r = from x in q let y = x * 2 where y > 4 select x + y, s = from x in q from y in q where y > x select x * y; Console.Write(r.Sum() + \" \" + s.Sum());", "9 11")]
+        public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
+        {
+            string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
+            Assert.Equal(expected, CompileAndRun(source));
+        }
+
+        [Theory]
         [InlineData("static void F(ref int a) { Action x = () => Console.Write(a); }", "(3,59): error CS1628:")]
         [InlineData("static void F() { while (true) { Action x = () => { break; }; } }", "(3,53): error CS1632:")]
         [InlineData("static IEnumerable F() { try { yield return 1; } catch { } }", "(3,32): error CS1626:")]
