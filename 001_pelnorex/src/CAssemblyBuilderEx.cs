@@ -321,10 +321,10 @@ namespace Pelnorex
             byte[] wide = new byte[108 + tail];
             Array.Copy(b, opt, wide, 0, 24);
             Array.Copy(b, opt + 28, wide, 24, 4);
-            Array.Copy(b, opt + 32, wide, 32, 44);
+            Array.Copy(b, opt + 32, wide, 32, 40);
             for (int i = 0; i < 4; ++i)
             {
-                Array.Copy(b, opt + 76 + 4 * i, wide, 76 + 8 * i, 4);
+                Array.Copy(b, opt + 72 + 4 * i, wide, 72 + 8 * i, 4);
             }
             Array.Copy(b, opt + 92, wide, 108, tail);
             wide[0] = 0x0b;

@@ -85,6 +85,9 @@ namespace Pelnorex.Tests
                 run.Write("p.cs", "class P { static void Main() { System.Console.WriteLine(System.Reflection.AssemblyName.GetAssemblyName(\"p.exe\").ProcessorArchitecture); } }\n");
                 Assert.Equal("", run.Compile("/nologo", "/platform:" + platform, "p.cs"));
                 Assert.Equal(architecture + "\n", run.Mono("p.exe"));
+                byte[] b = File.ReadAllBytes(Path.Combine(run.Dir, "p.exe"));
+                int opt = System.BitConverter.ToInt32(b, 0x3c) + 24;
+                Assert.Equal(0x1000L, b[opt] == 0x0b && b[opt + 1] == 2 ? System.BitConverter.ToInt64(b, opt + 96) : System.BitConverter.ToInt32(b, opt + 84));
             }
         }
 
