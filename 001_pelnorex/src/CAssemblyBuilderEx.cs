@@ -295,6 +295,7 @@ namespace Pelnorex
                 if (wide)
                 {
                     WidenToPE32Plus(fileInfo.FullName);
+                    Resign(fileInfo.FullName);
                 }
                 return true;
             }
@@ -334,6 +335,18 @@ namespace Pelnorex
             BitConverter.GetBytes((ushort)240).CopyTo(b, pe + 20);
             BitConverter.GetBytes((ushort)(BitConverter.ToUInt16(b, pe + 22) & ~0x100 | 0x20)).CopyTo(b, pe + 22);
             File.WriteAllBytes(path, b);
+        }
+
+        /// <summary>
+        /// A header rewritten after Save is signed again with the key the runtime's writer signed with.
+        /// </summary>
+        private void Resign(string path)
+        {
+            object sn = typeof(AssemblyBuilder).GetField("sn", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AssemblyBuilder);
+            if (sn != null && (bool)sn.GetType().GetProperty("CanSign").GetValue(sn, null))
+            {
+                sn.GetType().GetMethod("Sign", new Type[] { typeof(string) }).Invoke(sn, new object[] { path });
+            }
         }
 
         private void ReportError(Exception ex)

@@ -74,6 +74,20 @@ namespace Pelnorex.Tests
         }
 
         [Theory]
+        [InlineData("/platform:x64")]
+        public void RewrittenHeaderKeepsTheStrongName(string options)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Mono("/usr/lib/mono/4.5/sn.exe", "-q", "-k", "k.snk");
+                run.Write("p.cs", Program);
+                Assert.Equal("", run.Compile(("/nologo /keyfile:k.snk " + options + " p.cs").Split(' ')));
+                Assert.Equal("", run.Mono("/usr/lib/mono/4.5/sn.exe", "-q", "-v", "p.exe"));
+                Assert.Equal("ok\n", run.Mono("p.exe"));
+            }
+        }
+
+        [Theory]
         [InlineData("anycpu", "MSIL")]
         [InlineData("x86", "X86")]
         [InlineData("x64", "Amd64")]
