@@ -282,7 +282,7 @@ namespace Pelnorex
         /// <summary>
         /// Writes the assembly and its modules; a failure is reported as CS0016.
         /// </summary>
-        internal bool Save()
+        internal bool Save(ulong imageBase, uint fileAlignment)
         {
             if (AssemblyBuilder == null || fileInfo == null)
             {
@@ -295,6 +295,13 @@ namespace Pelnorex
                 if (wide)
                 {
                     WidenToPE32Plus(fileInfo.FullName);
+                }
+                if (imageBase != 0 || fileAlignment != 0)
+                {
+                    RebaseAndAlign(fileInfo.FullName, imageBase & ~0xFFFFUL, fileAlignment);
+                }
+                if (wide || imageBase != 0 || fileAlignment != 0)
+                {
                     Resign(fileInfo.FullName);
                 }
                 return true;
@@ -335,6 +342,70 @@ namespace Pelnorex
             BitConverter.GetBytes((ushort)240).CopyTo(b, pe + 20);
             BitConverter.GetBytes((ushort)(BitConverter.ToUInt16(b, pe + 22) & ~0x100 | 0x20)).CopyTo(b, pe + 22);
             File.WriteAllBytes(path, b);
+        }
+
+        /// <summary>
+        /// The runtime's writer always uses the image base 0x400000 and the file alignment 512:
+        /// /baseaddress moves the image base and the addresses in the relocation table with it,
+        /// /filealign lays the sections out again in the file.
+        /// </summary>
+        private static void RebaseAndAlign(string path, ulong imageBase, uint align)
+        {
+            byte[] b = File.ReadAllBytes(path);
+            int pe = BitConverter.ToInt32(b, 0x3c), opt = pe + 24, sections = opt + BitConverter.ToUInt16(b, pe + 20), end = sections + 40 * BitConverter.ToUInt16(b, pe + 6);
+            bool wide = b[opt + 1] == 2;
+            if (imageBase != 0)
+            {
+                ulong delta = imageBase - (wide ? BitConverter.ToUInt64(b, opt + 24) : BitConverter.ToUInt32(b, opt + 28));
+                (wide ? BitConverter.GetBytes(imageBase) : BitConverter.GetBytes((uint)imageBase)).CopyTo(b, wide ? opt + 24 : opt + 28);
+                int dir = opt + (wide ? 152 : 136), reloc = Position(b, sections, end, BitConverter.ToInt32(b, dir));
+                for (int block = reloc, size; block < reloc + BitConverter.ToInt32(b, dir + 4); block += size)
+                {
+                    size = BitConverter.ToInt32(b, block + 4);
+                    for (int e = block + 8; e < block + size; e += 2)
+                    {
+                        int entry = BitConverter.ToUInt16(b, e), at = Position(b, sections, end, BitConverter.ToInt32(b, block) + (entry & 0xfff));
+                        (entry >> 12 == 10 ? BitConverter.GetBytes(BitConverter.ToUInt64(b, at) + delta) : entry >> 12 == 3 ? BitConverter.GetBytes((uint)(BitConverter.ToUInt32(b, at) + delta)) : new byte[0]).CopyTo(b, at);
+                    }
+                }
+            }
+            if (align > BitConverter.ToUInt32(b, opt + 36))
+            {
+                int a = (int)align, headers = BitConverter.ToInt32(b, opt + 60), pos = (headers + a - 1) & -a;
+                MemoryStream image = new MemoryStream();
+                BitConverter.GetBytes(a).CopyTo(b, opt + 36);
+                BitConverter.GetBytes(pos).CopyTo(b, opt + 60);
+                for (int s = sections; s < end; s += 40)
+                {
+                    int size = BitConverter.ToInt32(b, s + 16);
+                    image.Position = pos;
+                    image.Write(b, BitConverter.ToInt32(b, s + 20), size);
+                    BitConverter.GetBytes(pos).CopyTo(b, s + 20);
+                    BitConverter.GetBytes((size + a - 1) & -a).CopyTo(b, s + 16);
+                    pos += (size + a - 1) & -a;
+                }
+                image.SetLength(pos);
+                image.Position = 0;
+                image.Write(b, 0, headers);
+                b = image.ToArray();
+            }
+            File.WriteAllBytes(path, b);
+        }
+
+        /// <summary>
+        /// The file position of an address in the image, by the section table from sections to end.
+        /// </summary>
+        private static int Position(byte[] b, int sections, int end, int rva)
+        {
+            for (int s = sections; s < end; s += 40)
+            {
+                int va = BitConverter.ToInt32(b, s + 12);
+                if (rva >= va && rva < va + BitConverter.ToInt32(b, s + 16))
+                {
+                    return rva - va + BitConverter.ToInt32(b, s + 20);
+                }
+            }
+            return 0;
         }
 
         /// <summary>

@@ -161,7 +161,7 @@ namespace Pelnorex
         {
             if (this.assemblyBuilderEx == null || !writeFile)
                 return;
-            this.AssemblyBuilderEx.Save();
+            this.AssemblyBuilderEx.Save(this.ImageBaseAddress, this.FileAlignment);
         }
 
         internal bool BeginModuleOutputFile(COMPILER compiler, OUTFILESYM asmOutfileSym)

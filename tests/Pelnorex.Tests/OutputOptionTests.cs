@@ -74,8 +74,9 @@ namespace Pelnorex.Tests
         }
 
         [Theory]
-        [InlineData("/platform:x64")]
-        public void RewrittenHeaderKeepsTheStrongName(string options)
+        [InlineData("/platform:x64", 0x400000L, 512)]
+        [InlineData("/baseaddress:0x11000000 /filealign:4096", 0x11000000L, 4096)]
+        public void RewrittenHeaderKeepsTheStrongName(string options, long imageBase, int fileAlignment)
         {
             using (CompilerRun run = new CompilerRun())
             {
@@ -84,6 +85,10 @@ namespace Pelnorex.Tests
                 Assert.Equal("", run.Compile(("/nologo /keyfile:k.snk " + options + " p.cs").Split(' ')));
                 Assert.Equal("", run.Mono("/usr/lib/mono/4.5/sn.exe", "-q", "-v", "p.exe"));
                 Assert.Equal("ok\n", run.Mono("p.exe"));
+                byte[] b = File.ReadAllBytes(Path.Combine(run.Dir, "p.exe"));
+                int opt = System.BitConverter.ToInt32(b, 0x3c) + 24;
+                Assert.Equal(imageBase, b[opt + 1] == 2 ? System.BitConverter.ToInt64(b, opt + 24) : System.BitConverter.ToInt32(b, opt + 28));
+                Assert.Equal(fileAlignment, System.BitConverter.ToInt32(b, opt + 36));
             }
         }
 
