@@ -998,6 +998,10 @@ namespace Pelnorex
         /// </summary>
         private string GetOutputSimpleName()
         {
+            if (compiler.OptionManager.ModuleAssemblyName != null)
+            {
+                return compiler.OptionManager.ModuleAssemblyName;
+            }
             OUTFILESYM outfile = compiler.GetManifestOutFile() ?? new SourceOutFileIterator().Reset(compiler);
             if (outfile == null)
             {

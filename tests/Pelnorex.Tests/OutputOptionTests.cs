@@ -23,6 +23,21 @@ namespace Pelnorex.Tests
         }
 
         [Fact]
+        public void ModuleAssemblyNameGivesFriendAccess()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("lib.cs", "[assembly: System.Runtime.CompilerServices.InternalsVisibleTo(\"Host\")]\npublic class Lib { internal static int Secret() { return 42; } }\n");
+                run.Write("m.cs", "public class M { public static int Get() { return Lib.Secret(); } }\n");
+                run.Write("h.cs", "class H { static void Main() { System.Console.WriteLine(M.Get()); } }\n");
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "lib.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/t:module", "/moduleassemblyname:Host", "/r:lib.dll", "m.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/out:Host.exe", "/addmodule:m.netmodule", "/r:lib.dll", "h.cs"));
+                Assert.Equal("42\n", run.Mono("Host.exe"));
+            }
+        }
+
+        [Fact]
         public void EmbeddedResourceIsReadBackAndLinkedOneListed()
         {
             using (CompilerRun run = new CompilerRun())
