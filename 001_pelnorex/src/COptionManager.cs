@@ -230,7 +230,10 @@ namespace Pelnorex
                 case "nologo":
                 case "fullpaths":
                     if (value != null || sign != ' ')
-                        break;
+                    {
+                        controller.ReportError(CSCERRID.ERR_BadSwitch, new ErrArg(arg));
+                        return;
+                    }
                     if (name == "nologo")
                         NoLogo = true;
                     else if (name == "fullpaths")
@@ -245,7 +248,10 @@ namespace Pelnorex
                 case "o":
                 case "delaysign":
                     if (value != null)
-                        break;
+                    {
+                        controller.ReportError(CSCERRID.ERR_BadSwitch, new ErrArg(arg));
+                        return;
+                    }
                     if (name == "nostdlib")
                         NoStdLib = on;
                     else if (name == "checked")

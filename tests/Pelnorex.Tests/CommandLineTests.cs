@@ -32,6 +32,8 @@ namespace Pelnorex.Tests
 
         [Theory]
         [InlineData("/foo", "error CS2007:")]
+        [InlineData("/checked:+", "error CS2007:")]
+        [InlineData("/fullpaths:yes", "error CS2007:")]
         [InlineData("/out:", "error CS2005:")]
         [InlineData("/target:bogus", "error CS2019:")]
         [InlineData("/warn:9", "error CS1900:")]
