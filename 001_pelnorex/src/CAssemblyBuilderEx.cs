@@ -282,7 +282,7 @@ namespace Pelnorex
         /// <summary>
         /// Writes the assembly and its modules; a failure is reported as CS0016.
         /// </summary>
-        internal bool Save(ulong imageBase, uint fileAlignment)
+        internal bool Save(ulong imageBase, uint fileAlignment, string pdbFileName)
         {
             if (AssemblyBuilder == null || fileInfo == null)
             {
@@ -303,6 +303,13 @@ namespace Pelnorex
                 if (wide || imageBase != 0 || fileAlignment != 0)
                 {
                     Resign(fileInfo.FullName);
+                }
+                // The runtime writes the symbols beside the file; /pdb names them, in its own format.
+                string mdb = EmitDebugInfo && pdbFileName != null ? Path.ChangeExtension(Path.GetFullPath(pdbFileName), ".mdb") : null;
+                if (mdb != null && mdb != fileInfo.FullName + ".mdb")
+                {
+                    File.Delete(mdb);
+                    File.Move(fileInfo.FullName + ".mdb", mdb);
                 }
                 return true;
             }

@@ -161,7 +161,7 @@ namespace Pelnorex
         {
             if (this.assemblyBuilderEx == null || !writeFile)
                 return;
-            this.AssemblyBuilderEx.Save(this.ImageBaseAddress, this.FileAlignment);
+            this.AssemblyBuilderEx.Save(this.ImageBaseAddress, this.FileAlignment, this.PDBFileName);
         }
 
         internal bool BeginModuleOutputFile(COMPILER compiler, OUTFILESYM asmOutfileSym)

@@ -88,6 +88,18 @@ namespace Pelnorex.Tests
             }
         }
 
+        [Fact]
+        public void PdbNamesTheSymbolFile()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("p.cs", Program);
+                Assert.Equal("", run.Compile("/nologo", "/debug+", "/pdb:sym.pdb", "p.cs"));
+                Assert.True(File.Exists(Path.Combine(run.Dir, "sym.mdb")));
+                Assert.False(File.Exists(Path.Combine(run.Dir, "p.exe.mdb")));
+            }
+        }
+
         [Theory]
         [InlineData("/platform:x64", 0x400000L, 512)]
         [InlineData("/baseaddress:0x11000000 /filealign:4096", 0x11000000L, 4096)]
