@@ -371,8 +371,12 @@ namespace Pelnorex
                     size = BitConverter.ToInt32(b, block + 4);
                     for (int e = block + 8; e < block + size; e += 2)
                     {
+                        // The writer's entries are all 32-bit addresses (type 3); type 0 pads a block.
                         int entry = BitConverter.ToUInt16(b, e), at = Position(b, sections, end, BitConverter.ToInt32(b, block) + (entry & 0xfff));
-                        (entry >> 12 == 10 ? BitConverter.GetBytes(BitConverter.ToUInt64(b, at) + delta) : entry >> 12 == 3 ? BitConverter.GetBytes((uint)(BitConverter.ToUInt32(b, at) + delta)) : new byte[0]).CopyTo(b, at);
+                        if (entry >> 12 == 3)
+                        {
+                            BitConverter.GetBytes((uint)(BitConverter.ToUInt32(b, at) + delta)).CopyTo(b, at);
+                        }
                     }
                 }
             }
