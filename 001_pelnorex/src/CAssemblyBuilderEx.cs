@@ -282,7 +282,7 @@ namespace Pelnorex
         /// <summary>
         /// Writes the assembly and its modules; a failure is reported as CS0016.
         /// </summary>
-        internal bool Save()
+        internal bool Save(ulong imageBase, uint fileAlignment, string pdbFileName)
         {
             if (AssemblyBuilder == null || fileInfo == null)
             {
@@ -295,6 +295,21 @@ namespace Pelnorex
                 if (wide)
                 {
                     WidenToPE32Plus(fileInfo.FullName);
+                }
+                if (imageBase != 0 || fileAlignment != 0)
+                {
+                    RebaseAndAlign(fileInfo.FullName, imageBase & ~0xFFFFUL, fileAlignment);
+                }
+                if (wide || imageBase != 0 || fileAlignment != 0)
+                {
+                    Resign(fileInfo.FullName);
+                }
+                // The runtime writes the symbols beside the file; /pdb names them, in its own format.
+                string mdb = EmitDebugInfo && pdbFileName != null ? Path.ChangeExtension(Path.GetFullPath(pdbFileName), ".mdb") : null;
+                if (mdb != null && mdb != fileInfo.FullName + ".mdb")
+                {
+                    File.Delete(mdb);
+                    File.Move(fileInfo.FullName + ".mdb", mdb);
                 }
                 return true;
             }
@@ -321,10 +336,10 @@ namespace Pelnorex
             byte[] wide = new byte[108 + tail];
             Array.Copy(b, opt, wide, 0, 24);
             Array.Copy(b, opt + 28, wide, 24, 4);
-            Array.Copy(b, opt + 32, wide, 32, 44);
+            Array.Copy(b, opt + 32, wide, 32, 40);
             for (int i = 0; i < 4; ++i)
             {
-                Array.Copy(b, opt + 76 + 4 * i, wide, 76 + 8 * i, 4);
+                Array.Copy(b, opt + 72 + 4 * i, wide, 72 + 8 * i, 4);
             }
             Array.Copy(b, opt + 92, wide, 108, tail);
             wide[0] = 0x0b;
@@ -334,6 +349,86 @@ namespace Pelnorex
             BitConverter.GetBytes((ushort)240).CopyTo(b, pe + 20);
             BitConverter.GetBytes((ushort)(BitConverter.ToUInt16(b, pe + 22) & ~0x100 | 0x20)).CopyTo(b, pe + 22);
             File.WriteAllBytes(path, b);
+        }
+
+        /// <summary>
+        /// The runtime's writer always uses the image base 0x400000 and the file alignment 512:
+        /// /baseaddress moves the image base and the addresses in the relocation table with it,
+        /// /filealign lays the sections out again in the file.
+        /// </summary>
+        private static void RebaseAndAlign(string path, ulong imageBase, uint align)
+        {
+            byte[] b = File.ReadAllBytes(path);
+            int pe = BitConverter.ToInt32(b, 0x3c), opt = pe + 24, sections = opt + BitConverter.ToUInt16(b, pe + 20), end = sections + 40 * BitConverter.ToUInt16(b, pe + 6);
+            bool wide = b[opt + 1] == 2;
+            if (imageBase != 0)
+            {
+                ulong delta = imageBase - (wide ? BitConverter.ToUInt64(b, opt + 24) : BitConverter.ToUInt32(b, opt + 28));
+                (wide ? BitConverter.GetBytes(imageBase) : BitConverter.GetBytes((uint)imageBase)).CopyTo(b, wide ? opt + 24 : opt + 28);
+                int dir = opt + (wide ? 152 : 136), reloc = Position(b, sections, end, BitConverter.ToInt32(b, dir));
+                for (int block = reloc, size; block < reloc + BitConverter.ToInt32(b, dir + 4); block += size)
+                {
+                    size = BitConverter.ToInt32(b, block + 4);
+                    for (int e = block + 8; e < block + size; e += 2)
+                    {
+                        // The writer's entries are all 32-bit addresses (type 3); type 0 pads a block.
+                        int entry = BitConverter.ToUInt16(b, e), at = Position(b, sections, end, BitConverter.ToInt32(b, block) + (entry & 0xfff));
+                        if (entry >> 12 == 3)
+                        {
+                            BitConverter.GetBytes((uint)(BitConverter.ToUInt32(b, at) + delta)).CopyTo(b, at);
+                        }
+                    }
+                }
+            }
+            if (align > BitConverter.ToUInt32(b, opt + 36))
+            {
+                int a = (int)align, headers = BitConverter.ToInt32(b, opt + 60), pos = (headers + a - 1) & -a;
+                MemoryStream image = new MemoryStream();
+                BitConverter.GetBytes(a).CopyTo(b, opt + 36);
+                BitConverter.GetBytes(pos).CopyTo(b, opt + 60);
+                for (int s = sections; s < end; s += 40)
+                {
+                    int size = BitConverter.ToInt32(b, s + 16);
+                    image.Position = pos;
+                    image.Write(b, BitConverter.ToInt32(b, s + 20), size);
+                    BitConverter.GetBytes(pos).CopyTo(b, s + 20);
+                    BitConverter.GetBytes((size + a - 1) & -a).CopyTo(b, s + 16);
+                    pos += (size + a - 1) & -a;
+                }
+                image.SetLength(pos);
+                image.Position = 0;
+                image.Write(b, 0, headers);
+                b = image.ToArray();
+            }
+            File.WriteAllBytes(path, b);
+        }
+
+        /// <summary>
+        /// The file position of an address in the image, by the section table from sections to end.
+        /// </summary>
+        private static int Position(byte[] b, int sections, int end, int rva)
+        {
+            for (int s = sections; s < end; s += 40)
+            {
+                int va = BitConverter.ToInt32(b, s + 12);
+                if (rva >= va && rva < va + BitConverter.ToInt32(b, s + 16))
+                {
+                    return rva - va + BitConverter.ToInt32(b, s + 20);
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// A header rewritten after Save is signed again with the key the runtime's writer signed with.
+        /// </summary>
+        private void Resign(string path)
+        {
+            object sn = typeof(AssemblyBuilder).GetField("sn", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AssemblyBuilder);
+            if (sn != null && (bool)sn.GetType().GetProperty("CanSign").GetValue(sn, null))
+            {
+                sn.GetType().GetMethod("Sign", new Type[] { typeof(string) }).Invoke(sn, new object[] { path });
+            }
         }
 
         private void ReportError(Exception ex)

@@ -23,6 +23,21 @@ namespace Pelnorex.Tests
         }
 
         [Fact]
+        public void ModuleAssemblyNameGivesFriendAccess()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("lib.cs", "[assembly: System.Runtime.CompilerServices.InternalsVisibleTo(\"Host\")]\npublic class Lib { internal static int Secret() { return 42; } }\n");
+                run.Write("m.cs", "public class M { public static int Get() { return Lib.Secret(); } }\n");
+                run.Write("h.cs", "class H { static void Main() { System.Console.WriteLine(M.Get()); } }\n");
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "lib.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/t:module", "/moduleassemblyname:Host", "/r:lib.dll", "m.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/out:Host.exe", "/addmodule:m.netmodule", "/r:lib.dll", "h.cs"));
+                Assert.Equal("42\n", run.Mono("Host.exe"));
+            }
+        }
+
+        [Fact]
         public void EmbeddedResourceIsReadBackAndLinkedOneListed()
         {
             using (CompilerRun run = new CompilerRun())
@@ -73,6 +88,37 @@ namespace Pelnorex.Tests
             }
         }
 
+        [Fact]
+        public void PdbNamesTheSymbolFile()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("p.cs", Program);
+                Assert.Equal("", run.Compile("/nologo", "/debug+", "/pdb:sym.pdb", "p.cs"));
+                Assert.True(File.Exists(Path.Combine(run.Dir, "sym.mdb")));
+                Assert.False(File.Exists(Path.Combine(run.Dir, "p.exe.mdb")));
+            }
+        }
+
+        [Theory]
+        [InlineData("/platform:x64", 0x400000L, 512)]
+        [InlineData("/baseaddress:0x11000000 /filealign:4096", 0x11000000L, 4096)]
+        public void RewrittenHeaderKeepsTheStrongName(string options, long imageBase, int fileAlignment)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Mono("/usr/lib/mono/4.5/sn.exe", "-q", "-k", "k.snk");
+                run.Write("p.cs", Program);
+                Assert.Equal("", run.Compile(("/nologo /keyfile:k.snk " + options + " p.cs").Split(' ')));
+                Assert.Equal("", run.Mono("/usr/lib/mono/4.5/sn.exe", "-q", "-v", "p.exe"));
+                Assert.Equal("ok\n", run.Mono("p.exe"));
+                byte[] b = File.ReadAllBytes(Path.Combine(run.Dir, "p.exe"));
+                int opt = System.BitConverter.ToInt32(b, 0x3c) + 24;
+                Assert.Equal(imageBase, b[opt + 1] == 2 ? System.BitConverter.ToInt64(b, opt + 24) : System.BitConverter.ToInt32(b, opt + 28));
+                Assert.Equal(fileAlignment, System.BitConverter.ToInt32(b, opt + 36));
+            }
+        }
+
         [Theory]
         [InlineData("anycpu", "MSIL")]
         [InlineData("x86", "X86")]
@@ -85,6 +131,9 @@ namespace Pelnorex.Tests
                 run.Write("p.cs", "class P { static void Main() { System.Console.WriteLine(System.Reflection.AssemblyName.GetAssemblyName(\"p.exe\").ProcessorArchitecture); } }\n");
                 Assert.Equal("", run.Compile("/nologo", "/platform:" + platform, "p.cs"));
                 Assert.Equal(architecture + "\n", run.Mono("p.exe"));
+                byte[] b = File.ReadAllBytes(Path.Combine(run.Dir, "p.exe"));
+                int opt = System.BitConverter.ToInt32(b, 0x3c) + 24;
+                Assert.Equal(0x1000L, b[opt] == 0x0b && b[opt + 1] == 2 ? System.BitConverter.ToInt64(b, opt + 96) : System.BitConverter.ToInt32(b, opt + 84));
             }
         }
 
