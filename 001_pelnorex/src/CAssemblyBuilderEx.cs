@@ -157,15 +157,17 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// Attributes given before the assembly is defined are kept and applied when it is.
+        /// Attributes given before the assembly is defined are kept and applied when it is; those
+        /// of a type of this compilation (late) are kept until Save, as the runtime reads them back
+        /// at once and cannot before their type is created.
         /// </summary>
-        internal void SetCustomAttribute(CustomAttributeBuilder caBuilder)
+        internal void SetCustomAttribute(CustomAttributeBuilder caBuilder, bool late = false)
         {
             if (caBuilder == null)
             {
                 return;
             }
-            if (AssemblyBuilder == null)
+            if (AssemblyBuilder == null || late)
             {
                 pendingAttributes.Add(caBuilder);
                 return;
@@ -290,6 +292,10 @@ namespace Pelnorex
             }
             try
             {
+                foreach (CustomAttributeBuilder cab in pendingAttributes)
+                {
+                    AssemblyBuilder.SetCustomAttribute(cab);
+                }
                 bool wide = (PEKind & PortableExecutableKinds.PE32Plus) != 0;
                 AssemblyBuilder.Save(fileInfo.Name, wide ? PortableExecutableKinds.ILOnly : PEKind, wide ? ImageFileMachine.I386 : Machine);
                 if (wide)

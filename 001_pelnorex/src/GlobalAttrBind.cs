@@ -228,7 +228,7 @@ namespace Pelnorex
 			}
 			else if (!isModule && outFileSym != null && outFileSym.AssemblyBuilderEx != null)
 			{
-				outFileSym.AssemblyBuilderEx.SetCustomAttribute(caBuilder);
+				outFileSym.AssemblyBuilderEx.SetCustomAttribute(caBuilder, attributeTypeSym.GetAggregate().IsSource);
 			}
 		}
 		internal void ProcessAssemblyAttribute(string attrName, object[] posArgs)

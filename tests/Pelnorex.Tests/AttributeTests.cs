@@ -15,6 +15,7 @@ using System.Runtime.InteropServices;
 [assembly: AssemblyVersion(""1.2.3.4"")]
 [assembly: AssemblyTitle(""title"")]
 [module: Tag(""mod"")]
+[assembly: Tag(""asm"")]
 public enum Kind { A, B }
 [AttributeUsage(AttributeTargets.All, AllowMultiple = true), Tag(""self"")]
 public class TagAttribute : Attribute {
@@ -45,7 +46,7 @@ public class TagAttribute : Attribute {
     Console.WriteLine(ps[1].IsOptional + "" "" + ps[1].DefaultValue + "" "" + ps[2].IsIn + ps[2].IsOut + "" "" + ps[3].DefaultValue + "" "" + ps[4].IsDefined(typeof(ParamArrayAttribute), false));
     Console.WriteLine(p.GetConstructors()[0].GetParameters()[0].Name);
     Console.WriteLine(S(typeof(G<>).GetCustomAttributes(false)) + S(typeof(G<>).GetGenericArguments()[0].GetCustomAttributes(false)) + S(typeof(G<>).GetMethod(""M"").GetGenericArguments()[0].GetCustomAttributes(false)));
-    Console.WriteLine(S(p.Module.GetCustomAttributes(false)) + "" "" + p.Assembly.GetName().Version);
+    Console.WriteLine(S(p.Module.GetCustomAttributes(false)) + S(p.Assembly.GetCustomAttributes(typeof(TagAttribute), false)) + "" "" + p.Assembly.GetName().Version);
     foreach (Type t in new Type[] { typeof(AssemblyTitleAttribute), typeof(System.Runtime.CompilerServices.RuntimeCompatibilityAttribute) })
       Console.Write(p.Assembly.GetCustomAttributes(t, false).Length);
     Console.WriteLine(S(typeof(TagAttribute).GetCustomAttributes(false)) + p.IsDefined(typeof(LateAttribute), false));
@@ -61,7 +62,7 @@ class LateAttribute : Attribute { }
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha\ngen;T;U;\nmod; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha\ngen;T;U;\nmod;asm; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
             }
         }
 
