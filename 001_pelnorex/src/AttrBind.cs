@@ -500,7 +500,7 @@ namespace Pelnorex
             if (type.IsARRAYSYM)
             {
                 List<EXPR> items = new List<EXPR>(Items(value.Kind == EXPRKIND.ARRINIT ? (value as EXPRARRINIT).ArgumentsExpr : null));
-                w.Write(value.Kind == EXPRKIND.ARRINIT ? items.Count : -1);
+                w.Write(value.Kind == EXPRKIND.CONSTANT ? -1 : items.Count);
                 items.ForEach(item => WriteValue(w, (type as ARRAYSYM).ElementTypeSym, item));
             }
             else if (type.IsPredefType(PREDEFTYPE.TYPE) || type.IsPredefType(PREDEFTYPE.STRING))
@@ -810,9 +810,10 @@ namespace Pelnorex
                     return GetObjectValue((expr as EXPRCAST).Operand);
                 case EXPRKIND.TYPEOF:
                     return SymUtil.GetSystemTypeFromSym((expr as EXPRTYPEOF).SourceTypeSym, null, null);
+                case EXPRKIND.NEWARRAY:
                 case EXPRKIND.ARRINIT:
                     Type elementType = SymUtil.GetSystemTypeFromSym((expr.TypeSym as ARRAYSYM).ElementTypeSym, null, null);
-                    List<EXPR> items = new List<EXPR>(Items((expr as EXPRARRINIT).ArgumentsExpr));
+                    List<EXPR> items = new List<EXPR>(Items(expr.Kind == EXPRKIND.ARRINIT ? (expr as EXPRARRINIT).ArgumentsExpr : null));
                     Array array = Array.CreateInstance(elementType is TypeBuilder ? typeof(object) : elementType, items.Count);
                     for (int i = 0; i < items.Count; ++i)
                     {

@@ -225,6 +225,13 @@ namespace Pelnorex
                         return ok;
                     }
                     break;
+                case EXPRKIND.NEWARRAY:
+                    // Without an initializer only an empty array has constant contents.
+                    if (arg.AsBIN.Operand1.IsZero(false))
+                    {
+                        return true;
+                    }
+                    break;
             }
             if (arg.IsOK)
             {

@@ -23,7 +23,7 @@ public class TagAttribute : Attribute {
   public TagAttribute(string s) { S = s; }
   public AttributeTargets On { get { return AttributeTargets.Field; } set { S += value; } }
 }
-[Tag(""gen"")] class G<[Tag(""T"")] T> { public void M<[Tag(""U"")] U>() { } }
+[Tag(""gen"", A = new int[0])] class G<[Tag(""T"")] T> { public void M<[Tag(""U"")] U>() { } }
 [return: Tag(""dr"")] public delegate int Dl(int x);
 [Late] class P {
   [Tag(""f"", V = 3, T = typeof(string), A = new int[] { 1, 2 }, On = AttributeTargets.Enum, K = Kind.B)] public int F = 0;
@@ -45,7 +45,7 @@ public class TagAttribute : Attribute {
     Console.WriteLine(S(r.ReturnParameter.GetCustomAttributes(false)) + S(ps[0].GetCustomAttributes(false)) + ps[0].Name + S(typeof(Dl).GetMethod(""Invoke"").ReturnParameter.GetCustomAttributes(false)));
     Console.WriteLine(ps[1].IsOptional + "" "" + ps[1].DefaultValue + "" "" + ps[2].IsIn + ps[2].IsOut + "" "" + ps[3].DefaultValue + "" "" + ps[4].IsDefined(typeof(ParamArrayAttribute), false));
     Console.WriteLine(p.GetConstructors()[0].GetParameters()[0].Name);
-    Console.WriteLine(S(typeof(G<>).GetCustomAttributes(false)) + S(typeof(G<>).GetGenericArguments()[0].GetCustomAttributes(false)) + S(typeof(G<>).GetMethod(""M"").GetGenericArguments()[0].GetCustomAttributes(false)));
+    Console.WriteLine(((TagAttribute)typeof(G<>).GetCustomAttributes(false)[0]).A.Length + S(typeof(G<>).GetCustomAttributes(false)) + S(typeof(G<>).GetGenericArguments()[0].GetCustomAttributes(false)) + S(typeof(G<>).GetMethod(""M"").GetGenericArguments()[0].GetCustomAttributes(false)));
     Console.WriteLine(S(p.Module.GetCustomAttributes(false)) + S(p.Assembly.GetCustomAttributes(typeof(TagAttribute), false)) + "" "" + p.Assembly.GetName().Version);
     foreach (Type t in new Type[] { typeof(AssemblyTitleAttribute), typeof(System.Runtime.CompilerServices.RuntimeCompatibilityAttribute) })
       Console.Write(p.Assembly.GetCustomAttributes(t, false).Length);
@@ -62,7 +62,7 @@ class LateAttribute : Attribute { }
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha\ngen;T;U;\nmod;asm; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha\n0gen;T;U;\nmod;asm; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
             }
         }
 
