@@ -665,6 +665,10 @@ namespace Pelnorex
             {
                 compiler.Error(tree, CSCERRID.ERR_ThisInBadContext);
             }
+            else if (implicitThis)
+            {
+                CheckCapture(thisPointer, tree);
+            }
             return obj;
         }
 
