@@ -2149,6 +2149,10 @@ namespace Pelnorex
             DefineParams(meth, node.ParametersNode, meth);
             if (generic != null)
             {
+                if ((meth.IsOverride || iface != null) && (node as METHODNODE).ConstraintsNode != null)
+                {
+                    compiler.Error(errNode, CSCERRID.ERR_OverrideWithConstraints);
+                }
                 DefineConstraints(meth.TypeVariables, (node as METHODNODE).ConstraintsNode, meth, meth);
                 ResolveTypeVars(meth.TypeVariables);
             }

@@ -70,6 +70,9 @@ namespace Pelnorex.Tests
         [InlineData("class B { B(int x) { } } class X : B { }", "d.cs(1,32): error CS0122: 'B.B(int)' is not accessible because of its protection level")]
         [InlineData("interface IA { int M(); } interface IB { int M(); } interface ID : IA, IB { } class C { static void F(ID d) { d.M(); } }",
             "d.cs(1,113): error CS0121: The call is ambiguous between these methods or properties: 'IA.M()' and 'IB.M()'")]
+        [InlineData("class B { public virtual void M<T>() where T : System.IDisposable { } } class D : B { public override void M<T>() where T : System.IDisposable { } } interface I { void N<T>() where T : class; } class E : I { void I.N<T>() where T : class { } }",
+            "d.cs(1,108): error CS0460: Override methods and explicit interface implementations inherit their constraints from the base method and cannot state them\n"
+            + "d.cs(1,216): error CS0460: Override methods and explicit interface implementations inherit their constraints from the base method and cannot state them")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
