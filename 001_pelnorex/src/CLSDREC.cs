@@ -3187,6 +3187,7 @@ namespace Pelnorex
                     if (impl.IsMETHSYM)
                     {
                         MakeImplVirtual(impl as METHSYM, agg);
+                        CheckImplConstraints(impl as METHSYM, sym as METHSYM, iface, agg);
                         if ((impl as METHSYM).ConditionalSymbolNameList != null && (impl as METHSYM).ConditionalSymbolNameList.Count > 0)
                         {
                             compiler.ErrorRef(ErrNodeOf(impl) ?? ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_InterfaceImplementedByConditional, new ErrArgRef(impl), new ErrArgRef(sym), new ErrArgRef(agg));
@@ -3207,6 +3208,31 @@ namespace Pelnorex
                         MakeImplVirtual((impl as EVENTSYM).AddMethodSym, agg);
                         MakeImplVirtual((impl as EVENTSYM).RemoveMethodSym, agg);
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The type parameters of an implicit implementation need the constraints of the interface
+        /// method's, with the type arguments of both substituted.
+        /// </summary>
+        private void CheckImplConstraints(METHSYM impl, METHSYM ifaceMeth, AGGTYPESYM iface, AGGSYM agg)
+        {
+            AGGTYPESYM owner = agg.GetThisType();
+            while (owner.GetAggregate() != impl.ClassSym)
+            {
+                owner = owner.GetBaseClass();
+            }
+            // object, and the ValueType an imported struct constraint comes with, add nothing.
+            Predicate<TYPESYM> kept = b => !b.IsPredefType(PREDEFTYPE.OBJECT) && !b.IsPredefType(PREDEFTYPE.VALUE);
+            for (int i = 0; i < TypeArray.Size(impl.TypeVariables); ++i)
+            {
+                TYVARSYM var = impl.TypeVariables.ItemAsTYVARSYM(i), ifaceVar = ifaceMeth.TypeVariables.ItemAsTYVARSYM(i);
+                List<TYPESYM> bounds = SymMgr.SubstTypeArray(var.BoundArray ?? BSYMMGR.EmptyTypeArray, owner.AllTypeArguments, impl.TypeVariables).List.FindAll(kept);
+                List<TYPESYM> ifaceBounds = SymMgr.SubstTypeArray(ifaceVar.BoundArray ?? BSYMMGR.EmptyTypeArray, iface.AllTypeArguments, impl.TypeVariables).List.FindAll(kept);
+                if (var.Constraints != ifaceVar.Constraints || bounds.Count != ifaceBounds.Count || !bounds.TrueForAll(ifaceBounds.Contains))
+                {
+                    compiler.ErrorRef(ErrNodeOf(var) ?? ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_ImplBadConstraints, new ErrArgRef(var.Name), new ErrArgRef(impl), new ErrArgRef(ifaceVar.Name), new ErrArgRef(ifaceMeth));
                 }
             }
         }

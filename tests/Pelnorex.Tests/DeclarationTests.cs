@@ -73,6 +73,9 @@ namespace Pelnorex.Tests
         [InlineData("class B { public virtual void M<T>() where T : System.IDisposable { } } class D : B { public override void M<T>() where T : System.IDisposable { } } interface I { void N<T>() where T : class; } class E : I { void I.N<T>() where T : class { } }",
             "d.cs(1,108): error CS0460: Override methods and explicit interface implementations inherit their constraints from the base method and cannot state them\n"
             + "d.cs(1,216): error CS0460: Override methods and explicit interface implementations inherit their constraints from the base method and cannot state them")]
+        [InlineData("interface I { string M<T>() where T : class; } class C : I { public string M<T>() where T : struct { return \"\"; } }",
+            "d.cs(1,78): error CS0425: The constraints of the type parameter 'T' of the method 'C.M<T>()' must equal those of the type parameter 'T' of the interface method 'I.M<T>()'; an explicit interface implementation may be used instead\n"
+            + "d.cs(1,76): (Location of the symbol related to the previous error)\nd.cs(1,22): (Location of the symbol related to the previous error)")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
