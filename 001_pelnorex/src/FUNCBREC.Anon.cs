@@ -171,6 +171,11 @@ namespace Pelnorex
                 else if (ret.IsVOIDSYM)
                 {
                     EXPR e = lambda.HasExpressionBody ? BindExpr(exprNode, true) : QueryOutputBody(lambda, let);
+                    if (lambda.HasExpressionBody && e.IsOK && !IsStatementExpression(exprNode))
+                    {
+                        compiler.Error(exprNode, CSCERRID.ERR_IllegalStatement);
+                        e = NewError(exprNode);
+                    }
                     list.Add(NewStmtExpr(e.Kind == EXPRKIND.MEMGRP || e.Kind == EXPRKIND.CLASS ? CheckValue(e) : e, exprNode));
                 }
                 else

@@ -192,27 +192,30 @@ namespace Pelnorex
         // Expression statements and declarations
         //------------------------------------------------------------
 
-        private EXPRSTMT BindExprStatement(EXPRSTMTNODE node)
+        /// <summary>
+        /// Only calls, object creations, assignments and increments or decrements may stand as
+        /// statements (or as the body of an expression lambda of a void delegate).
+        /// </summary>
+        private static bool IsStatementExpression(BASENODE e)
         {
-            BASENODE e = node.ArgumentsNode;
-            bool ok;
             switch (e.Kind)
             {
                 case NODEKIND.CALL:
                 case NODEKIND.NEW:
-                    ok = true;
-                    break;
+                    return true;
                 case NODEKIND.BINOP:
-                    ok = e.Op >= OPERATOR.ASSIGN && e.Op <= OPERATOR.RSHIFTEQ;
-                    break;
+                    return e.Op >= OPERATOR.ASSIGN && e.Op <= OPERATOR.RSHIFTEQ;
                 case NODEKIND.UNOP:
-                    ok = e.Op >= OPERATOR.PREINC && e.Op <= OPERATOR.POSTDEC;
-                    break;
+                    return e.Op >= OPERATOR.PREINC && e.Op <= OPERATOR.POSTDEC;
                 default:
-                    ok = false;
-                    break;
+                    return false;
             }
-            if (!ok)
+        }
+
+        private EXPRSTMT BindExprStatement(EXPRSTMTNODE node)
+        {
+            BASENODE e = node.ArgumentsNode;
+            if (!IsStatementExpression(e))
             {
                 compiler.Error(e, CSCERRID.ERR_IllegalStatement);
                 return null;
