@@ -76,16 +76,36 @@ namespace Pelnorex
             }
             else
             {
+                // Each mismatched parameter is reported in detail before the conversion itself.
+                bool mismatch = false;
                 for (int i = 0; i < ps.Count; i++)
                 {
                     PARAMMODSYM mod = ps[i] as PARAMMODSYM;
                     bool isRef = (pnodes[i].Flags & NODEFLAGS.PARAM_REF) != 0, isOut = (pnodes[i].Flags & NODEFLAGS.PARAM_OUT) != 0;
                     TYPESYM declared = pnodes[i].TypeNode == null ? null : BindType(pnodes[i].TypeNode);
-                    if ((mod == null ? isRef || isOut : mod.IsOut != isOut || mod.IsRef != isRef)
-                        || declared != null && !declared.IsERRORSYM && declared != (mod == null ? ps[i] : mod.ParamTypeSym))
+                    string keyword = isRef ? "ref" : isOut ? "out" : "";
+                    if (mod != null && (mod.IsOut != isOut || mod.IsRef != isRef))
                     {
-                        return AnonError(report, tree, CSCERRID.ERR_CantConvAnonMethParams, new ErrArg(src.TypeSym), new ErrArg(del));
+                        AnonError(report, pnodes[i].NameNode, CSCERRID.ERR_BadParamRef, new ErrArg(i + 1), new ErrArg(mod.IsOut ? "out" : "ref"));
                     }
+                    else if (mod == null && (isRef || isOut))
+                    {
+                        AnonError(report, pnodes[i].NameNode, CSCERRID.ERR_BadParamExtraRef, new ErrArg(i + 1), new ErrArg(keyword));
+                    }
+                    else if (declared != null && !declared.IsERRORSYM && declared != (mod == null ? ps[i] : mod.ParamTypeSym))
+                    {
+                        keyword = mod == null ? "" : keyword + " ";
+                        AnonError(report, pnodes[i].NameNode, CSCERRID.ERR_BadParamType, new ErrArg(i + 1), new ErrArg(keyword), new ErrArg(declared), new ErrArg(keyword), new ErrArg(mod == null ? ps[i] : mod.ParamTypeSym));
+                    }
+                    else
+                    {
+                        continue;
+                    }
+                    mismatch = true;
+                }
+                if (mismatch)
+                {
+                    return AnonError(report, tree, CSCERRID.ERR_CantConvAnonMethParams, new ErrArg(src.TypeSym), new ErrArg(del));
                 }
             }
             AnonMethInfo info = NewAnonInfo(node);

@@ -116,6 +116,8 @@ class P {
         [InlineData("public partial void F();", "(3,21): error CS0750:")]
         [InlineData("struct S { int v; Action Inc() { return delegate { v++; }; } }", "(3,52): error CS1673:")]
         [InlineData("static void F() { int x = 1; Action a = () => x + 1; }", "(3,49): error CS0201:")]
+        [InlineData("static void F() { Action<int> d = delegate(string s) { }; }", "(3,51): error CS1678:")]
+        [InlineData("static void F() { Action<int> d = (ref int x) => { }; }", "(3,44): error CS1677:")]
         public void ErrorIsReported(string member, string expected)
         {
             string source = "using System; using System.Collections; using System.Linq; using System.Linq.Expressions;\npartial class C {\n" + member + "\n}\n";
