@@ -700,6 +700,10 @@ namespace Pelnorex
                 compiler.Error(tree, CSCERRID.ERR_ObjectProhibited, new ErrArg(meth));
                 return NewError(tree);
             }
+            if (obj != null && (obj.Flags & EXPRFLAG.IMPLICITTHIS) != 0)
+            {
+                CheckCapture(thisPointer, tree);
+            }
             return NewDelegate(tree, delType, new MethWithInst(meth, best.MethPropWithInst.AggTypeSym, best.MethPropWithInst.TypeArguments), obj);
         }
 
