@@ -66,7 +66,7 @@ namespace Pelnorex
             }
             if (expr.Kind == EXPRKIND.MEMGRP)
             {
-                compiler.Error(tree, CSCERRID.ERR_MethGrpToNonDel, new ErrArg((expr as EXPRMEMGRP).Name), new ErrArg(type));
+                compiler.Error(tree, type.IsDelegateType() ? CSCERRID.ERR_MethDelegateMismatch : CSCERRID.ERR_MethGrpToNonDel, new ErrArg((expr as EXPRMEMGRP).Name), new ErrArg(type));
             }
             else if (expr.TypeSym.IsANONMETHSYM || expr.TypeSym.IsLAMBDAEXPRSYM)
             {
@@ -673,6 +673,11 @@ namespace Pelnorex
             {
                 return null;
             }
+            if ((flags & ConvFlags.NoError) == 0 && !DelegateParamsMatch(args, best.ParameterTypes, 0))
+            {
+                compiler.Error(tree, CSCERRID.ERR_MethDelegateMismatch, new ErrArg(grp.Name), new ErrArg(delType));
+                return NewError(tree);
+            }
             METHSYM meth = best.MethPropWithInst.Sym as METHSYM;
             TYPESYM ret = SymMgr.SubstType(meth.ReturnTypeSym, best.MethPropWithInst.AggTypeSym.AllTypeArguments, best.MethPropWithInst.TypeArguments);
             TYPESYM delRet = SymMgr.SubstType(invoke.ReturnTypeSym, delType);
@@ -701,6 +706,22 @@ namespace Pelnorex
                 return NewError(tree);
             }
             return NewDelegate(tree, delType, new MethWithInst(meth, best.MethPropWithInst.AggTypeSym, best.MethPropWithInst.TypeArguments), obj);
+        }
+
+        /// <summary>
+        /// Whether each delegate parameter type (the types of args) is the method's parameter type
+        /// from index skip on, or converts to it by reference.
+        /// </summary>
+        private bool DelegateParamsMatch(List<EXPR> args, TypeArray methPs, int skip)
+        {
+            for (int i = 0; i < args.Count; i++)
+            {
+                if (args[i].TypeSym != methPs[i + skip] && !(args[i].TypeSym.IsReferenceType() && IsImplicitTypeConv(args[i].TypeSym, methPs[i + skip])))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         private EXPR NewDelegate(BASENODE tree, AGGTYPESYM delType, MethWithInst mwi, EXPR obj)

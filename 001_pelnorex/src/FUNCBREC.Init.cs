@@ -200,7 +200,8 @@ namespace Pelnorex
         private EXPR ExtensionToDelegate(EXPRMEMGRP grp, AGGTYPESYM delType, TYPESYM delRet, List<EXPR> args, ConvFlags flags, BASENODE tree)
         {
             EXPRCALL call = BindExtensionCall(tree, grp, args) as EXPRCALL;
-            if (call == null || !grp.ObjectExpr.TypeSym.IsReferenceType() || call.TypeSym != delRet && !(call.TypeSym.IsReferenceType() && IsImplicitTypeConv(call.TypeSym, delRet)))
+            if (call == null || !grp.ObjectExpr.TypeSym.IsReferenceType() || call.TypeSym != delRet && !(call.TypeSym.IsReferenceType() && IsImplicitTypeConv(call.TypeSym, delRet))
+                || (flags & ConvFlags.NoError) == 0 && !DelegateParamsMatch(args, SymMgr.SubstTypeArray(call.MethodWithInst.MethSym.ParameterTypes, call.MethodWithInst.AggTypeSym.AllTypeArguments, call.MethodWithInst.TypeArguments), 1))
             {
                 return null;
             }
