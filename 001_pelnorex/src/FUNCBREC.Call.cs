@@ -393,6 +393,7 @@ namespace Pelnorex
                 if (argType.IsANONMETHSYM || argType.IsLAMBDAEXPRSYM || args[i].Kind == EXPRKIND.MEMGRP)
                 {
                     anons.Add(i);
+                    InferFromParamTypes(pts[i], args[i] as EXPRANONMETH, bounds);
                 }
                 else if (argType != null && !argType.IsNULLSYM && !argType.IsMETHGRPSYM && !argType.IsERRORSYM)
                 {
@@ -430,6 +431,30 @@ namespace Pelnorex
                 }
             }
             return FixBounds(meth, bounds, false) ?? (!expand && args.Count == ps.Count && ExpandParams(meth, ps, args.Count) != null ? InferTypeArgs(meth, type, args, true) : null);
+        }
+
+        /// <summary>
+        /// The explicitly given parameter types of an anonymous function bound the delegate's
+        /// parameter types exactly.
+        /// </summary>
+        private void InferFromParamTypes(TYPESYM param, EXPRANONMETH anon, List<TYPESYM>[] bounds)
+        {
+            AGGTYPESYM del = ExpressionTreeDelegate(param) ?? param as AGGTYPESYM;
+            METHSYM invoke = anon == null || del == null || !del.IsDelegateType() ? null
+                : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            List<BASENODE> pnodes = invoke == null ? null : new List<BASENODE>(Items((anon.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE).ArgumentsNode));
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors = true;
+            for (int i = 0; pnodes != null && pnodes.Count == invoke.ParameterTypes.Count && i < pnodes.Count; i++)
+            {
+                TYPESYM declared = (pnodes[i] as PARAMETERNODE).TypeNode == null ? null : BindType((pnodes[i] as PARAMETERNODE).TypeNode);
+                TYPESYM p = SymMgr.SubstType(invoke.ParameterTypes[i], del);
+                if (declared != null && !declared.IsERRORSYM)
+                {
+                    InferFrom(p.IsPARAMMODSYM ? (p as PARAMMODSYM).ParamTypeSym : p, declared, bounds);
+                }
+            }
+            compiler.Controller.SuppressErrors = suppressed;
         }
 
         /// <summary>
