@@ -536,7 +536,7 @@ namespace Pelnorex
                         continue;
                     }
                     METHPROPSYM mp = sym as METHPROPSYM;
-                    if (mp != null && (mp.IsOverride || sym.IsMETHSYM && ((sym as METHSYM).IsAnyAccessor || (sym as METHSYM).IsCtor || (sym as METHSYM).IsInstanceExtensionMethod || (sym as METHSYM).PartialMethodImplSym != null)))
+                    if (mp != null && (mp.IsOverride || sym.IsMETHSYM && ((sym as METHSYM).IsAnyAccessor || (sym as METHSYM).IsCtor || (sym as METHSYM).PartialMethodImplSym != null)))
                     {
                         continue;
                     }
