@@ -188,6 +188,12 @@ namespace Pelnorex
                 {
                     continue;
                 }
+                METHSYM meth = best.MethPropWithInst.Sym as METHSYM;
+                if (TypeArray.Size(meth.TypeVariables) > 0
+                    && !compiler.ClsDeclRec.CheckConstraints(meth, meth.TypeVariables, best.MethPropWithInst.TypeArguments, best.MethPropWithInst.AggTypeSym.AllTypeArguments, tree))
+                {
+                    return NewError(tree);
+                }
                 return BuildCall(tree, best, null, allArgs, false);
             }
             return null;
@@ -199,7 +205,15 @@ namespace Pelnorex
         /// </summary>
         private EXPR ExtensionToDelegate(EXPRMEMGRP grp, AGGTYPESYM delType, TYPESYM delRet, List<EXPR> args, ConvFlags flags, BASENODE tree)
         {
-            EXPRCALL call = BindExtensionCall(tree, grp, args) as EXPRCALL;
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors |= (flags & ConvFlags.NoError) != 0;
+            EXPR bound = BindExtensionCall(tree, grp, args);
+            compiler.Controller.SuppressErrors = suppressed;
+            if (bound != null && !bound.IsOK)
+            {
+                return (flags & ConvFlags.NoError) != 0 ? null : bound;
+            }
+            EXPRCALL call = bound as EXPRCALL;
             if (call == null || !grp.ObjectExpr.TypeSym.IsReferenceType() || call.TypeSym != delRet && !(call.TypeSym.IsReferenceType() && IsImplicitTypeConv(call.TypeSym, delRet))
                 || (flags & ConvFlags.NoError) == 0 && !DelegateParamsMatch(args, SymMgr.SubstTypeArray(call.MethodWithInst.MethSym.ParameterTypes, call.MethodWithInst.AggTypeSym.AllTypeArguments, call.MethodWithInst.TypeArguments), 1))
             {

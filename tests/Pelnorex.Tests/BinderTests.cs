@@ -86,10 +86,11 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { Make(); }", "(6,19): error CS0411")]
         [InlineData("static void T() { Make<int, int>(); }", "(6,19): error CS0305")]
         [InlineData("static void T() { CRef x = null; G0<int> y = null; }", "(6,19): error CS0305|(6,34): error CS0308")]
+        [InlineData("static void T() { \"s\".Ext(); }", "(6,23): error CS0453")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"
-                + "class CNew<T> where T : new() { } class CBase<T> where T : B { } class G0 { }",
+                + "class CNew<T> where T : new() { } class CBase<T> where T : B { } class G0 { } static class XE { public static void Ext<T>(this T t) where T : struct { } }",
                 member + " static void G<T>() where T : I { } static void Pair<T>(T a, T b) { } static T Make<T>() { return default(T); }"));
         }
 
