@@ -726,6 +726,11 @@ namespace Pelnorex
 
         private EXPR NewDelegate(BASENODE tree, AGGTYPESYM delType, MethWithInst mwi, EXPR obj)
         {
+            if (mwi.MethSym.IsPartialMethod && mwi.MethSym.HasNoBody)
+            {
+                compiler.Error(tree, CSCERRID.ERR_DelegateOnConditional, new ErrArg(mwi.MethSym));
+                return NewError(tree);
+            }
             bool isBase = IsBase(obj);
             if (obj != null && isBase)
             {

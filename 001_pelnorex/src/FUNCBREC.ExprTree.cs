@@ -259,6 +259,11 @@ namespace Pelnorex
                 case EXPRKIND.CALL:
                     {
                         EXPRCALL call = expr as EXPRCALL;
+                        if (IsConditionalCallDropped(call.MethodWithInst.MethSym))
+                        {
+                            compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
+                            return NewError(tree);
+                        }
                         List<EXPR> args = ListToArray(call.ArgumentsExpr).ConvertAll(a => ToTree(a, exprType, tree));
                         EXPRARRINIT argArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
                         argArray.DimSizes.Add(args.Count);
