@@ -726,7 +726,7 @@ namespace Pelnorex
 
         private EXPR NewDelegate(BASENODE tree, AGGTYPESYM delType, MethWithInst mwi, EXPR obj)
         {
-            if (mwi.MethSym.IsPartialMethod && mwi.MethSym.HasNoBody)
+            if (mwi.MethSym.IsPartialMethod && mwi.MethSym.HasNoBody || mwi.MethSym.ConditionalSymbolNameList != null && mwi.MethSym.ConditionalSymbolNameList.Count > 0)
             {
                 compiler.Error(tree, CSCERRID.ERR_DelegateOnConditional, new ErrArg(mwi.MethSym));
                 return NewError(tree);

@@ -118,6 +118,7 @@ class P {
         [InlineData("static void F() { var a = new C { 1 }; }", "(3,33): error CS1922:")]
         [InlineData("partial void F(); partial void F() { } partial void F() { }", "(3,53): error CS0757:")]
         [InlineData("partial void M(); void F() { Action a = M; }", "(3,41): error CS1618:")]
+        [InlineData("[System.Diagnostics.Conditional(\"NOPE\")] static void M() { } static void F() { Action a = M; }", "(3,91): error CS1618:")]
         [InlineData("[System.Diagnostics.Conditional(\"NOPE\")] static void M() { } static void F() { Expression<Action> e = () => M(); }", "(3,109): error CS0834:")]
         [InlineData("public partial void F();", "(3,21): error CS0750:")]
         public void ErrorIsReported(string member, string expected)
