@@ -437,6 +437,12 @@ namespace Pelnorex
             foreach (AnonMethInfo info in anonMethods)
             {
                 Frame frame = frames[info];
+                // A call of a dropped [Conditional] method as an expression body is left out, as its statement would be.
+                EXPRSTMTAS only = info.BodyBlockExpr.StatementsExpr as EXPRSTMTAS;
+                if (only != null && only.Expr.Kind == EXPRKIND.CALL && IsConditionalCallDropped((only.Expr as EXPRCALL).MethodWithInst.MethSym))
+                {
+                    info.BodyBlockExpr.StatementsExpr = null;
+                }
                 RewriteStmts(info.BodyBlockExpr, frame);
                 METHINFO mi = new METHINFO();
                 mi.MethodSym = info.MethodSym;
