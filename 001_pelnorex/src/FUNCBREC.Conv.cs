@@ -694,6 +694,11 @@ namespace Pelnorex
             {
                 return New<EXPRWRAP>(EXPRKIND.WRAP, tree, delType);
             }
+            if (TypeArray.Size(meth.TypeVariables) > 0
+                && !compiler.ClsDeclRec.CheckConstraints(meth, meth.TypeVariables, best.MethPropWithInst.TypeArguments, best.MethPropWithInst.AggTypeSym.AllTypeArguments, tree))
+            {
+                return NewError(tree);
+            }
             EXPR obj = meth.IsStatic ? null : grp.ObjectExpr;
             if (!meth.IsStatic && obj == null)
             {

@@ -87,6 +87,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { Make<int, int>(); }", "(6,19): error CS0305")]
         [InlineData("static void T() { CRef x = null; G0<int> y = null; }", "(6,19): error CS0305|(6,34): error CS0308")]
         [InlineData("static void T() { \"s\".Ext(); }", "(6,23): error CS0453")]
+        [InlineData("static void T() { System.Action<string> a = XE.Ext; }", "(6,48): error CS0453")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"
