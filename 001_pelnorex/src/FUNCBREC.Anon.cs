@@ -184,7 +184,7 @@ namespace Pelnorex
                 BASENODE exprNode = lambda.ExpressionNode ?? lambda;
                 if (ret == null)
                 {
-                    EXPR e = lambda.HasExpressionBody ? BindRValue(exprNode) : QueryOutputBody(lambda, let);
+                    EXPR e = lambda.HasExpressionBody ? BindLambdaBody(lambda) : QueryOutputBody(lambda, let);
                     info.ReturnTypeSym = e.TypeSym;
                     list.Add(NewStmtExpr(e.Kind == EXPRKIND.MEMGRP || e.TypeSym.IsNULLSYM || e.TypeSym.IsANONMETHSYM || e.TypeSym.IsLAMBDAEXPRSYM ? NewError(exprNode) : e, exprNode));
                 }
@@ -202,7 +202,7 @@ namespace Pelnorex
                 {
                     EXPRRETURN r = New<EXPRRETURN>(EXPRKIND.RETURN, exprNode, null);
                     r.CurrentScopeSym = curScope;
-                    r.ObjectExpr = MustConvert(lambda.HasExpressionBody ? BindRValue(exprNode) : QueryOutputBody(lambda, let), ret, exprNode);
+                    r.ObjectExpr = MustConvert(lambda.HasExpressionBody ? BindLambdaBody(lambda) : QueryOutputBody(lambda, let), ret, exprNode);
                     list.Add(r);
                 }
             }

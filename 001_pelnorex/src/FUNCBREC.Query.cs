@@ -20,13 +20,30 @@ namespace Pelnorex
 
         private EXPR BindQuerySource(FROMCLAUSENODE from)
         {
-            EXPR source = BindRValue(from.ExpressionNode);
+            return QueryCast(from, BindRValue(from.ExpressionNode));
+        }
+
+        /// <summary>
+        /// source.Cast&lt;T&gt;() when the range variable of from has a type T.
+        /// </summary>
+        private EXPR QueryCast(FROMCLAUSENODE from, EXPR source)
+        {
             if (!source.IsOK || from.ParameterNode.TypeNode == null)
             {
                 return source;
             }
             TYPESYM type = BindType(from.ParameterNode.TypeNode);
             return type.IsERRORSYM ? NewError(from) : QueryCall(from, source, "Cast", SymMgr.AllocParams(type));
+        }
+
+        /// <summary>
+        /// The body of an expression lambda; the collection of a second from is cast by QueryCast.
+        /// </summary>
+        private EXPR BindLambdaBody(LAMBDAEXPRNODE lambda)
+        {
+            FROMCLAUSENODE2 from = lambda.ParentNode as FROMCLAUSENODE2;
+            EXPR body = BindRValue(lambda.ExpressionNode);
+            return from != null && from.ExpressionNode == lambda ? QueryCast(from, body) : body;
         }
 
         private EXPR BindQueryBody(BASENODE body, EXPR current)
