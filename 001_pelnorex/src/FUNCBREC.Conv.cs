@@ -765,6 +765,10 @@ namespace Pelnorex
                 }
                 return result;
             }
+            if (arg.Kind == EXPRKIND.ANONMETH || arg.Kind == EXPRKIND.LAMBDAEXPR)
+            {
+                return MustConvert(arg, delType, tree);
+            }
             if (arg.TypeSym.IsDelegateType())
             {
                 METHSYM invoke = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), arg.TypeSym.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
