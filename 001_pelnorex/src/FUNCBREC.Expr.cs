@@ -903,7 +903,7 @@ namespace Pelnorex
                 else
                 {
                     EXPR elem = BindRValue(item);
-                    elem = elem.IsOK ? MustConvert(elem, array.ElementTypeSym, item) : elem;
+                    elem = elem.IsOK && !array.ElementTypeSym.IsIMPLICITTYPESYM ? MustConvert(elem, array.ElementTypeSym, item) : elem;
                     ok &= elem.IsOK;
                     elems.Add(elem);
                 }

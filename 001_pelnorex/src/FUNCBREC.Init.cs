@@ -107,16 +107,14 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// new[] { ... }: the element type is the element type all others convert to.
+        /// new[] { ... } (or new[,] and so on): the element type is the element type all others convert to.
         /// </summary>
         private EXPR BindImplicitArray(NEWNODE node)
         {
             List<EXPR> elems = new List<EXPR>();
-            foreach (BASENODE item in InitializerItems(node.InitialNode))
-            {
-                elems.Add(BindRValue(item));
-            }
-            if (!elems.TrueForAll(e => e.IsOK))
+            int rank = (node.TypeNode as ARRAYTYPENODE).Dimensions;
+            EXPRARRINIT init = New<EXPRARRINIT>(EXPRKIND.ARRINIT, node, null);
+            if (!BindArrayInitLevel(node.InitialNode as UNOPNODE, SymMgr.GetArray(SymMgr.GetImplicitType(), rank), 0, init.DimSizes, elems))
             {
                 return NewError(node);
             }
@@ -147,9 +145,7 @@ namespace Pelnorex
                 compiler.Error(node, CSCERRID.ERR_NoBestTypeForArray);
                 return NewError(node);
             }
-            ARRAYSYM array = SymMgr.GetArray(best, 1);
-            EXPRARRINIT init = New<EXPRARRINIT>(EXPRKIND.ARRINIT, node, array);
-            init.DimSizes.Add(elems.Count);
+            init.TypeSym = SymMgr.GetArray(best, rank);
             init.ArgumentsExpr = MakeList(elems.ConvertAll(e => Convert(e, best, ConvFlags.None, node)));
             return init;
         }

@@ -101,6 +101,7 @@ class P {
         [InlineData("", "IQueryable<int> q = new[] { 1, 2, 3 }.AsQueryable(), r = from x in q let y = x * 2 where y > 4 select x + y, s = from x in q from y in q where y > x select x * y; Console.Write(r.Sum() + \" \" + s.Sum());", "9 11")]
         [InlineData("", "System.Collections.ArrayList a = new System.Collections.ArrayList { 1, 2 }; var q = from int x in a from int y in a join int z in a on y equals z select x * 10 + y; Console.Write(string.Join(\",\", q.Select(v => v.ToString()).ToArray()));", "11,12,21,22")]
         [InlineData("", "int k = 2; Func<int> f = new Func<int>(() => 40 + k); Action a = new Action(delegate { Console.Write(k); }); a(); Console.Write(f());", "242")]
+        [InlineData("", "var a = new[,] { { 1, 2L }, { 3, 4 } }; Console.Write(a.GetType() + \" \" + a[1, 0]);", "System.Int64[,] 3")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
