@@ -365,6 +365,7 @@ namespace Pelnorex
                 case EXPRKIND.AS:
                     return Factory(tree, exprType, expr.Kind == EXPRKIND.IS ? "TypeIs" : "TypeAs", ToTree((expr as EXPRBINOP).Operand1, exprType, tree), TypeOf((expr as EXPRBINOP).Operand2.TypeSym, tree));
                 case EXPRKIND.ASSG:
+                case EXPRKIND.SEQREV:
                     compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_ExprTreeContainsAssignment);
                     return NewError(tree);
                 case EXPRKIND.ZEROINIT:

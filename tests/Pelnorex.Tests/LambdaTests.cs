@@ -129,6 +129,7 @@ class P {
         [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
         [InlineData("static void F() { Expression<Func<int, int>> e = x => { return x; }; }", "(3,52): error CS0834:")]
         [InlineData("int X; static void F() { Expression<Action<C>> e = c => c.X = 1; }", "(3,61): error CS0832:")]
+        [InlineData("static void F() { Expression<Func<int, int>> e = x => x++; }", "(3,56): error CS0832:")]
         [InlineData("static void F() { var a = new { F }; }", "(3,33): error CS0746:")]
         [InlineData("static void F() { var a = new C { 1 }; }", "(3,33): error CS1922:")]
         [InlineData("partial void F(); partial void F() { } partial void F() { }", "(3,53): error CS0757:")]
