@@ -734,7 +734,22 @@ namespace Pelnorex
             }
             if (d.This != null)
             {
-                list.Add(NewStmtExpr(Assign(FieldOf(NewLocalExpr(d.Local, null), d.This, d.Type), NewLocalExpr(frame.This, null)), null));
+                EXPRSTMT store = NewStmtExpr(Assign(FieldOf(NewLocalExpr(d.Local, null), d.This, d.Type), NewLocalExpr(frame.This, null)), null);
+                if (methSym.IsCtor && d.Scope == outerScope && rest != null && rest.NextStatement != null)
+                {
+                    // this is not initialized before the base constructor call: store it just before the body
+                    EXPRSTMT before = rest;
+                    while (before.NextStatement.NextStatement != null)
+                    {
+                        before = before.NextStatement;
+                    }
+                    store.NextStatement = before.NextStatement;
+                    before.NextStatement = store;
+                }
+                else
+                {
+                    list.Add(store);
+                }
             }
             foreach (KeyValuePair<LOCVARSYM, MEMBVARSYM> pair in d.Fields)
             {

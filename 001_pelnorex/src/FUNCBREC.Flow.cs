@@ -14,7 +14,7 @@ namespace Pelnorex
         private readonly Dictionary<EXPRLABEL, BitSet> labelStates = new Dictionary<EXPRLABEL, BitSet>();
         private readonly HashSet<SYM> daReported = new HashSet<SYM>();
         private int daBits;
-        private bool daReport, daChanged;
+        private bool daReport, daChanged, daInAnon;
 
         private void CheckDefiniteAssignment(EXPRBLOCK block)
         {
@@ -273,7 +273,10 @@ namespace Pelnorex
                     {
                         break;
                     }
-                    CheckOutParams(st, stmt.TreeNode);
+                    if (!daInAnon)
+                    {
+                        CheckOutParams(st, stmt.TreeNode);
+                    }
                     st = null;
                     break;
                 case EXPRKIND.THROW:
@@ -542,8 +545,12 @@ namespace Pelnorex
                     return;
                 case EXPRKIND.ANONMETH:
                     {
+                        // a return of an anonymous function does not leave the method
                         BitSet inner = Copy(st);
+                        bool outer = daInAnon;
+                        daInAnon = true;
                         DAStmts((expr as EXPRANONMETH).AnonymousMethodInfo.BodyBlockExpr, ref inner);
+                        daInAnon = outer;
                         return;
                     }
             }

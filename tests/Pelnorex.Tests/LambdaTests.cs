@@ -17,7 +17,7 @@ namespace Pelnorex.Tests
                 options.CopyTo(args, 1);
                 args[args.Length - 1] = "x.cs";
                 string output = run.Compile(args);
-                return run.ExitCode != 0 ? output : run.Mono("x.exe");
+                return run.ExitCode != 0 ? output : run.Mono("--verify-all", "x.exe");
             }
         }
 
@@ -102,6 +102,8 @@ class P {
         [InlineData("", "System.Collections.ArrayList a = new System.Collections.ArrayList { 1, 2 }; var q = from int x in a from int y in a join int z in a on y equals z select x * 10 + y; Console.Write(string.Join(\",\", q.Select(v => v.ToString()).ToArray()));", "11,12,21,22")]
         [InlineData("", "int k = 2; Func<int> f = new Func<int>(() => 40 + k); Action a = new Action(delegate { Console.Write(k); }); a(); Console.Write(f());", "242")]
         [InlineData("", "var a = new[,] { { 1, 2L }, { 3, 4 } }; Console.Write(a.GetType() + \" \" + a[1, 0]);", "System.Int64[,] 3")]
+        [InlineData("class B { public B(Func<int> f) { } } class C : B { int x = 5; public Func<int> G; public C(int a) : base(() => a) { G = () => a + x; } }", "Console.Write(new C(3).G());", "8")]
+        [InlineData("struct S { public Func<int> H; public int Z; public S(int a) { H = () => a; Z = 1; } }", "Console.Write(new S(4).H());", "4")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
