@@ -422,7 +422,7 @@ namespace Pelnorex
                     TYPESYM ret = args[i].Kind == EXPRKIND.MEMGRP ? MethodGroupReturnType(args[i] as EXPRMEMGRP, ips) : InferAnonReturnType(args[i] as EXPRANONMETH, ips);
                     anons.Remove(i);
                     inferMeth = meth;
-                    if (ret != null)
+                    if (ret != null && !ret.IsVOIDSYM)
                     {
                         InferFrom(SymMgr.SubstType(invoke.ReturnTypeSym, del), ret, bounds);
                         progress = true;

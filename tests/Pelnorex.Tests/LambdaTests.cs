@@ -128,6 +128,7 @@ class P {
         [InlineData("static void F() { var a = new[] { 1, \"x\" }; }", "(3,27): error CS0826:")]
         [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
         [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
+        [InlineData("static void F() { var a = from x in new int[0] orderby F() select x; }", "(3,48): error CS1942:")]
         [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
         [InlineData("static void F() { Expression<Func<int, int>> e = x => { return x; }; }", "(3,52): error CS0834:")]
         [InlineData("int X; static void F() { Expression<Action<C>> e = c => c.X = 1; }", "(3,61): error CS0832:")]
