@@ -373,6 +373,7 @@ namespace Pelnorex
                 if (CurTok == TOKENID.CLOSECURLY) break;
                 if (CurTok == TOKENID.IDENTIFIER && PeekTok(1) == TOKENID.EQUAL)
                 {
+                    if ((init.Flags & NODEFLAGS.MOD_PROTECTED) != 0) ErrorAt(cur, CSCERRID.ERR_InvalidInitializerDeclarator);
                     NAMENODE name = ParseIdentifier();
                     int eq = NextTok();
                     list.Add(NewBinop(NODEKIND.BINOP, OPERATOR.ASSIGN, name, ParseVariableInitializer(), eq), cur);

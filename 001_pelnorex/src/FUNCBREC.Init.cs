@@ -52,7 +52,7 @@ namespace Pelnorex
                     }
                     MemberSet set = LookupMembers(obj.TypeSym, compiler.NameManager.GetPredefinedName(PREDEFNAME.ADD), 0, SYMBMASK.METHSYM, obj.TypeSym);
                     EXPR call = set.Syms.Count == 0 ? null : BindMemberSet(item, set, obj.TypeSym, target(), BSYMMGR.EmptyTypeArray, false);
-                    call = call == null ? ReportNotFound(item as NAMENODE, obj.TypeSym, set, compiler.NameManager.GetPredefinedName(PREDEFNAME.ADD))
+                    call = call == null ? ReportNotFound(item, obj.TypeSym, set, compiler.NameManager.GetPredefinedName(PREDEFNAME.ADD))
                         : args.TrueForAll(a => a.IsOK) ? BindMethodGroupCall(item, call as EXPRMEMGRP, args) : NewError(item);
                     ok &= call.IsOK;
                     seq.Add(call);

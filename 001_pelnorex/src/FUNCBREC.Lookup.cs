@@ -417,7 +417,7 @@ namespace Pelnorex
             return NewError(node);
         }
 
-        private EXPR ReportNotFound(NAMENODE node, TYPESYM type, MemberSet set, string name)
+        private EXPR ReportNotFound(BASENODE node, TYPESYM type, MemberSet set, string name)
         {
             if (set.ProtectedQualifier != null)
             {

@@ -135,6 +135,8 @@ class P {
         [InlineData("static void F() { Expression<Func<int, int>> e = x => x++; }", "(3,56): error CS0832:")]
         [InlineData("static void F() { var a = new { F }; }", "(3,33): error CS0746:")]
         [InlineData("static void F() { var a = new C { 1 }; }", "(3,33): error CS1922:")]
+        [InlineData("static void F() { int x; var a = new System.Collections.Generic.List<int> { 1, x = 2 }; }", "(3,80): error CS0747:")]
+        [InlineData("int[] A; static void F() { var a = new C { A = { 1 } }; }", "(3,50): error CS0117:")]
         [InlineData("partial void F(); partial void F() { } partial void F() { }", "(3,53): error CS0757:")]
         [InlineData("public partial void F();", "(3,21): error CS0750:")]
         [InlineData("struct S { int v; Action Inc() { return delegate { v++; }; } }", "(3,52): error CS1673:")]
