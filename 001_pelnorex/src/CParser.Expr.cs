@@ -373,10 +373,12 @@ namespace Pelnorex
                 if (CurTok == TOKENID.CLOSECURLY) break;
                 if (CurTok == TOKENID.IDENTIFIER && PeekTok(1) == TOKENID.EQUAL)
                 {
-                    if ((init.Flags & NODEFLAGS.MOD_PROTECTED) != 0) ErrorAt(cur, CSCERRID.ERR_InvalidInitializerDeclarator);
                     NAMENODE name = ParseIdentifier();
                     int eq = NextTok();
-                    list.Add(NewBinop(NODEKIND.BINOP, OPERATOR.ASSIGN, name, ParseVariableInitializer(), eq), cur);
+                    // MOD_PRIVATE: a member initializer "name = value" (not a parenthesized assignment)
+                    BASENODE member = NewBinop(NODEKIND.BINOP, OPERATOR.ASSIGN, name, ParseVariableInitializer(), eq);
+                    member.Flags |= NODEFLAGS.MOD_PRIVATE;
+                    list.Add(member, cur);
                 }
                 else list.Add(ParseVariableInitializer(), cur);
             } while (Check(TOKENID.COMMA));

@@ -43,6 +43,12 @@ namespace Pelnorex
             }
             foreach (BASENODE item in InitializerItems(init))
             {
+                if (isCollection && item.Kind == NODEKIND.BINOP && (item.Flags & NODEFLAGS.MOD_PRIVATE) != 0)
+                {
+                    compiler.Error((item as BINOPNODE).Operand1, CSCERRID.ERR_InvalidInitializerDeclarator);
+                    ok = false;
+                    continue;
+                }
                 if (isCollection)
                 {
                     List<EXPR> args = new List<EXPR>();
