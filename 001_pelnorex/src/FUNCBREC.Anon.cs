@@ -214,13 +214,14 @@ namespace Pelnorex
             ReachabilityChecker checker = new ReachabilityChecker(compiler);
             checker.SetReachability(block, !trial);
             RealizeAllGotos(block.StatementsExpr, checker);
-            if (block.ReachableEnd() && ret != null && !ret.IsVOIDSYM && errorCount == compiler.ErrorCount())
+            bool noReturn = block.ReachableEnd() && ret != null && !ret.IsVOIDSYM;
+            if (noReturn && errorCount == compiler.ErrorCount())
             {
                 compiler.Error(node, CSCERRID.ERR_AnonymousReturnExpected, new ErrArg(node.Kind == NODEKIND.LAMBDA ? SymMgr.GetLambdaExprType() : SymMgr.GetAnonMethType()), new ErrArg(info.DelegateTypeSym ?? ret));
             }
             info.HasReturnAsLeave = checker.HasReturnAsLeave;
             info.BodyBlockExpr = block;
-            bool ok = trial ? !ContainsError(block) : compiler.ErrorCount() == errors;
+            bool ok = trial ? !ContainsError(block) && !noReturn : compiler.ErrorCount() == errors;
             compiler.Controller.SuppressErrors = suppressed;
             curScope = savedScope;
             curBlock = savedBlock;
