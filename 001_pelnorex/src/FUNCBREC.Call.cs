@@ -70,7 +70,10 @@ namespace Pelnorex
             {
                 if (report)
                 {
-                    ReportBadArgs(tree, cands, args, name, inferenceFailed);
+                    if (!ReportAnonArgErrors(cands, args, typeArgs))
+                    {
+                        ReportBadArgs(tree, cands, args, name, inferenceFailed);
+                    }
                 }
                 return null;
             }
@@ -274,6 +277,56 @@ namespace Pelnorex
             return false;
         }
 
+        /// <summary>
+        /// When only anonymous function arguments keep a candidate from applying (its type arguments
+        /// inferred as far as they go), the errors of their bodies converted to its parameter types;
+        /// whether any were reported.
+        /// </summary>
+        private bool ReportAnonArgErrors(List<SymWithType> cands, List<EXPR> args, TypeArray typeArgs)
+        {
+            foreach (SymWithType swt in cands)
+            {
+                METHSYM meth = swt.Sym as METHSYM;
+                if (meth == null || TypeArray.Size(meth.ParameterTypes) != args.Count || !args.Exists(a => a is EXPRANONMETH))
+                {
+                    continue;
+                }
+                int arity = TypeArray.Size(meth.TypeVariables);
+                TypeArray methArgs = arity == 0 ? BSYMMGR.EmptyTypeArray : TypeArray.Size(typeArgs) == arity ? typeArgs : InferTypeArgs(meth, swt.AggTypeSym, args, false, true);
+                if (methArgs == null || TypeArray.Size(methArgs) != arity)
+                {
+                    continue;
+                }
+                TypeArray ps = SymMgr.SubstTypeArray(meth.ParameterTypes, swt.AggTypeSym.AllTypeArguments, methArgs);
+                List<int> bad = new List<int>();
+                for (int i = 0; i < args.Count; i++)
+                {
+                    if (!IsArgConvertible(args[i], ps[i]))
+                    {
+                        bad.Add(i);
+                    }
+                }
+                Func<int, bool> known = i =>
+                {
+                    AGGTYPESYM del = ExpressionTreeDelegate(ps[i]) ?? ps[i] as AGGTYPESYM;
+                    METHSYM invoke = del == null || !del.IsDelegateType() ? null
+                        : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                    return invoke != null && !HasMethodTypeVars(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), meth.TypeVariables);
+                };
+                if (bad.Count == 0 || !bad.TrueForAll(i => args[i] is EXPRANONMETH && known(i)))
+                {
+                    continue;
+                }
+                int errors = compiler.ErrorCount();
+                bad.ForEach(i => Convert(args[i], ps[i], ConvFlags.None, args[i].TreeNode));
+                if (compiler.ErrorCount() != errors)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         private void ReportBadArgs(BASENODE tree, List<SymWithType> cands, List<EXPR> args, string name, bool inferenceFailed)
         {
             if (inferenceFailed)
@@ -370,7 +423,7 @@ namespace Pelnorex
         /// Infers the type arguments of a generic method from the argument types; null when a
         /// type parameter gets no bound or no single best one.
         /// </summary>
-        private TypeArray InferTypeArgs(METHSYM meth, AGGTYPESYM type, List<EXPR> args, bool expand = false)
+        private TypeArray InferTypeArgs(METHSYM meth, AGGTYPESYM type, List<EXPR> args, bool expand = false, bool partial = false)
         {
             int count = meth.TypeVariables.Count;
             inferMeth = meth;
@@ -429,7 +482,7 @@ namespace Pelnorex
                     }
                 }
             }
-            return FixBounds(meth, bounds, false) ?? (!expand && args.Count == ps.Count && ExpandParams(meth, ps, args.Count) != null ? InferTypeArgs(meth, type, args, true) : null);
+            return FixBounds(meth, bounds, partial) ?? (!expand && args.Count == ps.Count && ExpandParams(meth, ps, args.Count) != null ? InferTypeArgs(meth, type, args, true) : null);
         }
 
         /// <summary>

@@ -104,6 +104,7 @@ class P {
         [InlineData("", "var a = new[,] { { 1, 2L }, { 3, 4 } }; Console.Write(a.GetType() + \" \" + a[1, 0]);", "System.Int64[,] 3")]
         [InlineData("class B { public B(Func<int> f) { } } class C : B { int x = 5; public Func<int> G; public C(int a) : base(() => a) { G = () => a + x; } }", "Console.Write(new C(3).G());", "8")]
         [InlineData("struct S { public Func<int> H; public int Z; public S(int a) { H = () => a; Z = 1; } }", "Console.Write(new S(4).H());", "4")]
+        [InlineData("class N { public static string F(Action a) { return \"A\"; } public static string F(Func<int> f) { return \"F\"; } }", "Console.Write(N.F(() => { }) + N.F(delegate { }));", "AA")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
@@ -141,6 +142,7 @@ class P {
         [InlineData("public partial void F();", "(3,21): error CS0750:")]
         [InlineData("struct S { int v; Action Inc() { return delegate { v++; }; } }", "(3,52): error CS1673:")]
         [InlineData("static void F() { int x = 1; Action a = () => x + 1; }", "(3,49): error CS0201:")]
+        [InlineData("string N; static void F() { new C[0].Where(x => x.Nme == null); }", "(3,51): error CS0117:")]
         [InlineData("static void F() { Action<int> d = delegate(string s) { }; }", "(3,51): error CS1678:")]
         [InlineData("static void F() { Action<int> d = (ref int x) => { }; }", "(3,44): error CS1677:")]
         public void ErrorIsReported(string member, string expected)

@@ -11,7 +11,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { static void Main() { x = 1; int x = 2; } }", "(1,32): error CS0841")]
         [InlineData("class P { static void Main() { var x = x + 1; } }", "(1,40): error CS0841")]
         [InlineData("using System; class A { public event EventHandler E; } class B { static void Main() { A a = new A(); a.E = null; } }", "(1,104): error CS0070")]
-        [InlineData("using System.Linq; class A { static void Main() { int[] q = { 1 }; q.Select(v => v.Nope()); } }", "(1,70): error CS0411")]
+        [InlineData("using System.Linq; class A { static void Main() { int[] q = { 1 }; q.Select(v => v.Nope()); } }", "(1,84): error CS0117")]
         [InlineData("class G<T> { T M() { return null; } } class P { static void Main() { } }", "(1,29): error CS0403")]
         [InlineData("class G<T> { T M() { return (T)null; } } class P { static void Main() { } }", "(1,29): error CS0403")]
         [InlineData("using System; class P { static void Main() { Func<int, int> f = (Nope x) => 1; } }", "(1,66): error CS0246")]
