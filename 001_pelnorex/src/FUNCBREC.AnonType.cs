@@ -153,7 +153,7 @@ namespace Pelnorex
                 text = BindConcat(null, text, NewConst(str, (i == 0 ? "" : ", ") + names[i] + " = ", null));
                 text = BindConcat(null, text, FieldOf(NewLocalExpr(self, null), fields[i], type));
             }
-            text = BindConcat(null, text, NewConst(str, " }", null));
+            text = BindConcat(null, text, NewConst(str, names.Count == 0 ? "}" : " }", null));
             OverrideObjectMethod(agg, PREDEFNAME.TOSTRING, str, BSYMMGR.EmptyTypeArray, IterReturn(text, false, null));
 
             // Equals(object): same class and every value equal (object.Equals)

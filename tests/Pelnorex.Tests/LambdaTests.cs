@@ -105,6 +105,7 @@ class P {
         [InlineData("class B { public B(Func<int> f) { } } class C : B { int x = 5; public Func<int> G; public C(int a) : base(() => a) { G = () => a + x; } }", "Console.Write(new C(3).G());", "8")]
         [InlineData("struct S { public Func<int> H; public int Z; public S(int a) { H = () => a; Z = 1; } }", "Console.Write(new S(4).H());", "4")]
         [InlineData("class N { public static string F(Action a) { return \"A\"; } public static string F(Func<int> f) { return \"F\"; } }", "Console.Write(N.F(() => { }) + N.F(delegate { }));", "AA")]
+        [InlineData("", "Console.Write(new { } + \"|\" + new { A = (string)null });", "{ }|{ A =  }")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
