@@ -266,6 +266,34 @@ namespace Pelnorex
             return null;
         }
 
+        private static string TreeUserOperator(string name)
+        {
+            switch (name)
+            {
+                case "op_Addition": return "Add";
+                case "op_Subtraction": return "Subtract";
+                case "op_Multiply": return "Multiply";
+                case "op_Division": return "Divide";
+                case "op_Modulus": return "Modulo";
+                case "op_BitwiseAnd": return "And";
+                case "op_BitwiseOr": return "Or";
+                case "op_ExclusiveOr": return "ExclusiveOr";
+                case "op_LeftShift": return "LeftShift";
+                case "op_RightShift": return "RightShift";
+                case "op_Equality": return "Equal";
+                case "op_Inequality": return "NotEqual";
+                case "op_LessThan": return "LessThan";
+                case "op_LessThanOrEqual": return "LessThanOrEqual";
+                case "op_GreaterThan": return "GreaterThan";
+                case "op_GreaterThanOrEqual": return "GreaterThanOrEqual";
+                case "op_UnaryNegation": return "Negate";
+                case "op_UnaryPlus": return "UnaryPlus";
+                case "op_LogicalNot": case "op_OnesComplement": return "Not";
+                case "op_Implicit": case "op_Explicit": return "Convert";
+            }
+            return null;
+        }
+
         /// <summary>
         /// The factory calls that build the tree of a bound expression.
         /// </summary>
@@ -341,6 +369,15 @@ namespace Pelnorex
                             if (call.MethodWithInst.AggTypeSym == str && call.MethodWithInst.MethSym.Name == "Concat" && args.Count == 2)
                             {
                                 return Factory(tree, exprType, "Add", args[0], args[1], info);
+                            }
+                            string userOp = call.MethodWithInst.MethSym.IsOperator ? TreeUserOperator(call.MethodWithInst.MethSym.Name) : null;
+                            if (userOp != null)
+                            {
+                                // a user-defined operator is the operator's node with its method (comparisons: not lifted to null)
+                                return userOp == "Convert" ? Factory(tree, exprType, userOp, args[0], TypeOf(expr.TypeSym, tree), info)
+                                    : args.Count == 1 ? Factory(tree, exprType, userOp, args[0], info)
+                                    : userOp.Contains("Than") || userOp.Contains("Equal") ? Factory(tree, exprType, userOp, args[0], args[1], NewConst(PT(PREDEFTYPE.BOOL), false, tree), info)
+                                    : Factory(tree, exprType, userOp, args[0], args[1], info);
                             }
                             return Factory(tree, exprType, "Call", call.ObjectExpr == null ? NewConst(exprType, null, tree) : ToTree(call.ObjectExpr, exprType, tree), info, argArray);
                         }

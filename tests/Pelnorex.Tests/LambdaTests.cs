@@ -106,6 +106,7 @@ class P {
         [InlineData("struct S { public Func<int> H; public int Z; public S(int a) { H = () => a; Z = 1; } }", "Console.Write(new S(4).H());", "4")]
         [InlineData("class N { public static string F(Action a) { return \"A\"; } public static string F(Func<int> f) { return \"F\"; } }", "Console.Write(N.F(() => { }) + N.F(delegate { }));", "AA")]
         [InlineData("", "Console.Write(new { } + \"|\" + new { A = (string)null });", "{ }|{ A =  }")]
+        [InlineData("", "Expression<Func<string, decimal, bool>> e = (s, d) => s == \"a\" && -d > 1m; Console.Write(((BinaryExpression)((BinaryExpression)e.Body).Left).Method.Name + \" \" + e + \" \" + e.Compile()(\"a\", -2m));", "op_Equality (s, d) => ((s == \"a\") AndAlso (-d > 1)) True")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
