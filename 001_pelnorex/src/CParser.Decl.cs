@@ -298,8 +298,9 @@ namespace Pelnorex
             return list.GetList(null);
         }
 
-        // ( [attrs] [ref|out|params|this] T name, ... ) or the same in [ ] for indexers.
-        BASENODE ParseParameters(TOKENID open, TOKENID closeTok, out int close)
+        // ( [attrs] [ref|out|params|this] T name, ... ) or the same in [ ] for indexers; an anonymous
+        // method's parameters cannot be params.
+        BASENODE ParseParameters(TOKENID open, TOKENID closeTok, out int close, bool anonymous = false)
         {
             close = -1;
             if (Eat(open) < 0) return null;
@@ -311,7 +312,11 @@ namespace Pelnorex
                     NODEFLAGS f = 0;
                     if (Check(TOKENID.REF)) f = NODEFLAGS.PARAM_REF;
                     else if (Check(TOKENID.OUT)) f = NODEFLAGS.PARAM_OUT;
-                    else if (Check(TOKENID.PARAMS)) f = NODEFLAGS.PARAM_PARAMS;
+                    else if (Check(TOKENID.PARAMS))
+                    {
+                        if (anonymous) ErrorAt(cur - 1, CSCERRID.ERR_IllegalParams);
+                        f = NODEFLAGS.PARAM_PARAMS;
+                    }
                     else if (Check(TOKENID.THIS)) f = NODEFLAGS.PARAM_THIS;
                     PARAMETERNODE p = Alloc<PARAMETERNODE>(NODEKIND.PARAMETER, -1);
                     p.Flags = f;

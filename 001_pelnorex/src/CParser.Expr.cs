@@ -189,7 +189,7 @@ namespace Pelnorex
                     if (CurTok == TOKENID.OPENPAREN)
                     {
                         int close;
-                        anon.ArgumentsNode = ParseParameters(TOKENID.OPENPAREN, TOKENID.CLOSEPAREN, out close);
+                        anon.ArgumentsNode = ParseParameters(TOKENID.OPENPAREN, TOKENID.CLOSEPAREN, out close, true);
                         anon.CloseParenIndex = close;
                     }
                     anon.BodyNode = ParseBlock();
