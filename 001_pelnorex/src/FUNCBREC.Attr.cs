@@ -72,6 +72,20 @@ namespace Pelnorex
         }
 
         /// <summary>
+        /// An attribute argument; an anonymous function is not allowed there.
+        /// </summary>
+        private EXPR BindAttributeValue(BASENODE node)
+        {
+            EXPR value = BindRValue(node);
+            if (value.Kind == EXPRKIND.ANONMETH || value.Kind == EXPRKIND.LAMBDAEXPR)
+            {
+                compiler.Error(node, CSCERRID.ERR_AnonMethNotAllowed);
+                return NewError(node);
+            }
+            return value;
+        }
+
+        /// <summary>
         /// Binds the arguments of attribute attr of class type in the context of context: returns
         /// the constructor call (an EXPRCALL whose arguments are constants, typeofs, arrays of them,
         /// or such a value boxed for an object parameter), and as namedArgs a LIST of ASSG nodes
@@ -106,7 +120,7 @@ namespace Pelnorex
                         compiler.Error(argNode, CSCERRID.ERR_NamedArgumentExpected);
                         ok = false;
                     }
-                    EXPR value = BindRValue(valueNode);
+                    EXPR value = BindAttributeValue(valueNode);
                     ok &= value.IsOK;
                     args.Add(value);
                 }
@@ -172,7 +186,7 @@ namespace Pelnorex
                 compiler.Error(name, CSCERRID.ERR_BadNamedAttributeArgumentType, new ErrArg(name.Name));
                 return null;
             }
-            EXPR value = BindRValue(valueNode);
+            EXPR value = BindAttributeValue(valueNode);
             value = value.IsOK ? MustConvert(value, target.TypeSym, valueNode) : value;
             if (!value.IsOK || !CheckAttributeArg(value))
             {

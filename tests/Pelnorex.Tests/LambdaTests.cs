@@ -146,6 +146,7 @@ class P {
         [InlineData("static void F() { int x = 1; Action a = () => x + 1; }", "(3,49): error CS0201:")]
         [InlineData("string N; static void F() { new C[0].Where(x => x.Nme == null); }", "(3,51): error CS0117:")]
         [InlineData("static void F() { Action<int[]> a = delegate(params int[] x) { }; }", "(3,46): error CS1670:")]
+        [InlineData("class A : Attribute { public A(object o) { } } [A(delegate { })] void G() { }", "(3,51): error CS1706:")]
         [InlineData("static void F() { Action<int> d = delegate(string s) { }; }", "(3,51): error CS1678:")]
         [InlineData("static void F() { Action<int> d = (ref int x) => { }; }", "(3,44): error CS1677:")]
         public void ErrorIsReported(string member, string expected)
