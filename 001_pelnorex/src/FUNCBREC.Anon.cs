@@ -793,6 +793,9 @@ namespace Pelnorex
                         }
                         return expr;
                     }
+                case EXPRKIND.CALL:
+                    ForEachChild(expr, e => Rewrite(e, frame), st => RewriteStmts(st, frame));
+                    return frame.Host != null ? BaseCallHelper(expr) : expr;
                 case EXPRKIND.ANONMETH:
                     {
                         AnonMethInfo info = (expr as EXPRANONMETH).AnonymousMethodInfo;
@@ -803,6 +806,43 @@ namespace Pelnorex
             }
             ForEachChild(expr, e => Rewrite(e, frame), st => RewriteStmts(st, frame));
             return expr;
+        }
+
+        /// <summary>
+        /// A base method call moved into a display or iterator class would call the method
+        /// non-virtually on another object, which is not verifiable: it calls instead a private
+        /// method made in the class, &lt;&gt;n__N(args) { return base.M(args); }.
+        /// </summary>
+        private EXPR BaseCallHelper(EXPR expr)
+        {
+            EXPRCALL call = expr as EXPRCALL;
+            if (call == null || (call.Flags & EXPRFLAG.BASECALL) == 0 || call.MethodWithInst.MethSym.IsCtor || parentAgg.IsStruct || TypeArray.Size(methSym.TypeVariables) > 0)
+            {
+                return expr;
+            }
+            MethWithInst mwi = call.MethodWithInst;
+            TypeArray ps = SymMgr.SubstTypeArray(mwi.MethSym.ParameterTypes, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments);
+            if (ps.List.Exists(p => p.IsPARAMMODSYM))
+            {
+                return expr;
+            }
+            AGGTYPESYM thisType = parentAgg.GetThisType();
+            METHSYM helper = NewFabricatedMethod(parentAgg, "<>n__" + (++fabricatedCount), call.TypeSym, ps, false);
+            helper.Access = ACCESS.PRIVATE;
+            List<EXPR> args = new List<EXPR>();
+            for (int i = 0; i < ps.Count; i++)
+            {
+                LOCVARSYM arg = NewTempLocal(ps[i], TEMP_KIND.SHORTLIVED);
+                arg.LocSlotInfo.IsParameter = true;
+                arg.LocSlotInfo.Index = i + 1;
+                args.Add(NewLocalExpr(arg, null));
+            }
+            EXPR inner = BuildCall(null, mwi, NewLocalExpr(NewFabricatedThis(thisType), null), args, false);
+            inner.Flags |= EXPRFLAG.BASECALL;
+            CompileFabricated(helper, call.TypeSym.IsVOIDSYM ? NewStmtExpr(inner, null) : IterReturn(inner, false, null), false);
+            call.MethodWithInst = new MethWithInst(helper, thisType, null);
+            call.Flags &= ~EXPRFLAG.BASECALL;
+            return call;
         }
 
         /// <summary>

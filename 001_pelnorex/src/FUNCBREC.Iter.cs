@@ -540,7 +540,7 @@ namespace Pelnorex
                 return ic.Fields.TryGetValue(local, out field) ? IterField(ic, field) : expr;
             }
             ForEachChild(expr, e => IterExpr(e, ic), s => { });
-            return expr;
+            return BaseCallHelper(expr);
         }
 
         /// <summary>
