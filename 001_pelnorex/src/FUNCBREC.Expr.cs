@@ -234,7 +234,8 @@ namespace Pelnorex
             }
             EXPRFIELD expr = New<EXPRFIELD>(EXPRKIND.FIELD, tree, type);
             expr.FieldWithType = fwt;
-            expr.ObjectExpr = obj;
+            // a field through a type parameter (constrained to a class) is reached on the boxed value
+            expr.ObjectExpr = obj != null && obj.TypeSym.IsTYVARSYM ? NewCast(obj, fwt.AggTypeSym, EXPRFLAG.BOX) : obj;
             if (field.FixedAggSym != null)
             {
                 return BindFixedBuffer(expr);

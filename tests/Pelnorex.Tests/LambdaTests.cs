@@ -109,6 +109,7 @@ class P {
         [InlineData("", "Expression<Func<string, decimal, bool>> e = (s, d) => s == \"a\" && -d > 1m; Console.Write(((BinaryExpression)((BinaryExpression)e.Body).Left).Method.Name + \" \" + e + \" \" + e.Compile()(\"a\", -2m));", "op_Equality (s, d) => ((s == \"a\") AndAlso (-d > 1)) True")]
         [InlineData("class B { public virtual int V() { return 1; } public virtual IEnumerable<int> I() { yield return 2; } } class D : B { public override int V() { int k = 10; Func<int> f = () => base.V() + k; return f(); } public override IEnumerable<int> I() { foreach (int x in base.I()) yield return x * 3; } }",
             "Console.Write(new D().V() + \" \" + new D().I().First());", "11 6")]
+        [InlineData("class N { public string Name; } static class F { public static T Make<T>() where T : N, new() { T t = new T { Name = \"a\" }; t.Name += \"b\"; return t; } }", "Console.Write(F.Make<N>().Name);", "ab")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
