@@ -352,7 +352,8 @@ namespace Pelnorex
             for (SYM sym = scope.FirstChildSym; sym != null; sym = sym.NextSym)
             {
                 LOCVARSYM local = sym as LOCVARSYM;
-                if (sym.IsSCOPESYM && !anonMethods.Exists(a => a.ParametersScopeSym == sym))
+                // the parameters of anonymous functions (delegates or expression trees) are not hoisted
+                if (sym.IsSCOPESYM && !((sym as SCOPESYM).TreeNode is ANONBLOCKNODE))
                 {
                     HoistLocals(sym as SCOPESYM, ic);
                 }

@@ -110,6 +110,7 @@ class P {
         [InlineData("class B { public virtual int V() { return 1; } public virtual IEnumerable<int> I() { yield return 2; } } class D : B { public override int V() { int k = 10; Func<int> f = () => base.V() + k; return f(); } public override IEnumerable<int> I() { foreach (int x in base.I()) yield return x * 3; } }",
             "Console.Write(new D().V() + \" \" + new D().I().First());", "11 6")]
         [InlineData("class N { public string Name; } static class F { public static T Make<T>() where T : N, new() { T t = new T { Name = \"a\" }; t.Name += \"b\"; return t; } }", "Console.Write(F.Make<N>().Name);", "ab")]
+        [InlineData("static class I { public static IEnumerable<bool> T(int lim) { Expression<Func<int, bool>> e = v => v < lim; yield return e.Compile()(5); } }", "Console.Write(I.T(10).First());", "True")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
