@@ -189,7 +189,7 @@ namespace Pelnorex
                     if (CurTok == TOKENID.OPENPAREN)
                     {
                         int close;
-                        anon.ArgumentsNode = ParseParameters(TOKENID.OPENPAREN, TOKENID.CLOSEPAREN, out close);
+                        anon.ArgumentsNode = ParseParameters(TOKENID.OPENPAREN, TOKENID.CLOSEPAREN, out close, true);
                         anon.CloseParenIndex = close;
                     }
                     anon.BodyNode = ParseBlock();
@@ -375,7 +375,10 @@ namespace Pelnorex
                 {
                     NAMENODE name = ParseIdentifier();
                     int eq = NextTok();
-                    list.Add(NewBinop(NODEKIND.BINOP, OPERATOR.ASSIGN, name, ParseVariableInitializer(), eq), cur);
+                    // MOD_PRIVATE: a member initializer "name = value" (not a parenthesized assignment)
+                    BASENODE member = NewBinop(NODEKIND.BINOP, OPERATOR.ASSIGN, name, ParseVariableInitializer(), eq);
+                    member.Flags |= NODEFLAGS.MOD_PRIVATE;
+                    list.Add(member, cur);
                 }
                 else list.Add(ParseVariableInitializer(), cur);
             } while (Check(TOKENID.COMMA));

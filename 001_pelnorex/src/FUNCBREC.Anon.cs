@@ -184,7 +184,7 @@ namespace Pelnorex
                 BASENODE exprNode = lambda.ExpressionNode ?? lambda;
                 if (ret == null)
                 {
-                    EXPR e = lambda.HasExpressionBody ? BindRValue(exprNode) : QueryOutputBody(lambda, let);
+                    EXPR e = lambda.HasExpressionBody ? BindLambdaBody(lambda) : QueryOutputBody(lambda, let);
                     info.ReturnTypeSym = e.TypeSym;
                     list.Add(NewStmtExpr(e.Kind == EXPRKIND.MEMGRP || e.TypeSym.IsNULLSYM || e.TypeSym.IsANONMETHSYM || e.TypeSym.IsLAMBDAEXPRSYM ? NewError(exprNode) : e, exprNode));
                 }
@@ -202,7 +202,7 @@ namespace Pelnorex
                 {
                     EXPRRETURN r = New<EXPRRETURN>(EXPRKIND.RETURN, exprNode, null);
                     r.CurrentScopeSym = curScope;
-                    r.ObjectExpr = MustConvert(lambda.HasExpressionBody ? BindRValue(exprNode) : QueryOutputBody(lambda, let), ret, exprNode);
+                    r.ObjectExpr = MustConvert(lambda.HasExpressionBody ? BindLambdaBody(lambda) : QueryOutputBody(lambda, let), ret, exprNode);
                     list.Add(r);
                 }
             }
@@ -214,13 +214,14 @@ namespace Pelnorex
             ReachabilityChecker checker = new ReachabilityChecker(compiler);
             checker.SetReachability(block, !trial);
             RealizeAllGotos(block.StatementsExpr, checker);
-            if (block.ReachableEnd() && ret != null && !ret.IsVOIDSYM && errorCount == compiler.ErrorCount())
+            bool noReturn = block.ReachableEnd() && ret != null && !ret.IsVOIDSYM;
+            if (noReturn && errorCount == compiler.ErrorCount())
             {
                 compiler.Error(node, CSCERRID.ERR_AnonymousReturnExpected, new ErrArg(node.Kind == NODEKIND.LAMBDA ? SymMgr.GetLambdaExprType() : SymMgr.GetAnonMethType()), new ErrArg(info.DelegateTypeSym ?? ret));
             }
             info.HasReturnAsLeave = checker.HasReturnAsLeave;
             info.BodyBlockExpr = block;
-            bool ok = trial ? !ContainsError(block) : compiler.ErrorCount() == errors;
+            bool ok = trial ? !ContainsError(block) && !noReturn : compiler.ErrorCount() == errors;
             compiler.Controller.SuppressErrors = suppressed;
             curScope = savedScope;
             curBlock = savedBlock;
@@ -740,7 +741,22 @@ namespace Pelnorex
             }
             if (d.This != null)
             {
-                list.Add(NewStmtExpr(Assign(FieldOf(NewLocalExpr(d.Local, null), d.This, d.Type), NewLocalExpr(frame.This, null)), null));
+                EXPRSTMT store = NewStmtExpr(Assign(FieldOf(NewLocalExpr(d.Local, null), d.This, d.Type), NewLocalExpr(frame.This, null)), null);
+                if (methSym.IsCtor && d.Scope == outerScope && rest != null && rest.NextStatement != null)
+                {
+                    // this is not initialized before the base constructor call: store it just before the body
+                    EXPRSTMT before = rest;
+                    while (before.NextStatement.NextStatement != null)
+                    {
+                        before = before.NextStatement;
+                    }
+                    store.NextStatement = before.NextStatement;
+                    before.NextStatement = store;
+                }
+                else
+                {
+                    list.Add(store);
+                }
             }
             foreach (KeyValuePair<LOCVARSYM, MEMBVARSYM> pair in d.Fields)
             {
@@ -783,6 +799,9 @@ namespace Pelnorex
                         }
                         return expr;
                     }
+                case EXPRKIND.CALL:
+                    ForEachChild(expr, e => Rewrite(e, frame), st => RewriteStmts(st, frame));
+                    return frame.Host != null ? BaseCallHelper(expr) : expr;
                 case EXPRKIND.ANONMETH:
                     {
                         AnonMethInfo info = (expr as EXPRANONMETH).AnonymousMethodInfo;
@@ -793,6 +812,43 @@ namespace Pelnorex
             }
             ForEachChild(expr, e => Rewrite(e, frame), st => RewriteStmts(st, frame));
             return expr;
+        }
+
+        /// <summary>
+        /// A base method call moved into a display or iterator class would call the method
+        /// non-virtually on another object, which is not verifiable: it calls instead a private
+        /// method made in the class, &lt;&gt;n__N(args) { return base.M(args); }.
+        /// </summary>
+        private EXPR BaseCallHelper(EXPR expr)
+        {
+            EXPRCALL call = expr as EXPRCALL;
+            if (call == null || (call.Flags & EXPRFLAG.BASECALL) == 0 || call.MethodWithInst.MethSym.IsCtor || parentAgg.IsStruct || TypeArray.Size(methSym.TypeVariables) > 0)
+            {
+                return expr;
+            }
+            MethWithInst mwi = call.MethodWithInst;
+            TypeArray ps = SymMgr.SubstTypeArray(mwi.MethSym.ParameterTypes, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments);
+            if (ps.List.Exists(p => p.IsPARAMMODSYM))
+            {
+                return expr;
+            }
+            AGGTYPESYM thisType = parentAgg.GetThisType();
+            METHSYM helper = NewFabricatedMethod(parentAgg, "<>n__" + (++fabricatedCount), call.TypeSym, ps, false);
+            helper.Access = ACCESS.PRIVATE;
+            List<EXPR> args = new List<EXPR>();
+            for (int i = 0; i < ps.Count; i++)
+            {
+                LOCVARSYM arg = NewTempLocal(ps[i], TEMP_KIND.SHORTLIVED);
+                arg.LocSlotInfo.IsParameter = true;
+                arg.LocSlotInfo.Index = i + 1;
+                args.Add(NewLocalExpr(arg, null));
+            }
+            EXPR inner = BuildCall(null, mwi, NewLocalExpr(NewFabricatedThis(thisType), null), args, false);
+            inner.Flags |= EXPRFLAG.BASECALL;
+            CompileFabricated(helper, call.TypeSym.IsVOIDSYM ? NewStmtExpr(inner, null) : IterReturn(inner, false, null), false);
+            call.MethodWithInst = new MethWithInst(helper, thisType, null);
+            call.Flags &= ~EXPRFLAG.BASECALL;
+            return call;
         }
 
         /// <summary>

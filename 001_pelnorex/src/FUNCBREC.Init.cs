@@ -43,6 +43,12 @@ namespace Pelnorex
             }
             foreach (BASENODE item in InitializerItems(init))
             {
+                if (isCollection && item.Kind == NODEKIND.BINOP && (item.Flags & NODEFLAGS.MOD_PRIVATE) != 0)
+                {
+                    compiler.Error((item as BINOPNODE).Operand1, CSCERRID.ERR_InvalidInitializerDeclarator);
+                    ok = false;
+                    continue;
+                }
                 if (isCollection)
                 {
                     List<EXPR> args = new List<EXPR>();
@@ -52,7 +58,7 @@ namespace Pelnorex
                     }
                     MemberSet set = LookupMembers(obj.TypeSym, compiler.NameManager.GetPredefinedName(PREDEFNAME.ADD), 0, SYMBMASK.METHSYM, obj.TypeSym);
                     EXPR call = set.Syms.Count == 0 ? null : BindMemberSet(item, set, obj.TypeSym, target(), BSYMMGR.EmptyTypeArray, false);
-                    call = call == null ? ReportNotFound(item as NAMENODE, obj.TypeSym, set, compiler.NameManager.GetPredefinedName(PREDEFNAME.ADD))
+                    call = call == null ? ReportNotFound(item, obj.TypeSym, set, compiler.NameManager.GetPredefinedName(PREDEFNAME.ADD))
                         : args.TrueForAll(a => a.IsOK) ? BindMethodGroupCall(item, call as EXPRMEMGRP, args) : NewError(item);
                     ok &= call.IsOK;
                     seq.Add(call);
@@ -107,16 +113,14 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// new[] { ... }: the element type is the element type all others convert to.
+        /// new[] { ... } (or new[,] and so on): the element type is the element type all others convert to.
         /// </summary>
         private EXPR BindImplicitArray(NEWNODE node)
         {
             List<EXPR> elems = new List<EXPR>();
-            foreach (BASENODE item in InitializerItems(node.InitialNode))
-            {
-                elems.Add(BindRValue(item));
-            }
-            if (!elems.TrueForAll(e => e.IsOK))
+            int rank = (node.TypeNode as ARRAYTYPENODE).Dimensions;
+            EXPRARRINIT init = New<EXPRARRINIT>(EXPRKIND.ARRINIT, node, null);
+            if (!BindArrayInitLevel(node.InitialNode as UNOPNODE, SymMgr.GetArray(SymMgr.GetImplicitType(), rank), 0, init.DimSizes, elems))
             {
                 return NewError(node);
             }
@@ -147,9 +151,7 @@ namespace Pelnorex
                 compiler.Error(node, CSCERRID.ERR_NoBestTypeForArray);
                 return NewError(node);
             }
-            ARRAYSYM array = SymMgr.GetArray(best, 1);
-            EXPRARRINIT init = New<EXPRARRINIT>(EXPRKIND.ARRINIT, node, array);
-            init.DimSizes.Add(elems.Count);
+            init.TypeSym = SymMgr.GetArray(best, rank);
             init.ArgumentsExpr = MakeList(elems.ConvertAll(e => Convert(e, best, ConvFlags.None, node)));
             return init;
         }

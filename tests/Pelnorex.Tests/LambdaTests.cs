@@ -17,7 +17,7 @@ namespace Pelnorex.Tests
                 options.CopyTo(args, 1);
                 args[args.Length - 1] = "x.cs";
                 string output = run.Compile(args);
-                return run.ExitCode != 0 ? output : run.Mono("x.exe");
+                return run.ExitCode != 0 ? output : run.Mono("--verify-all", "x.exe");
             }
         }
 
@@ -102,6 +102,18 @@ class P {
             "S s = from x in new S(1, 2) from y in new S(10, 20) select x + y; Console.Write(string.Join(\",\", Array.ConvertAll(s.I, i => i.ToString())));", "11,21,12,22")]
         [InlineData("class S { public string GroupBy(Func<int, int> k) { return \"G\" + k(7); } }", "string g = from x in new S() group x by x % 4; Console.Write(g);", "G3")]
         [InlineData("", "IQueryable<int> q = new[] { 1, 2, 3 }.AsQueryable(), r = from x in q let y = x * 2 where y > 4 select x + y, s = from x in q from y in q where y > x select x * y; Console.Write(r.Sum() + \" \" + s.Sum());", "9 11")]
+        [InlineData("", "System.Collections.ArrayList a = new System.Collections.ArrayList { 1, 2 }; var q = from int x in a from int y in a join int z in a on y equals z select x * 10 + y; Console.Write(string.Join(\",\", q.Select(v => v.ToString()).ToArray()));", "11,12,21,22")]
+        [InlineData("", "int k = 2; Func<int> f = new Func<int>(() => 40 + k); Action a = new Action(delegate { Console.Write(k); }); a(); Console.Write(f());", "242")]
+        [InlineData("", "var a = new[,] { { 1, 2L }, { 3, 4 } }; Console.Write(a.GetType() + \" \" + a[1, 0]);", "System.Int64[,] 3")]
+        [InlineData("class B { public B(Func<int> f) { } } class C : B { int x = 5; public Func<int> G; public C(int a) : base(() => a) { G = () => a + x; } }", "Console.Write(new C(3).G());", "8")]
+        [InlineData("struct S { public Func<int> H; public int Z; public S(int a) { H = () => a; Z = 1; } }", "Console.Write(new S(4).H());", "4")]
+        [InlineData("class N { public static string F(Action a) { return \"A\"; } public static string F(Func<int> f) { return \"F\"; } }", "Console.Write(N.F(() => { }) + N.F(delegate { }));", "AA")]
+        [InlineData("", "Console.Write(new { } + \"|\" + new { A = (string)null });", "{ }|{ A =  }")]
+        [InlineData("", "Expression<Func<string, decimal, bool>> e = (s, d) => s == \"a\" && -d > 1m; Console.Write(((BinaryExpression)((BinaryExpression)e.Body).Left).Method.Name + \" \" + e + \" \" + e.Compile()(\"a\", -2m));", "op_Equality (s, d) => ((s == \"a\") AndAlso (-d > 1)) True")]
+        [InlineData("class B { public virtual int V() { return 1; } public virtual IEnumerable<int> I() { yield return 2; } } class D : B { public override int V() { int k = 10; Func<int> f = () => base.V() + k; return f(); } public override IEnumerable<int> I() { foreach (int x in base.I()) yield return x * 3; } }",
+            "Console.Write(new D().V() + \" \" + new D().I().First());", "11 6")]
+        [InlineData("class N { public string Name; } static class F { public static T Make<T>() where T : N, new() { T t = new T { Name = \"a\" }; t.Name += \"b\"; return t; } }", "Console.Write(F.Make<N>().Name);", "ab")]
+        [InlineData("static class I { public static IEnumerable<bool> T(int lim) { Expression<Func<int, bool>> e = v => v < lim; yield return e.Compile()(5); } }", "Console.Write(I.T(10).First());", "True")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
@@ -126,13 +138,17 @@ class P {
         [InlineData("static void F() { var a = new[] { 1, \"x\" }; }", "(3,27): error CS0826:")]
         [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
         [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
+        [InlineData("static void F() { var a = from x in new int[0] orderby F() select x; }", "(3,48): error CS1942:")]
         [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
         [InlineData("static T Id<T>(Func<T> f) { return f(); } static void F() { Id(() => Console.WriteLine()); }", "(3,61): error CS0411:")]
         [InlineData("static void F() { var a = from x in new int[0] select Console.WriteLine(x); }", "(3,48): error CS1942:")]
         [InlineData("static void F() { Expression<Func<int, int>> e = x => { return x; }; }", "(3,52): error CS0834:")]
         [InlineData("int X; static void F() { Expression<Action<C>> e = c => c.X = 1; }", "(3,61): error CS0832:")]
+        [InlineData("static void F() { Expression<Func<int, int>> e = x => x++; }", "(3,56): error CS0832:")]
         [InlineData("static void F() { var a = new { F }; }", "(3,33): error CS0746:")]
         [InlineData("static void F() { var a = new C { 1 }; }", "(3,33): error CS1922:")]
+        [InlineData("static void F() { int x; var a = new System.Collections.Generic.List<int> { 1, x = 2 }; }", "(3,80): error CS0747:")]
+        [InlineData("int[] A; static void F() { var a = new C { A = { 1 } }; }", "(3,50): error CS0117:")]
         [InlineData("partial void F(); partial void F() { } partial void F() { }", "(3,53): error CS0757:")]
         [InlineData("partial void M(); void F() { Action a = M; }", "(3,41): error CS1618:")]
         [InlineData("[System.Diagnostics.Conditional(\"NOPE\")] static void M() { } static void F() { Action a = M; }", "(3,91): error CS1618:")]
@@ -140,6 +156,9 @@ class P {
         [InlineData("public partial void F();", "(3,21): error CS0750:")]
         [InlineData("struct S { int v; Action Inc() { return delegate { v++; }; } }", "(3,52): error CS1673:")]
         [InlineData("static void F() { int x = 1; Action a = () => x + 1; }", "(3,49): error CS0201:")]
+        [InlineData("string N; static void F() { new C[0].Where(x => x.Nme == null); }", "(3,51): error CS0117:")]
+        [InlineData("static void F() { Action<int[]> a = delegate(params int[] x) { }; }", "(3,46): error CS1670:")]
+        [InlineData("class A : Attribute { public A(object o) { } } [A(delegate { })] void G() { }", "(3,51): error CS1706:")]
         [InlineData("static void F() { Action<int> d = delegate(string s) { }; }", "(3,51): error CS1678:")]
         [InlineData("static void F() { Action<int> d = (ref int x) => { }; }", "(3,44): error CS1677:")]
         public void ErrorIsReported(string member, string expected)
