@@ -154,6 +154,7 @@ namespace Pelnorex
                 {
                     target = New<EXPRFIELD>(EXPRKIND.FIELD, name, SymMgr.SubstType(field.TypeSym, set.First.AggTypeSym));
                     (target as EXPRFIELD).FieldWithType = new FieldWithType(field, set.First.AggTypeSym);
+                    field.IsAssigned = true;
                 }
                 else if (prop != null && !prop.IsStatic && !prop.IsIndexer && prop.SetMethodSym != null && prop.GetMethodSym != null
                     && prop.SetMethodSym.Access == ACCESS.PUBLIC)

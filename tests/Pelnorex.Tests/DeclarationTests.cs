@@ -76,6 +76,7 @@ namespace Pelnorex.Tests
         [InlineData("interface I { string M<T>() where T : class; } class C : I { public string M<T>() where T : struct { return \"\"; } }",
             "d.cs(1,78): error CS0425: The constraints of the type parameter 'T' of the method 'C.M<T>()' must equal those of the type parameter 'T' of the interface method 'I.M<T>()'; an explicit interface implementation may be used instead\n"
             + "d.cs(1,76): (Location of the symbol related to the previous error)\nd.cs(1,22): (Location of the symbol related to the previous error)")]
+        [InlineData("internal class TagAttribute : System.Attribute { public string[] Names; } [Tag(Names = new string[] { \"a\" })] class C { }", "")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
