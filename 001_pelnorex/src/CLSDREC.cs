@@ -3087,7 +3087,12 @@ namespace Pelnorex
                     prop.SlotSymWithType.Set(found, iface);
                     SetExplicitAccessor(prop.GetMethodSym, ifaceProp.GetMethodSym, iface);
                     SetExplicitAccessor(prop.SetMethodSym, ifaceProp.SetMethodSym, iface);
-                    if ((prop.GetMethodSym == null) != (ifaceProp.GetMethodSym == null) || (prop.SetMethodSym == null) != (ifaceProp.SetMethodSym == null))
+                    METHSYM extra = ifaceProp.GetMethodSym == null && prop.GetMethodSym != null ? prop.GetMethodSym : ifaceProp.SetMethodSym == null ? prop.SetMethodSym : null;
+                    if (extra != null)
+                    {
+                        compiler.ErrorRef(ErrNodeOf(extra), CSCERRID.ERR_ExplicitPropertyAddingAccessor, new ErrArgRef(extra), new ErrArgRef(found));
+                    }
+                    else if ((prop.GetMethodSym == null) != (ifaceProp.GetMethodSym == null) || (prop.SetMethodSym == null) != (ifaceProp.SetMethodSym == null))
                     {
                         compiler.ErrorRef(ErrNodeOf(prop), CSCERRID.ERR_ExplicitPropertyMissingAccessor, new ErrArgRef(prop), new ErrArgRef(found));
                     }
