@@ -2233,6 +2233,7 @@ namespace Pelnorex
                     return;
                 }
             }
+            string opText = CParser.GetTokenInfo(OPINFO.Table[(int)op].TokenID).Text;
             switch (op)
             {
                 case OPERATOR.IMPLICIT:
@@ -2249,6 +2250,7 @@ namespace Pelnorex
                     agg.FirstConversionMethSym = meth;
                     if (ps.Count != 1)
                     {
+                        compiler.Error(errNode, CSCERRID.ERR_BadUnOpArgs, new ErrArg(opText));
                         return;
                     }
                     TYPESYM from = ps[0], to = meth.ReturnTypeSym;
@@ -2276,7 +2278,11 @@ namespace Pelnorex
                     return;
                 case OPERATOR.UPLUS: case OPERATOR.NEG: case OPERATOR.BITNOT: case OPERATOR.LOGNOT:
                 case OPERATOR.PREINC: case OPERATOR.PREDEC: case OPERATOR.TRUE: case OPERATOR.FALSE:
-                    if (ps.Count != 1 || !isSelf(ps[0]))
+                    if (ps.Count != 1)
+                    {
+                        compiler.Error(errNode, ps.Count == 2 ? CSCERRID.ERR_OvlBinaryOperatorExpected : CSCERRID.ERR_BadUnOpArgs, new ErrArg(opText));
+                    }
+                    else if (!isSelf(ps[0]))
                     {
                         compiler.Error(errNode, CSCERRID.ERR_BadUnaryOperatorSignature);
                     }
@@ -2289,15 +2295,19 @@ namespace Pelnorex
                         compiler.Error(errNode, CSCERRID.ERR_OpTFRetType);
                     }
                     return;
-                case OPERATOR.LSHIFT:
-                case OPERATOR.RSHIFT:
-                    if (ps.Count != 2 || !isSelf(ps[0]) || !ps[1].IsPredefType(PREDEFTYPE.INT))
-                    {
-                        compiler.Error(errNode, CSCERRID.ERR_BadShiftOperatorSignature);
-                    }
-                    return;
                 default:
-                    if (ps.Count != 2 || (!isSelf(ps[0]) && !isSelf(ps[1])))
+                    if (ps.Count != 2)
+                    {
+                        compiler.Error(errNode, ps.Count == 1 ? CSCERRID.ERR_OvlUnaryOperatorExpected : CSCERRID.ERR_BadBinOpArgs, new ErrArg(opText));
+                    }
+                    else if (op == OPERATOR.LSHIFT || op == OPERATOR.RSHIFT)
+                    {
+                        if (!isSelf(ps[0]) || !ps[1].IsPredefType(PREDEFTYPE.INT))
+                        {
+                            compiler.Error(errNode, CSCERRID.ERR_BadShiftOperatorSignature);
+                        }
+                    }
+                    else if (!isSelf(ps[0]) && !isSelf(ps[1]))
                     {
                         compiler.Error(errNode, CSCERRID.ERR_BadBinaryOperatorSignature);
                     }

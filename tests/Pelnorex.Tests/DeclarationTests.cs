@@ -79,6 +79,9 @@ namespace Pelnorex.Tests
         [InlineData("internal class TagAttribute : System.Attribute { public string[] Names; } [Tag(Names = new string[] { \"a\" })] class C { }", "")]
         [InlineData("interface I { int P { get; } } class C : I { int I.P { get { return 1; } set { } } }",
             "d.cs(1,74): error CS0550: 'C.I.P.set' adds an accessor that the interface member 'I.P' does not have\nd.cs(1,19): (Location of the symbol related to the previous error)")]
+        [InlineData("class A { public static A operator +(A a, A b, A c) { return a; } public static A operator !(A a, A b) { return a; } public static A operator *(A a) { return a; } public static implicit operator int(A a, A b) { return 0; } }",
+            "d.cs(1,27): error CS1534: The overloaded binary operator '+' takes two parameters\nd.cs(1,83): error CS1020: An overloadable binary operator is expected\n"
+            + "d.cs(1,134): error CS1019: An overloadable unary operator is expected\nd.cs(1,178): error CS1535: The overloaded unary operator 'implicit' takes one parameter")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
