@@ -308,7 +308,7 @@ namespace Pelnorex
             {
                 if (value.IsOK)
                 {
-                    compiler.Error(decl.ArgumentsNode, CSCERRID.ERR_NotConstantExpression, new ErrArg(local.Name));
+                    compiler.Error(decl.ArgumentsNode, local.TypeSym.IsReferenceType() && !local.TypeSym.IsPredefType(PREDEFTYPE.STRING) ? CSCERRID.ERR_NotNullConstRefField : CSCERRID.ERR_NotConstantExpression, new ErrArg(local.Name), new ErrArg(local.TypeSym));
                 }
                 return;
             }

@@ -414,7 +414,7 @@ namespace Pelnorex
             }
             if (expr.Kind != EXPRKIND.CONSTANT)
             {
-                compiler.Error(node, CSCERRID.ERR_NotConstantExpression, new ErrArg(evaluatingField));
+                compiler.Error(node, type.IsReferenceType() && !type.IsPredefType(PREDEFTYPE.STRING) ? CSCERRID.ERR_NotNullConstRefField : CSCERRID.ERR_NotConstantExpression, new ErrArg(evaluatingField), new ErrArg(type));
                 return null;
             }
             return expr;

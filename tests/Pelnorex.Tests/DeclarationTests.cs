@@ -82,6 +82,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { public static A operator +(A a, A b, A c) { return a; } public static A operator !(A a, A b) { return a; } public static A operator *(A a) { return a; } public static implicit operator int(A a, A b) { return 0; } }",
             "d.cs(1,27): error CS1534: The overloaded binary operator '+' takes two parameters\nd.cs(1,83): error CS1020: An overloadable binary operator is expected\n"
             + "d.cs(1,134): error CS1019: An overloadable unary operator is expected\nd.cs(1,178): error CS1535: The overloaded unary operator 'implicit' takes one parameter")]
+        [InlineData("class A { const object O = \"s\"; }", "d.cs(1,28): error CS0134: 'A.O' has type 'object'; a constant of a reference type other than string can only be null")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
