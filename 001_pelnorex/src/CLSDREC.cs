@@ -2185,6 +2185,12 @@ namespace Pelnorex
                         compiler.Error(errNode, CSCERRID.ERR_BadDestructorName);
                     }
                     break;
+                case MethodKindEnum.Ordinary:
+                    if (meth.Name == PN(PREDEFNAME.DTOR) && iface == null && generic == null && meth.ParameterTypes.Count == 0 && meth.ReturnTypeSym.IsVOIDSYM)
+                    {
+                        compiler.Error(errNode, meth.IsOverride ? CSCERRID.ERR_OverrideFinalizeDeprecated : CSCERRID.WRN_FinalizeMethod);
+                    }
+                    break;
             }
             if (meth.IsOperator)
             {
