@@ -1197,6 +1197,7 @@ namespace Pelnorex
             for (AGGDECLSYM decl = agg.FirstDeclSym; decl != null; decl = decl.NextDeclSym)
             {
                 bool first = true;
+                AGGTYPESYM firstClass = null;
                 BASENODE bases = decl.ParseTreeNode.AsAGGREGATE == null ? null : decl.ParseTreeNode.AsAGGREGATE.BasesNode;
                 foreach (BASENODE node in Nodes(bases))
                 {
@@ -1258,7 +1259,8 @@ namespace Pelnorex
                     }
                     else if (!wasFirst)
                     {
-                        compiler.Error(node, CSCERRID.ERR_BaseClassMustBeFirst, new ErrArg(ats));
+                        compiler.Error(node, firstClass != null ? CSCERRID.ERR_NoMultipleInheritance : CSCERRID.ERR_BaseClassMustBeFirst,
+                            firstClass != null ? new ErrArg[] { new ErrArg(agg), new ErrArg(firstClass), new ErrArg(ats) } : new ErrArg[] { new ErrArg(ats) });
                     }
                     else if (baseClass != null && baseClass != ats)
                     {
@@ -1266,7 +1268,7 @@ namespace Pelnorex
                     }
                     else if (!CheckBaseClass(agg, ats, node))
                     {
-                        baseClass = ats;
+                        baseClass = firstClass = ats;
                         CheckVisible(ats, agg, node, CSCERRID.ERR_BadVisBaseClass);
                     }
                 }

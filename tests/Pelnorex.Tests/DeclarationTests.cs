@@ -85,6 +85,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { const object O = \"s\"; }", "d.cs(1,28): error CS0134: 'A.O' has type 'object'; a constant of a reference type other than string can only be null")]
         [InlineData("class A { protected override void Finalize() { } } interface I { void Finalize(); }",
             "d.cs(1,35): error CS0249: Do not override object.Finalize; write a destructor instead\nd.cs(1,71): warning CS0465: A method named 'Finalize' can interfere with destructor calls; was a destructor intended?")]
+        [InlineData("class A { } class C { } class B : A, C { }", "d.cs(1,38): error CS1721: The class 'B' cannot have more than one base class: 'A' and 'C'")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
