@@ -286,6 +286,10 @@ namespace Pelnorex
                     }
                     break;
                 case PREDEFATTR.STRUCTLAYOUT:
+                    if (sym.IsAGGSYM)
+                    {
+                        (sym as AGGSYM).HasExternReference = true; // fields of interop types are not warned about
+                    }
                     int layout;
                     if (!isEarly && first != null && GetValue(first, out layout) && layout == (int)LayoutKind.Explicit)
                     {

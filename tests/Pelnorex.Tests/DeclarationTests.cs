@@ -76,6 +76,7 @@ namespace Pelnorex.Tests
         [InlineData("interface I { string M<T>() where T : class; } class C : I { public string M<T>() where T : struct { return \"\"; } }",
             "d.cs(1,78): error CS0425: The constraints of the type parameter 'T' of the method 'C.M<T>()' must equal those of the type parameter 'T' of the interface method 'I.M<T>()'; an explicit interface implementation may be used instead\n"
             + "d.cs(1,76): (Location of the symbol related to the previous error)\nd.cs(1,22): (Location of the symbol related to the previous error)")]
+        [InlineData("[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)] struct P { public int A; int b; }", "")]
         [InlineData("internal class TagAttribute : System.Attribute { public string[] Names; } [Tag(Names = new string[] { \"a\" })] class C { }", "")]
         [InlineData("interface I { int P { get; } } class C : I { int I.P { get { return 1; } set { } } }",
             "d.cs(1,74): error CS0550: 'C.I.P.set' adds an accessor that the interface member 'I.P' does not have\nd.cs(1,19): (Location of the symbol related to the previous error)")]
