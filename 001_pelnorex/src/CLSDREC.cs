@@ -1328,6 +1328,10 @@ namespace Pelnorex
             {
                 compiler.Error(node, CSCERRID.ERR_StaticDerivedFromNonObject, new ErrArg(agg), new ErrArg(baseType));
             }
+            else if ((baseAgg.IsAttribute || baseAgg.IsPredefAgg(PREDEFTYPE.ATTRIBUTE)) && TypeArray.Size(agg.AllTypeVariables) > 0)
+            {
+                compiler.Error(node, CSCERRID.ERR_GenericDerivingFromAttribute, new ErrArg(baseType));
+            }
             else
             {
                 return false;
