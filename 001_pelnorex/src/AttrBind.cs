@@ -739,7 +739,7 @@ namespace Pelnorex
             return null;
         }
 
-        private EXPR FirstArg()
+        protected EXPR FirstArg()
         {
             return ArgAt(0);
         }

@@ -202,6 +202,12 @@ namespace Pelnorex
                 compiler.Error(attrNode.NameNode, CSCERRID.ERR_DllImportOnInvalidMethod);
                 return;
             }
+            string dll;
+            if (GetValue(FirstArg(), out dll) && string.IsNullOrEmpty(dll))
+            {
+                compiler.Error(FirstArg().TreeNode, CSCERRID.ERR_InvalidAttributeArgument, new ErrArgNameNode(attrNode.NameNode, ErrArgFlagsEnum.None));
+                return;
+            }
 
             AddDefaultCharSet();
             VerifyAndEmitCore(attrNode);

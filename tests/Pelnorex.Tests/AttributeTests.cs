@@ -119,6 +119,7 @@ using System.Diagnostics;
         [InlineData("", "[Conditional(\"X\")] static void D() { } System.Action a = new System.Action(D);", "(5,58): error CS1618")]
         [InlineData("", "[IndexerName(\"a b\")] int this[int i] { get { return i; } }", "(5,14): error CS0633")]
         [InlineData("", "[DllImport(\"libc\")] void M() { }", "(5,2): error CS0601")]
+        [InlineData("", "[DllImport(\"\")] static extern void M();", "(5,12): error CS0591")]
         [InlineData("", "void M([DefaultParameterValue(\"s\")] int x) { }", "(5,9): error CS1908")]
         [InlineData("", "void M([In] out int x) { x = 0; }", "(5,9): error CS0036")]
         [InlineData("", "void M([ParamArray] int[] x) { }", "(5,9): error CS0674")]
