@@ -207,6 +207,11 @@ namespace Pelnorex
             switch (arg.Kind)
             {
                 case EXPRKIND.CONSTANT:
+                    if (!arg.TypeSym.IsPredefType(PREDEFTYPE.DECIMAL))
+                    {
+                        return true;
+                    }
+                    break;
                 case EXPRKIND.TYPEOF:
                     return true;
                 case EXPRKIND.CAST:
