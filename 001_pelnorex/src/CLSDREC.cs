@@ -3229,6 +3229,17 @@ namespace Pelnorex
                         {
                             compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_UnimplementedInterfaceMember, new ErrArgRef(agg), new ErrArgRef(sym));
                         }
+                        else
+                        {
+                            PROPSYM ifaceProp = sym as PROPSYM, implProp = impl as PROPSYM;
+                            METHSYM implAcc = ifaceProp.GetMethodSym != null && implProp.GetMethodSym.Access != ACCESS.PUBLIC ? implProp.GetMethodSym
+                                : ifaceProp.SetMethodSym != null && implProp.SetMethodSym.Access != ACCESS.PUBLIC ? implProp.SetMethodSym : null;
+                            if (implAcc != null)
+                            {
+                                compiler.ErrorRef(ErrNodeOf(implAcc) ?? ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_UnimplementedInterfaceAccessor, new ErrArgRef(agg),
+                                    new ErrArgRef(implAcc == implProp.GetMethodSym ? ifaceProp.GetMethodSym : ifaceProp.SetMethodSym), new ErrArgRef(implAcc));
+                            }
+                        }
                     }
                     else
                     {

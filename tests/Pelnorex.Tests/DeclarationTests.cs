@@ -88,6 +88,9 @@ namespace Pelnorex.Tests
             "d.cs(1,35): error CS0249: Do not override object.Finalize; write a destructor instead\nd.cs(1,71): warning CS0465: A method named 'Finalize' can interfere with destructor calls; was a destructor intended?")]
         [InlineData("class A { } class C { } class B : A, C { }", "d.cs(1,38): error CS1721: The class 'B' cannot have more than one base class: 'A' and 'C'")]
         [InlineData("class O<T> { class N : System.Attribute { } }", "d.cs(1,24): error CS0698: A generic type cannot derive from 'System.Attribute' because it is an attribute class")]
+        [InlineData("interface I { int P { get; set; } } class C : I { public int P { get { return 0; } private set { } } }",
+            "d.cs(1,92): error CS0277: 'C' does not implement the interface member 'I.P.set'; 'C.P.set' is not public\nd.cs(1,43): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,28): (Location of the symbol related to the previous error)")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
