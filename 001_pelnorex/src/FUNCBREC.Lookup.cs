@@ -148,6 +148,7 @@ namespace Pelnorex
                     return member;
                 }
             }
+            SymWithType inaccessible = null;
             for (AGGSYM agg = parentAgg; agg != null; agg = agg.GetOuterAgg())
             {
                 if (arity == 0 && (agg == parentAgg && methSym != null && FindTypeVar(methSym.TypeVariables, name) != null || FindTypeVar(agg.TypeVariables, name) != null))
@@ -156,6 +157,7 @@ namespace Pelnorex
                 }
                 AGGTYPESYM type = agg.GetThisType();
                 MemberSet set = LookupMembers(type, name, arity, MemberMask, null);
+                inaccessible = inaccessible ?? set.Inaccessible;
                 if (set.Syms.Count > 0)
                 {
                     if (set.First.Sym.IsAGGSYM)
@@ -175,7 +177,11 @@ namespace Pelnorex
             {
                 return ReportArity(node, methods.First.Sym as METHSYM);
             }
-            if (found == null)
+            if (found == null && inaccessible != null)
+            {
+                compiler.Error(node, CSCERRID.ERR_BadAccess, new ErrArg(inaccessible.Sym));
+            }
+            else if (found == null)
             {
                 compiler.Error(node, arity == 0 && DeclaredLater(node, name) ? CSCERRID.ERR_VariableNotDeclared : CSCERRID.ERR_NameNotInContext, new ErrArg(name));
             }
