@@ -166,7 +166,7 @@ namespace Pelnorex
             bool isBase = node.Op == OPERATOR.BASE;
             if (thisPointer == null)
             {
-                compiler.Error(node, methSym == null || inFieldInit && methSym == null ? (isBase ? CSCERRID.ERR_BaseInBadContext : CSCERRID.ERR_ThisInBadContext)
+                compiler.Error(node, methSym == null || inFieldInit && !methSym.IsStatic ? (isBase ? CSCERRID.ERR_BaseInBadContext : CSCERRID.ERR_ThisInBadContext)
                     : (isBase ? CSCERRID.ERR_BaseInStaticMeth : CSCERRID.ERR_ThisInStaticMeth));
                 return NewError(node);
             }
