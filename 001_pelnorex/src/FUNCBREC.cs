@@ -730,6 +730,10 @@ namespace Pelnorex
         {
             if (methSym.IsStatic)
             {
+                if (tree != null && tree.ThisOrBaseCallNode != null)
+                {
+                    compiler.Error(tree.ThisOrBaseCallNode, CSCERRID.ERR_StaticConstructorWithExplicitConstructorCall, new ErrArg(methSym));
+                }
                 BindFieldInitializers(true, list);
                 return;
             }
