@@ -2941,6 +2941,10 @@ namespace Pelnorex
                 compiler.ErrorRef(errNode, member.IsMETHSYM ? CSCERRID.ERR_CantChangeReturnTypeOnOverride : CSCERRID.ERR_CantChangeTypeOnOverride,
                     new ErrArgRef(member), new ErrArgRef(baseMember), new ErrArgRef(SubstReturn(member, hidden)) { ErrorArgumentFlags = ErrArgFlagsEnum.None });
             }
+            if (baseMember.deprecatedMessage != null && member.deprecatedMessage == null)
+            {
+                compiler.ErrorRef(errNode, CSCERRID.WRN_NonObsoleteOverridingObsolete, new ErrArgRef(member), new ErrArgRef(baseMember));
+            }
             member.SlotSymWithType.Set(hidden.Sym, hidden.AggTypeSym);
             return hidden;
         }
