@@ -504,6 +504,7 @@ namespace Pelnorex
             if (type.IsARRAYSYM)
             {
                 List<EXPR> items = new List<EXPR>(Items(value.Kind == EXPRKIND.ARRINIT ? (value as EXPRARRINIT).ArgumentsExpr : null));
+                needBlob |= value.Kind == EXPRKIND.CONSTANT; // CustomAttributeBuilder fails on a null array
                 w.Write(value.Kind == EXPRKIND.CONSTANT ? -1 : items.Count);
                 items.ForEach(item => WriteValue(w, (type as ARRAYSYM).ElementTypeSym, item));
             }
