@@ -198,6 +198,13 @@ namespace Pelnorex
             return type.IsEnumType() || (pt <= PREDEFTYPE.ULONG && pt != PREDEFTYPE.DECIMAL) || pt == PREDEFTYPE.OBJECT || pt == PREDEFTYPE.STRING || pt == PREDEFTYPE.TYPE;
         }
 
+        private static bool UsesTypeVars(TYPESYM type)
+        {
+            AGGTYPESYM ats = type as AGGTYPESYM;
+            return type.IsTYVARSYM ? type.ParentSym != null : type is ARRAYSYM ? UsesTypeVars((type as ARRAYSYM).ElementTypeSym)
+                : type.IsNUBSYM ? UsesTypeVars(type.StripNubs()) : ats != null && ats.AllTypeArguments.List.Exists(UsesTypeVars);
+        }
+
         /// <summary>
         /// An attribute argument must be a constant, a typeof, a one-dimensional array of them, or
         /// one of these boxed to object.
@@ -213,6 +220,11 @@ namespace Pelnorex
                     }
                     break;
                 case EXPRKIND.TYPEOF:
+                    if (UsesTypeVars((arg as EXPRTYPEOF).SourceTypeSym))
+                    {
+                        compiler.Error(arg.TreeNode, CSCERRID.ERR_AttrArgWithTypeVars, new ErrArg((arg as EXPRTYPEOF).SourceTypeSym));
+                        return false;
+                    }
                     return true;
                 case EXPRKIND.CAST:
                     if ((arg.Flags & EXPRFLAG.BOX) != 0 || arg.TypeSym.IsReferenceType())

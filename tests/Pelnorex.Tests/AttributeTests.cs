@@ -111,6 +111,7 @@ using System.Diagnostics;
         [InlineData("", "[A(1, RO = 2)] void M() { }", "(5,7): error CS0617")]
         [InlineData("", "[A(1, D = 1m)] void M() { }", "(5,7): error CS0655")]
         [InlineData("", "[System.ComponentModel.DefaultValue(1m)] int P { get { return 0; } }", "(5,37): error CS0182")]
+        [InlineData("", "class G<T> { [System.ComponentModel.TypeConverter(typeof(T[]))] class N { } }", "(5,51): error CS0416")]
         [InlineData("", "[Unknown] void M() { }", "(5,2): error CS0246")]
         [InlineData("", "[MOnly] int f;", "(5,2): error CS0592")]
         [InlineData("", "[Obsolete, Obsolete] void M() { }", "(5,12): error CS0579")]
