@@ -286,6 +286,10 @@ namespace Pelnorex
                     }
                     break;
                 case PREDEFATTR.STRUCTLAYOUT:
+                    if (sym.IsAGGSYM)
+                    {
+                        (sym as AGGSYM).HasExternReference = true; // fields of interop types are not warned about
+                    }
                     int layout;
                     if (!isEarly && first != null && GetValue(first, out layout) && layout == (int)LayoutKind.Explicit)
                     {
@@ -500,6 +504,7 @@ namespace Pelnorex
             if (type.IsARRAYSYM)
             {
                 List<EXPR> items = new List<EXPR>(Items(value.Kind == EXPRKIND.ARRINIT ? (value as EXPRARRINIT).ArgumentsExpr : null));
+                needBlob |= value.Kind == EXPRKIND.CONSTANT; // CustomAttributeBuilder fails on a null array
                 w.Write(value.Kind == EXPRKIND.CONSTANT ? -1 : items.Count);
                 items.ForEach(item => WriteValue(w, (type as ARRAYSYM).ElementTypeSym, item));
             }
@@ -735,7 +740,7 @@ namespace Pelnorex
             return null;
         }
 
-        private EXPR FirstArg()
+        protected EXPR FirstArg()
         {
             return ArgAt(0);
         }

@@ -1197,6 +1197,7 @@ namespace Pelnorex
             for (AGGDECLSYM decl = agg.FirstDeclSym; decl != null; decl = decl.NextDeclSym)
             {
                 bool first = true;
+                AGGTYPESYM firstClass = null;
                 BASENODE bases = decl.ParseTreeNode.AsAGGREGATE == null ? null : decl.ParseTreeNode.AsAGGREGATE.BasesNode;
                 foreach (BASENODE node in Nodes(bases))
                 {
@@ -1258,7 +1259,8 @@ namespace Pelnorex
                     }
                     else if (!wasFirst)
                     {
-                        compiler.Error(node, CSCERRID.ERR_BaseClassMustBeFirst, new ErrArg(ats));
+                        compiler.Error(node, firstClass != null ? CSCERRID.ERR_NoMultipleInheritance : CSCERRID.ERR_BaseClassMustBeFirst,
+                            firstClass != null ? new ErrArg[] { new ErrArg(agg), new ErrArg(firstClass), new ErrArg(ats) } : new ErrArg[] { new ErrArg(ats) });
                     }
                     else if (baseClass != null && baseClass != ats)
                     {
@@ -1266,7 +1268,7 @@ namespace Pelnorex
                     }
                     else if (!CheckBaseClass(agg, ats, node))
                     {
-                        baseClass = ats;
+                        baseClass = firstClass = ats;
                         CheckVisible(ats, agg, node, CSCERRID.ERR_BadVisBaseClass);
                     }
                 }
@@ -1325,6 +1327,10 @@ namespace Pelnorex
             else if (agg.IsStatic && !baseAgg.IsPredefAgg(PREDEFTYPE.OBJECT))
             {
                 compiler.Error(node, CSCERRID.ERR_StaticDerivedFromNonObject, new ErrArg(agg), new ErrArg(baseType));
+            }
+            else if ((baseAgg.IsAttribute || baseAgg.IsPredefAgg(PREDEFTYPE.ATTRIBUTE)) && TypeArray.Size(agg.AllTypeVariables) > 0)
+            {
+                compiler.Error(node, CSCERRID.ERR_GenericDerivingFromAttribute, new ErrArg(baseType));
             }
             else
             {
@@ -2185,6 +2191,12 @@ namespace Pelnorex
                         compiler.Error(errNode, CSCERRID.ERR_BadDestructorName);
                     }
                     break;
+                case MethodKindEnum.Ordinary:
+                    if (meth.Name == PN(PREDEFNAME.DTOR) && iface == null && generic == null && meth.ParameterTypes.Count == 0 && meth.ReturnTypeSym.IsVOIDSYM)
+                    {
+                        compiler.Error(errNode, meth.IsOverride ? CSCERRID.ERR_OverrideFinalizeDeprecated : CSCERRID.WRN_FinalizeMethod);
+                    }
+                    break;
             }
             if (meth.IsOperator)
             {
@@ -2233,6 +2245,7 @@ namespace Pelnorex
                     return;
                 }
             }
+            string opText = CParser.GetTokenInfo(OPINFO.Table[(int)op].TokenID).Text;
             switch (op)
             {
                 case OPERATOR.IMPLICIT:
@@ -2249,6 +2262,7 @@ namespace Pelnorex
                     agg.FirstConversionMethSym = meth;
                     if (ps.Count != 1)
                     {
+                        compiler.Error(errNode, CSCERRID.ERR_BadUnOpArgs, new ErrArg(opText));
                         return;
                     }
                     TYPESYM from = ps[0], to = meth.ReturnTypeSym;
@@ -2276,7 +2290,11 @@ namespace Pelnorex
                     return;
                 case OPERATOR.UPLUS: case OPERATOR.NEG: case OPERATOR.BITNOT: case OPERATOR.LOGNOT:
                 case OPERATOR.PREINC: case OPERATOR.PREDEC: case OPERATOR.TRUE: case OPERATOR.FALSE:
-                    if (ps.Count != 1 || !isSelf(ps[0]))
+                    if (ps.Count != 1)
+                    {
+                        compiler.Error(errNode, ps.Count == 2 ? CSCERRID.ERR_OvlBinaryOperatorExpected : CSCERRID.ERR_BadUnOpArgs, new ErrArg(opText));
+                    }
+                    else if (!isSelf(ps[0]))
                     {
                         compiler.Error(errNode, CSCERRID.ERR_BadUnaryOperatorSignature);
                     }
@@ -2289,15 +2307,19 @@ namespace Pelnorex
                         compiler.Error(errNode, CSCERRID.ERR_OpTFRetType);
                     }
                     return;
-                case OPERATOR.LSHIFT:
-                case OPERATOR.RSHIFT:
-                    if (ps.Count != 2 || !isSelf(ps[0]) || !ps[1].IsPredefType(PREDEFTYPE.INT))
-                    {
-                        compiler.Error(errNode, CSCERRID.ERR_BadShiftOperatorSignature);
-                    }
-                    return;
                 default:
-                    if (ps.Count != 2 || (!isSelf(ps[0]) && !isSelf(ps[1])))
+                    if (ps.Count != 2)
+                    {
+                        compiler.Error(errNode, ps.Count == 1 ? CSCERRID.ERR_OvlUnaryOperatorExpected : CSCERRID.ERR_BadBinOpArgs, new ErrArg(opText));
+                    }
+                    else if (op == OPERATOR.LSHIFT || op == OPERATOR.RSHIFT)
+                    {
+                        if (!isSelf(ps[0]) || !ps[1].IsPredefType(PREDEFTYPE.INT))
+                        {
+                            compiler.Error(errNode, CSCERRID.ERR_BadShiftOperatorSignature);
+                        }
+                    }
+                    else if (!isSelf(ps[0]) && !isSelf(ps[1]))
                     {
                         compiler.Error(errNode, CSCERRID.ERR_BadBinaryOperatorSignature);
                     }
@@ -2919,6 +2941,10 @@ namespace Pelnorex
                 compiler.ErrorRef(errNode, member.IsMETHSYM ? CSCERRID.ERR_CantChangeReturnTypeOnOverride : CSCERRID.ERR_CantChangeTypeOnOverride,
                     new ErrArgRef(member), new ErrArgRef(baseMember), new ErrArgRef(SubstReturn(member, hidden)) { ErrorArgumentFlags = ErrArgFlagsEnum.None });
             }
+            if (baseMember.deprecatedMessage != null && member.deprecatedMessage == null)
+            {
+                compiler.ErrorRef(errNode, CSCERRID.WRN_NonObsoleteOverridingObsolete, new ErrArgRef(member), new ErrArgRef(baseMember));
+            }
             member.SlotSymWithType.Set(hidden.Sym, hidden.AggTypeSym);
             return hidden;
         }
@@ -3087,7 +3113,12 @@ namespace Pelnorex
                     prop.SlotSymWithType.Set(found, iface);
                     SetExplicitAccessor(prop.GetMethodSym, ifaceProp.GetMethodSym, iface);
                     SetExplicitAccessor(prop.SetMethodSym, ifaceProp.SetMethodSym, iface);
-                    if ((prop.GetMethodSym == null) != (ifaceProp.GetMethodSym == null) || (prop.SetMethodSym == null) != (ifaceProp.SetMethodSym == null))
+                    METHSYM extra = ifaceProp.GetMethodSym == null && prop.GetMethodSym != null ? prop.GetMethodSym : ifaceProp.SetMethodSym == null ? prop.SetMethodSym : null;
+                    if (extra != null)
+                    {
+                        compiler.ErrorRef(ErrNodeOf(extra), CSCERRID.ERR_ExplicitPropertyAddingAccessor, new ErrArgRef(extra), new ErrArgRef(found));
+                    }
+                    else if ((prop.GetMethodSym == null) != (ifaceProp.GetMethodSym == null) || (prop.SetMethodSym == null) != (ifaceProp.SetMethodSym == null))
                     {
                         compiler.ErrorRef(ErrNodeOf(prop), CSCERRID.ERR_ExplicitPropertyMissingAccessor, new ErrArgRef(prop), new ErrArgRef(found));
                     }
@@ -3201,6 +3232,17 @@ namespace Pelnorex
                             || ((sym as PROPSYM).SetMethodSym != null && (impl as PROPSYM).SetMethodSym == null))
                         {
                             compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_UnimplementedInterfaceMember, new ErrArgRef(agg), new ErrArgRef(sym));
+                        }
+                        else
+                        {
+                            PROPSYM ifaceProp = sym as PROPSYM, implProp = impl as PROPSYM;
+                            METHSYM implAcc = ifaceProp.GetMethodSym != null && implProp.GetMethodSym.Access != ACCESS.PUBLIC ? implProp.GetMethodSym
+                                : ifaceProp.SetMethodSym != null && implProp.SetMethodSym.Access != ACCESS.PUBLIC ? implProp.SetMethodSym : null;
+                            if (implAcc != null)
+                            {
+                                compiler.ErrorRef(ErrNodeOf(implAcc) ?? ErrNodeOf(agg.FirstDeclSym), CSCERRID.ERR_UnimplementedInterfaceAccessor, new ErrArgRef(agg),
+                                    new ErrArgRef(implAcc == implProp.GetMethodSym ? ifaceProp.GetMethodSym : ifaceProp.SetMethodSym), new ErrArgRef(implAcc));
+                            }
                         }
                     }
                     else

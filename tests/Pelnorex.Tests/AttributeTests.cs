@@ -110,14 +110,18 @@ using System.Diagnostics;
         [InlineData("", "[A(v)] void M() { }", "(5,4): error CS0182")]
         [InlineData("", "[A(1, RO = 2)] void M() { }", "(5,7): error CS0617")]
         [InlineData("", "[A(1, D = 1m)] void M() { }", "(5,7): error CS0655")]
+        [InlineData("", "[System.ComponentModel.DefaultValue(1m)] int P { get { return 0; } }", "(5,37): error CS0182")]
+        [InlineData("", "class G<T> { [System.ComponentModel.TypeConverter(typeof(T[]))] class N { } }", "(5,51): error CS0416")]
         [InlineData("", "[Unknown] void M() { }", "(5,2): error CS0246")]
         [InlineData("", "[MOnly] int f;", "(5,2): error CS0592")]
         [InlineData("", "[Obsolete, Obsolete] void M() { }", "(5,12): error CS0579")]
         [InlineData("", "[AttributeUsage(AttributeTargets.All)] class N { }", "(5,2): error CS0641")]
         [InlineData("", "[Conditional(\"X\")] int M() { return 0; }", "(5,2): error CS0578")]
         [InlineData("", "interface I { void M(); } class K : I { [Conditional(\"X\")] public void M() { } }", "(5,72): error CS0629")]
+        [InlineData("", "[Conditional(\"X\")] static void D() { } System.Action a = new System.Action(D);", "(5,58): error CS1618")]
         [InlineData("", "[IndexerName(\"a b\")] int this[int i] { get { return i; } }", "(5,14): error CS0633")]
         [InlineData("", "[DllImport(\"libc\")] void M() { }", "(5,2): error CS0601")]
+        [InlineData("", "[DllImport(\"\")] static extern void M();", "(5,12): error CS0591")]
         [InlineData("", "void M([DefaultParameterValue(\"s\")] int x) { }", "(5,9): error CS1908")]
         [InlineData("", "void M([In] out int x) { x = 0; }", "(5,9): error CS0036")]
         [InlineData("", "void M([ParamArray] int[] x) { }", "(5,9): error CS0674")]
@@ -130,6 +134,7 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,35): warning CS3005")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,56): warning CS3008")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
+        [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())

@@ -76,6 +76,24 @@ namespace Pelnorex.Tests
         [InlineData("interface I { string M<T>() where T : class; } class C : I { public string M<T>() where T : struct { return \"\"; } }",
             "d.cs(1,78): error CS0425: The constraints of the type parameter 'T' of the method 'C.M<T>()' must equal those of the type parameter 'T' of the interface method 'I.M<T>()'; an explicit interface implementation may be used instead\n"
             + "d.cs(1,76): (Location of the symbol related to the previous error)\nd.cs(1,22): (Location of the symbol related to the previous error)")]
+        [InlineData("[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)] struct P { public int A; int b; }", "")]
+        [InlineData("internal class TagAttribute : System.Attribute { public string[] Names; } [Tag(Names = new string[] { \"a\" })] class C { }", "")]
+        [InlineData("interface I { int P { get; } } class C : I { int I.P { get { return 1; } set { } } }",
+            "d.cs(1,74): error CS0550: 'C.I.P.set' adds an accessor that the interface member 'I.P' does not have\nd.cs(1,19): (Location of the symbol related to the previous error)")]
+        [InlineData("class A { public static A operator +(A a, A b, A c) { return a; } public static A operator !(A a, A b) { return a; } public static A operator *(A a) { return a; } public static implicit operator int(A a, A b) { return 0; } }",
+            "d.cs(1,27): error CS1534: The overloaded binary operator '+' takes two parameters\nd.cs(1,83): error CS1020: An overloadable binary operator is expected\n"
+            + "d.cs(1,134): error CS1019: An overloadable unary operator is expected\nd.cs(1,178): error CS1535: The overloaded unary operator 'implicit' takes one parameter")]
+        [InlineData("class A { const object O = \"s\"; }", "d.cs(1,28): error CS0134: 'A.O' has type 'object'; a constant of a reference type other than string can only be null")]
+        [InlineData("class A { protected override void Finalize() { } } interface I { void Finalize(); }",
+            "d.cs(1,35): error CS0249: Do not override object.Finalize; write a destructor instead\nd.cs(1,71): warning CS0465: A method named 'Finalize' can interfere with destructor calls; was a destructor intended?")]
+        [InlineData("class A { } class C { } class B : A, C { }", "d.cs(1,38): error CS1721: The class 'B' cannot have more than one base class: 'A' and 'C'")]
+        [InlineData("class O<T> { class N : System.Attribute { } }", "d.cs(1,24): error CS0698: A generic type cannot derive from 'System.Attribute' because it is an attribute class")]
+        [InlineData("interface I { int P { get; set; } } class C : I { public int P { get { return 0; } private set { } } }",
+            "d.cs(1,92): error CS0277: 'C' does not implement the interface member 'I.P.set'; 'C.P.set' is not public\nd.cs(1,43): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,28): (Location of the symbol related to the previous error)")]
+        [InlineData("class A { private int x; } class B : A { void N() { x = 1; } }", "d.cs(1,53): error CS0122: 'A.x' is not accessible because of its protection level")]
+        [InlineData("class A { int x = this.y; int y; }", "d.cs(1,19): error CS0027: The keyword 'this' cannot be used here")]
+        [InlineData("class A { static A() : base() { } }", "d.cs(1,24): error CS0514: 'A.A()': a static constructor cannot call a 'this' or 'base' constructor")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
