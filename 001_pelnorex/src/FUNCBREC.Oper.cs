@@ -794,7 +794,7 @@ namespace Pelnorex
             }
             if (pt == PREDEFTYPE.ULONG)
             {
-                ulong p = (ulong)x, q = (ulong)y;
+                ulong p = (ulong)x, q = y is int ? unchecked((ulong)(int)y) : (ulong)y;
                 int s = (int)(q & 63);
                 ulong v = kind == EXPRKIND.ADD ? unchecked(p + q) : kind == EXPRKIND.SUB ? unchecked(p - q) : kind == EXPRKIND.MUL ? unchecked(p * q)
                     : kind == EXPRKIND.DIV ? p / q : kind == EXPRKIND.MOD ? p % q : kind == EXPRKIND.BITAND ? p & q : kind == EXPRKIND.BITOR ? p | q
