@@ -495,10 +495,8 @@ namespace Pelnorex
                     return null;
                 }
                 EXPRSTTMP st = NewTemp(expr);
-                EXPR hasValue = BindNubMember(tree, LoadTemp(st), PREDEFNAME.HASVALUE, true);
                 EXPR value = Convert(BindNubMember(tree, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false), toBase, flags, tree);
-                return Seq(st, NewBinop(EXPRKIND.QMARK, to, hasValue,
-                    NewBinop(EXPRKIND.COLON, to, WrapNullable(value, to as NUBSYM, tree), New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, to), null), tree));
+                return LiftedValue(st, value, to as NUBSYM, tree);
             }
             TYPESYM baseType = (from as NUBSYM).BaseTypeSym;
             if (to.IsReferenceType())
@@ -511,6 +509,15 @@ namespace Pelnorex
             }
             EXPR val = BindPredefCall(tree, (from as NUBSYM).GetAggTypeSym(), compiler.NameManager.GetPredefinedName(PREDEFNAME.CAP_VALUE), expr, null, true);
             return Convert(val, to, flags, tree);
+        }
+
+        /// <summary>
+        /// st.HasValue ? new type(value) : null, value being computed from the nullable stored in st.
+        /// </summary>
+        private EXPR LiftedValue(EXPRSTTMP st, EXPR value, NUBSYM type, BASENODE tree)
+        {
+            return Seq(st, NewBinop(EXPRKIND.QMARK, type, BindNubMember(tree, LoadTemp(st), PREDEFNAME.HASVALUE, true),
+                NewBinop(EXPRKIND.COLON, type, WrapNullable(value, type, tree), New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, type), null), tree));
         }
 
         private EXPR WrapNullable(EXPR value, NUBSYM type, BASENODE tree)
@@ -567,6 +574,11 @@ namespace Pelnorex
                             continue;
                         }
                         TYPESYM p = SymMgr.SubstType(m.ParameterTypes[0], ats), r = SymMgr.SubstType(m.ReturnTypeSym, ats);
+                        if (from.IsNUBSYM && to.IsNUBSYM && p.IsValueType() && !p.IsNUBSYM && r.IsValueType() && !r.IsNUBSYM)
+                        {
+                            p = SymMgr.GetNubType(p);
+                            r = SymMgr.GetNubType(r);
+                        }
                         bool inOk = Convert(expr, p, std, tree) != null || isExplicit && Convert(expr, p, std | ConvFlags.Explicit, tree) != null;
                         bool outOk = Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, r), to, std, tree) != null
                             || isExplicit && Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, r), to, std | ConvFlags.Explicit, tree) != null;
@@ -609,6 +621,12 @@ namespace Pelnorex
             }
             ConvFlags sub = (flags & ConvFlags.Explicit) | ConvFlags.NoUD | (flags & ConvFlags.NoError);
             EXPR arg = Convert(expr, sources[chosen], sub, tree);
+            if (sources[chosen] != SymMgr.SubstType(cands[chosen].MethSym.ParameterTypes[0], cands[chosen].AggTypeSym))
+            {
+                EXPRSTTMP st = NewTemp(arg);
+                EXPR value = BuildCall(tree, cands[chosen], null, new List<EXPR> { BindNubMember(tree, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false) }, false);
+                return Convert(LiftedValue(st, value, targets[chosen] as NUBSYM, tree), to, sub, tree);
+            }
             EXPR call = BuildCall(tree, cands[chosen], null, new List<EXPR> { arg }, false);
             return Convert(call, to, sub, tree);
         }
