@@ -929,12 +929,18 @@ namespace Pelnorex
         /// <summary>
         /// A case key converted to the governing type (enums to their underlying type).
         /// </summary>
-        private EXPR BindSwitchKey(BASENODE keyNode, TYPESYM govern)
+        private EXPR BindSwitchKey(BASENODE keyNode, TYPESYM govern, bool isGotoCase = false)
         {
             EXPR key = BindExpr(keyNode);
             if (!key.IsOK)
             {
                 return null;
+            }
+            if (isGotoCase && key.Kind == EXPRKIND.CONSTANT && Convert(key, govern, ConvFlags.NoError, keyNode) == null
+                && Convert(key, govern, ConvFlags.NoError | ConvFlags.Explicit, keyNode) != null)
+            {
+                compiler.Error(keyNode, CSCERRID.WRN_GotoCaseShouldConvert, new ErrArg(govern));
+                key = MustCast(key, govern, keyNode);
             }
             key = MustConvert(key, govern, keyNode);
             if (!key.IsOK)
@@ -972,7 +978,7 @@ namespace Pelnorex
             string text = "default:";
             if (node.ArgumentsNode != null)
             {
-                key = curSwitchGovern == null ? null : BindSwitchKey(node.ArgumentsNode, curSwitchGovern) as EXPRCONSTANT;
+                key = curSwitchGovern == null ? null : BindSwitchKey(node.ArgumentsNode, curSwitchGovern, true) as EXPRCONSTANT;
                 if (key == null)
                 {
                     return New<EXPRTHROW>(EXPRKIND.THROW, node, null);

@@ -47,6 +47,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { Amb(1, 1); }", "(5,19): error CS0121")]
         [InlineData("static int T() { goto nowhere; }", "(5,18): error CS0159")]
         [InlineData("static int T(int k) { switch (k) { case 1: goto case 5; default: return 0; } }", "(5,44): error CS0159")]
+        [InlineData("static int T(int k) { switch (k) { case 1: goto case 2L; case 2: return 2; } return 0; }", "(5,54): warning CS0469")]
         [InlineData("static void T() { break; }", "(5,19): error CS0139")]
         [InlineData("static void T(int k) { switch (k) { case 1: k++; case 2: break; } }", "(5,37): error CS0163")]
         [InlineData("static void T(int k) { switch (k) { case 1: break; case 1: break; } }", "(5,52): error CS0152")]
