@@ -1389,6 +1389,10 @@ namespace Pelnorex
             }
             EXPR a = BindRValue(node.Operand1);
             EXPR b = BindRValue(node.Operand2);
+            if (IsCompare(kind) && a.Kind == EXPRKIND.LOCAL && b.Kind == EXPRKIND.LOCAL && (a as EXPRLOCAL).LocVarSym == (b as EXPRLOCAL).LocVarSym)
+            {
+                compiler.Error(node, CSCERRID.WRN_ComparisonToSelf);
+            }
             return BindBinaryOperator(node, kind, a, b);
         }
 

@@ -480,7 +480,12 @@ namespace Pelnorex
                 if (kind != EXPRKIND.EQ && kind != EXPRKIND.NE)
                 {
                     EXPR none = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nub.TypeSym);
-                    return nub.TypeSym.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
+                    EXPR always = nub.TypeSym.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
+                    if (always != null && always.IsOK)
+                    {
+                        compiler.Error(tree, IsCompare(kind) ? CSCERRID.WRN_CmpAlwaysFalse : CSCERRID.WRN_AlwaysNull, new ErrArg(IsCompare(kind) ? nub.TypeSym : always.TypeSym));
+                    }
+                    return always;
                 }
                 EXPR hasValue = BindNubMember(tree, nub, PREDEFNAME.HASVALUE, true);
                 return kind == EXPRKIND.NE ? hasValue : NewBinop(EXPRKIND.LOGNOT, PT(PREDEFTYPE.BOOL), hasValue, null, tree);
