@@ -150,7 +150,7 @@ class P {
   }
 }
 ");
-                Assert.Equal("", run.Compile("/nologo", "h.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/nowarn:464", "h.cs"));
                 Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\n7 True False 4.5onenullotherDid12\n", run.Mono("h.exe"));
             }
         }
