@@ -1182,7 +1182,12 @@ namespace Pelnorex
             }
             foreach (TYPESYM prev in caught)
             {
-                if (!type.IsERRORSYM && (prev.IsPredefType(PREDEFTYPE.OBJECT) || compiler.IsBaseType(type, prev)))
+                if (prev.IsPredefType(PREDEFTYPE.OBJECT))
+                {
+                    compiler.Error(node, CSCERRID.ERR_TooManyCatches);
+                    break;
+                }
+                if (!type.IsERRORSYM && (compiler.IsBaseType(type, prev) || node.TypeNode == null && prev == exception))
                 {
                     if (node.TypeNode == null)
                     {

@@ -65,6 +65,8 @@ namespace Pelnorex.Tests
         [InlineData("static bool T(int x) { return x < x; }", "(5,33): warning CS1718")]
         [InlineData("static int? T(int? a) { return a + null; }", "(5,34): warning CS0458")]
         [InlineData("static bool T(int? a) { return a < null; }", "(5,34): warning CS0464")]
+        [InlineData("static void T() { try { } catch { } catch (Exception) { } }", "(5,37): error CS1017")]
+        [InlineData("static void T() { try { } catch (Exception) { } catch { } }", "(5,49): warning CS1058")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
