@@ -985,6 +985,11 @@ namespace Pelnorex
                         }
                         if (field.ObjectExpr != null && field.ObjectExpr.TypeSym.IsValueType() && !IsVariable(field.ObjectExpr))
                         {
+                            if (field.ObjectExpr.Kind == EXPRKIND.CAST && (field.ObjectExpr.Flags & EXPRFLAG.UNBOX) != 0)
+                            {
+                                compiler.Error(tree, CSCERRID.ERR_UnboxNotLValue);
+                                return false;
+                            }
                             compiler.Error(tree, CSCERRID.ERR_ReturnNotLValue, new ErrArg(field.ObjectExpr.GetSymWithType() != null ? field.ObjectExpr.GetSymWithType().Sym : field.FieldWithType.Sym));
                             return false;
                         }

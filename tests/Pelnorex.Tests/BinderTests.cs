@@ -67,6 +67,7 @@ namespace Pelnorex.Tests
         [InlineData("static bool T(int? a) { return a < null; }", "(5,34): warning CS0464")]
         [InlineData("static void T() { try { } catch { } catch (Exception) { } }", "(5,37): error CS1017")]
         [InlineData("static void T() { try { } catch (Exception) { } catch { } }", "(5,49): warning CS1058")]
+        [InlineData("struct Q { public int X; } static void T(object o) { ((Q)o).X = 1; }", "(5,61): error CS0445")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
