@@ -1973,6 +1973,10 @@ namespace Pelnorex
                     {
                         compiler.Error(node.NameNode, CSCERRID.ERR_DuplicateParamName, new ErrArg(node.NameNode.Name));
                     }
+                    else if (mp.IsMETHSYM && (mp as METHSYM).TypeVariables.List.Exists(t => t.Name == node.NameNode.Name))
+                    {
+                        compiler.Error(node.NameNode, CSCERRID.ERR_LocalSameNameAsTypeParam, new ErrArg(node.NameNode.Name));
+                    }
                     names.Add(node.NameNode.Name);
                 }
                 types.Add(type);

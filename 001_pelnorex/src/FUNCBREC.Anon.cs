@@ -166,6 +166,10 @@ namespace Pelnorex
                 {
                     compiler.Error(pnodes[i].NameNode, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(pnodes[i].NameNode.Name));
                 }
+                else if (IsMethodTypeVariable(pnodes[i].NameNode.Name))
+                {
+                    compiler.Error(pnodes[i].NameNode, CSCERRID.ERR_LocalSameNameAsTypeParam, new ErrArg(pnodes[i].NameNode.Name));
+                }
                 LOCVARSYM param = NewLocal(pnodes[i].NameNode.Name, type, pnodes[i]);
                 param.LocSlotInfo.IsParameter = true;
                 param.LocSlotInfo.IsReferenceParameter = ps[i].IsPARAMMODSYM;

@@ -280,9 +280,18 @@ namespace Pelnorex
             {
                 compiler.Error(name, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(name.Name));
             }
+            else if (IsMethodTypeVariable(name.Name))
+            {
+                compiler.Error(name, CSCERRID.ERR_LocalSameNameAsTypeParam, new ErrArg(name.Name));
+            }
             LOCVARSYM local = NewLocal(name.Name, type, name);
             userLocals.Add(local);
             return local;
+        }
+
+        private bool IsMethodTypeVariable(string name)
+        {
+            return methSym != null && methSym.TypeVariables.List.Exists(t => t.Name == name);
         }
 
         private void BindLocalConst(LOCVARSYM local, VARDECLNODE decl)

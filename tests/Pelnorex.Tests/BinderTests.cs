@@ -93,6 +93,8 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { Make(); }", "(6,19): error CS0411")]
         [InlineData("static void T() { Make<int, int>(); }", "(6,19): error CS0305")]
         [InlineData("static void T() { CRef x = null; G0<int> y = null; }", "(6,19): error CS0305|(6,34): error CS0308")]
+        [InlineData("static void T<U>(int U) { }", "(6,22): error CS0412")]
+        [InlineData("static void V<W, X>() { int W = 1; Func<int, int> f = X => 1; }", "(6,29): error CS0412|(6,55): error CS0412")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"
