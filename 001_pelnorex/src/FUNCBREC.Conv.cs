@@ -708,6 +708,11 @@ namespace Pelnorex
                 return New<EXPRWRAP>(EXPRKIND.WRAP, tree, delType);
             }
             EXPR obj = meth.IsStatic ? null : grp.ObjectExpr;
+            if (obj != null && obj.TypeSym.IsNUBSYM && meth.ClassSym.IsPredefAgg(PREDEFTYPE.G_OPTIONAL))
+            {
+                compiler.Error(tree, CSCERRID.ERR_DelegateOnNullable, new ErrArg(meth));
+                return NewError(tree);
+            }
             if (!meth.IsStatic && obj == null)
             {
                 compiler.Error(tree, CSCERRID.ERR_ObjectRequired, new ErrArg(meth));

@@ -95,6 +95,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { CRef x = null; G0<int> y = null; }", "(6,19): error CS0305|(6,34): error CS0308")]
         [InlineData("static void T<U>(int U) { }", "(6,22): error CS0412")]
         [InlineData("static void V<W, X>() { int W = 1; Func<int, int> f = X => 1; }", "(6,29): error CS0412|(6,55): error CS0412")]
+        [InlineData("static void T(int? n) { Func<int> f = n.GetValueOrDefault; }", "(6,41): error CS1728")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"
