@@ -896,7 +896,7 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// The governing type: integral, char, string or enum (switched on as its underlying type),
+        /// The governing type: integral, bool, char, string or enum (switched on as its underlying type),
         /// or the one of these that a single user-defined implicit conversion reaches.
         /// </summary>
         private TYPESYM SwitchGoverningType(BASENODE tree, ref EXPR arg)
@@ -927,12 +927,11 @@ namespace Pelnorex
 
         private bool IsSwitchType(TYPESYM type)
         {
-            if (type.IsEnumType() || type.IsPredefType(PREDEFTYPE.STRING) || type.IsPredefType(PREDEFTYPE.CHAR))
+            if (type.IsEnumType() || type.IsPredefType(PREDEFTYPE.STRING) || type.IsPredefType(PREDEFTYPE.CHAR) || type.IsPredefType(PREDEFTYPE.BOOL))
             {
                 return true;
             }
-            return type.IsPredefined() && type.FundamentalType() <= FUNDTYPE.LASTINTEGRAL && type.FundamentalType() != FUNDTYPE.NONE
-                && !type.IsPredefType(PREDEFTYPE.BOOL);
+            return type.IsPredefined() && type.FundamentalType() <= FUNDTYPE.LASTINTEGRAL && type.FundamentalType() != FUNDTYPE.NONE;
         }
 
         /// <summary>

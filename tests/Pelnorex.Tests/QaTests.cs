@@ -54,6 +54,9 @@ class P { static void Main() { Console.Write((ulong.MaxValue >> 60) + "" "" + (5
         [InlineData("a user-defined conversion between structs is lifted to their nullables", @"using System;
 struct V { public int X; public static implicit operator int(V v) { return v.X; } }
 class P { static void Main() { V? a = new V(), n = null; int? x = a, y = n; long? z = (long?)n; Console.Write(x + ""|"" + y + z + ""|""); } }", "0||")]
+        [InlineData("a switch on bool and on bool?", @"using System;
+class P { static string F(bool? b) { switch (b) { case true: return ""t""; case null: return ""n""; } switch (b.Value) { case false: return ""f""; } return """"; }
+static void Main() { Console.Write(F(true) + F(null) + F(false)); } }", "tnf")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
