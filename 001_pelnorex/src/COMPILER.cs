@@ -3847,7 +3847,8 @@ namespace Pelnorex
                         return baseTypeSym.IsAGGTYPESYM && IsBaseType(derivedTypeSym as AGGTYPESYM, baseTypeSym as AGGTYPESYM);
 
                     case SYMKIND.TYVARSYM:
-                        if (derivedTypeSym == baseTypeSym || baseTypeSym.IsPredefType(PREDEFTYPE.OBJECT))
+                        if (derivedTypeSym == baseTypeSym || baseTypeSym.IsPredefType(PREDEFTYPE.OBJECT)
+                            || baseTypeSym.IsPredefType(PREDEFTYPE.VALUE) && (derivedTypeSym as TYVARSYM).HasValueConstraint())
                         {
                             return true;
                         }

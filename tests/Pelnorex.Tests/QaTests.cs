@@ -57,6 +57,9 @@ class P { static void Main() { V? a = new V(), n = null; int? x = a, y = n; long
         [InlineData("a switch on bool and on bool?", @"using System;
 class P { static string F(bool? b) { switch (b) { case true: return ""t""; case null: return ""n""; } switch (b.Value) { case false: return ""f""; } return """"; }
 static void Main() { Console.Write(F(true) + F(null) + F(false)); } }", "tnf")]
+        [InlineData("Nullable<T> and T? of a struct-constrained type parameter", @"using System;
+class G<T> where T : struct { public Nullable<T> F; public T? M(T? x) { return x ?? default(T); } }
+class P { static void Main() { G<int> g = new G<int>(); Console.Write(g.M(null) + "" "" + g.M(4) + g.F.HasValue); } }", "0 4False")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
