@@ -548,6 +548,10 @@ namespace Pelnorex
                     return elem.IsERRORSYM ? elem : SymMgr.GetPtrType(elem);
                 case NODEKIND.NULLABLETYPE:
                     elem = BindType((node as NULLABLETYPENODE).ElementTypeNode, ctx);
+                    if (!elem.IsERRORSYM)
+                    {
+                        Instantiate(SymMgr.GetNullable(), null, SymMgr.AllocParams(new List<TYPESYM> { elem }), node);
+                    }
                     return elem.IsERRORSYM ? elem : SymMgr.GetNubType(elem);
                 case NODEKIND.TYPEWITHATTR:
                     return BindType((node as TYPEWITHATTRNODE).TypeBaseNode, ctx);
