@@ -294,6 +294,10 @@ namespace Pelnorex
                     bool x = (ca as EXPRCONSTANT).ConstVal.GetBool(), y = (cb as EXPRCONSTANT).ConstVal.GetBool();
                     return NewBool(kind == EXPRKIND.LOGAND ? x && y : x || y, tree);
                 }
+                if (ca.Kind == EXPRKIND.CONSTANT && (ca as EXPRCONSTANT).ConstVal.GetBool() == (kind == EXPRKIND.LOGOR))
+                {
+                    compiler.Error(b.TreeNode ?? tree, CSCERRID.WRN_UnreachableExpr);
+                }
                 return NewBinop(kind, boolType, ca, cb, tree);
             }
             if (HasUserOperators(a.TypeSym) && a.TypeSym == b.TypeSym)

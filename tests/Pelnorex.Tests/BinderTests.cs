@@ -69,6 +69,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { try { } catch (Exception) { } catch { } }", "(5,49): warning CS1058")]
         [InlineData("struct Q { public int X; } static void T(object o) { ((Q)o).X = 1; }", "(5,61): error CS0445")]
         [InlineData("static void A(Action<int> f) { } static void T() { A(x => { string s = x; }); }", "(5,72): error CS0029")]
+        [InlineData("static bool T(bool b) { return false && b; }", "(5,41): warning CS0429")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
