@@ -204,6 +204,10 @@ namespace Pelnorex
                 {
                     compiler.Error(tree, CSCERRID.WRN_VacuousIntegralComp, new ErrArg(v.TypeSym));
                 }
+                if (kind == EXPRKIND.BITOR && ((OrHighBits(a, best, true) & ~OrHighBits(b, best, false)) | (OrHighBits(b, best, true) & ~OrHighBits(a, best, false))) != 0)
+                {
+                    compiler.Error(tree, CSCERRID.WRN_BitwiseOrSignExtend);
+                }
                 return BuildPredefBinop(tree, kind, best, Convert(a, best, ConvFlags.None, tree), Convert(b, isShift ? PT(PREDEFTYPE.INT) : best, ConvFlags.None, tree));
             }
             if ((kind == EXPRKIND.EQ || kind == EXPRKIND.NE) && IsRefComparable(ta) && IsRefComparable(tb))
@@ -211,6 +215,22 @@ namespace Pelnorex
                 return BindRefEquality(tree, kind, a, b);
             }
             return BadBinop(tree, kind, a, b);
+        }
+
+        /// <summary>
+        /// The bits of type above the width of x's own type that the implicit sign extension of a
+        /// signed operand may set; for a constant none when extended, else the bits it sets.
+        /// </summary>
+        private static ulong OrHighBits(EXPR x, TYPESYM type, bool extended)
+        {
+            if (x.Kind == EXPRKIND.CONSTANT)
+            {
+                return extended ? 0 : unchecked((ulong)(x as EXPRCONSTANT).ConstVal.GetLong());
+            }
+            PREDEFTYPE pt = x.TypeSym.GetPredefType();
+            int width = pt == PREDEFTYPE.SBYTE ? 8 : pt == PREDEFTYPE.SHORT ? 16 : pt == PREDEFTYPE.INT ? 32 : 64;
+            ulong all = type.IsPredefType(PREDEFTYPE.LONG) ? ulong.MaxValue : uint.MaxValue;
+            return x.TypeSym.IsPredefined() && width < 64 ? all & ~((1UL << width) - 1) : 0;
         }
 
         private EXPR BadBinop(BASENODE tree, EXPRKIND kind, EXPR a, EXPR b)
