@@ -1113,6 +1113,10 @@ namespace Pelnorex
                 {
                     compiler.Error(node, CSCERRID.WRN_AssignmentToSelf);
                 }
+                if (guardedLocals.Contains((lhs as EXPRLOCAL).LocVarSym))
+                {
+                    compiler.Error(node, CSCERRID.WRN_AssignmentToLockOrDispose, new ErrArg((lhs as EXPRLOCAL).LocVarSym.Name));
+                }
             }
             EXPR assg = Assign(lhs, rhs);
             assg.TreeNode = node;

@@ -1245,7 +1245,9 @@ namespace Pelnorex
             }
             EXPRBLOCK tryBlock = OpenBlock(node, SCOPEFLAGS.TRYSCOPE);
             StmtList body = new StmtList();
+            guardedLocals.Add(obj.Kind == EXPRKIND.LOCAL ? (obj as EXPRLOCAL).LocVarSym : null);
             body.Add(BindEmbedded(node.StatementNode));
+            guardedLocals.RemoveAt(guardedLocals.Count - 1);
             CloseBlock(tryBlock, body);
             if (obj.IsOK && monitor != null)
             {
@@ -1264,6 +1266,7 @@ namespace Pelnorex
             EXPRBLOCK block = OpenBlock(node, SCOPEFLAGS.NONE);
             StmtList list = new StmtList();
             List<LOCVARSYM> resources = new List<LOCVARSYM>();
+            int guards = guardedLocals.Count;
             if (node.InitialNode != null && node.InitialNode.Kind == NODEKIND.DECLSTMT)
             {
                 DECLSTMTNODE decl = node.InitialNode as DECLSTMTNODE;
@@ -1288,6 +1291,10 @@ namespace Pelnorex
             else
             {
                 EXPR value = BindRValue(node.ExpressionNode ?? node.InitialNode);
+                if (value.Kind == EXPRKIND.LOCAL)
+                {
+                    guardedLocals.Add((value as EXPRLOCAL).LocVarSym);
+                }
                 if (value.IsOK)
                 {
                     LOCVARSYM tmp = NewTempLocal(value.TypeSym, TEMP_KIND.USING);
@@ -1301,6 +1308,7 @@ namespace Pelnorex
                 tryBlocks.Add(OpenBlock(node, SCOPEFLAGS.TRYSCOPE));
             }
             EXPRSTMT body = BindEmbedded(node.StatementNode);
+            guardedLocals.RemoveRange(guards, guardedLocals.Count - guards);
             for (int i = resources.Count - 1; i >= 0; i--)
             {
                 StmtList inner = new StmtList();

@@ -30,6 +30,8 @@ namespace Pelnorex
         private readonly List<LOCVARSYM> userLocals = new List<LOCVARSYM>();
         private readonly List<EXPRLABEL> userLabels = new List<EXPRLABEL>();
         private readonly HashSet<LOCVARSYM> assignedLocals = new HashSet<LOCVARSYM>();
+        // Locals given to an enclosing using or lock statement: assigning one warns CS0728.
+        private readonly List<LOCVARSYM> guardedLocals = new List<LOCVARSYM>();
 
         internal FUNCBREC(COMPILER comp)
         {

@@ -71,6 +71,7 @@ namespace Pelnorex.Tests
         [InlineData("static void A(Action<int> f) { } static void T() { A(x => { string s = x; }); }", "(5,72): error CS0029")]
         [InlineData("static bool T(bool b) { return false && b; }", "(5,41): warning CS0429")]
         [InlineData("static long T(long l, int i) { return l | i; }", "(5,41): warning CS0675")]
+        [InlineData("static void T(object o) { lock (o) { o = null; } }", "(5,40): warning CS0728")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
