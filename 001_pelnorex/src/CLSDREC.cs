@@ -548,6 +548,10 @@ namespace Pelnorex
                     return elem.IsERRORSYM ? elem : SymMgr.GetPtrType(elem);
                 case NODEKIND.NULLABLETYPE:
                     elem = BindType((node as NULLABLETYPENODE).ElementTypeNode, ctx);
+                    if (!elem.IsERRORSYM)
+                    {
+                        Instantiate(SymMgr.GetNullable(), null, SymMgr.AllocParams(new List<TYPESYM> { elem }), node);
+                    }
                     return elem.IsERRORSYM ? elem : SymMgr.GetNubType(elem);
                 case NODEKIND.TYPEWITHATTR:
                     return BindType((node as TYPEWITHATTRNODE).TypeBaseNode, ctx);
@@ -1978,6 +1982,10 @@ namespace Pelnorex
                     if (names.Contains(node.NameNode.Name))
                     {
                         compiler.Error(node.NameNode, CSCERRID.ERR_DuplicateParamName, new ErrArg(node.NameNode.Name));
+                    }
+                    else if (mp.IsMETHSYM && (mp as METHSYM).TypeVariables.List.Exists(t => t.Name == node.NameNode.Name))
+                    {
+                        compiler.Error(node.NameNode, CSCERRID.ERR_LocalSameNameAsTypeParam, new ErrArg(node.NameNode.Name));
                     }
                     names.Add(node.NameNode.Name);
                 }

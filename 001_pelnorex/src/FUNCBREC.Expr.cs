@@ -986,6 +986,11 @@ namespace Pelnorex
                         }
                         if (field.ObjectExpr != null && field.ObjectExpr.TypeSym.IsValueType() && !IsVariable(field.ObjectExpr))
                         {
+                            if (field.ObjectExpr.Kind == EXPRKIND.CAST && (field.ObjectExpr.Flags & EXPRFLAG.UNBOX) != 0)
+                            {
+                                compiler.Error(tree, CSCERRID.ERR_UnboxNotLValue);
+                                return false;
+                            }
                             compiler.Error(tree, CSCERRID.ERR_ReturnNotLValue, new ErrArg(field.ObjectExpr.GetSymWithType() != null ? field.ObjectExpr.GetSymWithType().Sym : field.FieldWithType.Sym));
                             return false;
                         }
@@ -1108,6 +1113,10 @@ namespace Pelnorex
                 if (rhs.Kind == EXPRKIND.LOCAL && (rhs as EXPRLOCAL).LocVarSym == (lhs as EXPRLOCAL).LocVarSym)
                 {
                     compiler.Error(node, CSCERRID.WRN_AssignmentToSelf);
+                }
+                if (guardedLocals.Contains((lhs as EXPRLOCAL).LocVarSym))
+                {
+                    compiler.Error(node, CSCERRID.WRN_AssignmentToLockOrDispose, new ErrArg((lhs as EXPRLOCAL).LocVarSym.Name));
                 }
             }
             EXPR assg = Assign(lhs, rhs);
@@ -1390,6 +1399,10 @@ namespace Pelnorex
             }
             EXPR a = BindRValue(node.Operand1);
             EXPR b = BindRValue(node.Operand2);
+            if (IsCompare(kind) && a.Kind == EXPRKIND.LOCAL && b.Kind == EXPRKIND.LOCAL && (a as EXPRLOCAL).LocVarSym == (b as EXPRLOCAL).LocVarSym)
+            {
+                compiler.Error(node, CSCERRID.WRN_ComparisonToSelf);
+            }
             return BindBinaryOperator(node, kind, a, b);
         }
 

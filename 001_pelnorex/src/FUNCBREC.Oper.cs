@@ -204,6 +204,10 @@ namespace Pelnorex
                 {
                     compiler.Error(tree, CSCERRID.WRN_VacuousIntegralComp, new ErrArg(v.TypeSym));
                 }
+                if (kind == EXPRKIND.BITOR && ((OrHighBits(a, best, true) & ~OrHighBits(b, best, false)) | (OrHighBits(b, best, true) & ~OrHighBits(a, best, false))) != 0)
+                {
+                    compiler.Error(tree, CSCERRID.WRN_BitwiseOrSignExtend);
+                }
                 return BuildPredefBinop(tree, kind, best, Convert(a, best, ConvFlags.None, tree), Convert(b, isShift ? PT(PREDEFTYPE.INT) : best, ConvFlags.None, tree));
             }
             if ((kind == EXPRKIND.EQ || kind == EXPRKIND.NE) && IsRefComparable(ta) && IsRefComparable(tb))
@@ -211,6 +215,22 @@ namespace Pelnorex
                 return BindRefEquality(tree, kind, a, b);
             }
             return BadBinop(tree, kind, a, b);
+        }
+
+        /// <summary>
+        /// The bits of type above the width of x's own type that the implicit sign extension of a
+        /// signed operand may set; for a constant none when extended, else the bits it sets.
+        /// </summary>
+        private static ulong OrHighBits(EXPR x, TYPESYM type, bool extended)
+        {
+            if (x.Kind == EXPRKIND.CONSTANT)
+            {
+                return extended ? 0 : unchecked((ulong)(x as EXPRCONSTANT).ConstVal.GetLong());
+            }
+            PREDEFTYPE pt = x.TypeSym.GetPredefType();
+            int width = pt == PREDEFTYPE.SBYTE ? 8 : pt == PREDEFTYPE.SHORT ? 16 : pt == PREDEFTYPE.INT ? 32 : 64;
+            ulong all = type.IsPredefType(PREDEFTYPE.LONG) ? ulong.MaxValue : uint.MaxValue;
+            return x.TypeSym.IsPredefined() && width < 64 ? all & ~((1UL << width) - 1) : 0;
         }
 
         private EXPR BadBinop(BASENODE tree, EXPRKIND kind, EXPR a, EXPR b)
@@ -293,6 +313,10 @@ namespace Pelnorex
                 {
                     bool x = (ca as EXPRCONSTANT).ConstVal.GetBool(), y = (cb as EXPRCONSTANT).ConstVal.GetBool();
                     return NewBool(kind == EXPRKIND.LOGAND ? x && y : x || y, tree);
+                }
+                if (ca.Kind == EXPRKIND.CONSTANT && (ca as EXPRCONSTANT).ConstVal.GetBool() == (kind == EXPRKIND.LOGOR))
+                {
+                    compiler.Error(b.TreeNode ?? tree, CSCERRID.WRN_UnreachableExpr);
                 }
                 return NewBinop(kind, boolType, ca, cb, tree);
             }
@@ -480,7 +504,12 @@ namespace Pelnorex
                 if (kind != EXPRKIND.EQ && kind != EXPRKIND.NE)
                 {
                     EXPR none = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nub.TypeSym);
-                    return nub.TypeSym.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
+                    EXPR always = nub.TypeSym.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
+                    if (always != null && always.IsOK)
+                    {
+                        compiler.Error(tree, IsCompare(kind) ? CSCERRID.WRN_CmpAlwaysFalse : CSCERRID.WRN_AlwaysNull, new ErrArg(IsCompare(kind) ? nub.TypeSym : always.TypeSym));
+                    }
+                    return always;
                 }
                 EXPR hasValue = BindNubMember(tree, nub, PREDEFNAME.HASVALUE, true);
                 return kind == EXPRKIND.NE ? hasValue : NewBinop(EXPRKIND.LOGNOT, PT(PREDEFTYPE.BOOL), hasValue, null, tree);
@@ -794,7 +823,7 @@ namespace Pelnorex
             }
             if (pt == PREDEFTYPE.ULONG)
             {
-                ulong p = (ulong)x, q = (ulong)y;
+                ulong p = (ulong)x, q = y is int ? unchecked((ulong)(int)y) : (ulong)y;
                 int s = (int)(q & 63);
                 ulong v = kind == EXPRKIND.ADD ? unchecked(p + q) : kind == EXPRKIND.SUB ? unchecked(p - q) : kind == EXPRKIND.MUL ? unchecked(p * q)
                     : kind == EXPRKIND.DIV ? p / q : kind == EXPRKIND.MOD ? p % q : kind == EXPRKIND.BITAND ? p & q : kind == EXPRKIND.BITOR ? p | q

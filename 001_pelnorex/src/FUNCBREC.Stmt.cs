@@ -280,9 +280,18 @@ namespace Pelnorex
             {
                 compiler.Error(name, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(name.Name));
             }
+            else if (IsMethodTypeVariable(name.Name))
+            {
+                compiler.Error(name, CSCERRID.ERR_LocalSameNameAsTypeParam, new ErrArg(name.Name));
+            }
             LOCVARSYM local = NewLocal(name.Name, type, name);
             userLocals.Add(local);
             return local;
+        }
+
+        private bool IsMethodTypeVariable(string name)
+        {
+            return methSym != null && methSym.TypeVariables.List.Exists(t => t.Name == name);
         }
 
         private void BindLocalConst(LOCVARSYM local, VARDECLNODE decl)
@@ -887,7 +896,7 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// The governing type: integral, char, string or enum (switched on as its underlying type),
+        /// The governing type: integral, bool, char, string or enum (switched on as its underlying type),
         /// or the one of these that a single user-defined implicit conversion reaches.
         /// </summary>
         private TYPESYM SwitchGoverningType(BASENODE tree, ref EXPR arg)
@@ -918,23 +927,28 @@ namespace Pelnorex
 
         private bool IsSwitchType(TYPESYM type)
         {
-            if (type.IsEnumType() || type.IsPredefType(PREDEFTYPE.STRING) || type.IsPredefType(PREDEFTYPE.CHAR))
+            if (type.IsEnumType() || type.IsPredefType(PREDEFTYPE.STRING) || type.IsPredefType(PREDEFTYPE.CHAR) || type.IsPredefType(PREDEFTYPE.BOOL))
             {
                 return true;
             }
-            return type.IsPredefined() && type.FundamentalType() <= FUNDTYPE.LASTINTEGRAL && type.FundamentalType() != FUNDTYPE.NONE
-                && !type.IsPredefType(PREDEFTYPE.BOOL);
+            return type.IsPredefined() && type.FundamentalType() <= FUNDTYPE.LASTINTEGRAL && type.FundamentalType() != FUNDTYPE.NONE;
         }
 
         /// <summary>
         /// A case key converted to the governing type (enums to their underlying type).
         /// </summary>
-        private EXPR BindSwitchKey(BASENODE keyNode, TYPESYM govern)
+        private EXPR BindSwitchKey(BASENODE keyNode, TYPESYM govern, bool isGotoCase = false)
         {
             EXPR key = BindExpr(keyNode);
             if (!key.IsOK)
             {
                 return null;
+            }
+            if (isGotoCase && key.Kind == EXPRKIND.CONSTANT && Convert(key, govern, ConvFlags.NoError, keyNode) == null
+                && Convert(key, govern, ConvFlags.NoError | ConvFlags.Explicit, keyNode) != null)
+            {
+                compiler.Error(keyNode, CSCERRID.WRN_GotoCaseShouldConvert, new ErrArg(govern));
+                key = MustCast(key, govern, keyNode);
             }
             key = MustConvert(key, govern, keyNode);
             if (!key.IsOK)
@@ -972,7 +986,7 @@ namespace Pelnorex
             string text = "default:";
             if (node.ArgumentsNode != null)
             {
-                key = curSwitchGovern == null ? null : BindSwitchKey(node.ArgumentsNode, curSwitchGovern) as EXPRCONSTANT;
+                key = curSwitchGovern == null ? null : BindSwitchKey(node.ArgumentsNode, curSwitchGovern, true) as EXPRCONSTANT;
                 if (key == null)
                 {
                     return New<EXPRTHROW>(EXPRKIND.THROW, node, null);
@@ -1176,7 +1190,12 @@ namespace Pelnorex
             }
             foreach (TYPESYM prev in caught)
             {
-                if (!type.IsERRORSYM && (prev.IsPredefType(PREDEFTYPE.OBJECT) || compiler.IsBaseType(type, prev)))
+                if (prev.IsPredefType(PREDEFTYPE.OBJECT))
+                {
+                    compiler.Error(node, CSCERRID.ERR_TooManyCatches);
+                    break;
+                }
+                if (!type.IsERRORSYM && (compiler.IsBaseType(type, prev) || node.TypeNode == null && prev == exception))
                 {
                     if (node.TypeNode == null)
                     {
@@ -1226,7 +1245,9 @@ namespace Pelnorex
             }
             EXPRBLOCK tryBlock = OpenBlock(node, SCOPEFLAGS.TRYSCOPE);
             StmtList body = new StmtList();
+            guardedLocals.Add(obj.Kind == EXPRKIND.LOCAL ? (obj as EXPRLOCAL).LocVarSym : null);
             body.Add(BindEmbedded(node.StatementNode));
+            guardedLocals.RemoveAt(guardedLocals.Count - 1);
             CloseBlock(tryBlock, body);
             if (obj.IsOK && monitor != null)
             {
@@ -1245,6 +1266,7 @@ namespace Pelnorex
             EXPRBLOCK block = OpenBlock(node, SCOPEFLAGS.NONE);
             StmtList list = new StmtList();
             List<LOCVARSYM> resources = new List<LOCVARSYM>();
+            int guards = guardedLocals.Count;
             if (node.InitialNode != null && node.InitialNode.Kind == NODEKIND.DECLSTMT)
             {
                 DECLSTMTNODE decl = node.InitialNode as DECLSTMTNODE;
@@ -1269,6 +1291,10 @@ namespace Pelnorex
             else
             {
                 EXPR value = BindRValue(node.ExpressionNode ?? node.InitialNode);
+                if (value.Kind == EXPRKIND.LOCAL)
+                {
+                    guardedLocals.Add((value as EXPRLOCAL).LocVarSym);
+                }
                 if (value.IsOK)
                 {
                     LOCVARSYM tmp = NewTempLocal(value.TypeSym, TEMP_KIND.USING);
@@ -1282,6 +1308,7 @@ namespace Pelnorex
                 tryBlocks.Add(OpenBlock(node, SCOPEFLAGS.TRYSCOPE));
             }
             EXPRSTMT body = BindEmbedded(node.StatementNode);
+            guardedLocals.RemoveRange(guards, guardedLocals.Count - guards);
             for (int i = resources.Count - 1; i >= 0; i--)
             {
                 StmtList inner = new StmtList();

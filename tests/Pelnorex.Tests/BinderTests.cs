@@ -47,6 +47,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { Amb(1, 1); }", "(5,19): error CS0121")]
         [InlineData("static int T() { goto nowhere; }", "(5,18): error CS0159")]
         [InlineData("static int T(int k) { switch (k) { case 1: goto case 5; default: return 0; } }", "(5,44): error CS0159")]
+        [InlineData("static int T(int k) { switch (k) { case 1: goto case 2L; case 2: return 2; } return 0; }", "(5,54): warning CS0469")]
         [InlineData("static void T() { break; }", "(5,19): error CS0139")]
         [InlineData("static void T(int k) { switch (k) { case 1: k++; case 2: break; } }", "(5,37): error CS0163")]
         [InlineData("static void T(int k) { switch (k) { case 1: break; case 1: break; } }", "(5,52): error CS0152")]
@@ -61,6 +62,16 @@ namespace Pelnorex.Tests
         [InlineData("static void T(bool b) { if (b = true) { } }", "(5,31): warning CS0665")]
         [InlineData("static bool T(int i) { return i == null; }", "(5,33): warning CS0472")]
         [InlineData("static bool T(byte b) { return b == 300; }", "(5,34): warning CS0652")]
+        [InlineData("static bool T(int x) { return x < x; }", "(5,33): warning CS1718")]
+        [InlineData("static int? T(int? a) { return a + null; }", "(5,34): warning CS0458")]
+        [InlineData("static bool T(int? a) { return a < null; }", "(5,34): warning CS0464")]
+        [InlineData("static void T() { try { } catch { } catch (Exception) { } }", "(5,37): error CS1017")]
+        [InlineData("static void T() { try { } catch (Exception) { } catch { } }", "(5,49): warning CS1058")]
+        [InlineData("struct Q { public int X; } static void T(object o) { ((Q)o).X = 1; }", "(5,61): error CS0445")]
+        [InlineData("static void A(Action<int> f) { } static void T() { A(x => { string s = x; }); }", "(5,72): error CS0029")]
+        [InlineData("static bool T(bool b) { return false && b; }", "(5,41): warning CS0429")]
+        [InlineData("static long T(long l, int i) { return l | i; }", "(5,41): warning CS0675")]
+        [InlineData("static void T(object o) { lock (o) { o = null; } }", "(5,40): warning CS0728")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
@@ -88,6 +99,10 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { CRef x = null; G0<int> y = null; }", "(6,19): error CS0305|(6,34): error CS0308")]
         [InlineData("static void T() { \"s\".Ext(); }", "(6,23): error CS0453")]
         [InlineData("static void T() { System.Action<string> a = XE.Ext; }", "(6,48): error CS0453")]
+        [InlineData("static void T<U>(int U) { }", "(6,22): error CS0412")]
+        [InlineData("static void V<W, X>() { int W = 1; Func<int, int> f = X => 1; }", "(6,29): error CS0412|(6,55): error CS0412")]
+        [InlineData("static void T(int? n) { Func<int> f = n.GetValueOrDefault; }", "(6,41): error CS1728")]
+        [InlineData("static void T() { string? s = null; }", "(6,25): error CS0453")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"
@@ -148,7 +163,7 @@ class P {
   }
 }
 ");
-                Assert.Equal("", run.Compile("/nologo", "h.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/nowarn:464", "h.cs"));
                 Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\n7 True False 4.5onenullotherDid12\n", run.Mono("h.exe"));
             }
         }

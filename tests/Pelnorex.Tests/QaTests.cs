@@ -52,6 +52,17 @@ class P { static void Main() { Dir? d = Dir.North; Console.Write(d + 1); Console
         [InlineData("null for an array parameter of an attribute", @"using System;
 class A : Attribute { public A(int[] a) { N = a == null; } public bool N; }
 [A(null)] class P { static void Main() { Console.Write(((A)typeof(P).GetCustomAttributes(false)[0]).N); } }", "True")]
+        [InlineData("constant ulong shifts are folded", @"using System;
+class P { static void Main() { Console.Write((ulong.MaxValue >> 60) + "" "" + (5UL << 1)); } }", "15 10")]
+        [InlineData("a user-defined conversion between structs is lifted to their nullables", @"using System;
+struct V { public int X; public static implicit operator int(V v) { return v.X; } }
+class P { static void Main() { V? a = new V(), n = null; int? x = a, y = n; long? z = (long?)n; Console.Write(x + ""|"" + y + z + ""|""); } }", "0||")]
+        [InlineData("a switch on bool and on bool?", @"using System;
+class P { static string F(bool? b) { switch (b) { case true: return ""t""; case null: return ""n""; } switch (b.Value) { case false: return ""f""; } return """"; }
+static void Main() { Console.Write(F(true) + F(null) + F(false)); } }", "tnf")]
+        [InlineData("Nullable<T> and T? of a struct-constrained type parameter", @"using System;
+class G<T> where T : struct { public Nullable<T> F; public T? M(T? x) { return x ?? default(T); } }
+class P { static void Main() { G<int> g = new G<int>(); Console.Write(g.M(null) + "" "" + g.M(4) + g.F.HasValue); } }", "0 4False")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
