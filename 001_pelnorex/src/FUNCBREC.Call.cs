@@ -311,7 +311,10 @@ namespace Pelnorex
                     AGGTYPESYM del = ExpressionTreeDelegate(ps[i]) ?? ps[i] as AGGTYPESYM;
                     METHSYM invoke = del == null || !del.IsDelegateType() ? null
                         : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
-                    return invoke != null && !HasMethodTypeVars(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), meth.TypeVariables);
+                    TYPESYM ret = invoke == null ? null : SymMgr.SubstType(invoke.ReturnTypeSym, del);
+                    // A void body leaves an unfixed return type unfixed: that is CS0411, not a conversion error.
+                    return invoke != null && !HasMethodTypeVars(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), meth.TypeVariables)
+                        && !(ret.IsTYVARSYM && (ret as TYVARSYM).IsMethodTypeVariable && InferAnonReturnType(args[i] as EXPRANONMETH, SymMgr.SubstTypeArray(invoke.ParameterTypes, del)) is VOIDSYM);
                 };
                 if (bad.Count == 0 || !bad.TrueForAll(i => args[i] is EXPRANONMETH && known(i)))
                 {
