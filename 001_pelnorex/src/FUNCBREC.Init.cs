@@ -132,7 +132,9 @@ namespace Pelnorex
                 {
                     continue;
                 }
-                if (elems.TrueForAll(e => Convert(e, t, ConvFlags.NoError, node) != null))
+                // by the types of the elements (a constant 2 is an int), anonymous functions by conversion
+                if (elems.TrueForAll(e => e.Kind == EXPRKIND.ANONMETH || e.Kind == EXPRKIND.LAMBDAEXPR || e.Kind == EXPRKIND.MEMGRP
+                    ? Convert(e, t, ConvFlags.NoError, node) != null : IsImplicitTypeConv(e.TypeSym, t)))
                 {
                     if (best != null && !IsImplicitTypeConv(best, t, true))
                     {

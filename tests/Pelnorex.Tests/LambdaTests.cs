@@ -133,6 +133,7 @@ class P {
         [InlineData("static void F() { var a; }", "(3,23): error CS0818:")]
         [InlineData("static void F() { var a = 1, b = 2; }", "(3,19): error CS0819:")]
         [InlineData("static void F() { var a = new[] { 1, \"x\" }; }", "(3,27): error CS0826:")]
+        [InlineData("static void F() { var a = new[] { 1u, 2 }; }", "(3,27): error CS0826:")]
         [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
         [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
         [InlineData("static void F() { var a = from x in new int[0] orderby F() select x; }", "(3,48): error CS1942:")]
