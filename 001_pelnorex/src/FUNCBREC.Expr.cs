@@ -1154,7 +1154,8 @@ namespace Pelnorex
                         copy.GetMethodWithType = prop.GetMethodWithType;
                         copy.SetMethodWithType = prop.SetMethodWithType;
                         copy.ObjectExpr = prop.ObjectExpr == null ? null
-                            : prop.ObjectExpr.TypeSym.IsValueType() ? SaveLvalue(prop.ObjectExpr, stores) : SaveValue(prop.ObjectExpr, stores);
+                            : prop.ObjectExpr.TypeSym.IsValueType() || prop.ObjectExpr.TypeSym.IsTYVARSYM && (prop.ObjectExpr.Kind == EXPRKIND.ARRINDEX || prop.ObjectExpr.Kind == EXPRKIND.FIELD)
+                            ? SaveLvalue(prop.ObjectExpr, stores) : SaveValue(prop.ObjectExpr, stores);
                         List<EXPR> args = ListToArray(prop.ArgumentsExpr);
                         for (int i = 0; i < args.Count; i++)
                         {
