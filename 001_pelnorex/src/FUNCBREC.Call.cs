@@ -446,6 +446,7 @@ namespace Pelnorex
                 if (argType.IsANONMETHSYM || argType.IsLAMBDAEXPRSYM || args[i].Kind == EXPRKIND.MEMGRP)
                 {
                     anons.Add(i);
+                    InferFromAnonParams(args[i] as EXPRANONMETH, pts[i], bounds);
                 }
                 else if (argType != null && !argType.IsNULLSYM && !argType.IsMETHGRPSYM && !argType.IsERRORSYM)
                 {
@@ -483,6 +484,35 @@ namespace Pelnorex
                 }
             }
             return FixBounds(meth, bounds, partial) ?? (!expand && args.Count == ps.Count && ExpandParams(meth, ps, args.Count) != null ? InferTypeArgs(meth, type, args, true) : null);
+        }
+
+        /// <summary>
+        /// Explicit parameter type inference: the declared parameter types of an anonymous function
+        /// give bounds to the parameter types of the delegate (or expression tree) type param.
+        /// </summary>
+        private void InferFromAnonParams(EXPRANONMETH anon, TYPESYM param, List<TYPESYM>[] bounds)
+        {
+            ANONBLOCKNODE node = anon == null ? null : anon.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
+            AGGTYPESYM del = ExpressionTreeDelegate(param) ?? param as AGGTYPESYM;
+            METHSYM invoke = node == null || del == null || !del.IsDelegateType() ? null
+                : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+            List<BASENODE> pnodes = invoke == null ? new List<BASENODE>() : new List<BASENODE>(Items(node.ArgumentsNode));
+            TypeArray vs = invoke == null ? null : SymMgr.SubstTypeArray(invoke.ParameterTypes, del);
+            if (invoke == null || pnodes.Count != vs.Count || !pnodes.TrueForAll(p => (p as PARAMETERNODE).TypeNode != null))
+            {
+                return;
+            }
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors = true;
+            for (int i = 0; i < vs.Count; i++)
+            {
+                TYPESYM u = BindType((pnodes[i] as PARAMETERNODE).TypeNode);
+                if (!u.IsERRORSYM)
+                {
+                    InferFrom(vs[i].IsPARAMMODSYM ? (vs[i] as PARAMMODSYM).ParamTypeSym : vs[i], u, bounds);
+                }
+            }
+            compiler.Controller.SuppressErrors = suppressed;
         }
 
         /// <summary>
