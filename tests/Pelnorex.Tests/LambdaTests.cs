@@ -114,6 +114,8 @@ class P {
             "Console.Write(new D().V() + \" \" + new D().I().First());", "11 6")]
         [InlineData("class N { public string Name; } static class F { public static T Make<T>() where T : N, new() { T t = new T { Name = \"a\" }; t.Name += \"b\"; return t; } }", "Console.Write(F.Make<N>().Name);", "ab")]
         [InlineData("static class I { public static IEnumerable<bool> T(int lim) { Expression<Func<int, bool>> e = v => v < lim; yield return e.Compile()(5); } }", "Console.Write(I.T(10).First());", "True")]
+        [InlineData("interface IE { int Id { get; set; } } struct S : IE { public int Id { get; set; } } static class B { public static void Bump<T>(T[] a) where T : IE { a[0].Id++; a[0].Id += 2; } }", "S[] s = new S[1]; B.Bump(s); Console.Write(s[0].Id);", "3")]
+        [InlineData("static class A { public static string F<T, R>(Func<T, R> f) { return typeof(T).Name + typeof(R).Name; } }", "Console.Write(A.F((string s) => s.Length) + A.F(delegate(int x) { return 1.5; }));", "StringInt32Int32Double")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
@@ -136,6 +138,7 @@ class P {
         [InlineData("static void F() { var a; }", "(3,23): error CS0818:")]
         [InlineData("static void F() { var a = 1, b = 2; }", "(3,19): error CS0819:")]
         [InlineData("static void F() { var a = new[] { 1, \"x\" }; }", "(3,27): error CS0826:")]
+        [InlineData("static void F() { var a = new[] { 1u, 2 }; }", "(3,27): error CS0826:")]
         [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
         [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
         [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
