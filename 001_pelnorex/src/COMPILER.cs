@@ -2091,7 +2091,7 @@ namespace Pelnorex
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message);
+                Controller.OnCatastrophicError(e.Message);
             }
             finally
             {
