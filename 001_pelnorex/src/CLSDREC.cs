@@ -2700,7 +2700,11 @@ namespace Pelnorex
                         if (indexer != null && !indexer.IsExplicitImplementation)
                         {
                             IndexerNameAttrBind.Compile(compiler, indexer);
-                            if (SymMgr.LookupAggMember(indexer.RealName, agg, SYMBMASK.ALL) != null)
+                            if (indexer.RealName == agg.Name)
+                            {
+                                compiler.Error(ErrNodeOf(indexer), CSCERRID.ERR_MemberNameSameAsType, new ErrArg(indexer), new ErrArg(agg));
+                            }
+                            else if (SymMgr.LookupAggMember(indexer.RealName, agg, SYMBMASK.ALL) != null)
                             {
                                 compiler.Error(ErrNodeOf(indexer), CSCERRID.ERR_DuplicateNameInClass, new ErrArg(indexer.RealName), new ErrArg(agg));
                             }
