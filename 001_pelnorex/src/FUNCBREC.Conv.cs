@@ -66,7 +66,7 @@ namespace Pelnorex
             }
             if (expr.Kind == EXPRKIND.MEMGRP)
             {
-                compiler.Error(tree, CSCERRID.ERR_MethGrpToNonDel, new ErrArg((expr as EXPRMEMGRP).Name), new ErrArg(type));
+                compiler.Error(tree, type.IsDelegateType() ? CSCERRID.ERR_MethDelegateMismatch : CSCERRID.ERR_MethGrpToNonDel, new ErrArg((expr as EXPRMEMGRP).Name), new ErrArg(type));
             }
             else if (expr.TypeSym.IsANONMETHSYM || expr.TypeSym.IsLAMBDAEXPRSYM)
             {

@@ -9,6 +9,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { event System.EventHandler E; static void Main() { A a = new A(); a.F += null; } }", "(1,78): error CS0117")]
         [InlineData("class A { protected int F; } class B : A { void G(A a) { a.F = 1; } static void Main() { } }", "(1,60): error CS1540")]
         [InlineData("class A { static void Main() { x = 1; int x = 2; } }", "(1,32): error CS0841")]
+        [InlineData("class A { static void M(string s) { } static void Main() { System.Action<int> a = M; } }", "(1,83): error CS0123")]
         [InlineData("class P { static void Main() { var x = x + 1; } }", "(1,40): error CS0841")]
         [InlineData("using System; class A { public event EventHandler E; } class B { static void Main() { A a = new A(); a.E = null; } }", "(1,104): error CS0070")]
         [InlineData("using System.Linq; class A { static void Main() { int[] q = { 1 }; q.Select(v => v.Nope()); } }", "(1,70): error CS0411")]
