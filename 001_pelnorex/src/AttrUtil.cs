@@ -50,6 +50,15 @@ namespace Pelnorex
             }
         }
 
+        /// <summary>
+        /// What [Obsolete] says about sym ("" without a message), or null when it is not obsolete.
+        /// </summary>
+        internal static string ObsoleteMessage(SYM sym)
+        {
+            return sym is METHPROPSYM ? (sym as METHPROPSYM).deprecatedMessage : sym is MEMBVARSYM ? (sym as MEMBVARSYM).deprecatedMessage
+                : sym is EVENTSYM ? (sym as EVENTSYM).deprecatedMessage : sym is AGGSYM ? (sym as AGGSYM).deprecatedMessage : null;
+        }
+
         private static readonly ConditionalWeakTable<AGGSYM, List<AGGSYM>> attributeClassesUsed = new ConditionalWeakTable<AGGSYM, List<AGGSYM>>();
 
         /// <summary>

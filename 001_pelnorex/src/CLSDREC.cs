@@ -533,6 +533,10 @@ namespace Pelnorex
                         sym = null;
                     }
                     AGGTYPESYM nullable = sym as AGGTYPESYM;
+                    if (nullable != null && compiler.CompilationPhase < CompilerPhaseEnum.Prepare)
+                    {
+                        pendingObsoleteChecks.Add(Tuple.Create((BASENODE)node, nullable.GetAggregate(), (SYM)ctx));
+                    }
                     return sym == null ? SymMgr.GetErrorSym() : nullable != null && nullable.GetAggregate() == SymMgr.GetNullable() && node.Kind == NODEKIND.NAMEDTYPE
                         ? SymMgr.GetNubType(nullable.TypeArguments[0]) : sym as TYPESYM;
                 case NODEKIND.ARRAYTYPE:
@@ -803,6 +807,20 @@ namespace Pelnorex
                 }
             }
             return type;
+        }
+
+        // Types named in declarations, with the member or type naming them; checked for [Obsolete] in CheckForTypeErrors.
+        private readonly List<Tuple<BASENODE, AGGSYM, SYM>> pendingObsoleteChecks = new List<Tuple<BASENODE, AGGSYM, SYM>>();
+
+        /// <summary>
+        /// The types named in declarations since pending was counted are named by owner.
+        /// </summary>
+        private void SetObsoleteOwner(int pending, SYM owner)
+        {
+            for (int i = pending; i < pendingObsoleteChecks.Count; ++i)
+            {
+                pendingObsoleteChecks[i] = Tuple.Create(pendingObsoleteChecks[i].Item1, pendingObsoleteChecks[i].Item2, owner);
+            }
         }
 
         // Constructed types bound before the members of all types are known; checked in CheckForTypeErrors.
@@ -1825,11 +1843,13 @@ namespace Pelnorex
             }
             NODEFLAGS flags = CheckFlags(node.TypeNode, allowed, node.Flags);
             ACCESS access = GetAccess(node.TypeNode, flags, ACCESS.PRIVATE);
+            int pending = pendingObsoleteChecks.Count;
             TYPESYM type = BindNonStaticType(node.TypeNode, decl, CSCERRID.ERR_VarDeclIsStaticClass);
             foreach (BASENODE item in Nodes(node.DeclarationsNode))
             {
                 VARDECLNODE var = item as VARDECLNODE;
                 MEMBVARSYM field = SymMgr.CreateGlobalSym(SYMKIND.MEMBVARSYM, var.NameNode.Name, agg) as MEMBVARSYM;
+                SetObsoleteOwner(pending, field);
                 field.TypeSym = type;
                 field.Access = access;
                 field.IsConst = field.IsUnevaled = isConst;
@@ -2566,8 +2586,10 @@ namespace Pelnorex
                 return;
             }
             NODEFLAGS flags = CheckFlags(node.NameNode, iface != null ? NODEFLAGS.MOD_UNSAFE : MemberFlags(agg) | VirtualFlagsOf(agg), node.Flags);
+            int pending = pendingObsoleteChecks.Count;
             TYPESYM type = BindType(node.TypeNode, decl);
             EVENTSYM evt = NewEvent(iface != null ? null : nameNode.AsANYNAME.Name, node, decl, flags, type, node.NameNode);
+            SetObsoleteOwner(pending, evt);
             if (node.GetNode == null || node.SetNode == null)
             {
                 compiler.Error(node.NameNode, CSCERRID.ERR_EventNeedsBothAccessors, new ErrArg(evt));
@@ -2581,12 +2603,14 @@ namespace Pelnorex
         {
             AGGSYM agg = decl.AggSym;
             NODEFLAGS flags = CheckFlags(node.TypeNode, MemberFlags(agg) | (agg.IsInterface ? 0 : VirtualFlagsOf(agg)), node.Flags);
+            int pending = pendingObsoleteChecks.Count;
             TYPESYM type = BindType(node.TypeNode, decl);
             TypeArray ps = SymMgr.AllocParams(type);
             foreach (BASENODE item in Nodes(node.DeclarationsNode))
             {
                 VARDECLNODE var = item as VARDECLNODE;
                 EVENTSYM evt = NewEvent(var.NameNode.Name, var, decl, flags, type, var.NameNode);
+                SetObsoleteOwner(pending, evt);
                 bool noField = agg.IsInterface || (flags & (NODEFLAGS.MOD_ABSTRACT | NODEFLAGS.MOD_EXTERN)) != 0;
                 if (var.ArgumentsNode != null && noField)
                 {
@@ -3375,6 +3399,19 @@ namespace Pelnorex
                 CheckConstraints(pending.Key, pending.Value);
             }
             pendingConstraintChecks.Clear();
+            foreach (Tuple<BASENODE, AGGSYM, SYM> pending in pendingObsoleteChecks)
+            {
+                SYM owner = pending.Item3;
+                while (owner != null && AttrUtil.ObsoleteMessage(owner is AGGDECLSYM ? (owner as AGGDECLSYM).AggSym : owner) == null)
+                {
+                    owner = owner is AGGDECLSYM ? (owner as AGGDECLSYM).AggSym.ParentSym : owner.ParentSym;
+                }
+                if (owner == null)
+                {
+                    compiler.FuncBRec.ReportObsolete(pending.Item1, pending.Item2);
+                }
+            }
+            pendingObsoleteChecks.Clear();
             foreach (AGGSYM agg in AggsOf(decl))
             {
                 if (agg.IsStruct)

@@ -294,9 +294,16 @@ namespace Pelnorex
 
         private void CheckObsolete(BASENODE tree, SYM sym)
         {
-            string message = sym is METHPROPSYM ? (sym as METHPROPSYM).deprecatedMessage : sym is MEMBVARSYM ? (sym as MEMBVARSYM).deprecatedMessage
-                : sym is EVENTSYM ? (sym as EVENTSYM).deprecatedMessage : sym is AGGSYM ? (sym as AGGSYM).deprecatedMessage : null;
-            if (message != null && !IsInsideObsolete())
+            if (!IsInsideObsolete())
+            {
+                ReportObsolete(tree, sym);
+            }
+        }
+
+        internal void ReportObsolete(BASENODE tree, SYM sym)
+        {
+            string message = AttrUtil.ObsoleteMessage(sym);
+            if (message != null)
             {
                 if (message.Length == 0 && !AttrUtil.IsObsoleteError(sym))
                 {

@@ -135,6 +135,7 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,56): warning CS3008")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
+        [InlineData("", "[Obsolete] class O { } class D : O { }", "(5,34): warning CS0612")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
