@@ -3494,6 +3494,7 @@ namespace Pelnorex
                 compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadIdentifier, new ErrArg(agg.Name));
             }
             Dictionary<string, SYM> names = new Dictionary<string, SYM>();
+            bool clsAttrCtor = false;
             if (agg.BaseClassSym != null && !compiler.IsCLS_Type(agg, agg.BaseClassSym))
             {
                 compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadBase, new ErrArgRef(agg), new ErrArgRef(agg.BaseClassSym));
@@ -3557,6 +3558,11 @@ namespace Pelnorex
                         compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadArgType, new ErrArg(mp.ParameterTypes[i]));
                     }
                 }
+                clsAttrCtor |= mp.IsMETHSYM && (mp as METHSYM).IsCtor && !mp.IsStatic && mp.ParameterTypes.List.TrueForAll(t => !t.IsARRAYSYM);
+            }
+            if (agg.IsAttribute && !clsAttrCtor)
+            {
+                compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadAttributeType, new ErrArg(agg));
             }
         }
 

@@ -134,6 +134,7 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,35): warning CS3005")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,56): warning CS3008")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public T(int[] a) { } }", "(5,14): warning CS3015")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
         [InlineData("", "[Obsolete] class O { } class D : O { }", "(5,34): warning CS0612")]
         public void AttributeRuleIsReported(string header, string member, string expected)
