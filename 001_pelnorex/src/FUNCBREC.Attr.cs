@@ -162,6 +162,11 @@ namespace Pelnorex
                     target = BindProperty(name, set.First as MethPropWithInst, null, null);
                 }
             }
+            if (target == null && sym == null && set.Inaccessible != null)
+            {
+                compiler.Error(name, CSCERRID.ERR_BadAccess, new ErrArg(set.Inaccessible.Sym));
+                return null;
+            }
             if (target == null)
             {
                 compiler.Error(name, sym == null ? CSCERRID.ERR_NoSuchMember : CSCERRID.ERR_BadNamedAttributeArgument,

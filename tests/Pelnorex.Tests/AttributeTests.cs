@@ -109,6 +109,7 @@ using System.Diagnostics;
         [Theory]
         [InlineData("", "[A(v)] void M() { }", "(5,4): error CS0182")]
         [InlineData("", "[A(1, RO = 2)] void M() { }", "(5,7): error CS0617")]
+        [InlineData("", "class P : Attribute { int X; } [P(X = 1)] void M() { }", "(5,35): error CS0122")]
         [InlineData("", "[A(1, D = 1m)] void M() { }", "(5,7): error CS0655")]
         [InlineData("", "[System.ComponentModel.DefaultValue(1m)] int P { get { return 0; } }", "(5,37): error CS0182")]
         [InlineData("", "class G<T> { [System.ComponentModel.TypeConverter(typeof(T[]))] class N { } }", "(5,51): error CS0416")]
