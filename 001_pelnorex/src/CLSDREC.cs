@@ -533,6 +533,10 @@ namespace Pelnorex
                         sym = null;
                     }
                     AGGTYPESYM nullable = sym as AGGTYPESYM;
+                    if (nullable != null && compiler.CompilationPhase < CompilerPhaseEnum.Prepare)
+                    {
+                        pendingObsoleteChecks.Add(Tuple.Create((BASENODE)node, nullable.GetAggregate(), (SYM)ctx));
+                    }
                     return sym == null ? SymMgr.GetErrorSym() : nullable != null && nullable.GetAggregate() == SymMgr.GetNullable() && node.Kind == NODEKIND.NAMEDTYPE
                         ? SymMgr.GetNubType(nullable.TypeArguments[0]) : sym as TYPESYM;
                 case NODEKIND.ARRAYTYPE:
@@ -807,6 +811,20 @@ namespace Pelnorex
                 }
             }
             return type;
+        }
+
+        // Types named in declarations, with the member or type naming them; checked for [Obsolete] in CheckForTypeErrors.
+        private readonly List<Tuple<BASENODE, AGGSYM, SYM>> pendingObsoleteChecks = new List<Tuple<BASENODE, AGGSYM, SYM>>();
+
+        /// <summary>
+        /// The types named in declarations since pending was counted are named by owner.
+        /// </summary>
+        private void SetObsoleteOwner(int pending, SYM owner)
+        {
+            for (int i = pending; i < pendingObsoleteChecks.Count; ++i)
+            {
+                pendingObsoleteChecks[i] = Tuple.Create(pendingObsoleteChecks[i].Item1, pendingObsoleteChecks[i].Item2, owner);
+            }
         }
 
         // Constructed types bound before the members of all types are known; checked in CheckForTypeErrors.
@@ -1829,11 +1847,13 @@ namespace Pelnorex
             }
             NODEFLAGS flags = CheckFlags(node.TypeNode, allowed, node.Flags);
             ACCESS access = GetAccess(node.TypeNode, flags, ACCESS.PRIVATE);
+            int pending = pendingObsoleteChecks.Count;
             TYPESYM type = BindNonStaticType(node.TypeNode, decl, CSCERRID.ERR_VarDeclIsStaticClass);
             foreach (BASENODE item in Nodes(node.DeclarationsNode))
             {
                 VARDECLNODE var = item as VARDECLNODE;
                 MEMBVARSYM field = SymMgr.CreateGlobalSym(SYMKIND.MEMBVARSYM, var.NameNode.Name, agg) as MEMBVARSYM;
+                SetObsoleteOwner(pending, field);
                 field.TypeSym = type;
                 field.Access = access;
                 field.IsConst = field.IsUnevaled = isConst;
@@ -2574,8 +2594,10 @@ namespace Pelnorex
                 return;
             }
             NODEFLAGS flags = CheckFlags(node.NameNode, iface != null ? NODEFLAGS.MOD_UNSAFE : MemberFlags(agg) | VirtualFlagsOf(agg), node.Flags);
+            int pending = pendingObsoleteChecks.Count;
             TYPESYM type = BindType(node.TypeNode, decl);
             EVENTSYM evt = NewEvent(iface != null ? null : nameNode.AsANYNAME.Name, node, decl, flags, type, node.NameNode);
+            SetObsoleteOwner(pending, evt);
             if (node.GetNode == null || node.SetNode == null)
             {
                 compiler.Error(node.NameNode, CSCERRID.ERR_EventNeedsBothAccessors, new ErrArg(evt));
@@ -2589,12 +2611,14 @@ namespace Pelnorex
         {
             AGGSYM agg = decl.AggSym;
             NODEFLAGS flags = CheckFlags(node.TypeNode, MemberFlags(agg) | (agg.IsInterface ? 0 : VirtualFlagsOf(agg)), node.Flags);
+            int pending = pendingObsoleteChecks.Count;
             TYPESYM type = BindType(node.TypeNode, decl);
             TypeArray ps = SymMgr.AllocParams(type);
             foreach (BASENODE item in Nodes(node.DeclarationsNode))
             {
                 VARDECLNODE var = item as VARDECLNODE;
                 EVENTSYM evt = NewEvent(var.NameNode.Name, var, decl, flags, type, var.NameNode);
+                SetObsoleteOwner(pending, evt);
                 bool noField = agg.IsInterface || (flags & (NODEFLAGS.MOD_ABSTRACT | NODEFLAGS.MOD_EXTERN)) != 0;
                 if (var.ArgumentsNode != null && noField)
                 {
@@ -3387,6 +3411,19 @@ namespace Pelnorex
                 CheckConstraints(pending.Key, pending.Value);
             }
             pendingConstraintChecks.Clear();
+            foreach (Tuple<BASENODE, AGGSYM, SYM> pending in pendingObsoleteChecks)
+            {
+                SYM owner = pending.Item3;
+                while (owner != null && AttrUtil.ObsoleteMessage(owner is AGGDECLSYM ? (owner as AGGDECLSYM).AggSym : owner) == null)
+                {
+                    owner = owner is AGGDECLSYM ? (owner as AGGDECLSYM).AggSym.ParentSym : owner.ParentSym;
+                }
+                if (owner == null)
+                {
+                    compiler.FuncBRec.ReportObsolete(pending.Item1, pending.Item2);
+                }
+            }
+            pendingObsoleteChecks.Clear();
             foreach (AGGSYM agg in AggsOf(decl))
             {
                 if (agg.IsStruct)
@@ -3469,6 +3506,7 @@ namespace Pelnorex
                 compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadIdentifier, new ErrArg(agg.Name));
             }
             Dictionary<string, SYM> names = new Dictionary<string, SYM>();
+            bool clsAttrCtor = false;
             if (agg.BaseClassSym != null && !compiler.IsCLS_Type(agg, agg.BaseClassSym))
             {
                 compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadBase, new ErrArgRef(agg), new ErrArgRef(agg.BaseClassSym));
@@ -3532,6 +3570,11 @@ namespace Pelnorex
                         compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadArgType, new ErrArg(mp.ParameterTypes[i]));
                     }
                 }
+                clsAttrCtor |= mp.IsMETHSYM && (mp as METHSYM).IsCtor && !mp.IsStatic && mp.ParameterTypes.List.TrueForAll(t => !t.IsARRAYSYM);
+            }
+            if (agg.IsAttribute && !clsAttrCtor)
+            {
+                compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadAttributeType, new ErrArg(agg));
             }
         }
 

@@ -109,6 +109,7 @@ using System.Diagnostics;
         [Theory]
         [InlineData("", "[A(v)] void M() { }", "(5,4): error CS0182")]
         [InlineData("", "[A(1, RO = 2)] void M() { }", "(5,7): error CS0617")]
+        [InlineData("", "class P : Attribute { int X; } [P(X = 1)] void M() { }", "(5,35): error CS0122")]
         [InlineData("", "[A(1, D = 1m)] void M() { }", "(5,7): error CS0655")]
         [InlineData("", "[System.ComponentModel.DefaultValue(1m)] int P { get { return 0; } }", "(5,37): error CS0182")]
         [InlineData("", "class G<T> { [System.ComponentModel.TypeConverter(typeof(T[]))] class N { } }", "(5,51): error CS0416")]
@@ -134,7 +135,9 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,35): warning CS3005")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,56): warning CS3008")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public T(int[] a) { } }", "(5,14): warning CS3015")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
+        [InlineData("", "[Obsolete] class O { } class D : O { }", "(5,34): warning CS0612")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
