@@ -733,11 +733,6 @@ namespace Pelnorex
                 compiler.Error(tree, CSCERRID.ERR_ObjectProhibited, new ErrArg(meth));
                 return NewError(tree);
             }
-            if (meth.ConditionalSymbolNameList != null && meth.ConditionalSymbolNameList.Count > 0)
-            {
-                compiler.Error(tree, CSCERRID.ERR_DelegateOnConditional, new ErrArg(meth));
-                return NewError(tree);
-            }
             if (obj != null && (obj.Flags & EXPRFLAG.IMPLICITTHIS) != 0)
             {
                 CheckCapture(thisPointer, tree);

@@ -119,7 +119,6 @@ using System.Diagnostics;
         [InlineData("", "[AttributeUsage(AttributeTargets.All)] class N { }", "(5,2): error CS0641")]
         [InlineData("", "[Conditional(\"X\")] int M() { return 0; }", "(5,2): error CS0578")]
         [InlineData("", "interface I { void M(); } class K : I { [Conditional(\"X\")] public void M() { } }", "(5,72): error CS0629")]
-        [InlineData("", "[Conditional(\"X\")] static void D() { } System.Action a = new System.Action(D);", "(5,58): error CS1618")]
         [InlineData("", "[IndexerName(\"a b\")] int this[int i] { get { return i; } }", "(5,14): error CS0633")]
         [InlineData("", "[DllImport(\"libc\")] void M() { }", "(5,2): error CS0601")]
         [InlineData("", "[DllImport(\"\")] static extern void M();", "(5,12): error CS0591")]
