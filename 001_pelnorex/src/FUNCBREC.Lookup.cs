@@ -338,6 +338,10 @@ namespace Pelnorex
             string name = nameNode.Name;
             TypeArray typeArgs = BindTypeArgs(nameNode);
             int arity = typeArgs.Count;
+            if (dot.Operand1.Kind == NODEKIND.UNOP && (dot.Operand1 as UNOPNODE).Op == OPERATOR.DEFAULT && left.TypeSym.IsReferenceType())
+            {
+                compiler.Error(dot.Operand1, CSCERRID.WRN_DotOnDefault, new ErrArg(left.TypeSym));
+            }
             if (left.Kind == EXPRKIND.CLASS)
             {
                 TYPESYM type = left.TypeSym;

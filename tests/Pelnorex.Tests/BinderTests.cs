@@ -72,6 +72,7 @@ namespace Pelnorex.Tests
         [InlineData("static bool T(bool b) { return false && b; }", "(5,41): warning CS0429")]
         [InlineData("static long T(long l, int i) { return l | i; }", "(5,41): warning CS0675")]
         [InlineData("static void T(object o) { lock (o) { o = null; } }", "(5,40): warning CS0728")]
+        [InlineData("static int T() { return default(string).Length; }", "(5,25): warning CS1720")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
