@@ -323,6 +323,12 @@ namespace Pelnorex
             if (HasUserOperators(a.TypeSym) && a.TypeSym == b.TypeSym)
             {
                 EXPR op = BindUserBinaryOperator(tree, kind == EXPRKIND.LOGAND ? EXPRKIND.BITAND : EXPRKIND.BITOR, a, b);
+                METHSYM meth = op is EXPRCALL ? (op as EXPRCALL).MethodWithInst.MethSym : null;
+                if (meth != null && (op.TypeSym != a.TypeSym || !meth.ParameterTypes.List.TrueForAll(t => t == meth.ReturnTypeSym)))
+                {
+                    compiler.Error(tree, CSCERRID.ERR_BadBoolOp, new ErrArg(meth));
+                    return NewError(tree);
+                }
                 if (op != null && op.IsOK && op.TypeSym == a.TypeSym)
                 {
                     EXPRSTTMP st = NewTemp(a);
@@ -334,6 +340,11 @@ namespace Pelnorex
                         args[0] = LoadTemp(st);
                         call.ArgumentsExpr = MakeList(args);
                         return Seq(st, NewBinop(EXPRKIND.QMARK, a.TypeSym, test, NewBinop(EXPRKIND.COLON, a.TypeSym, LoadTemp(st), call, null), tree));
+                    }
+                    if (meth != null)
+                    {
+                        compiler.Error(tree, CSCERRID.ERR_MustHaveOpTF, new ErrArg(a.TypeSym));
+                        return NewError(tree);
                     }
                 }
             }

@@ -73,6 +73,7 @@ namespace Pelnorex.Tests
         [InlineData("static long T(long l, int i) { return l | i; }", "(5,41): warning CS0675")]
         [InlineData("static void T(object o) { lock (o) { o = null; } }", "(5,40): warning CS0728")]
         [InlineData("static int T() { return default(string).Length; }", "(5,25): warning CS1720")]
+        [InlineData("class L { public static L operator &(L a, L b) { return a; } public static bool operator |(L a, L b) { return true; } } static void T(L x) { L y = x && x; bool z = x || x; }", "(5,150): error CS0218|(5,167): error CS0217")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
