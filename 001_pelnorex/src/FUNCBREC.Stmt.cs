@@ -504,9 +504,16 @@ namespace Pelnorex
             {
                 return CloseBlock(block, list);
             }
-            if (coll.TypeSym.IsNULLSYM || coll.TypeSym.IsMETHGRPSYM)
+            if (coll.TypeSym.IsNULLSYM || coll.TypeSym.IsMETHGRPSYM || coll.TypeSym.IsANONMETHSYM || coll.TypeSym.IsLAMBDAEXPRSYM)
             {
-                compiler.Error(node.ExpressionNode, CSCERRID.ERR_NullNotValid);
+                if (coll.TypeSym.IsNULLSYM)
+                {
+                    compiler.Error(node.ExpressionNode, CSCERRID.ERR_NullNotValid);
+                }
+                else
+                {
+                    compiler.Error(node.ExpressionNode, CSCERRID.ERR_AnonMethGrpInForEach, new ErrArg(coll.TypeSym));
+                }
                 return CloseBlock(block, list);
             }
             LOOPLABELS saved = LoopLabels;
@@ -622,11 +629,14 @@ namespace Pelnorex
                     {
                         TYPESYM ret = SymMgr.SubstType(m.ReturnTypeSym, swt.AggTypeSym);
                         MemberSet cur = LookupMembers(ret, compiler.NameManager.GetPredefinedName(PREDEFNAME.CURRENT), 0, SYMBMASK.PROPSYM, ret);
-                        if (cur.Syms.Count > 0 && ret.IsATSorNUBSYM() || ret.IsTYVARSYM)
+                        MemberSet move = LookupMembers(ret, compiler.NameManager.GetPredefinedName(PREDEFNAME.MOVENEXT), 0, SYMBMASK.METHSYM, ret);
+                        if (cur.Syms.Count > 0 && move.Syms.Count > 0 && ret.IsATSorNUBSYM() || ret.IsTYVARSYM)
                         {
                             elemType = cur.Syms.Count > 0 ? SymMgr.SubstType((cur.First.Sym as PROPSYM).ReturnTypeSym, cur.First.AggTypeSym) : null;
                             return BuildCall(tree, new MethWithInst(m, swt.AggTypeSym, null), coll, null, false);
                         }
+                        compiler.Error(tree, CSCERRID.ERR_BadGetEnumerator, new ErrArg(ret), new ErrArg(m));
+                        return null;
                     }
                 }
             }
