@@ -610,16 +610,16 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// An array index converted to int, uint, long or ulong, the first that works.
+        /// An array index (or, isSize, an array size) converted to int, uint, long or ulong, the first that works.
         /// </summary>
-        private EXPR ConvertIndex(EXPR index)
+        private EXPR ConvertIndex(EXPR index, bool isSize = false)
         {
             foreach (PREDEFTYPE pt in new[] { PREDEFTYPE.INT, PREDEFTYPE.UINT, PREDEFTYPE.LONG, PREDEFTYPE.ULONG })
             {
                 EXPR conv = Convert(index, PT(pt), ConvFlags.None, index.TreeNode);
                 if (conv != null)
                 {
-                    if (conv.Kind == EXPRKIND.CONSTANT && conv.TypeSym.IsPredefType(PREDEFTYPE.INT) && (conv as EXPRCONSTANT).ConstVal.GetInt() < 0)
+                    if (!isSize && conv.Kind == EXPRKIND.CONSTANT && conv.TypeSym.IsPredefType(PREDEFTYPE.INT) && (conv as EXPRCONSTANT).ConstVal.GetInt() < 0)
                     {
                         compiler.Error(index.TreeNode, CSCERRID.WRN_NegativeArrayIndex);
                     }
@@ -806,7 +806,7 @@ namespace Pelnorex
                 {
                     return NewError(node);
                 }
-                size = ConvertIndex(size);
+                size = ConvertIndex(size, true);
                 if (size.Kind == EXPRKIND.CONSTANT && size.TypeSym.IsPredefType(PREDEFTYPE.INT) && (size as EXPRCONSTANT).ConstVal.GetInt() < 0)
                 {
                     compiler.Error(a, CSCERRID.ERR_NegativeArraySize);

@@ -81,6 +81,14 @@ namespace Pelnorex.Tests
         }
 
         [Fact]
+        public void NegativeArraySizeIsNotANegativeIndex()
+        {
+            string output = Errors("", "static void T() { int[] a = new int[-1]; }");
+            Assert.Contains("x.cs(5,37): error CS0248", output);
+            Assert.DoesNotContain("CS0251", output);
+        }
+
+        [Fact]
         public void BadArgumentGivesBestMatchAndArgument()
         {
             string output = Errors("", "static void T() { M(\"s\"); }");
