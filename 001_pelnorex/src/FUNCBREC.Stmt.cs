@@ -772,6 +772,7 @@ namespace Pelnorex
             labels.ContinueLabel = saved == null ? null : saved.ContinueLabel;
             EXPRSWITCH savedSwitch = curSwitch;
             TYPESYM savedGovern = curSwitchGovern;
+            EXPRSWITCHLABEL savedNullLabel = curSwitchNullLabel;
             curSwitch = sw;
             curSwitchGovern = govern;
             sw.ArgumentExpr = arg;
@@ -835,6 +836,7 @@ namespace Pelnorex
             {
                 DeclareLabels(caseNode.StatementsNode);
             }
+            curSwitchNullLabel = nullLabel;
             LoopLabels = labels;
             StmtList bodies = new StmtList();
             for (int i = 0; i < sections.Count; i++)
@@ -858,6 +860,7 @@ namespace Pelnorex
             LoopLabels = saved;
             curSwitch = savedSwitch;
             curSwitchGovern = savedGovern;
+            curSwitchNullLabel = savedNullLabel;
             sw.BodiesExpr = bodies.First as EXPRSWITCHLABEL;
             sw.LabelArray.Sort(new CCompareSwitchLabels());
             sw.LabelCount = sw.LabelArray.Count;
@@ -994,6 +997,10 @@ namespace Pelnorex
             }
             EXPRCONSTANT key = null;
             string text = "default:";
+            if (curSwitchNullLabel != null && node.ArgumentsNode != null && node.ArgumentsNode.Kind == NODEKIND.CONSTVAL && (node.ArgumentsNode as CONSTVALNODE).Value.IsNull)
+            {
+                return NewGoto(curSwitchNullLabel, node);
+            }
             if (node.ArgumentsNode != null)
             {
                 key = curSwitchGovern == null ? null : BindSwitchKey(node.ArgumentsNode, curSwitchGovern, true) as EXPRCONSTANT;

@@ -23,6 +23,7 @@ namespace Pelnorex
         private LOCVARSYM thisPointer;
         private EXPRSWITCH curSwitch;
         private TYPESYM curSwitchGovern;
+        private EXPRSWITCHLABEL curSwitchNullLabel;
         private bool isUnsafe;
         private bool inFieldInit, inCtorPreamble;
         private MEMBVARSYM evaluatingField, unrefField;

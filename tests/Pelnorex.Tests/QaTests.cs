@@ -60,6 +60,8 @@ static void Main() { Console.Write(F(true) + F(null) + F(false)); } }", "tnf")]
         [InlineData("Nullable<T> and T? of a struct-constrained type parameter", @"using System;
 class G<T> where T : struct { public Nullable<T> F; public T? M(T? x) { return x ?? default(T); } }
 class P { static void Main() { G<int> g = new G<int>(); Console.Write(g.M(null) + "" "" + g.M(4) + g.F.HasValue); } }", "0 4False")]
+        [InlineData("goto case null in a switch on a nullable", @"using System;
+class P { static void Main() { int? n = 1; switch (n) { case 1: Console.Write(""one""); goto case null; case null: Console.Write(""null""); goto default; default: break; } } }", "onenull")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
