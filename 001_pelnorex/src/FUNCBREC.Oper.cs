@@ -142,7 +142,7 @@ namespace Pelnorex
                 compiler.Error(tree, CSCERRID.WRN_NubExprIsConstBool, new ErrArg(kind == EXPRKIND.NE ? "true" : "false"), new ErrArg(vt), new ErrArg(SymMgr.GetNubType(vt)));
                 return NewBinop(EXPRKIND.SEQUENCE, PT(PREDEFTYPE.BOOL), ta.IsNULLSYM ? b : a, NewBool(kind == EXPRKIND.NE, tree), tree);
             }
-            if (ta.IsNUBSYM || tb.IsNUBSYM)
+            if (ta.IsNUBSYM || tb.IsNUBSYM || vt != null && vt.IsSimpleOrEnum() && kind != EXPRKIND.EQ && kind != EXPRKIND.NE)
             {
                 EXPR lifted = BindLiftedBinop(tree, kind, a, b);
                 if (lifted != null)
@@ -514,11 +514,12 @@ namespace Pelnorex
                 EXPR nub = a.TypeSym.IsNULLSYM ? b : a;
                 if (kind != EXPRKIND.EQ && kind != EXPRKIND.NE)
                 {
-                    EXPR none = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nub.TypeSym);
-                    EXPR always = nub.TypeSym.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
+                    TYPESYM nt = nub.TypeSym.IsSimpleOrEnum() ? SymMgr.GetNubType(nub.TypeSym) : nub.TypeSym;
+                    EXPR none = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nt);
+                    EXPR always = nt.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
                     if (always != null && always.IsOK)
                     {
-                        compiler.Error(tree, IsCompare(kind) ? CSCERRID.WRN_CmpAlwaysFalse : CSCERRID.WRN_AlwaysNull, new ErrArg(IsCompare(kind) ? nub.TypeSym : always.TypeSym));
+                        compiler.Error(tree, IsCompare(kind) ? CSCERRID.WRN_CmpAlwaysFalse : CSCERRID.WRN_AlwaysNull, new ErrArg(IsCompare(kind) ? nt : always.TypeSym));
                     }
                     return always;
                 }

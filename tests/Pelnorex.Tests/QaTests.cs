@@ -62,6 +62,8 @@ class G<T> where T : struct { public Nullable<T> F; public T? M(T? x) { return x
 class P { static void Main() { G<int> g = new G<int>(); Console.Write(g.M(null) + "" "" + g.M(4) + g.F.HasValue); } }", "0 4False")]
         [InlineData("goto case null in a switch on a nullable", @"using System;
 class P { static void Main() { int? n = 1; switch (n) { case 1: Console.Write(""one""); goto case null; case null: Console.Write(""null""); goto default; default: break; } } }", "onenull")]
+        [InlineData("a non-nullable number with null lifts the operator", @"using System;
+class P { static void Main() { int a = 1; Console.Write((a + null).HasValue + "" "" + (null * 2.5 == null) + "" "" + (a < null)); } }", "False True False")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
