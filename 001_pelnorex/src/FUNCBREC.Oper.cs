@@ -142,7 +142,7 @@ namespace Pelnorex
                 compiler.Error(tree, CSCERRID.WRN_NubExprIsConstBool, new ErrArg(kind == EXPRKIND.NE ? "true" : "false"), new ErrArg(vt), new ErrArg(SymMgr.GetNubType(vt)));
                 return NewBinop(EXPRKIND.SEQUENCE, PT(PREDEFTYPE.BOOL), ta.IsNULLSYM ? b : a, NewBool(kind == EXPRKIND.NE, tree), tree);
             }
-            if (ta.IsNUBSYM || tb.IsNUBSYM)
+            if (ta.IsNUBSYM || tb.IsNUBSYM || vt != null && vt.IsSimpleOrEnum() && kind != EXPRKIND.EQ && kind != EXPRKIND.NE)
             {
                 EXPR lifted = BindLiftedBinop(tree, kind, a, b);
                 if (lifted != null)
@@ -323,6 +323,12 @@ namespace Pelnorex
             if (HasUserOperators(a.TypeSym) && a.TypeSym == b.TypeSym)
             {
                 EXPR op = BindUserBinaryOperator(tree, kind == EXPRKIND.LOGAND ? EXPRKIND.BITAND : EXPRKIND.BITOR, a, b);
+                METHSYM meth = op is EXPRCALL ? (op as EXPRCALL).MethodWithInst.MethSym : null;
+                if (meth != null && (op.TypeSym != a.TypeSym || !meth.ParameterTypes.List.TrueForAll(t => t == meth.ReturnTypeSym)))
+                {
+                    compiler.Error(tree, CSCERRID.ERR_BadBoolOp, new ErrArg(meth));
+                    return NewError(tree);
+                }
                 if (op != null && op.IsOK && op.TypeSym == a.TypeSym)
                 {
                     EXPRSTTMP st = NewTemp(a);
@@ -334,6 +340,11 @@ namespace Pelnorex
                         args[0] = LoadTemp(st);
                         call.ArgumentsExpr = MakeList(args);
                         return Seq(st, NewBinop(EXPRKIND.QMARK, a.TypeSym, test, NewBinop(EXPRKIND.COLON, a.TypeSym, LoadTemp(st), call, null), tree));
+                    }
+                    if (meth != null)
+                    {
+                        compiler.Error(tree, CSCERRID.ERR_MustHaveOpTF, new ErrArg(a.TypeSym));
+                        return NewError(tree);
                     }
                 }
             }
@@ -503,11 +514,12 @@ namespace Pelnorex
                 EXPR nub = a.TypeSym.IsNULLSYM ? b : a;
                 if (kind != EXPRKIND.EQ && kind != EXPRKIND.NE)
                 {
-                    EXPR none = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nub.TypeSym);
-                    EXPR always = nub.TypeSym.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
+                    TYPESYM nt = nub.TypeSym.IsSimpleOrEnum() ? SymMgr.GetNubType(nub.TypeSym) : nub.TypeSym;
+                    EXPR none = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nt);
+                    EXPR always = nt.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
                     if (always != null && always.IsOK)
                     {
-                        compiler.Error(tree, IsCompare(kind) ? CSCERRID.WRN_CmpAlwaysFalse : CSCERRID.WRN_AlwaysNull, new ErrArg(IsCompare(kind) ? nub.TypeSym : always.TypeSym));
+                        compiler.Error(tree, IsCompare(kind) ? CSCERRID.WRN_CmpAlwaysFalse : CSCERRID.WRN_AlwaysNull, new ErrArg(IsCompare(kind) ? nt : always.TypeSym));
                     }
                     return always;
                 }

@@ -72,9 +72,20 @@ namespace Pelnorex.Tests
         [InlineData("static bool T(bool b) { return false && b; }", "(5,41): warning CS0429")]
         [InlineData("static long T(long l, int i) { return l | i; }", "(5,41): warning CS0675")]
         [InlineData("static void T(object o) { lock (o) { o = null; } }", "(5,40): warning CS0728")]
+        [InlineData("static int T() { return default(string).Length; }", "(5,25): warning CS1720")]
+        [InlineData("class L { public static L operator &(L a, L b) { return a; } public static bool operator |(L a, L b) { return true; } } static void T(L x) { L y = x && x; bool z = x || x; }", "(5,150): error CS0218|(5,167): error CS0217")]
+        [InlineData("class E { public int Current { get { return 1; } } } class L { public E GetEnumerator() { return null; } } static void T() { foreach (int i in new L()) { } foreach (int j in T) { } }", "(5,144): error CS0202|(5,175): error CS0446")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
+        }
+
+        [Fact]
+        public void NegativeArraySizeIsNotANegativeIndex()
+        {
+            string output = Errors("", "static void T() { int[] a = new int[-1]; }");
+            Assert.Contains("x.cs(5,37): error CS0248", output);
+            Assert.DoesNotContain("CS0251", output);
         }
 
         [Fact]
