@@ -353,21 +353,6 @@ namespace Pelnorex
                         continue;
                     }
                 }
-                int bad = 0;
-                while (bad < args.Count && IsArgConvertible(args[bad], ps[bad]))
-                {
-                    bad++;
-                }
-                if (bad < args.Count && (args[bad].TypeSym.IsANONMETHSYM || args[bad].TypeSym.IsLAMBDAEXPRSYM))
-                {
-                    // The function's own errors (in its body or parameters) tell more than a bad argument.
-                    int errors = compiler.ErrorCount();
-                    Convert(args[bad], ps[bad], ConvFlags.None, args[bad].TreeNode ?? tree);
-                    if (compiler.ErrorCount() > errors)
-                    {
-                        return;
-                    }
-                }
                 compiler.Error(tree, CSCERRID.ERR_BadArgTypes, new ErrArg(swt));
                 for (int i = 0; i < args.Count; i++)
                 {
