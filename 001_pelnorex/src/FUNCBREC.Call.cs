@@ -308,9 +308,8 @@ namespace Pelnorex
                 }
                 Func<int, bool> known = i =>
                 {
-                    AGGTYPESYM del = ExpressionTreeDelegate(ps[i]) ?? ps[i] as AGGTYPESYM;
-                    METHSYM invoke = del == null || !del.IsDelegateType() ? null
-                        : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                    AGGTYPESYM del;
+                    METHSYM invoke = DelegateInvoke(ps[i], out del);
                     TYPESYM ret = invoke == null ? null : SymMgr.SubstType(invoke.ReturnTypeSym, del);
                     // A void body leaves an unfixed return type unfixed: that is CS0411, not a conversion error.
                     return invoke != null && !HasMethodTypeVars(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), meth.TypeVariables)
@@ -463,9 +462,8 @@ namespace Pelnorex
                 TypeArray fixedArgs = FixBounds(meth, bounds, true);
                 foreach (int i in anons.ToArray())
                 {
-                    AGGTYPESYM del = ExpressionTreeDelegate(pts[i]) ?? pts[i] as AGGTYPESYM;
-                    METHSYM invoke = del == null || !del.IsDelegateType() ? null
-                        : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+                    AGGTYPESYM del;
+                    METHSYM invoke = DelegateInvoke(pts[i], out del);
                     if (invoke == null)
                     {
                         anons.Remove(i);
@@ -490,15 +488,24 @@ namespace Pelnorex
         }
 
         /// <summary>
+        /// The Invoke method of param's delegate type (of the delegate of an expression tree type), or null.
+        /// </summary>
+        private METHSYM DelegateInvoke(TYPESYM param, out AGGTYPESYM del)
+        {
+            del = ExpressionTreeDelegate(param) ?? param as AGGTYPESYM;
+            return del == null || !del.IsDelegateType() ? null
+                : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
+        }
+
+        /// <summary>
         /// The explicitly given parameter types of an anonymous function bound the delegate's
         /// parameter types exactly.
         /// </summary>
         private void InferFromParamTypes(TYPESYM param, EXPRANONMETH anon, List<TYPESYM>[] bounds)
         {
-            AGGTYPESYM del = ExpressionTreeDelegate(param) ?? param as AGGTYPESYM;
-            METHSYM invoke = anon == null || del == null || !del.IsDelegateType() ? null
-                : FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE), del.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
-            List<BASENODE> pnodes = invoke == null ? null : new List<BASENODE>(Items((anon.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE).ArgumentsNode));
+            AGGTYPESYM del;
+            METHSYM invoke = DelegateInvoke(param, out del);
+            List<BASENODE> pnodes = invoke == null || anon == null ? null : new List<BASENODE>(Items((anon.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE).ArgumentsNode));
             bool suppressed = compiler.Controller.SuppressErrors;
             compiler.Controller.SuppressErrors = true;
             for (int i = 0; pnodes != null && pnodes.Count == invoke.ParameterTypes.Count && i < pnodes.Count; i++)

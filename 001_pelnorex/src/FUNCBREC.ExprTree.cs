@@ -104,9 +104,7 @@ namespace Pelnorex
             {
                 return treeBody;
             }
-            EXPRARRINIT array = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(ParameterExpressionType(exprType), 1));
-            array.DimSizes.Add(paramExprs.Count);
-            array.ArgumentsExpr = MakeList(paramExprs);
+            EXPRARRINIT array = TreeArray(ParameterExpressionType(exprType), paramExprs, tree);
             MemberSet set = LookupMembers(exprType, "Lambda", 1, SYMBMASK.METHSYM, null);
             List<EXPR> args = new List<EXPR> { treeBody, array };
             METHLIST best = ResolveOverload(tree, set.Syms, args, SymMgr.AllocParams(del), "Lambda", true);
@@ -190,13 +188,9 @@ namespace Pelnorex
                 if (add != null)
                 {
                     List<EXPR> args = ListToArray(add.ArgumentsExpr).ConvertAll(a => ToTree(a, exprType, tree));
-                    EXPRARRINIT array = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
-                    array.DimSizes.Add(args.Count);
-                    array.ArgumentsExpr = MakeList(args);
+                    EXPRARRINIT array = TreeArray(exprType, args, tree);
                     List<EXPR> types = ListToArray(add.ArgumentsExpr).ConvertAll(a => TypeOf(a.TypeSym, tree));
-                    EXPRARRINIT typeArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(typeType, 1));
-                    typeArray.DimSizes.Add(types.Count);
-                    typeArray.ArgumentsExpr = MakeList(types);
+                    EXPRARRINIT typeArray = TreeArray(typeType, types, tree);
                     EXPR method = BindPredefCall(tree, typeType, "GetMethod", TypeOf(add.MethodWithInst.AggTypeSym, tree), new List<EXPR> { NewConst(str, add.MethodWithInst.MethSym.Name, tree), typeArray }, false);
                     inits.Add(Factory(tree, exprType, "ElementInit", method, array));
                 }
@@ -210,10 +204,19 @@ namespace Pelnorex
                 return null;
             }
             // the bindings of a member initializer are of their common base type MemberBinding
-            EXPRARRINIT list = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(isList ? inits[0].TypeSym : (inits[0].TypeSym as AGGTYPESYM).GetBaseClass(), 1));
-            list.DimSizes.Add(inits.Count);
-            list.ArgumentsExpr = MakeList(inits);
+            EXPRARRINIT list = TreeArray(isList ? inits[0].TypeSym : (inits[0].TypeSym as AGGTYPESYM).GetBaseClass(), inits, tree);
             return list;
+        }
+
+        /// <summary>
+        /// A one-dimensional array of elemType holding items, as the tree factories take them.
+        /// </summary>
+        private EXPRARRINIT TreeArray(TYPESYM elemType, List<EXPR> items, BASENODE tree)
+        {
+            EXPRARRINIT array = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(elemType, 1));
+            array.DimSizes.Add(items.Count);
+            array.ArgumentsExpr = MakeList(items);
+            return array;
         }
 
         private TYPESYM ParameterExpressionType(AGGTYPESYM exprType)
@@ -350,17 +353,13 @@ namespace Pelnorex
                             return NewError(tree);
                         }
                         List<EXPR> args = ListToArray(call.ArgumentsExpr).ConvertAll(a => ToTree(a, exprType, tree));
-                        EXPRARRINIT argArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
-                        argArray.DimSizes.Add(args.Count);
-                        argArray.ArgumentsExpr = MakeList(args);
+                        EXPRARRINIT argArray = TreeArray(exprType, args, tree);
                         List<EXPR> types = new List<EXPR>();
                         for (int i = 0; i < TypeArray.Size(call.MethodWithInst.MethSym.ParameterTypes); i++)
                         {
                             types.Add(TypeOf(SymMgr.SubstType(call.MethodWithInst.MethSym.ParameterTypes[i], call.MethodWithInst.AggTypeSym), tree));
                         }
-                        EXPRARRINIT typeArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(PT(PREDEFTYPE.TYPE), 1));
-                        typeArray.DimSizes.Add(types.Count);
-                        typeArray.ArgumentsExpr = MakeList(types);
+                        EXPRARRINIT typeArray = TreeArray(PT(PREDEFTYPE.TYPE), types, tree);
                         if ((call.Flags & EXPRFLAG.NEWOBJCALL) != 0)
                         {
                             EXPR ctor = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetConstructor", TypeOf(expr.TypeSym, tree), new List<EXPR> { typeArray }, false);
@@ -386,14 +385,12 @@ namespace Pelnorex
                             }
                             return Factory(tree, exprType, "Call", call.ObjectExpr == null ? NewConst(exprType, null, tree) : ToTree(call.ObjectExpr, exprType, tree), info, argArray);
                         }
-                        EXPRARRINIT typeArgs = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(PT(PREDEFTYPE.TYPE), 1));
                         List<EXPR> typeArgList = new List<EXPR>();
                         for (int i = 0; i < TypeArray.Size(call.MethodWithInst.TypeArguments); i++)
                         {
                             typeArgList.Add(TypeOf(call.MethodWithInst.TypeArguments[i], tree));
                         }
-                        typeArgs.DimSizes.Add(typeArgList.Count);
-                        typeArgs.ArgumentsExpr = MakeList(typeArgList);
+                        EXPRARRINIT typeArgs = TreeArray(PT(PREDEFTYPE.TYPE), typeArgList, tree);
                         EXPR name = NewConst(str, call.MethodWithInst.MethSym.Name, tree);
                         return call.ObjectExpr == null ? Factory(tree, exprType, "Call", TypeOf(call.MethodWithInst.AggTypeSym, tree), name, typeArgs, argArray)
                             : Factory(tree, exprType, "Call", ToTree(call.ObjectExpr, exprType, tree), name, typeArgs, argArray);
@@ -423,9 +420,7 @@ namespace Pelnorex
                         {
                             break;
                         }
-                        EXPRARRINIT elems = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
-                        elems.DimSizes.Add(items.Count);
-                        elems.ArgumentsExpr = MakeList(items.ConvertAll(e => ToTree(e, exprType, tree)));
+                        EXPRARRINIT elems = TreeArray(exprType, items.ConvertAll(e => ToTree(e, exprType, tree)), tree);
                         return Factory(tree, exprType, expr.Kind == EXPRKIND.ARRINIT ? "NewArrayInit" : "NewArrayBounds", TypeOf(array.ElementTypeSym, tree), elems);
                     }
                 case EXPRKIND.SEQUENCE:
@@ -452,9 +447,7 @@ namespace Pelnorex
                     {
                         // an element of a rectangular array: ArrayIndex(array, indexes)
                         List<EXPR> indexes = ListToArray((expr as EXPRBINOP).Operand2);
-                        EXPRARRINIT indexArray = New<EXPRARRINIT>(EXPRKIND.ARRINIT, tree, SymMgr.GetArray(exprType, 1));
-                        indexArray.DimSizes.Add(indexes.Count);
-                        indexArray.ArgumentsExpr = MakeList(indexes.ConvertAll(e => ToTree(e, exprType, tree)));
+                        EXPRARRINIT indexArray = TreeArray(exprType, indexes.ConvertAll(e => ToTree(e, exprType, tree)), tree);
                         return Factory(tree, exprType, "ArrayIndex", ToTree((expr as EXPRBINOP).Operand1, exprType, tree), indexArray);
                     }
                     break;

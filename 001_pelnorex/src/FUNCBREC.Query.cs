@@ -46,6 +46,14 @@ namespace Pelnorex
             return from != null && from.ExpressionNode == lambda ? QueryCast(from, body) : body;
         }
 
+        /// <summary>
+        /// Whether the body of a query lambda is its range variable alone (select x, group x by k).
+        /// </summary>
+        private static bool IsRangeVariableAlone(LAMBDAEXPRNODE lambda)
+        {
+            return lambda.ExpressionNode.Kind == NODEKIND.NAME && (lambda.ExpressionNode as NAMENODE).Name == (lambda.ArgumentsNode as PARAMETERNODE).NameNode.Name;
+        }
+
         private EXPR BindQueryBody(BASENODE body, EXPR current)
         {
             for (BASENODE clause = body; clause != null && current.IsOK; clause = clause.NextNode)
@@ -86,7 +94,7 @@ namespace Pelnorex
                         {
                             LAMBDAEXPRNODE select = (clause as SELECTCLAUSENODE).LambdaExpressionNode;
                             // a select of the range variable alone after other clauses is left out
-                            if (clause != body && select.ExpressionNode.Kind == NODEKIND.NAME && (select.ExpressionNode as NAMENODE).Name == (select.ArgumentsNode as PARAMETERNODE).NameNode.Name)
+                            if (clause != body && IsRangeVariableAlone(select))
                             {
                                 break;
                             }
@@ -98,7 +106,7 @@ namespace Pelnorex
                             GROUPCLAUSENODE group = clause as GROUPCLAUSENODE;
                             LAMBDAEXPRNODE element = group.ElementExpressionNode;
                             // group x by k of the range variable x: GroupBy(x => k)
-                            current = element.ExpressionNode.Kind == NODEKIND.NAME && (element.ExpressionNode as NAMENODE).Name == (element.ArgumentsNode as PARAMETERNODE).NameNode.Name
+                            current = IsRangeVariableAlone(element)
                                 ? QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode))
                                 : QueryCall(clause, current, "GroupBy", null, QueryLambda(group.ByExpressionNode), QueryLambda(element));
                             break;
