@@ -28,6 +28,7 @@ namespace Pelnorex
         private readonly List<MethodImpl> boundImpls = new List<MethodImpl>();
         private readonly HashSet<AGGSYM> creating = new HashSet<AGGSYM>();
         private readonly HashSet<AGGSYM> hasDefaultMember = new HashSet<AGGSYM>();
+        private readonly HashSet<SYM> hasExtension = new HashSet<SYM>();
 
         internal EMITTER(COMPILER compiler)
         {
@@ -45,6 +46,7 @@ namespace Pelnorex
             boundImpls.Clear();
             creating.Clear();
             hasDefaultMember.Clear();
+            hasExtension.Clear();
         }
 
         internal void BeginOutputFile(OUTFILESYM outfile)
@@ -603,7 +605,17 @@ namespace Pelnorex
                 meth.MethodBuilder = builder;
                 if ((meth.GetParseTree() as METHODNODE)?.IsExtensionMethod == true)
                 {
-                    builder.SetCustomAttribute(new CustomAttributeBuilder(typeof(System.Runtime.CompilerServices.ExtensionAttribute).GetConstructor(Type.EmptyTypes), new object[0]));
+                    CustomAttributeBuilder ext = new CustomAttributeBuilder(typeof(System.Runtime.CompilerServices.ExtensionAttribute).GetConstructor(Type.EmptyTypes), new object[0]);
+                    builder.SetCustomAttribute(ext);
+                    if (hasExtension.Add(agg))
+                    {
+                        agg.TypeBuilder.SetCustomAttribute(ext);
+                    }
+                    OUTFILESYM manifest = compiler.GetManifestOutFile();
+                    if (manifest != null && manifest.AssemblyBuilderEx != null && hasExtension.Add(manifest))
+                    {
+                        manifest.AssemblyBuilderEx.SetCustomAttribute(ext, false);
+                    }
                 }
                 builder.SetSignature(GetType(meth.ReturnTypeSym, agg, meth), null, null, GetParamTypes(meth, agg), null, null);
                 if (agg.IsDelegate)

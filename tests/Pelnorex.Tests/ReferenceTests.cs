@@ -29,7 +29,7 @@ namespace Lib {
         public Color Col = Color.Green;
     }
     public struct Pair<K, V> where K : IComparable<K> { public K Key; public V Value; public Pair(K k, V v) { Key = k; Value = v; } }
-    public static class Ext { public static int Twice(this int x) { return 2 * x; } }
+    public static class Ext { public static int Twice(this int x) { return 2 * x; } public static int Half(this int x) { return x / 2; } }
     public class Holder : IShape {
         public enum Mode { Off, On }
         public const Mode Default = Mode.On;
@@ -59,6 +59,8 @@ class Prog {
         int x, y = 1; Shape.Fill(out x, ref y, 4, 5, 6); Console.WriteLine(x + "" "" + y);
         Pair<string, int> p = new Pair<string, int>(""k"", 9); Console.WriteLine(p.Key + p.Value + 21.Twice());
         IShape h = new Holder(); Console.WriteLine(h.Area + h.Pick(1, 2) + "" "" + Holder.Default + s.As<string>(""!""));
+        Type ea = typeof(System.Runtime.CompilerServices.ExtensionAttribute); // consumers look on the class and the assembly too
+        Console.WriteLine(typeof(Ext).GetCustomAttributes(ea, false).Length + "" "" + typeof(Ext).Assembly.GetCustomAttributes(ea, false).Length + 8.Half());
     }
 }
 ";
@@ -72,7 +74,7 @@ class Prog {
                 run.Write("user.cs", User);
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "lib.cs"));
                 Assert.Equal("", run.Compile("/nologo", "/r:lib.dll", "user.cs"));
-                Assert.Equal("changed 7\nsquare/shape 10 4 0shapeGreen5\na1nested\n3 4\nk942\n4 On!\n", run.Mono("user.exe"));
+                Assert.Equal("changed 7\nsquare/shape 10 4 0shapeGreen5\na1nested\n3 4\nk942\n4 On!\n1 14\n", run.Mono("user.exe"));
             }
         }
 
