@@ -182,7 +182,7 @@ namespace Pelnorex
             {
                 return TypeArray.Size(a.MethPropWithInst.MethPropSym.ParameterTypes) > TypeArray.Size(b.MethPropWithInst.MethPropSym.ParameterTypes);
             }
-            return CountTypeVars(a.MethPropWithInst.MethPropSym.ParameterTypes) < CountTypeVars(b.MethPropWithInst.MethPropSym.ParameterTypes);
+            return MoreSpecific(a.MethPropWithInst.MethPropSym.ParameterTypes, b.MethPropWithInst.MethPropSym.ParameterTypes) == 1;
         }
 
         private static bool SameTypes(TypeArray a, TypeArray b)
@@ -201,14 +201,27 @@ namespace Pelnorex
             return true;
         }
 
-        private static int CountTypeVars(TypeArray types)
+        /// <summary>
+        /// 1 when the declared types a are more specific than b (none less specific, one more), 2 for the reverse, 0 for
+        /// neither: a type parameter is less specific than any other type; constructed, array, nullable and ref types compare by parts.
+        /// </summary>
+        private static int MoreSpecific(TypeArray a, TypeArray b)
         {
-            int count = 0;
-            for (int i = 0; i < TypeArray.Size(types); i++)
+            int r = 0;
+            for (int i = 0; i < TypeArray.Size(a); i++)
             {
-                count += types[i].IsTYVARSYM ? 1 : types[i].IsAGGTYPESYM ? CountTypeVars((types[i] as AGGTYPESYM).TypeArguments) : 0;
+                r |= MoreSpecific(a[i], b[i]);
             }
-            return count;
+            return r == 3 ? 0 : r;
+        }
+
+        private static int MoreSpecific(TYPESYM a, TYPESYM b)
+        {
+            if (a.IsTYVARSYM || b.IsTYVARSYM)
+            {
+                return a.IsTYVARSYM == b.IsTYVARSYM ? 0 : a.IsTYVARSYM ? 2 : 1;
+            }
+            return a.IsAGGTYPESYM ? MoreSpecific((a as AGGTYPESYM).AllTypeArguments, (b as AGGTYPESYM).AllTypeArguments) : a.ParentSym is TYPESYM ? MoreSpecific(a.ParentSym as TYPESYM, b.ParentSym as TYPESYM) : 0;
         }
 
         /// <summary>

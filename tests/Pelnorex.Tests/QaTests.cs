@@ -67,6 +67,10 @@ class P { static void Main() { G<int> g = new G<int>(); Console.Write(g.M(null) 
 class P { static void Main() { int? n = 1; switch (n) { case 1: Console.Write(""one""); goto case null; case null: Console.Write(""null""); goto default; default: break; } } }", "onenull")]
         [InlineData("a non-nullable number with null lifts the operator", @"using System;
 class P { static void Main() { int a = 1; Console.Write((a + null).HasValue + "" "" + (null * 2.5 == null) + "" "" + (a < null)); } }", "False True False")]
+        [InlineData("of two generic methods that tie, the one with the more specific declared parameter types wins", @"using System; using System.Collections.Generic;
+class P { static string F<T>(T x) { return ""T""; } static string F<T>(IEnumerable<T> x) { return ""E""; } static string F<T>(Func<T> x) { return ""F""; }
+static string G<T>(T x) { return ""T""; } static string G<T>(List<T>[] x) { return ""L""; }
+static void Main() { Func<int> f = () => 1; Console.Write(F((IEnumerable<int>)new int[0]) + F(5) + F(f) + G(new List<int>[0])); } }", "ETFL")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
