@@ -141,7 +141,7 @@ namespace Pelnorex
 
         private bool IsArgConvertible(EXPR arg, TYPESYM param)
         {
-            if (arg.Kind == EXPRKIND.ADDR || param.IsPARAMMODSYM)
+            if (arg.TypeSym.IsPARAMMODSYM || param.IsPARAMMODSYM)
             {
                 return arg.TypeSym == param;
             }
@@ -364,7 +364,7 @@ namespace Pelnorex
                     {
                         compiler.Error(argNode, CSCERRID.ERR_BadArgRef, new ErrArg(i + 1), new ErrArg((ps[i] as PARAMMODSYM).IsOut ? "out" : "ref"));
                     }
-                    else if (args[i].Kind == EXPRKIND.ADDR)
+                    else if (args[i].TypeSym.IsPARAMMODSYM)
                     {
                         compiler.Error(argNode, CSCERRID.ERR_BadArgExtraRef, new ErrArg(i + 1), new ErrArg((args[i].TypeSym as PARAMMODSYM).IsOut ? "out" : "ref"));
                     }
@@ -391,7 +391,7 @@ namespace Pelnorex
             for (int i = 0; i < args.Count; i++)
             {
                 EXPR arg = args[i];
-                if (arg.Kind == EXPRKIND.ADDR)
+                if (arg.TypeSym.IsPARAMMODSYM)
                 {
                     EXPR target = (arg as EXPRBINOP).Operand1;
                     if (target.Kind == EXPRKIND.LOCAL)

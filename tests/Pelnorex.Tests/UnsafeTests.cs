@@ -15,20 +15,21 @@ struct S { public int X; public long Y; }
 class H { public FB F; }
 class P
 {
+    unsafe static int Read(void* q) { return *(int*)q; }
     unsafe static void Main()
     {
         FB f = new FB(); f.A[2] = 7; f.B = 1;
-        H h = new H(); int n; fixed (int* p = h.F.A) { p[3] = 5; n = p[3]; }
+        H h = new H(); int n; fixed (int* p = h.F.A) { p[3] = 5; n = Read(&p[3]); }
         S s; S* ps = &s; ps->X = 3; (*ps).Y = 4;
         int* a = stackalloc int[3]; int* b = a + 2; void* v = b;
         const int k = sizeof(int);
-        Console.WriteLine(""{0} {1} {2} {3} {4} {5} {6} {7}"", f.A[2] + f.B + n, sizeof(FB), sizeof(S), k, s.X + s.Y, b - a, b > a, (int*)(long)v == b);
+        Console.WriteLine(""{0} {1} {2} {3} {4} {5} {6} {7} {8}"", f.A[2] + f.B + n, sizeof(FB), sizeof(S), k, s.X + s.Y, b - a, b > a, (int*)(long)v == b, Read(new IntPtr(&n).ToPointer()));
         Console.WriteLine(typeof(FB).GetField(""A"").FieldType.Name);
     }
 }
 ");
                 Assert.DoesNotContain("error", run.Compile("/nologo", "/unsafe", "u.cs"));
-                Assert.Equal("13 20 16 4 7 2 True True\n<A>e__FixedBuffer\n", run.Mono("u.exe"));
+                Assert.Equal("13 20 16 4 7 2 True True 5\n<A>e__FixedBuffer\n", run.Mono("u.exe"));
             }
         }
 
