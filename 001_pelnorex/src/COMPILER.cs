@@ -2939,11 +2939,6 @@ namespace Pelnorex
             }
         }
 
-        internal void MarkUsedFriendAssemblyRef(INFILESYM infileSym)
-        {
-            infileSym.FriendAccessUsed = true;
-        }
-
         internal class AssemblyRefList
         {
             internal string NameRef;

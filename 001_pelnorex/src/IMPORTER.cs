@@ -1050,7 +1050,7 @@ namespace Pelnorex
                 return;
             }
             byte[] refKey = refName.GetPublicKey();
-            byte[] outKey = outputName.GetPublicKey();
+            byte[] outKey = outputName.GetPublicKey() ?? outputName.KeyPair?.PublicKey;
             bool matches = string.Equals(refName.Name, outputName.Name, StringComparison.OrdinalIgnoreCase)
                 && (refKey == null || refKey.Length == 0 || (outKey != null && Convert.ToBase64String(refKey) == Convert.ToBase64String(outKey)));
             if (matches)

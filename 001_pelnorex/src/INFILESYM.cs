@@ -258,9 +258,12 @@ namespace Pelnorex
             bitsetFriend.SetBit(aid);
         }
 
+        /// <summary>
+        /// A grant found marks the friend access used, so its name and key get checked.
+        /// </summary>
         internal bool InternalsVisibleTo(int aid)
         {
-            return bitsetFriend.TestBit(aid);
+            return bitsetFriend.TestBit(aid) && (FriendAccessUsed = true);
         }
 
         internal void AddToAlias(int aid)

@@ -152,6 +152,26 @@ class H { static void Main(int x) { } }
         }
 
         [Fact]
+        public void FriendOfASignedLibraryNeedsTheNamedPublicKey()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Mono("/usr/lib/mono/4.5/sn.exe", "-q", "-k", "k.snk");
+                run.Write("k.cs", "");
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "/keyfile:k.snk", "k.cs"));
+                string key = BitConverter.ToString(System.Reflection.AssemblyName.GetAssemblyName(Path.Combine(run.Dir, "k.dll")).GetPublicKey()).Replace("-", "");
+                run.Write("f.cs", "[assembly: System.Runtime.CompilerServices.InternalsVisibleTo(\"friend, PublicKey=" + key + "\")]\npublic class F { internal static string Secret() { return \"secret\"; } }\n");
+                run.Write("friend.cs", "class P { static void Main() { System.Console.WriteLine(F.Secret()); } }\n");
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "/keyfile:k.snk", "f.cs"));
+                Assert.Contains("error CS0281", run.Compile("/nologo", "/r:f.dll", "friend.cs"));
+                Assert.Equal(1, run.ExitCode);
+                Assert.False(File.Exists(Path.Combine(run.Dir, "friend.exe")));
+                Assert.Equal("", run.Compile("/nologo", "/r:f.dll", "/keyfile:k.snk", "friend.cs"));
+                Assert.Equal("secret\n", run.Mono("friend.exe"));
+            }
+        }
+
+        [Fact]
         public void LibraryFoundThroughLibAndItsOwnReferenceMissing()
         {
             using (CompilerRun run = new CompilerRun())
