@@ -27,6 +27,7 @@ namespace Pelnorex
         private FileInfo fileInfo;
         private AssemblyFlagsEnum flags;
         private List<CustomAttributeBuilder> pendingAttributes = new List<CustomAttributeBuilder>();
+        private List<object[]> win32Resources;
 
         internal AssemblyBuilder AssemblyBuilder;
         internal AssemblyName AssemblyName;
@@ -220,7 +221,7 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// A /win32res file is copied in whole. Otherwise a version resource is made from the
+        /// The entries of a /win32res file are kept for Save. Otherwise a version resource is made from the
         /// assembly attributes, with the /win32icon images (RT_ICON 3) and their directory
         /// (RT_GROUP_ICON 14, whose entries hold an id where the file holds an offset).
         /// </summary>
@@ -242,7 +243,20 @@ namespace Pelnorex
                 }
                 if (fi != null)
                 {
-                    AssemblyBuilder.DefineUnmanagedResource(fi.FullName);
+                    // Each entry: data size, header size, type, name, then version, flags, language, version and
+                    // characteristics ending the header; the data follows, padded to 4 bytes like the header.
+                    win32Resources = new List<object[]>();
+                    for (int at = 32, p; at + 8 <= ico.Length && BitConverter.ToInt64(ico, at) != 0; at = (p + BitConverter.ToInt32(ico, at) + 3) & ~3)
+                    {
+                        p = at + 8;
+                        object type = ResName(ico, ref p), name = ResName(ico, ref p);
+                        byte[] data = new byte[BitConverter.ToInt32(ico, at)];
+                        Array.Copy(ico, p = at + BitConverter.ToInt32(ico, at + 4), data, 0, data.Length);
+                        win32Resources.Add(new object[] { type, name, (int)BitConverter.ToUInt16(ico, p - 10), data });
+                    }
+                    // The runtime's writer keeps ids only: Save writes the section again over an entry as long.
+                    win32Resources.Sort((x, y) => ResourceOrder(x, y, 2));
+                    AddUnmanagedResource(1, 1, Win32Resources(0));
                     return;
                 }
                 AssemblyBuilder.DefineVersionInfoResource();
@@ -282,6 +296,117 @@ namespace Pelnorex
         }
 
         /// <summary>
+        /// A type or name in a .res file: 0xFFFF and an id, or a string ending in 0.
+        /// </summary>
+        private static object ResName(byte[] b, ref int p)
+        {
+            int start = p;
+            if (BitConverter.ToUInt16(b, p) == 0xFFFF)
+            {
+                p += 4;
+                return (int)BitConverter.ToUInt16(b, start + 2);
+            }
+            while (BitConverter.ToUInt16(b, p) != 0)
+            {
+                p += 2;
+            }
+            p += 2;
+            return System.Text.Encoding.Unicode.GetString(b, start, p - 2 - start);
+        }
+
+        /// <summary>
+        /// Types, names and languages in order: names (by their characters) before ids.
+        /// </summary>
+        private static int ResourceOrder(object[] x, object[] y, int level)
+        {
+            int c = 0;
+            for (int i = 0; i <= level && c == 0; ++i)
+            {
+                c = x[i] is string ? (y[i] is string ? string.CompareOrdinal((string)x[i], (string)y[i]) : -1) : y[i] is string ? 1 : ((int)x[i]).CompareTo((int)y[i]);
+            }
+            return c;
+        }
+
+        /// <summary>
+        /// The .rsrc section, at the address rva, of the /win32res entries.
+        /// </summary>
+        private byte[] Win32Resources(int rva)
+        {
+            MemoryStream ms = new MemoryStream();
+            WriteResourceDirectory(new BinaryWriter(ms), rva, 0, 0, win32Resources.Count);
+            return ms.ToArray();
+        }
+
+        /// <summary>
+        /// The directory of the types (level 0), names (1) or languages (2) of the entries from..to; after it,
+        /// for each, its name string and its own directory, or its data entry and data.
+        /// </summary>
+        private void WriteResourceDirectory(BinaryWriter w, int rva, int level, int from, int to)
+        {
+            int start = (int)w.BaseStream.Position, named = 0;
+            List<int> keys = new List<int>();
+            for (int i = from; i < to; ++i)
+            {
+                if (i == from || ResourceOrder(win32Resources[i - 1], win32Resources[i], level) != 0)
+                {
+                    keys.Add(i);
+                    named += win32Resources[i][level] is string ? 1 : 0;
+                }
+            }
+            keys.Add(to);
+            w.Write(new byte[12]);
+            w.Write((ushort)named);
+            w.Write((ushort)(keys.Count - 1 - named));
+            w.Write(new byte[8 * keys.Count - 8]);
+            for (int k = 0; k + 1 < keys.Count; ++k)
+            {
+                string name = win32Resources[keys[k]][level] as string;
+                int key = name == null ? (int)win32Resources[keys[k]][level] : (int)w.BaseStream.Position | int.MinValue, at;
+                if (name != null)
+                {
+                    w.Write((ushort)name.Length);
+                    w.Write(System.Text.Encoding.Unicode.GetBytes(name));
+                    w.Write(new byte[-(int)w.BaseStream.Position & 3]);
+                }
+                at = (int)w.BaseStream.Position;
+                if (level < 2)
+                {
+                    WriteResourceDirectory(w, rva, level + 1, keys[k], keys[k + 1]);
+                    at |= int.MinValue;
+                }
+                else
+                {
+                    byte[] data = (byte[])win32Resources[keys[k]][3];
+                    w.Write(rva + at + 16);
+                    w.Write(data.Length);
+                    w.Write(0L);
+                    w.Write(data);
+                    w.Write(new byte[-data.Length & 3]);
+                }
+                int end = (int)w.BaseStream.Position;
+                w.Seek(start + 16 + 8 * k, SeekOrigin.Begin);
+                w.Write(key);
+                w.Write(at);
+                w.Seek(end, SeekOrigin.Begin);
+            }
+        }
+
+        /// <summary>
+        /// Puts the /win32res entries in the place of the runtime's .rsrc section (see DefineUnmanagedEmbeddedResources).
+        /// </summary>
+        private void WriteWin32Resources(string path)
+        {
+            byte[] b = File.ReadAllBytes(path);
+            int pe = BitConverter.ToInt32(b, 0x3c), opt = pe + 24, sections = opt + BitConverter.ToUInt16(b, pe + 20), dir = opt + 112;
+            int at = Position(b, sections, sections + 40 * BitConverter.ToUInt16(b, pe + 6), BitConverter.ToInt32(b, dir));
+            byte[] rsrc = Win32Resources(BitConverter.ToInt32(b, dir));
+            Array.Clear(b, at, BitConverter.ToInt32(b, dir + 4));
+            rsrc.CopyTo(b, at);
+            BitConverter.GetBytes(rsrc.Length).CopyTo(b, dir + 4);
+            File.WriteAllBytes(path, b);
+        }
+
+        /// <summary>
         /// Writes the assembly and its modules; a failure is reported as CS0016.
         /// </summary>
         internal bool Save(ulong imageBase, uint fileAlignment, string pdbFileName)
@@ -298,6 +423,10 @@ namespace Pelnorex
                 }
                 bool wide = (PEKind & PortableExecutableKinds.PE32Plus) != 0;
                 AssemblyBuilder.Save(fileInfo.Name, wide ? PortableExecutableKinds.ILOnly : PEKind, wide ? ImageFileMachine.I386 : Machine);
+                if (win32Resources != null)
+                {
+                    WriteWin32Resources(fileInfo.FullName);
+                }
                 if (wide)
                 {
                     WidenToPE32Plus(fileInfo.FullName);
@@ -306,7 +435,7 @@ namespace Pelnorex
                 {
                     RebaseAndAlign(fileInfo.FullName, imageBase & ~0xFFFFUL, fileAlignment);
                 }
-                if (wide || imageBase != 0 || fileAlignment != 0)
+                if (wide || imageBase != 0 || fileAlignment != 0 || win32Resources != null)
                 {
                     Resign(fileInfo.FullName);
                 }

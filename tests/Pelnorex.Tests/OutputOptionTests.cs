@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Xunit;
 
 namespace Pelnorex.Tests
@@ -57,19 +59,74 @@ namespace Pelnorex.Tests
             using (CompilerRun run = new CompilerRun())
             {
                 run.Write("p.cs", Program);
-                byte[] res = new byte[32 + 32 + 12];
-                res[4] = 32;
-                byte[] entry = { 12, 0, 0, 0, 32, 0, 0, 0, 0xFF, 0xFF, 10, 0, 0xFF, 0xFF, 1, 0 };
-                entry.CopyTo(res, 32);
-                System.Text.Encoding.ASCII.GetBytes("RESMARKER42!").CopyTo(res, 64);
-                File.WriteAllBytes(Path.Combine(run.Dir, "x.res"), res);
+                // An empty entry, then RCDATA (10) entries of language 1033 named 101, 102 and "NAMED".
+                MemoryStream res = new MemoryStream();
+                BinaryWriter w = new BinaryWriter(res);
+                w.Write(0L);
+                w.Write(-1);
+                w.Write(-1);
+                w.Write(new byte[16]);
+                res.Position = 4;
+                w.Write(32);
+                res.Position = 32;
+                foreach (string entry in new[] { "101:AAAAA", "102:BBBB", "NAMED:CCC" })
+                {
+                    string[] parts = entry.Split(':');
+                    int id;
+                    byte[] name = int.TryParse(parts[0], out id) ? System.BitConverter.GetBytes(0xFFFF | id << 16) : Encoding.Unicode.GetBytes(parts[0] + "\0");
+                    w.Write(parts[1].Length);
+                    w.Write(28 + name.Length);
+                    w.Write(0xFFFF | 10 << 16);
+                    w.Write(name);
+                    w.Write(0);
+                    w.Write((short)0x30);
+                    w.Write((short)1033);
+                    w.Write(0L);
+                    w.Write(Encoding.ASCII.GetBytes(parts[1]));
+                    w.Write(new byte[-res.Position & 3]);
+                }
+                File.WriteAllBytes(Path.Combine(run.Dir, "x.res"), res.ToArray());
                 byte[] ico = { 0, 0, 1, 0, 1, 0, 16, 16, 0, 0, 1, 0, 32, 0, 12, 0, 0, 0, 22, 0, 0, 0 };
                 File.WriteAllBytes(Path.Combine(run.Dir, "x.ico"), ico.Concat(System.Text.Encoding.ASCII.GetBytes("ICONMARKER77")).ToArray());
                 Assert.Equal("", run.Compile("/nologo", "/win32res:x.res", "p.cs"));
-                Assert.Contains("RESMARKER42!", File.ReadAllText(Path.Combine(run.Dir, "p.exe")));
+                Assert.Equal(new[] { "10/NAMED/1033:CCC", "10/101/1033:AAAAA", "10/102/1033:BBBB" }, Win32Resources(Path.Combine(run.Dir, "p.exe")));
                 Assert.Equal("", run.Compile("/nologo", "/win32icon:x.ico", "p.cs"));
                 Assert.Contains("ICONMARKER77", File.ReadAllText(Path.Combine(run.Dir, "p.exe")));
                 Assert.Equal("ok\n", run.Mono("p.exe"));
+            }
+        }
+
+        /// <summary>
+        /// The entries of the .rsrc section of a 32-bit image, as "type/name/language:data".
+        /// </summary>
+        private static List<string> Win32Resources(string file)
+        {
+            byte[] b = File.ReadAllBytes(file);
+            int pe = System.BitConverter.ToInt32(b, 0x3c), rva = System.BitConverter.ToInt32(b, pe + 136), s = pe + 24 + System.BitConverter.ToUInt16(b, pe + 20);
+            while (System.BitConverter.ToInt32(b, s + 12) != rva)
+            {
+                s += 40;
+            }
+            List<string> found = new List<string>();
+            ReadResources(b, System.BitConverter.ToInt32(b, s + 20), rva, 0, "", found);
+            return found;
+        }
+
+        private static void ReadResources(byte[] b, int rsrc, int rva, int dir, string path, List<string> found)
+        {
+            int count = System.BitConverter.ToUInt16(b, rsrc + dir + 12) + System.BitConverter.ToUInt16(b, rsrc + dir + 14);
+            for (int e = rsrc + dir + 16; e < rsrc + dir + 16 + 8 * count; e += 8)
+            {
+                int name = System.BitConverter.ToInt32(b, e) & 0x7fffffff, at = System.BitConverter.ToInt32(b, e + 4);
+                string key = path + (b[e + 3] < 0x80 ? name.ToString() : Encoding.Unicode.GetString(b, rsrc + name + 2, 2 * System.BitConverter.ToUInt16(b, rsrc + name)));
+                if (at < 0)
+                {
+                    ReadResources(b, rsrc, rva, at & 0x7fffffff, key + "/", found);
+                }
+                else
+                {
+                    found.Add(key + ":" + Encoding.ASCII.GetString(b, rsrc + System.BitConverter.ToInt32(b, rsrc + at) - rva, System.BitConverter.ToInt32(b, rsrc + at + 4)));
+                }
             }
         }
 
