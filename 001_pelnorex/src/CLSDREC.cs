@@ -3649,17 +3649,18 @@ namespace Pelnorex
                 queue.Enqueue(agg);
                 if (agg.IsEnum && !agg.IsNested)
                 {
-                    compiler.Emitter.CreateAggType(agg);
+                    CreateType(agg, typesCreated); // after the attribute classes it uses
                 }
             }
         }
 
+        private readonly HashSet<AGGSYM> typesCreated = new HashSet<AGGSYM>();
+
         internal void CreateTypesInNamespace(Queue<AGGSYM> queue)
         {
-            HashSet<AGGSYM> visited = new HashSet<AGGSYM>();
             while (queue.Count > 0)
             {
-                CreateType(queue.Dequeue(), visited);
+                CreateType(queue.Dequeue(), typesCreated);
             }
         }
 

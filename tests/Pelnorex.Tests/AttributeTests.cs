@@ -17,6 +17,7 @@ using System.Runtime.InteropServices;
 [module: Tag(""mod"")]
 [assembly: Tag(""asm"")]
 public enum Kind { A, B }
+[Tag(""shade"")] enum Shade { [Tag(""dark"", K = Kind.B)] Dark }
 [AttributeUsage(AttributeTargets.All, AllowMultiple = true), Tag(""self"")]
 public class TagAttribute : Attribute {
   public string S; public object V; public Type T; public int[] A; public Kind K;
@@ -50,6 +51,8 @@ public class TagAttribute : Attribute {
     foreach (Type t in new Type[] { typeof(AssemblyTitleAttribute), typeof(System.Runtime.CompilerServices.RuntimeCompatibilityAttribute) })
       Console.Write(p.Assembly.GetCustomAttributes(t, false).Length);
     Console.WriteLine(S(typeof(TagAttribute).GetCustomAttributes(false)) + p.IsDefined(typeof(LateAttribute), false));
+    object[] dark = typeof(Shade).GetField(""Dark"").GetCustomAttributes(false);
+    Console.WriteLine(S(typeof(Shade).GetCustomAttributes(false)) + S(dark) + ((TagAttribute)dark[0]).K);
   }
 }
 class LateAttribute : Attribute { }
@@ -62,7 +65,7 @@ class LateAttribute : Attribute { }
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha\n0gen;T;U;\nmod;asm; 1.2.3.4\n11self;True\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha\n0gen;T;U;\nmod;asm; 1.2.3.4\n11self;True\nshade;dark;B\n", run.Mono("t.exe"));
             }
         }
 
