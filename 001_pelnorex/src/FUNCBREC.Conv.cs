@@ -234,7 +234,7 @@ namespace Pelnorex
             }
             if (f == t)
             {
-                return NewCast(expr, to, 0);
+                return NewCast(expr, to, CheckedContext.IsNormal ? EXPRFLAG.CHECKOVERFLOW : 0);
             }
             if (f.IsPredefType(PREDEFTYPE.DECIMAL) || t.IsPredefType(PREDEFTYPE.DECIMAL))
             {
@@ -246,7 +246,7 @@ namespace Pelnorex
                 }
                 return t == to ? call : NewCast(call, to, 0);
             }
-            return NewCast(expr, to, isExplicit && CheckedContext.IsNormal && kind == 'E' ? EXPRFLAG.CHECKOVERFLOW : 0);
+            return NewCast(expr, to, CheckedContext.IsNormal ? EXPRFLAG.CHECKOVERFLOW : 0);
         }
 
         private static bool IsImplicitConstant(EXPRCONSTANT expr, TYPESYM f, TYPESYM t)

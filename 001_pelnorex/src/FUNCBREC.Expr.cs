@@ -941,8 +941,9 @@ namespace Pelnorex
 
         /// <summary>
         /// Whether expr may be assigned (isRefOut: passed by ref or out); reports why not.
+        /// member: expr is a struct local whose member is assigned.
         /// </summary>
-        private bool CheckLvalue(EXPR expr, bool isRefOut, BASENODE tree)
+        private bool CheckLvalue(EXPR expr, bool isRefOut, BASENODE tree, bool member = false)
         {
             switch (expr.Kind)
             {
@@ -956,7 +957,8 @@ namespace Pelnorex
                             {
                                 p = p.ParentNode;
                             }
-                            compiler.Error(tree, isRefOut ? CSCERRID.ERR_RefReadonlyLocalCause : CSCERRID.ERR_AssgReadonlyLocalCause, new ErrArg(local.Name),
+                            compiler.Error(tree, isRefOut ? (member ? CSCERRID.ERR_RefReadonlyLocal2Cause : CSCERRID.ERR_RefReadonlyLocalCause)
+                                : member ? CSCERRID.ERR_AssgReadonlyLocal2Cause : CSCERRID.ERR_AssgReadonlyLocalCause, new ErrArg(local.Name),
                                 new ErrArg(p == null || p.Kind == NODEKIND.FOREACH ? ResNo.CSCSTR_FOREACHLOCAL : p.Kind == NODEKIND.USINGSTMT ? ResNo.CSCSTR_USINGLOCAL : ResNo.CSCSTR_FIXEDLOCAL));
                             return false;
                         }
@@ -990,6 +992,10 @@ namespace Pelnorex
                                     : (isRefOut ? CSCERRID.ERR_RefReadonly2 : CSCERRID.ERR_AssgReadonly2), new ErrArg(o.FieldWithType.FieldSym));
                                 return false;
                             }
+                        }
+                        if (ReadonlyStructLocal(field.ObjectExpr) is EXPRLOCAL root)
+                        {
+                            return CheckLvalue(root, isRefOut, tree, true);
                         }
                         if (field.ObjectExpr != null && field.ObjectExpr.TypeSym.IsValueType() && !IsVariable(field.ObjectExpr))
                         {
@@ -1026,6 +1032,10 @@ namespace Pelnorex
                                 new ErrArg(prop.SlotPropWithType.PropSym));
                             return false;
                         }
+                        if (ReadonlyStructLocal(prop.ObjectExpr) is EXPRLOCAL root)
+                        {
+                            return CheckLvalue(root, false, tree, true);
+                        }
                         if (prop.ObjectExpr != null && prop.ObjectExpr.TypeSym.IsValueType() && !IsVariable(prop.ObjectExpr))
                         {
                             compiler.Error(tree, CSCERRID.ERR_ReturnNotLValue, new ErrArg(prop.SlotPropWithType.PropSym));
@@ -1046,6 +1056,18 @@ namespace Pelnorex
             }
             compiler.Error(tree, isRefOut ? CSCERRID.ERR_RefLvalueExpected : CSCERRID.ERR_AssgLvalueExpected);
             return false;
+        }
+
+        /// <summary>
+        /// The foreach, using or fixed struct local that holds obj (obj itself or a struct field of it, nested), or null.
+        /// </summary>
+        private static EXPRLOCAL ReadonlyStructLocal(EXPR obj)
+        {
+            while (obj is EXPRFIELD && obj.TypeSym.IsValueType())
+            {
+                obj = (obj as EXPRFIELD).ObjectExpr;
+            }
+            return obj is EXPRLOCAL local && local.TypeSym.IsValueType() && local.LocVarSym.IsNonWriteable ? local : null;
         }
 
         /// <summary>

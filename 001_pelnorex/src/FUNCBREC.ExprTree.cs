@@ -325,7 +325,7 @@ namespace Pelnorex
                 case EXPRKIND.CONSTANT:
                     return Factory(tree, exprType, "Constant", expr.TypeSym.IsNULLSYM ? NewConst(obj, null, tree) : Convert(expr, obj, ConvFlags.None, tree), TypeOf(expr.TypeSym.IsNULLSYM ? obj : expr.TypeSym, tree));
                 case EXPRKIND.CAST:
-                    return Factory(tree, exprType, "Convert", ToTree((expr as EXPRCAST).Operand, exprType, tree), TypeOf(expr.TypeSym, tree));
+                    return Factory(tree, exprType, (expr.Flags & EXPRFLAG.CHECKOVERFLOW) != 0 ? "ConvertChecked" : "Convert", ToTree((expr as EXPRCAST).Operand, exprType, tree), TypeOf(expr.TypeSym, tree));
                 case EXPRKIND.FIELD:
                 case EXPRKIND.PROP:
                     {
