@@ -504,9 +504,9 @@ namespace Pelnorex
             {
                 return CloseBlock(block, list);
             }
-            if (coll.TypeSym.IsNULLSYM || coll.TypeSym.IsMETHGRPSYM || coll.TypeSym.IsANONMETHSYM || coll.TypeSym.IsLAMBDAEXPRSYM)
+            if (coll.TypeSym.IsNULLSYM || coll.IsNull() || coll.TypeSym.IsMETHGRPSYM || coll.TypeSym.IsANONMETHSYM || coll.TypeSym.IsLAMBDAEXPRSYM)
             {
-                if (coll.TypeSym.IsNULLSYM)
+                if (coll.TypeSym.IsNULLSYM || coll.IsNull())
                 {
                     compiler.Error(node.ExpressionNode, CSCERRID.ERR_NullNotValid);
                 }
