@@ -1542,13 +1542,13 @@ namespace Pelnorex
             {
                 return NewInt(size, node);
             }
+            if (!CheckElementType(type, node))
+            {
+                return NewError(node);
+            }
             if (!isUnsafe)
             {
                 compiler.Error(node, CSCERRID.ERR_SizeofUnsafe, new ErrArg(type));
-                return NewError(node);
-            }
-            if (!CheckElementType(type, node))
-            {
                 return NewError(node);
             }
             EXPRSIZEOF expr = New<EXPRSIZEOF>(EXPRKIND.SIZEOF, node, PT(PREDEFTYPE.INT));
