@@ -1427,7 +1427,16 @@ namespace Pelnorex
             {
                 return NewError(node);
             }
-            EXPR a = BindRValue(node.Operand1);
+            EXPR a = BindExpr(node.Operand1);
+            BASENODE left = node.Operand1;
+            while (left.Kind == NODEKIND.DOT) left = (left as BINOPNODE).Operand2;
+            if (kind == EXPRKIND.SUB && a.Kind == EXPRKIND.CLASS && left.Kind == NODEKIND.NAME && node.TokenIndex == left.TokenIndex + 2)
+            {
+                // "(E)-x" is a subtraction from a parenthesised type, not a cast
+                compiler.Error(node.Operand1, CSCERRID.ERR_PossibleBadNegCast);
+                a = NewError(node.Operand1);
+            }
+            a = CheckValue(a);
             EXPR b = BindRValue(node.Operand2);
             if (IsCompare(kind) && a.Kind == EXPRKIND.LOCAL && b.Kind == EXPRKIND.LOCAL && (a as EXPRLOCAL).LocVarSym == (b as EXPRLOCAL).LocVarSym)
             {

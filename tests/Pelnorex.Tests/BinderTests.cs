@@ -78,6 +78,7 @@ namespace Pelnorex.Tests
         [InlineData("class E { public int Current { get { return 1; } } } class L { public E GetEnumerator() { return null; } } static void T() { foreach (int i in new L()) { } foreach (int j in T) { } }", "(5,144): error CS0202|(5,175): error CS0446")]
         [InlineData("static void T() { foreach (char c in (string)null) { } }", "(5,38): error CS0186")]
         [InlineData("static void T() { int x = sizeof(string); }", "(5,27): error CS0208")]
+        [InlineData("enum E { A } static void T(int x) { E e = (E)-x; }", "(5,44): error CS0075")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
