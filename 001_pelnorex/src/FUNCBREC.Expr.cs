@@ -1259,7 +1259,7 @@ namespace Pelnorex
                 return op;
             }
             EXPR value = Convert(op, lhs.TypeSym, ConvFlags.None, node);
-            if (value == null && op.Kind != EXPRKIND.CALL && Convert(rhs, lhs.TypeSym, ConvFlags.NoError, node) != null)
+            if (value == null && op.Kind != EXPRKIND.CALL && (kind == EXPRKIND.LSHIFT || kind == EXPRKIND.RSHIFT || Convert(rhs, lhs.TypeSym, ConvFlags.NoError, node) != null))
             {
                 value = Convert(op, lhs.TypeSym, ConvFlags.Explicit, node);
             }

@@ -71,6 +71,8 @@ class P { static void Main() { int a = 1; Console.Write((a + null).HasValue + ""
 class P { static string F<T>(T x) { return ""T""; } static string F<T>(IEnumerable<T> x) { return ""E""; } static string F<T>(Func<T> x) { return ""F""; }
 static string G<T>(T x) { return ""T""; } static string G<T>(List<T>[] x) { return ""L""; }
 static void Main() { Func<int> f = () => 1; Console.Write(F((IEnumerable<int>)new int[0]) + F(5) + F(f) + G(new List<int>[0])); } }", "ETFL")]
+        [InlineData("a compound shift of a byte, short or char by an int variable", @"using System;
+class P { static void Main() { byte b = 1; int n = 3; b <<= n; short s = -64; s >>= n; char c = 'a'; c >>= n; Console.Write(b + "" "" + s + "" "" + (int)c); } }", "8 -8 12")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
