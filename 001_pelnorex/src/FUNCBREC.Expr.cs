@@ -1263,6 +1263,11 @@ namespace Pelnorex
             {
                 value = Convert(op, lhs.TypeSym, ConvFlags.Explicit, node);
             }
+            if (value == null && op.Kind != EXPRKIND.CALL && Convert(op, lhs.TypeSym, ConvFlags.Explicit | ConvFlags.NoError, node) != null)
+            {
+                ReportNoConv(rhs, lhs.TypeSym, node, false);
+                return NewError(node);
+            }
             if (value == null)
             {
                 value = MustConvert(op, lhs.TypeSym, node);

@@ -79,6 +79,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { foreach (char c in (string)null) { } }", "(5,38): error CS0186")]
         [InlineData("static void T() { int x = sizeof(string); }", "(5,27): error CS0208")]
         [InlineData("enum E { A } static void T(int x) { E e = (E)-x; }", "(5,44): error CS0075")]
+        [InlineData("static void T(byte b) { b += 1000; }", "(5,27): error CS0031")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
