@@ -615,6 +615,10 @@ namespace Pelnorex
                     il.Emit(Br, endLabel);
                     Mark(falseLabel);
                     GenExpr(bin.Operand2.AsBIN.Operand2, used);
+                    if (used && expr.TypeSym.IsInterfaceType())
+                    {
+                        il.Emit(Castclass, T(expr.TypeSym)); // the verifier merges two classes to a class, not to their interface
+                    }
                     Mark(endLabel);
                     return;
                 case EXPRKIND.IS:

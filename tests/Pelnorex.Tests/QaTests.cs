@@ -73,6 +73,9 @@ static string G<T>(T x) { return ""T""; } static string G<T>(List<T>[] x) { retu
 static void Main() { Func<int> f = () => 1; Console.Write(F((IEnumerable<int>)new int[0]) + F(5) + F(f) + G(new List<int>[0])); } }", "ETFL")]
         [InlineData("a compound shift of a byte, short or char by an int variable", @"using System;
 class P { static void Main() { byte b = 1; int n = 3; b <<= n; short s = -64; s >>= n; char c = 'a'; c >>= n; Console.Write(b + "" "" + s + "" "" + (int)c); } }", "8 -8 12")]
+        [InlineData("a conditional between two classes typed as their common interface", @"using System;
+class A : IComparable { public int CompareTo(object o) { return 1; } } class B : IComparable { public int CompareTo(object o) { return 2; } }
+class P { static void Main(string[] args) { IComparable c = args.Length == 0 ? (IComparable)new A() : new B(); Console.Write(c.CompareTo(null)); } }", "1")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
