@@ -579,6 +579,10 @@ namespace Pelnorex
                     il.Emit(Brtrue, haveValue);
                     il.Emit(Pop);
                     GenExpr(dbl.ElseExpr, true);
+                    if (expr.TypeSym.IsInterfaceType())
+                    {
+                        il.Emit(Castclass, T(expr.TypeSym)); // as for ?: below
+                    }
                     Mark(haveValue);
                     break;
                 case EXPRKIND.SEQUENCE:

@@ -76,6 +76,9 @@ class P { static void Main() { byte b = 1; int n = 3; b <<= n; short s = -64; s 
         [InlineData("a conditional between two classes typed as their common interface", @"using System;
 class A : IComparable { public int CompareTo(object o) { return 1; } } class B : IComparable { public int CompareTo(object o) { return 2; } }
 class P { static void Main(string[] args) { IComparable c = args.Length == 0 ? (IComparable)new A() : new B(); Console.Write(c.CompareTo(null)); } }", "1")]
+        [InlineData("?? between two classes typed as their common interface", @"using System;
+class A : IComparable { public int CompareTo(object o) { return 1; } } class B : IComparable { public int CompareTo(object o) { return 2; } }
+class P { static void Main(string[] args) { A a = args.Length == 0 ? null : new A(); Console.Write((a ?? (IComparable)new B()).CompareTo(null)); } }", "2")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
