@@ -868,7 +868,7 @@ namespace Pelnorex
             {
                 sw.Flags |= EXPRFLAG.INDEXER;
             }
-            if (sw.LabelCount == 0 && govern != null)
+            if (sections.Count == 0 && govern != null)
             {
                 compiler.Error(node, CSCERRID.WRN_EmptySwitch);
             }

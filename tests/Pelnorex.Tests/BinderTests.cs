@@ -94,6 +94,14 @@ namespace Pelnorex.Tests
         }
 
         [Fact]
+        public void SwitchWithOnlyNullOrBadLabelsIsNotEmpty()
+        {
+            string output = Errors("", "static void T(int? n, int i) { switch (n) { case null: break; } switch (i) { case i: break; } }");
+            Assert.Contains("error CS0150", output);
+            Assert.DoesNotContain("CS1522", output);
+        }
+
+        [Fact]
         public void BadArgumentGivesBestMatchAndArgument()
         {
             string output = Errors("", "static void T() { M(\"s\"); }");
