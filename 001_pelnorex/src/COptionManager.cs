@@ -98,7 +98,7 @@ namespace Pelnorex
                 }
                 else
                 {
-                    AddSourceFiles(arg);
+                    AddSourceFiles(arg, false);
                 }
             }
             if (errors == controller.CountOfReportedErrors && !ShowHelp && InputSet.SourceFileDictionary.Count == 0)
@@ -184,13 +184,13 @@ namespace Pelnorex
             "?", "help", "nologo", "out", "target", "t", "main", "m", "reference", "r", "addmodule", "lib", "nostdlib",
             "define", "d", "warn", "w", "nowarn", "warnaserror", "fullpaths", "checked", "unsafe", "optimize", "o",
             "debug", "langversion", "platform", "resource", "res", "linkresource", "linkres", "win32res", "win32icon",
-            "keyfile", "keycontainer", "delaysign", "moduleassemblyname", "codepage", "baseaddress", "filealign", "pdb",
+            "keyfile", "keycontainer", "delaysign", "moduleassemblyname", "codepage", "baseaddress", "filealign", "pdb", "recurse",
         };
 
         private static readonly string[] fileOptionNames =
         {
             "out", "reference", "r", "addmodule", "lib", "resource", "res", "linkresource", "linkres", "win32res",
-            "win32icon", "keyfile", "pdb",
+            "win32icon", "keyfile", "pdb", "recurse",
         };
 
         private static string OptionName(string arg, out string value, out char sign)
@@ -327,6 +327,9 @@ namespace Pelnorex
                         case "module": InputSet.Target = TargetType.Module; break;
                         default: controller.ReportError(CSCERRID.FTL_InvalidTarget); break;
                     }
+                    break;
+                case "recurse":
+                    AddSourceFiles(value, true);
                     break;
                 case "main":
                 case "m":
@@ -535,17 +538,18 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// A source file, or every file a wildcard in its last part matches.
+        /// A source file, or every file a wildcard in its last part matches (with /recurse, in
+        /// subfolders too).
         /// </summary>
-        private void AddSourceFiles(string arg)
+        private void AddSourceFiles(string arg, bool recurse)
         {
             string[] files;
             try
             {
                 string dir = Path.GetDirectoryName(arg);
                 string pattern = Path.GetFileName(arg);
-                files = pattern.IndexOfAny(new char[] { '*', '?' }) >= 0
-                    ? Directory.GetFiles(string.IsNullOrEmpty(dir) ? "." : dir, pattern)
+                files = recurse || pattern.IndexOfAny(new char[] { '*', '?' }) >= 0
+                    ? Directory.GetFiles(string.IsNullOrEmpty(dir) ? "." : dir, pattern, recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly)
                     : new string[] { arg };
             }
             catch (Exception)
@@ -587,6 +591,7 @@ namespace Pelnorex
             ResNo.CSCSTR_OPTGRP_INPUT,
             ResNo.CSCSTR_OPTSYN_REFERENCE, ResNo.CSCSTR_OPTDSC_REFERENCE,
             ResNo.CSCSTR_OPTSYN_ADDMODULE, ResNo.CSCSTR_OPTDSC_ADDMODULE,
+            ResNo.CSCSTR_OPTSYN_RECURSE, ResNo.CSCSTR_OPTDSC_RECURSE,
             ResNo.CSCSTR_OPTGRP_RESOURCES,
             ResNo.CSCSTR_OPTSYN_WIN32RESOURCE, ResNo.CSCSTR_OPTDSC_WIN32RESOURCE,
             ResNo.CSCSTR_OPTSYN_WIN32ICON, ResNo.CSCSTR_OPTDSC_WIN32ICON,

@@ -62,7 +62,20 @@ namespace Pelnorex.Tests
                 Assert.Contains("error CS1900:", output);
             }
         }
-    
+
+        [Fact]
+        public void RecurseFindsFilesInSubfolders()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(run.Dir, "sub"));
+                run.Write("a.cs", "class A { static void Main() { System.Console.Write(B.X); } }");
+                run.Write("sub/b.cs", "class B { public const int X = 7; }");
+                run.Compile("/nologo", "/recurse:*.cs", "/out:a.exe");
+                Assert.Equal("7", run.Mono("a.exe"));
+            }
+        }
+
         [Fact]
         public void LangVersionIso1ReportsNewerFeatures()
         {
