@@ -936,9 +936,11 @@ namespace Pelnorex
                     return nested;
                 }
             }
+            // An inaccessible type of another assembly is taken (and reported) only when no other is found.
+            for (int pass = 0; pass < 2; ++pass)
             for (NSDECLSYM nsDecl = decl as NSDECLSYM; nsDecl != null; nsDecl = nsDecl.ParentNsDeclSym)
             {
-                SYM sym = LookupInNs(nsDecl.NamespaceSym, UAIDConstants.Global, name, args, node);
+                SYM sym = LookupInNs(nsDecl.NamespaceSym, UAIDConstants.Global, name, args, node, SYMBMASK.AGGSYM | SYMBMASK.NSSYM, pass == 1);
                 if (sym != null)
                 {
                     return sym;
@@ -960,7 +962,7 @@ namespace Pelnorex
                 foreach (SYM u in nsDecl.UsingClauseSymList)
                 {
                     NSAIDSYM nsa = u as NSAIDSYM;
-                    SYM type = nsa == null ? null : LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), name, args, node, SYMBMASK.AGGSYM);
+                    SYM type = nsa == null ? null : LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), name, args, node, SYMBMASK.AGGSYM, pass == 1);
                     if (type != null && found != null && type != found)
                     {
                         compiler.Error(node, CSCERRID.ERR_AmbigContext, new ErrArg(name), new ErrArg(found), new ErrArg(type));
@@ -990,9 +992,10 @@ namespace Pelnorex
 
         /// <summary>
         /// A type of arity args.Count (instantiated with args) or a namespace (as its NSAIDSYM) named
-        /// name in ns as seen through assembly id aid. A source type is preferred to an imported one.
+        /// name in ns as seen through assembly id aid. A source type is preferred to an imported one;
+        /// an inaccessible imported one is taken only with takeHidden.
         /// </summary>
-        private SYM LookupInNs(NSSYM ns, int aid, string name, TypeArray args, BASENODE errNode, SYMBMASK mask = SYMBMASK.AGGSYM | SYMBMASK.NSSYM)
+        private SYM LookupInNs(NSSYM ns, int aid, string name, TypeArray args, BASENODE errNode, SYMBMASK mask = SYMBMASK.AGGSYM | SYMBMASK.NSSYM, bool takeHidden = true)
         {
             AGGSYM found = null, hidden = null, clash = null;
             for (SYM sym = compiler.LookupInBagAid(name, ns, args.Count, aid, mask); sym != null; sym = compiler.LookupNextInAid(sym, aid, mask))
@@ -1017,7 +1020,7 @@ namespace Pelnorex
                 compiler.Error(errNode, found.IsSource ? CSCERRID.WRN_SameFullNameThisAggAgg : CSCERRID.ERR_SameFullNameAggAgg,
                     new ErrArg(found.GetSomeInputFile().Name), new ErrArg(found), new ErrArg(clash.GetSomeInputFile().Name), new ErrArg(clash));
             }
-            if (found == null && hidden != null)
+            if (found == null && hidden != null && takeHidden)
             {
                 compiler.Error(errNode, CSCERRID.ERR_BadAccess, new ErrArg(hidden));
                 found = hidden;

@@ -150,6 +150,9 @@ class H { static void Main(int x) { } }
                 Assert.Contains("n.cs(1,13): error CS0122: 'F.In'", output);
                 Assert.Contains("n.cs(1,21): error CS0122: 'F.Pv'", output);
                 Assert.DoesNotContain("'F.In'", run.Compile("/nologo", "/r:f.dll", "/out:friend.exe", "n.cs"));
+                run.Write("u.cs", "using N; namespace N { class Hidden { public static string S = \"mine\"; } }\nclass P { static void Main() { System.Console.WriteLine(Hidden.S); } }\n");
+                Assert.Equal("", run.Compile("/nologo", "/r:f.dll", "u.cs"));
+                Assert.Equal("mine\n", run.Mono("u.exe"));
             }
         }
 
