@@ -703,7 +703,8 @@ namespace Pelnorex
                     {
                         return target;
                     }
-                    compiler.Error(node, CSCERRID.ERR_ColColWithTypeAlias, new ErrArg(node.Name));
+                    if (target != null)
+                        compiler.Error(node, CSCERRID.ERR_ColColWithTypeAlias, new ErrArg(node.Name));
                     return null;
                 }
             }

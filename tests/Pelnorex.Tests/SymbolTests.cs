@@ -66,6 +66,9 @@ namespace Pelnorex.Tests
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "l2.cs"));
                 Assert.Equal("", run.Compile("/nologo", "/r:A=l1.dll", "/r:B=l2.dll", "p.cs"));
                 Assert.Equal("12\n", run.Mono("p.exe"));
+                run.Write("q.cs", "extern alias C;\nusing C::Lib;\nclass P { static void Main() { } }\n");
+                Assert.Contains("q.cs(1,1): error CS0430", run.Compile("/nologo", "/r:A=l1.dll", "q.cs"));
+                Assert.DoesNotContain("CS0431", run.Output);
             }
         }
     }
