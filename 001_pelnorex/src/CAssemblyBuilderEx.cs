@@ -37,6 +37,7 @@ namespace Pelnorex
         internal PortableExecutableKinds PEKind = PortableExecutableKinds.ILOnly;
         internal ImageFileMachine Machine = ImageFileMachine.I386;
         internal bool EmitDebugInfo;
+        internal List<Type> TypeForwarders = new List<Type>();
 
         internal CAssemblyBuilderEx(CController cntr)
         {
@@ -421,6 +422,7 @@ namespace Pelnorex
                 {
                     AssemblyBuilder.SetCustomAttribute(cab);
                 }
+                typeof(AssemblyBuilder).GetField("type_forwarders", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(AssemblyBuilder, TypeForwarders.ToArray());
                 bool wide = (PEKind & PortableExecutableKinds.PE32Plus) != 0;
                 AssemblyBuilder.Save(fileInfo.Name, wide ? PortableExecutableKinds.ILOnly : PEKind, wide ? ImageFileMachine.I386 : Machine);
                 if (win32Resources != null)

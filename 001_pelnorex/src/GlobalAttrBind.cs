@@ -143,6 +143,25 @@ namespace Pelnorex
 			case PREDEFATTR.DEBUGGABLE:
 				HadDebuggable = true;
 				break;
+			case PREDEFATTR.TYPEFORWARDER:
+			{
+				// A forwarder is an exported type entry of the assembly, not a custom attribute.
+				TYPESYM type;
+				AGGTYPESYM fwd = GetValue(FirstArg(), out type) ? type as AGGTYPESYM : null;
+				CAssemblyBuilderEx asm = sym.GetInputFile().GetOutFileSym().AssemblyBuilderEx;
+				Type fwdType = fwd == null ? null : SymUtil.GetSystemTypeFromSym(fwd, null, null);
+				if (fwd == null)
+					compiler.Error(nameNode, CSCERRID.ERR_InvalidFwdType);
+				else if (fwd.GetAggregate().IsSource)
+					compiler.Error(nameNode, CSCERRID.ERR_ForwardedTypeInThisAssembly, new ErrArg(fwd));
+				else if (fwd.GetAggregate().IsNested)
+					compiler.Error(nameNode, CSCERRID.ERR_ForwardedTypeIsNested, new ErrArg(fwd), new ErrArg(fwd.GetAggregate().GetOuterAgg()));
+				else if (fwdType.IsGenericType && !fwdType.IsGenericTypeDefinition)
+					compiler.Error(nameNode, CSCERRID.ERR_FwdedGeneric, new ErrArg(fwd));
+				else if (asm != null && !asm.TypeForwarders.Contains(fwdType))
+					asm.TypeForwarders.Add(fwdType);
+				return;
+			}
 			case PREDEFATTR.FRIENDASSEMBLY:
 			{
 				string friendName = null;

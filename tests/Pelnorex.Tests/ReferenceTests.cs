@@ -198,6 +198,25 @@ class H { static void Main(int x) { } }
         }
 
         [Fact]
+        public void TypeForwarderSendsOldReferencesToTheNewAssembly()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("v1.cs", "namespace M { public class Moved { public static string W() { return \"v1\"; } } }\n");
+                run.Write("new.cs", "namespace M { public class Moved { public static string W() { return \"new\"; } } public class G<T> { } }\n");
+                run.Write("fwd.cs", "using System.Runtime.CompilerServices;\n[assembly: TypeForwardedTo(typeof(M.Moved))]\n[assembly: TypeForwardedTo(typeof(M.G<>))]\n[assembly: TypeForwardedTo(typeof(M.G<int>))]\n");
+                run.Write("u.cs", "class U { static void Main() { System.Console.WriteLine(M.Moved.W()); } }\n");
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "/out:old.dll", "v1.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/r:old.dll", "u.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "new.cs"));
+                Assert.Contains("fwd.cs(4,12): error CS0733", run.Compile("/nologo", "/t:library", "/r:new.dll", "/out:old.dll", "fwd.cs"));
+                run.Write("fwd.cs", "using System.Runtime.CompilerServices;\n[assembly: TypeForwardedTo(typeof(M.Moved))]\n");
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "/r:new.dll", "/out:old.dll", "fwd.cs"));
+                Assert.Equal("new\n", run.Mono("u.exe"));
+            }
+        }
+
+        [Fact]
         public void NoStdLibNeedsAnExplicitMscorlib()
         {
             using (CompilerRun run = new CompilerRun())
