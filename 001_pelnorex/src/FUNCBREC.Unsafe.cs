@@ -411,7 +411,7 @@ namespace Pelnorex
 
         /// <summary>
         /// fixed (T* p = array | string | &amp;v) body: the object is kept in a pinned local for
-        /// the body; p points to its first element (null for a null or empty array).
+        /// the body; p points to its first element (null for a null string or a null or empty array).
         /// </summary>
         private EXPRSTMT BindFixed(FORSTMTNODE node)
         {
@@ -480,6 +480,10 @@ namespace Pelnorex
                     EXPR start = NewBinop(EXPRKIND.ADD, bytePtr, NewCast(NewLocalExpr(pin, null), bytePtr, 0), offset, v);
                     decl.InitialExpr = MustConvert(NewCast(start, SymMgr.GetPtrType(PT(PREDEFTYPE.CHAR)), 0), type, v.ArgumentsNode);
                     list.Add(decl);
+                    EXPRLABEL done = NewExprLabel();
+                    list.Add(NewGotoIf(NewBinop(EXPRKIND.EQ, PT(PREDEFTYPE.BOOL), NewLocalExpr(pin, null), NewConst(pin.TypeSym, null, null), null), done, false, null));
+                    list.Add(NewStmtExpr(Assign(NewLocalExpr(local, null), NewConst(type, null, null)), v));
+                    list.Add(done);
                 }
                 else if (init.TypeSym.IsARRAYSYM)
                 {

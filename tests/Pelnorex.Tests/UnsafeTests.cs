@@ -20,6 +20,7 @@ class P
     {
         FB f = new FB(); f.A[2] = 7; f.B = 1;
         H h = new H(); int n; fixed (int* p = h.F.A) { p[3] = 5; n = Read(&p[3]); }
+        string none = null; fixed (char* c = none) { Console.WriteLine(c == null); }
         S s; S* ps = &s; ps->X = 3; (*ps).Y = 4;
         int* a = stackalloc int[3]; int* b = a + 2; void* v = b;
         const int k = sizeof(int);
@@ -29,7 +30,7 @@ class P
 }
 ");
                 Assert.DoesNotContain("error", run.Compile("/nologo", "/unsafe", "u.cs"));
-                Assert.Equal("13 20 16 4 7 2 True True 5\n<A>e__FixedBuffer\n", run.Mono("u.exe"));
+                Assert.Equal("True\n13 20 16 4 7 2 True True 5\n<A>e__FixedBuffer\n", run.Mono("u.exe"));
             }
         }
 
