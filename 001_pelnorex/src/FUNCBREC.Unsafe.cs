@@ -81,6 +81,11 @@ namespace Pelnorex
             {
                 return NewError(node);
             }
+            if (target.Kind == EXPRKIND.LOCAL && (target as EXPRLOCAL).LocVarSym.IsNonWriteable)
+            {
+                compiler.Error(node, CSCERRID.ERR_AddrOnReadOnlyLocal, new ErrArg((target as EXPRLOCAL).LocVarSym));
+                return NewError(node);
+            }
             CSCERRID? err = IsFixedVariable(target) ? (fixing ? CSCERRID.ERR_FixedNotNeeded : (CSCERRID?)null)
                 : target.Kind != EXPRKIND.LOCAL && target.Kind != EXPRKIND.FIELD && target.Kind != EXPRKIND.ARRINDEX ? CSCERRID.ERR_InvalidAddrOp
                 : fixing ? (CSCERRID?)null : CSCERRID.ERR_FixedNeeded;

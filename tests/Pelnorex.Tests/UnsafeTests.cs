@@ -54,6 +54,7 @@ class P
         [InlineData("/unsafe", "unsafe class C { void M() { string* p = null; } }", "error CS0208:")]
         [InlineData("/unsafe", "unsafe class C { int f; void M() { int* p = &f; } }", "error CS0212:")]
         [InlineData("/unsafe", "unsafe class C { void M() { int x = 1; fixed (int* p = &x) { } } }", "error CS0213:")]
+        [InlineData("/unsafe", "unsafe class C { void M(int[] a) { fixed (int* p = a) { int** q = &p; } } }", "u.cs(1,67): error CS0459:")]
         [InlineData("/unsafe", "unsafe class C { fixed int A[4]; }", "error CS1642:")]
         [InlineData("/unsafe", "unsafe struct S { fixed int A[0]; }", "error CS1665:")]
         [InlineData("/unsafe", "unsafe struct S { fixed int A[2]; int M() { return A[0]; } }", "error CS1666:")]
