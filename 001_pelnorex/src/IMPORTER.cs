@@ -23,6 +23,7 @@ namespace Pelnorex
         private readonly CAssemblySet assemblySet = new CAssemblySet();
         private readonly Dictionary<Type, AGGSYM> typeToAgg = new Dictionary<Type, AGGSYM>();
         private readonly Dictionary<Assembly, INFILESYM> assemblyToFile = new Dictionary<Assembly, INFILESYM>();
+        private readonly List<INFILESYM> opened = new List<INFILESYM>(); // the added modules share one assembly
         private Assembly moduleStub;
         private readonly Dictionary<Assembly, INFILESYM> unresolvedFiles = new Dictionary<Assembly, INFILESYM>();
         private readonly Dictionary<(NSSYM, INFILESYM), NSDECLSYM> nsDecls = new Dictionary<(NSSYM, INFILESYM), NSDECLSYM>();
@@ -65,6 +66,7 @@ namespace Pelnorex
         {
             typeToAgg.Clear();
             assemblyToFile.Clear();
+            opened.Clear();
             unresolvedFiles.Clear();
             nsDecls.Clear();
         }
@@ -80,7 +82,6 @@ namespace Pelnorex
         internal void ImportAllTypes()
         {
             string outputName = GetOutputSimpleName();
-            List<INFILESYM> opened = new List<INFILESYM>();
             InFileIterator files = new InFileIterator();
             for (INFILESYM infile = files.Reset(SymMgr.MetadataFileRootSym); infile != null; infile = files.Next())
             {
@@ -269,7 +270,7 @@ namespace Pelnorex
                 yield return infile;
                 yield break;
             }
-            foreach (INFILESYM file in new List<INFILESYM>(assemblyToFile.Values))
+            foreach (INFILESYM file in new List<INFILESYM>(opened))
             {
                 if (aid < 0 || file.InAlias(aid))
                 {
@@ -283,12 +284,9 @@ namespace Pelnorex
         /// </summary>
         internal void LoadTypesInNsAid(NSSYM nsSym, int aid, INFILESYM infile)
         {
-            foreach (INFILESYM file in FilesInAid(aid, infile))
+            // Added modules share one id, so all files are picked before their id is cleared.
+            foreach (INFILESYM file in new List<INFILESYM>(FilesInAid(aid, infile)).FindAll(f => nsSym.TypesUnloaded(f.GetAssemblyID())))
             {
-                if (!nsSym.TypesUnloaded(file.GetAssemblyID()))
-                {
-                    continue;
-                }
                 nsSym.ClearTypesUnloaded(file.GetAssemblyID());
                 List<CNameToTypeDictionary.TypeInfo> infos = new List<CNameToTypeDictionary.TypeInfo>();
                 foreach (KeyValuePair<CNameToTypeDictionary.Key, CNameToTypeDictionary.TypeInfo> pair in file.MetadataFile.NameToTypeDictionary.TypeDictionary)

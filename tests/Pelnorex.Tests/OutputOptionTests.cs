@@ -18,9 +18,11 @@ namespace Pelnorex.Tests
                 run.Write("m.cs", "namespace N { public class Lib { public static int Twice(int x) { return Hidden.K * x; } } internal class Hidden { internal const int K = 2; } }\n");
                 Assert.Equal("", run.Compile("/nologo", "/t:module", "m.cs"));
                 Assert.True(File.Exists(Path.Combine(run.Dir, "m.netmodule")));
-                run.Write("p.cs", "class P { static void Main() { System.Console.WriteLine(N.Lib.Twice(21) + N.Hidden.K); } }\n");
-                Assert.Equal("", run.Compile("/nologo", "/addmodule:m.netmodule", "p.cs"));
-                Assert.Equal("44\n", run.Mono("p.exe"));
+                run.Write("m2.cs", "namespace N { public class G<T> { public static int One() { return 1; } } }\n");
+                Assert.Equal("", run.Compile("/nologo", "/t:module", "m2.cs"));
+                run.Write("p.cs", "class P { static void Main() { System.Console.WriteLine(N.Lib.Twice(21) + N.Hidden.K + N.G<int>.One()); } }\n");
+                Assert.Equal("", run.Compile("/nologo", "/addmodule:m.netmodule;m2.netmodule", "p.cs"));
+                Assert.Equal("45\n", run.Mono("p.exe"));
             }
         }
 
