@@ -317,7 +317,12 @@ namespace Pelnorex
                         if (anonymous) ErrorAt(cur - 1, CSCERRID.ERR_IllegalParams);
                         f = NODEFLAGS.PARAM_PARAMS;
                     }
-                    else if (Check(TOKENID.THIS)) f = NODEFLAGS.PARAM_THIS;
+                    else if (CurTok == TOKENID.THIS)
+                    {
+                        ReportFeatureUse(ResNo.CSCSTR_FeatureExtensionMethod);
+                        f = NODEFLAGS.PARAM_THIS;
+                        NextTok();
+                    }
                     PARAMETERNODE p = Alloc<PARAMETERNODE>(NODEKIND.PARAMETER, -1);
                     p.Flags = f;
                     p.AttributesNode = attrs;
