@@ -62,7 +62,20 @@ namespace Pelnorex.Tests
                 Assert.Contains("error CS1900:", output);
             }
         }
-    
+
+        [Fact]
+        public void RecurseFindsFilesInSubfolders()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(run.Dir, "sub"));
+                run.Write("a.cs", "class A { static void Main() { System.Console.Write(B.X); } }");
+                run.Write("sub/b.cs", "class B { public const int X = 7; }");
+                run.Compile("/nologo", "/recurse:*.cs", "/out:a.exe");
+                Assert.Equal("7", run.Mono("a.exe"));
+            }
+        }
+
         [Fact]
         public void LangVersionIso1ReportsNewerFeatures()
         {
@@ -73,6 +86,12 @@ namespace Pelnorex.Tests
                 Assert.Contains("g.cs(1,8): error CS1644:", output);
                 Assert.Contains("error CS1644:", output.Substring(output.IndexOf("CS1644") + 6));
                 run.Compile("/nologo", "/langversion:ISO-2", "g.cs");
+                Assert.Equal(0, run.ExitCode);
+                run.Write("h.cs", "class H { int P { get; set; } static void Main() { var f = new[] { 1 }; System.Func<int, int> g = x => x; } }");
+                output = run.Compile("/nologo", "/langversion:ISO-2", "h.cs");
+                Assert.Contains("h.cs(1,52): error CS1644:", output);
+                Assert.Contains("h.cs(1,99): error CS1644:", output);
+                run.Compile("/nologo", "h.cs");
                 Assert.Equal(0, run.ExitCode);
             }
         }
