@@ -2483,10 +2483,6 @@ namespace Pelnorex
             }
             bool auto = !inIface && (flags & (NODEFLAGS.MOD_ABSTRACT | NODEFLAGS.MOD_EXTERN)) == 0
                 && ((node.GetNode != null && node.GetNode.IsAutoImplemented) || (node.SetNode != null && node.SetNode.IsAutoImplemented));
-            if (auto && !compiler.OptionManager.IsLangVersionDefault)
-            {
-                compiler.Error(errNode, CSCERRID.ERR_NonECMAFeature, new ErrArg(CResources.GetString(ResNo.CSCSTR_FeatureAutoImplementedProperties)));
-            }
             if (auto)
             {
                 MEMBVARSYM field = SymMgr.CreateGlobalSym(SYMKIND.MEMBVARSYM, "<" + (name ?? "") + ">k__BackingField", agg) as MEMBVARSYM;

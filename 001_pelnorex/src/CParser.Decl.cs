@@ -317,12 +317,7 @@ namespace Pelnorex
                         if (anonymous) ErrorAt(cur - 1, CSCERRID.ERR_IllegalParams);
                         f = NODEFLAGS.PARAM_PARAMS;
                     }
-                    else if (CurTok == TOKENID.THIS)
-                    {
-                        ReportFeatureUse(ResNo.CSCSTR_FeatureExtensionMethod);
-                        f = NODEFLAGS.PARAM_THIS;
-                        NextTok();
-                    }
+                    else if (Check(TOKENID.THIS)) f = NODEFLAGS.PARAM_THIS;
                     PARAMETERNODE p = Alloc<PARAMETERNODE>(NODEKIND.PARAMETER, -1);
                     p.Flags = f;
                     p.AttributesNode = attrs;

@@ -294,14 +294,12 @@ namespace Pelnorex
             node.OpenParenIndex = node.CloseParenIndex = -1;
             if (CurTok == TOKENID.OPENCURLY)
             {
-                ReportFeatureUse(ResNo.CSCSTR_FeatureAnonymousTypes);
                 node.Flags |= NODEFLAGS.MOD_INTERNAL;
                 node.InitialNode = ParseInitializer();
                 return node;
             }
             if (CurTok == TOKENID.OPENSQUARE)
             {
-                ReportFeatureUse(ResNo.CSCSTR_FeatureImplicitArray);
                 node.Flags |= NODEFLAGS.MOD_PUBLIC;
                 node.TypeNode = ParseRankSpecifiers(Alloc<IMPLICITTYPENODE>(NODEKIND.IMPLICITTYPE, cur));
                 node.InitialNode = ParseInitializer();
@@ -346,8 +344,6 @@ namespace Pelnorex
             }
             if (CurTok == TOKENID.OPENCURLY)
             {
-                ReportFeatureUse(PeekTok(1) == TOKENID.CLOSECURLY || PeekTok(1) == TOKENID.IDENTIFIER && PeekTok(2) == TOKENID.EQUAL
-                    ? ResNo.CSCSTR_FeatureObjectInitializer : ResNo.CSCSTR_FeatureCollectionInitializer);
                 UNOPNODE init = ParseInitializer();
                 node.Flags |= init.Flags;
                 node.InitialNode = init;
@@ -395,7 +391,6 @@ namespace Pelnorex
         // implicitly typed), a BLOCK body or an expression body; the node is at "=>".
         LAMBDAEXPRNODE ParseLambda()
         {
-            ReportFeatureUse(ResNo.CSCSTR_FeatureLambda);
             LAMBDAEXPRNODE node = Alloc<LAMBDAEXPRNODE>(NODEKIND.LAMBDA, -1);
             node.CloseParenIndex = -1;
             if (CurTok == TOKENID.IDENTIFIER) node.ArgumentsNode = NewParameter(null, ParseIdentifier());

@@ -17,7 +17,6 @@ namespace Pelnorex
 
         QUERYEXPRNODE ParseQuery()
         {
-            ReportFeatureUse(ResNo.CSCSTR_FeatureQueryExpression);
             QUERYEXPRNODE query = Alloc<QUERYEXPRNODE>(NODEKIND.QUERYEXPR, cur);
             FROMCLAUSENODE from = Alloc<FROMCLAUSENODE>(NODEKIND.FROMCLAUSE, NextTok());
             from.ParameterNode = ParseRangeVariable();

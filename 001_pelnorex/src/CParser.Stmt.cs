@@ -191,11 +191,7 @@ namespace Pelnorex
         // The type of a local; "var" is IMPLICITTYPE.
         TYPEBASENODE ParseLocalType()
         {
-            if (CurIs("var") && PeekTok(1) == TOKENID.IDENTIFIER)
-            {
-                ReportFeatureUse(ResNo.CSCSTR_FeatureImplicitLocal);
-                return Alloc<IMPLICITTYPENODE>(NODEKIND.IMPLICITTYPE, NextTok());
-            }
+            if (CurIs("var") && PeekTok(1) == TOKENID.IDENTIFIER) return Alloc<IMPLICITTYPENODE>(NODEKIND.IMPLICITTYPE, NextTok());
             return ParseType();
         }
 

@@ -1262,14 +1262,5 @@ namespace Pelnorex
         CSCSTR_XMLParseIncludeError,
         CSCSTR_XMLParserNotFound,
         CSCSTR_YieldInAnonMeth,
-        CSCSTR_FeatureImplicitLocal,
-        CSCSTR_FeatureLambda,
-        CSCSTR_FeatureObjectInitializer,
-        CSCSTR_FeatureCollectionInitializer,
-        CSCSTR_FeatureAnonymousTypes,
-        CSCSTR_FeatureImplicitArray,
-        CSCSTR_FeatureQueryExpression,
-        CSCSTR_FeatureExtensionMethod,
-        CSCSTR_FeatureAutoImplementedProperties,
     }
 }

@@ -348,7 +348,7 @@ namespace Pelnorex
 
 		/// <summary>
 		/// Reports nothing at the default language version. Under ECMA-1, listed features are
-		/// errors and the module attribute location is a warning; C# 3 features are errors under both. If the resource string cannot be
+		/// errors and the module attribute location is a warning. If the resource string cannot be
 		/// loaded, nothing is reported.
 		/// </summary>
 		protected override void ReportFeatureUse(ResNo featureNo)
@@ -381,16 +381,6 @@ namespace Pelnorex
 					{
 						Error(CSCERRID.WRN_NonECMAFeature, new ErrArg(sz));
 					}
-					break;
-				case ResNo.CSCSTR_FeatureImplicitLocal:
-				case ResNo.CSCSTR_FeatureLambda:
-				case ResNo.CSCSTR_FeatureObjectInitializer:
-				case ResNo.CSCSTR_FeatureCollectionInitializer:
-				case ResNo.CSCSTR_FeatureAnonymousTypes:
-				case ResNo.CSCSTR_FeatureImplicitArray:
-				case ResNo.CSCSTR_FeatureQueryExpression:
-				case ResNo.CSCSTR_FeatureExtensionMethod:
-					Error(CSCERRID.ERR_NonECMAFeature, new ErrArg(CResources.GetString(featureNo)));
 					break;
 				// These features, and any unlisted one, are never reported here.
 				case ResNo.CSCSTR_FeatureDeprecated:

@@ -87,12 +87,6 @@ namespace Pelnorex.Tests
                 Assert.Contains("error CS1644:", output.Substring(output.IndexOf("CS1644") + 6));
                 run.Compile("/nologo", "/langversion:ISO-2", "g.cs");
                 Assert.Equal(0, run.ExitCode);
-                run.Write("h.cs", "class H { int P { get; set; } static void Main() { var f = new[] { 1 }; System.Func<int, int> g = x => x; } }");
-                output = run.Compile("/nologo", "/langversion:ISO-2", "h.cs");
-                Assert.Contains("h.cs(1,52): error CS1644:", output);
-                Assert.Contains("h.cs(1,99): error CS1644:", output);
-                run.Compile("/nologo", "h.cs");
-                Assert.Equal(0, run.ExitCode);
             }
         }
     }
