@@ -1252,7 +1252,10 @@ namespace Pelnorex
                     AGGSYM baseAgg = ats.GetAggregate();
                     if (!ResolveInheritanceRec(baseAgg) || (baseAgg.IsSource && DependsOn(baseAgg, agg)))
                     {
-                        compiler.ErrorRef(node, CSCERRID.ERR_CircularBase, new ErrArgRef(baseAgg), new ErrArgRef(agg));
+                        if (agg.IsInterface)
+                            compiler.ErrorRef(node, CSCERRID.ERR_CycleInInterfaceInheritance, new ErrArgRef(agg), new ErrArgRef(baseAgg));
+                        else
+                            compiler.ErrorRef(node, CSCERRID.ERR_CircularBase, new ErrArgRef(baseAgg), new ErrArgRef(agg));
                         continue;
                     }
                     if (baseAgg.IsInterface)
