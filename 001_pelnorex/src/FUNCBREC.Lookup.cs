@@ -673,7 +673,7 @@ namespace Pelnorex
             }
             if (inCtorPreamble && implicitThis)
             {
-                compiler.Error(tree, CSCERRID.ERR_ThisInBadContext);
+                compiler.Error(tree, CSCERRID.ERR_ObjectRequired, new ErrArg(sym));
             }
             else if (implicitThis)
             {
