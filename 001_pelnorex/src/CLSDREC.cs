@@ -1687,10 +1687,6 @@ namespace Pelnorex
             {
                 compiler.Error(errNode, CSCERRID.ERR_AbstractAndSealed, new ErrArg(member));
             }
-            else if ((isAbstract || isVirtual || isOverride) && member.Access == ACCESS.PRIVATE && !agg.IsInterface)
-            {
-                compiler.Error(errNode, CSCERRID.ERR_VirtualPrivate, new ErrArg(member));
-            }
             else if (isAbstract && agg.IsClass && !agg.IsAbstract)
             {
                 compiler.Error(errNode, CSCERRID.ERR_AbstractInConcreteClass, new ErrArg(member), new ErrArg(agg));
@@ -1698,6 +1694,10 @@ namespace Pelnorex
             else if (isVirtual && agg.IsClass && agg.IsSealed)
             {
                 compiler.Error(errNode, CSCERRID.ERR_NewVirtualInSealed, new ErrArg(member), new ErrArg(agg));
+            }
+            if ((isAbstract || isVirtual || isOverride) && member.Access == ACCESS.PRIVATE && !agg.IsInterface)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_VirtualPrivate, new ErrArg(member));
             }
             if (agg.IsStatic && !isStatic && !(member.IsMEMBVARSYM && (member as MEMBVARSYM).IsConst) && !(member.IsMETHSYM && (member as METHSYM).IsCtor))
             {

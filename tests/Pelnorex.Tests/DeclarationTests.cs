@@ -15,6 +15,7 @@ namespace Pelnorex.Tests
             + "d.cs(1,78): error CS0663: 'M' cannot define overloads that differ only in ref and out\nd.cs(1,144): error CS0111: The type 'B' already defines a member named 'this' with the same parameter types")]
         [InlineData("class C { public private int x; static virtual void G() { } private virtual void V() { } } struct S { public virtual void M() { } } abstract class B { public abstract int P { get; private set; } int Q { get; } public int this[ref int i] { get { return 0; } } }",
             "d.cs(1,26): error CS0107: Only one protection modifier is allowed\nd.cs(1,53): error CS0112: The static member 'C.G()' cannot be marked override, virtual or abstract\n"
+            + "d.cs(1,53): error CS0621: 'C.G()': a virtual or abstract member cannot be private\n"
             + "d.cs(1,82): error CS0621: 'C.V()': a virtual or abstract member cannot be private\nd.cs(1,123): error CS0106: The modifier 'virtual' is not allowed on this item\n"
             + "d.cs(1,189): error CS0442: 'B.P.set': an abstract property cannot have private accessors\n"
             + "d.cs(1,200): error CS0840: 'B.Q.get' must have a body because it is not abstract or extern; an automatically implemented property must have both a get and a set accessor\n"
@@ -96,6 +97,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { static A() : base() { } }", "d.cs(1,24): error CS0514: 'A.A()': a static constructor cannot call a 'this' or 'base' constructor")]
         [InlineData("interface I : J { } interface J : I { }", "d.cs(1,35): error CS0529: The inherited interface 'I' makes the interface hierarchy of 'J' circular\nd.cs(1,31): (Location of the symbol related to the previous error)\nd.cs(1,11): (Location of the symbol related to the previous error)")]
         [InlineData("class A { int x; A(int a) { } A() : this(x) { } }", "d.cs(1,42): error CS0120: The non-static field, method or property 'A.x' needs an object reference")]
+        [InlineData("class A { abstract int P { get; } }", "d.cs(1,24): error CS0513: 'A.P' is abstract but belongs to the non-abstract class 'A'\nd.cs(1,24): error CS0621: 'A.P': a virtual or abstract member cannot be private")]
         [InlineData("class Item { int this[int i] { get { return i; } } }", "d.cs(1,18): error CS0542: 'Item.this[int]': a member cannot have the name of its enclosing type")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
