@@ -333,7 +333,7 @@ namespace Pelnorex
             }
 
             AGGSYM agg = null;
-            for (SYM sym = SymMgr.LookupGlobalSymCore(name, bag, SYMBMASK.AGGSYM | SYMBMASK.NSSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.AGGSYM | SYMBMASK.NSSYM))
+            for (SYM sym = SymMgr.LookupGlobalSymCore(name, bag, SYMBMASK.AGGSYM | SYMBMASK.NSSYM | SYMBMASK.TYVARSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.AGGSYM | SYMBMASK.NSSYM | SYMBMASK.TYVARSYM))
             {
                 AGGSYM other = sym as AGGSYM;
                 if (other != null && (!other.IsSource || TypeArray.Size(other.TypeVariables) != typeParamNodes.Count))
