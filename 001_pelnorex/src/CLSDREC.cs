@@ -371,7 +371,11 @@ namespace Pelnorex
                 case AggKindEnum.Class: allowed |= NODEFLAGS.MOD_ABSTRACT | NODEFLAGS.MOD_SEALED | NODEFLAGS.MOD_STATIC | NODEFLAGS.MOD_PARTIAL; break;
                 case AggKindEnum.Struct: case AggKindEnum.Interface: allowed |= NODEFLAGS.MOD_PARTIAL; break;
             }
-            NODEFLAGS flags = CheckFlags(nameNode, allowed, node.Flags);
+            if (!inType && (node.Flags & NODEFLAGS.MOD_NEW) != 0)
+            {
+                compiler.Error(nameNode, CSCERRID.ERR_NoNewOnNamespaceElement);
+            }
+            NODEFLAGS flags = CheckFlags(nameNode, allowed | (inType ? 0 : NODEFLAGS.MOD_NEW), node.Flags);
             ACCESS access = GetAccess(nameNode, flags, inType ? ACCESS.PRIVATE : ACCESS.INTERNAL);
             bool isNew = agg == null;
             if (isNew)

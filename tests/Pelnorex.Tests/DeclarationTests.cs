@@ -99,6 +99,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { int x; A(int a) { } A() : this(x) { } }", "d.cs(1,42): error CS0120: The non-static field, method or property 'A.x' needs an object reference")]
         [InlineData("class A { abstract int P { get; } }", "d.cs(1,24): error CS0513: 'A.P' is abstract but belongs to the non-abstract class 'A'\nd.cs(1,24): error CS0621: 'A.P': a virtual or abstract member cannot be private")]
         [InlineData("class A<T> { class T { } }", "d.cs(1,20): error CS0102: The type 'A<T>' already contains a definition for 'T'")]
+        [InlineData("new class A { }", "d.cs(1,11): error CS1530: The keyword new is not allowed on namespace elements")]
         [InlineData("class Item { int this[int i] { get { return i; } } }", "d.cs(1,18): error CS0542: 'Item.this[int]': a member cannot have the name of its enclosing type")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
