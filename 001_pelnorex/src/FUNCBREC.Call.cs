@@ -373,11 +373,11 @@ namespace Pelnorex
                         continue;
                     }
                     BASENODE argNode = args[i].TreeNode ?? tree;
-                    if (ps[i].IsPARAMMODSYM)
+                    if (ps[i].IsPARAMMODSYM && (!args[i].TypeSym.IsPARAMMODSYM || (args[i].TypeSym as PARAMMODSYM).IsOut != (ps[i] as PARAMMODSYM).IsOut))
                     {
                         compiler.Error(argNode, CSCERRID.ERR_BadArgRef, new ErrArg(i + 1), new ErrArg((ps[i] as PARAMMODSYM).IsOut ? "out" : "ref"));
                     }
-                    else if (args[i].TypeSym.IsPARAMMODSYM)
+                    else if (args[i].TypeSym.IsPARAMMODSYM && !ps[i].IsPARAMMODSYM)
                     {
                         compiler.Error(argNode, CSCERRID.ERR_BadArgExtraRef, new ErrArg(i + 1), new ErrArg((args[i].TypeSym as PARAMMODSYM).IsOut ? "out" : "ref"));
                     }

@@ -76,6 +76,7 @@ namespace Pelnorex.Tests
         [InlineData("static int T() { return default(string).Length; }", "(5,25): warning CS1720")]
         [InlineData("class L { public static L operator &(L a, L b) { return a; } public static bool operator |(L a, L b) { return true; } } static void T(L x) { L y = x && x; bool z = x || x; }", "(5,150): error CS0218|(5,167): error CS0217")]
         [InlineData("class E { public int Current { get { return 1; } } } class L { public E GetEnumerator() { return null; } } static void T() { foreach (int i in new L()) { } foreach (int j in T) { } }", "(5,144): error CS0202|(5,175): error CS0446")]
+        [InlineData("static void T() { long l = 0; int.TryParse(\"1\", out l); }", "(5,35): error CS1502|(5,49): error CS1503")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
