@@ -1678,7 +1678,7 @@ namespace Pelnorex
 
                 ErrAppendSym(prop, context, true);
 
-                if (prop.GetMethodSym == methSym)
+                if (prop.GetMethodSym == methSym || methSym.AccessorKind == AccessorKindEnum.Get)
                     ErrAppendString(".get");
                 else
                     ErrAppendString(".set");
@@ -1690,7 +1690,7 @@ namespace Pelnorex
 
                 ErrAppendSym(eventSym, context, true);
 
-                if (eventSym.AddMethodSym == methSym)
+                if (eventSym.AddMethodSym == methSym || methSym.AccessorKind == AccessorKindEnum.Add)
                     ErrAppendString(".add");
                 else
                     ErrAppendString(".remove");

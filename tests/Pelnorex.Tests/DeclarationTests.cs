@@ -100,6 +100,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { abstract int P { get; } }", "d.cs(1,24): error CS0513: 'A.P' is abstract but belongs to the non-abstract class 'A'\nd.cs(1,24): error CS0621: 'A.P': a virtual or abstract member cannot be private")]
         [InlineData("class A<T> { class T { } }", "d.cs(1,20): error CS0102: The type 'A<T>' already contains a definition for 'T'")]
         [InlineData("new class A { }", "d.cs(1,11): error CS1530: The keyword new is not allowed on namespace elements")]
+        [InlineData("class A { public int P { public get { return 0; } set { } } }", "d.cs(1,33): error CS0273: The accessibility of the 'A.P.get' accessor must be more restrictive than that of the property or indexer 'A.P'")]
         [InlineData("class Item { int this[int i] { get { return i; } } }", "d.cs(1,18): error CS0542: 'Item.this[int]': a member cannot have the name of its enclosing type")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
