@@ -2509,6 +2509,11 @@ namespace Pelnorex
             {
                 compiler.Error(errNode, CSCERRID.ERR_DuplicatePropertyAccessMods, new ErrArg(prop));
             }
+            ACCESSORNODE only = node.GetNode == null ? node.SetNode : node.SetNode == null ? node.GetNode : null;
+            if (only != null && (only.Flags & NODEFLAGS.MOD_ACCESSMODIFIERS) != 0 && !prop.IsOverride && !agg.IsInterface)
+            {
+                compiler.Error(only, CSCERRID.ERR_AccessModMissingAccessor, new ErrArg(prop));
+            }
         }
 
         /// <summary>

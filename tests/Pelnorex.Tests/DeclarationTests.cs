@@ -101,6 +101,7 @@ namespace Pelnorex.Tests
         [InlineData("class A<T> { class T { } }", "d.cs(1,20): error CS0102: The type 'A<T>' already contains a definition for 'T'")]
         [InlineData("new class A { }", "d.cs(1,11): error CS1530: The keyword new is not allowed on namespace elements")]
         [InlineData("class A { public int P { public get { return 0; } set { } } }", "d.cs(1,33): error CS0273: The accessibility of the 'A.P.get' accessor must be more restrictive than that of the property or indexer 'A.P'")]
+        [InlineData("class A { public int P { protected get { return 0; } } }", "d.cs(1,36): error CS0276: 'A.P': accessor accessibility modifiers are only allowed when the property or indexer has both a get and a set accessor")]
         [InlineData("class Item { int this[int i] { get { return i; } } }", "d.cs(1,18): error CS0542: 'Item.this[int]': a member cannot have the name of its enclosing type")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
