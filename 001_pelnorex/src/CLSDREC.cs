@@ -333,7 +333,7 @@ namespace Pelnorex
             }
 
             AGGSYM agg = null;
-            for (SYM sym = SymMgr.LookupGlobalSymCore(name, bag, SYMBMASK.AGGSYM | SYMBMASK.NSSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.AGGSYM | SYMBMASK.NSSYM))
+            for (SYM sym = SymMgr.LookupGlobalSymCore(name, bag, SYMBMASK.AGGSYM | SYMBMASK.NSSYM | SYMBMASK.TYVARSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.AGGSYM | SYMBMASK.NSSYM | SYMBMASK.TYVARSYM))
             {
                 AGGSYM other = sym as AGGSYM;
                 if (other != null && (!other.IsSource || TypeArray.Size(other.TypeVariables) != typeParamNodes.Count))
@@ -371,7 +371,11 @@ namespace Pelnorex
                 case AggKindEnum.Class: allowed |= NODEFLAGS.MOD_ABSTRACT | NODEFLAGS.MOD_SEALED | NODEFLAGS.MOD_STATIC | NODEFLAGS.MOD_PARTIAL; break;
                 case AggKindEnum.Struct: case AggKindEnum.Interface: allowed |= NODEFLAGS.MOD_PARTIAL; break;
             }
-            NODEFLAGS flags = CheckFlags(nameNode, allowed, node.Flags);
+            if (!inType && (node.Flags & NODEFLAGS.MOD_NEW) != 0)
+            {
+                compiler.Error(nameNode, CSCERRID.ERR_NoNewOnNamespaceElement);
+            }
+            NODEFLAGS flags = CheckFlags(nameNode, allowed | (inType ? 0 : NODEFLAGS.MOD_NEW), node.Flags);
             ACCESS access = GetAccess(nameNode, flags, inType ? ACCESS.PRIVATE : ACCESS.INTERNAL);
             bool isNew = agg == null;
             if (isNew)
@@ -1256,7 +1260,10 @@ namespace Pelnorex
                     AGGSYM baseAgg = ats.GetAggregate();
                     if (!ResolveInheritanceRec(baseAgg) || (baseAgg.IsSource && DependsOn(baseAgg, agg)))
                     {
-                        compiler.ErrorRef(node, CSCERRID.ERR_CircularBase, new ErrArgRef(baseAgg), new ErrArgRef(agg));
+                        if (agg.IsInterface)
+                            compiler.ErrorRef(node, CSCERRID.ERR_CycleInInterfaceInheritance, new ErrArgRef(agg), new ErrArgRef(baseAgg));
+                        else
+                            compiler.ErrorRef(node, CSCERRID.ERR_CircularBase, new ErrArgRef(baseAgg), new ErrArgRef(agg));
                         continue;
                     }
                     if (baseAgg.IsInterface)
@@ -1688,10 +1695,6 @@ namespace Pelnorex
             {
                 compiler.Error(errNode, CSCERRID.ERR_AbstractAndSealed, new ErrArg(member));
             }
-            else if ((isAbstract || isVirtual || isOverride) && member.Access == ACCESS.PRIVATE && !agg.IsInterface)
-            {
-                compiler.Error(errNode, CSCERRID.ERR_VirtualPrivate, new ErrArg(member));
-            }
             else if (isAbstract && agg.IsClass && !agg.IsAbstract)
             {
                 compiler.Error(errNode, CSCERRID.ERR_AbstractInConcreteClass, new ErrArg(member), new ErrArg(agg));
@@ -1699,6 +1702,10 @@ namespace Pelnorex
             else if (isVirtual && agg.IsClass && agg.IsSealed)
             {
                 compiler.Error(errNode, CSCERRID.ERR_NewVirtualInSealed, new ErrArg(member), new ErrArg(agg));
+            }
+            if ((isAbstract || isVirtual || isOverride) && member.Access == ACCESS.PRIVATE && !agg.IsInterface)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_VirtualPrivate, new ErrArg(member));
             }
             if (agg.IsStatic && !isStatic && !(member.IsMEMBVARSYM && (member as MEMBVARSYM).IsConst) && !(member.IsMETHSYM && (member as METHSYM).IsCtor))
             {
@@ -2505,6 +2512,11 @@ namespace Pelnorex
             if (prop.GetMethodSym != null && prop.SetMethodSym != null && (node.GetNode.Flags & NODEFLAGS.MOD_ACCESSMODIFIERS) != 0 && (node.SetNode.Flags & NODEFLAGS.MOD_ACCESSMODIFIERS) != 0)
             {
                 compiler.Error(errNode, CSCERRID.ERR_DuplicatePropertyAccessMods, new ErrArg(prop));
+            }
+            ACCESSORNODE only = node.GetNode == null ? node.SetNode : node.SetNode == null ? node.GetNode : null;
+            if (only != null && (only.Flags & NODEFLAGS.MOD_ACCESSMODIFIERS) != 0 && !prop.IsOverride && !agg.IsInterface)
+            {
+                compiler.Error(only, CSCERRID.ERR_AccessModMissingAccessor, new ErrArg(prop));
             }
         }
 

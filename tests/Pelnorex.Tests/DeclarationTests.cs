@@ -15,6 +15,7 @@ namespace Pelnorex.Tests
             + "d.cs(1,78): error CS0663: 'M' cannot define overloads that differ only in ref and out\nd.cs(1,144): error CS0111: The type 'B' already defines a member named 'this' with the same parameter types")]
         [InlineData("class C { public private int x; static virtual void G() { } private virtual void V() { } } struct S { public virtual void M() { } } abstract class B { public abstract int P { get; private set; } int Q { get; } public int this[ref int i] { get { return 0; } } }",
             "d.cs(1,26): error CS0107: Only one protection modifier is allowed\nd.cs(1,53): error CS0112: The static member 'C.G()' cannot be marked override, virtual or abstract\n"
+            + "d.cs(1,53): error CS0621: 'C.G()': a virtual or abstract member cannot be private\n"
             + "d.cs(1,82): error CS0621: 'C.V()': a virtual or abstract member cannot be private\nd.cs(1,123): error CS0106: The modifier 'virtual' is not allowed on this item\n"
             + "d.cs(1,189): error CS0442: 'B.P.set': an abstract property cannot have private accessors\n"
             + "d.cs(1,200): error CS0840: 'B.Q.get' must have a body because it is not abstract or extern; an automatically implemented property must have both a get and a set accessor\n"
@@ -94,6 +95,13 @@ namespace Pelnorex.Tests
         [InlineData("class A { private int x; } class B : A { void N() { x = 1; } }", "d.cs(1,53): error CS0122: 'A.x' is not accessible because of its protection level")]
         [InlineData("class A { int x = this.y; int y; }", "d.cs(1,19): error CS0027: The keyword 'this' cannot be used here")]
         [InlineData("class A { static A() : base() { } }", "d.cs(1,24): error CS0514: 'A.A()': a static constructor cannot call a 'this' or 'base' constructor")]
+        [InlineData("interface I : J { } interface J : I { }", "d.cs(1,35): error CS0529: The inherited interface 'I' makes the interface hierarchy of 'J' circular\nd.cs(1,31): (Location of the symbol related to the previous error)\nd.cs(1,11): (Location of the symbol related to the previous error)")]
+        [InlineData("class A { int x; A(int a) { } A() : this(x) { } }", "d.cs(1,42): error CS0120: The non-static field, method or property 'A.x' needs an object reference")]
+        [InlineData("class A { abstract int P { get; } }", "d.cs(1,24): error CS0513: 'A.P' is abstract but belongs to the non-abstract class 'A'\nd.cs(1,24): error CS0621: 'A.P': a virtual or abstract member cannot be private")]
+        [InlineData("class A<T> { class T { } }", "d.cs(1,20): error CS0102: The type 'A<T>' already contains a definition for 'T'")]
+        [InlineData("new class A { }", "d.cs(1,11): error CS1530: The keyword new is not allowed on namespace elements")]
+        [InlineData("class A { public int P { public get { return 0; } set { } } }", "d.cs(1,33): error CS0273: The accessibility of the 'A.P.get' accessor must be more restrictive than that of the property or indexer 'A.P'")]
+        [InlineData("class A { public int P { protected get { return 0; } } }", "d.cs(1,36): error CS0276: 'A.P': accessor accessibility modifiers are only allowed when the property or indexer has both a get and a set accessor")]
         [InlineData("class Item { int this[int i] { get { return i; } } }", "d.cs(1,18): error CS0542: 'Item.this[int]': a member cannot have the name of its enclosing type")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
