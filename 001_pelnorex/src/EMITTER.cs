@@ -427,7 +427,7 @@ namespace Pelnorex
                 return true;
             }
             creating.Add(agg);
-            if (!agg.IsEnum)
+            if (!agg.IsEnum && !agg.IsAttribute) // an attribute class may be used by its outer type, which needs it created first
             {
                 CreateAggType(agg.GetOuterAgg());
             }

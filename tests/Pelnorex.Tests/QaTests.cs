@@ -71,6 +71,8 @@ class P { static void Main() { int a = 1; Console.Write((a + null).HasValue + ""
 class P { static string F<T>(T x) { return ""T""; } static string F<T>(IEnumerable<T> x) { return ""E""; } static string F<T>(Func<T> x) { return ""F""; }
 static string G<T>(T x) { return ""T""; } static string G<T>(List<T>[] x) { return ""L""; }
 static void Main() { Func<int> f = () => 1; Console.Write(F((IEnumerable<int>)new int[0]) + F(5) + F(f) + G(new List<int>[0])); } }", "ETFL")]
+        [InlineData("an attribute class nested in the type whose members use it", @"using System;
+class P { class TagAttribute : Attribute { } [Tag] int f; [Tag] static void Main() { Console.Write(typeof(P).GetField(""f"", (System.Reflection.BindingFlags)36).IsDefined(typeof(TagAttribute), false)); } }", "True")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
