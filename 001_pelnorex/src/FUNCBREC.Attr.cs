@@ -46,6 +46,7 @@ namespace Pelnorex
                         found = null;
                     }
                 }
+                bool suffixed = found != null; // the lookup of the plain name checks obsolete itself
                 found = found ?? SymToExpr(compiler.ClsDeclRec.BindName(name, TypeContext, null), name);
                 if (found.Kind != EXPRKIND.CLASS)
                 {
@@ -62,7 +63,10 @@ namespace Pelnorex
                     compiler.Error(name, CSCERRID.ERR_AbstractAttributeClass, new ErrArg(type));
                     return null;
                 }
-                CheckObsolete(name, type.GetAggregate());
+                if (suffixed)
+                {
+                    CheckObsolete(name, type.GetAggregate());
+                }
                 return type;
             }
             finally

@@ -71,7 +71,7 @@ class LateAttribute : Attribute { }
 
         private const string Uses = @"using System;
 using System.Diagnostics;
-[Mark] class P {
+[Mark, Old] class P {
   [Obsolete(""soft"")] static void W() { }
   [Obsolete] static int N;
   [Obsolete(""hard"", true)] static void H() { }
@@ -86,6 +86,7 @@ using System.Diagnostics;
 }
 [Obsolete(""type"")] class OldT { }
 [Conditional(""TRACE_ON"")] class MarkAttribute : Attribute { }
+[Obsolete(""attr"")] class Old : Attribute { }
 ";
 
         [Fact]
@@ -98,6 +99,7 @@ using System.Diagnostics;
                 Assert.Contains("u.cs(9,5): warning CS0618: 'P.W()' is obsolete: 'soft'", output);
                 Assert.Contains("u.cs(9,10): warning CS0612: 'P.N' is obsolete", output);
                 Assert.Contains("u.cs(9,32): warning CS0618: 'OldT' is obsolete: 'type'", output);
+                Assert.Single(Regex.Matches(output, "u.cs\\(3,8\\): warning CS0618: 'Old'"));
                 Assert.Equal("done False\n", run.Mono("u.exe"));
                 run.Compile("/nologo", "/define:TRACE_ON", "u.cs");
                 Assert.Equal("traced\ndone True\n", run.Mono("u.exe"));
