@@ -3507,11 +3507,15 @@ namespace Pelnorex
             }
             Dictionary<string, SYM> names = new Dictionary<string, SYM>();
             bool clsAttrCtor = false;
-            if (agg.BaseClassSym != null && !compiler.IsCLS_Type(agg, agg.BaseClassSym))
+            if (agg.IsEnum && !compiler.IsCLS_Type(agg, agg.UnderlyingTypeSym))
+            {
+                compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadBase, new ErrArg(agg), new ErrArg(agg.UnderlyingTypeSym));
+            }
+            else if (!agg.IsEnum && agg.BaseClassSym != null && !compiler.IsCLS_Type(agg, agg.BaseClassSym))
             {
                 compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadBase, new ErrArgRef(agg), new ErrArgRef(agg.BaseClassSym));
             }
-            for (int i = 0; i < TypeArray.Size(agg.Interfaces); ++i)
+            for (int i = 0; agg.IsInterface && i < TypeArray.Size(agg.Interfaces); ++i)
             {
                 if (!compiler.IsCLS_Type(agg, agg.Interfaces[i]))
                 {
@@ -3555,7 +3559,7 @@ namespace Pelnorex
                     continue;
                 }
                 METHPROPSYM mp = sym as METHPROPSYM;
-                if (mp == null || (mp.IsMETHSYM && (mp as METHSYM).IsAnyAccessor) || mp.IsExplicitImplementation || mp.IsOverride)
+                if (mp == null || (mp.IsMETHSYM && ((mp as METHSYM).IsAnyAccessor || (agg.IsDelegate && !(mp as METHSYM).IsInvoke))) || mp.IsExplicitImplementation || mp.IsOverride)
                 {
                     continue;
                 }

@@ -111,6 +111,18 @@ using System.Diagnostics;
             }
         }
 
+        [Fact]
+        public void ClsWarningsAreGivenOnceAndOnlyWhereDue()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("c.cs", "using System;\n[assembly: CLSCompliant(true)]\n[CLSCompliant(false)] public interface INC { }\npublic class K : INC { }\npublic delegate void D(uint a);\n");
+                string output = run.Compile("/nologo", "/t:library", "c.cs");
+                Assert.DoesNotContain("CS3027", output);
+                Assert.Single(Regex.Matches(output, "c.cs\\(5,22\\): warning CS3001"));
+            }
+        }
+
         [Theory]
         [InlineData("", "[A(v)] void M() { }", "(5,4): error CS0182")]
         [InlineData("", "[A(1, RO = 2)] void M() { }", "(5,7): error CS0617")]
@@ -138,6 +150,7 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public uint U; public void M(sbyte s) { } public ushort R() { return 0; }", "(5,57): warning CS3002")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,35): warning CS3005")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,56): warning CS3008")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public enum E : uint { A }", "(5,13): warning CS3009")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
         [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public T(int[] a) { } }", "(5,14): warning CS3015")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
