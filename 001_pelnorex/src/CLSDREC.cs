@@ -3556,6 +3556,10 @@ namespace Pelnorex
                     {
                         compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadFieldPropType, new ErrArg(sym));
                     }
+                    if (sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsVolatile)
+                    {
+                        compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_VolatileField, new ErrArg(sym));
+                    }
                     continue;
                 }
                 METHPROPSYM mp = sym as METHPROPSYM;
