@@ -2840,6 +2840,19 @@ namespace Pelnorex
                 }
 
                 this.EnsureState(sym as AGGSYM, AggStateEnum.Prepared);
+                Type type = (sym as AGGSYM).IsSource ? null : (sym as AGGSYM).Type;
+                if (type != null && !sym.HasCLSAttribute)
+                {
+                    // An imported type: its own attribute, its outer types' or its assembly's.
+                    CLSCompliantAttribute attr = null;
+                    for (Type t = type; t != null && attr == null; t = t.DeclaringType)
+                    {
+                        attr = Attribute.GetCustomAttribute(t, typeof(CLSCompliantAttribute), false) as CLSCompliantAttribute;
+                    }
+                    attr = attr ?? Attribute.GetCustomAttribute(type.Assembly, typeof(CLSCompliantAttribute)) as CLSCompliantAttribute;
+                    sym.HasCLSAttribute = true;
+                    sym.IsCLS = attr != null && attr.IsCompliant;
+                }
             }
 
             if (sym.HasCLSAttribute)

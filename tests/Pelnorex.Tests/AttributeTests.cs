@@ -116,9 +116,10 @@ using System.Diagnostics;
         {
             using (CompilerRun run = new CompilerRun())
             {
-                run.Write("c.cs", "using System;\n[assembly: CLSCompliant(true)]\n[CLSCompliant(false)] public interface INC { }\npublic class K : INC { }\npublic delegate void D(uint a);\n");
+                run.Write("c.cs", "using System;\n[assembly: CLSCompliant(true)]\n[CLSCompliant(false)] public interface INC { }\npublic class K : INC { public Version V; public event EventHandler E; }\npublic delegate void D(uint a);\n");
                 string output = run.Compile("/nologo", "/t:library", "c.cs");
                 Assert.DoesNotContain("CS3027", output);
+                Assert.DoesNotContain("CS3003", output);
                 Assert.Single(Regex.Matches(output, "c.cs\\(5,22\\): warning CS3001"));
             }
         }
