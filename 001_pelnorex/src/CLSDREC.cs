@@ -3515,6 +3515,7 @@ namespace Pelnorex
             {
                 compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadBase, new ErrArgRef(agg), new ErrArgRef(agg.BaseClassSym));
             }
+            CheckCLSBounds(agg, agg.FirstDeclSym, agg.TypeVariables);
             for (int i = 0; agg.IsInterface && i < TypeArray.Size(agg.Interfaces); ++i)
             {
                 if (!compiler.IsCLS_Type(agg, agg.Interfaces[i]))
@@ -3567,6 +3568,10 @@ namespace Pelnorex
                 {
                     continue;
                 }
+                if (mp.IsMETHSYM)
+                {
+                    CheckCLSBounds(agg, mp, (mp as METHSYM).TypeVariables);
+                }
                 if (!compiler.IsCLS_Type(agg, mp.ReturnTypeSym))
                 {
                     compiler.Error(ErrNodeOf(sym), mp.IsPROPSYM ? CSCERRID.WRN_CLS_BadFieldPropType : CSCERRID.WRN_CLS_BadReturnType, new ErrArg(sym));
@@ -3583,6 +3588,24 @@ namespace Pelnorex
             if (agg.IsAttribute && !clsAttrCtor)
             {
                 compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadAttributeType, new ErrArg(agg));
+            }
+        }
+
+        /// <summary>
+        /// CS3024 for each constraint type of the type variables of owner that is not CLS-compliant.
+        /// </summary>
+        private void CheckCLSBounds(AGGSYM agg, SYM owner, TypeArray vars)
+        {
+            for (int i = 0; i < TypeArray.Size(vars); ++i)
+            {
+                TypeArray bounds = (vars[i] as TYVARSYM).BoundArray;
+                for (int j = 0; j < TypeArray.Size(bounds); ++j)
+                {
+                    if (!compiler.IsCLS_Type(agg, bounds[j]))
+                    {
+                        compiler.Error(ErrNodeOf(owner), CSCERRID.WRN_CLS_BadTypeVar, new ErrArg(bounds[j]));
+                    }
+                }
             }
         }
 
