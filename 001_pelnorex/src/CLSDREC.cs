@@ -3568,6 +3568,17 @@ namespace Pelnorex
                 {
                     continue;
                 }
+                for (SYM other = agg.FirstChildSym; other != sym; other = other.NextSym)
+                {
+                    METHPROPSYM prev = other as METHPROPSYM;
+                    int collision = prev != null && prev.Kind == mp.Kind && prev.Name == mp.Name && prev.HasExternalAccess() && !(prev.HasCLSAttribute && !prev.IsCLS)
+                        && !(prev.IsMETHSYM && (prev as METHSYM).IsAnyAccessor) ? ClsOverloadCollision(prev.ParameterTypes, mp.ParameterTypes) : 0;
+                    if (collision != 0)
+                    {
+                        compiler.Error(ErrNodeOf(sym), collision == 1 ? CSCERRID.WRN_CLS_OverloadRefOut : CSCERRID.WRN_CLS_OverloadUnnamed, new ErrArg(sym));
+                        break;
+                    }
+                }
                 if (mp.IsMETHSYM)
                 {
                     CheckCLSBounds(agg, mp, (mp as METHSYM).TypeVariables);
@@ -3589,6 +3600,47 @@ namespace Pelnorex
             {
                 compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadAttributeType, new ErrArg(agg));
             }
+        }
+
+        /// <summary>
+        /// How two parameter lists clash for CLS: 0 when they really differ or are the same, 1 when
+        /// they differ only in ref or out or array rank (CS3006), 2 when only in arrays of arrays (CS3007).
+        /// </summary>
+        private static int ClsOverloadCollision(TypeArray a, TypeArray b)
+        {
+            int found = 0;
+            for (int i = 0; TypeArray.Size(a) == TypeArray.Size(b) && i < TypeArray.Size(a); ++i)
+            {
+                TYPESYM x = a[i], y = b[i];
+                if (x.IsPARAMMODSYM != y.IsPARAMMODSYM || (x.IsPARAMMODSYM && (x as PARAMMODSYM).IsOut != (y as PARAMMODSYM).IsOut))
+                {
+                    found = 1;
+                    x = x.IsPARAMMODSYM ? (x as PARAMMODSYM).ParamTypeSym : x;
+                    y = y.IsPARAMMODSYM ? (y as PARAMMODSYM).ParamTypeSym : y;
+                }
+                if (x == y)
+                {
+                    continue;
+                }
+                ARRAYSYM ax = x as ARRAYSYM, ay = y as ARRAYSYM;
+                if (ax == null || ay == null)
+                {
+                    return 0;
+                }
+                if (ax.ElementTypeSym.IsARRAYSYM || ay.ElementTypeSym.IsARRAYSYM)
+                {
+                    found = found == 0 ? 2 : found;
+                }
+                else if (ax.ElementTypeSym != ay.ElementTypeSym)
+                {
+                    return 0;
+                }
+                else
+                {
+                    found = 1;
+                }
+            }
+            return TypeArray.Size(a) == TypeArray.Size(b) ? found : 0;
         }
 
         /// <summary>

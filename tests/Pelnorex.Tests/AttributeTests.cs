@@ -154,6 +154,8 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public enum E : uint { A }", "(5,13): warning CS3009")]
         [InlineData("[assembly: CLSCompliant(true)]", "public volatile int V;", "(5,21): warning CS3026")]
         [InlineData("[assembly: CLSCompliant(true)]", "[CLSCompliant(false)] public class N { } public class G<T> where T : N { }", "(5,55): warning CS3024")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public void M(ref int x) { } public void M(int x) { } public void N(int[,] y) { }", "(5,42): warning CS3006")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public void M(int[][] x) { } public void M(int[] x) { } public void M(long x) { }", "(5,42): warning CS3007")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
         [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public T(int[] a) { } }", "(5,14): warning CS3015")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
