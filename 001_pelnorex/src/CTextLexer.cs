@@ -620,7 +620,7 @@ namespace Pelnorex
                     int s = pos, n;
                     while (pos < length && char.IsLetterOrDigit(text[pos])) ++pos;
                     string num = text.Substring(s, pos - s);
-                    if (!int.TryParse(num, NumberStyles.None, CultureInfo.InvariantCulture, out n))
+                    if (!int.TryParse(num.StartsWith("CS", StringComparison.Ordinal) ? num.Substring(2) : num, NumberStyles.None, CultureInfo.InvariantCulture, out n))
                     {
                         Error(CSCERRID.WRN_InvalidNumber, at);
                         ppError = true;

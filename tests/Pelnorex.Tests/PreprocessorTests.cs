@@ -26,7 +26,7 @@ namespace Pelnorex.Tests
         {
             using (CompilerRun run = new CompilerRun())
             {
-                run.Write("w.cs", "class A { static void Main() {\nint a;\n#pragma warning disable 168\nint b;\n#pragma warning restore 168\nint c;\n" +
+                run.Write("w.cs", "class A { static void Main() {\nint a;\n#pragma warning disable CS0168\nint b;\n#pragma warning restore 168\nint c;\n" +
                     "#line 100 \"other.cs\"\nint x = \"s\";\n#line default\nint y = \"t\";\n} }\n");
                 string output = run.Compile("/nologo", "w.cs");
                 Assert.Contains("w.cs(2,5): warning CS0168:", output);
