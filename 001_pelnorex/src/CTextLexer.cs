@@ -626,6 +626,7 @@ namespace Pelnorex
                         ppError = true;
                         break;
                     }
+                    if (action == "restore" && module.OptionManager.NoWarnList.Contains(n)) Error(CSCERRID.WRN_BadRestoreNumber, at, new ErrArg(n.ToString("D4")));
                     if (module.IsWarningNumber(n)) numbers.Add(n);
                     else Error(CSCERRID.WRN_BadWarningNumber, at, new ErrArg(num));
                     SkipSpaces();

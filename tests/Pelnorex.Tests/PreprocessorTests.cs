@@ -34,6 +34,7 @@ namespace Pelnorex.Tests
                 Assert.Contains("w.cs(6,5): warning CS0168:", output);
                 Assert.Contains("other.cs(100,9): error CS0029:", output);
                 Assert.Contains("w.cs(10,9): error CS0029:", output);
+                Assert.Contains("w.cs(5,25): warning CS1635:", run.Compile("/nologo", "/nowarn:168", "w.cs"));
             }
         }
 
