@@ -3523,11 +3523,16 @@ namespace Pelnorex
             }
             Dictionary<string, SYM> names = new Dictionary<string, SYM>();
             bool clsAttrCtor = false;
-            if (agg.BaseClassSym != null && !compiler.IsCLS_Type(agg, agg.BaseClassSym))
+            if (agg.IsEnum && !compiler.IsCLS_Type(agg, agg.UnderlyingTypeSym))
+            {
+                compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadBase, new ErrArg(agg), new ErrArg(agg.UnderlyingTypeSym));
+            }
+            else if (!agg.IsEnum && agg.BaseClassSym != null && !compiler.IsCLS_Type(agg, agg.BaseClassSym))
             {
                 compiler.ErrorRef(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadBase, new ErrArgRef(agg), new ErrArgRef(agg.BaseClassSym));
             }
-            for (int i = 0; i < TypeArray.Size(agg.Interfaces); ++i)
+            CheckCLSBounds(agg, agg.FirstDeclSym, agg.TypeVariables);
+            for (int i = 0; agg.IsInterface && i < TypeArray.Size(agg.Interfaces); ++i)
             {
                 if (!compiler.IsCLS_Type(agg, agg.Interfaces[i]))
                 {
@@ -3568,12 +3573,31 @@ namespace Pelnorex
                     {
                         compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_BadFieldPropType, new ErrArg(sym));
                     }
+                    if (sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsVolatile)
+                    {
+                        compiler.Error(ErrNodeOf(sym), CSCERRID.WRN_CLS_VolatileField, new ErrArg(sym));
+                    }
                     continue;
                 }
                 METHPROPSYM mp = sym as METHPROPSYM;
-                if (mp == null || (mp.IsMETHSYM && (mp as METHSYM).IsAnyAccessor) || mp.IsExplicitImplementation || mp.IsOverride)
+                if (mp == null || (mp.IsMETHSYM && ((mp as METHSYM).IsAnyAccessor || (agg.IsDelegate && !(mp as METHSYM).IsInvoke))) || mp.IsExplicitImplementation || mp.IsOverride)
                 {
                     continue;
+                }
+                for (SYM other = agg.FirstChildSym; other != sym; other = other.NextSym)
+                {
+                    METHPROPSYM prev = other as METHPROPSYM;
+                    int collision = prev != null && prev.Kind == mp.Kind && prev.Name == mp.Name && prev.HasExternalAccess() && !(prev.HasCLSAttribute && !prev.IsCLS)
+                        && !(prev.IsMETHSYM && (prev as METHSYM).IsAnyAccessor) ? ClsOverloadCollision(prev.ParameterTypes, mp.ParameterTypes) : 0;
+                    if (collision != 0)
+                    {
+                        compiler.Error(ErrNodeOf(sym), collision == 1 ? CSCERRID.WRN_CLS_OverloadRefOut : CSCERRID.WRN_CLS_OverloadUnnamed, new ErrArg(sym));
+                        break;
+                    }
+                }
+                if (mp.IsMETHSYM)
+                {
+                    CheckCLSBounds(agg, mp, (mp as METHSYM).TypeVariables);
                 }
                 if (!compiler.IsCLS_Type(agg, mp.ReturnTypeSym))
                 {
@@ -3591,6 +3615,65 @@ namespace Pelnorex
             if (agg.IsAttribute && !clsAttrCtor)
             {
                 compiler.Error(ErrNodeOf(agg.FirstDeclSym), CSCERRID.WRN_CLS_BadAttributeType, new ErrArg(agg));
+            }
+        }
+
+        /// <summary>
+        /// How two parameter lists clash for CLS: 0 when they really differ or are the same, 1 when
+        /// they differ only in ref or out or array rank (CS3006), 2 when only in arrays of arrays (CS3007).
+        /// </summary>
+        private static int ClsOverloadCollision(TypeArray a, TypeArray b)
+        {
+            int found = 0;
+            for (int i = 0; TypeArray.Size(a) == TypeArray.Size(b) && i < TypeArray.Size(a); ++i)
+            {
+                TYPESYM x = a[i], y = b[i];
+                if (x.IsPARAMMODSYM != y.IsPARAMMODSYM || (x.IsPARAMMODSYM && (x as PARAMMODSYM).IsOut != (y as PARAMMODSYM).IsOut))
+                {
+                    found = 1;
+                    x = x.IsPARAMMODSYM ? (x as PARAMMODSYM).ParamTypeSym : x;
+                    y = y.IsPARAMMODSYM ? (y as PARAMMODSYM).ParamTypeSym : y;
+                }
+                if (x == y)
+                {
+                    continue;
+                }
+                ARRAYSYM ax = x as ARRAYSYM, ay = y as ARRAYSYM;
+                if (ax == null || ay == null)
+                {
+                    return 0;
+                }
+                if (ax.ElementTypeSym.IsARRAYSYM || ay.ElementTypeSym.IsARRAYSYM)
+                {
+                    found = found == 0 ? 2 : found;
+                }
+                else if (ax.ElementTypeSym != ay.ElementTypeSym)
+                {
+                    return 0;
+                }
+                else
+                {
+                    found = 1;
+                }
+            }
+            return TypeArray.Size(a) == TypeArray.Size(b) ? found : 0;
+        }
+
+        /// <summary>
+        /// CS3024 for each constraint type of the type variables of owner that is not CLS-compliant.
+        /// </summary>
+        private void CheckCLSBounds(AGGSYM agg, SYM owner, TypeArray vars)
+        {
+            for (int i = 0; i < TypeArray.Size(vars); ++i)
+            {
+                TypeArray bounds = (vars[i] as TYVARSYM).BoundArray;
+                for (int j = 0; j < TypeArray.Size(bounds); ++j)
+                {
+                    if (!compiler.IsCLS_Type(agg, bounds[j]))
+                    {
+                        compiler.Error(ErrNodeOf(owner), CSCERRID.WRN_CLS_BadTypeVar, new ErrArg(bounds[j]));
+                    }
+                }
             }
         }
 

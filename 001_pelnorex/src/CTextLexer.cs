@@ -620,12 +620,13 @@ namespace Pelnorex
                     int s = pos, n;
                     while (pos < length && char.IsLetterOrDigit(text[pos])) ++pos;
                     string num = text.Substring(s, pos - s);
-                    if (!int.TryParse(num, NumberStyles.None, CultureInfo.InvariantCulture, out n))
+                    if (!int.TryParse(num.StartsWith("CS", StringComparison.Ordinal) ? num.Substring(2) : num, NumberStyles.None, CultureInfo.InvariantCulture, out n))
                     {
                         Error(CSCERRID.WRN_InvalidNumber, at);
                         ppError = true;
                         break;
                     }
+                    if (action == "restore" && module.OptionManager.NoWarnList.Contains(n)) Error(CSCERRID.WRN_BadRestoreNumber, at, new ErrArg(n.ToString("D4")));
                     if (module.IsWarningNumber(n)) numbers.Add(n);
                     else Error(CSCERRID.WRN_BadWarningNumber, at, new ErrArg(num));
                     SkipSpaces();

@@ -71,7 +71,7 @@ class LateAttribute : Attribute { }
 
         private const string Uses = @"using System;
 using System.Diagnostics;
-[Mark] class P {
+[Mark, Old] class P {
   [Obsolete(""soft"")] static void W() { }
   [Obsolete] static int N;
   [Obsolete(""hard"", true)] static void H() { }
@@ -86,6 +86,7 @@ using System.Diagnostics;
 }
 [Obsolete(""type"")] class OldT { }
 [Conditional(""TRACE_ON"")] class MarkAttribute : Attribute { }
+[Obsolete(""attr"")] class Old : Attribute { }
 ";
 
         [Fact]
@@ -98,6 +99,7 @@ using System.Diagnostics;
                 Assert.Contains("u.cs(9,5): warning CS0618: 'P.W()' is obsolete: 'soft'", output);
                 Assert.Contains("u.cs(9,10): warning CS0612: 'P.N' is obsolete", output);
                 Assert.Contains("u.cs(9,32): warning CS0618: 'OldT' is obsolete: 'type'", output);
+                Assert.Single(Regex.Matches(output, "u.cs\\(3,8\\): warning CS0618: 'Old'"));
                 Assert.Equal("done False\n", run.Mono("u.exe"));
                 run.Compile("/nologo", "/define:TRACE_ON", "u.cs");
                 Assert.Equal("traced\ndone True\n", run.Mono("u.exe"));
@@ -106,6 +108,19 @@ using System.Diagnostics;
                 run.Write("m.cs", "class M { static void Main() { L.H(); } }");
                 run.Compile("/nologo", "/t:library", "l.cs");
                 Assert.Contains("m.cs(1,34): error CS0619: 'L.H()' is obsolete: 'no'", run.Compile("/nologo", "/r:l.dll", "m.cs"));
+            }
+        }
+
+        [Fact]
+        public void ClsWarningsAreGivenOnceAndOnlyWhereDue()
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("c.cs", "using System;\n[assembly: CLSCompliant(true)]\n[CLSCompliant(false)] public interface INC { }\npublic class K : INC { public Version V; public event EventHandler E; }\npublic delegate void D(uint a);\n");
+                string output = run.Compile("/nologo", "/t:library", "c.cs");
+                Assert.DoesNotContain("CS3027", output);
+                Assert.DoesNotContain("CS3003", output);
+                Assert.Single(Regex.Matches(output, "c.cs\\(5,22\\): warning CS3001"));
             }
         }
 
@@ -136,6 +151,11 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public uint U; public void M(sbyte s) { } public ushort R() { return 0; }", "(5,57): warning CS3002")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,35): warning CS3005")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void Foo() { } public void FOO() { } public int _x;", "(5,56): warning CS3008")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public enum E : uint { A }", "(5,13): warning CS3009")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public volatile int V;", "(5,21): warning CS3026")]
+        [InlineData("[assembly: CLSCompliant(true)]", "[CLSCompliant(false)] public class N { } public class G<T> where T : N { }", "(5,55): warning CS3024")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public void M(ref int x) { } public void M(int x) { } public void N(int[,] y) { }", "(5,42): warning CS3006")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public void M(int[][] x) { } public void M(int[] x) { } public void M(long x) { }", "(5,42): warning CS3007")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
         [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public T(int[] a) { } }", "(5,14): warning CS3015")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]

@@ -79,6 +79,8 @@ class P { static void Main(string[] args) { IComparable c = args.Length == 0 ? (
         [InlineData("?? between two classes typed as their common interface", @"using System;
 class A : IComparable { public int CompareTo(object o) { return 1; } } class B : IComparable { public int CompareTo(object o) { return 2; } }
 class P { static void Main(string[] args) { A a = args.Length == 0 ? null : new A(); Console.Write((a ?? (IComparable)new B()).CompareTo(null)); } }", "2")]
+        [InlineData("an attribute class nested in the type whose members use it", @"using System;
+class P { class TagAttribute : Attribute { } [Tag] int f; [Tag] static void Main() { Console.Write(typeof(P).GetField(""f"", (System.Reflection.BindingFlags)36).IsDefined(typeof(TagAttribute), false)); } }", "True")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
