@@ -172,7 +172,9 @@ namespace Pelnorex
                 case TOKENID.TYPEOF: case TOKENID.SIZEOF: case TOKENID.DEFAULT:
                     NextTok();
                     Eat(TOKENID.OPENPAREN);
+                    inTypeof = tokens[tok].TokenID == TOKENID.TYPEOF;
                     BASENODE type = ParseType();
+                    inTypeof = false;
                     Eat(TOKENID.CLOSEPAREN);
                     TOKENID kw = tokens[tok].TokenID;
                     return NewUnop(NODEKIND.UNOP, kw == TOKENID.TYPEOF ? OPERATOR.TYPEOF : kw == TOKENID.SIZEOF ? OPERATOR.SIZEOF : OPERATOR.DEFAULT, type, tok);

@@ -40,6 +40,7 @@ namespace Pelnorex
                 return name;
             if (PeekTok(1) == TOKENID.GREATER || PeekTok(1) == TOKENID.COMMA)
             {
+                if (!inTypeof) ErrorAt(cur + 1, CSCERRID.ERR_TypeExpected);
                 OPENNAMENODE open = Alloc<OPENNAMENODE>(NODEKIND.OPENNAME, name.TokenIndex);
                 open.Name = name.Name;
                 open.OpenAngleIndex = NextTok();
