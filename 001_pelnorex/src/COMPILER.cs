@@ -3602,7 +3602,7 @@ namespace Pelnorex
                 {
                     if (!IsBaseType(absBaseTypeSym, absoluteBaseTypeSym))
                     {
-                        this.Error(CSCERRID.ERR_BaseConstraintConflict, new ErrArg(tyVarSym), new ErrArg(absBaseTypeSym), new ErrArg(absoluteBaseTypeSym));
+                        this.ErrorRef(null, CSCERRID.ERR_BaseConstraintConflict, new ErrArgRef(tyVarSym), new ErrArgRef(absBaseTypeSym), new ErrArgRef(absoluteBaseTypeSym));
                         // Drop constraint to resolve error.
                     }
                     else if (baseAggTypeSym == null || IsBaseType(baseAggTypeSym, baseClassSym))

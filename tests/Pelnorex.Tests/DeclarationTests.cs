@@ -95,6 +95,8 @@ namespace Pelnorex.Tests
         [InlineData("class A { int x = this.y; int y; }", "d.cs(1,19): error CS0027: The keyword 'this' cannot be used here")]
         [InlineData("class A { static A() : base() { } }", "d.cs(1,24): error CS0514: 'A.A()': a static constructor cannot call a 'this' or 'base' constructor")]
         [InlineData("class Item { int this[int i] { get { return i; } } }", "d.cs(1,18): error CS0542: 'Item.this[int]': a member cannot have the name of its enclosing type")]
+        [InlineData("class A { } class B { } class H<T, U, V> where T : A where U : B where V : T, U { }",
+            "d.cs(1,39): error CS0455: The type parameter 'V' inherits the conflicting constraints 'B' and 'A'\nd.cs(1,19): (Location of the symbol related to the previous error)\nd.cs(1,7): (Location of the symbol related to the previous error)")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
