@@ -610,6 +610,24 @@ namespace Pelnorex
         }
 
         /// <summary>
+        /// The type of the simple name with another number (up to 4) of type arguments than count, or null.
+        /// </summary>
+        internal AGGSYM OtherArity(NAMENODE name, int count, PARENTSYM ctx, NSDECLSYM skipUsings)
+        {
+            AGGTYPESYM other = null;
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors = true;
+            for (int n = 0; other == null && n < 5; n++)
+            {
+                TYPESYM[] vars = new TYPESYM[n];
+                for (int i = 0; i < n; i++) vars[i] = SymMgr.GetStdClsTypeVar(i);
+                other = n == count ? null : LookupSimple(name, SymMgr.AllocParams(vars), ctx, skipUsings) as AGGTYPESYM;
+            }
+            compiler.Controller.SuppressErrors = suppressed;
+            return other == null ? null : other.GetAggregate();
+        }
+
+        /// <summary>
         /// Binds a (dotted, generic or alias-qualified) name to a type (AGGTYPESYM, TYVARSYM) or a
         /// namespace (NSAIDSYM). skipUsings: the namespace declaration whose usings and aliases
         /// (but not extern aliases) are not seen, for binding its own using directives.
@@ -624,19 +642,10 @@ namespace Pelnorex
                     {
                         NAMENODE name = node as NAMENODE;
                         TypeArray args = BindTypeArgs(node, ctx);
-                        SYM sym = LookupSimple(name, args, ctx, skipUsings), other = null;
-                        bool suppressed = compiler.Controller.SuppressErrors;
-                        compiler.Controller.SuppressErrors = true;
-                        for (int n = 0; sym == null && other == null && n < 5; n++)
+                        SYM sym = LookupSimple(name, args, ctx, skipUsings);
+                        AGGSYM agg = sym == null ? OtherArity(name, args.Count, ctx, skipUsings) : null;
+                        if (agg != null)
                         {
-                            TYPESYM[] vars = new TYPESYM[n];
-                            for (int i = 0; i < n; i++) vars[i] = SymMgr.GetStdClsTypeVar(i);
-                            other = n == args.Count ? null : LookupSimple(name, SymMgr.AllocParams(vars), ctx, skipUsings) as AGGTYPESYM;
-                        }
-                        compiler.Controller.SuppressErrors = suppressed;
-                        if (other != null)
-                        {
-                            AGGSYM agg = (other as AGGTYPESYM).GetAggregate();
                             compiler.Error(node, TypeArray.Size(agg.TypeVariables) > 0 ? CSCERRID.ERR_BadArity : CSCERRID.ERR_HasNoTypeVars, new ErrArg(agg), new ErrArg(ResNo.CSCSTR_SK_CLASS), new ErrArg(TypeArray.Size(agg.TypeVariables)));
                         }
                         else if (sym == null)

@@ -181,7 +181,7 @@ namespace Pelnorex
             {
                 compiler.Error(node, CSCERRID.ERR_BadAccess, new ErrArg(inaccessible.Sym));
             }
-            else if (found == null)
+            else if (found == null && compiler.ClsDeclRec.OtherArity(node, arity, TypeContext, null) == null)
             {
                 compiler.Error(node, arity == 0 && DeclaredLater(node, name) ? CSCERRID.ERR_VariableNotDeclared : CSCERRID.ERR_NameNotInContext, new ErrArg(name));
             }

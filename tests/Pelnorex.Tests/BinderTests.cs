@@ -115,6 +115,7 @@ namespace Pelnorex.Tests
         [InlineData("static void V<W, X>() { int W = 1; Func<int, int> f = X => 1; }", "(6,29): error CS0412|(6,55): error CS0412")]
         [InlineData("static void T(int? n) { Func<int> f = n.GetValueOrDefault; }", "(6,41): error CS1728")]
         [InlineData("static void T() { string? s = null; }", "(6,25): error CS0453")]
+        [InlineData("static void T() { bool b = CRef.Equals(null, null) && G0<int>.Equals(null, null); }", "(6,28): error CS0305|(6,55): error CS0308")]
         [InlineData("static void T() { CRef<> x = null; object o = new CRef<>(); }", "(6,24): error CS1031|(6,56): error CS1031")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
