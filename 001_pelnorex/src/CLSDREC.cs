@@ -610,9 +610,10 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// The type of the simple name with another number (up to 4) of type arguments than count, or null.
+        /// When lookup finds a type with another number (up to 4) of type arguments than count, reports
+        /// CS0305 or CS0308 at node and gives true.
         /// </summary>
-        internal AGGSYM OtherArity(NAMENODE name, int count, PARENTSYM ctx, NSDECLSYM skipUsings)
+        internal bool ReportOtherArity(BASENODE node, int count, Func<TypeArray, SYM> lookup)
         {
             AGGTYPESYM other = null;
             bool suppressed = compiler.Controller.SuppressErrors;
@@ -621,10 +622,15 @@ namespace Pelnorex
             {
                 TYPESYM[] vars = new TYPESYM[n];
                 for (int i = 0; i < n; i++) vars[i] = SymMgr.GetStdClsTypeVar(i);
-                other = n == count ? null : LookupSimple(name, SymMgr.AllocParams(vars), ctx, skipUsings) as AGGTYPESYM;
+                other = n == count ? null : lookup(SymMgr.AllocParams(vars)) as AGGTYPESYM;
             }
             compiler.Controller.SuppressErrors = suppressed;
-            return other == null ? null : other.GetAggregate();
+            AGGSYM agg = other == null ? null : other.GetAggregate();
+            if (agg != null)
+            {
+                compiler.Error(node, TypeArray.Size(agg.TypeVariables) > 0 ? CSCERRID.ERR_BadArity : CSCERRID.ERR_HasNoTypeVars, new ErrArg(agg), new ErrArg(ResNo.CSCSTR_SK_CLASS), new ErrArg(TypeArray.Size(agg.TypeVariables)));
+            }
+            return agg != null;
         }
 
         /// <summary>
@@ -643,12 +649,7 @@ namespace Pelnorex
                         NAMENODE name = node as NAMENODE;
                         TypeArray args = BindTypeArgs(node, ctx);
                         SYM sym = LookupSimple(name, args, ctx, skipUsings);
-                        AGGSYM agg = sym == null ? OtherArity(name, args.Count, ctx, skipUsings) : null;
-                        if (agg != null)
-                        {
-                            compiler.Error(node, TypeArray.Size(agg.TypeVariables) > 0 ? CSCERRID.ERR_BadArity : CSCERRID.ERR_HasNoTypeVars, new ErrArg(agg), new ErrArg(ResNo.CSCSTR_SK_CLASS), new ErrArg(TypeArray.Size(agg.TypeVariables)));
-                        }
-                        else if (sym == null)
+                        if (sym == null && !ReportOtherArity(node, args.Count, a => LookupSimple(name, a, ctx, skipUsings)))
                         {
                             compiler.Error(node, CSCERRID.ERR_SingleTypeNameNotFound, new ErrArg(name.Name));
                         }
@@ -671,7 +672,7 @@ namespace Pelnorex
                         {
                             NSAIDSYM nsa = left as NSAIDSYM;
                             sym = LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), right.Name, args, right);
-                            if (sym == null)
+                            if (sym == null && !ReportOtherArity(right, args.Count, a => LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), right.Name, a, right)))
                             {
                                 compiler.Error(right, CSCERRID.ERR_DottedTypeNameNotFoundInNS, new ErrArg(right.Name), new ErrArg(left));
                             }
@@ -679,7 +680,7 @@ namespace Pelnorex
                         else if (left.IsAGGTYPESYM)
                         {
                             sym = LookupNested(left as AGGTYPESYM, right.Name, args, right);
-                            if (sym == null)
+                            if (sym == null && !ReportOtherArity(right, args.Count, a => LookupNested(left as AGGTYPESYM, right.Name, a, right)))
                             {
                                 compiler.Error(right, CSCERRID.ERR_DottedTypeNameNotFoundInAgg, new ErrArg(right.Name), new ErrArg(left));
                             }
@@ -915,7 +916,7 @@ namespace Pelnorex
         /// and nested types (its bases included), then each enclosing namespace with its aliases and
         /// using namespaces.
         /// </summary>
-        private SYM LookupSimple(NAMENODE node, TypeArray args, PARENTSYM ctx, NSDECLSYM skipUsings)
+        internal SYM LookupSimple(NAMENODE node, TypeArray args, PARENTSYM ctx, NSDECLSYM skipUsings)
         {
             string name = node.Name;
             if (args.Count == 0 && ctx.IsMETHSYM)

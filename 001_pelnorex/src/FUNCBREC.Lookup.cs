@@ -181,11 +181,11 @@ namespace Pelnorex
             {
                 compiler.Error(node, CSCERRID.ERR_BadAccess, new ErrArg(inaccessible.Sym));
             }
-            else if (found == null && compiler.ClsDeclRec.OtherArity(node, arity, TypeContext, null) == null)
+            else if (found == null && !compiler.ClsDeclRec.ReportOtherArity(node, arity, a => compiler.ClsDeclRec.LookupSimple(node, a, TypeContext, null)))
             {
                 compiler.Error(node, arity == 0 && DeclaredLater(node, name) ? CSCERRID.ERR_VariableNotDeclared : CSCERRID.ERR_NameNotInContext, new ErrArg(name));
             }
-            else
+            else if (found != null)
             {
                 found = compiler.ClsDeclRec.BindName(node, TypeContext, null); // again, with its errors
             }

@@ -116,6 +116,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T(int? n) { Func<int> f = n.GetValueOrDefault; }", "(6,41): error CS1728")]
         [InlineData("static void T() { string? s = null; }", "(6,25): error CS0453")]
         [InlineData("static void T() { bool b = CRef.Equals(null, null) && G0<int>.Equals(null, null); }", "(6,28): error CS0305|(6,55): error CS0308")]
+        [InlineData("static void T() { System.Collections.Generic.List a = null; System.String<int> s = null; }", "(6,46): error CS0305|(6,68): error CS0308")]
         [InlineData("static void T() { CRef<> x = null; object o = new CRef<>(); }", "(6,24): error CS1031|(6,56): error CS1031")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
