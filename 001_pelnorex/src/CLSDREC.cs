@@ -574,6 +574,22 @@ namespace Pelnorex
             return type;
         }
 
+        /// <summary>
+        /// Reports a static class (CS0718), pointer or special by-ref type (CS0306) given as a type argument.
+        /// </summary>
+        internal TYPESYM CheckTypeArg(TYPESYM type, BASENODE arg)
+        {
+            if (type.IsStaticClass())
+            {
+                compiler.Error(arg, CSCERRID.ERR_GenericArgIsStaticClass, new ErrArg(type));
+            }
+            else if (type.IsPTRSYM || type.IsSpecialByRefType())
+            {
+                compiler.Error(arg, CSCERRID.ERR_BadTypeArgument, new ErrArg(type));
+            }
+            return type;
+        }
+
         private static DECLSYM DeclOf(PARENTSYM ctx)
         {
             if (ctx is METHPROPSYM)
@@ -592,11 +608,7 @@ namespace Pelnorex
             {
                 foreach (BASENODE arg in Nodes(generic.ParametersNode))
                 {
-                    args.Add(BindNonStaticType(arg as TYPEBASENODE, ctx, CSCERRID.ERR_GenericArgIsStaticClass));
-                    if (args[args.Count - 1].IsPTRSYM)
-                    {
-                        compiler.Error(arg, CSCERRID.ERR_BadTypeArgument, new ErrArg(args[args.Count - 1]));
-                    }
+                    args.Add(CheckTypeArg(BindType(arg as TYPEBASENODE, ctx), arg));
                 }
             }
             else if (name is OPENNAMENODE)

@@ -552,7 +552,7 @@ namespace Pelnorex
                         best = candidate;
                     }
                 }
-                if (best == null || ambiguous)
+                if (best == null || ambiguous || best.IsPTRSYM || best.IsSpecialByRefType())
                 {
                     if (!partial)
                     {

@@ -63,7 +63,7 @@ namespace Pelnorex
             List<TYPESYM> types = new List<TYPESYM>();
             foreach (BASENODE arg in Items(generic.ParametersNode))
             {
-                types.Add(BindType(arg as TYPEBASENODE));
+                types.Add(compiler.ClsDeclRec.CheckTypeArg(BindType(arg as TYPEBASENODE), arg));
             }
             return SymMgr.AllocParams(types);
         }

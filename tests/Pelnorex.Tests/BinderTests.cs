@@ -117,6 +117,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { string? s = null; }", "(6,25): error CS0453")]
         [InlineData("static void T() { bool b = CRef.Equals(null, null) && G0<int>.Equals(null, null); }", "(6,28): error CS0305|(6,55): error CS0308")]
         [InlineData("static void T() { System.Collections.Generic.List a = null; System.String<int> s = null; }", "(6,46): error CS0305|(6,68): error CS0308")]
+        [InlineData("static void T(System.TypedReference r) { Make<System.ArgIterator>(); Make<XE>(); Pair(r, r); }", "(6,47): error CS0306|(6,75): error CS0718|(6,82): error CS0411")]
         [InlineData("static void T() { CRef<> x = null; object o = new CRef<>(); }", "(6,24): error CS1031|(6,56): error CS1031")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
