@@ -1353,6 +1353,10 @@ namespace Pelnorex
                 EXPR r = BindBinaryOperator(tree, isInc ? EXPRKIND.ADD : EXPRKIND.SUB, value, NewInt(1, null));
                 return r.IsOK ? MustCast(r, type, tree) : r;
             }
+            if (type.IsNUBSYM)
+            {
+                return LiftUnary(tree, value, v => BindIncDecValue(tree, v, isInc)) ?? NewError(tree);
+            }
             if (type.IsPredefType(PREDEFTYPE.DECIMAL) || !type.IsSimpleOrEnum())
             {
                 EXPR ud = BindUserUnaryOperator(tree, isInc ? OPERATOR.PREINC : OPERATOR.PREDEC, value);

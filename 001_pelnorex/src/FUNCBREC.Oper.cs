@@ -640,16 +640,10 @@ namespace Pelnorex
             }
             if (best == null)
             {
-                if (type.IsNUBSYM)
+                EXPR lifted = type.IsNUBSYM ? LiftUnary(tree, a, v => BindUnaryOperator(tree, kind, v)) : null;
+                if (lifted != null)
                 {
-                    EXPRSTTMP st = NewTemp(a);
-                    EXPR inner = BindUnaryOperator(tree, kind, BindNubMember(tree, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false));
-                    if (inner.IsOK)
-                    {
-                        NUBSYM nubType = SymMgr.GetNubType(inner.TypeSym);
-                        return Seq(st, NewBinop(EXPRKIND.QMARK, nubType, BindNubMember(tree, LoadTemp(st), PREDEFNAME.HASVALUE, true),
-                            NewBinop(EXPRKIND.COLON, nubType, WrapNullable(inner, nubType, tree), New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nubType), null), tree));
-                    }
+                    return lifted;
                 }
                 compiler.Error(tree, CSCERRID.ERR_BadUnaryOp, new ErrArg(OperatorText(kind)), new ErrArg(type));
                 return NewError(tree);
@@ -673,6 +667,23 @@ namespace Pelnorex
                 expr.Flags |= EXPRFLAG.CHECKOVERFLOW;
             }
             return expr;
+        }
+
+        /// <summary>
+        /// The lifted unary operation bind gives on the value of the nullable a (null when a has
+        /// none), or null when bind fails.
+        /// </summary>
+        private EXPR LiftUnary(BASENODE tree, EXPR a, Func<EXPR, EXPR> bind)
+        {
+            EXPRSTTMP st = NewTemp(a);
+            EXPR inner = bind(BindNubMember(tree, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false));
+            if (!inner.IsOK)
+            {
+                return null;
+            }
+            NUBSYM nubType = SymMgr.GetNubType(inner.TypeSym);
+            return Seq(st, NewBinop(EXPRKIND.QMARK, nubType, BindNubMember(tree, LoadTemp(st), PREDEFNAME.HASVALUE, true),
+                NewBinop(EXPRKIND.COLON, nubType, WrapNullable(inner, nubType, tree), New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nubType), null), tree));
         }
 
         //------------------------------------------------------------

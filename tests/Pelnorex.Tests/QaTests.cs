@@ -71,6 +71,9 @@ class P { static void Main() { int a = 1; Console.Write((a + null).HasValue + ""
 class P { static string F<T>(T x) { return ""T""; } static string F<T>(IEnumerable<T> x) { return ""E""; } static string F<T>(Func<T> x) { return ""F""; }
 static string G<T>(T x) { return ""T""; } static string G<T>(List<T>[] x) { return ""L""; }
 static void Main() { Func<int> f = () => 1; Console.Write(F((IEnumerable<int>)new int[0]) + F(5) + F(f) + G(new List<int>[0])); } }", "ETFL")]
+        [InlineData("a user-defined ++ and -- are lifted to the nullable of their struct", @"using System;
+struct V { public int X; public static V operator ++(V a) { a.X++; return a; } public static V operator --(V a) { a.X--; return a; } }
+class P { static void Main() { V? a = new V(), n = null; a++; V? b = ++a; n--; V?[] r = { a }; r[0]--; Console.Write(a.Value.X + "" "" + b.Value.X + n.HasValue + r[0].Value.X); } }", "2 2False1")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
