@@ -411,7 +411,7 @@ namespace Pelnorex
             {
                 return null;
             }
-            if (compiler.IsBaseType(from, to))
+            if (compiler.IsBaseType(from, to) && (toRef || toVar || !fromVar)) // not from U to a struct bound such as int (U : T, T = int)
             {
                 if (fromRef && (toRef || toVar))
                 {

@@ -118,6 +118,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { bool b = CRef.Equals(null, null) && G0<int>.Equals(null, null); }", "(6,28): error CS0305|(6,55): error CS0308")]
         [InlineData("static void T() { System.Collections.Generic.List a = null; System.String<int> s = null; }", "(6,46): error CS0305|(6,68): error CS0308")]
         [InlineData("static void T(System.TypedReference r) { Make<System.ArgIterator>(); Make<XE>(); Pair(r, r); }", "(6,47): error CS0306|(6,75): error CS0718|(6,82): error CS0411")]
+        [InlineData("abstract class AB<T> { public abstract void M<U>(U u) where U : T; } class CI : AB<int> { public override void M<U>(U u) { int i = u; i = (int)u; } }", "(6,132): error CS0029|(6,139): error CS0030")]
         [InlineData("static void T() { CRef<> x = null; object o = new CRef<>(); }", "(6,24): error CS1031|(6,56): error CS1031")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
