@@ -433,7 +433,7 @@ namespace Pelnorex
                 {
                     return NewCast(expr, to, EXPRFLAG.UNBOX);
                 }
-                return null;
+                return fromVar && compiler.IsBaseType(to, from) ? NewCast(NewCast(expr, PT(PREDEFTYPE.OBJECT), EXPRFLAG.BOX), to, EXPRFLAG.UNBOX) : null;
             }
             if (fromVar)
             {

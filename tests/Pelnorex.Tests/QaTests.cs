@@ -74,6 +74,9 @@ static void Main() { Func<int> f = () => 1; Console.Write(F((IEnumerable<int>)ne
         [InlineData("a user-defined ++ and -- are lifted to the nullable of their struct", @"using System;
 struct V { public int X; public static V operator ++(V a) { a.X++; return a; } public static V operator --(V a) { a.X--; return a; } }
 class P { static void Main() { V? a = new V(), n = null; a++; V? b = ++a; n--; V?[] r = { a }; r[0]--; Console.Write(a.Value.X + "" "" + b.Value.X + n.HasValue + r[0].Value.X); } }", "2 2False1")]
+        [InlineData("a type parameter casts to a type parameter bound by it", @"using System;
+class G<T, U> where U : T { public U N(T t) { return (U)t; } }
+class P { static void Main() { Console.Write(new G<object, string>().N(""s"") + new G<IComparable, int>().N(5)); } }", "s5")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
