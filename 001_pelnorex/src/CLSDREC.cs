@@ -578,6 +578,22 @@ namespace Pelnorex
             return type;
         }
 
+        /// <summary>
+        /// Reports a static class (CS0718), pointer or special by-ref type (CS0306) given as a type argument.
+        /// </summary>
+        internal TYPESYM CheckTypeArg(TYPESYM type, BASENODE arg)
+        {
+            if (type.IsStaticClass())
+            {
+                compiler.Error(arg, CSCERRID.ERR_GenericArgIsStaticClass, new ErrArg(type));
+            }
+            else if (type.IsPTRSYM || type.IsSpecialByRefType())
+            {
+                compiler.Error(arg, CSCERRID.ERR_BadTypeArgument, new ErrArg(type));
+            }
+            return type;
+        }
+
         private static DECLSYM DeclOf(PARENTSYM ctx)
         {
             if (ctx is METHPROPSYM)
@@ -596,11 +612,7 @@ namespace Pelnorex
             {
                 foreach (BASENODE arg in Nodes(generic.ParametersNode))
                 {
-                    args.Add(BindNonStaticType(arg as TYPEBASENODE, ctx, CSCERRID.ERR_GenericArgIsStaticClass));
-                    if (args[args.Count - 1].IsPTRSYM)
-                    {
-                        compiler.Error(arg, CSCERRID.ERR_BadTypeArgument, new ErrArg(args[args.Count - 1]));
-                    }
+                    args.Add(CheckTypeArg(BindType(arg as TYPEBASENODE, ctx), arg));
                 }
             }
             else if (name is OPENNAMENODE)
@@ -611,6 +623,30 @@ namespace Pelnorex
                 }
             }
             return SymMgr.AllocParams(args);
+        }
+
+        /// <summary>
+        /// When lookup finds a type with another number (up to 4) of type arguments than count, reports
+        /// CS0305 or CS0308 at node and gives true.
+        /// </summary>
+        internal bool ReportOtherArity(BASENODE node, int count, Func<TypeArray, SYM> lookup)
+        {
+            AGGTYPESYM other = null;
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors = true;
+            for (int n = 0; other == null && n < 5; n++)
+            {
+                TYPESYM[] vars = new TYPESYM[n];
+                for (int i = 0; i < n; i++) vars[i] = SymMgr.GetStdClsTypeVar(i);
+                other = n == count ? null : lookup(SymMgr.AllocParams(vars)) as AGGTYPESYM;
+            }
+            compiler.Controller.SuppressErrors = suppressed;
+            AGGSYM agg = other == null ? null : other.GetAggregate();
+            if (agg != null)
+            {
+                compiler.Error(node, TypeArray.Size(agg.TypeVariables) > 0 ? CSCERRID.ERR_BadArity : CSCERRID.ERR_HasNoTypeVars, new ErrArg(agg), new ErrArg(ResNo.CSCSTR_SK_CLASS), new ErrArg(TypeArray.Size(agg.TypeVariables)));
+            }
+            return agg != null;
         }
 
         /// <summary>
@@ -628,22 +664,8 @@ namespace Pelnorex
                     {
                         NAMENODE name = node as NAMENODE;
                         TypeArray args = BindTypeArgs(node, ctx);
-                        SYM sym = LookupSimple(name, args, ctx, skipUsings), other = null;
-                        bool suppressed = compiler.Controller.SuppressErrors;
-                        compiler.Controller.SuppressErrors = true;
-                        for (int n = 0; sym == null && other == null && n < 5; n++)
-                        {
-                            TYPESYM[] vars = new TYPESYM[n];
-                            for (int i = 0; i < n; i++) vars[i] = SymMgr.GetStdClsTypeVar(i);
-                            other = n == args.Count ? null : LookupSimple(name, SymMgr.AllocParams(vars), ctx, skipUsings) as AGGTYPESYM;
-                        }
-                        compiler.Controller.SuppressErrors = suppressed;
-                        if (other != null)
-                        {
-                            AGGSYM agg = (other as AGGTYPESYM).GetAggregate();
-                            compiler.Error(node, TypeArray.Size(agg.TypeVariables) > 0 ? CSCERRID.ERR_BadArity : CSCERRID.ERR_HasNoTypeVars, new ErrArg(agg), new ErrArg(ResNo.CSCSTR_SK_CLASS), new ErrArg(TypeArray.Size(agg.TypeVariables)));
-                        }
-                        else if (sym == null)
+                        SYM sym = LookupSimple(name, args, ctx, skipUsings);
+                        if (sym == null && !ReportOtherArity(node, args.Count, a => LookupSimple(name, a, ctx, skipUsings)))
                         {
                             compiler.Error(node, CSCERRID.ERR_SingleTypeNameNotFound, new ErrArg(name.Name));
                         }
@@ -666,7 +688,7 @@ namespace Pelnorex
                         {
                             NSAIDSYM nsa = left as NSAIDSYM;
                             sym = LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), right.Name, args, right);
-                            if (sym == null)
+                            if (sym == null && !ReportOtherArity(right, args.Count, a => LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), right.Name, a, right)))
                             {
                                 compiler.Error(right, CSCERRID.ERR_DottedTypeNameNotFoundInNS, new ErrArg(right.Name), new ErrArg(left));
                             }
@@ -674,7 +696,7 @@ namespace Pelnorex
                         else if (left.IsAGGTYPESYM)
                         {
                             sym = LookupNested(left as AGGTYPESYM, right.Name, args, right);
-                            if (sym == null)
+                            if (sym == null && !ReportOtherArity(right, args.Count, a => LookupNested(left as AGGTYPESYM, right.Name, a, right)))
                             {
                                 compiler.Error(right, CSCERRID.ERR_DottedTypeNameNotFoundInAgg, new ErrArg(right.Name), new ErrArg(left));
                             }
@@ -911,7 +933,7 @@ namespace Pelnorex
         /// and nested types (its bases included), then each enclosing namespace with its aliases and
         /// using namespaces.
         /// </summary>
-        private SYM LookupSimple(NAMENODE node, TypeArray args, PARENTSYM ctx, NSDECLSYM skipUsings)
+        internal SYM LookupSimple(NAMENODE node, TypeArray args, PARENTSYM ctx, NSDECLSYM skipUsings)
         {
             string name = node.Name;
             if (args.Count == 0 && ctx.IsMETHSYM)

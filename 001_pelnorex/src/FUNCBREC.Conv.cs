@@ -411,7 +411,7 @@ namespace Pelnorex
             {
                 return null;
             }
-            if (compiler.IsBaseType(from, to))
+            if (compiler.IsBaseType(from, to) && (toRef || toVar || !fromVar)) // not from U to a struct bound such as int (U : T, T = int)
             {
                 if (fromRef && (toRef || toVar))
                 {
@@ -433,7 +433,7 @@ namespace Pelnorex
                 {
                     return NewCast(expr, to, EXPRFLAG.UNBOX);
                 }
-                return null;
+                return fromVar && compiler.IsBaseType(to, from) ? NewCast(NewCast(expr, PT(PREDEFTYPE.OBJECT), EXPRFLAG.BOX), to, EXPRFLAG.UNBOX) : null;
             }
             if (fromVar)
             {

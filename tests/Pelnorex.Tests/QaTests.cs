@@ -81,6 +81,12 @@ class A : IComparable { public int CompareTo(object o) { return 1; } } class B :
 class P { static void Main(string[] args) { A a = args.Length == 0 ? null : new A(); Console.Write((a ?? (IComparable)new B()).CompareTo(null)); } }", "2")]
         [InlineData("an attribute class nested in the type whose members use it", @"using System;
 class P { class TagAttribute : Attribute { } [Tag] int f; [Tag] static void Main() { Console.Write(typeof(P).GetField(""f"", (System.Reflection.BindingFlags)36).IsDefined(typeof(TagAttribute), false)); } }", "True")]
+        [InlineData("a user-defined ++ and -- are lifted to the nullable of their struct", @"using System;
+struct V { public int X; public static V operator ++(V a) { a.X++; return a; } public static V operator --(V a) { a.X--; return a; } }
+class P { static void Main() { V? a = new V(), n = null; a++; V? b = ++a; n--; V?[] r = { a }; r[0]--; Console.Write(a.Value.X + "" "" + b.Value.X + n.HasValue + r[0].Value.X); } }", "2 2False1")]
+        [InlineData("a type parameter casts to a type parameter bound by it", @"using System;
+class G<T, U> where U : T { public U N(T t) { return (U)t; } }
+class P { static void Main() { Console.Write(new G<object, string>().N(""s"") + new G<IComparable, int>().N(5)); } }", "s5")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
