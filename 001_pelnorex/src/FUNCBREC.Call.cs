@@ -342,6 +342,7 @@ namespace Pelnorex
             return false;
         }
 
+        // name is null for the invocation of a delegate value
         private void ReportBadArgs(BASENODE tree, List<SymWithType> cands, List<EXPR> args, string name, bool inferenceFailed)
         {
             if (inferenceFailed)
@@ -365,7 +366,7 @@ namespace Pelnorex
                         continue;
                     }
                 }
-                compiler.Error(tree, CSCERRID.ERR_BadArgTypes, new ErrArg(swt));
+                compiler.Error(tree, name == null ? CSCERRID.ERR_BadDelArgTypes : CSCERRID.ERR_BadArgTypes, name == null ? new ErrArg(swt.AggTypeSym) : new ErrArg(swt));
                 for (int i = 0; i < args.Count; i++)
                 {
                     if (IsArgConvertible(args[i], ps[i]))
@@ -389,7 +390,7 @@ namespace Pelnorex
                 }
                 return;
             }
-            compiler.Error(tree, CSCERRID.ERR_BadArgCount, new ErrArg(name), new ErrArg(args.Count));
+            compiler.Error(tree, name == null ? CSCERRID.ERR_BadDelArgCount : CSCERRID.ERR_BadArgCount, name == null ? new ErrArg(cands[0].AggTypeSym) : new ErrArg(name), new ErrArg(args.Count));
         }
 
         /// <summary>

@@ -371,7 +371,7 @@ namespace Pelnorex
                 if (invoke != null)
                 {
                     List<SymWithType> cands = new List<SymWithType> { new MethPropWithInst(invoke, del, null) };
-                    METHLIST best = ResolveOverload(node, cands, args, BSYMMGR.EmptyTypeArray, invoke.Name, true);
+                    METHLIST best = ResolveOverload(node, cands, args, BSYMMGR.EmptyTypeArray, null, true);
                     return best == null ? NewError(node) : BuildCall(node, best, fn, args, false);
                 }
             }
