@@ -91,7 +91,7 @@ namespace Pelnorex
                 return NewError(tree);
             }
             TYPESYM ta = a.TypeSym, tb = b.TypeSym;
-            if (ta.IsVOIDSYM || tb.IsVOIDSYM || a.Kind == EXPRKIND.MEMGRP || b.Kind == EXPRKIND.MEMGRP && !ta.IsDelegateType())
+            if (ta.IsVOIDSYM || tb.IsVOIDSYM || a.Kind == EXPRKIND.MEMGRP && !tb.IsDelegateType() || b.Kind == EXPRKIND.MEMGRP && !ta.IsDelegateType())
             {
                 return BadBinop(tree, kind, a, b);
             }
@@ -134,6 +134,11 @@ namespace Pelnorex
                 || (b.Kind == EXPRKIND.MEMGRP || tb.IsANONMETHSYM || tb.IsLAMBDAEXPRSYM) && Convert(b, ta, ConvFlags.NoError, tree) != null))
             {
                 return BindDelegateOperator(tree, kind, a, b);
+            }
+            if ((kind == EXPRKIND.ADD || kind == EXPRKIND.SUB) && tb.IsDelegateType() && (ta.IsNULLSYM
+                || (a.Kind == EXPRKIND.MEMGRP || ta.IsANONMETHSYM || ta.IsLAMBDAEXPRSYM) && Convert(a, tb, ConvFlags.NoError, tree) != null))
+            {
+                return BindDelegateOperator(tree, kind, Convert(a, tb, ConvFlags.None, tree), b);
             }
             TYPESYM vt = ta.IsNULLSYM ? tb : tb.IsNULLSYM ? ta : null;
             if ((kind == EXPRKIND.EQ || kind == EXPRKIND.NE) && vt != null && vt.IsValueType() && !vt.IsNUBSYM && !vt.IsTYVARSYM

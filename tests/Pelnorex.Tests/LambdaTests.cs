@@ -103,6 +103,7 @@ class P {
         [InlineData("class S { public string GroupBy(Func<int, int> k) { return \"G\" + k(7); } }", "string g = from x in new S() group x by x % 4; Console.Write(g);", "G3")]
         [InlineData("", "IQueryable<int> q = new[] { 1, 2, 3 }.AsQueryable(), r = from x in q let y = x * 2 where y > 4 select x + y, s = from x in q from y in q where y > x select x * y; Console.Write(r.Sum() + \" \" + s.Sum());", "9 11")]
         [InlineData("", "System.Collections.ArrayList a = new System.Collections.ArrayList { 1, 2 }; var q = from int x in a from int y in a join int z in a on y equals z select x * 10 + y; Console.Write(string.Join(\",\", q.Select(v => v.ToString()).ToArray()));", "11,12,21,22")]
+        [InlineData("static class M { public static void A() { Console.Write(\"A\"); } }", "Action b = () => Console.Write(\"B\"), x = M.A + b; x(); x = null + b; x(); x = delegate { Console.Write(\"D\"); } + b; x(); x = M.A - b; x();", "ABBDBA")]
         [InlineData("", "int k = 2; Func<int> f = new Func<int>(() => 40 + k); Action a = new Action(delegate { Console.Write(k); }); a(); Console.Write(f());", "242")]
         [InlineData("", "var a = new[,] { { 1, 2L }, { 3, 4 } }; Console.Write(a.GetType() + \" \" + a[1, 0]);", "System.Int64[,] 3")]
         [InlineData("class B { public B(Func<int> f) { } } class C : B { int x = 5; public Func<int> G; public C(int a) : base(() => a) { G = () => a + x; } }", "Console.Write(new C(3).G());", "8")]
