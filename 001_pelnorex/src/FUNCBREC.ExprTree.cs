@@ -340,6 +340,10 @@ namespace Pelnorex
                             return ToTree(get, exprType, tree);
                         }
                         string name = expr.GetSymWithType().Sym.Name;
+                        if (expr.Kind == EXPRKIND.PROP && name == "Length" && target != null && target.TypeSym.IsARRAYSYM && (target.TypeSym as ARRAYSYM).Rank == 1)
+                        {
+                            return Factory(tree, exprType, "ArrayLength", ToTree(target, exprType, tree));
+                        }
                         string factory = expr.Kind == EXPRKIND.FIELD ? "Field" : "Property";
                         return target == null ? Factory(tree, exprType, factory, NewConst(exprType, null, tree), TypeOf(expr.GetSymWithType().AggTypeSym, tree), NewConst(str, name, tree))
                             : Factory(tree, exprType, factory, ToTree(target, exprType, tree), NewConst(str, name, tree));
@@ -398,6 +402,11 @@ namespace Pelnorex
                 case EXPRKIND.QMARK:
                     {
                         EXPRBINOP colon = (expr as EXPRBINOP).Operand2 as EXPRBINOP;
+                        if (expr.TreeNode != null && expr.TreeNode.Op == OPERATOR.VALORDEF)
+                        {
+                            // a ?? b of a nullable a: HasValue of the temporary holding a
+                            return Factory(tree, exprType, "Coalesce", ToTree(((expr as EXPRBINOP).Operand1 as EXPRPROP).ObjectExpr, exprType, tree), ToTree(colon.Operand2, exprType, tree));
+                        }
                         return Factory(tree, exprType, "Condition", ToTree((expr as EXPRBINOP).Operand1, exprType, tree), ToTree(colon.Operand1, exprType, tree), ToTree(colon.Operand2, exprType, tree));
                     }
                 case EXPRKIND.IS:
