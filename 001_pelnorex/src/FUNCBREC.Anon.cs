@@ -126,6 +126,25 @@ namespace Pelnorex
             return result;
         }
 
+        /// <summary>
+        /// A returned value converted to the return type of the function being bound; a missing
+        /// conversion is also reported as the function's (CS1662).
+        /// </summary>
+        private EXPR ConvertAnonReturn(EXPR value, TYPESYM ret, BASENODE tree)
+        {
+            EXPR result = Convert(value, ret, ConvFlags.None, tree);
+            if (result != null)
+            {
+                return result;
+            }
+            ReportNoConv(value, ret, tree, false);
+            if (value.IsOK)
+            {
+                compiler.Error(tree, CSCERRID.ERR_CantConvAnonMethReturns, new ErrArg(curAnon.ParseTreeNode.Kind == NODEKIND.LAMBDA ? SymMgr.GetLambdaExprType() : SymMgr.GetAnonMethType()), new ErrArg(curAnon.DelegateTypeSym ?? ret));
+            }
+            return NewError(tree);
+        }
+
         private EXPR AnonError(bool report, BASENODE tree, CSCERRID id, params ErrArg[] args)
         {
             if (report)
@@ -206,7 +225,7 @@ namespace Pelnorex
                 {
                     EXPRRETURN r = New<EXPRRETURN>(EXPRKIND.RETURN, exprNode, null);
                     r.CurrentScopeSym = curScope;
-                    r.ObjectExpr = MustConvert(lambda.HasExpressionBody ? BindLambdaBody(lambda) : QueryOutputBody(lambda, let), ret, exprNode);
+                    r.ObjectExpr = ConvertAnonReturn(lambda.HasExpressionBody ? BindLambdaBody(lambda) : QueryOutputBody(lambda, let), ret, exprNode);
                     list.Add(r);
                 }
             }

@@ -1075,7 +1075,7 @@ namespace Pelnorex
                 }
                 else
                 {
-                    ret.ObjectExpr = MustConvert(value, retType, node.ArgumentsNode);
+                    ret.ObjectExpr = curAnon != null ? ConvertAnonReturn(value, retType, node.ArgumentsNode) : MustConvert(value, retType, node.ArgumentsNode);
                 }
             }
             else if (retType != null && !retType.IsVOIDSYM)

@@ -71,6 +71,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { try { } catch (Exception) { } catch { } }", "(5,49): warning CS1058")]
         [InlineData("struct Q { public int X; } static void T(object o) { ((Q)o).X = 1; }", "(5,61): error CS0445")]
         [InlineData("static void A(Action<int> f) { } static void T() { A(x => { string s = x; }); }", "(5,72): error CS0029")]
+        [InlineData("static void T() { Func<int> f = () => \"s\"; Func<int> g = delegate { return 1L; }; }", "(5,39): error CS0029|(5,39): error CS1662|(5,76): error CS0266|(5,76): error CS1662")]
         [InlineData("static bool T(bool b) { return false && b; }", "(5,41): warning CS0429")]
         [InlineData("static long T(long l, int i) { return l | i; }", "(5,41): warning CS0675")]
         [InlineData("static void T(object o) { lock (o) { o = null; } }", "(5,40): warning CS0728")]
