@@ -150,7 +150,7 @@ namespace Pelnorex
             TOKENID.VOLATILE, TOKENID.UNSAFE };
 
         // The modifiers before a declaration as MOD_ flags ("partial" only right before class, struct,
-        // interface or void).
+        // interface or void; CS0267 before another keyword).
         NODEFLAGS ParseModifiers()
         {
             NODEFLAGS flags = 0;
@@ -164,6 +164,12 @@ namespace Pelnorex
                 {
                     f = NODEFLAGS.MOD_PARTIAL;
                     ReportFeatureUse(ResNo.CSCSTR_FeaturePartialTypes);
+                }
+                else if (CurIs("partial") && (TOKINFO.Get(PeekTok(1)).PredefinedType != PREDEFTYPE.UNDEFINED || PeekTok(1) == TOKENID.ENUM
+                    || PeekTok(1) == TOKENID.DELEGATE || System.Array.IndexOf(modifierTokens, PeekTok(1)) >= 0))
+                {
+                    ErrorAt(cur, CSCERRID.ERR_PartialMisplaced);
+                    f = 0;
                 }
                 else return flags;
                 if ((flags & f) != 0) ErrorAt(cur, CSCERRID.ERR_DuplicateModifier, new ErrArg(TokText(cur)));

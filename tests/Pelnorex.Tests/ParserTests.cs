@@ -92,6 +92,7 @@ class P
         [InlineData("class C { void M() { if (true) { M(); } static void N() { } }", "(1,41): error CS1513")]
         [InlineData("class C {\n void M()\n M();\n }\n void N() { }\n}", "(2,10): error CS1043")]
         [InlineData("class C { 5 }", "(1,11): error CS1519: The token '5'")]
+        [InlineData("partial class C { partial int F(); } partial enum E { }", "(1,19): error CS0267|(1,38): error CS0267")]
         [InlineData("class C { void M() { int = 5; } }", "(1,26): error CS1001: Identifier expected")]
         [InlineData("class C { void M(int a, ) { } }", "(1,25): error CS1031: Type expected")]
         [InlineData("class C { void M() { int class = 5; } }", "(1,26): error CS1041: Identifier expected; 'class' is a keyword")]
