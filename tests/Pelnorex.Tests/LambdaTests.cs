@@ -146,6 +146,7 @@ class P {
         [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
         [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
         [InlineData("static T Id<T>(Func<T> f) { return f(); } static void F() { Id(() => Console.WriteLine()); }", "(3,61): error CS0411:")]
+        [InlineData("static void F() { var q = new int[0].Select(x => { }); }", "(3,38): error CS0411:")]
         [InlineData("static void F() { var a = from x in new int[0] select Console.WriteLine(x); }", "(3,48): error CS1942:")]
         [InlineData("static void F() { Expression<Func<int, int>> e = x => { return x; }; }", "(3,52): error CS0834:")]
         [InlineData("int X; static void F() { Expression<Action<C>> e = c => c.X = 1; }", "(3,61): error CS0832:")]
