@@ -3,7 +3,8 @@ namespace Pelnorex
     /// <summary>
     /// Flags of bound nodes. Some are reused with a kind-specific meaning (see EXPR-CONTRACT.md):
     /// LITERALCONST marks a try/finally TRY and a yield RETURN, INDEXER a SWITCH with a default
-    /// label, CTOR a GOTO/RETURN that leaves a try or catch (and a LABEL that is jumped to).
+    /// label, CTOR a GOTO/RETURN that leaves a try or catch (and a LABEL that is jumped to);
+    /// LITERALCONST also marks a CAST written in the source.
     /// </summary>
     [System.Flags]
     internal enum EXPRFLAG

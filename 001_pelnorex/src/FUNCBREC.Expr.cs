@@ -1578,6 +1578,10 @@ namespace Pelnorex
             {
                 result = NewConst(result.TypeSym, (result as EXPRCONSTANT).ConstVal.GetObject(), node);
             }
+            else if (result.Kind == EXPRKIND.CAST)
+            {
+                result.Flags |= EXPRFLAG.LITERALCONST;
+            }
             return result;
         }
 

@@ -325,6 +325,11 @@ namespace Pelnorex
                 case EXPRKIND.CONSTANT:
                     return Factory(tree, exprType, "Constant", expr.TypeSym.IsNULLSYM ? NewConst(obj, null, tree) : Convert(expr, obj, ConvFlags.None, tree), TypeOf(expr.TypeSym.IsNULLSYM ? obj : expr.TypeSym, tree));
                 case EXPRKIND.CAST:
+                    if ((expr.Flags & (EXPRFLAG.BOX | EXPRFLAG.UNBOX | EXPRFLAG.REFCHECK | EXPRFLAG.LITERALCONST)) == 0 && expr.TypeSym.IsReferenceType() && (expr as EXPRCAST).Operand.TypeSym.IsReferenceType())
+                    {
+                        // an implicit reference conversion that is not written is no node of the tree
+                        return ToTree((expr as EXPRCAST).Operand, exprType, tree);
+                    }
                     return Factory(tree, exprType, (expr.Flags & EXPRFLAG.CHECKOVERFLOW) != 0 ? "ConvertChecked" : "Convert", ToTree((expr as EXPRCAST).Operand, exprType, tree), TypeOf(expr.TypeSym, tree));
                 case EXPRKIND.FIELD:
                 case EXPRKIND.PROP:
@@ -364,6 +369,10 @@ namespace Pelnorex
                             types.Add(TypeOf(SymMgr.SubstType(call.MethodWithInst.MethSym.ParameterTypes[i], call.MethodWithInst.AggTypeSym), tree));
                         }
                         EXPRARRINIT typeArray = TreeArray(PT(PREDEFTYPE.TYPE), types, tree);
+                        if (call.ObjectExpr != null && call.MethodWithInst.AggTypeSym.IsDelegateType() && call.MethodWithInst.MethSym.Name == compiler.NameManager.GetPredefinedName(PREDEFNAME.INVOKE))
+                        {
+                            return Factory(tree, exprType, "Invoke", ToTree(call.ObjectExpr, exprType, tree), argArray);
+                        }
                         if ((call.Flags & EXPRFLAG.NEWOBJCALL) != 0)
                         {
                             EXPR ctor = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetConstructor", TypeOf(expr.TypeSym, tree), new List<EXPR> { typeArray }, false);
@@ -407,7 +416,9 @@ namespace Pelnorex
                             // a ?? b of a nullable a: HasValue of the temporary holding a
                             return Factory(tree, exprType, "Coalesce", ToTree(((expr as EXPRBINOP).Operand1 as EXPRPROP).ObjectExpr, exprType, tree), ToTree(colon.Operand2, exprType, tree));
                         }
-                        return Factory(tree, exprType, "Condition", ToTree((expr as EXPRBINOP).Operand1, exprType, tree), ToTree(colon.Operand1, exprType, tree), ToTree(colon.Operand2, exprType, tree));
+                        // each branch keeps its conversion to the type of the whole (Condition wants both of that type)
+                        Func<EXPR, EXPR> exact = e => e.Kind == EXPRKIND.CAST && e.TypeSym.IsReferenceType() ? Factory(tree, exprType, "Convert", ToTree((e as EXPRCAST).Operand, exprType, tree), TypeOf(e.TypeSym, tree)) : ToTree(e, exprType, tree);
+                        return Factory(tree, exprType, "Condition", ToTree((expr as EXPRBINOP).Operand1, exprType, tree), exact(colon.Operand1), exact(colon.Operand2));
                     }
                 case EXPRKIND.IS:
                 case EXPRKIND.AS:

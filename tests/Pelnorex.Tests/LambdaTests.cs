@@ -95,6 +95,8 @@ class P {
         [InlineData("static class K { [System.Diagnostics.Conditional(\"NOPE\")] public static void C() { Console.Write(\"called\"); } }", "Action a = () => K.C(); a(); Console.Write(\"end\");", "end")]
         [InlineData("", "Expression<Func<List<int>, int>> e = l => l[0] + l[1]; Expression<Func<string, char>> s = x => x[1]; Console.Write(e.Compile()(new List<int> { 3, 4 }) + \"\" + s.Compile()(\"xyz\"));", "7y")]
         [InlineData("", "Expression<Func<int[], int?, int>> e = (a, n) => a.Length + (n ?? 1); Console.Write(e + \" \" + e.Compile()(new int[2], null));", "(a, n) => (ArrayLength(a) + (n ?? 1)) 3")]
+        [InlineData("class A { public string N = \"a\"; } class B : A { } static class T { public static string Take(A a) { return a.N; } }", "Expression<Func<B, bool, object>> e = (b, c) => T.Take(b) + b.N.Length + (c ? b : new A()).N; Expression<Func<Func<int>, bool>> g = f => f == null || f() > 0; Console.Write(e + \" \" + e.Compile()(new B(), true) + \" \" + g + g.Compile()(() => 1));",
+            "(b, c) => ((Take(b) + Convert(b.N.Length, Object)) + IIF(c, Convert(b, A), new A()).N) a1a f => ((f == null) OrElse (Invoke(f) > 0))True")]
         [InlineData("", "Expression<Func<int[,], int>> e = a => a[1, 0]; Console.Write(e.Compile()(new int[,] { { 1, 2 }, { 3, 4 } }));", "3")]
         [InlineData("class Node { public int V; public Node Next; public List<int> L = new List<int>(); }", "Expression<Func<Node>> e = () => new Node { V = 1, Next = new Node(), L = { 4, 5 } }, f = () => new Node { Next = { V = 5 } }; Console.Write(e.Compile()().L[1] + \" \" + e.Body + \" \" + f.Body);",
             "5 new Node() {V = 1, Next = new Node(), L = {Void Add(Int32)(4), Void Add(Int32)(5)}} new Node() {Next = {V = 5}}")]
