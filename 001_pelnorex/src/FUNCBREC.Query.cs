@@ -159,7 +159,7 @@ namespace Pelnorex
                 if (ext == null)
                 {
                     bool exists = QueryElementType(source.TypeSym) != null && HasExtensionCandidates(grp);
-                    if (!exists || !ReportLambdaErrors(source, list))
+                    if (!exists || !ReportExtensionAnonErrors(grp, list) && !ReportLambdaErrors(source, list))
                     {
                         compiler.Error(tree, exists ? CSCERRID.ERR_QueryTypeInferenceFailed : CSCERRID.ERR_QueryPatternNotImplemented,
                             exists ? new ErrArg(ClauseName(tree)) : new ErrArg(source.TypeSym), new ErrArg(name));
@@ -175,6 +175,25 @@ namespace Pelnorex
                 return NewError(tree);
             }
             return BindMethodGroupCall(tree, grp, list);
+        }
+
+        /// <summary>
+        /// The errors of the lambda bodies that alone keep an extension method whose type arguments
+        /// are inferred from applying (a where clause that is no bool); whether any were reported.
+        /// </summary>
+        private bool ReportExtensionAnonErrors(EXPRMEMGRP grp, List<EXPR> args)
+        {
+            List<EXPR> allArgs = new List<EXPR> { grp.ObjectExpr };
+            allArgs.AddRange(args);
+            for (NSDECLSYM decl = parentDecl.GetNsDecl(); decl != null; decl = decl.ParentNsDeclSym)
+            {
+                List<SymWithType> inferred = ExtensionCandidates(decl, grp).FindAll(c => TypeArray.Size(grp.TypeArguments) > 0 || InferTypeArgs(c.Sym as METHSYM, c.AggTypeSym, allArgs) != null);
+                if (ReportAnonArgErrors(inferred, allArgs, grp.TypeArguments))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>

@@ -147,6 +147,7 @@ class P {
         [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
         [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
         [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
+        [InlineData("static void F() { var a = from x in new int[0] where x + 1 select x; }", "(3,56): error CS0029:")]
         [InlineData("static T Id<T>(Func<T> f) { return f(); } static void F() { Id(() => Console.WriteLine()); }", "(3,61): error CS0411:")]
         [InlineData("static void F() { var q = new int[0].Select(x => { }); }", "(3,38): error CS0411:")]
         [InlineData("static void F() { var a = from x in new int[0] select Console.WriteLine(x); }", "(3,48): error CS1942:")]
