@@ -324,9 +324,11 @@ namespace Pelnorex
                     AGGTYPESYM del;
                     METHSYM invoke = DelegateInvoke(ps[i], out del);
                     TYPESYM ret = invoke == null ? null : SymMgr.SubstType(invoke.ReturnTypeSym, del);
-                    // A void body leaves an unfixed return type unfixed: that is CS0411, not a conversion error.
+                    ANONBLOCKNODE node = (args[i] as EXPRANONMETH).AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
+                    bool otherCount = new List<BASENODE>(Items(node.ArgumentsNode)).Count != TypeArray.Size(invoke?.ParameterTypes) && !(node.Kind == NODEKIND.ANONBLOCK && node.ArgumentsNode == null);
+                    // A void body or parameters the delegate does not have leave an unfixed return type unfixed: that is CS0411, not a conversion error.
                     return invoke != null && !HasMethodTypeVars(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), meth.TypeVariables)
-                        && !(ret.IsTYVARSYM && (ret as TYVARSYM).IsMethodTypeVariable && InferAnonReturnType(args[i] as EXPRANONMETH, SymMgr.SubstTypeArray(invoke.ParameterTypes, del)) is VOIDSYM);
+                        && !(ret.IsTYVARSYM && (ret as TYVARSYM).IsMethodTypeVariable && (otherCount || InferAnonReturnType(args[i] as EXPRANONMETH, SymMgr.SubstTypeArray(invoke.ParameterTypes, del)) is VOIDSYM));
                 };
                 if (bad.Count == 0 || !bad.TrueForAll(i => args[i] is EXPRANONMETH && known(i)))
                 {
@@ -342,6 +344,7 @@ namespace Pelnorex
             return false;
         }
 
+        // name is null for the invocation of a delegate value
         private void ReportBadArgs(BASENODE tree, List<SymWithType> cands, List<EXPR> args, string name, bool inferenceFailed)
         {
             if (inferenceFailed)
@@ -365,7 +368,7 @@ namespace Pelnorex
                         continue;
                     }
                 }
-                compiler.Error(tree, CSCERRID.ERR_BadArgTypes, new ErrArg(swt));
+                compiler.Error(tree, name == null ? CSCERRID.ERR_BadDelArgTypes : CSCERRID.ERR_BadArgTypes, name == null ? new ErrArg(swt.AggTypeSym) : new ErrArg(swt));
                 for (int i = 0; i < args.Count; i++)
                 {
                     if (IsArgConvertible(args[i], ps[i]))
@@ -389,7 +392,7 @@ namespace Pelnorex
                 }
                 return;
             }
-            compiler.Error(tree, CSCERRID.ERR_BadArgCount, new ErrArg(name), new ErrArg(args.Count));
+            compiler.Error(tree, name == null ? CSCERRID.ERR_BadDelArgCount : CSCERRID.ERR_BadArgCount, name == null ? new ErrArg(cands[0].AggTypeSym) : new ErrArg(name), new ErrArg(args.Count));
         }
 
         /// <summary>

@@ -371,7 +371,7 @@ namespace Pelnorex
                 if (invoke != null)
                 {
                     List<SymWithType> cands = new List<SymWithType> { new MethPropWithInst(invoke, del, null) };
-                    METHLIST best = ResolveOverload(node, cands, args, BSYMMGR.EmptyTypeArray, invoke.Name, true);
+                    METHLIST best = ResolveOverload(node, cands, args, BSYMMGR.EmptyTypeArray, null, true);
                     return best == null ? NewError(node) : BuildCall(node, best, fn, args, false);
                 }
             }
@@ -1595,6 +1595,10 @@ namespace Pelnorex
             if (result.IsOK && result.Kind == EXPRKIND.CONSTANT)
             {
                 result = NewConst(result.TypeSym, (result as EXPRCONSTANT).ConstVal.GetObject(), node);
+            }
+            else if (result.Kind == EXPRKIND.CAST)
+            {
+                result.Flags |= EXPRFLAG.LITERALCONST;
             }
             return result;
         }

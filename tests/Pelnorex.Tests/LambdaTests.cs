@@ -94,6 +94,9 @@ class P {
         [Theory]
         [InlineData("static class K { [System.Diagnostics.Conditional(\"NOPE\")] public static void C() { Console.Write(\"called\"); } }", "Action a = () => K.C(); a(); Console.Write(\"end\");", "end")]
         [InlineData("", "Expression<Func<List<int>, int>> e = l => l[0] + l[1]; Expression<Func<string, char>> s = x => x[1]; Console.Write(e.Compile()(new List<int> { 3, 4 }) + \"\" + s.Compile()(\"xyz\"));", "7y")]
+        [InlineData("", "Expression<Func<int[], int?, int>> e = (a, n) => a.Length + (n ?? 1); Console.Write(e + \" \" + e.Compile()(new int[2], null));", "(a, n) => (ArrayLength(a) + (n ?? 1)) 3")]
+        [InlineData("class A { public string N = \"a\"; } class B : A { } static class T { public static string Take(A a) { return a.N; } }", "Expression<Func<B, bool, object>> e = (b, c) => T.Take(b) + b.N.Length + (c ? b : new A()).N; Expression<Func<Func<int>, bool>> g = f => f == null || f() > 0; Console.Write(e + \" \" + e.Compile()(new B(), true) + \" \" + g + g.Compile()(() => 1));",
+            "(b, c) => ((Take(b) + Convert(b.N.Length, Object)) + IIF(c, Convert(b, A), new A()).N) a1a f => ((f == null) OrElse (Invoke(f) > 0))True")]
         [InlineData("", "Expression<Func<int[,], int>> e = a => a[1, 0]; Console.Write(e.Compile()(new int[,] { { 1, 2 }, { 3, 4 } }));", "3")]
         [InlineData("class Node { public int V; public Node Next; public List<int> L = new List<int>(); }", "Expression<Func<Node>> e = () => new Node { V = 1, Next = new Node(), L = { 4, 5 } }, f = () => new Node { Next = { V = 5 } }; Console.Write(e.Compile()().L[1] + \" \" + e.Body + \" \" + f.Body);",
             "5 new Node() {V = 1, Next = new Node(), L = {Void Add(Int32)(4), Void Add(Int32)(5)}} new Node() {Next = {V = 5}}")]
@@ -103,6 +106,7 @@ class P {
         [InlineData("class S { public string GroupBy(Func<int, int> k) { return \"G\" + k(7); } }", "string g = from x in new S() group x by x % 4; Console.Write(g);", "G3")]
         [InlineData("", "IQueryable<int> q = new[] { 1, 2, 3 }.AsQueryable(), r = from x in q let y = x * 2 where y > 4 select x + y, s = from x in q from y in q where y > x select x * y; Console.Write(r.Sum() + \" \" + s.Sum());", "9 11")]
         [InlineData("", "System.Collections.ArrayList a = new System.Collections.ArrayList { 1, 2 }; var q = from int x in a from int y in a join int z in a on y equals z select x * 10 + y; Console.Write(string.Join(\",\", q.Select(v => v.ToString()).ToArray()));", "11,12,21,22")]
+        [InlineData("static class M { public static void A() { Console.Write(\"A\"); } }", "Action b = () => Console.Write(\"B\"), x = M.A + b; x(); x = null + b; x(); x = delegate { Console.Write(\"D\"); } + b; x(); x = M.A - b; x();", "ABBDBA")]
         [InlineData("", "int k = 2; Func<int> f = new Func<int>(() => 40 + k); Action a = new Action(delegate { Console.Write(k); }); a(); Console.Write(f());", "242")]
         [InlineData("", "var a = new[,] { { 1, 2L }, { 3, 4 } }; Console.Write(a.GetType() + \" \" + a[1, 0]);", "System.Int64[,] 3")]
         [InlineData("class B { public B(Func<int> f) { } } class C : B { int x = 5; public Func<int> G; public C(int a) : base(() => a) { G = () => a + x; } }", "Console.Write(new C(3).G());", "8")]
@@ -143,7 +147,9 @@ class P {
         [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
         [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
         [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
+        [InlineData("static void F() { var a = from x in new int[0] where x + 1 select x; }", "(3,56): error CS0029:")]
         [InlineData("static T Id<T>(Func<T> f) { return f(); } static void F() { Id(() => Console.WriteLine()); }", "(3,61): error CS0411:")]
+        [InlineData("static void F() { var q = new int[0].Select(x => { }); }", "(3,38): error CS0411:")]
         [InlineData("static void F() { var a = from x in new int[0] select Console.WriteLine(x); }", "(3,48): error CS1942:")]
         [InlineData("static void F() { Expression<Func<int, int>> e = x => { return x; }; }", "(3,52): error CS0834:")]
         [InlineData("int X; static void F() { Expression<Action<C>> e = c => c.X = 1; }", "(3,61): error CS0832:")]
