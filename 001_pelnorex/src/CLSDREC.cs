@@ -3005,12 +3005,7 @@ namespace Pelnorex
                 compiler.ErrorRef(errNode, baseMeth.IsOverride || baseMember.IsOverride ? CSCERRID.ERR_CantOverrideSealed : CSCERRID.ERR_CantOverrideNonVirtual, new ErrArgRef(member), new ErrArgRef(baseMember));
                 return null;
             }
-            ACCESS expected = baseMember.Access == ACCESS.INTERNALPROTECTED && !baseMember.ParentAggSym.IsSource ? ACCESS.PROTECTED : baseMember.Access;
-            if (member.Access != expected)
-            {
-                compiler.ErrorRef(errNode, CSCERRID.ERR_CantChangeAccessOnOverride, new ErrArgRef(member), new ErrArgRef(compiler.ErrAccess(expected)), new ErrArgRef(baseMember));
-            }
-            else if (SubstReturn(member, hidden) != member.ReturnTypeSym)
+            if (!CheckOverrideAccess(member, baseMember, errNode) && SubstReturn(member, hidden) != member.ReturnTypeSym)
             {
                 compiler.ErrorRef(errNode, member.IsMETHSYM ? CSCERRID.ERR_CantChangeReturnTypeOnOverride : CSCERRID.ERR_CantChangeTypeOnOverride,
                     new ErrArgRef(member), new ErrArgRef(baseMember), new ErrArgRef(SubstReturn(member, hidden)) { ErrorArgumentFlags = ErrArgFlagsEnum.None });
@@ -3021,6 +3016,19 @@ namespace Pelnorex
             }
             member.SlotSymWithType.Set(hidden.Sym, hidden.AggTypeSym);
             return hidden;
+        }
+
+        /// <summary>
+        /// Reports CS0507 where an override's access differs from its base; returns whether it did.
+        /// </summary>
+        private bool CheckOverrideAccess(SYM member, SYM baseMember, BASENODE errNode)
+        {
+            ACCESS expected = baseMember.Access == ACCESS.INTERNALPROTECTED && !(baseMember.ParentSym as AGGSYM).IsSource ? ACCESS.PROTECTED : baseMember.Access;
+            if (member.Access != expected)
+            {
+                compiler.ErrorRef(errNode, CSCERRID.ERR_CantChangeAccessOnOverride, new ErrArgRef(member), new ErrArgRef(compiler.ErrAccess(expected)), new ErrArgRef(baseMember));
+            }
+            return member.Access != expected;
         }
 
         private void PrepareMethod(METHSYM meth, AGGSYM agg)
@@ -3097,6 +3105,10 @@ namespace Pelnorex
                 compiler.ErrorRef(ErrNodeOf(owner), err, new ErrArgRef(accessor), new ErrArgRef(baseOwner));
                 return;
             }
+            if (accessor.Access != owner.Access || baseAccessor.Access != baseOwner.Access)
+            {
+                CheckOverrideAccess(accessor, baseAccessor, ErrNodeOf(accessor));
+            }
             accessor.SlotSymWithType.Set(baseAccessor, type);
         }
 
@@ -3120,6 +3132,7 @@ namespace Pelnorex
                 else compiler.Error(ErrNodeOf(evt), CSCERRID.ERR_CantOverrideNonEvent, new ErrArg(evt), new ErrArg(hidden.Sym));
                 return;
             }
+            CheckOverrideAccess(evt, baseEvt, ErrNodeOf(evt));
             evt.SlotEventWithType.Set(baseEvt, hidden.AggTypeSym);
             SetAccessorSlot(evt.AddMethodSym, baseEvt.AddMethodSym, hidden.AggTypeSym, CSCERRID.ERR_OverrideNotExpected, evt, baseEvt);
             SetAccessorSlot(evt.RemoveMethodSym, baseEvt.RemoveMethodSym, hidden.AggTypeSym, CSCERRID.ERR_OverrideNotExpected, evt, baseEvt);

@@ -79,6 +79,9 @@ namespace Pelnorex.Tests
             + "d.cs(1,76): (Location of the symbol related to the previous error)\nd.cs(1,22): (Location of the symbol related to the previous error)")]
         [InlineData("[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)] struct P { public int A; int b; }", "")]
         [InlineData("internal class TagAttribute : System.Attribute { public string[] Names; } [Tag(Names = new string[] { \"a\" })] class C { }", "")]
+        [InlineData("class B { public virtual int P { get { return 0; } protected set { } } public virtual event System.EventHandler E; } class D : B { public override int P { get { return 1; } set { } } protected override event System.EventHandler E; }",
+            "d.cs(1,174): error CS0507: 'D.P.set': the access modifiers must stay the same when overriding the 'protected' inherited member 'B.P.set'\nd.cs(1,62): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,229): error CS0507: 'D.E': the access modifiers must stay the same when overriding the 'public' inherited member 'B.E'\nd.cs(1,113): (Location of the symbol related to the previous error)")]
         [InlineData("interface I { int P { get; } } class C : I { int I.P { get { return 1; } set { } } }",
             "d.cs(1,74): error CS0550: 'C.I.P.set' adds an accessor that the interface member 'I.P' does not have\nd.cs(1,19): (Location of the symbol related to the previous error)")]
         [InlineData("class A { public static A operator +(A a, A b, A c) { return a; } public static A operator !(A a, A b) { return a; } public static A operator *(A a) { return a; } public static implicit operator int(A a, A b) { return 0; } }",
