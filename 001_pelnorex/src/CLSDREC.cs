@@ -700,7 +700,7 @@ namespace Pelnorex
                             {
                                 compiler.Error(right, CSCERRID.ERR_DottedTypeNameNotFoundInAgg, new ErrArg(right.Name), new ErrArg(left));
                             }
-                            CheckNestedAccess(sym, ctx, right);
+                            sym = CheckNestedAccess(sym, ctx, right);
                         }
                         else
                         {
@@ -959,8 +959,7 @@ namespace Pelnorex
                 SYM nested = LookupNested(agg.GetThisType(), name, args, node);
                 if (nested != null)
                 {
-                    CheckNestedAccess(nested, ctx, node);
-                    return nested;
+                    return CheckNestedAccess(nested, ctx, node);
                 }
             }
             // An inaccessible type of another assembly is taken (and reported) only when no other is found.
@@ -1064,15 +1063,15 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// CS0122 for a nested type that cannot be named from ctx (its outer types were checked
-        /// when they were bound). Inside a type whose bases are not known yet, protected is allowed.
+        /// CS0122 (and the error type) for a nested type that cannot be named from ctx (its outer types
+        /// were checked when they were bound). Inside a type whose bases are not known yet, protected is allowed.
         /// </summary>
-        private void CheckNestedAccess(SYM sym, PARENTSYM ctx, BASENODE errNode)
+        private SYM CheckNestedAccess(SYM sym, PARENTSYM ctx, BASENODE errNode)
         {
             AGGSYM nested = sym is AGGTYPESYM ? (sym as AGGTYPESYM).GetAggregate() : null;
             if (nested == null || nested.Access == ACCESS.PUBLIC || !nested.IsNested)
             {
-                return;
+                return sym;
             }
             bool inside = false, derived = false, assembly = nested.IsSource || nested.InternalsVisibleTo(UAIDConstants.Primary);
             for (DECLSYM decl = DeclOf(ctx); decl != null; decl = decl.ParentDeclSym)
@@ -1085,7 +1084,9 @@ namespace Pelnorex
                 || nested.Access == ACCESS.INTERNALPROTECTED && assembly))
             {
                 compiler.Error(errNode, CSCERRID.ERR_BadAccess, new ErrArg(sym));
+                return SymMgr.GetErrorSym();
             }
+            return sym;
         }
 
         /// <summary>

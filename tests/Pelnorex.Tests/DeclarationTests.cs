@@ -96,6 +96,8 @@ namespace Pelnorex.Tests
             "d.cs(1,92): error CS0277: 'C' does not implement the interface member 'I.P.set'; 'C.P.set' is not public\nd.cs(1,43): (Location of the symbol related to the previous error)\n"
             + "d.cs(1,28): (Location of the symbol related to the previous error)")]
         [InlineData("class A { private int x; } class B : A { void N() { x = 1; } }", "d.cs(1,53): error CS0122: 'A.x' is not accessible because of its protection level")]
+        [InlineData("class A { class N { } } class C { A.N n; } class B : A { N m; }",
+            "d.cs(1,37): error CS0122: 'A.N' is not accessible because of its protection level\nd.cs(1,58): error CS0122: 'A.N' is not accessible because of its protection level")]
         [InlineData("class A { int x = this.y; int y; }", "d.cs(1,19): error CS0027: The keyword 'this' cannot be used here")]
         [InlineData("class A { static A() : base() { } }", "d.cs(1,24): error CS0514: 'A.A()': a static constructor cannot call a 'this' or 'base' constructor")]
         [InlineData("interface I : J { } interface J : I { }", "d.cs(1,35): error CS0529: The inherited interface 'I' makes the interface hierarchy of 'J' circular\nd.cs(1,31): (Location of the symbol related to the previous error)\nd.cs(1,11): (Location of the symbol related to the previous error)")]
