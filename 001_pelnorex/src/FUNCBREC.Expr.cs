@@ -1246,6 +1246,11 @@ namespace Pelnorex
                 {
                     return BindEventAccessorCall(node, lhs as EXPREVENT, rhs, kind == EXPRKIND.ADD);
                 }
+                rhs = MustConvert(rhs, lhs.TypeSym, node);
+                if (!rhs.IsOK)
+                {
+                    return rhs;
+                }
             }
             if (!CheckLvalue(lhs, false, node.Operand1))
             {
