@@ -805,7 +805,7 @@ namespace Pelnorex
         {
             if (args.Count != 1)
             {
-                compiler.Error(tree, CSCERRID.ERR_BadDelArgCount, new ErrArg(delType), new ErrArg(args.Count));
+                compiler.Error(tree, CSCERRID.ERR_MethodNameExpected);
                 return NewError(tree);
             }
             EXPR arg = args[0];
