@@ -362,6 +362,11 @@ namespace Pelnorex
                 {
                     return ReportArity(nameNode, methods.First.Sym as METHSYM);
                 }
+                if (set.Syms.Count == 0 && compiler.ClsDeclRec.ReportOtherArity(nameNode, arity, a =>
+                    { MemberSet t = LookupMembers(type, name, a.Count, SYMBMASK.AGGSYM, null); return t.Syms.Count > 0 ? (t.First.Sym as AGGSYM).GetThisType() : null; }))
+                {
+                    return NewError(dot);
+                }
                 if (set.Syms.Count == 0)
                 {
                     return ReportNotFound(nameNode, type, set, name);

@@ -85,6 +85,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { long l = 0; int.TryParse(\"1\", out l); }", "(5,35): error CS1502|(5,49): error CS1503")]
         [InlineData("event EventHandler E; void T() { E += 5; }", "(5,36): error CS0029")]
         [InlineData("static void T() { Action a = new Action(); }", "(5,30): error CS0149")]
+        [InlineData("class G<T> { public class In { public static int X; } } static int T() { return G<int>.In<int>.X; }", "(5,88): error CS0308")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
