@@ -178,9 +178,10 @@ namespace Pelnorex
             {
                 return !a.IsExpanded;
             }
-            if (a.IsExpanded)
+            int na = TypeArray.Size(a.MethPropWithInst.MethPropSym.ParameterTypes), nb = TypeArray.Size(b.MethPropWithInst.MethPropSym.ParameterTypes);
+            if (a.IsExpanded && na != nb)
             {
-                return TypeArray.Size(a.MethPropWithInst.MethPropSym.ParameterTypes) > TypeArray.Size(b.MethPropWithInst.MethPropSym.ParameterTypes);
+                return na > nb;
             }
             return MoreSpecific(a.MethPropWithInst.MethPropSym.ParameterTypes, b.MethPropWithInst.MethPropSym.ParameterTypes) == 1;
         }
