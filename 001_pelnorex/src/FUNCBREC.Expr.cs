@@ -510,6 +510,11 @@ namespace Pelnorex
                 {
                     call.Flags |= EXPRFLAG.BASECALL;
                 }
+                // A method called on a struct field (not a readonly copy) gets its address and may assign it.
+                for (EXPRFIELD o = obj as EXPRFIELD; o != null && o.TypeSym.IsValueType() && (!o.FieldWithType.FieldSym.IsReadOnly || CanAssignReadonly(o)); o = o.ObjectExpr as EXPRFIELD)
+                {
+                    o.FieldWithType.FieldSym.IsAssigned = true;
+                }
                 call.ObjectExpr = obj;
             }
             call.ArgumentsExpr = args == null ? null : MakeList(args);

@@ -98,6 +98,8 @@ namespace Pelnorex.Tests
         [InlineData("class A { private int x; } class B : A { void N() { x = 1; } }", "d.cs(1,53): error CS0122: 'A.x' is not accessible because of its protection level")]
         [InlineData("class A { class N { } } class C { A.N n; } class B : A { N m; }",
             "d.cs(1,37): error CS0122: 'A.N' is not accessible because of its protection level\nd.cs(1,58): error CS0122: 'A.N' is not accessible because of its protection level")]
+        [InlineData("struct C { public int v; public void Inc() { v++; } } class H { C b; C p; public int M() { b.Inc(); return p.v; } }",
+            "d.cs(1,72): warning CS0649: The field 'H.p' is never assigned and always keeps its default value")]
         [InlineData("class A { int x = this.y; int y; }", "d.cs(1,19): error CS0027: The keyword 'this' cannot be used here")]
         [InlineData("class A { static A() : base() { } }", "d.cs(1,24): error CS0514: 'A.A()': a static constructor cannot call a 'this' or 'base' constructor")]
         [InlineData("interface I : J { } interface J : I { }", "d.cs(1,35): error CS0529: The inherited interface 'I' makes the interface hierarchy of 'J' circular\nd.cs(1,31): (Location of the symbol related to the previous error)\nd.cs(1,11): (Location of the symbol related to the previous error)")]
