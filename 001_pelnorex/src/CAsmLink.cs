@@ -79,8 +79,8 @@ namespace Pelnorex
             }
             if (!attrs.DelaySign && attrs.KeyBlob != null && (attrs.KeyBlob.Length == 0 || attrs.KeyBlob[0] != 0x07))
             {
-                Error(ALERRID.ERR_NeedPrivateKey, attrs.KeyFile);
-                return false;
+                controller.Compiler.Error(CSCERRID.ERR_CryptoFailed, new ErrArg(assemblyBuilderEx.FileInfo != null ? assemblyBuilderEx.FileInfo.Name : attrs.KeyFile),
+                    new ErrArg(string.Format(CResources.GetString(errorInfo.GetResourceNumber(ALERRID.ERR_NeedPrivateKey)), attrs.KeyFile)));
             }
             return true;
         }
