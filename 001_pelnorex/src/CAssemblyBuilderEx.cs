@@ -75,7 +75,7 @@ namespace Pelnorex
                 AssemblyName = new AssemblyName(name);
                 if (initialAttrs != null)
                 {
-                    if (options != null && !SetSigningOptions(options, initialAttrs, out excp))
+                    if (options != null && (!SetSigningOptions(options, initialAttrs, out excp) || options.KeyFile == null && (excp = initialAttrs.KeyFileError) != null))
                     {
                         controller.Compiler.Error(CSCERRID.ERR_CryptoFailed, new ErrArg(fi != null ? fi.Name : name), new ErrArg(excp.Message));
                     }

@@ -30,6 +30,7 @@ namespace Pelnorex
         internal string KeyFile;
         internal string KeyName;
         internal byte[] KeyBlob;
+        internal Exception KeyFileError;   // an unreadable AssemblyKeyFile, reported as CS1548 when signing
 
         /// <summary>
         /// Which identity value an attribute of this type carries, or None.

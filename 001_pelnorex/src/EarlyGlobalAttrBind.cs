@@ -125,10 +125,10 @@ namespace Pelnorex
 					case CAssemblyInitialAttributes.Kind.KeyFile:
 						if (constExpr != null && constExpr.ConstVal != null && constExpr.ConstVal.IsString)
 						{
-							succeeded = assemblyInitialAttributes.SetKeyFile(constExpr.ConstVal.GetString(), out exception);
-							if (!succeeded)
+							succeeded = true;
+							if (!assemblyInitialAttributes.SetKeyFile(constExpr.ConstVal.GetString(), out exception))
 							{
-								errorNode = constExpr.TreeNode;
+								assemblyInitialAttributes.KeyFileError = exception;
 							}
 						}
 						break;

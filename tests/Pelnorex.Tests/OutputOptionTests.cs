@@ -204,6 +204,8 @@ namespace Pelnorex.Tests
         [InlineData("/win32res:r.txt", "error CS1583")]
         [InlineData("/win32icon:none.ico", "error CS1719")]
         [InlineData("/keyfile:none.snk", "error CS1548")]
+        [InlineData("/keyfile:pub.snk", "error CS1548")]
+        [InlineData("k.cs", "error CS1548")]
         [InlineData("/addmodule:r.txt", "error CS0009")]
         [InlineData("/addmodule:lib.dll", "error CS1542")]
         [InlineData("/moduleassemblyname:a", "error CS0734")]
@@ -215,6 +217,8 @@ namespace Pelnorex.Tests
                 run.Write("r.txt", "text");
                 run.Write("x.res", "");
                 run.Write("x.ico", "");
+                run.Write("pub.snk", "\u0006\u0002\0\0\0\u0024\0\0RSA1");
+                run.Write("k.cs", "[assembly: System.Reflection.AssemblyKeyFile(\"none.snk\")]");
                 run.Compile("/nologo", "/t:library", "/out:lib.dll", "p.cs");
                 string[] args = ("/nologo " + options + " p.cs").Split(' ');
                 Assert.Contains(expected, run.Compile(args));
