@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -361,6 +362,14 @@ namespace Pelnorex
                 return;
             }
             customAttributeList.Add(attributeTypeSym);
+            if (compiler.CheckForCLS && compiler.AllowCLSErrors() && sym != null && (sym.IsGLOBALATTRSYM || sym.HasExternalAccess() && compiler.CheckSymForCLS(sym, false)))
+            {
+                EXPR array = Items((ctorExpr as EXPRCALL).ArgumentsExpr).Concat(Items(namedArgumentsExpr).Select(n => n.AsBIN.Operand2)).FirstOrDefault(a => StripCasts(a).TypeSym.IsARRAYSYM);
+                if (array != null)
+                {
+                    compiler.Error(StripCasts(array).TreeNode ?? attrNode, CSCERRID.WRN_CLS_ArrayArgumentToAttribute);
+                }
+            }
             SYM owner = sym;
             while (owner != null && !owner.IsAGGSYM)
             {

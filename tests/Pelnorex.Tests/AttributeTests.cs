@@ -158,6 +158,7 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public void M(int[][] x) { } public void M(int[] x) { } public void M(long x) { }", "(5,42): warning CS3007")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
         [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public T(int[] a) { } }", "(5,14): warning CS3015")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public int[] P; } [T(P = new int[] { 1 })] public void M() { }", "(5,65): warning CS3016")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
         [InlineData("", "[Obsolete] class O { } class D : O { }", "(5,34): warning CS0612")]
         public void AttributeRuleIsReported(string header, string member, string expected)
