@@ -133,8 +133,12 @@ namespace Pelnorex
                         }
                         if (!methodSym.IsUserCallable() || methodSym.Name == null || methodSym.IsCtor || methodSym.IsDtor)
                         {
-                            // No conditional attributes on accessors, iterators or special methods.
-                            compiler.Error(attrNode, CSCERRID.ERR_ConditionalOnSpecialMethod, new ErrArg(methodSym));
+                            // No conditional attributes on accessors, iterators or special methods; a
+                            // constructor is no valid target at all (CS0592 in the late pass).
+                            if (!methodSym.IsCtor)
+                            {
+                                compiler.Error(attrNode, CSCERRID.ERR_ConditionalOnSpecialMethod, new ErrArg(methodSym));
+                            }
                             break;
                         }
                         if (methodSym.IsOverride)

@@ -136,6 +136,7 @@ using System.Diagnostics;
         [InlineData("", "[Obsolete, Obsolete] void M() { }", "(5,12): error CS0579")]
         [InlineData("", "[AttributeUsage(AttributeTargets.All)] class N { }", "(5,2): error CS0641")]
         [InlineData("", "[Conditional(\"X\")] int M() { return 0; }", "(5,2): error CS0578")]
+        [InlineData("", "[Conditional(\"X\")] public C() { }", "(5,2): error CS0592")]
         [InlineData("", "interface I { void M(); } class K : I { [Conditional(\"X\")] public void M() { } }", "(5,72): error CS0629")]
         [InlineData("", "[IndexerName(\"a b\")] int this[int i] { get { return i; } }", "(5,14): error CS0633")]
         [InlineData("", "[DllImport(\"libc\")] void M() { }", "(5,2): error CS0601")]
