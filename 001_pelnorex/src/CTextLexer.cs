@@ -514,7 +514,7 @@ namespace Pelnorex
                     Transition();
                     break;
                 default:
-                    if (!skipping) ActiveDirective(word, hash);
+                    if (!skipping || word == "region" || word == "endregion") ActiveDirective(word, hash);
                     break;
             }
             SkipLine();
@@ -540,7 +540,7 @@ namespace Pelnorex
                     EndDirective(CSCERRID.ERR_EndOfPPLineExpected);
                     return;
                 case "region":
-                    cc = new CCREC { Flags = CCStateFlags.REGION, PreviousRec = cc };
+                    cc = new CCREC { Flags = CCStateFlags.REGION | (Skipping ? CCStateFlags.SKIP : 0), PreviousRec = cc };
                     data.RegionStartList.Add(line);
                     return;
                 case "endregion":

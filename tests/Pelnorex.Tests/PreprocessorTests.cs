@@ -41,6 +41,7 @@ namespace Pelnorex.Tests
         [Theory]
         [InlineData("#if A\nclass C { }\n", "error CS1027:")]
         [InlineData("class C { }\n#define B\n", "error CS1032:")]
+        [InlineData("#if false\n#region\n#endif\n#endregion\nclass C { }\n", "p.cs(3,1): error CS1038:")]
         [InlineData("#error stop\nclass C { }\n", "p.cs(1,1): error CS1029:")]
         [InlineData("class C { string s = \"open\n; }\n", "error CS1010:")]
         [InlineData("class C { int i = 99999999999999999999; }\n", "error CS1021:")]
