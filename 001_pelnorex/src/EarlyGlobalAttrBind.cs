@@ -102,6 +102,11 @@ namespace Pelnorex
 						if (constExpr != null && constExpr.ConstVal != null && constExpr.ConstVal.IsString)
 						{
 							succeeded = assemblyInitialAttributes.SetCulture(constExpr.ConstVal.GetString(), out exception);
+							if (succeeded && !string.IsNullOrEmpty(assemblyInitialAttributes.Culture) && compiler.GetManifestOutFile() != null && compiler.GetManifestOutFile().IsExe)
+							{
+								succeeded = false;
+								exception = new Exception(CResources.GetString(ResNo.ALSTR_ExeHasCulture));
+							}
 							if (succeeded)
 							{
 								attr.Emitted = true;
