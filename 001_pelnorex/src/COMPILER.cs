@@ -1285,21 +1285,14 @@ namespace Pelnorex
                             e = sym as TYPESYM;
 
                             // Ranks are printed from the outermost array inward after the element
-                            // name. Rank 1 prints "[]" and rank 3 prints "[*,*,*]". So an array of
-                            // rank-2 arrays of int shows as "int[][*,*]".
+                            // name, as in C#: rank 3 prints "[,,]", and an array of rank-2 arrays of
+                            // int shows as "int[][,]".
                             while (e != null && e.IsARRAYSYM)
                             {
-                                int rank = (e as ARRAYSYM).Rank;
                                 ErrAppendChar('[');
-                                if (rank > 1)
-                                {
-                                    ErrAppendChar('*');
-                                }
-
-                                for (int i = rank; 1 < i; --i)
+                                for (int i = (e as ARRAYSYM).Rank; 1 < i; --i)
                                 {
                                     ErrAppendChar(',');
-                                    ErrAppendChar('*');
                                 }
                                 ErrAppendChar(']');
                                 e = (e as ARRAYSYM).ElementTypeSym;

@@ -103,6 +103,7 @@ namespace Pelnorex.Tests
         [InlineData("class A { public int P { public get { return 0; } set { } } }", "d.cs(1,33): error CS0273: The accessibility of the 'A.P.get' accessor must be more restrictive than that of the property or indexer 'A.P'")]
         [InlineData("class A { public int P { protected get { return 0; } } }", "d.cs(1,36): error CS0276: 'A.P': accessor accessibility modifiers are only allowed when the property or indexer has both a get and a set accessor")]
         [InlineData("class Item { int this[int i] { get { return i; } } }", "d.cs(1,18): error CS0542: 'Item.this[int]': a member cannot have the name of its enclosing type")]
+        [InlineData("class Item { int this[int[,] i] { get { return 0; } } }", "d.cs(1,18): error CS0542: 'Item.this[int[,]]': a member cannot have the name of its enclosing type")]
         [InlineData("class A { } class B { } class H<T, U, V> where T : A where U : B where V : T, U { }",
             "d.cs(1,39): error CS0455: The type parameter 'V' inherits the conflicting constraints 'B' and 'A'\nd.cs(1,19): (Location of the symbol related to the previous error)\nd.cs(1,7): (Location of the symbol related to the previous error)")]
         public void DeclarationErrorsAreReported(string source, string expected)
