@@ -3610,7 +3610,8 @@ namespace Pelnorex
                 {
                     METHPROPSYM prev = other as METHPROPSYM;
                     int collision = prev != null && prev.Kind == mp.Kind && prev.Name == mp.Name && prev.HasExternalAccess() && !(prev.HasCLSAttribute && !prev.IsCLS)
-                        && !(prev.IsMETHSYM && (prev as METHSYM).IsAnyAccessor) ? ClsOverloadCollision(prev.ParameterTypes, mp.ParameterTypes) : 0;
+                        && !(prev.IsMETHSYM && (prev as METHSYM).IsAnyAccessor) ? ClsOverloadCollision(prev.IsMETHSYM && TypeArray.Size((prev as METHSYM).TypeVariables) == TypeArray.Size((mp as METHSYM).TypeVariables)
+                        ? SymMgr.SubstTypeArray(prev.ParameterTypes, (TypeArray)null, (mp as METHSYM).TypeVariables) : prev.ParameterTypes, mp.ParameterTypes) : 0;
                     if (collision != 0)
                     {
                         compiler.Error(ErrNodeOf(sym), collision == 1 ? CSCERRID.WRN_CLS_OverloadRefOut : CSCERRID.WRN_CLS_OverloadUnnamed, new ErrArg(sym));

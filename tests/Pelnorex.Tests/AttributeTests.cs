@@ -157,6 +157,7 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "[CLSCompliant(false)] public class N { } public class G<T> where T : N { }", "(5,55): warning CS3024")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void M(ref int x) { } public void M(int x) { } public void N(int[,] y) { }", "(5,42): warning CS3006")]
         [InlineData("[assembly: CLSCompliant(true)]", "public void M(int[][] x) { } public void M(int[] x) { } public void M(long x) { }", "(5,42): warning CS3007")]
+        [InlineData("[assembly: CLSCompliant(true)]", "public void M<T>(T[] x) { } public void M<T>(T[,] x) { }", "(5,41): warning CS3006")]
         [InlineData("[assembly: System.Reflection.AssemblyCulture(\"fr\")]", "", "(2,46): error CS0647")]
         [InlineData("", "[CLSCompliant(true)] public void M() { }", "(5,34): warning CS3014")]
         [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public T(int[] a) { } }", "(5,14): warning CS3015")]
