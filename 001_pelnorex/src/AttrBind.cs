@@ -362,7 +362,9 @@ namespace Pelnorex
                 return;
             }
             customAttributeList.Add(attributeTypeSym);
-            if (compiler.CheckForCLS && compiler.AllowCLSErrors() && sym != null && (sym.IsGLOBALATTRSYM || sym.HasExternalAccess() && compiler.CheckSymForCLS(sym, false)))
+            METHSYM delegateMember = sym as METHSYM;   // the parameters of a delegate's Invoke are warned about once
+            if (compiler.CheckForCLS && compiler.AllowCLSErrors() && sym != null && (sym.IsGLOBALATTRSYM || sym.HasExternalAccess() && compiler.CheckSymForCLS(sym, false))
+                && !(delegateMember != null && delegateMember.ClassSym.IsDelegate && !delegateMember.IsInvoke))
             {
                 EXPR array = Items((ctorExpr as EXPRCALL).ArgumentsExpr).Concat(Items(namedArgumentsExpr).Select(n => n.AsBIN.Operand2)).FirstOrDefault(a => StripCasts(a).TypeSym.IsARRAYSYM);
                 if (array != null)
