@@ -532,7 +532,7 @@ namespace Pelnorex
                 for (SYM sym = FindMember(meth.Name, t.GetAggregate(), SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
                 {
                     METHSYM m = sym as METHSYM;
-                    if (m.IsOverride && TypeArray.Size(m.TypeVariables) == TypeArray.Size(meth.TypeVariables) && SymMgr.SubstTypeArray(m.ParameterTypes, t) == ps)
+                    if (m.IsOverride && TypeArray.Size(m.TypeVariables) == TypeArray.Size(meth.TypeVariables) && SymMgr.SubstTypeArray(m.ParameterTypes, new SubstContext(t, meth.TypeVariables, SubstTypeFlagsEnum.NormNone)) == ps)
                     {
                         return new MethWithInst(m, t, mwi.TypeArguments);
                     }

@@ -87,6 +87,11 @@ class P { static void Main() { V? a = new V(), n = null; a++; V? b = ++a; n--; V
         [InlineData("a type parameter casts to a type parameter bound by it", @"using System;
 class G<T, U> where U : T { public U N(T t) { return (U)t; } }
 class P { static void Main() { Console.Write(new G<object, string>().N(""s"") + new G<IComparable, int>().N(5)); } }", "s5")]
+        [InlineData("base.M(x) of a generic method reaches the override in the base class, also of an abstract one", @"using System;
+abstract class A { public abstract string M<T>(T x); }
+class B<U> : A { public override string M<T>(T x) { return ""B"" + x; } }
+class C : B<int> { public override string M<T>(T x) { return ""C"" + base.M(x); } }
+class P { static void Main() { Console.Write(new C().M(1)); } }", "CB1")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
