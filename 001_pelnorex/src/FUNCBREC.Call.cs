@@ -36,7 +36,7 @@ namespace Pelnorex
                         methArgs = InferTypeArgs(meth, swt.AggTypeSym, args);
                         if (methArgs == null)
                         {
-                            inferenceFailed = true;
+                            inferenceFailed |= meth.ParameterTypes.Count == args.Count || ExpandParams(meth, meth.ParameterTypes, args.Count) != null;
                             continue;
                         }
                     }

@@ -122,6 +122,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T<U>() where U : class { CNew<U> x = null; }", "(6,38): error CS0310")]
         [InlineData("static void T() { Pair(1, \"s\"); }", "(6,19): error CS0411")]
         [InlineData("static void T() { Make(); }", "(6,19): error CS0411")]
+        [InlineData("static void T() { Pair(1); }", "(6,19): error CS1501")]
         [InlineData("static void T() { Make<int, int>(); }", "(6,19): error CS0305")]
         [InlineData("static void T() { CRef x = null; G0<int> y = null; }", "(6,19): error CS0305|(6,34): error CS0308")]
         [InlineData("static void T() { \"s\".Ext(); }", "(6,23): error CS0453")]
