@@ -357,7 +357,8 @@ namespace Pelnorex
                 {
                     HoistLocals(sym as SCOPESYM, ic);
                 }
-                else if (local != null && !local.IsThis && !local.IsConst && (!IsCaptured(local) || local.LocSlotInfo.IsParameter))
+                // (a temporary parameter belongs to a method made for a base call)
+                else if (local != null && !local.IsThis && !local.IsConst && (!IsCaptured(local) || local.LocSlotInfo.IsParameter) && !(local.LocSlotInfo.IsParameter && local.LocSlotInfo.IsTemporary))
                 {
                     ic.Fields[local] = NewFabricatedField(ic.Agg, "<" + (local.Name ?? "t") + ">5__" + ic.Fields.Count, local.TypeSym);
                     if (local.LocSlotInfo.IsParameter && methInfo.IteratorInfo.IsEnumerable)
