@@ -823,6 +823,7 @@ namespace Pelnorex
                         return expr;
                     }
                 case EXPRKIND.CALL:
+                case EXPRKIND.PROP:
                     ForEachChild(expr, e => Rewrite(e, frame), st => RewriteStmts(st, frame));
                     return frame.Host != null ? BaseCallHelper(expr) : expr;
                 case EXPRKIND.ANONMETH:
@@ -838,25 +839,48 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// A base method call moved into a display or iterator class would call the method
-        /// non-virtually on another object, which is not verifiable: it calls instead a private
-        /// method made in the class, &lt;&gt;n__N(args) { return base.M(args); }.
+        /// A base method call (or base property access) moved into a display or iterator class
+        /// would call the method non-virtually on another object, which is not verifiable: it calls
+        /// instead a private method made in the class, &lt;&gt;n__N(args) { return base.M(args); }.
         /// </summary>
         private EXPR BaseCallHelper(EXPR expr)
         {
             EXPRCALL call = expr as EXPRCALL;
-            if (call == null || (call.Flags & EXPRFLAG.BASECALL) == 0 || call.MethodWithInst.MethSym.IsCtor || parentAgg.IsStruct || TypeArray.Size(methSym.TypeVariables) > 0)
+            EXPRPROP prop = expr as EXPRPROP;
+            if (call == null && prop == null || (expr.Flags & EXPRFLAG.BASECALL) == 0 || call != null && call.MethodWithInst.MethSym.IsCtor || parentAgg.IsStruct || TypeArray.Size(methSym.TypeVariables) > 0)
             {
                 return expr;
             }
-            MethWithInst mwi = call.MethodWithInst;
+            if (prop != null)
+            {
+                foreach (MethWithType accessor in new MethWithType[] { prop.GetMethodWithType, prop.SetMethodWithType })
+                {
+                    if (accessor.Sym != null)
+                    {
+                        accessor.Set(BaseHelper(new MethWithInst(accessor.MethSym, accessor.AggTypeSym, null)), parentAgg.GetThisType());
+                    }
+                }
+                prop.Flags &= ~EXPRFLAG.BASECALL;
+                return prop;
+            }
+            METHSYM helper = BaseHelper(call.MethodWithInst);
+            if (helper != null)
+            {
+                call.MethodWithInst = new MethWithInst(helper, parentAgg.GetThisType(), null);
+                call.Flags &= ~EXPRFLAG.BASECALL;
+            }
+            return call;
+        }
+
+        private METHSYM BaseHelper(MethWithInst mwi)
+        {
             TypeArray ps = SymMgr.SubstTypeArray(mwi.MethSym.ParameterTypes, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments);
             if (ps.List.Exists(p => p.IsPARAMMODSYM))
             {
-                return expr;
+                return null;
             }
-            AGGTYPESYM thisType = parentAgg.GetThisType();
-            METHSYM helper = NewFabricatedMethod(parentAgg, "<>n__" + (++fabricatedCount), call.TypeSym, ps, false);
+            TYPESYM ret = SymMgr.SubstType(mwi.MethSym.ReturnTypeSym, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments);
+            METHSYM helper = NewFabricatedMethod(parentAgg, "<>n__" + (++fabricatedCount), ret, ps, false);
             helper.Access = ACCESS.PRIVATE;
             List<EXPR> args = new List<EXPR>();
             for (int i = 0; i < ps.Count; i++)
@@ -866,12 +890,10 @@ namespace Pelnorex
                 arg.LocSlotInfo.Index = i + 1;
                 args.Add(NewLocalExpr(arg, null));
             }
-            EXPR inner = BuildCall(null, mwi, NewLocalExpr(NewFabricatedThis(thisType), null), args, false);
+            EXPR inner = BuildCall(null, mwi, NewLocalExpr(NewFabricatedThis(parentAgg.GetThisType()), null), args, false);
             inner.Flags |= EXPRFLAG.BASECALL;
-            CompileFabricated(helper, call.TypeSym.IsVOIDSYM ? NewStmtExpr(inner, null) : IterReturn(inner, false, null), false);
-            call.MethodWithInst = new MethWithInst(helper, thisType, null);
-            call.Flags &= ~EXPRFLAG.BASECALL;
-            return call;
+            CompileFabricated(helper, ret.IsVOIDSYM ? NewStmtExpr(inner, null) : IterReturn(inner, false, null), false);
+            return helper;
         }
 
         /// <summary>

@@ -116,6 +116,10 @@ class P {
         [InlineData("", "Expression<Func<string, decimal, bool>> e = (s, d) => s == \"a\" && -d > 1m; Console.Write(((BinaryExpression)((BinaryExpression)e.Body).Left).Method.Name + \" \" + e + \" \" + e.Compile()(\"a\", -2m));", "op_Equality (s, d) => ((s == \"a\") AndAlso (-d > 1)) True")]
         [InlineData("class B { public virtual int V() { return 1; } public virtual IEnumerable<int> I() { yield return 2; } } class D : B { public override int V() { int k = 10; Func<int> f = () => base.V() + k; return f(); } public override IEnumerable<int> I() { foreach (int x in base.I()) yield return x * 3; } }",
             "Console.Write(new D().V() + \" \" + new D().I().First());", "11 6")]
+        [InlineData("class B { public virtual int P { get { return 1; } set { } } public virtual string this[int i] { get { return \"b\" + i; } } } class D : B { public override int P { get { return 5; } } public override string this[int i] { get { return \"d\"; } } public Func<string> F(int k) { return () => base.P++ + base[k]; } public IEnumerable<string> I() { yield return base[2]; } }",
+            "Console.Write(new D().F(3)() + new D().I().First());", "1b3b2")]
+        [InlineData("class B { public virtual int V(int i) { return i; } } class D : B { public override int V(int i) { return 0; } public IEnumerable<int> I() { int k = 4; yield return ((Func<int>)(() => base.V(k)))(); } }",
+            "Console.Write(new D().I().First());", "4")]
         [InlineData("class N { public string Name; } static class F { public static T Make<T>() where T : N, new() { T t = new T { Name = \"a\" }; t.Name += \"b\"; return t; } }", "Console.Write(F.Make<N>().Name);", "ab")]
         [InlineData("static class I { public static IEnumerable<bool> T(int lim) { Expression<Func<int, bool>> e = v => v < lim; yield return e.Compile()(5); } }", "Console.Write(I.T(10).First());", "True")]
         [InlineData("interface IE { int Id { get; set; } } struct S : IE { public int Id { get; set; } } static class B { public static void Bump<T>(T[] a) where T : IE { a[0].Id++; a[0].Id += 2; } }", "S[] s = new S[1]; B.Bump(s); Console.Write(s[0].Id);", "3")]
