@@ -847,7 +847,7 @@ namespace Pelnorex
         {
             EXPRCALL call = expr as EXPRCALL;
             EXPRPROP prop = expr as EXPRPROP;
-            if (call == null && prop == null || (expr.Flags & EXPRFLAG.BASECALL) == 0 || call != null && call.MethodWithInst.MethSym.IsCtor || parentAgg.IsStruct || TypeArray.Size(methSym.TypeVariables) > 0)
+            if (call == null && prop == null || (expr.Flags & EXPRFLAG.BASECALL) == 0 || call != null && call.MethodWithInst.MethSym.IsCtor || parentAgg.IsStruct)
             {
                 return expr;
             }
@@ -857,22 +857,23 @@ namespace Pelnorex
                 {
                     if (accessor.Sym != null)
                     {
-                        accessor.Set(BaseHelper(new MethWithInst(accessor.MethSym, accessor.AggTypeSym, null)), parentAgg.GetThisType());
+                        accessor.Set(BaseHelper(new MethWithInst(accessor.MethSym, accessor.AggTypeSym, null), BSYMMGR.EmptyTypeArray), parentAgg.GetThisType());
                     }
                 }
                 prop.Flags &= ~EXPRFLAG.BASECALL;
                 return prop;
             }
-            METHSYM helper = BaseHelper(call.MethodWithInst);
+            // generic in the method's type parameters, which the call may use
+            METHSYM helper = BaseHelper(call.MethodWithInst, methSym.TypeVariables ?? BSYMMGR.EmptyTypeArray);
             if (helper != null)
             {
-                call.MethodWithInst = new MethWithInst(helper, parentAgg.GetThisType(), null);
+                call.MethodWithInst = new MethWithInst(helper, parentAgg.GetThisType(), helper.TypeVariables);
                 call.Flags &= ~EXPRFLAG.BASECALL;
             }
             return call;
         }
 
-        private METHSYM BaseHelper(MethWithInst mwi)
+        private METHSYM BaseHelper(MethWithInst mwi, TypeArray typeVars)
         {
             TypeArray ps = SymMgr.SubstTypeArray(mwi.MethSym.ParameterTypes, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments);
             if (ps.List.Exists(p => p.IsPARAMMODSYM))
@@ -882,6 +883,7 @@ namespace Pelnorex
             TYPESYM ret = SymMgr.SubstType(mwi.MethSym.ReturnTypeSym, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments);
             METHSYM helper = NewFabricatedMethod(parentAgg, "<>n__" + (++fabricatedCount), ret, ps, false);
             helper.Access = ACCESS.PRIVATE;
+            helper.TypeVariables = typeVars;
             List<EXPR> args = new List<EXPR>();
             for (int i = 0; i < ps.Count; i++)
             {
