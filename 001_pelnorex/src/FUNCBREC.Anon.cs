@@ -865,21 +865,14 @@ namespace Pelnorex
             }
             // generic in the method's type parameters, which the call may use
             METHSYM helper = BaseHelper(call.MethodWithInst, methSym.TypeVariables ?? BSYMMGR.EmptyTypeArray);
-            if (helper != null)
-            {
-                call.MethodWithInst = new MethWithInst(helper, parentAgg.GetThisType(), helper.TypeVariables);
-                call.Flags &= ~EXPRFLAG.BASECALL;
-            }
+            call.MethodWithInst = new MethWithInst(helper, parentAgg.GetThisType(), helper.TypeVariables);
+            call.Flags &= ~EXPRFLAG.BASECALL;
             return call;
         }
 
         private METHSYM BaseHelper(MethWithInst mwi, TypeArray typeVars)
         {
             TypeArray ps = SymMgr.SubstTypeArray(mwi.MethSym.ParameterTypes, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments);
-            if (ps.List.Exists(p => p.IsPARAMMODSYM))
-            {
-                return null;
-            }
             TYPESYM ret = SymMgr.SubstType(mwi.MethSym.ReturnTypeSym, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments);
             METHSYM helper = NewFabricatedMethod(parentAgg, "<>n__" + (++fabricatedCount), ret, ps, false);
             helper.Access = ACCESS.PRIVATE;
@@ -887,10 +880,12 @@ namespace Pelnorex
             List<EXPR> args = new List<EXPR>();
             for (int i = 0; i < ps.Count; i++)
             {
-                LOCVARSYM arg = NewTempLocal(ps[i], TEMP_KIND.SHORTLIVED);
+                PARAMMODSYM mod = ps[i] as PARAMMODSYM;
+                LOCVARSYM arg = NewTempLocal(mod == null ? ps[i] : mod.ParamTypeSym, TEMP_KIND.SHORTLIVED);
                 arg.LocSlotInfo.IsParameter = true;
+                arg.LocSlotInfo.IsReferenceParameter = mod != null;
                 arg.LocSlotInfo.Index = i + 1;
-                args.Add(NewLocalExpr(arg, null));
+                args.Add(mod == null ? NewLocalExpr(arg, null) : NewBinop(EXPRKIND.ADDR, mod, NewLocalExpr(arg, null), null, null));
             }
             EXPR inner = BuildCall(null, mwi, NewLocalExpr(NewFabricatedThis(parentAgg.GetThisType()), null), args, false);
             inner.Flags |= EXPRFLAG.BASECALL;

@@ -122,6 +122,8 @@ class P {
             "Console.Write(new D().I().First());", "4")]
         [InlineData("class B { public virtual string G<T>(T t, int i) { return \"b\" + t + i; } } class D : B { public override string G<T>(T t, int i) { return \"\"; } public Func<string> F<T>(T t) { int k = 2; return () => base.G(t, k); } public IEnumerable<string> I<T>(T t) { yield return base.G(t, 3); } }",
             "Console.Write(new D().F('c')() + new D().I(1.5).First());", "bc2b1.53")]
+        [InlineData("class B { public virtual void M(ref int i, out string s) { i++; s = \"b\"; } } class D : B { public override void M(ref int i, out string s) { s = \"\"; } public Func<string> F(int k) { return () => { string s; base.M(ref k, out s); return s + k; }; } }",
+            "Console.Write(new D().F(1)());", "b2")]
         [InlineData("class N { public string Name; } static class F { public static T Make<T>() where T : N, new() { T t = new T { Name = \"a\" }; t.Name += \"b\"; return t; } }", "Console.Write(F.Make<N>().Name);", "ab")]
         [InlineData("static class I { public static IEnumerable<bool> T(int lim) { Expression<Func<int, bool>> e = v => v < lim; yield return e.Compile()(5); } }", "Console.Write(I.T(10).First());", "True")]
         [InlineData("interface IE { int Id { get; set; } } struct S : IE { public int Id { get; set; } } static class B { public static void Bump<T>(T[] a) where T : IE { a[0].Id++; a[0].Id += 2; } }", "S[] s = new S[1]; B.Bump(s); Console.Write(s[0].Id);", "3")]
