@@ -166,7 +166,7 @@ namespace Pelnorex
         {
             internal AGGSYM Agg;
             internal AGGTYPESYM Type;
-            internal MEMBVARSYM State, Current, Disposing, This;
+            internal MEMBVARSYM State, Current, Disposing, This, InitialThis;
             internal readonly Dictionary<LOCVARSYM, MEMBVARSYM> Fields = new Dictionary<LOCVARSYM, MEMBVARSYM>();
             internal readonly Dictionary<LOCVARSYM, MEMBVARSYM> Initial = new Dictionary<LOCVARSYM, MEMBVARSYM>();
             internal LOCVARSYM Self, Suspended;
@@ -224,6 +224,8 @@ namespace Pelnorex
             if (thisPointer != null)
             {
                 ic.This = NewFabricatedField(ic.Agg, "<>4__this", thisPointer.TypeSym);
+                // a struct's this is a value each enumerator starts from afresh, like a parameter
+                ic.InitialThis = ii.IsEnumerable && thisPointer.TypeSym.IsValueType() ? NewFabricatedField(ic.Agg, "<>3__this", thisPointer.TypeSym) : null;
             }
             HoistLocals(outerScope, ic);
             foreach (Display d in displays.Values)
@@ -296,7 +298,7 @@ namespace Pelnorex
                 get.Add(NewStmtExpr(Assign(NewLocalExpr(copy, null), NewIterator(ic, 0)), null));
                 if (ic.This != null)
                 {
-                    get.Add(NewStmtExpr(Assign(FieldOf(NewLocalExpr(copy, null), ic.This, ic.Type), IterField(ic, ic.This)), null));
+                    get.Add(NewStmtExpr(Assign(FieldOf(NewLocalExpr(copy, null), ic.This, ic.Type), IterField(ic, ic.InitialThis ?? ic.This)), null));
                 }
                 foreach (KeyValuePair<LOCVARSYM, MEMBVARSYM> pair in ic.Initial)
                 {
@@ -321,6 +323,10 @@ namespace Pelnorex
             if (ic.This != null)
             {
                 create.Add(NewStmtExpr(Assign(FieldOf(NewLocalExpr(iter, null), ic.This, ic.Type), NewLocalExpr(thisPointer, null)), null));
+                if (ic.InitialThis != null)
+                {
+                    create.Add(NewStmtExpr(Assign(FieldOf(NewLocalExpr(iter, null), ic.InitialThis, ic.Type), NewLocalExpr(thisPointer, null)), null));
+                }
             }
             foreach (KeyValuePair<LOCVARSYM, MEMBVARSYM> pair in ic.Fields)
             {

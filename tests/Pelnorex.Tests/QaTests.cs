@@ -92,6 +92,9 @@ abstract class A { public abstract string M<T>(T x); }
 class B<U> : A { public override string M<T>(T x) { return ""B"" + x; } }
 class C : B<int> { public override string M<T>(T x) { return ""C"" + base.M(x); } }
 class P { static void Main() { Console.Write(new C().M(1)); } }", "CB1")]
+        [InlineData("each enumeration of a struct's iterator starts from the struct value it was made with", @"using System; using System.Collections.Generic;
+struct S { int n; public IEnumerable<int> I() { n++; yield return n; } }
+class P { static void Main() { IEnumerable<int> e = new S().I(); foreach (int x in e) Console.Write(x); foreach (int x in e) Console.Write(x); } }", "11")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
