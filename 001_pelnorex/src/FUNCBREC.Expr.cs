@@ -1176,12 +1176,13 @@ namespace Pelnorex
                 case EXPRKIND.ARRINDEX:
                     {
                         EXPRBINOP index = lhs as EXPRBINOP;
+                        EXPR array = SaveValue(index.Operand1, stores);
                         List<EXPR> indexes = ListToArray(index.Operand2);
                         for (int i = 0; i < indexes.Count; i++)
                         {
                             indexes[i] = SaveValue(indexes[i], stores);
                         }
-                        return NewBinop(EXPRKIND.ARRINDEX, lhs.TypeSym, SaveValue(index.Operand1, stores), MakeList(indexes), lhs.TreeNode);
+                        return NewBinop(EXPRKIND.ARRINDEX, lhs.TypeSym, array, MakeList(indexes), lhs.TreeNode);
                     }
                 case EXPRKIND.PROP:
                     {

@@ -87,6 +87,9 @@ class P { static void Main() { V? a = new V(), n = null; a++; V? b = ++a; n--; V
         [InlineData("a type parameter casts to a type parameter bound by it", @"using System;
 class G<T, U> where U : T { public U N(T t) { return (U)t; } }
 class P { static void Main() { Console.Write(new G<object, string>().N(""s"") + new G<IComparable, int>().N(5)); } }", "s5")]
+        [InlineData("a compound assignment or ++ on an array element evaluates the array before the index", @"using System;
+class P { static int[] a = new int[2]; static int[] A() { Console.Write(""A""); return a; } static int I() { Console.Write(""I""); return 1; }
+static void Main() { A()[I()] += 2; A()[I()]++; Console.Write(a[1]); } }", "AIAI3")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
