@@ -682,6 +682,7 @@ namespace Pelnorex
                     return t;
                 }
             }
+            compiler.EnsureState(ats, AggStateEnum.Prepared);
             TypeArray ifaces = ats.GetIfacesAll();
             AGGTYPESYM result = null;
             for (int i = 0; i < TypeArray.Size(ifaces); i++)

@@ -90,6 +90,8 @@ class P { static void Main() { Console.Write(new G<object, string>().N(""s"") + 
         [InlineData("a compound assignment or ++ on an array element evaluates the array before the index", @"using System;
 class P { static int[] a = new int[2]; static int[] A() { Console.Write(""A""); return a; } static int I() { Console.Write(""I""); return 1; }
 static void Main() { A()[I()] += 2; A()[I()]++; Console.Write(a[1]); } }", "AIAI3")]
+        [InlineData("a from after group ... into infers its element type from the imported grouping interface", @"using System; using System.Linq;
+class P { static void Main() { foreach (var x in from e in new[] { 1, 2, 3, 4 } group e by e % 2 into g from f in g select g.Key + "":"" + f) Console.Write(x + "" ""); } }", "1:1 1:3 0:2 0:4 ")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
