@@ -619,9 +619,9 @@ namespace Pelnorex
             elemType = null;
             string getEnumName = compiler.NameManager.GetPredefinedName(PREDEFNAME.GETENUMERATOR);
             TYPESYM collType = coll.TypeSym;
-            if (!collType.IsInterfaceType())
+            MemberSet set = LookupMembers(collType, getEnumName, 0, SYMBMASK.METHSYM, collType);
+            if (!collType.IsInterfaceType() || set.Syms.Count == 1)
             {
-                MemberSet set = LookupMembers(collType, getEnumName, 0, SYMBMASK.METHSYM, collType);
                 foreach (SymWithType swt in set.Syms)
                 {
                     METHSYM m = swt.Sym as METHSYM;

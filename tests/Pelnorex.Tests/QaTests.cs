@@ -92,6 +92,8 @@ class P { static int[] a = new int[2]; static int[] A() { Console.Write(""A""); 
 static void Main() { A()[I()] += 2; A()[I()]++; Console.Write(a[1]); } }", "AIAI3")]
         [InlineData("a from after group ... into infers its element type from the imported grouping interface", @"using System; using System.Linq;
 class P { static void Main() { foreach (var x in from e in new[] { 1, 2, 3, 4 } group e by e % 2 into g from f in g select g.Key + "":"" + f) Console.Write(x + "" ""); } }", "1:1 1:3 0:2 0:4 ")]
+        [InlineData("foreach over an interface uses the GetEnumerator its member lookup finds (IDictionary gives DictionaryEntry)", @"using System; using System.Collections; using System.Collections.Generic;
+class P { static void Main() { IDictionary d = new Dictionary<string, int> { { ""a"", 1 } }; foreach (DictionaryEntry e in d) Console.Write(e.Key + ""="" + e.Value); } }", "a=1")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
