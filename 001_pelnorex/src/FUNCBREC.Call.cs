@@ -682,19 +682,22 @@ namespace Pelnorex
                     return t;
                 }
             }
-            compiler.EnsureState(ats, AggStateEnum.Prepared);
-            TypeArray ifaces = ats.GetIfacesAll();
             AGGTYPESYM result = null;
-            for (int i = 0; i < TypeArray.Size(ifaces); i++)
+            for (AGGTYPESYM t = ats; t != null; t = t.GetBaseClass())
             {
-                AGGTYPESYM iface = ifaces[i] as AGGTYPESYM;
-                if (iface != null && iface.GetAggregate() == agg)
+                compiler.EnsureState(t, AggStateEnum.Prepared);
+                TypeArray ifaces = t.GetIfacesAll();
+                for (int i = 0; i < TypeArray.Size(ifaces); i++)
                 {
-                    if (result != null && result != iface)
+                    AGGTYPESYM iface = ifaces[i] as AGGTYPESYM;
+                    if (iface != null && iface.GetAggregate() == agg)
                     {
-                        return null;
+                        if (result != null && result != iface)
+                        {
+                            return null;
+                        }
+                        result = iface;
                     }
-                    result = iface;
                 }
             }
             return result;

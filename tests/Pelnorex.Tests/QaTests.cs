@@ -94,6 +94,9 @@ static void Main() { A()[I()] += 2; A()[I()]++; Console.Write(a[1]); } }", "AIAI
 class P { static void Main() { foreach (var x in from e in new[] { 1, 2, 3, 4 } group e by e % 2 into g from f in g select g.Key + "":"" + f) Console.Write(x + "" ""); } }", "1:1 1:3 0:2 0:4 ")]
         [InlineData("foreach over an interface uses the GetEnumerator its member lookup finds (IDictionary gives DictionaryEntry)", @"using System; using System.Collections; using System.Collections.Generic;
 class P { static void Main() { IDictionary d = new Dictionary<string, int> { { ""a"", 1 } }; foreach (DictionaryEntry e in d) Console.Write(e.Key + ""="" + e.Value); } }", "a=1")]
+        [InlineData("type inference finds a generic interface a base class implements (LINQ on a class derived from List<T>)", @"using System; using System.Linq; using System.Collections.Generic;
+class Names : List<string> { }
+class P { static void Main() { Names n = new Names { ""ab"", ""c"" }; Console.Write(n.Sum(s => s.Length) + n.Select(s => s + ""!"").First()); } }", "3ab!")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
