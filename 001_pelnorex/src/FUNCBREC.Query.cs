@@ -234,15 +234,9 @@ namespace Pelnorex
             {
                 return (type as ARRAYSYM).ElementTypeSym;
             }
-            AGGTYPESYM ats = type as AGGTYPESYM;
-            if (ats == null)
-            {
-                return null;
-            }
-            List<TYPESYM> all = new List<TYPESYM> { ats };
-            all.AddRange(SymMgr.SubstTypeArray(ats.GetAggregate().AllInterfaces, ats).List);
-            TYPESYM found = all.Find(t => t.IsAGGTYPESYM && (t as AGGTYPESYM).IsPredefType(PREDEFTYPE.G_IENUMERABLE));
-            return found == null ? null : (found as AGGTYPESYM).TypeArguments[0];
+            AGGSYM enumerable = compiler.GetOptPredefAgg(PREDEFTYPE.G_IENUMERABLE, true);
+            AGGTYPESYM found = enumerable == null || !type.IsAGGTYPESYM ? null : FindInstance(type, enumerable);
+            return found == null ? null : found.TypeArguments[0];
         }
 
         private static string ClauseName(BASENODE clause)

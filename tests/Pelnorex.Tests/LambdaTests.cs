@@ -146,6 +146,7 @@ class P {
         [InlineData("static void F() { var a = new[] { 1u, 2 }; }", "(3,27): error CS0826:")]
         [InlineData("static void F() { var a = from x in new C() select x; }", "(3,45): error CS1936:")]
         [InlineData("static void F() { var a = from x in new int[0] select F; }", "(3,48): error CS1942:")]
+        [InlineData("class N : System.Collections.Generic.List<string> { } static void F() { var a = from s in new N() where s.Foo select s; }", "(3,107): error CS0117:")]
         [InlineData("static void F() { var a = from x in new int[0] where x > y select x; }", "(3,58): error CS0103:")]
         [InlineData("static void F() { var a = from x in new int[0] where x + 1 select x; }", "(3,56): error CS0029:")]
         [InlineData("static T Id<T>(Func<T> f) { return f(); } static void F() { Id(() => Console.WriteLine()); }", "(3,61): error CS0411:")]
