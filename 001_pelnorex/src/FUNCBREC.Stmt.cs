@@ -642,16 +642,19 @@ namespace Pelnorex
             }
             AGGTYPESYM iface = null;
             AGGSYM genEnumerable = compiler.GetOptPredefAgg(PREDEFTYPE.G_IENUMERABLE, true);
-            compiler.EnsureState(collType, AggStateEnum.Prepared);
-            TypeArray ifaces = collType.IsAGGTYPESYM ? (collType as AGGTYPESYM).GetIfacesAll() : collType.IsTYVARSYM ? (collType as TYVARSYM).AllInterfaces : null;
             List<AGGTYPESYM> all = new List<AGGTYPESYM>();
             if (collType.IsInterfaceType())
             {
                 all.Add(collType as AGGTYPESYM);
             }
-            for (int i = 0; i < TypeArray.Size(ifaces); i++)
+            for (TYPESYM t = collType; t != null; t = t.IsAGGTYPESYM ? (t as AGGTYPESYM).GetBaseClass() : t.IsTYVARSYM ? (t as TYVARSYM).BaseClassSym : null)
             {
-                all.Add(ifaces[i] as AGGTYPESYM);
+                compiler.EnsureState(t, AggStateEnum.Prepared);
+                TypeArray ifaces = t.IsAGGTYPESYM ? (t as AGGTYPESYM).GetIfacesAll() : t.IsTYVARSYM ? (t as TYVARSYM).AllInterfaces : null;
+                for (int i = 0; i < TypeArray.Size(ifaces); i++)
+                {
+                    all.Add(ifaces[i] as AGGTYPESYM);
+                }
             }
             foreach (AGGTYPESYM t in all)
             {

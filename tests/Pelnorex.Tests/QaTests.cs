@@ -97,6 +97,10 @@ class P { static void Main() { IDictionary d = new Dictionary<string, int> { { "
         [InlineData("type inference finds a generic interface a base class implements (LINQ on a class derived from List<T>)", @"using System; using System.Linq; using System.Collections.Generic;
 class Names : List<string> { }
 class P { static void Main() { Names n = new Names { ""ab"", ""c"" }; Console.Write(n.Sum(s => s.Length) + n.Select(s => s + ""!"").First()); } }", "3ab!")]
+        [InlineData("foreach finds IEnumerable<T> implemented by a base class, also through a type parameter's class bound", @"using System; using System.Collections; using System.Collections.Generic;
+class A : IEnumerable<int> { IEnumerator<int> IEnumerable<int>.GetEnumerator() { yield return 4; } IEnumerator IEnumerable.GetEnumerator() { yield return ""o""; } }
+class B : A { }
+class P { static void F<T>(T t) where T : B { foreach (var x in t) Console.Write(x + 1); } static void Main() { F(new B()); foreach (var x in new B()) Console.Write(x + 2); } }", "56")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
