@@ -95,6 +95,20 @@ class P { static void Main() { Console.Write(new C().M(1)); } }", "CB1")]
         [InlineData("each enumeration of a struct's iterator starts from the struct value it was made with", @"using System; using System.Collections.Generic;
 struct S { int n; public IEnumerable<int> I() { n++; yield return n; } }
 class P { static void Main() { IEnumerable<int> e = new S().I(); foreach (int x in e) Console.Write(x); foreach (int x in e) Console.Write(x); } }", "11")]
+        [InlineData("a compound assignment or ++ on an array element evaluates the array before the index", @"using System;
+class P { static int[] a = new int[2]; static int[] A() { Console.Write(""A""); return a; } static int I() { Console.Write(""I""); return 1; }
+static void Main() { A()[I()] += 2; A()[I()]++; Console.Write(a[1]); } }", "AIAI3")]
+        [InlineData("a from after group ... into infers its element type from the imported grouping interface", @"using System; using System.Linq;
+class P { static void Main() { foreach (var x in from e in new[] { 1, 2, 3, 4 } group e by e % 2 into g from f in g select g.Key + "":"" + f) Console.Write(x + "" ""); } }", "1:1 1:3 0:2 0:4 ")]
+        [InlineData("foreach over an interface uses the GetEnumerator its member lookup finds (IDictionary gives DictionaryEntry)", @"using System; using System.Collections; using System.Collections.Generic;
+class P { static void Main() { IDictionary d = new Dictionary<string, int> { { ""a"", 1 } }; foreach (DictionaryEntry e in d) Console.Write(e.Key + ""="" + e.Value); } }", "a=1")]
+        [InlineData("type inference finds a generic interface a base class implements (LINQ on a class derived from List<T>)", @"using System; using System.Linq; using System.Collections.Generic;
+class Names : List<string> { }
+class P { static void Main() { Names n = new Names { ""ab"", ""c"" }; Console.Write(n.Sum(s => s.Length) + n.Select(s => s + ""!"").First()); } }", "3ab!")]
+        [InlineData("foreach finds IEnumerable<T> implemented by a base class, also through a type parameter's class bound", @"using System; using System.Collections; using System.Collections.Generic;
+class A : IEnumerable<int> { IEnumerator<int> IEnumerable<int>.GetEnumerator() { yield return 4; } IEnumerator IEnumerable.GetEnumerator() { yield return ""o""; } }
+class B : A { }
+class P { static void F<T>(T t) where T : B { foreach (var x in t) Console.Write(x + 1); } static void Main() { F(new B()); foreach (var x in new B()) Console.Write(x + 2); } }", "56")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
