@@ -258,7 +258,7 @@ namespace Pelnorex
                 TYPESYM r1 = SymMgr.SubstType(i1.ReturnTypeSym, d1), r2 = SymMgr.SubstType(i2.ReturnTypeSym, d2);
                 return r1.IsVOIDSYM != r2.IsVOIDSYM ? (r1.IsVOIDSYM ? 2 : 1) : r1.IsVOIDSYM ? 0 : BetterConversion(New<EXPRWRAP>(EXPRKIND.WRAP, null, x), r1, r2);
             }
-            bool c12 = IsImplicitTypeConv(p1, p2, true), c21 = IsImplicitTypeConv(p2, p1, true);
+            bool c12 = IsImplicitTypeConv(p1, p2), c21 = IsImplicitTypeConv(p2, p1);
             if (c12 != c21)
             {
                 return c12 ? 1 : 2;
