@@ -643,7 +643,9 @@ namespace Pelnorex
                     case EXPRKIND.SWITCH:
                         // INDEXER on a switch means its end is not reached by falling past the
                         // cases; otherwise the end is reachable, for example when no case matches.
-                        if ((statementExpr.Flags & EXPRFLAG.INDEXER) == 0)
+                        // A switch on a constant reaches only the label it goes to.
+                        EXPRLABEL target = FUNCBREC.ConstantSwitchTarget((EXPRSWITCH)statementExpr);
+                        if (target == null ? (statementExpr.Flags & EXPRFLAG.INDEXER) == 0 : target == ((EXPRSWITCH)statementExpr).BreakLabelExpr)
                         {
                             statementExpr.SetReachableEnd();
                         }
@@ -656,8 +658,10 @@ namespace Pelnorex
                         statementExpr.Flags |= EXPRFLAG.IMPLICITSTRUCTASSG;
                         for (EXPRSTMT stmt = ((EXPRSWITCH)statementExpr).BodiesExpr; stmt != null; stmt = stmt.NextStatement)
                         {
-                            EXPRSTMT s = stmt;
-                            MarkReachable(s);
+                            if (target == null || stmt == target)
+                            {
+                                MarkReachable(stmt);
+                            }
                         }
                         statementExpr.Flags &= ~EXPRFLAG.IMPLICITSTRUCTASSG;
                         break;

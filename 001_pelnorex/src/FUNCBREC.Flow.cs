@@ -308,11 +308,12 @@ namespace Pelnorex
                     {
                         EXPRSWITCH sw = stmt as EXPRSWITCH;
                         DAExpr(sw.ArgumentExpr, ref st);
+                        EXPRLABEL target = ConstantSwitchTarget(sw);
                         for (EXPRSTMT s = sw.BodiesExpr; s != null; s = s.NextStatement)
                         {
-                            MergeLabel(s as EXPRLABEL, st);
+                            MergeLabel(s as EXPRLABEL, target == null || s == target ? st : null);
                         }
-                        MergeLabel(sw.BreakLabelExpr, (sw.Flags & EXPRFLAG.INDEXER) == 0 ? st : null);
+                        MergeLabel(sw.BreakLabelExpr, (target == null ? (sw.Flags & EXPRFLAG.INDEXER) == 0 : target == sw.BreakLabelExpr) ? st : null);
                         BitSet inner = null;
                         DAStmts(sw.BodiesExpr, ref inner);
                         st = null;

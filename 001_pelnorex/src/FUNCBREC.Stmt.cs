@@ -898,6 +898,17 @@ namespace Pelnorex
             return System.Convert.ToString(key.ConstVal.GetObject(), System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// For a switch on a constant, the label it goes to: the matching case, else default, else
+        /// its break label; null for other switches.
+        /// </summary>
+        internal static EXPRLABEL ConstantSwitchTarget(EXPRSWITCH sw)
+        {
+            EXPR arg = sw.ArgumentExpr.Kind == EXPRKIND.CAST ? (sw.ArgumentExpr as EXPRCAST).Operand : sw.ArgumentExpr;
+            EXPRCONSTANT key = arg.GetConst() as EXPRCONSTANT;
+            return key == null ? null : FindSwitchLabel(sw, key) ?? FindSwitchLabel(sw, null) ?? sw.BreakLabelExpr;
+        }
+
         private static EXPRSWITCHLABEL FindSwitchLabel(EXPRSWITCH sw, EXPRCONSTANT key)
         {
             foreach (EXPRSWITCHLABEL label in sw.LabelArray)

@@ -52,6 +52,7 @@ namespace Pelnorex.Tests
         [InlineData("static int T(int k) { switch (k) { case 1: goto case 2L; case 2: return 2; } return 0; }", "(5,54): warning CS0469")]
         [InlineData("static void T() { break; }", "(5,19): error CS0139")]
         [InlineData("static void T(int k) { switch (k) { case 1: k++; case 2: break; } }", "(5,37): error CS0163")]
+        [InlineData("static int T() { int y; switch (2) { case 1: return 0; case 2: y = 1; break; } switch ('c') { case 'c': return y; } }", "(5,46): warning CS0162")]
         [InlineData("static void T(int k) { switch (k) { case 1: break; case 1: break; } }", "(5,52): error CS0152")]
         [InlineData("static void T() { int i = int.MaxValue + 1; }", "(5,40): error CS0220")]
         [InlineData("static void T() { int i = 1 / 0; }", "(5,29): error CS0020")]
