@@ -1030,7 +1030,7 @@ namespace Pelnorex
 
         /// <summary>
         /// True when expr denotes storage whose address may be taken and written through. A
-        /// readonly field is a value outside the constructors of its class.
+        /// readonly field is a value outside the constructors of its class (the static one for a static field).
         /// </summary>
         private bool IsAddressable(EXPR expr)
         {
@@ -1044,7 +1044,7 @@ namespace Pelnorex
                 case EXPRKIND.FIELD:
                     EXPRFIELD field = expr as EXPRFIELD;
                     MEMBVARSYM fieldSym = field.FieldWithType.FieldSym;
-                    if (fieldSym.IsReadOnly && !(methSym.IsCtor && fieldSym.ClassSym == classSym))
+                    if (fieldSym.IsReadOnly && !(methSym.IsCtor && methSym.IsStatic == fieldSym.IsStatic && fieldSym.ClassSym == classSym))
                     {
                         return false;
                     }

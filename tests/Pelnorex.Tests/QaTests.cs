@@ -87,6 +87,9 @@ class P { static void Main() { V? a = new V(), n = null; a++; V? b = ++a; n--; V
         [InlineData("a better conversion target counts user-defined implicit conversions (int to double beats int to V when double converts to V)", @"using System;
 struct V { public double X; public static implicit operator V(double d) { V v; v.X = d; return v; } public static double operator *(V a, double k) { return a.X * k; } public static double operator *(V a, V b) { return 0; } }
 class P { static string F(double d) { return ""d""; } static string F(V v) { return ""v""; } static void Main() { Console.Write(F(2) + ((V)3 * 2)); } }", "d6")]
+        [InlineData("a static readonly struct field is copied, not addressed, when a method is called on it in an instance constructor", @"using System;
+struct S { int n; public int Bump() { return ++n; } }
+class K { static readonly S st; int b; K() { b = st.Bump() + st.Bump(); } static void Main() { Console.Write(new K().b); } }", "2")]
         [InlineData("a type parameter casts to a type parameter bound by it", @"using System;
 class G<T, U> where U : T { public U N(T t) { return (U)t; } }
 class P { static void Main() { Console.Write(new G<object, string>().N(""s"") + new G<IComparable, int>().N(5)); } }", "s5")]
