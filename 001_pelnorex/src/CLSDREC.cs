@@ -3090,7 +3090,8 @@ namespace Pelnorex
                     type = SymMgr.SubstType(p.SlotSymWithType.AggTypeSym, type) as AGGTYPESYM;
                     p = p.SlotSymWithType.Sym as PROPSYM;
                 }
-                SetAccessorSlot(i == 0 ? prop.GetMethodSym : prop.SetMethodSym, i == 0 ? p.GetMethodSym : p.SetMethodSym, type,
+                METHSYM baseAccessor = i == 0 ? p.GetMethodSym : p.SetMethodSym;
+                SetAccessorSlot(i == 0 ? prop.GetMethodSym : prop.SetMethodSym, baseAccessor != null && baseAccessor.Access == ACCESS.PRIVATE ? null : baseAccessor, type,
                     i == 0 ? CSCERRID.ERR_NoGetToOverride : CSCERRID.ERR_NoSetToOverride, prop, baseProp);
             }
         }

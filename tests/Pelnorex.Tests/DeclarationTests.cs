@@ -102,6 +102,8 @@ namespace Pelnorex.Tests
             "d.cs(1,72): warning CS0649: The field 'H.p' is never assigned and always keeps its default value")]
         [InlineData("class A { int x = this.y; int y; }", "d.cs(1,19): error CS0027: The keyword 'this' cannot be used here")]
         [InlineData("class A { static A() : base() { } }", "d.cs(1,24): error CS0514: 'A.A()': a static constructor cannot call a 'this' or 'base' constructor")]
+        [InlineData("class B { public virtual int P { get; private set; } } class D : B { public override int P { get { return 1; } set { } } }",
+            "d.cs(1,90): error CS0546: 'D.P.set': cannot override, because 'B.P' has no overridable set accessor\nd.cs(1,112): (Location of the symbol related to the previous error)\nd.cs(1,30): (Location of the symbol related to the previous error)")]
         [InlineData("interface I : J { } interface J : I { }", "d.cs(1,35): error CS0529: The inherited interface 'I' makes the interface hierarchy of 'J' circular\nd.cs(1,31): (Location of the symbol related to the previous error)\nd.cs(1,11): (Location of the symbol related to the previous error)")]
         [InlineData("class A { int x; A(int a) { } A() : this(x) { } }", "d.cs(1,42): error CS0120: The non-static field, method or property 'A.x' needs an object reference")]
         [InlineData("class A { abstract int P { get; } }", "d.cs(1,24): error CS0513: 'A.P' is abstract but belongs to the non-abstract class 'A'\nd.cs(1,24): error CS0621: 'A.P': a virtual or abstract member cannot be private")]
