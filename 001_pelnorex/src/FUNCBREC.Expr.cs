@@ -1652,11 +1652,14 @@ namespace Pelnorex
             EXPR result = NewBinop(EXPRKIND.IS, PT(PREDEFTYPE.BOOL), obj, typeExpr, node);
             if (!from.IsTYVARSYM && !type.IsTYVARSYM)
             {
-                if (from.IsNULLSYM || Convert(value, type, ConvFlags.Explicit | ConvFlags.NoUD | ConvFlags.NoError, node) == null)
+                // A value is of the type only through identity, nullable wrapping or boxing.
+                TYPESYM s = from.StripNubs();
+                bool boxes = type == s || type.IsNUBSYM && (type as NUBSYM).BaseTypeSym == s || type.IsReferenceType() && IsImplicitTypeConv(s, type, true);
+                if (from.IsNULLSYM || (from.IsValueType() ? !boxes : Convert(value, type, ConvFlags.Explicit | ConvFlags.NoUD | ConvFlags.NoError, node) == null))
                 {
                     compiler.Error(node, CSCERRID.WRN_IsAlwaysFalse, new ErrArg(type));
                 }
-                else if (from.IsValueType() && !from.IsNUBSYM && IsImplicitTypeConv(from, type))
+                else if (from.IsValueType() && !from.IsNUBSYM)
                 {
                     compiler.Error(node, CSCERRID.WRN_IsAlwaysTrue, new ErrArg(type));
                 }

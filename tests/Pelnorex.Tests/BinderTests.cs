@@ -65,6 +65,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T(bool b) { if (b = true) { } }", "(5,31): warning CS0665")]
         [InlineData("static bool T(int i) { return i == null; }", "(5,33): warning CS0472")]
         [InlineData("static bool T(byte b) { return b == 300; }", "(5,34): warning CS0652")]
+        [InlineData("static bool T(int k) { return k is long; }", "(5,33): warning CS0184")]
         [InlineData("static bool T(int x) { return x < x; }", "(5,33): warning CS1718")]
         [InlineData("static int? T(int? a) { return a + null; }", "(5,34): warning CS0458")]
         [InlineData("static bool T(int? a) { return a < null; }", "(5,34): warning CS0464")]
