@@ -546,6 +546,11 @@ namespace Pelnorex
                 case NODEKIND.ARRAYTYPE:
                     ARRAYTYPENODE array = node as ARRAYTYPENODE;
                     TYPESYM elem = BindType(array.ElementTypeNode, ctx);
+                    if (elem.IsVOIDSYM)
+                    {
+                        compiler.Error(array.ElementTypeNode, CSCERRID.ERR_NoVoidHere);
+                        return SymMgr.GetErrorSym();
+                    }
                     if (elem.IsStaticClass())
                     {
                         compiler.Error(node, CSCERRID.ERR_ArrayOfStaticClass, new ErrArg(elem));
@@ -579,10 +584,16 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// Reports a static class (CS0718), pointer or special by-ref type (CS0306) given as a type argument.
+        /// Reports a static class (CS0718), pointer or special by-ref type (CS0306) or void (CS1547,
+        /// giving the error type) given as a type argument.
         /// </summary>
         internal TYPESYM CheckTypeArg(TYPESYM type, BASENODE arg)
         {
+            if (type.IsVOIDSYM)
+            {
+                compiler.Error(arg, CSCERRID.ERR_NoVoidHere);
+                return SymMgr.GetErrorSym();
+            }
             if (type.IsStaticClass())
             {
                 compiler.Error(arg, CSCERRID.ERR_GenericArgIsStaticClass, new ErrArg(type));

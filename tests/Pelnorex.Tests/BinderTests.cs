@@ -46,6 +46,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { Console.WriteLine(missing); }", "(5,37): error CS0103")]
         [InlineData("static void T() { M(1, 2); }", "(5,19): error CS1501")]
         [InlineData("static void T(Func<string, int> f) { f(1); }", "(5,38): error CS1594|(5,40): error CS1503")]
+        [InlineData("static void T() { Func<void> f = null; void[] a = null; }", "(5,24): error CS1547|(5,40): error CS1547")]
         [InlineData("static void T() { Amb(1, 1); }", "(5,19): error CS0121")]
         [InlineData("static int T() { goto nowhere; }", "(5,18): error CS0159")]
         [InlineData("static int T(int k) { switch (k) { case 1: goto case 5; default: return 0; } }", "(5,44): error CS0159")]
