@@ -105,11 +105,12 @@ namespace Pelnorex
                 else break;
             }
             int end = cur;
-            if (CurIs("select") && body.Last is FROMCLAUSENODE2)
+            if (CurIs("select") && (body.Last is FROMCLAUSENODE2 || body.Last is JOINCLAUSENODE))
             {
-                // from x2 in e2 select v: one SelectMany, whose output lambda (x1, x2) => v is the select
+                // from x2 in e2 select v: one SelectMany, whose output lambda (x1, x2) => v is the select;
+                // so too a join (into) and its Join (GroupJoin)
                 NextTok();
-                (body.Last as FROMCLAUSENODE2).OutputLambdaExpressionNode.ExpressionNode = ParseExpr();
+                (body.Last is JOINCLAUSENODE ? (body.Last as JOINCLAUSENODE).OutputLambdaExpressionNode : (body.Last as FROMCLAUSENODE2).OutputLambdaExpressionNode).ExpressionNode = ParseExpr();
             }
             else if (CurIs("select"))
             {

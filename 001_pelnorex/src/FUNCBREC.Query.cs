@@ -199,7 +199,8 @@ namespace Pelnorex
         /// <summary>
         /// Binds the one-parameter lambdas of a failed query call with the element type of their
         /// source (the inner source for a join's right key), reporting the errors of their bodies;
-        /// the output lambda of a second from also takes the element of its collection.
+        /// the output lambda of a second from also takes the element of its collection, that of a
+        /// join the inner element (a join into: their sequence).
         /// </summary>
         private bool ReportLambdaErrors(EXPR source, List<EXPR> args)
         {
@@ -210,7 +211,10 @@ namespace Pelnorex
                 EXPRANONMETH anon = args[i] as EXPRANONMETH;
                 ANONBLOCKNODE node = anon == null ? null : anon.AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
                 TYPESYM elem = QueryElementType(i == 2 && node != null && node.ParentNode is JOINCLAUSENODE ? args[0].TypeSym : source.TypeSym);
-                TYPESYM second = i == 1 && collection != null && node != null && node.ParentNode is FROMCLAUSENODE2 ? QueryElementType(collection) : null;
+                JOINCLAUSENODE join = i == 3 && node != null ? node.ParentNode as JOINCLAUSENODE : null;
+                TYPESYM inner = join == null ? null : QueryElementType(args[0].TypeSym);
+                TYPESYM second = i == 1 && collection != null && node != null && node.ParentNode is FROMCLAUSENODE2 ? QueryElementType(collection)
+                    : inner != null && join.IsJoinIntoClause ? SymMgr.GetInstAgg(compiler.GetOptPredefAgg(PREDEFTYPE.G_IENUMERABLE, true), SymMgr.AllocParams(inner)) : inner;
                 if (node != null && elem != null && node.ArgumentsNode != null && (node.ArgumentsNode.Kind == NODEKIND.PARAMETER || second != null))
                 {
                     AnonMethInfo info = NewAnonInfo(node);
