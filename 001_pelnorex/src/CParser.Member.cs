@@ -52,6 +52,7 @@ namespace Pelnorex
             if (!IsTypeStart())
             {
                 ErrorAt(cur, CSCERRID.ERR_InvalidMemberDecl, new ErrArg(TokText(cur)));
+                SkipBlock();
                 return null;
             }
             if (CurTok == TOKENID.IDENTIFIER && PeekTok(1) == TOKENID.OPENPAREN)
@@ -91,7 +92,7 @@ namespace Pelnorex
             {
                 ErrorAt(cur, CSCERRID.ERR_InvalidMemberDecl, new ErrArg(TokText(cur)));
                 while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE && !Check(TOKENID.SEMICOLON))
-                    if (CurTok == TOKENID.OPENCURLY) ParseBlock(); else NextTok();
+                    if (CurTok == TOKENID.OPENCURLY) SkipBlock(); else NextTok();
                 return null;
             }
             BASENODE memberName = CurTok == TOKENID.THIS ? null : ParseQualifiedName(NameContext.MemberName);
@@ -157,6 +158,15 @@ namespace Pelnorex
             NESTEDTYPENODE node = Alloc<NESTEDTYPENODE>(NODEKIND.NESTEDTYPE, type.TokenIndex);
             node.TypeNode = type;
             return node;
+        }
+
+        // A stray block where a member belongs is skipped past its matching '}'.
+        void SkipBlock()
+        {
+            if (CurTok != TOKENID.OPENCURLY) return;
+            int depth = 0;
+            do depth += CurTok == TOKENID.OPENCURLY ? 1 : CurTok == TOKENID.CLOSECURLY ? -1 : 0;
+            while (NextTok() >= 0 && depth > 0 && CurTok != TOKENID.ENDFILE);
         }
 
         // Whether the current token can start a type (or void).

@@ -100,6 +100,8 @@ class P
         [InlineData("class C { void M() { try { } } }", "(1,30): error CS1524")]
         [InlineData("class C { void M(int[] y) { foreach (x in y) { } } }", "(1,38): error CS0230")]
         [InlineData("class C { void M() { object o = new C; } }", "(1,38): error CS1526")]
+        [InlineData("class C {\n string M)\n { return \"\"; }\n int F() { return 1; }\n}", "(2,10): error CS1002|(3,2): error CS1519")]
+        [InlineData("class C {\n public Item\n {\n  int F() { return 1; }\n }\n}", "(3,2): error CS1519")]
         public void SyntaxErrorIsReportedOnceAtItsPlace(string source, string expected)
         {
             AssertOnly(source, expected);
