@@ -200,13 +200,13 @@ namespace Pelnorex
             agg.ConstraintsNode = ParseConstraints();
             agg.OpenCurlyIndex = Eat(TOKENID.OPENCURLY);
             Chain<MEMBERNODE> members = new Chain<MEMBERNODE>();
-            while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE)
+            while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE && !(kind == NODEKIND.ENUM && IsMemberKeyword()))
             {
                 int begin = cur;
                 if (kind == NODEKIND.ENUM)
                 {
                     members.Add(ParseEnumMember());
-                    if (CurTok != TOKENID.CLOSECURLY) Eat(TOKENID.COMMA);
+                    if (CurTok != TOKENID.CLOSECURLY && !IsMemberKeyword()) Eat(TOKENID.COMMA);
                 }
                 else members.Add(ParseMember(agg));
                 if (cur == begin)

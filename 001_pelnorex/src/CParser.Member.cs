@@ -246,11 +246,17 @@ namespace Pelnorex
             string first = isEvent ? "add" : "get", second = isEvent ? "remove" : "set";
             while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE)
             {
+                int start = cur;
                 BASENODE attrs = ParseAttributes();
                 NODEFLAGS flags = ParseModifiers();
                 bool isFirst = CurIs(first);
                 if (!isFirst && !CurIs(second))
                 {
+                    if (flags != 0 || IsMemberKeyword() || IsTypeStart() && PeekTok(1) == TOKENID.IDENTIFIER)
+                    {
+                        cur = start;    // a member follows: '}' is missing before it
+                        break;
+                    }
                     ErrorAt(cur, isEvent ? CSCERRID.ERR_AddOrRemoveExpected : CSCERRID.ERR_GetOrSetExpected);
                     if (CurTok != TOKENID.OPENCURLY && CurTok != TOKENID.CLOSECURLY) NextTok();
                     if (CurTok == TOKENID.OPENCURLY) ParseBlock();

@@ -251,8 +251,14 @@ namespace Pelnorex
             node.OpenCurlyIndex = Eat(TOKENID.OPENCURLY);
             if (node.OpenCurlyIndex < 0) return node;
             CListMaker cases = new CListMaker(this);
-            while (CurTok == TOKENID.CASE || CurTok == TOKENID.DEFAULT)
+            while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE && !IsMemberKeyword())
             {
+                if (CurTok != TOKENID.CASE && CurTok != TOKENID.DEFAULT)
+                {
+                    Eat(TOKENID.CLOSECURLY);    // statements without a case label are parsed and left out
+                    ParseStatementList(true);
+                    continue;
+                }
                 CASENODE section = Alloc<CASENODE>(NODEKIND.CASE, cur);
                 CListMaker labels = new CListMaker(this);
                 while (CurTok == TOKENID.CASE || CurTok == TOKENID.DEFAULT && PeekTok(1) != TOKENID.OPENPAREN)

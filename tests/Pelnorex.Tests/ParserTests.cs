@@ -102,6 +102,9 @@ class P
         [InlineData("class C { void M() { object o = new C; } }", "(1,38): error CS1526")]
         [InlineData("class C {\n string M)\n { return \"\"; }\n int F() { return 1; }\n}", "(2,10): error CS1002|(3,2): error CS1519")]
         [InlineData("class C {\n public Item\n {\n  int F() { return 1; }\n }\n}", "(3,2): error CS1519")]
+        [InlineData("class C { void M(int x) {\n switch (x) {\n 1: M(0); break;\n case 2: break;\n }\n M(1);\n } }", "(2,14): error CS1513|(3,3): error CS1002")]
+        [InlineData("class C {\n int P { get; set;\n public int Q { get; set; }\n}", "(2,19): error CS1513")]
+        [InlineData("enum E { A, B\nclass C { }", "(1,14): error CS1513")]
         public void SyntaxErrorIsReportedOnceAtItsPlace(string source, string expected)
         {
             AssertOnly(source, expected);
