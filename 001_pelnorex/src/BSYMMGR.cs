@@ -184,6 +184,7 @@ namespace Pelnorex
             voidSym = InitSingleton(new VOIDSYM());
             nullSym = InitSingleton(new NULLSYM());
             errorSym = InitSingleton(new ERRORSYM());
+            errorSym.HasErrors = true;
             methGrpSym = InitSingleton(new METHGRPSYM());
             anonMethSym = InitSingleton(new ANONMETHSYM());
             lambdaExprSym = InitSingleton(new LAMBDAEXPRSYM());

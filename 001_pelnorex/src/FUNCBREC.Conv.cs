@@ -60,7 +60,7 @@ namespace Pelnorex
 
         private void ReportNoConv(EXPR expr, TYPESYM type, BASENODE tree, bool isExplicit)
         {
-            if (!expr.IsOK || type.IsERRORSYM)
+            if (!expr.IsOK || type.HasErrors || expr.TypeSym.HasErrors)
             {
                 return;
             }

@@ -251,15 +251,12 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// A type whose error was reported where it was written (so uses of it report nothing).
+        /// A type whose error (in it or a type argument) was reported where it was written (so uses
+        /// of it report nothing).
         /// </summary>
         private static bool IsErrorType(TYPESYM type)
         {
-            while (type != null && (type.IsARRAYSYM || type.IsNUBSYM || type.IsPTRSYM))
-            {
-                type = type.ParentSym as TYPESYM;
-            }
-            return type != null && type.IsERRORSYM;
+            return type != null && type.HasErrors;
         }
 
         private EXPR NewThis(BASENODE tree, bool implicitThis)
