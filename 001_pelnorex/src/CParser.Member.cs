@@ -57,8 +57,9 @@ namespace Pelnorex
             }
             if (CurTok == TOKENID.IDENTIFIER && PeekTok(1) == TOKENID.OPENPAREN)
             {
-                if (agg != null && tokens[cur].Name == agg.NameNode.Name)
+                if (agg != null)    // a constructor, or a method missing its type (CS1520)
                 {
+                    if (tokens[cur].Name != agg.NameNode.Name) ErrorAt(cur, CSCERRID.ERR_MemberNeedsType);
                     CTORMETHODNODE ctor = Alloc<CTORMETHODNODE>(NODEKIND.CTOR, NextTok());
                     ParseParameterList(ctor);
                     if (CurTok == TOKENID.COLON)

@@ -105,6 +105,7 @@ class P
         [InlineData("class C { void M(int x) {\n switch (x) {\n 1: M(0); break;\n case 2: break;\n }\n M(1);\n } }", "(2,14): error CS1513|(3,3): error CS1002")]
         [InlineData("class C {\n int P { get; set;\n public int Q { get; set; }\n}", "(2,19): error CS1513")]
         [InlineData("enum E { A, B\nclass C { }", "(1,14): error CS1513")]
+        [InlineData("class C { public D(int x) : base() { } }", "(1,18): error CS1520")]
         public void SyntaxErrorIsReportedOnceAtItsPlace(string source, string expected)
         {
             AssertOnly(source, expected);
