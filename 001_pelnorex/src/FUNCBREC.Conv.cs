@@ -758,6 +758,7 @@ namespace Pelnorex
 
         private EXPR NewDelegate(BASENODE tree, AGGTYPESYM delType, MethWithInst mwi, EXPR obj)
         {
+            CheckObsolete(tree, mwi.MethSym);
             if (mwi.MethSym.IsPartialMethod && mwi.MethSym.HasNoBody || mwi.MethSym.ConditionalSymbolNameList != null && mwi.MethSym.ConditionalSymbolNameList.Count > 0)
             {
                 compiler.Error(tree, CSCERRID.ERR_DelegateOnConditional, new ErrArg(mwi.MethSym));

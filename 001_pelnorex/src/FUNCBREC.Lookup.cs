@@ -46,11 +46,25 @@ namespace Pelnorex
             }
             TYPESYM type = compiler.ClsDeclRec.BindType(node, TypeContext);
             CheckPointerType(type, node);
+            CheckObsoleteType(node, type);
+            return type;
+        }
+
+        // The obsolete types in type, its element types and its type arguments.
+        private void CheckObsoleteType(BASENODE node, TYPESYM type)
+        {
+            while (type.IsARRAYSYM || type.IsNUBSYM || type.IsPTRSYM)
+            {
+                type = type.ParentSym as TYPESYM;
+            }
             if (type.IsAGGTYPESYM)
             {
                 CheckObsolete(node, type.GetAggregate());
+                foreach (TYPESYM arg in (type as AGGTYPESYM).AllTypeArguments.List)
+                {
+                    CheckObsoleteType(node, arg);
+                }
             }
-            return type;
         }
 
         private TypeArray BindTypeArgs(BASENODE nameNode)

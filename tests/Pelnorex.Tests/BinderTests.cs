@@ -83,6 +83,7 @@ namespace Pelnorex.Tests
         [InlineData("enum E { A } static void T(int x) { E e = (E)-x; }", "(5,44): error CS0075")]
         [InlineData("static void T(byte b) { b += 1000; }", "(5,27): error CS0031")]
         [InlineData("static void T() { long l = 0; int.TryParse(\"1\", out l); }", "(5,35): error CS1502|(5,49): error CS1503")]
+        [InlineData("[Obsolete] class OT { } static void T() { Func<OT> f = null; OT[] a = null; }", "(5,43): warning CS0612|(5,62): warning CS0612")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
