@@ -52,12 +52,14 @@ namespace Pelnorex
             if (!IsTypeStart())
             {
                 ErrorAt(cur, CSCERRID.ERR_InvalidMemberDecl, new ErrArg(TokText(cur)));
+                SkipBlock();
                 return null;
             }
             if (CurTok == TOKENID.IDENTIFIER && PeekTok(1) == TOKENID.OPENPAREN)
             {
-                if (agg != null && tokens[cur].Name == agg.NameNode.Name)
+                if (agg != null)    // a constructor, or a method missing its type (CS1520)
                 {
+                    if (tokens[cur].Name != agg.NameNode.Name) ErrorAt(cur, CSCERRID.ERR_MemberNeedsType);
                     CTORMETHODNODE ctor = Alloc<CTORMETHODNODE>(NODEKIND.CTOR, NextTok());
                     ParseParameterList(ctor);
                     if (CurTok == TOKENID.COLON)
@@ -91,7 +93,7 @@ namespace Pelnorex
             {
                 ErrorAt(cur, CSCERRID.ERR_InvalidMemberDecl, new ErrArg(TokText(cur)));
                 while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE && !Check(TOKENID.SEMICOLON))
-                    if (CurTok == TOKENID.OPENCURLY) ParseBlock(); else NextTok();
+                    if (CurTok == TOKENID.OPENCURLY) SkipBlock(); else NextTok();
                 return null;
             }
             BASENODE memberName = CurTok == TOKENID.THIS ? null : ParseQualifiedName(NameContext.MemberName);
@@ -157,6 +159,15 @@ namespace Pelnorex
             NESTEDTYPENODE node = Alloc<NESTEDTYPENODE>(NODEKIND.NESTEDTYPE, type.TokenIndex);
             node.TypeNode = type;
             return node;
+        }
+
+        // A stray block where a member belongs is skipped past its matching '}'.
+        void SkipBlock()
+        {
+            if (CurTok != TOKENID.OPENCURLY) return;
+            int depth = 0;
+            do depth += CurTok == TOKENID.OPENCURLY ? 1 : CurTok == TOKENID.CLOSECURLY ? -1 : 0;
+            while (NextTok() >= 0 && depth > 0 && CurTok != TOKENID.ENDFILE);
         }
 
         // Whether the current token can start a type (or void).
@@ -236,11 +247,17 @@ namespace Pelnorex
             string first = isEvent ? "add" : "get", second = isEvent ? "remove" : "set";
             while (CurTok != TOKENID.CLOSECURLY && CurTok != TOKENID.ENDFILE)
             {
+                int start = cur;
                 BASENODE attrs = ParseAttributes();
                 NODEFLAGS flags = ParseModifiers();
                 bool isFirst = CurIs(first);
                 if (!isFirst && !CurIs(second))
                 {
+                    if (flags != 0 || IsMemberKeyword() || IsTypeStart() && PeekTok(1) == TOKENID.IDENTIFIER)
+                    {
+                        cur = start;    // a member follows: '}' is missing before it
+                        break;
+                    }
                     ErrorAt(cur, isEvent ? CSCERRID.ERR_AddOrRemoveExpected : CSCERRID.ERR_GetOrSetExpected);
                     if (CurTok != TOKENID.OPENCURLY && CurTok != TOKENID.CLOSECURLY) NextTok();
                     if (CurTok == TOKENID.OPENCURLY) ParseBlock();

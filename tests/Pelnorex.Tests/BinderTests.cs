@@ -89,6 +89,7 @@ namespace Pelnorex.Tests
         [InlineData("event EventHandler E; void T() { E += 5; }", "(5,36): error CS0029")]
         [InlineData("static void T() { Action a = new Action(); }", "(5,30): error CS0149")]
         [InlineData("class G<T> { public class In { public static int X; } } static int T() { return G<int>.In<int>.X; }", "(5,88): error CS0308")]
+        [InlineData("[Obsolete] class OT { } static void T() { Func<OT> f = null; OT[] a = null; }", "(5,43): warning CS0612|(5,62): warning CS0612")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
