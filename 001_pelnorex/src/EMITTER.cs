@@ -61,18 +61,19 @@ namespace Pelnorex
         /// <summary>
         /// The runtime writes a method implementation only when its declaration is a runtime
         /// method; once the types are created, each declaration is replaced by the method of the
-        /// created type.
+        /// created type. All are looked up before any is replaced: a replaced declaration may
+        /// stand for another method, which breaks the runtime's own loading of its type.
         /// </summary>
         internal void EndOutputFile(bool writeFile)
         {
             FieldInfo overrides = typeof(MethodBuilder).GetField("override_methods", BindingFlags.Instance | BindingFlags.NonPublic);
-            foreach (MethodImpl impl in boundImpls)
+            List<MethodInfo> decls = boundImpls.ConvertAll(impl => ReflectionUtil.MethodWrittenAs((impl.Slot.Sym as METHSYM).MethodInfo as MethodBuilder)
+                    ?? GetCreatedMethod(impl.Slot.Sym as METHSYM, SymUtil.GetSystemTypeFromSym(impl.Slot.AggTypeSym, impl.Agg, null, true)));
+            for (int i = 0; i < decls.Count; i++)
             {
-                MethodInfo decl = ReflectionUtil.MethodWrittenAs((impl.Slot.Sym as METHSYM).MethodInfo as MethodBuilder)
-                    ?? GetCreatedMethod(impl.Slot.Sym as METHSYM, SymUtil.GetSystemTypeFromSym(impl.Slot.AggTypeSym, impl.Agg, null, true));
-                if (decl != null && overrides != null)
+                if (decls[i] != null && overrides != null)
                 {
-                    overrides.SetValue(impl.Body, new MethodInfo[] { decl });
+                    overrides.SetValue(boundImpls[i].Body, new MethodInfo[] { decls[i] });
                 }
             }
             boundImpls.Clear();

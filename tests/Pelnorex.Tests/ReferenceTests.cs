@@ -78,6 +78,24 @@ class Prog {
             }
         }
 
+        [Theory]
+        [InlineData("a lambda defined before types with several explicit interface implementations", @"using System;
+public static class St { public static Func<int> F() { return () => 1; } }
+public interface I1 { string F(); string G(); }
+public class X : I1 { string I1.F() { return ""F""; } string I1.G() { return ""G""; } }
+public class Y : I1 { string I1.F() { return ""y""; } string I1.G() { return ""z""; } }", @"class U { static void Main() { I1 x = new X(), y = new Y(); System.Console.Write(x.F() + x.G() + y.F() + y.G() + St.F()()); } }", "FGyz1")]
+        public void LibraryIsUsedByAProgram(string what, string lib, string user, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("lib.cs", lib);
+                run.Write("user.cs", user);
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "lib.cs"));
+                Assert.Equal(what + "|", what + "|" + run.Compile("/nologo", "/r:lib.dll", "user.cs"));
+                Assert.Equal(expected, run.Mono("user.exe"));
+            }
+        }
+
         private const string Mains = @"class A { static void Main() { System.Console.WriteLine(""A""); } }
 namespace N { struct S { static int Main(string[] args) { System.Console.WriteLine(""S"" + args.Length); return 0; } } }
 class O { class I { static void Main() { System.Console.WriteLine(""I""); } } }
