@@ -441,17 +441,18 @@ namespace Pelnorex
             }
         }
 
-        private static string TypeParamName(BASENODE node)
+        private string TypeParamName(BASENODE node)
         {
             if (node is TYPEWITHATTRNODE)
             {
                 return TypeParamName((node as TYPEWITHATTRNODE).TypeBaseNode);
             }
-            if (node is NAMEDTYPENODE)
+            if (node is NAMEDTYPENODE && (node as NAMEDTYPENODE).NameNode.Kind == NODEKIND.NAME)
             {
-                node = (node as NAMEDTYPENODE).NameNode;
+                return (node as NAMEDTYPENODE).NameNode.AsANYNAME.Name;
             }
-            return node.AsANYNAME == null ? null : node.AsANYNAME.Name;
+            compiler.Error(node, CSCERRID.ERR_TypeParamMustBeIdentifier);
+            return "?";
         }
 
         /// <summary>
