@@ -582,9 +582,7 @@ namespace Pelnorex
                 CallingConventions conv = meth.IsVarargs ? CallingConventions.VarArgs : CallingConventions.Standard;
                 if (meth.IsCtor)
                 {
-                    ConstructorBuilder ctor = meth.IsStatic
-                        ? agg.TypeBuilder.DefineTypeInitializer()
-                        : agg.TypeBuilder.DefineConstructor(attrs, conv, GetParamTypes(meth, agg));
+                    ConstructorBuilder ctor = agg.TypeBuilder.DefineConstructor(attrs, conv, GetParamTypes(meth, agg));
                     if (agg.IsDelegate)
                     {
                         ctor.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);

@@ -115,6 +115,9 @@ class P { static void Main() { Names n = new Names { ""ab"", ""c"" }; Console.Wr
 class A : IEnumerable<int> { IEnumerator<int> IEnumerable<int>.GetEnumerator() { yield return 4; } IEnumerator IEnumerable.GetEnumerator() { yield return ""o""; } }
 class B : A { }
 class P { static void F<T>(T t) where T : B { foreach (var x in t) Console.Write(x + 1); } static void Main() { F(new B()); foreach (var x in new B()) Console.Write(x + 2); } }", "56")]
+        [InlineData("a static constructor, written or made for static field initializers, is private", @"using System; using System.Reflection;
+class A { static int x = 1; public static int Y = x; } class B { static B() { } }
+class P { static void Main() { Console.Write(typeof(A).GetConstructors(BindingFlags.Public | BindingFlags.Static).Length + "" "" + typeof(B).TypeInitializer.IsPrivate); } }", "0 True")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
