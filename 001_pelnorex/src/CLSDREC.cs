@@ -2432,7 +2432,7 @@ namespace Pelnorex
 
         /// <summary>
         /// The constructor C# provides for a class without one, and a static constructor to run the
-        /// static field initializers when none is written.
+        /// static field initializers (decimal constants too) when none is written.
         /// </summary>
         private void AddDefaultCtors(AGGSYM agg)
         {
@@ -2444,7 +2444,7 @@ namespace Pelnorex
                     hasCtor |= !(sym as METHSYM).IsStatic;
                     hasStaticCtor |= (sym as METHSYM).IsStatic;
                 }
-                else if (sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsStatic && !(sym as MEMBVARSYM).IsConst
+                else if (sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsStatic && (!(sym as MEMBVARSYM).IsConst || (sym as MEMBVARSYM).TypeSym.IsPredefType(PREDEFTYPE.DECIMAL))
                     && (sym as MEMBVARSYM).ParseTreeNode is VARDECLNODE && ((sym as MEMBVARSYM).ParseTreeNode as VARDECLNODE).ArgumentsNode != null)
                 {
                     hasStaticInit = true;

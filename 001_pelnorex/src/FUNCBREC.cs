@@ -843,7 +843,7 @@ namespace Pelnorex
             {
                 MEMBVARSYM field = sym as MEMBVARSYM;
                 VARDECLNODE decl = field == null ? null : field.ParseTreeNode as VARDECLNODE;
-                if (field == null || field.IsConst || field.IsStatic != isStatic || decl == null || decl.ArgumentsNode == null)
+                if (field == null || field.IsConst && !field.TypeSym.IsPredefType(PREDEFTYPE.DECIMAL) || field.IsStatic != isStatic || decl == null || decl.ArgumentsNode == null)
                 {
                     continue;
                 }

@@ -118,6 +118,9 @@ class P { static void F<T>(T t) where T : B { foreach (var x in t) Console.Write
         [InlineData("a static constructor, written or made for static field initializers, is private", @"using System; using System.Reflection;
 class A { static int x = 1; public static int Y = x; } class B { static B() { } }
 class P { static void Main() { Console.Write(typeof(A).GetConstructors(BindingFlags.Public | BindingFlags.Static).Length + "" "" + typeof(B).TypeInitializer.IsPrivate); } }", "0 True")]
+        [InlineData("decimal constant fields hold their value at run time too, for reflection", @"using System;
+struct S { public const decimal A = B * 2, B = -1.25m; }
+class P { static void Main() { Console.Write(typeof(S).GetField(""A"").GetValue(null) + "" "" + typeof(S).GetField(""B"").GetValue(null)); } }", "-2.50 -1.25")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
