@@ -477,7 +477,7 @@ namespace Pelnorex
         /// <summary>
         /// The attribute's blob (prolog, fixed arguments, named arguments) written here, as
         /// CustomAttributeBuilder cannot encode an enum of this compilation that is not created
-        /// yet; needBlob tells whether one was met.
+        /// yet, nor an enum array given as object; needBlob tells whether one was met.
         /// </summary>
         private byte[] Blob()
         {
@@ -545,6 +545,7 @@ namespace Pelnorex
             if (type.IsARRAYSYM)
             {
                 w.Write((byte)0x1D);
+                needBlob |= (type as ARRAYSYM).ElementTypeSym.IsEnumType(); // CustomAttributeBuilder writes an enum array as object badly
                 WriteTypeTag(w, (type as ARRAYSYM).ElementTypeSym);
             }
             else if (type.IsEnumType())

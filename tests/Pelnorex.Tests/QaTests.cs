@@ -121,6 +121,9 @@ class P { static void Main() { Console.Write(typeof(A).GetConstructors(BindingFl
         [InlineData("decimal constant fields hold their value at run time too, for reflection", @"using System;
 struct S { public const decimal A = B * 2, B = -1.25m; }
 class P { static void Main() { Console.Write(typeof(S).GetField(""A"").GetValue(null) + "" "" + typeof(S).GetField(""B"").GetValue(null)); } }", "-2.50 -1.25")]
+        [InlineData("an attribute argument of type object holding an array of an imported enum", @"using System;
+class A : Attribute { public A(object o) { O = o; } public object O; }
+[A(new object[] { new DayOfWeek[] { DayOfWeek.Friday } })] class P { static void Main() { Console.Write(((DayOfWeek[])((object[])((A)typeof(P).GetCustomAttributes(false)[0]).O)[0])[0]); } }", "Friday")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
