@@ -3982,7 +3982,7 @@ namespace Pelnorex
                 {
                     param.ParameterNode = nodes[i];
                     param.AttrBaseNode = nodes[i].AttributesNode;
-                    param.IsParametersArray = meth.IsParameterArray && i == meth.ParameterTypes.Count - 1;
+                    param.IsParametersArray = meth.IsParameterArray && i == meth.ParameterTypes.Count - (meth.AccessorKind == AccessorKindEnum.Set ? 2 : 1);
                 }
                 info.ParameterInfos.Add(param);
             }

@@ -84,6 +84,8 @@ public static class St { public static Func<int> F() { return () => 1; } }
 public interface I1 { string F(); string G(); }
 public class X : I1 { string I1.F() { return ""F""; } string I1.G() { return ""G""; } }
 public class Y : I1 { string I1.F() { return ""y""; } string I1.G() { return ""z""; } }", @"class U { static void Main() { I1 x = new X(), y = new Y(); System.Console.Write(x.F() + x.G() + y.F() + y.G() + St.F()()); } }", "FGyz1")]
+        [InlineData("a set-only indexer with a params array", "public class SO { public int Last; public int this[params int[] a] { set { Last = a.Length + value; } } }",
+            "class U { static void Main() { SO s = new SO(); s[1, 2, 3] = 10; System.Console.Write(s.Last); } }", "13")]
         public void LibraryIsUsedByAProgram(string what, string lib, string user, string expected)
         {
             using (CompilerRun run = new CompilerRun())
