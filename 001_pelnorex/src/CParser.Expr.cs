@@ -253,6 +253,7 @@ namespace Pelnorex
                     case TOKENID.OPENPAREN:
                     case TOKENID.OPENSQUARE:
                         bool isCall = CurTok == TOKENID.OPENPAREN;
+                        if (!isCall && PeekTok(1) == TOKENID.CLOSESQUARE) ErrorAt(cur + 1, CSCERRID.ERR_ValueExpected);
                         CALLNODE call = Alloc<CALLNODE>(isCall ? NODEKIND.CALL : NODEKIND.DEREF,
                             isCall && (e.Kind == NODEKIND.NAME || e.Kind == NODEKIND.GENERICNAME || e.Kind == NODEKIND.DOT) ? e.TokenIndex : tok);
                         call.Operand1 = e;

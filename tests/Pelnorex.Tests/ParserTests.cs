@@ -106,6 +106,7 @@ class P
         [InlineData("class C {\n int P { get; set;\n public int Q { get; set; }\n}", "(2,19): error CS1513")]
         [InlineData("enum E { A, B\nclass C { }", "(1,14): error CS1513")]
         [InlineData("class C { public D(int x) : base() { } }", "(1,18): error CS1520")]
+        [InlineData("class C { int M(int[] a) { return a[]; } }", "(1,37): error CS0443")]
         public void SyntaxErrorIsReportedOnceAtItsPlace(string source, string expected)
         {
             AssertOnly(source, expected);
