@@ -441,17 +441,18 @@ namespace Pelnorex
             }
         }
 
-        private static string TypeParamName(BASENODE node)
+        private string TypeParamName(BASENODE node)
         {
             if (node is TYPEWITHATTRNODE)
             {
                 return TypeParamName((node as TYPEWITHATTRNODE).TypeBaseNode);
             }
-            if (node is NAMEDTYPENODE)
+            if (node is NAMEDTYPENODE && (node as NAMEDTYPENODE).NameNode.Kind == NODEKIND.NAME)
             {
-                node = (node as NAMEDTYPENODE).NameNode;
+                return (node as NAMEDTYPENODE).NameNode.AsANYNAME.Name;
             }
-            return node.AsANYNAME == null ? null : node.AsANYNAME.Name;
+            compiler.Error(node, CSCERRID.ERR_TypeParamMustBeIdentifier);
+            return "?";
         }
 
         /// <summary>
@@ -2431,7 +2432,7 @@ namespace Pelnorex
 
         /// <summary>
         /// The constructor C# provides for a class without one, and a static constructor to run the
-        /// static field initializers when none is written.
+        /// static field initializers (decimal constants too) when none is written.
         /// </summary>
         private void AddDefaultCtors(AGGSYM agg)
         {
@@ -2443,7 +2444,7 @@ namespace Pelnorex
                     hasCtor |= !(sym as METHSYM).IsStatic;
                     hasStaticCtor |= (sym as METHSYM).IsStatic;
                 }
-                else if (sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsStatic && !(sym as MEMBVARSYM).IsConst
+                else if (sym.IsMEMBVARSYM && (sym as MEMBVARSYM).IsStatic && (!(sym as MEMBVARSYM).IsConst || (sym as MEMBVARSYM).TypeSym.IsPredefType(PREDEFTYPE.DECIMAL))
                     && (sym as MEMBVARSYM).ParseTreeNode is VARDECLNODE && ((sym as MEMBVARSYM).ParseTreeNode as VARDECLNODE).ArgumentsNode != null)
                 {
                     hasStaticInit = true;
@@ -3981,7 +3982,7 @@ namespace Pelnorex
                 {
                     param.ParameterNode = nodes[i];
                     param.AttrBaseNode = nodes[i].AttributesNode;
-                    param.IsParametersArray = meth.IsParameterArray && i == meth.ParameterTypes.Count - 1;
+                    param.IsParametersArray = meth.IsParameterArray && i == meth.ParameterTypes.Count - (meth.AccessorKind == AccessorKindEnum.Set ? 2 : 1);
                 }
                 info.ParameterInfos.Add(param);
             }

@@ -115,6 +115,15 @@ class P { static void Main() { Names n = new Names { ""ab"", ""c"" }; Console.Wr
 class A : IEnumerable<int> { IEnumerator<int> IEnumerable<int>.GetEnumerator() { yield return 4; } IEnumerator IEnumerable.GetEnumerator() { yield return ""o""; } }
 class B : A { }
 class P { static void F<T>(T t) where T : B { foreach (var x in t) Console.Write(x + 1); } static void Main() { F(new B()); foreach (var x in new B()) Console.Write(x + 2); } }", "56")]
+        [InlineData("a static constructor, written or made for static field initializers, is private", @"using System; using System.Reflection;
+class A { static int x = 1; public static int Y = x; } class B { static B() { } }
+class P { static void Main() { Console.Write(typeof(A).GetConstructors(BindingFlags.Public | BindingFlags.Static).Length + "" "" + typeof(B).TypeInitializer.IsPrivate); } }", "0 True")]
+        [InlineData("decimal constant fields hold their value at run time too, for reflection", @"using System;
+struct S { public const decimal A = B * 2, B = -1.25m; }
+class P { static void Main() { Console.Write(typeof(S).GetField(""A"").GetValue(null) + "" "" + typeof(S).GetField(""B"").GetValue(null)); } }", "-2.50 -1.25")]
+        [InlineData("an attribute argument of type object holding an array of an imported enum", @"using System;
+class A : Attribute { public A(object o) { O = o; } public object O; }
+[A(new object[] { new DayOfWeek[] { DayOfWeek.Friday } })] class P { static void Main() { Console.Write(((DayOfWeek[])((object[])((A)typeof(P).GetCustomAttributes(false)[0]).O)[0])[0]); } }", "Friday")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
