@@ -252,7 +252,7 @@ namespace Pelnorex
                 if (typeName != null) Error(err, tok, new ErrArg(typeName));
                 else Error(err, tok);
             }
-            else if (s.IndexOf('l') >= 0) Error(CSCERRID.WRN_LowercaseEllSuffix, tok);
+            else if (s.IndexOf('l') > 0 && char.ToLower(s[s.IndexOf('l') - 1]) != 'u') Error(CSCERRID.WRN_LowercaseEllSuffix, tok);
         }
 
         // The value of a numeric literal as C# types it: a boxed int, uint, long, ulong, float, double or

@@ -128,6 +128,7 @@ class P
         [InlineData("#pragma foo\nclass C {}", "(1,9): warning CS1633")]
         [InlineData("#pragma warning foo\nclass C {}", "(1,17): warning CS1634")]
         [InlineData("#line foo\nclass C {}", "(1,7): error CS1576")]
+        [InlineData("class C { public ulong x = 1ul + 1lu; }", "(1,34): warning CS0078")]
         public void LexerAndPreprocessorErrorIsReportedOnce(string source, string expected)
         {
             AssertOnly(source, expected);
