@@ -227,7 +227,7 @@ namespace Pelnorex
                     {
                         return null;
                     }
-                    compiler.Error(tree, CSCERRID.ERR_ConstOutOfRangeChecked, new ErrArg(KeyText(expr as EXPRCONSTANT)), new ErrArg(to));
+                    compiler.Error(tree, f.IsPredefType(PREDEFTYPE.DECIMAL) ? CSCERRID.ERR_ConstOutOfRange : CSCERRID.ERR_ConstOutOfRangeChecked, new ErrArg(KeyText(expr as EXPRCONSTANT)), new ErrArg(to));
                     return NewError(tree);
                 }
                 return NewConst(to, value, expr.TreeNode);
@@ -358,7 +358,7 @@ namespace Pelnorex
             n = Math.Truncate(n);
             if (n < min || n > max)
             {
-                if (check)
+                if (check || value is decimal)
                 {
                     return null;
                 }

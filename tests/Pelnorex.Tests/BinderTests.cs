@@ -85,6 +85,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { int x = sizeof(string); }", "(5,27): error CS0208")]
         [InlineData("enum E { A } static void T(int x) { E e = (E)-x; }", "(5,44): error CS0075")]
         [InlineData("static void T(byte b) { b += 1000; }", "(5,27): error CS0031")]
+        [InlineData("static void T() { int i = unchecked((int)1e10m); }", "(5,37): error CS0031")]
         [InlineData("static void T() { long l = 0; int.TryParse(\"1\", out l); }", "(5,35): error CS1502|(5,49): error CS1503")]
         [InlineData("event EventHandler E; void T() { E += 5; }", "(5,36): error CS0029")]
         [InlineData("static void T() { Action a = new Action(); }", "(5,30): error CS0149")]
