@@ -156,6 +156,7 @@ namespace Pelnorex
     {
         internal EXPRLABEL ContinueLabel;
         internal EXPRLABEL BreakLabel;
+        internal bool InAnon; // break and continue would leave an anonymous method inside a loop
 
         internal LOOPLABELS() { }
         internal LOOPLABELS(FUNCBREC binder)

@@ -176,7 +176,7 @@ namespace Pelnorex
             SCOPESYM paramScope = NewScope(node, SCOPEFLAGS.NOEXIT);
             info.ParametersScopeSym = paramScope;
             curScope = paramScope;
-            LoopLabels = savedLoop == null ? null : new LOOPLABELS();
+            LoopLabels = savedLoop == null ? null : new LOOPLABELS { InAnon = true };
             curSwitch = null;
             for (int i = 0; i < pnodes.Count; i++)
             {

@@ -149,8 +149,8 @@ namespace Pelnorex
                         EXPRLABEL target = LoopLabels == null ? null : node.Kind == NODEKIND.BREAK ? LoopLabels.BreakLabel : LoopLabels.ContinueLabel;
                         if (target == null)
                         {
-                            compiler.Error(node, LoopLabels != null ? CSCERRID.ERR_BadDelegateLeave : CSCERRID.ERR_NoBreakOrCont);
-                            return null;
+                            compiler.Error(node, LoopLabels != null && LoopLabels.InAnon ? CSCERRID.ERR_BadDelegateLeave : CSCERRID.ERR_NoBreakOrCont);
+                            return LoopLabels == null || LoopLabels.BreakLabel == null ? null : NewGoto(LoopLabels.BreakLabel, node);
                         }
                         return NewGoto(target, node);
                     }
@@ -773,6 +773,7 @@ namespace Pelnorex
             LOOPLABELS labels = new LOOPLABELS();
             labels.BreakLabel = sw.BreakLabelExpr = NewExprLabel();
             labels.ContinueLabel = saved == null ? null : saved.ContinueLabel;
+            labels.InAnon = saved != null && saved.InAnon;
             EXPRSWITCH savedSwitch = curSwitch;
             TYPESYM savedGovern = curSwitchGovern;
             EXPRSWITCHLABEL savedNullLabel = curSwitchNullLabel;
