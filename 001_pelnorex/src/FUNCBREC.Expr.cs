@@ -1691,6 +1691,12 @@ namespace Pelnorex
                 bool yx = Convert(y, x.TypeSym, ConvFlags.NoError, node) != null;
                 if (xy && yx)
                 {
+                    // b ? s : 5 (s short): the constant's conversion gives way to the one of the types
+                    xy = IsImplicitTypeConv(x.TypeSym, y.TypeSym);
+                    yx = !xy || IsImplicitTypeConv(y.TypeSym, x.TypeSym);
+                }
+                if (xy && yx)
+                {
                     compiler.Error(node, CSCERRID.ERR_AmbigQM, new ErrArg(x.TypeSym), new ErrArg(y.TypeSym));
                     return NewError(node);
                 }

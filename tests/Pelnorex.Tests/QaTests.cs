@@ -115,6 +115,8 @@ class P { static void Main() { Names n = new Names { ""ab"", ""c"" }; Console.Wr
 class A : IEnumerable<int> { IEnumerator<int> IEnumerable<int>.GetEnumerator() { yield return 4; } IEnumerator IEnumerable.GetEnumerator() { yield return ""o""; } }
 class B : A { }
 class P { static void F<T>(T t) where T : B { foreach (var x in t) Console.Write(x + 1); } static void Main() { F(new B()); foreach (var x in new B()) Console.Write(x + 2); } }", "56")]
+        [InlineData("a conditional of a short and an int constant has type int (the constant's conversion to short gives way)", @"using System;
+class P { static void Main(string[] args) { short s = 7; object o = args.Length == 0 ? s : 5; Console.Write(o.GetType().Name + (args.Length > 0 ? 1 : (byte)2)); } }", "Int322")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
