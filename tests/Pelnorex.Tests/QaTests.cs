@@ -124,6 +124,8 @@ class P { static void Main() { Console.Write(typeof(S).GetField(""A"").GetValue(
         [InlineData("an attribute argument of type object holding an array of an imported enum", @"using System;
 class A : Attribute { public A(object o) { O = o; } public object O; }
 [A(new object[] { new DayOfWeek[] { DayOfWeek.Friday } })] class P { static void Main() { Console.Write(((DayOfWeek[])((object[])((A)typeof(P).GetCustomAttributes(false)[0]).O)[0])[0]); } }", "Friday")]
+        [InlineData("a conditional of a short and an int constant has type int (the constant's conversion to short gives way)", @"using System;
+class P { static void Main(string[] args) { short s = 7; object o = args.Length == 0 ? s : 5; Console.Write(o.GetType().Name + (args.Length > 0 ? 1 : (byte)2)); } }", "Int322")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
