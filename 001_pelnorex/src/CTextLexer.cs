@@ -351,7 +351,7 @@ namespace Pelnorex
                 for (; n < max && IsHex(Peek(2 + n)); ++n) v = v * 16 + HexValue(Peek(2 + n));
                 if (n > 0 && (c == 'x' || n == max) && v <= 0x10FFFF)
                 {
-                    sb.Append(char.ConvertFromUtf32((int)v));
+                    sb.Append(v > 0xFFFF ? char.ConvertFromUtf32((int)v) : ((char)v).ToString());
                     pos += 2 + n;
                     return;
                 }

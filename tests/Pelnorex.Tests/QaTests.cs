@@ -106,6 +106,8 @@ class P { static int[] a = new int[2]; static int[] A() { Console.Write(""A""); 
 static void Main() { A()[I()] += 2; A()[I()]++; Console.Write(a[1]); } }", "AIAI3")]
         [InlineData("a from after group ... into infers its element type from the imported grouping interface", @"using System; using System.Linq;
 class P { static void Main() { foreach (var x in from e in new[] { 1, 2, 3, 4 } group e by e % 2 into g from f in g select g.Key + "":"" + f) Console.Write(x + "" ""); } }", "1:1 1:3 0:2 0:4 ")]
+        [InlineData("\\u and \\x escapes of surrogate halves in strings and chars", @"using System;
+class P { static void Main() { string s = ""\uD83D\uDE00""; char c = '\xDFFF'; Console.Write(s.Length + "" "" + (int)s[1] + "" "" + (int)c); } }", "2 56832 57343")]
         [InlineData("foreach over an interface uses the GetEnumerator its member lookup finds (IDictionary gives DictionaryEntry)", @"using System; using System.Collections; using System.Collections.Generic;
 class P { static void Main() { IDictionary d = new Dictionary<string, int> { { ""a"", 1 } }; foreach (DictionaryEntry e in d) Console.Write(e.Key + ""="" + e.Value); } }", "a=1")]
         [InlineData("type inference finds a generic interface a base class implements (LINQ on a class derived from List<T>)", @"using System; using System.Linq; using System.Collections.Generic;
