@@ -331,7 +331,7 @@ namespace Pelnorex
             return v;
         }
 
-        // Reads the escape sequence at the backslash into sb.
+        // Reads the escape sequence at the backslash into sb; a bad one is reported and read as its letter.
         void Escape(StringBuilder sb)
         {
             POSDATA at = Pos();
@@ -357,6 +357,7 @@ namespace Pelnorex
                 }
             }
             Error(CSCERRID.ERR_IllegalEscape, at);
+            sb.Append(c);
             pos += pos + 1 < length && !IsNewLine(c) ? 2 : 1;
         }
 

@@ -116,6 +116,7 @@ class P
         [InlineData("class C { char c = 'ab'; }", "(1,20): error CS1012: Too many characters")]
         [InlineData("class C { char c = 'a; }", "(1,20): error CS1010: Newline in a constant")]
         [InlineData("class C { string s = \"\\q\"; }", "(1,23): error CS1009")]
+        [InlineData("class C { char c = '\\q'; }", "(1,21): error CS1009")]
         [InlineData("class C { int x = 1 ` 2; }", "(1,21): error CS1056: Unexpected character '`'")]
         [InlineData("class C { int @; }", "(1,15): error CS1646")]
         [InlineData("class C { int x = 0x; }", "(1,19): error CS1013")]
