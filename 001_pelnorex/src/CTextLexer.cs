@@ -603,7 +603,27 @@ namespace Pelnorex
             SkipSpaces();
             POSDATA at = Pos();
             string word = Word();
-            if (word == "checksum") return;     // only debug information would use it
+            if (word == "checksum")     // checked, but only debug information would use it
+            {
+                for (int k = 0; k < 3; ++k)
+                {
+                    SkipSpaces();
+                    at = Pos();
+                    int s = pos + 1;
+                    if (Peek(0) == '"') do ++pos; while (pos < length && text[pos] != '"' && !IsNewLine(text[pos]));
+                    string part = Peek(0) == '"' ? text.Substring(s, pos++ - s) : null;
+                    Guid g;
+                    if (part == null || (k == 1 && !Guid.TryParseExact(part, "B", out g)) ||
+                        (k == 2 && (part.Length % 2 != 0 || part.Trim("0123456789abcdefABCDEF".ToCharArray()).Length > 0)))
+                    {
+                        Error(CSCERRID.WRN_IllegalPPChecksum, at);
+                        return;
+                    }
+                    if (k == 0 && part.Length == 0) Error(CSCERRID.WRN_EmptyFileName, at);
+                }
+                EndDirective(CSCERRID.WRN_EndOfPPLineExpected);
+                return;
+            }
             if (word != "warning") { Error(CSCERRID.WRN_IllegalPragma, at); return; }
             SkipSpaces();
             at = Pos();

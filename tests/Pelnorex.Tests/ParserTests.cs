@@ -129,6 +129,7 @@ class P
         [InlineData("#if true\n#endregion\n#endif\nclass C {}", "(2,1): error CS1027")]
         [InlineData("#pragma foo\nclass C {}", "(1,9): warning CS1633")]
         [InlineData("#pragma warning foo\nclass C {}", "(1,17): warning CS1634")]
+        [InlineData("#pragma checksum \"f.cs\" \"{406ea660-64cf-4c82-b6f0-42d48172a799}\" \"abc\"\nclass C {}", "(1,66): warning CS1695")]
         [InlineData("#line foo\nclass C {}", "(1,7): error CS1576")]
         [InlineData("class C { public ulong x = 1ul + 1lu; }", "(1,34): warning CS0078")]
         public void LexerAndPreprocessorErrorIsReportedOnce(string source, string expected)
