@@ -476,7 +476,13 @@ namespace Pelnorex
             }
             if (result.Kind == EXPRKIND.CONSTANT)
             {
-                return NewConst(resultType, ConvertConstValue((result as EXPRCONSTANT).ConstVal.GetObject(), resultType.UnderlyingType(), false), tree);
+                object v = ConvertConstValue((result as EXPRCONSTANT).ConstVal.GetObject(), resultType.UnderlyingType(), CheckedContext.IsConstant);
+                if (v == null)
+                {
+                    compiler.Error(tree, CSCERRID.ERR_ConstOutOfRangeChecked, new ErrArg(KeyText(result as EXPRCONSTANT)), new ErrArg(resultType));
+                    return NewError(tree);
+                }
+                return NewConst(resultType, v, tree);
             }
             return NewCast(result, resultType, 0);
         }

@@ -59,6 +59,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { int i = 1 / 0; }", "(5,29): error CS0020")]
         [InlineData("static void T(bool b) { object o = b ? 1 : \"s\"; }", "(5,38): error CS0173")]
         [InlineData("static void T() { byte b = (byte)-1; }", "(5,28): error CS0221")]
+        [InlineData("enum B : byte { X = 200 } static void T() { B b = B.X + 100; }", "(5,55): error CS0221")]
         [InlineData("static void T() { for (;;) { try { } finally { break; } } }", "(5,48): error CS0157")]
         [InlineData("static void T(int k) { switch (k) { case 1: continue; } }", "(5,45): error CS0139")]
         [InlineData("static void T() { Foo f = null; f.Bar(); f++; int i = f + 1; switch (f) { case 1: break; } }", "(5,19): error CS0246")]
