@@ -348,7 +348,7 @@ namespace Pelnorex
                     valueNode = (field.ParseTreeNode as VARDECLNODE).ArgumentsNode;
                 }
                 CONSTVAL value = null;
-                if (valueNode != null)
+                if (valueNode != null && (enumNode != null || field.IsFixed || field.TypeSym.CanBeConst()))
                 {
                     EXPR expr = BindConstantValue(valueNode, enumNode != null ? field.TypeSym.UnderlyingType() : field.IsFixed ? PT(PREDEFTYPE.INT) : field.TypeSym);
                     if (expr != null)

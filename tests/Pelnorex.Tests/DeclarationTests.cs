@@ -88,6 +88,7 @@ namespace Pelnorex.Tests
             "d.cs(1,27): error CS1534: The overloaded binary operator '+' takes two parameters\nd.cs(1,83): error CS1020: An overloadable binary operator is expected\n"
             + "d.cs(1,134): error CS1019: An overloadable unary operator is expected\nd.cs(1,178): error CS1535: The overloaded unary operator 'implicit' takes one parameter")]
         [InlineData("class A { const object O = \"s\"; }", "d.cs(1,28): error CS0134: 'A.O' has type 'object'; a constant of a reference type other than string can only be null")]
+        [InlineData("struct S { } class A { const S s = new S(); }", "d.cs(1,30): error CS0283: The type 'S' cannot be declared const")]
         [InlineData("class A { protected override void Finalize() { } } interface I { void Finalize(); }",
             "d.cs(1,35): error CS0249: Do not override object.Finalize; write a destructor instead\nd.cs(1,71): warning CS0465: A method named 'Finalize' can interfere with destructor calls; was a destructor intended?")]
         [InlineData("class A { } class C { } class B : A, C { }", "d.cs(1,38): error CS1721: The class 'B' cannot have more than one base class: 'A' and 'C'")]
