@@ -59,7 +59,7 @@ namespace Pelnorex
             {
                 pnodes.Add(p as PARAMETERNODE);
             }
-            bool noList = node.Kind == NODEKIND.ANONBLOCK && node.ArgumentsNode == null;
+            bool noList = node.Kind == NODEKIND.ANONBLOCK && node.CloseParenIndex < 0;
             if (noList)
             {
                 for (int i = 0; i < ps.Count; i++)
@@ -274,7 +274,7 @@ namespace Pelnorex
             {
                 pnodes.Add(p as PARAMETERNODE);
             }
-            if (pnodes.Count != ps.Count && !(node.Kind == NODEKIND.ANONBLOCK && node.ArgumentsNode == null))
+            if (pnodes.Count != ps.Count && !(node.Kind == NODEKIND.ANONBLOCK && node.CloseParenIndex < 0))
             {
                 return null;
             }

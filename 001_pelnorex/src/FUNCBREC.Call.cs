@@ -326,7 +326,7 @@ namespace Pelnorex
                     METHSYM invoke = DelegateInvoke(ps[i], out del);
                     TYPESYM ret = invoke == null ? null : SymMgr.SubstType(invoke.ReturnTypeSym, del);
                     ANONBLOCKNODE node = (args[i] as EXPRANONMETH).AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
-                    bool otherCount = new List<BASENODE>(Items(node.ArgumentsNode)).Count != TypeArray.Size(invoke?.ParameterTypes) && !(node.Kind == NODEKIND.ANONBLOCK && node.ArgumentsNode == null);
+                    bool otherCount = new List<BASENODE>(Items(node.ArgumentsNode)).Count != TypeArray.Size(invoke?.ParameterTypes) && !(node.Kind == NODEKIND.ANONBLOCK && node.CloseParenIndex < 0);
                     // A void body or parameters the delegate does not have leave an unfixed return type unfixed: that is CS0411, not a conversion error.
                     return invoke != null && !HasMethodTypeVars(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), meth.TypeVariables)
                         && !(ret.IsTYVARSYM && (ret as TYVARSYM).IsMethodTypeVariable && (otherCount || InferAnonReturnType(args[i] as EXPRANONMETH, SymMgr.SubstTypeArray(invoke.ParameterTypes, del)) is VOIDSYM));

@@ -114,6 +114,7 @@ class P {
         [InlineData("class B { public B(Func<int> f) { } } class C : B { int x = 5; public Func<int> G; public C(int a) : base(() => a) { G = () => a + x; } }", "Console.Write(new C(3).G());", "8")]
         [InlineData("struct S { public Func<int> H; public int Z; public S(int a) { H = () => a; Z = 1; } }", "Console.Write(new S(4).H());", "4")]
         [InlineData("class N { public static string F(Action a) { return \"A\"; } public static string F(Func<int> f) { return \"F\"; } }", "Console.Write(N.F(() => { }) + N.F(delegate { }));", "AA")]
+        [InlineData("class N { public static string F(Action a) { return \"A\"; } public static string F(Action<int> f) { return \"I\"; } }", "Console.Write(N.F(delegate() { }) + N.F(delegate(int i) { }));", "AI")]
         [InlineData("", "Console.Write(new { } + \"|\" + new { A = (string)null });", "{ }|{ A =  }")]
         [InlineData("", "Expression<Func<string, decimal, bool>> e = (s, d) => s == \"a\" && -d > 1m; Console.Write(((BinaryExpression)((BinaryExpression)e.Body).Left).Method.Name + \" \" + e + \" \" + e.Compile()(\"a\", -2m));", "op_Equality (s, d) => ((s == \"a\") AndAlso (-d > 1)) True")]
         [InlineData("class B { public virtual int V() { return 1; } public virtual IEnumerable<int> I() { yield return 2; } } class D : B { public override int V() { int k = 10; Func<int> f = () => base.V() + k; return f(); } public override IEnumerable<int> I() { foreach (int x in base.I()) yield return x * 3; } }",
