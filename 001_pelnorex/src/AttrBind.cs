@@ -219,7 +219,7 @@ namespace Pelnorex
                 return target == def || !eventPart;
             }
             METHSYM meth = sym as METHSYM;
-            bool isMethodLike = def == ATTRTARGET.METHOD || (sym != null && sym.IsAGGSYM && (sym as AGGSYM).IsDelegate);
+            bool isMethodLike = (def == ATTRTARGET.METHOD && !(meth != null && (meth.IsCtor || meth.IsDtor))) || (sym != null && sym.IsAGGSYM && (sym as AGGSYM).IsDelegate);
             bool hasValue = meth != null && (meth.IsEventAccessor || (meth.IsPropertyAccessor && meth.PropertySym.SetMethodSym == meth));
             if (!isEarly && elementKind != AttributeTargets.Parameter && !(target == ATTRTARGET.RETURN && isMethodLike) && !eventPart && !(target == ATTRTARGET.PARAMETER && hasValue)
                 && !(sym is EVENTSYM && (sym as EVENTSYM).ParseTreeNode is VARDECLNODE && (target == ATTRTARGET.FIELD || target == ATTRTARGET.METHOD)))

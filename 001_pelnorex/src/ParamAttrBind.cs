@@ -32,7 +32,7 @@ namespace Pelnorex
                 return;    // member is bogus!!
             // [return:] on a delegate is for its Invoke method.
             BASENODE returnAttrs = methodInfo.AttributesNode ?? (methodInfo.MethodSym.IsInvoke ? methodInfo.MethodSym.ClassSym.GetAttributesNode() : null);
-            if (returnAttrs != null)
+            if (returnAttrs != null && !methodInfo.MethodSym.IsCtor && !methodInfo.MethodSym.IsDtor)
             {
                 binder.Init(methodInfo.MethodSym.ReturnTypeSym, methodInfo.ReturnValueInfo, 0);
                 binder.ProcessAll(returnAttrs, null);

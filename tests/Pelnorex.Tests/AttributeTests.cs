@@ -164,6 +164,8 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public int[] P; } [T(P = new int[] { 1 })] public void M() { }", "(5,65): warning CS3016")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
         [InlineData("", "[Obsolete] class O { } class D : O { }", "(5,34): warning CS0612")]
+        [InlineData("", "[return: A(1)] static C() { } [return: A(2)] ~C() { }", "(5,2): warning CS0657")]
+        [InlineData("", "[return: A(1)] static C() { } [return: A(2)] ~C() { }", "(5,32): warning CS0657")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
