@@ -31,7 +31,8 @@ namespace Pelnorex
         protected EXPR ctorExpr;
         protected EXPR namedArgumentsExpr;
         protected bool hasLinkDemand;
-        protected bool addDefaultCharSet;
+        protected bool addDefaultCharSet, hadGuid;
+        protected ATTRNODE comImportNode;
         protected List<AGGTYPESYM> customAttributeList;
         protected Dictionary<SecurityAction, PermissionSet> permissionSets;
 
@@ -64,6 +65,17 @@ namespace Pelnorex
                     if (field.IsMEMBVARSYM && !(field as MEMBVARSYM).IsStatic && !(field as MEMBVARSYM).IsConst && !field.IsFabricated && !binder.HasAttribute(field, PREDEFTYPE.FIELDOFFSET))
                     {
                         compiler.ErrorRef(null, CSCERRID.ERR_MissingStructOffset, new ErrArgRef(field));
+                    }
+                }
+                if (binder.comImportNode != null && !binder.hadGuid)
+                {
+                    compiler.Error(binder.comImportNode.NameNode, CSCERRID.ERR_ComImportWithoutUuidAttribute);
+                }
+                for (SYM ctor = binder.comImportNode != null ? (sym as AGGSYM).FirstChildSym : null; ctor != null; ctor = ctor.NextSym)
+                {
+                    if (ctor.IsMETHSYM && (ctor as METHSYM).IsCtor && !(ctor as METHSYM).IsStatic && !(ctor as METHSYM).IsCompilerGeneratedCtor)
+                    {
+                        compiler.ErrorRef(null, CSCERRID.ERR_ComImportWithUserCtor, new ErrArgRef(ctor));
                     }
                 }
                 foreach (KeyValuePair<SecurityAction, PermissionSet> pair in permissions)
@@ -303,6 +315,12 @@ namespace Pelnorex
                         compiler.Error(attrNode.NameNode, CSCERRID.ERR_DoNotUseFixedBufferAttr);
                     }
                     return;
+                case PREDEFATTR.COMIMPORT:
+                    comImportNode = attrNode;
+                    break;
+                case PREDEFATTR.GUID:
+                    hadGuid = true;
+                    break;
                 case PREDEFATTR.FIELDOFFSET:
                     if (!isEarly && sym.IsMEMBVARSYM && !explicitLayouts.Contains(sym.ParentSym))
                     {
