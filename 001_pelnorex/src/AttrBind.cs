@@ -319,7 +319,13 @@ namespace Pelnorex
                     comImportNode = attrNode;
                     break;
                 case PREDEFATTR.GUID:
+                    string guid;
                     hadGuid = true;
+                    if (!isEarly && first != null && GetValue(first, out guid) && !Guid.TryParseExact(guid ?? "", "D", out _))
+                    {
+                        compiler.Error(first.TreeNode, CSCERRID.ERR_InvalidAttributeArgument, new ErrArgNameNode(attrNode.NameNode, ErrArgFlagsEnum.None));
+                        return;
+                    }
                     break;
                 case PREDEFATTR.FIELDOFFSET:
                     if (!isEarly && sym.IsMEMBVARSYM && !explicitLayouts.Contains(sym.ParentSym))

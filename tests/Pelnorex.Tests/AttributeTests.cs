@@ -168,6 +168,7 @@ using System.Diagnostics;
         [InlineData("", "[return: A(1)] static C() { } [return: A(2)] ~C() { }", "(5,32): warning CS0657")]
         [InlineData("", "[ComImport] interface I { }", "(5,2): error CS0596")]
         [InlineData("", "[ComImport, Guid(\"00000000-0000-0000-C000-000000000046\")] class K { public K() { } }", "(5,76): error CS0669")]
+        [InlineData("", "[Guid(\"x\")] class K { }", "(5,7): error CS0591")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
