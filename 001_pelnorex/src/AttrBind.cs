@@ -328,6 +328,11 @@ namespace Pelnorex
                     }
                     break;
                 case PREDEFATTR.FIELDOFFSET:
+                    if (!isEarly && sym.IsMEMBVARSYM && ((sym as MEMBVARSYM).IsStatic || (sym as MEMBVARSYM).IsConst))
+                    {
+                        compiler.Error(attrNode.NameNode, CSCERRID.ERR_StructOffsetOnBadField);
+                        return;
+                    }
                     if (!isEarly && sym.IsMEMBVARSYM && !explicitLayouts.Contains(sym.ParentSym))
                     {
                         compiler.Error(attrNode.NameNode, CSCERRID.ERR_StructOffsetOnBadStruct);
