@@ -640,6 +640,12 @@ namespace Pelnorex
                     (target as EXPRPROP).SlotPropWithType.PropSym.PropertyInfo.SetValue(attr, value, null);
                 }
             }
+            // Request actions suit only the assembly, and only they do.
+            if (attr.Action < SecurityAction.Demand || attr.Action > SecurityAction.RequestRefuse || (attr.Action >= SecurityAction.RequestMinimum) != (elementKind == AttributeTargets.Assembly))
+            {
+                compiler.Error(FirstArg()?.TreeNode ?? attrNode, CSCERRID.ERR_CustomAttributeError, new ErrArg(attributeTypeSym), new ErrArg("SecurityAction " + attr.Action + " is not valid on this target"));
+                return;
+            }
             if (attr.Action == SecurityAction.LinkDemand)
             {
                 hasLinkDemand = true;

@@ -170,6 +170,7 @@ using System.Diagnostics;
         [InlineData("", "[ComImport, Guid(\"00000000-0000-0000-C000-000000000046\")] class K { public K() { } }", "(5,76): error CS0669")]
         [InlineData("", "[Guid(\"x\")] class K { }", "(5,7): error CS0591")]
         [InlineData("", "[StructLayout(LayoutKind.Explicit)] struct S { [FieldOffset(0)] public static int A; }", "(5,49): error CS0637")]
+        [InlineData("", "[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.RequestMinimum)] static void M() { }", "(5,92): error CS0647")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
