@@ -118,6 +118,7 @@ namespace Pelnorex
                 if (CurTok == TOKENID.CLOSESQUARE) break;
                 ATTRNODE attr = Alloc<ATTRNODE>(NODEKIND.ATTR, cur);
                 attr.NameNode = ParseQualifiedName(NameContext.Type);
+                attr.Verbatim = tokens[cur - 1].IsEscapedName;
                 if (CurTok == TOKENID.OPENPAREN)
                 {
                     attr.OpenParenIndex = NextTok();

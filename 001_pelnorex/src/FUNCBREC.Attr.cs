@@ -32,7 +32,7 @@ namespace Pelnorex
                 BASENODE name = attr.NameNode;
                 EXPR found = null;
                 NAMENODE last = name.Kind == NODEKIND.DOT ? (name as BINOPNODE).Operand2 as NAMENODE : name as NAMENODE;
-                if (last != null && !last.Name.EndsWith("Attribute", StringComparison.Ordinal))
+                if (last != null && !attr.Verbatim && !last.Name.EndsWith("Attribute", StringComparison.Ordinal))
                 {
                     string plain = last.Name;
                     last.Name = plain + "Attribute";
@@ -44,6 +44,14 @@ namespace Pelnorex
                     if (found.Kind != EXPRKIND.CLASS)
                     {
                         found = null;
+                    }
+                    compiler.Controller.SuppressErrors = true;
+                    EXPR other = found == null ? null : SymToExpr(compiler.ClsDeclRec.BindName(name, TypeContext, null), name);
+                    compiler.Controller.SuppressErrors = suppressed;
+                    if (other != null && other.Kind == EXPRKIND.CLASS && compiler.IsBaseType(other.TypeSym, PT(PREDEFTYPE.ATTRIBUTE)) && compiler.IsBaseType(found.TypeSym, PT(PREDEFTYPE.ATTRIBUTE)))
+                    {
+                        compiler.Error(name, CSCERRID.ERR_AmbigousAttribute, new ErrArg(plain), new ErrArg(other.TypeSym), new ErrArg(found.TypeSym));
+                        return null;
                     }
                 }
                 bool suffixed = found != null; // the lookup of the plain name checks obsolete itself

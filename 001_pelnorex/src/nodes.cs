@@ -354,7 +354,7 @@ namespace Pelnorex {
         internal BASENODE ArgumentsNode;
         // Argument Node chain, it is posible to call an attribute with
         //      no parameters with "()" .  Use OpenParen == -1 to indicate no parenthesys
-        internal bool Emitted;
+        internal bool Emitted, Verbatim; // Verbatim: the name ends in an @identifier, so no Attribute suffix is tried
         internal int OpenParenIndex = -1;
         internal int CloseParenIndex = -1;
     }

@@ -171,6 +171,7 @@ using System.Diagnostics;
         [InlineData("", "[Guid(\"x\")] class K { }", "(5,7): error CS0591")]
         [InlineData("", "[StructLayout(LayoutKind.Explicit)] struct S { [FieldOffset(0)] public static int A; }", "(5,49): error CS0637")]
         [InlineData("", "[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.RequestMinimum)] static void M() { }", "(5,92): error CS0647")]
+        [InlineData("", "class X : Attribute { } class XAttribute : Attribute { } [X] void M() { } [@X] void N() { }", "(5,59): error CS1614")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
