@@ -52,6 +52,8 @@ namespace Pelnorex
                     NESTEDTYPENODE nested = member as NESTEDTYPENODE;
                     if (nested != null) elements.Add(nested.TypeNode);
                     else if (member != null) ErrorAt(member.TokenIndex, CSCERRID.ERR_NamespaceUnexpected);
+                    if (misplaced != null) elements.Add(misplaced);
+                    misplaced = null;
                 }
                 if (cur == start)
                 {

@@ -28,6 +28,11 @@ namespace Pelnorex
                     return Nested(ParseAggregate(attrs, flags, start));
                 case TOKENID.DELEGATE:
                     return Nested(ParseDelegate(attrs, flags, start));
+                case TOKENID.NAMESPACE:
+                    if (agg != null) break;
+                    ErrorAt(cur + 1, CSCERRID.ERR_BadModifiersOnNamespace);
+                    misplaced = ParseNamespace();
+                    return null;
                 case TOKENID.CONST:
                     NextTok();
                     return ParseFields(NODEKIND.CONST, ParseType(), null);

@@ -16,6 +16,7 @@ namespace Pelnorex
         readonly HashSet<long> reported = new HashSet<long>();  // token and id of each syntax error
         bool recovering;            // after an error, until a ';', '{' or '}' is passed or a later line reached: no more errors
         int errorLine;              // the line of the current token at the error (lexing errors: none)
+        NAMESPACENODE misplaced;    // a namespace after attributes or modifiers (CS1671), kept for the enclosing body
         bool inTypeof;              // parsing the type of a typeof, the only place for "G<>"
 
         internal CParser(CNameManager nameManager) { NameManager = nameManager; }

@@ -172,6 +172,7 @@ using System.Diagnostics;
         [InlineData("", "[StructLayout(LayoutKind.Explicit)] struct S { [FieldOffset(0)] public static int A; }", "(5,49): error CS0637")]
         [InlineData("", "[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.RequestMinimum)] static void M() { }", "(5,92): error CS0647")]
         [InlineData("", "class X : Attribute { } class XAttribute : Attribute { } [X] void M() { } [@X] void N() { }", "(5,59): error CS1614")]
+        [InlineData("[Obsolete] namespace N { class K { } }", "class F { N.K k; }", "(2,22): error CS1671")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
