@@ -318,6 +318,16 @@ namespace Pelnorex
                 case PREDEFATTR.COMIMPORT:
                     comImportNode = attrNode;
                     break;
+                case PREDEFATTR.DEFAULTMEMBER:
+                    for (SYM child = !isEarly && sym.IsAGGSYM ? (sym as AGGSYM).FirstChildSym : null; child != null; child = child.NextSym)
+                    {
+                        if (child.IsPROPSYM && (child as PROPSYM).IsIndexer && !(child as PROPSYM).IsExplicitImplementation)
+                        {
+                            compiler.Error(attrNode.NameNode, CSCERRID.ERR_DefaultMemberOnIndexedType);
+                            return;
+                        }
+                    }
+                    break;
                 case PREDEFATTR.GUID:
                     string guid;
                     hadGuid = true;
