@@ -31,7 +31,8 @@ namespace Pelnorex
         protected EXPR ctorExpr;
         protected EXPR namedArgumentsExpr;
         protected bool hasLinkDemand;
-        protected bool addDefaultCharSet;
+        protected bool addDefaultCharSet, hadGuid;
+        protected ATTRNODE comImportNode;
         protected List<AGGTYPESYM> customAttributeList;
         protected Dictionary<SecurityAction, PermissionSet> permissionSets;
 
@@ -64,6 +65,17 @@ namespace Pelnorex
                     if (field.IsMEMBVARSYM && !(field as MEMBVARSYM).IsStatic && !(field as MEMBVARSYM).IsConst && !field.IsFabricated && !binder.HasAttribute(field, PREDEFTYPE.FIELDOFFSET))
                     {
                         compiler.ErrorRef(null, CSCERRID.ERR_MissingStructOffset, new ErrArgRef(field));
+                    }
+                }
+                if (binder.comImportNode != null && !binder.hadGuid)
+                {
+                    compiler.Error(binder.comImportNode.NameNode, CSCERRID.ERR_ComImportWithoutUuidAttribute);
+                }
+                for (SYM ctor = binder.comImportNode != null ? (sym as AGGSYM).FirstChildSym : null; ctor != null; ctor = ctor.NextSym)
+                {
+                    if (ctor.IsMETHSYM && (ctor as METHSYM).IsCtor && !(ctor as METHSYM).IsStatic && !(ctor as METHSYM).IsCompilerGeneratedCtor)
+                    {
+                        compiler.ErrorRef(null, CSCERRID.ERR_ComImportWithUserCtor, new ErrArgRef(ctor));
                     }
                 }
                 foreach (KeyValuePair<SecurityAction, PermissionSet> pair in permissions)
@@ -219,7 +231,7 @@ namespace Pelnorex
                 return target == def || !eventPart;
             }
             METHSYM meth = sym as METHSYM;
-            bool isMethodLike = def == ATTRTARGET.METHOD || (sym != null && sym.IsAGGSYM && (sym as AGGSYM).IsDelegate);
+            bool isMethodLike = (def == ATTRTARGET.METHOD && !(meth != null && (meth.IsCtor || meth.IsDtor))) || (sym != null && sym.IsAGGSYM && (sym as AGGSYM).IsDelegate);
             bool hasValue = meth != null && (meth.IsEventAccessor || (meth.IsPropertyAccessor && meth.PropertySym.SetMethodSym == meth));
             if (!isEarly && elementKind != AttributeTargets.Parameter && !(target == ATTRTARGET.RETURN && isMethodLike) && !eventPart && !(target == ATTRTARGET.PARAMETER && hasValue)
                 && !(sym is EVENTSYM && (sym as EVENTSYM).ParseTreeNode is VARDECLNODE && (target == ATTRTARGET.FIELD || target == ATTRTARGET.METHOD)))
@@ -303,7 +315,34 @@ namespace Pelnorex
                         compiler.Error(attrNode.NameNode, CSCERRID.ERR_DoNotUseFixedBufferAttr);
                     }
                     return;
+                case PREDEFATTR.COMIMPORT:
+                    comImportNode = attrNode;
+                    break;
+                case PREDEFATTR.DEFAULTMEMBER:
+                    for (SYM child = !isEarly && sym.IsAGGSYM ? (sym as AGGSYM).FirstChildSym : null; child != null; child = child.NextSym)
+                    {
+                        if (child.IsPROPSYM && (child as PROPSYM).IsIndexer && !(child as PROPSYM).IsExplicitImplementation)
+                        {
+                            compiler.Error(attrNode.NameNode, CSCERRID.ERR_DefaultMemberOnIndexedType);
+                            return;
+                        }
+                    }
+                    break;
+                case PREDEFATTR.GUID:
+                    string guid;
+                    hadGuid = true;
+                    if (!isEarly && first != null && GetValue(first, out guid) && !Guid.TryParseExact(guid ?? "", "D", out _))
+                    {
+                        compiler.Error(first.TreeNode, CSCERRID.ERR_InvalidAttributeArgument, new ErrArgNameNode(attrNode.NameNode, ErrArgFlagsEnum.None));
+                        return;
+                    }
+                    break;
                 case PREDEFATTR.FIELDOFFSET:
+                    if (!isEarly && sym.IsMEMBVARSYM && ((sym as MEMBVARSYM).IsStatic || (sym as MEMBVARSYM).IsConst))
+                    {
+                        compiler.Error(attrNode.NameNode, CSCERRID.ERR_StructOffsetOnBadField);
+                        return;
+                    }
                     if (!isEarly && sym.IsMEMBVARSYM && !explicitLayouts.Contains(sym.ParentSym))
                     {
                         compiler.Error(attrNode.NameNode, CSCERRID.ERR_StructOffsetOnBadStruct);
@@ -611,6 +650,12 @@ namespace Pelnorex
                 {
                     (target as EXPRPROP).SlotPropWithType.PropSym.PropertyInfo.SetValue(attr, value, null);
                 }
+            }
+            // Request actions suit only the assembly, and only they do.
+            if (attr.Action < SecurityAction.Demand || attr.Action > SecurityAction.RequestRefuse || (attr.Action >= SecurityAction.RequestMinimum) != (elementKind == AttributeTargets.Assembly))
+            {
+                compiler.Error(FirstArg()?.TreeNode ?? attrNode, CSCERRID.ERR_CustomAttributeError, new ErrArg(attributeTypeSym), new ErrArg("SecurityAction " + attr.Action + " is not valid on this target"));
+                return;
             }
             if (attr.Action == SecurityAction.LinkDemand)
             {

@@ -52,6 +52,8 @@ namespace Pelnorex
                     NESTEDTYPENODE nested = member as NESTEDTYPENODE;
                     if (nested != null) elements.Add(nested.TypeNode);
                     else if (member != null) ErrorAt(member.TokenIndex, CSCERRID.ERR_NamespaceUnexpected);
+                    if (misplaced != null) elements.Add(misplaced);
+                    misplaced = null;
                 }
                 if (cur == start)
                 {
@@ -118,6 +120,7 @@ namespace Pelnorex
                 if (CurTok == TOKENID.CLOSESQUARE) break;
                 ATTRNODE attr = Alloc<ATTRNODE>(NODEKIND.ATTR, cur);
                 attr.NameNode = ParseQualifiedName(NameContext.Type);
+                attr.Verbatim = tokens[cur - 1].IsEscapedName;
                 if (CurTok == TOKENID.OPENPAREN)
                 {
                     attr.OpenParenIndex = NextTok();

@@ -164,6 +164,16 @@ using System.Diagnostics;
         [InlineData("[assembly: CLSCompliant(true)]", "public class T : Attribute { public int[] P; } [T(P = new int[] { 1 })] public void M() { }", "(5,65): warning CS3016")]
         [InlineData("", "class B { [Obsolete] public virtual void M() { } } class D : B { public override void M() { } }", "(5,87): warning CS0672")]
         [InlineData("", "[Obsolete] class O { } class D : O { }", "(5,34): warning CS0612")]
+        [InlineData("", "[return: A(1)] static C() { } [return: A(2)] ~C() { }", "(5,2): warning CS0657")]
+        [InlineData("", "[return: A(1)] static C() { } [return: A(2)] ~C() { }", "(5,32): warning CS0657")]
+        [InlineData("", "[ComImport] interface I { }", "(5,2): error CS0596")]
+        [InlineData("", "[ComImport, Guid(\"00000000-0000-0000-C000-000000000046\")] class K { public K() { } }", "(5,76): error CS0669")]
+        [InlineData("", "[Guid(\"x\")] class K { }", "(5,7): error CS0591")]
+        [InlineData("", "[StructLayout(LayoutKind.Explicit)] struct S { [FieldOffset(0)] public static int A; }", "(5,49): error CS0637")]
+        [InlineData("", "[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.RequestMinimum)] static void M() { }", "(5,92): error CS0647")]
+        [InlineData("", "class X : Attribute { } class XAttribute : Attribute { } [X] void M() { } [@X] void N() { }", "(5,59): error CS1614")]
+        [InlineData("[Obsolete] namespace N { class K { } }", "class F { N.K k; }", "(2,22): error CS1671")]
+        [InlineData("", "[System.Reflection.DefaultMember(\"X\")] class K { int this[int i] { get { return i; } } }", "(5,20): error CS0646")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
