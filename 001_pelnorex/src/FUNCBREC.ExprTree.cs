@@ -25,6 +25,10 @@ namespace Pelnorex
 
         private readonly List<TreeCapture> treeCaptures = new List<TreeCapture>();
 
+        // a tree built inside a lambda body, by the lambda and the captures it made: a Quote of
+        // the lambda when that body becomes a tree too
+        private readonly Dictionary<EXPR, KeyValuePair<AnonMethInfo, List<TreeCapture>>> treeQuotes = new Dictionary<EXPR, KeyValuePair<AnonMethInfo, List<TreeCapture>>>();
+
         /// <summary>
         /// The delegate type D of Expression&lt;D&gt;, or null.
         /// </summary>
@@ -76,7 +80,10 @@ namespace Pelnorex
                 return NewError(tree);
             }
             treeParams = new Dictionary<LOCVARSYM, EXPR>();
-            return TreeLambda(info, del, exprType, tree);
+            List<TreeCapture> before = new List<TreeCapture>(treeCaptures);
+            EXPR result = TreeLambda(info, del, exprType, tree);
+            treeQuotes[result] = new KeyValuePair<AnonMethInfo, List<TreeCapture>>(info, treeCaptures.FindAll(c => !before.Contains(c)));
+            return result;
         }
 
         /// <summary>
@@ -303,6 +310,12 @@ namespace Pelnorex
         private EXPR ToTree(EXPR expr, AGGTYPESYM exprType, BASENODE tree)
         {
             AGGTYPESYM str = PT(PREDEFTYPE.STRING), obj = PT(PREDEFTYPE.OBJECT);
+            KeyValuePair<AnonMethInfo, List<TreeCapture>> quote;
+            if (treeQuotes.TryGetValue(expr, out quote))
+            {
+                quote.Value.ForEach(c => treeCaptures.Remove(c));
+                return Factory(tree, exprType, "Quote", TreeLambda(quote.Key, ExpressionTreeDelegate(expr.TypeSym), exprType, tree));
+            }
             switch (expr.Kind)
             {
                 case EXPRKIND.LOCAL:

@@ -61,6 +61,7 @@ namespace Pelnorex
             localOwner.Clear();
             queryOutputs.Clear();
             treeCaptures.Clear();
+            treeQuotes.Clear();
         }
 
         internal void SetUnsafe(bool unsafeContext)
