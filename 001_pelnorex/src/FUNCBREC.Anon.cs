@@ -166,7 +166,7 @@ namespace Pelnorex
             LOOPLABELS savedLoop = LoopLabels;
             EXPRSWITCH savedSwitch = curSwitch;
             AnonMethInfo savedAnon = curAnon;
-            int savedLocals = userLocals.Count, savedLabels = userLabels.Count, savedAnons = anonMethods.Count, errors = compiler.ErrorCount();
+            int savedLocals = userLocals.Count, savedLabels = userLabels.Count, savedAnons = anonMethods.Count, savedCaptures = treeCaptures.Count, errors = compiler.ErrorCount();
             bool suppressed = compiler.Controller.SuppressErrors;
             compiler.Controller.SuppressErrors |= trial;
             curScope = info.ScopeSym;
@@ -257,6 +257,7 @@ namespace Pelnorex
                 userLocals.RemoveRange(savedLocals, userLocals.Count - savedLocals);
                 userLabels.RemoveRange(savedLabels, userLabels.Count - savedLabels);
                 anonMethods.RemoveRange(savedAnons, anonMethods.Count - savedAnons);
+                treeCaptures.RemoveRange(savedCaptures, treeCaptures.Count - savedCaptures);
             }
             return ok;
         }

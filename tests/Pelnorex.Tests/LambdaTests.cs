@@ -132,6 +132,7 @@ class P {
         [InlineData("static class A { public static string F<T, R>(Func<T, R> f) { return typeof(T).Name + typeof(R).Name; } }", "Console.Write(A.F((string s) => s.Length) + A.F(delegate(int x) { return 1.5; }));", "StringInt32Int32Double")]
         [InlineData("", "Expression<Func<long, int>> c = l => checked((int)l); Expression<Func<int, long, long>> a = (i, l) => checked(i + l); Console.Write(c.Body.NodeType + \" \" + a.Body); try { c.Compile()(1L << 40); } catch (OverflowException) { Console.Write(\" overflow\"); }", "ConvertChecked (ConvertChecked(i, Int64) + l) overflow")]
         [InlineData("", "Expression<Func<IQueryable<int>, int>> h = s => s.Where(v => v > 1).Count(); Expression<Func<int, Expression<Func<int, int>>>> e = x => y => x * y; Console.Write(h + \" \" + h.Compile()(new[] { 1, 2, 3 }.AsQueryable()) + e.Compile()(5).Compile()(7) + \" \" + e.Body.NodeType);", "s => s.Where(v => (v > 1)).Count() 235 Quote")]
+        [InlineData("", "int k = 1; Expression<Func<IQueryable<int>, int>> h = s => s.Count(v => v > k); k = 2; Console.Write(h.Compile()(new[] { 1, 2, 3 }.AsQueryable()));", "1")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
