@@ -181,7 +181,7 @@ namespace Pelnorex
             for (int i = 0; i < pnodes.Count; i++)
             {
                 TYPESYM type = ps[i].IsPARAMMODSYM ? (ps[i] as PARAMMODSYM).ParamTypeSym : ps[i];
-                if (LookupLocal(pnodes[i].NameNode.Name) != null || DeclaredLater(pnodes[i], pnodes[i].NameNode.Name))
+                if (LookupLocal(pnodes[i].NameNode.Name) != null || LookupTransparent(pnodes[i].NameNode.Name, pnodes[i]) != null || DeclaredLater(pnodes[i], pnodes[i].NameNode.Name))
                 {
                     compiler.Error(pnodes[i].NameNode, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(pnodes[i].NameNode.Name));
                 }

@@ -273,7 +273,7 @@ namespace Pelnorex
             }
             if (let != null)
             {
-                if (names.Contains(let.NameNode.Name))
+                if (LookupLocal(let.NameNode.Name) != null || LookupTransparent(let.NameNode.Name, let) != null || DeclaredLater(let, let.NameNode.Name))
                 {
                     compiler.Error(let.NameNode, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(let.NameNode.Name));
                 }
