@@ -389,6 +389,15 @@ namespace Pelnorex
                         if ((call.Flags & EXPRFLAG.NEWOBJCALL) != 0)
                         {
                             EXPR ctor = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetConstructor", TypeOf(expr.TypeSym, tree), new List<EXPR> { typeArray }, false);
+                            foreach (KeyValuePair<string, AGGSYM> anon in anonTypes)
+                            {
+                                if (expr.TypeSym.IsAGGTYPESYM && anon.Value == expr.TypeSym.GetAggregate() && args.Count > 0)
+                                {
+                                    // an anonymous object: New with the properties its arguments set
+                                    List<EXPR> props = new List<string>(anon.Key.Split(';')).ConvertAll(n => BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetProperty", TypeOf(expr.TypeSym, tree), new List<EXPR> { NewConst(str, n, tree) }, false));
+                                    return Factory(tree, exprType, "New", ctor, argArray, TreeArray(props[0].TypeSym, props, tree));
+                                }
+                            }
                             return Factory(tree, exprType, "New", ctor, argArray);
                         }
                         if (TypeArray.Size(call.MethodWithInst.TypeArguments) == 0 && call.MethodWithInst.MethSym.Access == ACCESS.PUBLIC)
