@@ -169,9 +169,12 @@ namespace Pelnorex
                 return ext;
             }
             grp.MethPropSym = set.First.Sym as METHPROPSYM;
-            if (ResolveOverload(tree, set.Syms, list, grp.TypeArguments, name, false) == null && !ReportLambdaErrors(source, list))
+            if (ResolveOverload(tree, set.Syms, list, grp.TypeArguments, name, false) == null)
             {
-                compiler.Error(tree, CSCERRID.ERR_QueryTypeInferenceFailed, new ErrArg(ClauseName(tree)), new ErrArg(name));
+                if (!ReportLambdaErrors(source, list) && !ReportAnonArgErrors(set.Syms, list, grp.TypeArguments))
+                {
+                    compiler.Error(tree, CSCERRID.ERR_QueryTypeInferenceFailed, new ErrArg(ClauseName(tree)), new ErrArg(name));
+                }
                 return NewError(tree);
             }
             return BindMethodGroupCall(tree, grp, list);

@@ -186,6 +186,7 @@ class P {
         [InlineData("static void F() { Action<int> d = (ref int x) => { }; }", "(3,44): error CS1677:")]
         [InlineData("static void F(int[] s) { var q = from a in s let b = a from a in s select a; }", "(3,56): error CS0136:")]
         [InlineData("static void F(int[] s) { int c = 0; var q = from x in s let c = x select c; }", "(3,61): error CS0136:")]
+        [InlineData("class S { public S Select(Func<int, int> f) { return this; } } static void F() { var a = from x in new S() select x.Foo; }", "(3,117): error CS0117:")]
         public void ErrorIsReported(string member, string expected)
         {
             string source = "using System; using System.Collections; using System.Linq; using System.Linq.Expressions;\npartial class C {\n" + member + "\n}\n";
