@@ -450,7 +450,7 @@ namespace Pelnorex
                     compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_ExprTreeContainsAssignment);
                     return NewError(tree);
                 case EXPRKIND.ZEROINIT:
-                    return Factory(tree, exprType, "Default", TypeOf(expr.TypeSym, tree));
+                    return Factory(tree, exprType, expr.TreeNode != null && expr.TreeNode.Kind == NODEKIND.NEW ? "New" : "Default", TypeOf(expr.TypeSym, tree));
                 case EXPRKIND.TYPEOF:
                     return Factory(tree, exprType, "Constant", expr, TypeOf(PT(PREDEFTYPE.TYPE), tree));
                 case EXPRKIND.ARRINIT:
