@@ -348,6 +348,10 @@ namespace Pelnorex
                 case EXPRKIND.PROP:
                     {
                         EXPR target = expr.Kind == EXPRKIND.FIELD ? (expr as EXPRFIELD).ObjectExpr : (expr as EXPRPROP).ObjectExpr;
+                        if (expr.Kind == EXPRKIND.PROP && (expr.Flags & EXPRFLAG.BASECALL) != 0)
+                        {
+                            break;
+                        }
                         if (expr.Kind == EXPRKIND.PROP && (expr as EXPRPROP).ArgumentsExpr != null)
                         {
                             // an indexer: a call of its getter
@@ -369,7 +373,8 @@ namespace Pelnorex
                 case EXPRKIND.CALL:
                     {
                         EXPRCALL call = expr as EXPRCALL;
-                        if (IsConditionalCallDropped(call.MethodWithInst.MethSym))
+                        // a tree can call a member of base only virtually
+                        if (IsConditionalCallDropped(call.MethodWithInst.MethSym) || (call.Flags & EXPRFLAG.BASECALL) != 0)
                         {
                             compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
                             return NewError(tree);
