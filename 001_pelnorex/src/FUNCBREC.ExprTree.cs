@@ -379,6 +379,11 @@ namespace Pelnorex
                             compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
                             return NewError(tree);
                         }
+                        if (expr.TypeSym.IsTYVARSYM && expr.TreeNode != null && expr.TreeNode.Kind == NODEKIND.NEW)
+                        {
+                            // new T(), bound as Activator.CreateInstance<T>()
+                            return Factory(tree, exprType, "New", TypeOf(expr.TypeSym, tree));
+                        }
                         List<EXPR> args = ListToArray(call.ArgumentsExpr).ConvertAll(a => ToTree(a, exprType, tree));
                         EXPRARRINIT argArray = TreeArray(exprType, args, tree);
                         List<EXPR> types = new List<EXPR>();
