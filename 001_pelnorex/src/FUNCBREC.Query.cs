@@ -283,7 +283,7 @@ namespace Pelnorex
                 names.Add(let.NameNode.Name);
                 values.Add(BindRValue(let.ExpressionNode));
             }
-            if (!values.TrueForAll(v => v.IsOK && !v.TypeSym.IsNULLSYM && !v.TypeSym.IsVOIDSYM))
+            if (!values.TrueForAll(v => v.IsOK && !v.TypeSym.IsNULLSYM && !v.TypeSym.IsVOIDSYM && v.Kind != EXPRKIND.MEMGRP && !v.TypeSym.IsANONMETHSYM && !v.TypeSym.IsLAMBDAEXPRSYM))
             {
                 return values.Find(v => !v.IsOK) ?? NewError(node);
             }

@@ -190,6 +190,7 @@ class P {
         [InlineData("static void F(int[] s) { int c = 0; var q = from x in s let c = x select c; }", "(3,61): error CS0136:")]
         [InlineData("class S { public S Select(Func<int, int> f) { return this; } } static void F() { var a = from x in new S() select x.Foo; }", "(3,117): error CS0117:")]
         [InlineData("class B { public virtual int V() { return 1; } } class D : B { void F() { Expression<Func<int>> a = () => base.V(); } }", "(3,112): error CS0834:")]
+        [InlineData("static void F() { var a = from x in new int[0] let y = () => 1 select x; }", "(3,48): error CS1942:")]
         public void ErrorIsReported(string member, string expected)
         {
             string source = "using System; using System.Collections; using System.Linq; using System.Linq.Expressions;\npartial class C {\n" + member + "\n}\n";
