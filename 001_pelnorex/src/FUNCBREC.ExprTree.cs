@@ -25,6 +25,10 @@ namespace Pelnorex
 
         private readonly List<TreeCapture> treeCaptures = new List<TreeCapture>();
 
+        // a tree built inside a lambda body, by the lambda and the captures it made: a Quote of
+        // the lambda when that body becomes a tree too
+        private readonly Dictionary<EXPR, KeyValuePair<AnonMethInfo, List<TreeCapture>>> treeQuotes = new Dictionary<EXPR, KeyValuePair<AnonMethInfo, List<TreeCapture>>>();
+
         /// <summary>
         /// The delegate type D of Expression&lt;D&gt;, or null.
         /// </summary>
@@ -76,7 +80,10 @@ namespace Pelnorex
                 return NewError(tree);
             }
             treeParams = new Dictionary<LOCVARSYM, EXPR>();
-            return TreeLambda(info, del, exprType, tree);
+            List<TreeCapture> before = new List<TreeCapture>(treeCaptures);
+            EXPR result = TreeLambda(info, del, exprType, tree);
+            treeQuotes[result] = new KeyValuePair<AnonMethInfo, List<TreeCapture>>(info, treeCaptures.FindAll(c => !before.Contains(c)));
+            return result;
         }
 
         /// <summary>
@@ -303,6 +310,12 @@ namespace Pelnorex
         private EXPR ToTree(EXPR expr, AGGTYPESYM exprType, BASENODE tree)
         {
             AGGTYPESYM str = PT(PREDEFTYPE.STRING), obj = PT(PREDEFTYPE.OBJECT);
+            KeyValuePair<AnonMethInfo, List<TreeCapture>> quote;
+            if (treeQuotes.TryGetValue(expr, out quote))
+            {
+                quote.Value.ForEach(c => treeCaptures.Remove(c));
+                return Factory(tree, exprType, "Quote", TreeLambda(quote.Key, ExpressionTreeDelegate(expr.TypeSym), exprType, tree));
+            }
             switch (expr.Kind)
             {
                 case EXPRKIND.LOCAL:
@@ -335,6 +348,10 @@ namespace Pelnorex
                 case EXPRKIND.PROP:
                     {
                         EXPR target = expr.Kind == EXPRKIND.FIELD ? (expr as EXPRFIELD).ObjectExpr : (expr as EXPRPROP).ObjectExpr;
+                        if (expr.Kind == EXPRKIND.PROP && (expr.Flags & EXPRFLAG.BASECALL) != 0)
+                        {
+                            break;
+                        }
                         if (expr.Kind == EXPRKIND.PROP && (expr as EXPRPROP).ArgumentsExpr != null)
                         {
                             // an indexer: a call of its getter
@@ -356,10 +373,16 @@ namespace Pelnorex
                 case EXPRKIND.CALL:
                     {
                         EXPRCALL call = expr as EXPRCALL;
-                        if (IsConditionalCallDropped(call.MethodWithInst.MethSym))
+                        // a tree can call a member of base only virtually
+                        if (IsConditionalCallDropped(call.MethodWithInst.MethSym) || (call.Flags & EXPRFLAG.BASECALL) != 0)
                         {
                             compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
                             return NewError(tree);
+                        }
+                        if (expr.TypeSym.IsTYVARSYM && expr.TreeNode != null && expr.TreeNode.Kind == NODEKIND.NEW)
+                        {
+                            // new T(), bound as Activator.CreateInstance<T>()
+                            return Factory(tree, exprType, "New", TypeOf(expr.TypeSym, tree));
                         }
                         List<EXPR> args = ListToArray(call.ArgumentsExpr).ConvertAll(a => ToTree(a, exprType, tree));
                         EXPRARRINIT argArray = TreeArray(exprType, args, tree);
@@ -376,6 +399,15 @@ namespace Pelnorex
                         if ((call.Flags & EXPRFLAG.NEWOBJCALL) != 0)
                         {
                             EXPR ctor = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetConstructor", TypeOf(expr.TypeSym, tree), new List<EXPR> { typeArray }, false);
+                            foreach (KeyValuePair<string, AGGSYM> anon in anonTypes)
+                            {
+                                if (expr.TypeSym.IsAGGTYPESYM && anon.Value == expr.TypeSym.GetAggregate() && args.Count > 0)
+                                {
+                                    // an anonymous object: New with the properties its arguments set
+                                    List<EXPR> props = new List<string>(anon.Key.Split(';')).ConvertAll(n => BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetProperty", TypeOf(expr.TypeSym, tree), new List<EXPR> { NewConst(str, n, tree) }, false));
+                                    return Factory(tree, exprType, "New", ctor, argArray, TreeArray(props[0].TypeSym, props, tree));
+                                }
+                            }
                             return Factory(tree, exprType, "New", ctor, argArray);
                         }
                         if (TypeArray.Size(call.MethodWithInst.TypeArguments) == 0 && call.MethodWithInst.MethSym.Access == ACCESS.PUBLIC)
@@ -428,7 +460,7 @@ namespace Pelnorex
                     compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_ExprTreeContainsAssignment);
                     return NewError(tree);
                 case EXPRKIND.ZEROINIT:
-                    return Factory(tree, exprType, "Default", TypeOf(expr.TypeSym, tree));
+                    return Factory(tree, exprType, expr.TreeNode != null && expr.TreeNode.Kind == NODEKIND.NEW ? "New" : "Default", TypeOf(expr.TypeSym, tree));
                 case EXPRKIND.TYPEOF:
                     return Factory(tree, exprType, "Constant", expr, TypeOf(PT(PREDEFTYPE.TYPE), tree));
                 case EXPRKIND.ARRINIT:

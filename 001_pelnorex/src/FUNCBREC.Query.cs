@@ -169,9 +169,12 @@ namespace Pelnorex
                 return ext;
             }
             grp.MethPropSym = set.First.Sym as METHPROPSYM;
-            if (ResolveOverload(tree, set.Syms, list, grp.TypeArguments, name, false) == null && !ReportLambdaErrors(source, list))
+            if (ResolveOverload(tree, set.Syms, list, grp.TypeArguments, name, false) == null)
             {
-                compiler.Error(tree, CSCERRID.ERR_QueryTypeInferenceFailed, new ErrArg(ClauseName(tree)), new ErrArg(name));
+                if (!ReportLambdaErrors(source, list) && !ReportAnonArgErrors(set.Syms, list, grp.TypeArguments))
+                {
+                    compiler.Error(tree, CSCERRID.ERR_QueryTypeInferenceFailed, new ErrArg(ClauseName(tree)), new ErrArg(name));
+                }
                 return NewError(tree);
             }
             return BindMethodGroupCall(tree, grp, list);
@@ -273,14 +276,14 @@ namespace Pelnorex
             }
             if (let != null)
             {
-                if (names.Contains(let.NameNode.Name))
+                if (LookupLocal(let.NameNode.Name) != null || LookupTransparent(let.NameNode.Name, let) != null || DeclaredLater(let, let.NameNode.Name))
                 {
                     compiler.Error(let.NameNode, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(let.NameNode.Name));
                 }
                 names.Add(let.NameNode.Name);
                 values.Add(BindRValue(let.ExpressionNode));
             }
-            if (!values.TrueForAll(v => v.IsOK && !v.TypeSym.IsNULLSYM && !v.TypeSym.IsVOIDSYM))
+            if (!values.TrueForAll(v => v.IsOK && !v.TypeSym.IsNULLSYM && !v.TypeSym.IsVOIDSYM && v.Kind != EXPRKIND.MEMGRP && !v.TypeSym.IsANONMETHSYM && !v.TypeSym.IsLAMBDAEXPRSYM))
             {
                 return values.Find(v => !v.IsOK) ?? NewError(node);
             }

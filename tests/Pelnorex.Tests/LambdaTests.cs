@@ -132,6 +132,11 @@ class P {
         [InlineData("interface IE { int Id { get; set; } } struct S : IE { public int Id { get; set; } } static class B { public static void Bump<T>(T[] a) where T : IE { a[0].Id++; a[0].Id += 2; } }", "S[] s = new S[1]; B.Bump(s); Console.Write(s[0].Id);", "3")]
         [InlineData("static class A { public static string F<T, R>(Func<T, R> f) { return typeof(T).Name + typeof(R).Name; } }", "Console.Write(A.F((string s) => s.Length) + A.F(delegate(int x) { return 1.5; }));", "StringInt32Int32Double")]
         [InlineData("", "Expression<Func<long, int>> c = l => checked((int)l); Expression<Func<int, long, long>> a = (i, l) => checked(i + l); Console.Write(c.Body.NodeType + \" \" + a.Body); try { c.Compile()(1L << 40); } catch (OverflowException) { Console.Write(\" overflow\"); }", "ConvertChecked (ConvertChecked(i, Int64) + l) overflow")]
+        [InlineData("", "Expression<Func<IQueryable<int>, int>> h = s => s.Where(v => v > 1).Count(); Expression<Func<int, Expression<Func<int, int>>>> e = x => y => x * y; Console.Write(h + \" \" + h.Compile()(new[] { 1, 2, 3 }.AsQueryable()) + e.Compile()(5).Compile()(7) + \" \" + e.Body.NodeType);", "s => s.Where(v => (v > 1)).Count() 235 Quote")]
+        [InlineData("", "int k = 1; Expression<Func<IQueryable<int>, int>> h = s => s.Count(v => v > k); k = 2; Console.Write(h.Compile()(new[] { 1, 2, 3 }.AsQueryable()));", "1")]
+        [InlineData("", "Expression<Func<int, object>> e = x => new { A = x, B = \"b\" }; NewExpression n = (NewExpression)e.Body; Console.Write(n.Members.Count + n.Members[1].Name + \" \" + e.Compile()(1));", "2B { A = 1, B = b }")]
+        [InlineData("struct SP { public int X, Y; }", "Expression<Func<SP>> e = () => new SP { X = 1, Y = 2 }, f = () => new SP(); Console.Write(e + \" \" + e.Compile()().Y + \" \" + f.Body.NodeType);", "() => new SP() {X = 1, Y = 2} 2 New")]
+        [InlineData("static class G { public static Expression<Func<T>> Make<T>() where T : new() { return () => new T(); } }", "Console.Write(G.Make<List<int>>() + \" \" + G.Make<List<int>>().Compile()().Count);", "() => new List`1() 0")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
@@ -182,6 +187,11 @@ class P {
         [InlineData("class A : Attribute { public A(object o) { } } [A(delegate { })] void G() { }", "(3,51): error CS1706:")]
         [InlineData("static void F() { Action<int> d = delegate(string s) { }; }", "(3,51): error CS1678:")]
         [InlineData("static void F() { Action<int> d = (ref int x) => { }; }", "(3,44): error CS1677:")]
+        [InlineData("static void F(int[] s) { var q = from a in s let b = a from a in s select a; }", "(3,56): error CS0136:")]
+        [InlineData("static void F(int[] s) { int c = 0; var q = from x in s let c = x select c; }", "(3,61): error CS0136:")]
+        [InlineData("class S { public S Select(Func<int, int> f) { return this; } } static void F() { var a = from x in new S() select x.Foo; }", "(3,117): error CS0117:")]
+        [InlineData("class B { public virtual int V() { return 1; } } class D : B { void F() { Expression<Func<int>> a = () => base.V(); } }", "(3,112): error CS0834:")]
+        [InlineData("static void F() { var a = from x in new int[0] let y = () => 1 select x; }", "(3,48): error CS1942:")]
         public void ErrorIsReported(string member, string expected)
         {
             string source = "using System; using System.Collections; using System.Linq; using System.Linq.Expressions;\npartial class C {\n" + member + "\n}\n";
