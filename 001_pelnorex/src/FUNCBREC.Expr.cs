@@ -976,6 +976,10 @@ namespace Pelnorex
                         {
                             break;
                         }
+                        if (guardedLocals.Contains(local))
+                        {
+                            compiler.Error(tree, CSCERRID.WRN_AssignmentToLockOrDispose, new ErrArg(local.Name));
+                        }
                         return true;
                     }
                 case EXPRKIND.FIELD:
@@ -1147,10 +1151,6 @@ namespace Pelnorex
                 if (rhs.Kind == EXPRKIND.LOCAL && (rhs as EXPRLOCAL).LocVarSym == (lhs as EXPRLOCAL).LocVarSym)
                 {
                     compiler.Error(node, CSCERRID.WRN_AssignmentToSelf);
-                }
-                if (guardedLocals.Contains((lhs as EXPRLOCAL).LocVarSym))
-                {
-                    compiler.Error(node, CSCERRID.WRN_AssignmentToLockOrDispose, new ErrArg((lhs as EXPRLOCAL).LocVarSym.Name));
                 }
             }
             EXPR assg = Assign(lhs, rhs);
