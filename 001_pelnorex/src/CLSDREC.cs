@@ -2370,7 +2370,7 @@ namespace Pelnorex
                     }
                     else if (!isSelf(ps[0]))
                     {
-                        compiler.Error(errNode, CSCERRID.ERR_BadUnaryOperatorSignature);
+                        compiler.Error(errNode, op == OPERATOR.PREINC || op == OPERATOR.PREDEC ? CSCERRID.ERR_BadIncDecsignature : CSCERRID.ERR_BadUnaryOperatorSignature);
                     }
                     else if ((op == OPERATOR.PREINC || op == OPERATOR.PREDEC) && !isSelf(meth.ReturnTypeSym))
                     {
