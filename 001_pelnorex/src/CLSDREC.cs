@@ -2978,12 +2978,17 @@ namespace Pelnorex
                 }
                 return;
             }
+            METHSYM accessor = hidden.Sym.IsPROPSYM ? ((hidden.Sym as PROPSYM).GetMethodSym ?? (hidden.Sym as PROPSYM).SetMethodSym)
+                : hidden.Sym.IsEVENTSYM ? (hidden.Sym as EVENTSYM).AddMethodSym : hidden.Sym as METHSYM;
+            if (accessor != null && accessor.IsAbstract && agg.IsClass && agg.IsAbstract && member.Access >= ACCESS.PROTECTED)
+            {
+                compiler.ErrorRef(ErrNodeOf(member), CSCERRID.ERR_HidingAbstractMethod, new ErrArgRef(member), new ErrArgRef(hidden.Sym));
+                return;
+            }
             if (hasNew)
             {
                 return;
             }
-            METHSYM accessor = hidden.Sym.IsPROPSYM ? ((hidden.Sym as PROPSYM).GetMethodSym ?? (hidden.Sym as PROPSYM).SetMethodSym)
-                : hidden.Sym.IsEVENTSYM ? (hidden.Sym as EVENTSYM).AddMethodSym : hidden.Sym as METHSYM;
             bool isVirtual = accessor != null && accessor.IsVirtual && !agg.IsInterface && member.Kind == hidden.Sym.Kind;
             compiler.ErrorRef(ErrNodeOf(member), isVirtual ? CSCERRID.WRN_NewOrOverrideExpected : CSCERRID.WRN_NewRequired, new ErrArgRef(member), new ErrArgRef(hidden.Sym));
         }

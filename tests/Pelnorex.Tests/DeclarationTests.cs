@@ -60,6 +60,9 @@ namespace Pelnorex.Tests
             + "d.cs(1,140): error CS0216: The operator 'X.operator ==(X, X)' needs the matching operator '!=' to be defined too")]
         [InlineData("class E { public static E operator ++(int d) { return null; } public static E operator -(int d) { return null; } }",
             "d.cs(1,27): error CS0559: The parameter of a ++ or -- operator must be the containing type\nd.cs(1,79): error CS0562: The parameter of a unary operator must be the containing type")]
+        [InlineData("abstract class A { public abstract void M(); public abstract int P { get; } } abstract class B : A { public new abstract void M(); public int P; } abstract class C : A { new void M() { } internal new int P; }",
+            "d.cs(1,127): error CS0533: 'B.M()' hides the inherited abstract member 'A.M()'\nd.cs(1,41): (Location of the symbol related to the previous error)\n"
+            + "d.cs(1,143): error CS0533: 'B.P' hides the inherited abstract member 'A.P'\nd.cs(1,66): (Location of the symbol related to the previous error)")]
         [InlineData("class X { public override bool Equals(object o) { return true; } extern void M(); } class Y { public static bool operator ==(Y a, Y b) { return true; } public static bool operator !=(Y a, Y b) { return false; } }",
             "d.cs(1,7): warning CS0659: 'X' overrides Object.Equals(object o) but not Object.GetHashCode()\n"
             + "d.cs(1,91): warning CS0660: 'Y' defines operator == or operator != but does not override Object.Equals(object o)\n"
