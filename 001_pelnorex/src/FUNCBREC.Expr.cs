@@ -1047,7 +1047,7 @@ namespace Pelnorex
                         }
                         if (prop.ObjectExpr != null && prop.ObjectExpr.TypeSym.IsValueType() && !IsVariable(prop.ObjectExpr))
                         {
-                            compiler.Error(tree, CSCERRID.ERR_ReturnNotLValue, new ErrArg(prop.SlotPropWithType.PropSym));
+                            compiler.Error(tree, CSCERRID.ERR_ReturnNotLValue, new ErrArg(prop.ObjectExpr.GetSymWithType() != null ? prop.ObjectExpr.GetSymWithType().Sym : prop.SlotPropWithType.PropSym));
                             return false;
                         }
                         return true;
