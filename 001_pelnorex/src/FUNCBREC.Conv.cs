@@ -466,6 +466,18 @@ namespace Pelnorex
                     return NewCast(expr, to, EXPRFLAG.REFCHECK);
                 }
             }
+            // S[] to IList<T> (or a base interface of it) and back, when S and T convert by reference
+            ARRAYSYM arr = (from.IsARRAYSYM ? from : to) as ARRAYSYM;
+            AGGTYPESYM list = (from.IsARRAYSYM ? to : from) as AGGTYPESYM;
+            AGGSYM ilist = compiler.GetOptPredefAgg(PREDEFTYPE.G_ILIST, false);
+            if (arr != null && arr.Rank == 1 && list != null && list.IsInterfaceType() && list.AllTypeArguments.Count == 1 && ilist != null && compiler.IsBaseAggregate(ilist, list.GetAggregate()))
+            {
+                TYPESYM fe = from.IsARRAYSYM ? arr.ElementTypeSym : list.AllTypeArguments[0], te = from.IsARRAYSYM ? list.AllTypeArguments[0] : arr.ElementTypeSym;
+                if (fe.IsReferenceType() && te.IsReferenceType() && ReferenceConvert(New<EXPRWRAP>(EXPRKIND.WRAP, null, fe), fe, te, true) != null)
+                {
+                    return NewCast(expr, to, EXPRFLAG.REFCHECK);
+                }
+            }
             return null;
         }
 

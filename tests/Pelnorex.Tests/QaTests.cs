@@ -128,6 +128,8 @@ class A : Attribute { public A(object o) { O = o; } public object O; }
 [A(new object[] { new DayOfWeek[] { DayOfWeek.Friday } })] class P { static void Main() { Console.Write(((DayOfWeek[])((object[])((A)typeof(P).GetCustomAttributes(false)[0]).O)[0])[0]); } }", "Friday")]
         [InlineData("a conditional of a short and an int constant has type int (the constant's conversion to short gives way)", @"using System;
 class P { static void Main(string[] args) { short s = 7; object o = args.Length == 0 ? s : 5; Console.Write(o.GetType().Name + (args.Length > 0 ? 1 : (byte)2)); } }", "Int322")]
+        [InlineData("an array casts to IList<T> of another reference element type and back (object[] to IList<string>, IList<string> to object[])", @"using System; using System.Collections.Generic;
+class P { static void Main() { object[] oa = new string[] { ""z"" }; IList<string> ls = (IList<string>)oa; IEnumerable<object> eo = oa; string[] sa = (string[])eo; object[] ob = (object[])ls; Console.Write(ls[0] + sa[0] + ob.Length); } }", "zz1")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
