@@ -491,12 +491,11 @@ namespace Pelnorex
             if (to.IsNUBSYM)
             {
                 TYPESYM toBase = (to as NUBSYM).BaseTypeSym;
-                AGGTYPESYM nullable = (to as NUBSYM).GetAggTypeSym();
                 if (!from.IsNUBSYM)
                 {
                     if (from.IsReferenceType())
                     {
-                        return isExplicit && compiler.IsBaseType(nullable, from) ? NewCast(expr, to, EXPRFLAG.UNBOX) : null;
+                        return isExplicit && compiler.IsBaseType(toBase, from) ? NewCast(expr, to, EXPRFLAG.UNBOX) : null;
                     }
                     EXPR inner = Convert(expr, toBase, flags | ConvFlags.NoUD, tree);
                     return inner == null ? null : WrapNullable(inner, to as NUBSYM, tree);

@@ -130,6 +130,9 @@ class A : Attribute { public A(object o) { O = o; } public object O; }
 class P { static void Main(string[] args) { short s = 7; object o = args.Length == 0 ? s : 5; Console.Write(o.GetType().Name + (args.Length > 0 ? 1 : (byte)2)); } }", "Int322")]
         [InlineData("an array casts to IList<T> of another reference element type and back (object[] to IList<string>, IList<string> to object[])", @"using System; using System.Collections.Generic;
 class P { static void Main() { object[] oa = new string[] { ""z"" }; IList<string> ls = (IList<string>)oa; IEnumerable<object> eo = oa; string[] sa = (string[])eo; object[] ob = (object[])ls; Console.Write(ls[0] + sa[0] + ob.Length); } }", "zz1")]
+        [InlineData("an interface, ValueType or Enum value unboxes to a nullable of a struct or enum", @"using System;
+interface I { int N(); } struct S : I { public int V; public int N() { return V; } } enum E { A, B }
+class P { static void Main() { I i = new S { V = 3 }, n = null; S? s = (S?)i, t = (S?)n; Enum en = E.B; ValueType vt = 4; Console.Write(s.Value.V + "" "" + t.HasValue + (E?)en + (int?)vt); } }", "3 FalseB4")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
