@@ -492,6 +492,11 @@ namespace Pelnorex
                     call.Flags |= EXPRFLAG.BASECALL;
                     mwi = FindOverride(mwi, obj.TypeSym as AGGTYPESYM);
                     call.MethodWithInst = mwi;
+                    if (parentAgg.IsStruct) // base.M() in a struct boxes the value
+                    {
+                        obj.TypeSym = parentAgg.GetThisType();
+                        obj = NewCast(obj, mwi.AggTypeSym, EXPRFLAG.BOX);
+                    }
                 }
                 if ((obj.TypeSym.IsValueType() || obj.TypeSym.IsTYVARSYM) && meth.ClassSym != null && !meth.ClassSym.IsValueType && !obj.TypeSym.IsTYVARSYM)
                 {

@@ -133,6 +133,9 @@ class P { static void Main() { object[] oa = new string[] { ""z"" }; IList<strin
         [InlineData("an interface, ValueType or Enum value unboxes to a nullable of a struct or enum", @"using System;
 interface I { int N(); } struct S : I { public int V; public int N() { return V; } } enum E { A, B }
 class P { static void Main() { I i = new S { V = 3 }, n = null; S? s = (S?)i, t = (S?)n; Enum en = E.B; ValueType vt = 4; Console.Write(s.Value.V + "" "" + t.HasValue + (E?)en + (int?)vt); } }", "3 FalseB4")]
+        [InlineData("base.ToString(), base.Equals and base.GetHashCode in a struct call ValueType's on the boxed value", @"using System;
+struct S { public int X; public override string ToString() { return ""S:"" + base.ToString() + X; } public override bool Equals(object o) { return base.Equals(o); } public override int GetHashCode() { return base.GetHashCode() == base.GetHashCode() ? 2 : 3; } }
+class P { static void Main() { S s = new S { X = 2 }; Console.Write(s.ToString() + s.Equals(new S { X = 2 }) + s.Equals(new S()) + s.GetHashCode()); } }", "S:S2TrueFalse2")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
