@@ -509,7 +509,11 @@ namespace Pelnorex
                     MethodInfo targetInfo = GetMethodInfo(target, funcPtr.MethWithInst.AggTypeSym, funcPtr.MethWithInst.TypeArguments);
                     if (funcPtr.ObjectExpr != null)
                     {
-                        // The delegate's target object is the argument just pushed.
+                        // The delegate's target object is the argument just pushed; the verifier takes no boxed struct to ldvirtftn.
+                        if (funcPtr.ObjectExpr.Kind == EXPRKIND.CAST && (funcPtr.ObjectExpr as EXPRCAST).Operand.TypeSym.IsValueType())
+                        {
+                            il.Emit(Castclass, T(funcPtr.ObjectExpr.TypeSym));
+                        }
                         il.Emit(Dup);
                         il.Emit(Ldvirtftn, targetInfo);
                     }
