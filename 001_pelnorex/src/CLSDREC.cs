@@ -981,6 +981,10 @@ namespace Pelnorex
                 SYM sym = LookupInNs(nsDecl.NamespaceSym, UAIDConstants.Global, name, args, node, SYMBMASK.AGGSYM | SYMBMASK.NSSYM, pass == 1);
                 if (sym != null)
                 {
+                    if (args.Count == 0 && nsDecl != skipUsings && SymMgr.LookupGlobalSymCore(name, nsDecl, SYMBMASK.ALIASSYM) != null)
+                    {
+                        compiler.Error(node, CSCERRID.ERR_ConflictAliasAndMember, new ErrArg(name), new ErrArg(nsDecl.NamespaceSym));
+                    }
                     return sym;
                 }
                 if (nsDecl == skipUsings)

@@ -41,6 +41,18 @@ namespace Pelnorex.Tests
                 "  System.Console.WriteLine(new Outer<double>().Make(1.5).Value * 2); } }\n", "/nowarn:649"));
         }
 
+        [Theory]
+        [InlineData("namespace N { using X = System.Text.StringBuilder; class X { } class P { static void Main() { X x = null; } } }", "(1,95): error CS0576")]
+        public void NameLookupMistakeIsReported(string source, string expected)
+        {
+            using (CompilerRun run = new CompilerRun())
+            {
+                run.Write("p.cs", source);
+                Assert.StartsWith("p.cs" + expected, run.Compile("/nologo", "/nowarn:219", "p.cs"));
+                Assert.Equal(1, run.ExitCode);
+            }
+        }
+
         [Fact]
         public void MissingPredefinedTypeIsReported()
         {
