@@ -521,7 +521,7 @@ namespace Pelnorex
         /// Binds a type node seen from ctx: a METHSYM (its type variables, then its declaration), an
         /// AGGDECLSYM, an NSDECLSYM or an AGGSYM. Errors are reported and give the error type.
         /// </summary>
-        internal TYPESYM BindType(TYPEBASENODE node, PARENTSYM ctx)
+        internal TYPESYM BindType(TYPEBASENODE node, PARENTSYM ctx, NSDECLSYM skipUsings = null)
         {
             switch (node.Kind)
             {
@@ -530,7 +530,7 @@ namespace Pelnorex
                     return pt == PREDEFTYPE.VOID ? SymMgr.GetVoid() : compiler.GetReqPredefType(pt, false) as TYPESYM;
                 case NODEKIND.NAMEDTYPE:
                 case NODEKIND.OPENTYPE:
-                    SYM sym = BindName((node as NAMEDTYPENODE).NameNode, ctx, null);
+                    SYM sym = BindName((node as NAMEDTYPENODE).NameNode, ctx, skipUsings);
                     if (sym != null && !sym.IsTYPESYM)
                     {
                         compiler.Error(node, CSCERRID.ERR_BadSKknown, new ErrArgNameNode((node as NAMEDTYPENODE).NameNode, ErrArgFlagsEnum.None),
@@ -546,7 +546,7 @@ namespace Pelnorex
                         ? SymMgr.GetNubType(nullable.TypeArguments[0]) : sym as TYPESYM;
                 case NODEKIND.ARRAYTYPE:
                     ARRAYTYPENODE array = node as ARRAYTYPENODE;
-                    TYPESYM elem = BindType(array.ElementTypeNode, ctx);
+                    TYPESYM elem = BindType(array.ElementTypeNode, ctx, skipUsings);
                     if (elem.IsVOIDSYM)
                     {
                         compiler.Error(array.ElementTypeNode, CSCERRID.ERR_NoVoidHere);
@@ -558,17 +558,17 @@ namespace Pelnorex
                     }
                     return elem.IsERRORSYM ? elem : SymMgr.GetArray(elem, array.Dimensions < 1 ? 1 : array.Dimensions);
                 case NODEKIND.POINTERTYPE:
-                    elem = BindType((node as POINTERTYPENODE).ElementTypeNode, ctx);
+                    elem = BindType((node as POINTERTYPENODE).ElementTypeNode, ctx, skipUsings);
                     return elem.IsERRORSYM ? elem : SymMgr.GetPtrType(elem);
                 case NODEKIND.NULLABLETYPE:
-                    elem = BindType((node as NULLABLETYPENODE).ElementTypeNode, ctx);
+                    elem = BindType((node as NULLABLETYPENODE).ElementTypeNode, ctx, skipUsings);
                     if (!elem.IsERRORSYM)
                     {
                         Instantiate(SymMgr.GetNullable(), null, SymMgr.AllocParams(new List<TYPESYM> { elem }), node);
                     }
                     return elem.IsERRORSYM ? elem : SymMgr.GetNubType(elem);
                 case NODEKIND.TYPEWITHATTR:
-                    return BindType((node as TYPEWITHATTRNODE).TypeBaseNode, ctx);
+                    return BindType((node as TYPEWITHATTRNODE).TypeBaseNode, ctx, skipUsings);
             }
             compiler.Error(node, CSCERRID.ERR_TypeExpected);
             return SymMgr.GetErrorSym();
@@ -616,7 +616,7 @@ namespace Pelnorex
             return ctx.IsAGGSYM ? (ctx as AGGSYM).FirstDeclSym : ctx as DECLSYM;
         }
 
-        private TypeArray BindTypeArgs(BASENODE name, PARENTSYM ctx)
+        private TypeArray BindTypeArgs(BASENODE name, PARENTSYM ctx, NSDECLSYM skipUsings = null)
         {
             List<TYPESYM> args = new List<TYPESYM>();
             GENERICNAMENODE generic = name as GENERICNAMENODE;
@@ -624,7 +624,7 @@ namespace Pelnorex
             {
                 foreach (BASENODE arg in Nodes(generic.ParametersNode))
                 {
-                    args.Add(CheckTypeArg(BindType(arg as TYPEBASENODE, ctx), arg));
+                    args.Add(CheckTypeArg(BindType(arg as TYPEBASENODE, ctx, skipUsings), arg));
                 }
             }
             else if (name is OPENNAMENODE)
@@ -675,7 +675,7 @@ namespace Pelnorex
                 case NODEKIND.OPENNAME:
                     {
                         NAMENODE name = node as NAMENODE;
-                        TypeArray args = BindTypeArgs(node, ctx);
+                        TypeArray args = BindTypeArgs(node, ctx, skipUsings);
                         SYM sym = LookupSimple(name, args, ctx, skipUsings);
                         if (sym == null && !ReportOtherArity(node, args.Count, a => LookupSimple(name, a, ctx, skipUsings)))
                         {
@@ -694,7 +694,7 @@ namespace Pelnorex
                             return null;
                         }
                         NAMENODE right = dot.Operand2 as NAMENODE;
-                        TypeArray args = BindTypeArgs(right, ctx);
+                        TypeArray args = BindTypeArgs(right, ctx, skipUsings);
                         SYM sym = null;
                         if (left.IsNSAIDSYM)
                         {
