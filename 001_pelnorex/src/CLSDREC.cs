@@ -702,7 +702,7 @@ namespace Pelnorex
                             sym = LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), right.Name, args, right);
                             if (sym == null && !ReportOtherArity(right, args.Count, a => LookupInNs(nsa.NamespaceSym, nsa.GetAssemblyID(), right.Name, a, right)))
                             {
-                                compiler.Error(right, CSCERRID.ERR_DottedTypeNameNotFoundInNS, new ErrArg(right.Name), new ErrArg(left));
+                                compiler.Error(right, left == SymMgr.GetRootNsAid(UAIDConstants.Global) ? CSCERRID.ERR_GlobalSingleTypeNameNotFound : CSCERRID.ERR_DottedTypeNameNotFoundInNS, new ErrArg(right.Name), new ErrArg(left));
                             }
                         }
                         else if (left.IsAGGTYPESYM)

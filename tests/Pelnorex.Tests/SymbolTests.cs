@@ -44,6 +44,7 @@ namespace Pelnorex.Tests
         [Theory]
         [InlineData("namespace N { using X = System.Text.StringBuilder; class X { } class P { static void Main() { X x = null; } } }", "(1,95): error CS0576")]
         [InlineData("using System; using L = System.Collections.Generic.List<Int32>; class P { static void Main() { } }", "(1,57): error CS0246")]
+        [InlineData("class P { static void Main() { global::Nope n; } }", "(1,40): error CS0400")]
         public void NameLookupMistakeIsReported(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
