@@ -477,6 +477,10 @@ namespace Pelnorex
                     {
                         compiler.Error(nodes[i], CSCERRID.ERR_TypeVariableSameAsParent, new ErrArg(name));
                     }
+                    else if (agg.IsNested && FindTypeVar(agg.GetOuterAgg().AllTypeVariables, name) != null)
+                    {
+                        compiler.Error(nodes[i], CSCERRID.WRN_TypeParameterSameAsOuterTypeParameter, new ErrArg(name), new ErrArg(agg.GetOuterAgg()));
+                    }
                     var = NewTypeVar(name, agg, i, outerCount + i, nodes[i] as TYPEBASENODE, false);
                     vars.Add(var);
                 }

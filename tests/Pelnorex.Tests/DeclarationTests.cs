@@ -121,6 +121,7 @@ namespace Pelnorex.Tests
         [InlineData("class Item { int this[int[,] i] { get { return 0; } } }", "d.cs(1,18): error CS0542: 'Item.this[int[,]]': a member cannot have the name of its enclosing type")]
         [InlineData("class A { } class B { } class H<T, U, V> where T : A where U : B where V : T, U { }",
             "d.cs(1,39): error CS0455: The type parameter 'V' inherits the conflicting constraints 'B' and 'A'\nd.cs(1,19): (Location of the symbol related to the previous error)\nd.cs(1,7): (Location of the symbol related to the previous error)")]
+        [InlineData("class G<T> { class H<U> { class I<T> { } } }", "d.cs(1,35): warning CS0693: The type parameter 'T' has the same name as a type parameter of the outer type 'G<T>.H<U>'")]
         [InlineData("class A { void M<int>() { } }", "d.cs(1,18): error CS0081: A type parameter must be a plain identifier, not a type")]
         public void DeclarationErrorsAreReported(string source, string expected)
         {
