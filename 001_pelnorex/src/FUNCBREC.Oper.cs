@@ -252,7 +252,7 @@ namespace Pelnorex
         private EXPR BindRefEquality(BASENODE tree, EXPRKIND kind, EXPR a, EXPR b)
         {
             TYPESYM ta = a.TypeSym, tb = b.TypeSym;
-            if (ta.IsTYVARSYM && !ta.IsReferenceType() && !tb.IsNULLSYM || tb.IsTYVARSYM && !tb.IsReferenceType() && !ta.IsNULLSYM
+            if (ta.IsTYVARSYM && !ta.IsReferenceType() && (!tb.IsNULLSYM || ta.IsValueType()) || tb.IsTYVARSYM && !tb.IsReferenceType() && (!ta.IsNULLSYM || tb.IsValueType())
                 || !ta.IsNULLSYM && !tb.IsNULLSYM && !ta.IsTYVARSYM && !tb.IsTYVARSYM && !IsImplicitTypeConv(ta, tb) && !IsImplicitTypeConv(tb, ta))
             {
                 return BadBinop(tree, kind, a, b);

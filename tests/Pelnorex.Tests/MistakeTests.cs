@@ -24,6 +24,7 @@ namespace Pelnorex.Tests
         [InlineData("using System; class P { static void Take(object o) { } static void Main() { Action<int> a = Take; } }", "(1,93): error CS0123")]
         [InlineData("using System.Collections.Generic; class P { static void Main() { List<Nope> l = new List<int>(); l.Add(1); } }", "(1,71): error CS0246")]
         [InlineData("using System; class P { [Obsolete(\"m\", true)] static void Old() { } static void Main() { Action a = Old; } }", "(1,101): error CS0619")]
+        [InlineData("class P { static bool N<T>(T t) where T : struct { return t == null; } static void Main() { } }", "(1,61): error CS0019")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
