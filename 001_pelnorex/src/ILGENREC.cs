@@ -362,6 +362,10 @@ namespace Pelnorex
                     il.BeginCatchBlock(T(handler.TypeSym));
                     if (handler.ParameterSym != null)
                     {
+                        if (handler.TypeSym.IsTYVARSYM)
+                        {
+                            il.Emit(Unbox_Any, T(handler.TypeSym));
+                        }
                         StoreLocal(handler.ParameterSym);
                     }
                     else

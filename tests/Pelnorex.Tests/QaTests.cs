@@ -136,6 +136,8 @@ class P { static void Main() { I i = new S { V = 3 }, n = null; S? s = (S?)i, t 
         [InlineData("base.ToString(), base.Equals and base.GetHashCode in a struct call ValueType's on the boxed value", @"using System;
 struct S { public int X; public override string ToString() { return ""S:"" + base.ToString() + X; } public override bool Equals(object o) { return base.Equals(o); } public override int GetHashCode() { return base.GetHashCode() == base.GetHashCode() ? 2 : 3; } }
 class P { static void Main() { S s = new S { X = 2 }; Console.Write(s.ToString() + s.Equals(new S { X = 2 }) + s.Equals(new S()) + s.GetHashCode()); } }", "S:S2TrueFalse2")]
+        [InlineData("catch of a type parameter constrained to Exception unboxes the caught object to it (verifiable)", @"using System;
+class P { static string F<T>(Action a) where T : Exception { try { a(); } catch (T e) { return e.Message; } return null; } static void Main() { Console.Write(F<ArgumentException>(() => { throw new ArgumentException(""m""); })); } }", "m")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
