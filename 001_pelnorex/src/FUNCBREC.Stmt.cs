@@ -1125,15 +1125,13 @@ namespace Pelnorex
                 }
                 return th;
             }
+            bool inFinally = false;
             for (SCOPESYM scope = curScope; scope != null && (scope.ScopeFlags & SCOPEFLAGS.NOEXIT) == 0; scope = scope.ParentSym as SCOPESYM)
             {
-                if ((scope.ScopeFlags & SCOPEFLAGS.FINALLYSCOPE) != 0)
-                {
-                    compiler.Error(node, CSCERRID.ERR_BadEmptyThrowInFinally);
-                    return th;
-                }
+                inFinally |= (scope.ScopeFlags & SCOPEFLAGS.FINALLYSCOPE) != 0;
                 if ((scope.ScopeFlags & SCOPEFLAGS.CATCHSCOPE) != 0)
                 {
+                    if (inFinally) compiler.Error(node, CSCERRID.ERR_BadEmptyThrowInFinally);
                     return th;
                 }
             }

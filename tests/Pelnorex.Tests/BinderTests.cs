@@ -61,6 +61,7 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { byte b = (byte)-1; }", "(5,28): error CS0221")]
         [InlineData("enum B : byte { X = 200 } static void T() { B b = B.X + 100; }", "(5,55): error CS0221")]
         [InlineData("static void T() { for (;;) { try { } finally { break; } } }", "(5,48): error CS0157")]
+        [InlineData("static void T() { try { } finally { throw; } }", "(5,37): error CS0156")]
         [InlineData("static void T(int k) { switch (k) { case 1: continue; } }", "(5,45): error CS0139")]
         [InlineData("static void T() { Foo f = null; f.Bar(); f++; int i = f + 1; switch (f) { case 1: break; } }", "(5,19): error CS0246")]
         [InlineData("struct Q { public int X; } static readonly Q P; static void T() { P.X = 1; }", "(5,69): error CS1650")]
