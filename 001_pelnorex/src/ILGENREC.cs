@@ -345,6 +345,10 @@ namespace Pelnorex
         private void GenTry(EXPRTRY tryExpr)
         {
             EXPRBLOCK outer = curRegion;
+            if (lastMarkOffset == il.ILOffset)
+            {
+                il.Emit(Nop); // a label just before the try must lie outside it, so a jump to it leaves the try
+            }
             il.BeginExceptionBlock();
             curRegion = tryExpr.TryBlockExpr;
             GenStatement(tryExpr.TryBlockExpr);
