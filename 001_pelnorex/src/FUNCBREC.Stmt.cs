@@ -1296,6 +1296,7 @@ namespace Pelnorex
             EXPRBLOCK block = OpenBlock(node, SCOPEFLAGS.NONE);
             StmtList list = new StmtList();
             List<LOCVARSYM> resources = new List<LOCVARSYM>();
+            List<EXPRSTMT> inits = new List<EXPRSTMT>(); // inits[i] declares resources[i + 1], inside the try of resources[i]
             int guards = guardedLocals.Count;
             if (node.InitialNode != null && node.InitialNode.Kind == NODEKIND.DECLSTMT)
             {
@@ -1313,7 +1314,8 @@ namespace Pelnorex
                     {
                         compiler.Error(v, CSCERRID.ERR_FixedMustInit);
                     }
-                    list.Add(BindLocalInit(local, v.ArgumentsNode, v));
+                    EXPRSTMT init = BindLocalInit(local, v.ArgumentsNode, v);
+                    if (resources.Count == 0) list.Add(init); else inits.Add(init);
                     local.IsNonWriteable = local.IsUsed = true;
                     resources.Add(local);
                 }
@@ -1342,6 +1344,7 @@ namespace Pelnorex
             for (int i = resources.Count - 1; i >= 0; i--)
             {
                 StmtList inner = new StmtList();
+                if (i < inits.Count) inner.Add(inits[i]);
                 inner.Add(body);
                 EXPRBLOCK tryBlock = CloseBlock(tryBlocks[i], inner);
                 EXPRSTMT dispose = BindDispose(node, resources[i], true);

@@ -141,6 +141,9 @@ struct S { public int N; public override string ToString() { return ""S"" + N; }
 class P { static void Main() { S s = new S(); Func<string> f = s.ToString; s.N = 4; Console.Write(f() + s); } }", "S0S4")]
         [InlineData("a goto to a label just before a try leaves the try and runs its finally", @"using System;
 class P { static void Main() { int n = 0; again: try { n++; if (n < 3) goto again; } finally { Console.Write(n); } } }", "123")]
+        [InlineData("a using with several declarations disposes the earlier resources when a later initializer throws", @"using System;
+class R : IDisposable { string n; public R(string n) { if (n == ""x"") throw new Exception(""x""); this.n = n; } public void Dispose() { Console.Write(n); } }
+class P { static void Main() { try { using (R a = new R(""a""), b = new R(""b""), c = new R(""x"")) { } } catch (Exception e) { Console.Write(e.Message); } } }", "bax")]
         [InlineData("catch of a type parameter constrained to Exception unboxes the caught object to it (verifiable)", @"using System;
 class P { static string F<T>(Action a) where T : Exception { try { a(); } catch (T e) { return e.Message; } return null; } static void Main() { Console.Write(F<ArgumentException>(() => { throw new ArgumentException(""m""); })); } }", "m")]
         public void ProgramRuns(string what, string source, string expected)
