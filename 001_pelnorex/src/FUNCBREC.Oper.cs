@@ -528,7 +528,8 @@ namespace Pelnorex
                     TYPESYM nt = nub.TypeSym.IsSimpleOrEnum() ? SymMgr.GetNubType(nub.TypeSym) : nub.TypeSym;
                     EXPR none = New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nt);
                     EXPR always = nt.IsNUBSYM ? BindLiftedBinop(tree, kind, a == nub ? a : none, b == nub ? b : none) : null;
-                    if (always != null && always.IsOK)
+                    // bool? & and | with null are not always null (true | null is true).
+                    if (always != null && always.IsOK && !((kind == EXPRKIND.BITAND || kind == EXPRKIND.BITOR) && ua.IsPredefType(PREDEFTYPE.BOOL) | ub.IsPredefType(PREDEFTYPE.BOOL)))
                     {
                         compiler.Error(tree, IsCompare(kind) ? CSCERRID.WRN_CmpAlwaysFalse : CSCERRID.WRN_AlwaysNull, new ErrArg(IsCompare(kind) ? nt : always.TypeSym));
                     }

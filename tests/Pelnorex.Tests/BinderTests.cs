@@ -109,6 +109,12 @@ namespace Pelnorex.Tests
         }
 
         [Fact]
+        public void LiftedBoolAndOrWithNullIsNotAlwaysNull()
+        {
+            Assert.DoesNotContain("CS0458", Errors("", "static bool? T(bool? b) { b |= null; return null & b; }"));
+        }
+
+        [Fact]
         public void SwitchWithOnlyNullOrBadLabelsIsNotEmpty()
         {
             string output = Errors("", "static void T(int? n, int i) { switch (n) { case null: break; } switch (i) { case i: break; } }");
