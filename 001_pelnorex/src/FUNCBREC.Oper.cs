@@ -539,9 +539,12 @@ namespace Pelnorex
                 return kind == EXPRKIND.NE ? hasValue : NewBinop(EXPRKIND.LOGNOT, PT(PREDEFTYPE.BOOL), hasValue, null, tree);
             }
             // A constant stays in the probe of an enum operator: it may convert to the underlying type (Dir? + 1).
-            bool isEnum = ua.IsEnumType() || ub.IsEnumType();
+            // The probe is silent: when it fails, the unlifted operators report the operands once.
+            bool isEnum = ua.IsEnumType() || ub.IsEnumType(), suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors = true;
             EXPR probe = BindBinaryOperator(tree, kind, isEnum && a.Kind == EXPRKIND.CONSTANT ? a : New<EXPRWRAP>(EXPRKIND.WRAP, tree, ua),
                 isEnum && b.Kind == EXPRKIND.CONSTANT ? b : New<EXPRWRAP>(EXPRKIND.WRAP, tree, ub));
+            compiler.Controller.SuppressErrors = suppressed;
             if (!probe.IsOK || probe.Kind == EXPRKIND.CALL && !HasUserOperators(ua) && !HasUserOperators(ub) && !ua.IsPredefType(PREDEFTYPE.DECIMAL))
             {
                 return null;
