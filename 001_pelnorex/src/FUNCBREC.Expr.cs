@@ -1765,7 +1765,7 @@ namespace Pelnorex
             {
                 result = ta;
             }
-            else if (Convert(a, b.TypeSym, ConvFlags.NoError, node) != null)
+            else if (!b.TypeSym.IsNULLSYM && Convert(a, b.TypeSym, ConvFlags.NoError, node) != null)
             {
                 result = b.TypeSym;
             }

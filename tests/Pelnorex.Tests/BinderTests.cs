@@ -73,6 +73,7 @@ namespace Pelnorex.Tests
         [InlineData("static int? T(int? a) { return a + null; }", "(5,34): warning CS0458")]
         [InlineData("static bool T(int? a) { return a < null; }", "(5,34): warning CS0464")]
         [InlineData("static object T(int? a, ulong? u) { return a + u; }", "(5,46): error CS0019")]
+        [InlineData("static object T() { return null ?? null; }", "(5,33): error CS0019")]
         [InlineData("static void T() { try { } catch { } catch (Exception) { } }", "(5,37): error CS1017")]
         [InlineData("static void T() { try { } catch (Exception) { } catch { } }", "(5,49): warning CS1058")]
         [InlineData("struct Q { public int X; } static void T(object o) { ((Q)o).X = 1; }", "(5,61): error CS0445")]
