@@ -73,6 +73,8 @@ namespace Pelnorex.Tests
         [InlineData("static bool T(int x) { return x < x; }", "(5,33): warning CS1718")]
         [InlineData("static int? T(int? a) { return a + null; }", "(5,34): warning CS0458")]
         [InlineData("static bool T(int? a) { return a < null; }", "(5,34): warning CS0464")]
+        [InlineData("static object T(int? a, ulong? u) { return a + u; }", "(5,46): error CS0019")]
+        [InlineData("static object T() { return null ?? null; }", "(5,33): error CS0019")]
         [InlineData("static void T() { try { } catch { } catch (Exception) { } }", "(5,37): error CS1017")]
         [InlineData("static void T() { try { } catch (Exception) { } catch { } }", "(5,49): warning CS1058")]
         [InlineData("struct Q { public int X; } static void T(object o) { ((Q)o).X = 1; }", "(5,61): error CS0445")]
@@ -107,6 +109,12 @@ namespace Pelnorex.Tests
             string output = Errors("", "static void T() { int[] a = new int[-1]; }");
             Assert.Contains("x.cs(5,37): error CS0248", output);
             Assert.DoesNotContain("CS0251", output);
+        }
+
+        [Fact]
+        public void LiftedBoolAndOrWithNullIsNotAlwaysNull()
+        {
+            Assert.DoesNotContain("CS0458", Errors("", "static bool? T(bool? b) { b |= null; return null & b; }"));
         }
 
         [Fact]
