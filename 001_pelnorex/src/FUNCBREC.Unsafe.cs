@@ -369,6 +369,11 @@ namespace Pelnorex
                 {
                     return null;
                 }
+                if ((ta.ParentSym as TYPESYM).IsVOIDSYM)
+                {
+                    compiler.Error(tree, CSCERRID.ERR_VoidError);
+                    return NewError(tree);
+                }
                 AGGTYPESYM longType = PT(PREDEFTYPE.LONG);
                 EXPR diff = NewBinop(EXPRKIND.SUB, longType, NewCast(a, longType, 0), NewCast(b, longType, 0), tree);
                 EXPR size = ElementSize(ta.ParentSym as TYPESYM, tree);

@@ -69,6 +69,7 @@ class P
         [InlineData("/unsafe", "unsafe class C { int* M() { int* p = null; p = stackalloc int[2]; return p; } }", "error CS1525:")]
         [InlineData("/unsafe", "unsafe class C { void M(object* p) { } }", "u.cs(1,33): error CS0208:")]
         [InlineData("/unsafe", "unsafe class C { int M() { return sizeof(void); } }", "error CS1547:")]
+        [InlineData("/unsafe", "unsafe class C { long M(void* v) { return v - v; } }", "error CS0242:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
