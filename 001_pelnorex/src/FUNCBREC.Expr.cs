@@ -606,8 +606,8 @@ namespace Pelnorex
             }
             if (obj.TypeSym.IsPTRSYM && args.Count == 1)
             {
-                EXPR address = BindPointerOperator(node, EXPRKIND.ADD, obj, args[0]);
-                return address == null ? BadBinop(node, EXPRKIND.ADD, obj, args[0]) : address.IsOK ? Indirect(address, node) : address;
+                EXPR address = BindPointerOperator(node, EXPRKIND.ADD, obj, args[0]) ?? MustConvert(args[0], PT(PREDEFTYPE.INT), args[0].TreeNode);
+                return address.IsOK ? Indirect(address, node) : address;
             }
             MemberSet set = LookupMembers(obj.TypeSym, compiler.NameManager.GetPredefinedName(PREDEFNAME.INDEXERINTERNAL), 0, SYMBMASK.PROPSYM, IsBase(obj) ? null : obj.TypeSym);
             if (set.Syms.Count == 0)
