@@ -206,6 +206,7 @@ namespace Pelnorex
             MEMBVARSYM field = fwt.FieldSym;
             TYPESYM type = SymMgr.SubstType(field.TypeSym, fwt.AggTypeSym);
             CheckObsolete(tree, field);
+            CheckUnsafeMember(tree, type, null);
             if (field.IsConst)
             {
                 if (field.IsUnevaled && !EvaluateConstant(field) || field.ConstVal == null)
@@ -247,6 +248,7 @@ namespace Pelnorex
         {
             PROPSYM prop = pwt.Sym as PROPSYM;
             CheckObsolete(tree, prop);
+            CheckUnsafeMember(tree, prop.ReturnTypeSym, prop.ParameterTypes);
             EXPRPROP expr = New<EXPRPROP>(EXPRKIND.PROP, tree, SymMgr.SubstType(prop.ReturnTypeSym, pwt.AggTypeSym));
             expr.SlotPropWithType.Set(prop, pwt.AggTypeSym);
             expr.ObjectExpr = obj;
@@ -482,6 +484,7 @@ namespace Pelnorex
         {
             METHSYM meth = mwi.MethSym;
             CheckObsolete(tree, meth);
+            CheckUnsafeMember(tree, meth.ReturnTypeSym, meth.ParameterTypes);
             EXPRCALL call = New<EXPRCALL>(EXPRKIND.CALL, tree, SymMgr.SubstType(meth.ReturnTypeSym, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments));
             call.MethodWithInst = mwi;
             if (!meth.IsStatic && obj != null)

@@ -32,6 +32,17 @@ namespace Pelnorex
             return isUnsafe && !inIterator;
         }
 
+        /// <summary>
+        /// A member whose type or parameters have pointers is used only in an unsafe context.
+        /// </summary>
+        private void CheckUnsafeMember(BASENODE tree, TYPESYM type, TypeArray parms)
+        {
+            if (type.IsUnsafe() || parms != null && parms.List.Exists(t => t.IsUnsafe()))
+            {
+                CheckUnsafe(tree);
+            }
+        }
+
         private EXPR BindIndirection(UNOPNODE node)
         {
             EXPR ptr = BindRValue(node.Operand);

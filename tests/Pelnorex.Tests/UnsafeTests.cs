@@ -71,6 +71,7 @@ class P
         [InlineData("/unsafe", "unsafe class C { int M() { return sizeof(void); } }", "error CS1547:")]
         [InlineData("/unsafe", "unsafe class C { long M(void* v) { return v - v; } }", "error CS0242:")]
         [InlineData("/unsafe", "unsafe class C { int M(int* p) { return p[1.5]; } }", "u.cs(1,43): error CS0266:")]
+        [InlineData("/unsafe", "class C { unsafe static int* F(int* p) { return p; } static void M() { F(null); } }", "error CS0214:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
