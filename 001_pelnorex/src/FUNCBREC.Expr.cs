@@ -206,6 +206,7 @@ namespace Pelnorex
             MEMBVARSYM field = fwt.FieldSym;
             TYPESYM type = SymMgr.SubstType(field.TypeSym, fwt.AggTypeSym);
             CheckObsolete(tree, field);
+            CheckUnsafeMember(tree, type, null);
             if (field.IsConst)
             {
                 if (field.IsUnevaled && !EvaluateConstant(field) || field.ConstVal == null)
@@ -247,6 +248,7 @@ namespace Pelnorex
         {
             PROPSYM prop = pwt.Sym as PROPSYM;
             CheckObsolete(tree, prop);
+            CheckUnsafeMember(tree, prop.ReturnTypeSym, prop.ParameterTypes);
             EXPRPROP expr = New<EXPRPROP>(EXPRKIND.PROP, tree, SymMgr.SubstType(prop.ReturnTypeSym, pwt.AggTypeSym));
             expr.SlotPropWithType.Set(prop, pwt.AggTypeSym);
             expr.ObjectExpr = obj;
@@ -482,6 +484,7 @@ namespace Pelnorex
         {
             METHSYM meth = mwi.MethSym;
             CheckObsolete(tree, meth);
+            CheckUnsafeMember(tree, meth.ReturnTypeSym, meth.ParameterTypes);
             EXPRCALL call = New<EXPRCALL>(EXPRKIND.CALL, tree, SymMgr.SubstType(meth.ReturnTypeSym, mwi.AggTypeSym.AllTypeArguments, mwi.TypeArguments));
             call.MethodWithInst = mwi;
             if (!meth.IsStatic && obj != null)
@@ -606,8 +609,8 @@ namespace Pelnorex
             }
             if (obj.TypeSym.IsPTRSYM && args.Count == 1)
             {
-                EXPR address = BindPointerOperator(node, EXPRKIND.ADD, obj, args[0]);
-                return address == null ? BadBinop(node, EXPRKIND.ADD, obj, args[0]) : address.IsOK ? Indirect(address, node) : address;
+                EXPR address = BindPointerOperator(node, EXPRKIND.ADD, obj, args[0]) ?? MustConvert(args[0], PT(PREDEFTYPE.INT), args[0].TreeNode);
+                return address.IsOK ? Indirect(address, node) : address;
             }
             MemberSet set = LookupMembers(obj.TypeSym, compiler.NameManager.GetPredefinedName(PREDEFNAME.INDEXERINTERNAL), 0, SYMBMASK.PROPSYM, IsBase(obj) ? null : obj.TypeSym);
             if (set.Syms.Count == 0)

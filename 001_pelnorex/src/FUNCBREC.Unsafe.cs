@@ -32,6 +32,17 @@ namespace Pelnorex
             return isUnsafe && !inIterator;
         }
 
+        /// <summary>
+        /// A member whose type or parameters have pointers is used only in an unsafe context.
+        /// </summary>
+        private void CheckUnsafeMember(BASENODE tree, TYPESYM type, TypeArray parms)
+        {
+            if (type.IsUnsafe() || parms != null && parms.List.Exists(t => t.IsUnsafe()))
+            {
+                CheckUnsafe(tree);
+            }
+        }
+
         private EXPR BindIndirection(UNOPNODE node)
         {
             EXPR ptr = BindRValue(node.Operand);
@@ -368,6 +379,11 @@ namespace Pelnorex
                 if (ta != tb)
                 {
                     return null;
+                }
+                if ((ta.ParentSym as TYPESYM).IsVOIDSYM)
+                {
+                    compiler.Error(tree, CSCERRID.ERR_VoidError);
+                    return NewError(tree);
                 }
                 AGGTYPESYM longType = PT(PREDEFTYPE.LONG);
                 EXPR diff = NewBinop(EXPRKIND.SUB, longType, NewCast(a, longType, 0), NewCast(b, longType, 0), tree);
