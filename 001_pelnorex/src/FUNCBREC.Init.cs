@@ -128,7 +128,7 @@ namespace Pelnorex
             foreach (EXPR candidate in elems)
             {
                 TYPESYM t = candidate.TypeSym;
-                if (t.IsNULLSYM || t == best || t.IsMETHGRPSYM)
+                if (t.IsNULLSYM || t == best || t.IsNeverSameType() || t.IsVOIDSYM)
                 {
                     continue;
                 }

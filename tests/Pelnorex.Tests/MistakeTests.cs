@@ -25,6 +25,8 @@ namespace Pelnorex.Tests
         [InlineData("using System.Collections.Generic; class P { static void Main() { List<Nope> l = new List<int>(); l.Add(1); } }", "(1,71): error CS0246")]
         [InlineData("using System; class P { [Obsolete(\"m\", true)] static void Old() { } static void Main() { Action a = Old; } }", "(1,101): error CS0619")]
         [InlineData("class P { static bool N<T>(T t) where T : struct { return t == null; } static void Main() { } }", "(1,61): error CS0019")]
+        [InlineData("class P { static void Main() { var f = new[] { () => 1, () => 2 }; } }", "(1,40): error CS0826")]
+        [InlineData("class P { static void Main() { var a = new[] { System.Console.WriteLine() }; } }", "(1,40): error CS0826")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
