@@ -1631,6 +1631,11 @@ namespace Pelnorex
                 return NewError(node);
             }
             bool isAs = node.Op == OPERATOR.AS;
+            if (value.TypeSym.IsNeverSameType())
+            {
+                compiler.Error(node, CSCERRID.ERR_BadUnaryOp, new ErrArg(isAs ? "as" : "is"), new ErrArg(value.TypeSym));
+                return NewError(node);
+            }
             if (type.IsPTRSYM || value.TypeSym.IsPTRSYM)
             {
                 compiler.Error(node, CSCERRID.ERR_PointerInAsOrIs);
@@ -1672,7 +1677,7 @@ namespace Pelnorex
                     compiler.Error(node, CSCERRID.WRN_IsAlwaysTrue, new ErrArg(type));
                 }
             }
-            return result;
+            return from.IsVOIDSYM ? Seq(value, NewBool(false, node)) : result;
         }
 
         /// <summary>
