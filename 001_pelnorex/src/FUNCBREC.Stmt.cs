@@ -934,6 +934,7 @@ namespace Pelnorex
             {
                 if (type.IsEnumType())
                 {
+                    compiler.EnsureState(type, AggStateEnum.Prepared);
                     arg = NewCast(arg, type.UnderlyingType(), 0);
                 }
                 return type;

@@ -146,6 +146,8 @@ class R : IDisposable { string n; public R(string n) { if (n == ""x"") throw new
 class P { static void Main() { try { using (R a = new R(""a""), b = new R(""b""), c = new R(""x"")) { } } catch (Exception e) { Console.Write(e.Message); } } }", "bax")]
         [InlineData("catch of a type parameter constrained to Exception unboxes the caught object to it (verifiable)", @"using System;
 class P { static string F<T>(Action a) where T : Exception { try { a(); } catch (T e) { return e.Message; } return null; } static void Main() { Console.Write(F<ArgumentException>(() => { throw new ArgumentException(""m""); })); } }", "m")]
+        [InlineData("a switch on a parameter of an imported enum whose members were not used before", @"using System;
+class P { static void Show(DayOfWeek d) { switch (d) { case DayOfWeek.Monday: Console.Write(""mon""); break; } } static void Main() { Show(DayOfWeek.Monday); } }", "mon")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
