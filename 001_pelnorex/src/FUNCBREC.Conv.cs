@@ -590,9 +590,9 @@ namespace Pelnorex
                             p = SymMgr.GetNubType(p);
                             r = SymMgr.GetNubType(r);
                         }
-                        bool inOk = Convert(expr, p, std, tree) != null || isExplicit && Convert(expr, p, std | ConvFlags.Explicit, tree) != null;
+                        bool inOk = Convert(expr, p, std, tree) != null || isExplicit && Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, p), from, std, tree) != null;
                         bool outOk = Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, r), to, std, tree) != null
-                            || isExplicit && Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, r), to, std | ConvFlags.Explicit, tree) != null;
+                            || isExplicit && Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, to), r, std, tree) != null;
                         if (inOk && outOk)
                         {
                             cands.Add(new MethWithInst(m, ats, null));

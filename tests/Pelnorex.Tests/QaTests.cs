@@ -148,6 +148,8 @@ class P { static void Main() { try { using (R a = new R(""a""), b = new R(""b"")
 class P { static string F<T>(Action a) where T : Exception { try { a(); } catch (T e) { return e.Message; } return null; } static void Main() { Console.Write(F<ArgumentException>(() => { throw new ArgumentException(""m""); })); } }", "m")]
         [InlineData("a switch on a parameter of an imported enum whose members were not used before", @"using System;
 class P { static void Show(DayOfWeek d) { switch (d) { case DayOfWeek.Monday: Console.Write(""mon""); break; } } static void Main() { Show(DayOfWeek.Monday); } }", "mon")]
+        [InlineData("explicit conversions of a short and an int constant to IntPtr and UIntPtr (the void* operator is no candidate)", @"using System;
+class P { static void Main() { short s = 3; Console.Write((IntPtr)s + "" "" + (UIntPtr)7); } }", "3 7")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
