@@ -1114,7 +1114,7 @@ namespace Pelnorex
         private bool CanAssignReadonly(EXPRFIELD field)
         {
             MEMBVARSYM sym = field.FieldWithType.FieldSym;
-            if (sym.ClassSym != parentAgg)
+            if (sym.ClassSym != parentAgg || curAnon != null)
             {
                 return false;
             }
