@@ -224,6 +224,7 @@ namespace Pelnorex
         internal TYPESYM ReturnTypeSym;
         internal EXPRBLOCK BodyBlockExpr;
         internal SCOPESYM ParametersScopeSym;
+        internal List<LOCVARSYM> OutParams = new List<LOCVARSYM>();
         internal EXPR DelegateCacheExpr;    // to cache the delegate if all arguments are compile time constant
         internal AGGTYPESYM DelegateTypeSym;
         internal SCOPESYM ScopeSym;

@@ -193,6 +193,10 @@ namespace Pelnorex
                 param.LocSlotInfo.IsParameter = true;
                 param.LocSlotInfo.IsReferenceParameter = ps[i].IsPARAMMODSYM;
                 param.IsReferenced = true;
+                if (ps[i].IsPARAMMODSYM && (ps[i] as PARAMMODSYM).IsOut)
+                {
+                    info.OutParams.Add(param);
+                }
             }
             EXPRBLOCK block = New<EXPRBLOCK>(EXPRKIND.BLOCK, node, null);
             block.ScopeSym = paramScope;

@@ -10,7 +10,7 @@ namespace Pelnorex
     // final pass.
     internal partial class FUNCBREC
     {
-        private readonly List<LOCVARSYM> outParams = new List<LOCVARSYM>();
+        private List<LOCVARSYM> outParams = new List<LOCVARSYM>();
         private readonly Dictionary<EXPRLABEL, BitSet> labelStates = new Dictionary<EXPRLABEL, BitSet>();
         private readonly HashSet<SYM> daReported = new HashSet<SYM>();
         private int daBits;
@@ -22,6 +22,7 @@ namespace Pelnorex
             labelStates.Clear();
             daReported.Clear();
             AssignBits(outerScope);
+            anonMethods.ForEach(i => i.OutParams.ForEach(TrackVariable));
             if (thisPointer != null && methSym.IsCtor && parentAgg.IsStruct)
             {
                 TrackVariable(thisPointer);
@@ -191,7 +192,7 @@ namespace Pelnorex
                     compiler.Error(tree, CSCERRID.ERR_ParamUnassigned, new ErrArg(param.Name));
                 }
             }
-            if (methSym.IsCtor && parentAgg.IsStruct && thisPointer != null)
+            if (!daInAnon && methSym.IsCtor && parentAgg.IsStruct && thisPointer != null)
             {
                 int jbit = thisPointer.LocSlotInfo.JbitDefAssg();
                 foreach (MEMBVARSYM field in InstanceFields(parentAgg))
@@ -273,10 +274,7 @@ namespace Pelnorex
                     {
                         break;
                     }
-                    if (!daInAnon)
-                    {
-                        CheckOutParams(st, stmt.TreeNode);
-                    }
+                    CheckOutParams(st, stmt.TreeNode);
                     st = null;
                     break;
                 case EXPRKIND.THROW:
@@ -547,11 +545,16 @@ namespace Pelnorex
                 case EXPRKIND.ANONMETH:
                     {
                         // a return of an anonymous function does not leave the method
+                        AnonMethInfo info = (expr as EXPRANONMETH).AnonymousMethodInfo;
                         BitSet inner = Copy(st);
                         bool outer = daInAnon;
+                        List<LOCVARSYM> outerParams = outParams;
                         daInAnon = true;
-                        DAStmts((expr as EXPRANONMETH).AnonymousMethodInfo.BodyBlockExpr, ref inner);
+                        outParams = info.OutParams;
+                        DAStmts(info.BodyBlockExpr, ref inner);
+                        CheckOutParams(inner, EndNode(info.ParseTreeNode));
                         daInAnon = outer;
+                        outParams = outerParams;
                         return;
                     }
             }

@@ -279,6 +279,10 @@ namespace Pelnorex
             {
                 return (tree as ACCESSORNODE).BodyNode;
             }
+            if (tree is ANONBLOCKNODE && (tree as ANONBLOCKNODE).BodyNode != null)
+            {
+                return (tree as ANONBLOCKNODE).BodyNode;
+            }
             return tree;
         }
 

@@ -192,6 +192,8 @@ class P {
         [InlineData("class S { public S Select(Func<int, int> f) { return this; } } static void F() { var a = from x in new S() select x.Foo; }", "(3,117): error CS0117:")]
         [InlineData("class B { public virtual int V() { return 1; } } class D : B { void F() { Expression<Func<int>> a = () => base.V(); } }", "(3,112): error CS0834:")]
         [InlineData("static void F() { var a = from x in new int[0] let y = () => 1 select x; }", "(3,48): error CS1942:")]
+        [InlineData("readonly int v; C() { Action a = () => v = 3; }", "(3,40): error CS0191:")]
+        [InlineData("delegate void D(out int x); static void F() { D d = (out int x) => { }; }", "(3,68): error CS0177:")]
         public void ErrorIsReported(string member, string expected)
         {
             string source = "using System; using System.Collections; using System.Linq; using System.Linq.Expressions;\npartial class C {\n" + member + "\n}\n";
