@@ -481,12 +481,9 @@ namespace Pelnorex
             switch (word)
             {
                 case "if":
-                    CCStateFlags f = CCStateFlags.TAKEN | CCStateFlags.SKIP;
-                    if (!skipping)
-                    {
-                        f = Expression() ? CCStateFlags.TAKEN : CCStateFlags.SKIP;
-                        EndDirective(CSCERRID.ERR_EndOfPPLineExpected);
-                    }
+                    CCStateFlags f = Expression() ? CCStateFlags.TAKEN : CCStateFlags.SKIP;
+                    EndDirective(CSCERRID.ERR_EndOfPPLineExpected);
+                    if (skipping) f = CCStateFlags.TAKEN | CCStateFlags.SKIP;
                     cc = new CCREC { Flags = f, PreviousRec = cc };
                     Transition();
                     break;
@@ -515,11 +512,14 @@ namespace Pelnorex
                     Transition();
                     break;
                 default:
-                    if (!skipping || word == "region" || word == "endregion") ActiveDirective(word, hash);
+                    if (!skipping || Array.IndexOf(SkippedDirectives, word) < 0) ActiveDirective(word, hash);
                     break;
             }
             SkipLine();
         }
+
+        // Directives that a skipped section leaves unprocessed; any other word is processed or is an error.
+        static readonly string[] SkippedDirectives = { "define", "undef", "error", "warning", "line", "pragma" };
 
         void Transition()
         {

@@ -43,6 +43,8 @@ namespace Pelnorex.Tests
         [InlineData("class C { }\n#define B\n", "error CS1032:")]
         [InlineData("#if false\n#region\n#endif\n#endregion\nclass C { }\n", "p.cs(3,1): error CS1038:")]
         [InlineData("#error stop\nclass C { }\n", "p.cs(1,1): error CS1029:")]
+        [InlineData("#if false\n#elseif B\n#endif\nclass C { }\n", "p.cs(2,1): error CS1024:")]
+        [InlineData("#if false\n#if (\n#endif\n#endif\nclass C { }\n", "p.cs(2,6): error CS1517:")]
         [InlineData("class C { string s = \"open\n; }\n", "error CS1010:")]
         [InlineData("class C { int i = 99999999999999999999; }\n", "error CS1021:")]
         public void DirectiveAndLiteralErrors(string source, string expected)
