@@ -1510,7 +1510,14 @@ namespace Pelnorex
                         compiler.EnsureState(type, AggStateEnum.Inheritance);
                         if (CheckBound(type, b, var, bounds, index == 0 || (index == 1 && special != 0)))
                         {
-                            bounds.Add(type);
+                            if ((special & (SpecialConstraintEnum.Reference | SpecialConstraintEnum.Value)) != 0 && type.IsAGGTYPESYM && type.GetAggregate().IsClass)
+                            {
+                                compiler.Error(b, CSCERRID.ERR_RefValBoundWithClass, new ErrArg(type));
+                            }
+                            else
+                            {
+                                bounds.Add(type);
+                            }
                         }
                     }
                     index++;

@@ -324,6 +324,7 @@ namespace Pelnorex
                     else if (Check(TOKENID.PARAMS))
                     {
                         if (anonymous) ErrorAt(cur - 1, CSCERRID.ERR_IllegalParams);
+                        if (Check(TOKENID.REF) || Check(TOKENID.OUT)) ErrorAt(cur - 2, CSCERRID.ERR_ParamsCantBeRefOut);
                         f = NODEFLAGS.PARAM_PARAMS;
                     }
                     else if (Check(TOKENID.THIS)) f = NODEFLAGS.PARAM_THIS;

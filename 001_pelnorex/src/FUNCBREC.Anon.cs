@@ -181,7 +181,12 @@ namespace Pelnorex
             for (int i = 0; i < pnodes.Count; i++)
             {
                 TYPESYM type = ps[i].IsPARAMMODSYM ? (ps[i] as PARAMMODSYM).ParamTypeSym : ps[i];
-                if (LookupLocal(pnodes[i].NameNode.Name) != null || LookupTransparent(pnodes[i].NameNode.Name, pnodes[i]) != null || DeclaredLater(pnodes[i], pnodes[i].NameNode.Name))
+                LOCVARSYM same = LookupLocal(pnodes[i].NameNode.Name);
+                if (same != null && same.ParentSym == paramScope)
+                {
+                    compiler.Error(pnodes[i].NameNode, CSCERRID.ERR_DuplicateParamName, new ErrArg(pnodes[i].NameNode.Name));
+                }
+                else if (same != null || LookupTransparent(pnodes[i].NameNode.Name, pnodes[i]) != null || DeclaredLater(pnodes[i], pnodes[i].NameNode.Name))
                 {
                     compiler.Error(pnodes[i].NameNode, CSCERRID.ERR_LocalIllegallyOverrides, new ErrArg(pnodes[i].NameNode.Name));
                 }
@@ -209,7 +214,7 @@ namespace Pelnorex
                 {
                     EXPR e = lambda.HasExpressionBody ? BindLambdaBody(lambda) : QueryOutputBody(lambda, let);
                     info.ReturnTypeSym = e.TypeSym;
-                    list.Add(NewStmtExpr(e.Kind == EXPRKIND.MEMGRP || e.TypeSym.IsNULLSYM || e.TypeSym.IsANONMETHSYM || e.TypeSym.IsLAMBDAEXPRSYM ? NewError(exprNode) : e, exprNode));
+                    list.Add(NewStmtExpr(e.Kind == EXPRKIND.MEMGRP || e.TypeSym.IsANONMETHSYM || e.TypeSym.IsLAMBDAEXPRSYM ? NewError(exprNode) : e, exprNode));
                 }
                 else if (ret.IsVOIDSYM)
                 {

@@ -327,9 +327,9 @@ namespace Pelnorex
                     TYPESYM ret = invoke == null ? null : SymMgr.SubstType(invoke.ReturnTypeSym, del);
                     ANONBLOCKNODE node = (args[i] as EXPRANONMETH).AnonymousMethodInfo.ParseTreeNode as ANONBLOCKNODE;
                     bool otherCount = new List<BASENODE>(Items(node.ArgumentsNode)).Count != TypeArray.Size(invoke?.ParameterTypes) && !(node.Kind == NODEKIND.ANONBLOCK && node.CloseParenIndex < 0);
-                    // A void body or parameters the delegate does not have leave an unfixed return type unfixed: that is CS0411, not a conversion error.
+                    // A void or null body or parameters the delegate does not have leave an unfixed return type unfixed: that is CS0411, not a conversion error.
                     return invoke != null && !HasMethodTypeVars(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), meth.TypeVariables)
-                        && !(ret.IsTYVARSYM && (ret as TYVARSYM).IsMethodTypeVariable && (otherCount || InferAnonReturnType(args[i] as EXPRANONMETH, SymMgr.SubstTypeArray(invoke.ParameterTypes, del)) is VOIDSYM));
+                        && !(ret.IsTYVARSYM && (ret as TYVARSYM).IsMethodTypeVariable && (otherCount || InferAnonReturnType(args[i] as EXPRANONMETH, SymMgr.SubstTypeArray(invoke.ParameterTypes, del)) is TYPESYM r && (r.IsVOIDSYM || r.IsNULLSYM)));
                 };
                 if (bad.Count == 0 || !bad.TrueForAll(i => args[i] is EXPRANONMETH && known(i)))
                 {
@@ -494,7 +494,7 @@ namespace Pelnorex
                     TYPESYM ret = args[i].Kind == EXPRKIND.MEMGRP ? MethodGroupReturnType(args[i] as EXPRMEMGRP, ips) : InferAnonReturnType(args[i] as EXPRANONMETH, ips);
                     anons.Remove(i);
                     inferMeth = meth;
-                    if (ret != null && !ret.IsVOIDSYM)
+                    if (ret != null && !ret.IsVOIDSYM && !ret.IsNULLSYM)
                     {
                         InferFrom(SymMgr.SubstType(invoke.ReturnTypeSym, del), ret, bounds);
                         progress = true;

@@ -73,7 +73,7 @@ namespace Pelnorex
                 compiler.Error(tree, CSCERRID.ERR_AnonMethToNonDel, new ErrArg(expr.TypeSym), new ErrArg(type));
             }
             else if (expr.Kind == EXPRKIND.CONSTANT && !isExplicit && expr.TypeSym.IsSimpleType() && type.IsSimpleType() && expr.TypeSym.FundamentalType() <= FUNDTYPE.LASTINTEGRAL
-                && simpleConv[(int)expr.TypeSym.GetPredefType()][(int)type.GetPredefType()] == 'E' && (expr.TypeSym.FundamentalType() <= FUNDTYPE.LASTNONLONG || type.FundamentalType() == FUNDTYPE.U8))
+                && (type.IsPredefType(PREDEFTYPE.BOOL) || simpleConv[(int)expr.TypeSym.GetPredefType()][(int)type.GetPredefType()] == 'E' && (expr.TypeSym.FundamentalType() <= FUNDTYPE.LASTNONLONG || type.FundamentalType() == FUNDTYPE.U8)))
             {
                 compiler.Error(tree, CSCERRID.ERR_ConstOutOfRange, new ErrArg(KeyText(expr as EXPRCONSTANT)), new ErrArg(type));
             }

@@ -393,7 +393,7 @@ namespace Pelnorex
             {
                 return left;
             }
-            if (left.TypeSym.IsVOIDSYM || left.TypeSym.IsNULLSYM)
+            if (left.TypeSym.IsVOIDSYM || left.TypeSym.IsNULLSYM || left.TypeSym.IsANONMETHSYM || left.TypeSym.IsLAMBDAEXPRSYM)
             {
                 compiler.Error(dot, CSCERRID.ERR_BadUnaryOp, new ErrArg("."), new ErrArg(left.TypeSym));
                 return NewError(dot);

@@ -128,7 +128,7 @@ namespace Pelnorex
             }
             if (kind == EXPRKIND.ADD && isString)
             {
-                return BindConcat(tree, a, b);
+                return ta.IsANONMETHSYM || ta.IsLAMBDAEXPRSYM || tb.IsANONMETHSYM || tb.IsLAMBDAEXPRSYM ? BadBinop(tree, kind, a, b) : BindConcat(tree, a, b);
             }
             if ((kind == EXPRKIND.ADD || kind == EXPRKIND.SUB) && ta.IsDelegateType() && (tb == ta || tb.IsNULLSYM
                 || (b.Kind == EXPRKIND.MEMGRP || tb.IsANONMETHSYM || tb.IsLAMBDAEXPRSYM) && Convert(b, ta, ConvFlags.NoError, tree) != null))

@@ -98,6 +98,11 @@ namespace Pelnorex.Tests
         [InlineData("static void T() { Action a = new Action(); }", "(5,30): error CS0149")]
         [InlineData("class G<T> { public class In { public static int X; } } static int T() { return G<int>.In<int>.X; }", "(5,88): error CS0308")]
         [InlineData("[Obsolete] class OT { } static void T() { Func<OT> f = null; OT[] a = null; }", "(5,43): warning CS0612|(5,62): warning CS0612")]
+        [InlineData("static void T() { bool b = 1; if (1) { } }", "(5,28): error CS0031|(5,35): error CS0031")]
+        [InlineData("static void T(params ref int[] a) { }", "(5,15): error CS1611")]
+        [InlineData("static void T() { Func<int, int, int> f = (a, a) => 1; }", "(5,47): error CS0100")]
+        [InlineData("static void T() { object o = \"x\" + delegate { }; }", "(5,34): error CS0019")]
+        [InlineData("static void T() { string s = (() => 1).ToString(); }", "(5,40): error CS0023")]
         public void StatementOrExpressionErrorIsReportedOnce(string member, string expected)
         {
             AssertOnly(expected, Errors("", member));
@@ -157,6 +162,8 @@ namespace Pelnorex.Tests
         [InlineData("static void T(System.TypedReference r) { Make<System.ArgIterator>(); Make<XE>(); Pair(r, r); }", "(6,47): error CS0306|(6,75): error CS0718|(6,82): error CS0411")]
         [InlineData("abstract class AB<T> { public abstract void M<U>(U u) where U : T; } class CI : AB<int> { public override void M<U>(U u) { int i = u; i = (int)u; } }", "(6,132): error CS0029|(6,139): error CS0030")]
         [InlineData("static void T() { CRef<> x = null; object o = new CRef<>(); }", "(6,24): error CS1031|(6,56): error CS1031")]
+        [InlineData("class K<U> where U : class, B { }", "(6,29): error CS0450")]
+        [InlineData("static void T() { Run(() => null); } static U Run<U>(Func<U> f) { return f(); }", "(6,19): error CS0411")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
         {
             AssertOnly(expected, Errors("class B { } interface I { } class NoCtor { public NoCtor(int x) { } } class CRef<T> where T : class { } class CVal<T> where T : struct { }\n"
