@@ -27,6 +27,7 @@ namespace Pelnorex
         private readonly Dictionary<AGGSYM, List<MethodImpl>> methodImpls = new Dictionary<AGGSYM, List<MethodImpl>>();
         private readonly List<MethodImpl> boundImpls = new List<MethodImpl>();
         private readonly HashSet<AGGSYM> creating = new HashSet<AGGSYM>();
+        private readonly HashSet<Module> numbered = new HashSet<Module>();
         private readonly HashSet<AGGSYM> hasDefaultMember = new HashSet<AGGSYM>();
         private readonly HashSet<SYM> hasExtension = new HashSet<SYM>();
 
@@ -45,6 +46,7 @@ namespace Pelnorex
             methodImpls.Clear();
             boundImpls.Clear();
             creating.Clear();
+            numbered.Clear();
             hasDefaultMember.Clear();
             hasExtension.Clear();
         }
@@ -428,6 +430,10 @@ namespace Pelnorex
                 return true;
             }
             creating.Add(agg);
+            if (numbered.Add(agg.TypeBuilder.Module))
+            {
+                ReflectionUtil.NumberMethodsAsWritten(agg.TypeBuilder.Module as ModuleBuilder);
+            }
             if (!agg.IsEnum && !agg.IsAttribute) // an attribute class may be used by its outer type, which needs it created first
             {
                 CreateAggType(agg.GetOuterAgg());

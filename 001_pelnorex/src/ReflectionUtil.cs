@@ -91,5 +91,32 @@ namespace Pelnorex
             }
             return null;
         }
+
+        /// <summary>
+        /// Gives every ctor and method of module its written number before any type is created,
+        /// so that a created method keeps the number it is written with; otherwise a method
+        /// implementation can name a constructor, which no created method stands in for.
+        /// </summary>
+        internal static void NumberMethodsAsWritten(ModuleBuilder module)
+        {
+            List<TypeBuilder> types = new List<TypeBuilder>();
+            TypeBuilder[] top = Get<TypeBuilder[]>(module, "types");
+            for (int i = 0; top != null && i < Get<int>(module, "num_types"); i++)
+            {
+                Collect(top[i], types);
+            }
+            types.Sort((a, b) => Get<int>(a, "table_idx").CompareTo(Get<int>(b, "table_idx")));
+            int index = 1 + (Get<MethodBuilder[]>(module, "global_methods") ?? new MethodBuilder[0]).Length;
+            FieldInfo ctorIndex = typeof(ConstructorBuilder).GetField("table_idx", Private), methIndex = typeof(MethodBuilder).GetField("table_idx", Private);
+            foreach (TypeBuilder type in types)
+            {
+                Array.ForEach(Get<ConstructorBuilder[]>(type, "ctors") ?? new ConstructorBuilder[0], ctor => ctorIndex.SetValue(ctor, index++));
+                MethodBuilder[] methods = Get<MethodBuilder[]>(type, "methods");
+                for (int i = 0; methods != null && methIndex != null && i < Get<int>(type, "num_methods"); i++)
+                {
+                    methIndex.SetValue(methods[i], index++);
+                }
+            }
+        }
     }
 }

@@ -146,6 +146,9 @@ class R : IDisposable { string n; public R(string n) { if (n == ""x"") throw new
 class P { static void Main() { try { using (R a = new R(""a""), b = new R(""b""), c = new R(""x"")) { } } catch (Exception e) { Console.Write(e.Message); } } }", "bax")]
         [InlineData("catch of a type parameter constrained to Exception unboxes the caught object to it (verifiable)", @"using System;
 class P { static string F<T>(Action a) where T : Exception { try { a(); } catch (T e) { return e.Message; } return null; } static void Main() { Console.Write(F<ArgumentException>(() => { throw new ArgumentException(""m""); })); } }", "m")]
+        [InlineData("an explicit interface implementation names its interface method when a type with a nested enum is emitted first", @"using System;
+interface IShape { double Area(); } class Square : IShape { double IShape.Area() { return 4; } }
+class Program { enum Color { Red, Green } static void Main() { Console.Write(((IShape)new Square()).Area()); } }", "4")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
