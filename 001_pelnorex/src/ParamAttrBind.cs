@@ -1,6 +1,7 @@
 namespace Pelnorex
 {
     using System;
+    using System.Reflection;
     using System.Reflection.Emit;
     using System.Runtime.InteropServices;
     using System.Collections.Generic;
@@ -64,6 +65,16 @@ namespace Pelnorex
                     binder.valueOnly = false;
                 }
                 binder.EmitPredefAttrs();
+            }
+            // The runtime writes the marshalling of a parameter that follows one with a default
+            // value into the constant table, which breaks the output; that default value is left out.
+            bool marshalled = false;
+            for (int i = infos.Count - 1; i >= 0; i--)
+            {
+                ParameterBuilder pb = infos[i].ParameterBuilder;
+                if (pb != null && marshalled && (pb.Attributes & (int)ParameterAttributes.HasDefault) != 0)
+                    typeof(ParameterBuilder).GetField("attrs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pb, (ParameterAttributes)pb.Attributes & ~ParameterAttributes.HasDefault);
+                marshalled |= pb != null && (pb.Attributes & (int)ParameterAttributes.HasFieldMarshal) != 0;
             }
         }
 

@@ -149,6 +149,8 @@ class P { static string F<T>(Action a) where T : Exception { try { a(); } catch 
         [InlineData("an explicit interface implementation names its interface method when a type with a nested enum is emitted first", @"using System;
 interface IShape { double Area(); } class Square : IShape { double IShape.Area() { return 4; } }
 class Program { enum Color { Red, Green } static void Main() { Console.Write(((IShape)new Square()).Area()); } }", "4")]
+        [InlineData("a parameter with marshalling after one with a default value", @"using System; using System.Runtime.InteropServices;
+class P { public static void M([Optional, DefaultParameterValue(5)] int a, [MarshalAs(UnmanagedType.LPStr)] string s) { } static void Main() { Console.Write(typeof(P).GetMethod(""M"").GetParameters()[1].Attributes); } }", "HasFieldMarshal")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
