@@ -151,6 +151,11 @@ class P { static string F<T>(Action a) where T : Exception { try { a(); } catch 
 class P { static void Show(DayOfWeek d) { switch (d) { case DayOfWeek.Monday: Console.Write(""mon""); break; } } static void Main() { Show(DayOfWeek.Monday); } }", "mon")]
         [InlineData("explicit conversions of a short and an int constant to IntPtr and UIntPtr (the void* operator is no candidate)", @"using System;
 class P { static void Main() { short s = 3; Console.Write((IntPtr)s + "" "" + (UIntPtr)7); } }", "3 7")]
+        [InlineData("an explicit interface implementation names its interface method when a type with a nested enum is emitted first", @"using System;
+interface IShape { double Area(); } class Square : IShape { double IShape.Area() { return 4; } }
+class Program { enum Color { Red, Green } static void Main() { Console.Write(((IShape)new Square()).Area()); } }", "4")]
+        [InlineData("a parameter with marshalling after one with a default value", @"using System; using System.Runtime.InteropServices;
+class P { public static void M([Optional, DefaultParameterValue(5)] int a, [MarshalAs(UnmanagedType.LPStr)] string s) { } static void Main() { Console.Write(typeof(P).GetMethod(""M"").GetParameters()[1].Attributes); } }", "HasFieldMarshal")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
