@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace Pelnorex
 {
     // Definite assignment. Each tracked variable (locals, out parameters, this in a struct
-    // constructor) owns a range of bits, one per field for structs declared in source. States are
+    // constructor) owns a range of bits, one per field for structs. States are
     // BitSets of assigned bits; null stands for unreachable code. Label states are intersected over
     // the jumps to them, and the passes repeat until they are stable; errors are reported by a
     // final pass.
@@ -69,12 +70,12 @@ namespace Pelnorex
 
         /// <summary>
         /// The number of bits a variable of type needs: one per field (recursively) for a struct
-        /// declared in source, one for any other type.
+        /// (declared in source or imported), one for any other type.
         /// </summary>
         private int BitCount(TYPESYM type, int depth)
         {
             AGGTYPESYM ats = type as AGGTYPESYM;
-            if (ats == null || !ats.GetAggregate().IsStruct || !ats.GetAggregate().IsSource || depth > 20)
+            if (ats == null || !ats.GetAggregate().IsStruct || depth > 20)
             {
                 return 1;
             }
@@ -82,10 +83,18 @@ namespace Pelnorex
             {
                 return ats.BitDefAssgCount;
             }
-            int count = 0;
+            int count = 0, fields = 0;
+            compiler.EnsureState(ats, AggStateEnum.DefinedMembers);
             foreach (MEMBVARSYM field in InstanceFields(ats.GetAggregate()))
             {
                 count += BitCount(SymMgr.SubstType(field.TypeSym, ats), depth + 1);
+                fields++;
+            }
+            // An imported struct's fields that are not imported (such as property backing fields)
+            // share one more bit, set only when the whole variable is assigned.
+            if (!ats.GetAggregate().IsSource && ats.GetAggregate().Type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Length > fields)
+            {
+                count++;
             }
             ats.BitDefAssgCount = count;
             return count;
@@ -127,8 +136,7 @@ namespace Pelnorex
                         EXPRFIELD field = expr as EXPRFIELD;
                         MEMBVARSYM sym = field.FieldWithType.FieldSym;
                         AGGTYPESYM owner = field.FieldWithType.AggTypeSym;
-                        if (field.ObjectExpr == null || sym.IsStatic || !owner.GetAggregate().IsStruct || !owner.GetAggregate().IsSource
-                            || !GetVarBits(field.ObjectExpr, out jbit, out count))
+                        if (field.ObjectExpr == null || sym.IsStatic || !owner.GetAggregate().IsStruct || !GetVarBits(field.ObjectExpr, out jbit, out count))
                         {
                             return false;
                         }
