@@ -51,7 +51,7 @@ namespace Pelnorex
         {
             assembly = asm;
             SetName(asm.GetName().Name);
-            if (!string.IsNullOrEmpty(asm.Location))
+            if (!asm.IsDynamic && !string.IsNullOrEmpty(asm.Location))
             {
                 SetFile(new FileInfo(asm.Location));
             }

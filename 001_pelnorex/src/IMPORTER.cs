@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 
 namespace Pelnorex
 {
@@ -26,6 +28,7 @@ namespace Pelnorex
         private readonly List<INFILESYM> opened = new List<INFILESYM>(); // the added modules share one assembly
         private Assembly moduleStub;
         private readonly Dictionary<Assembly, INFILESYM> unresolvedFiles = new Dictionary<Assembly, INFILESYM>();
+        private readonly Dictionary<string, ModuleBuilder> standIns = new Dictionary<string, ModuleBuilder>();
         private readonly Dictionary<(NSSYM, INFILESYM), NSDECLSYM> nsDecls = new Dictionary<(NSSYM, INFILESYM), NSDECLSYM>();
 
         internal IMPORTER(COMPILER compiler)
@@ -59,7 +62,19 @@ namespace Pelnorex
             // needing it are imported and their uses reported (CS0012).
             FileInfo file;
             Exception excp;
-            return COMPILER.SearchPathDual(compiler.GetSearchPath(), name + ".dll", out file) ? CAssemblyEx.LoadFrom(CAssemblyEx.LoadMethod.LoadFrom, file.FullName, out excp) : null;
+            if (COMPILER.SearchPathDual(compiler.GetSearchPath(), name + ".dll", out file))
+            {
+                return CAssemblyEx.LoadFrom(CAssemblyEx.LoadMethod.LoadFrom, file.FullName, out excp);
+            }
+            // One that cannot be found, needed by a referenced one, is stood in for by an empty
+            // assembly of that name, given the types used (DefineMissingTypes).
+            ModuleBuilder standIn;
+            if (!standIns.TryGetValue(name, out standIn) && args.RequestingAssembly != null && assemblyToFile.ContainsKey(args.RequestingAssembly))
+            {
+                standIn = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(args.Name), AssemblyBuilderAccess.Run).DefineDynamicModule(name);
+                standIns.Add(name, standIn);
+            }
+            return standIn == null ? null : standIn.Assembly;
         }
 
         internal void Term()
@@ -68,6 +83,7 @@ namespace Pelnorex
             assemblyToFile.Clear();
             opened.Clear();
             unresolvedFiles.Clear();
+            standIns.Clear();
             nsDecls.Clear();
         }
 
@@ -91,7 +107,52 @@ namespace Pelnorex
                 }
             }
             // All are loaded before any types are read, since one may need another given later.
+            opened.ForEach(DefineMissingTypes);
             opened.ForEach(DeclareNamespaces);
+        }
+
+        /// <summary>
+        /// Each type that infile refers to in an assembly that cannot be found becomes an empty
+        /// class of its stand-in (see ResolveReference), before any type of infile is read, so
+        /// that the types and members using it are imported and their uses reported (CS0012).
+        /// </summary>
+        private void DefineMissingTypes(INFILESYM infile)
+        {
+            List<TypeBuilder> missing = new List<TypeBuilder>();
+            foreach (Module mod in infile.MetadataFile.GetModules())
+            {
+                for (int token = 0x01000001; ; ++token) // the TypeRef table
+                {
+                    try
+                    {
+                        mod.ResolveType(token);
+                    }
+                    catch (ArgumentException)
+                    {
+                        break;
+                    }
+                    catch (TypeLoadException ex)
+                    {
+                        SerializationInfo info = new SerializationInfo(typeof(TypeLoadException), new FormatterConverter());
+                        ex.GetObjectData(info, new StreamingContext());
+                        string asmName = info.GetString("TypeLoadAssemblyName");
+                        ModuleBuilder standIn;
+                        if (!string.IsNullOrEmpty(asmName) && standIns.TryGetValue(new AssemblyName(asmName).Name, out standIn) && standIn.GetType(ex.TypeName) == null)
+                        {
+                            TypeBuilder tb = standIn.DefineType(ex.TypeName, TypeAttributes.Public);
+                            int tick = ex.TypeName.LastIndexOf('`');
+                            if (tick > 0)
+                            {
+                                tb.DefineGenericParameters(Array.ConvertAll(new string[int.Parse(ex.TypeName.Substring(tick + 1))], s => "T"));
+                            }
+                            missing.Add(tb);
+                        }
+                    }
+                }
+            }
+            // Made only now: a reference to a nested type gives the error of its outer type, and
+            // Mono would warn of one not found in an outer type already made.
+            missing.ForEach(tb => tb.CreateType());
         }
 
         private bool OpenMetadataFile(INFILESYM infile, string outputName)
@@ -428,6 +489,10 @@ namespace Pelnorex
         internal AGGSYM GetAggSym(Type type)
         {
             AGGSYM agg;
+            if (type is TypeBuilder) // Mono gives so the generic types of a stand-in (DefineMissingTypes)
+            {
+                type = (type as TypeBuilder).CreateType();
+            }
             if (typeToAgg.TryGetValue(type, out agg))
             {
                 return agg;

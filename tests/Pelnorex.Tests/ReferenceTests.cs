@@ -86,6 +86,8 @@ public class X : I1 { string I1.F() { return ""F""; } string I1.G() { return ""G
 public class Y : I1 { string I1.F() { return ""y""; } string I1.G() { return ""z""; } }", @"class U { static void Main() { I1 x = new X(), y = new Y(); System.Console.Write(x.F() + x.G() + y.F() + y.G() + St.F()()); } }", "FGyz1")]
         [InlineData("a set-only indexer with a params array", "public class SO { public int Last; public int this[params int[] a] { set { Last = a.Length + value; } } }",
             "class U { static void Main() { SO s = new SO(); s[1, 2, 3] = 10; System.Console.Write(s.Last); } }", "13")]
+        [InlineData("a struct assigned field by field", "public struct V2 { public int X, Y; }",
+            "class U { static void Main() { V2 v; v.X = 1; v.Y = 2; System.Console.Write(v.X + v.Y); } }", "3")]
         public void LibraryIsUsedByAProgram(string what, string lib, string user, string expected)
         {
             using (CompilerRun run = new CompilerRun())
@@ -204,16 +206,21 @@ class H { static void Main(int x) { } }
                 Directory.CreateDirectory(Path.Combine(run.Dir, "libs"));
                 Directory.CreateDirectory(Path.Combine(run.Dir, "one"));
                 run.Write("l1.cs", "public class L1 { public static string Hi() { return \"L1\"; } }\n");
-                run.Write("l2.cs", "public class L2 : L1 { }\n");
+                run.Write("l2.cs", "public class L2 : L1 { } public class M { public static string Hi() { return \"M\"; } public static L1 Get() { return null; } }\n");
                 run.Write("u.cs", "class U { static void Main() { System.Console.WriteLine(L2.Hi()); } }\n");
+                run.Write("v.cs", "class V { static void Main() { System.Console.WriteLine(M.Hi()); } }\n");
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "/out:one/l1.dll", "l1.cs"));
                 Assert.Equal("", run.Compile("/nologo", "/t:library", "/lib:one", "/r:l1.dll", "/out:libs/l2.dll", "l2.cs"));
                 Assert.Contains("u.cs(1,57): error CS0012: The type 'L1'", run.Compile("/nologo", "/lib:libs,one", "/r:l2.dll", "u.cs"));
                 Assert.DoesNotContain("CS0117", run.Output);
+                Assert.Contains("u.cs(1,57): error CS0012: The type 'L1' comes from an assembly that is not referenced; add a reference to the assembly 'l1, Version", run.Compile("/nologo", "/r:libs/l2.dll", "u.cs"));
+                Assert.Equal(1, run.ExitCode);
+                Assert.Equal("", run.Compile("/nologo", "/r:libs/l2.dll", "v.cs"));
                 Assert.Contains("warning CS1668: The search path 'none'", run.Compile("/nologo", "/lib:none,libs", "/r:l2.dll;one/l1.dll", "u.cs"));
                 File.Copy(Path.Combine(run.Dir, "one/l1.dll"), Path.Combine(run.Dir, "l1.dll"));
                 File.Copy(Path.Combine(run.Dir, "libs/l2.dll"), Path.Combine(run.Dir, "l2.dll"));
                 Assert.Equal("L1\n", run.Mono("u.exe"));
+                Assert.Equal("M\n", run.Mono("v.exe"));
             }
         }
 
