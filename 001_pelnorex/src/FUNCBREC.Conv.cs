@@ -606,8 +606,8 @@ namespace Pelnorex
             {
                 return null;
             }
-            TYPESYM bestSource = MostSpecific(sources, from, true);
-            TYPESYM bestTarget = MostSpecific(targets, to, false);
+            TYPESYM bestSource = MostSpecific(sources, from, true, isExplicit);
+            TYPESYM bestTarget = MostSpecific(targets, to, false, isExplicit);
             int chosen = -1;
             for (int i = 0; i < cands.Count; i++)
             {
@@ -644,20 +644,23 @@ namespace Pelnorex
 
         /// <summary>
         /// The most specific type of a set: the exact type if present, else the one all others
-        /// convert to (for sources: that converts to all others).
+        /// convert to (for sources: that converts to all others). For a cast where no source
+        /// encompasses the exact type (no target is encompassed by it), the other way round.
         /// </summary>
-        private TYPESYM MostSpecific(List<TYPESYM> types, TYPESYM exact, bool isSource)
+        private TYPESYM MostSpecific(List<TYPESYM> types, TYPESYM exact, bool isSource, bool isExplicit)
         {
             if (types.Contains(exact))
             {
                 return exact;
             }
-            foreach (TYPESYM t in types)
+            List<TYPESYM> near = isExplicit ? types.FindAll(t => isSource ? IsImplicitTypeConv(exact, t, true) : IsImplicitTypeConv(t, exact, true)) : types;
+            bool inward = isSource == (near.Count > 0);
+            foreach (TYPESYM t in near.Count > 0 ? near : types)
             {
                 bool all = true;
-                foreach (TYPESYM u in types)
+                foreach (TYPESYM u in near.Count > 0 ? near : types)
                 {
-                    if (u != t && !(isSource ? IsImplicitTypeConv(t, u, true) : IsImplicitTypeConv(u, t, true)))
+                    if (u != t && !(inward ? IsImplicitTypeConv(t, u, true) : IsImplicitTypeConv(u, t, true)))
                     {
                         all = false;
                         break;

@@ -149,6 +149,10 @@ class P { static string F<T>(Action a) where T : Exception { try { a(); } catch 
         [InlineData("a void call is never of a type: warning, then false", "class P { static void Main() { System.Console.Write(System.Console.Out.Flush() is object); } }", "False")]
         [InlineData("a switch on a parameter of an imported enum whose members were not used before", @"using System;
 class P { static void Show(DayOfWeek d) { switch (d) { case DayOfWeek.Monday: Console.Write(""mon""); break; } } static void Main() { Show(DayOfWeek.Monday); } }", "mon")]
+        [InlineData("a cast where no operator's source encompasses the value's type takes the most encompassing source (and target)", @"using System;
+struct X { public string W; public static explicit operator X(int v) { X x; x.W = ""int""; return x; } public static explicit operator X(short v) { X x; x.W = ""short""; return x; }
+  public static explicit operator int(X x) { return 1; } public static explicit operator long(X x) { return 2; } }
+class P { static void Main() { long l = 5; Console.Write(((X)l).W + (short)new X()); } }", "int1")]
         [InlineData("explicit conversions of a short and an int constant to IntPtr and UIntPtr (the void* operator is no candidate)", @"using System;
 class P { static void Main() { short s = 3; Console.Write((IntPtr)s + "" "" + (UIntPtr)7); } }", "3 7")]
         [InlineData("an explicit interface implementation names its interface method when a type with a nested enum is emitted first", @"using System;
