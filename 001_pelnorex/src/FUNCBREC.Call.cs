@@ -469,7 +469,7 @@ namespace Pelnorex
                 }
                 else if (argType != null && !argType.IsNULLSYM && !argType.IsMETHGRPSYM && !argType.IsERRORSYM)
                 {
-                    InferFrom(pts[i], argType, bounds);
+                    InferFrom(pts[i], argType.IsPARAMMODSYM ? (argType as PARAMMODSYM).ParamTypeSym : argType, bounds);
                 }
             }
             // Anonymous functions give their return types once their parameter types are known.
@@ -602,10 +602,7 @@ namespace Pelnorex
                         return;
                     }
                 case SYMKIND.PARAMMODSYM:
-                    if (arg.IsPARAMMODSYM)
-                    {
-                        InferFrom((param as PARAMMODSYM).ParamTypeSym, (arg as PARAMMODSYM).ParamTypeSym, bounds);
-                    }
+                    InferFrom((param as PARAMMODSYM).ParamTypeSym, arg, bounds);
                     return;
                 case SYMKIND.ARRAYSYM:
                     if (arg.IsARRAYSYM && (arg as ARRAYSYM).Rank == (param as ARRAYSYM).Rank)
