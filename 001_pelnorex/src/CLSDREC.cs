@@ -2208,6 +2208,8 @@ namespace Pelnorex
             if (meth.IsPartialMethod && (flags & (NODEFLAGS.MOD_ACCESSMODIFIERS | VirtualFlags | NODEFLAGS.MOD_NEW)) != 0)
             {
                 compiler.Error(errNode, CSCERRID.ERR_BadModifierForPartialMethod);
+                flags &= ~(NODEFLAGS.MOD_ACCESSMODIFIERS | VirtualFlags | NODEFLAGS.MOD_NEW);
+                SetVirtualFlags(meth, flags, inIface);
             }
             if ((node as METHODNODE)?.IsExtensionMethod == true && (!meth.IsStatic || !agg.IsStatic || TypeArray.Size(agg.TypeVariables) > 0 || agg.ParentSym.IsAGGSYM))
             {
