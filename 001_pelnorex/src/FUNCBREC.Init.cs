@@ -72,7 +72,7 @@ namespace Pelnorex
                     ok = false;
                     continue;
                 }
-                MemberSet members = LookupMembers(obj.TypeSym, name.Name, 0, SYMBMASK.MEMBVARSYM | SYMBMASK.PROPSYM, obj.TypeSym);
+                MemberSet members = LookupMembers(obj.TypeSym, name.Name, 0, SYMBMASK.MEMBVARSYM | SYMBMASK.PROPSYM | SYMBMASK.EVENTSYM, obj.TypeSym);
                 if (members.Syms.Count == 0 || members.IsGroup)
                 {
                     ReportNotFound(name, obj.TypeSym, members, name.Name);
