@@ -1568,7 +1568,7 @@ namespace Pelnorex
             }
             if (!type.IsAGGTYPESYM)
             {
-                compiler.Error(node, CSCERRID.ERR_BadBoundType, new ErrArg(type));
+                compiler.Error(node, CSCERRID.ERR_BadConstraintType);
                 return false;
             }
             AGGSYM agg = type.GetAggregate();

@@ -163,6 +163,7 @@ namespace Pelnorex.Tests
         [InlineData("abstract class AB<T> { public abstract void M<U>(U u) where U : T; } class CI : AB<int> { public override void M<U>(U u) { int i = u; i = (int)u; } }", "(6,132): error CS0029|(6,139): error CS0030")]
         [InlineData("static void T() { CRef<> x = null; object o = new CRef<>(); }", "(6,24): error CS1031|(6,56): error CS1031")]
         [InlineData("class K<U> where U : class, B { }", "(6,29): error CS0450")]
+        [InlineData("class K<U> where U : int[] { }", "(6,22): error CS0706")]
         [InlineData("static void T() { Run(() => null); } static U Run<U>(Func<U> f) { return f(); }", "(6,19): error CS0411")]
         [InlineData("static void T() { int i = 1; Rf(i); Pair(ref i, i); } static void Rf<T>(ref T t) { }", "(6,30): error CS1502|(6,33): error CS1620|(6,37): error CS1502|(6,42): error CS1615")]
         public void GenericConstraintOrInferenceErrorIsReported(string member, string expected)
