@@ -42,7 +42,9 @@ namespace Pelnorex
         {
             if (node.Kind == NODEKIND.IMPLICITTYPE)
             {
-                return SymMgr.GetImplicitType();
+                // var is a type named var when one is in scope
+                NAMENODE name = new NAMENODE { Kind = NODEKIND.NAME, Name = "var", TokenIndex = node.TokenIndex, ParentNode = node };
+                return compiler.ClsDeclRec.LookupSimple(name, BSYMMGR.EmptyTypeArray, TypeContext, null) as TYPESYM ?? SymMgr.GetImplicitType();
             }
             TYPESYM type = compiler.ClsDeclRec.BindType(node, TypeContext);
             CheckPointerType(type, node);

@@ -30,6 +30,7 @@ namespace Pelnorex.Tests
         [InlineData("using System; class P { static void Main() { bool b = (() => 1) is Func<int>; } }", "(1,65): error CS0023")]
         [InlineData("partial class P { partial void M(); abstract partial void M() { } static void Main() { } }", "(1,59): error CS0750")]
         [InlineData("class C { public event System.Action E; } class P { static void Main() { var c = new C { E = null }; } }", "(1,90): error CS0070")]
+        [InlineData("class var { } class P { static void Main() { var x = 1; } }", "(1,54): error CS0029")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
