@@ -218,9 +218,18 @@ namespace Pelnorex
                 return (flags & ConvFlags.NoError) != 0 ? null : bound;
             }
             EXPRCALL call = bound as EXPRCALL;
-            if (call == null || !grp.ObjectExpr.TypeSym.IsReferenceType() || call.TypeSym != delRet && !(call.TypeSym.IsReferenceType() && IsImplicitTypeConv(call.TypeSym, delRet))
+            if (call == null || !grp.ObjectExpr.TypeSym.IsReferenceType()
                 || (flags & ConvFlags.NoError) == 0 && !DelegateParamsMatch(args, SymMgr.SubstTypeArray(call.MethodWithInst.MethSym.ParameterTypes, call.MethodWithInst.AggTypeSym.AllTypeArguments, call.MethodWithInst.TypeArguments), 1))
             {
+                return null;
+            }
+            if (call.TypeSym != delRet && !(call.TypeSym.IsReferenceType() && IsImplicitTypeConv(call.TypeSym, delRet)))
+            {
+                if ((flags & ConvFlags.NoError) == 0)
+                {
+                    compiler.Error(tree, CSCERRID.ERR_BadRetType, new ErrArg(call.MethodWithInst.MethSym), new ErrArg(call.TypeSym));
+                    return NewError(tree);
+                }
                 return null;
             }
             return (flags & ConvFlags.NoError) != 0 ? New<EXPRWRAP>(EXPRKIND.WRAP, tree, delType) : NewDelegate(tree, delType, call.MethodWithInst, grp.ObjectExpr);

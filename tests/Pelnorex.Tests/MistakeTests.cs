@@ -32,6 +32,7 @@ namespace Pelnorex.Tests
         [InlineData("class C { public event System.Action E; } class P { static void Main() { var c = new C { E = null }; } }", "(1,90): error CS0070")]
         [InlineData("class var { } class P { static void Main() { var x = 1; } }", "(1,54): error CS0029")]
         [InlineData("using System; static class E { public static void M(this Action a) { } } class P { static void Main() { Main.M(); } }", "(1,110): error CS0023")]
+        [InlineData("using System; static class E { public static void M(this string s) { } } class P { static void Main() { Func<int> f = \"\".M; } }", "(1,122): error CS0407")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
