@@ -325,32 +325,30 @@ namespace Pelnorex
                 }
                 return NewBinop(kind, boolType, ca, cb, tree);
             }
-            if (HasUserOperators(a.TypeSym) && a.TypeSym == b.TypeSym)
+            if (HasUserOperators(a.TypeSym) || HasUserOperators(b.TypeSym))
             {
+                // the operator's T need not be a's type: an operand converts to it (C && 3, 0 || C)
                 EXPR op = BindUserBinaryOperator(tree, kind == EXPRKIND.LOGAND ? EXPRKIND.BITAND : EXPRKIND.BITOR, a, b);
-                METHSYM meth = op is EXPRCALL ? (op as EXPRCALL).MethodWithInst.MethSym : null;
-                if (meth != null && (op.TypeSym != a.TypeSym || !meth.ParameterTypes.List.TrueForAll(t => t == meth.ReturnTypeSym)))
+                EXPRCALL call = op as EXPRCALL;
+                METHSYM meth = call != null ? call.MethodWithInst.MethSym : null;
+                if (meth != null && !meth.ParameterTypes.List.TrueForAll(t => t == meth.ReturnTypeSym))
                 {
                     compiler.Error(tree, CSCERRID.ERR_BadBoolOp, new ErrArg(meth));
                     return NewError(tree);
                 }
-                if (op != null && op.IsOK && op.TypeSym == a.TypeSym)
+                if (meth != null && op.IsOK)
                 {
-                    EXPRSTTMP st = NewTemp(a);
+                    List<EXPR> args = ListToArray(call.ArgumentsExpr);
+                    EXPRSTTMP st = NewTemp(args[0]);
                     EXPR test = BindUserTrueFalse(tree, LoadTemp(st), kind == EXPRKIND.LOGOR);
                     if (test != null)
                     {
-                        EXPRCALL call = op as EXPRCALL;
-                        List<EXPR> args = ListToArray(call.ArgumentsExpr);
                         args[0] = LoadTemp(st);
                         call.ArgumentsExpr = MakeList(args);
-                        return Seq(st, NewBinop(EXPRKIND.QMARK, a.TypeSym, test, NewBinop(EXPRKIND.COLON, a.TypeSym, LoadTemp(st), call, null), tree));
+                        return Seq(st, NewBinop(EXPRKIND.QMARK, op.TypeSym, test, NewBinop(EXPRKIND.COLON, op.TypeSym, LoadTemp(st), call, null), tree));
                     }
-                    if (meth != null)
-                    {
-                        compiler.Error(tree, CSCERRID.ERR_MustHaveOpTF, new ErrArg(a.TypeSym));
-                        return NewError(tree);
-                    }
+                    compiler.Error(tree, CSCERRID.ERR_MustHaveOpTF, new ErrArg(op.TypeSym));
+                    return NewError(tree);
                 }
             }
             return BadBinop(tree, kind, a, b);

@@ -151,6 +151,10 @@ class P { static string F<T>(Action a) where T : Exception { try { a(); } catch 
 class P { static void Show(DayOfWeek d) { switch (d) { case DayOfWeek.Monday: Console.Write(""mon""); break; } } static void Main() { Show(DayOfWeek.Monday); } }", "mon")]
         [InlineData("explicit conversions of a short and an int constant to IntPtr and UIntPtr (the void* operator is no candidate)", @"using System;
 class P { static void Main() { short s = 3; Console.Write((IntPtr)s + "" "" + (UIntPtr)7); } }", "3 7")]
+        [InlineData("a user-defined && and || with an operand that converts to the operator's type (C && 3, 0 || C)", @"using System;
+class C { public int V; public static implicit operator C(int v) { return new C { V = v }; } public static bool operator true(C c) { return c.V != 0; } public static bool operator false(C c) { return c.V == 0; }
+public static C operator &(C a, C b) { return a.V & b.V; } public static C operator |(C a, C b) { return a.V | b.V; } }
+class P { static void Main() { C d = 5; Console.Write((d && 3).V + "" "" + (0 || d).V + (6 && d).V); } }", "1 54")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
