@@ -3166,7 +3166,11 @@ namespace Pelnorex
                 else compiler.Error(ErrNodeOf(evt), CSCERRID.ERR_CantOverrideNonEvent, new ErrArg(evt), new ErrArg(hidden.Sym));
                 return;
             }
-            CheckOverrideAccess(evt, baseEvt, ErrNodeOf(evt));
+            TYPESYM baseType = SymMgr.SubstType(baseEvt.TypeSym, hidden.AggTypeSym.AllTypeArguments, null);
+            if (!CheckOverrideAccess(evt, baseEvt, ErrNodeOf(evt)) && baseType != evt.TypeSym)
+            {
+                compiler.ErrorRef(ErrNodeOf(evt), CSCERRID.ERR_CantChangeTypeOnOverride, new ErrArgRef(evt), new ErrArgRef(baseEvt), new ErrArgRef(baseType) { ErrorArgumentFlags = ErrArgFlagsEnum.None });
+            }
             evt.SlotEventWithType.Set(baseEvt, hidden.AggTypeSym);
             SetAccessorSlot(evt.AddMethodSym, baseEvt.AddMethodSym, hidden.AggTypeSym, CSCERRID.ERR_OverrideNotExpected, evt, baseEvt);
             SetAccessorSlot(evt.RemoveMethodSym, baseEvt.RemoveMethodSym, hidden.AggTypeSym, CSCERRID.ERR_OverrideNotExpected, evt, baseEvt);

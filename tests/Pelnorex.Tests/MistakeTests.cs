@@ -28,6 +28,7 @@ namespace Pelnorex.Tests
         [InlineData("class P { static void Main() { var f = new[] { () => 1, () => 2 }; } }", "(1,40): error CS0826")]
         [InlineData("class P { static void Main() { var a = new[] { System.Console.WriteLine() }; } }", "(1,40): error CS0826")]
         [InlineData("using System; class P { static void Main() { bool b = (() => 1) is Func<int>; } }", "(1,65): error CS0023")]
+        [InlineData("class C { public virtual event System.EventHandler E; } class D : C { public override event System.Action E; static void Main() { } }", "(1,107): error CS1715")]
         public void MistakeReportedOnce(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
