@@ -160,6 +160,10 @@ interface IShape { double Area(); } class Square : IShape { double IShape.Area()
 class Program { enum Color { Red, Green } static void Main() { Console.Write(((IShape)new Square()).Area()); } }", "4")]
         [InlineData("a parameter with marshalling after one with a default value", @"using System; using System.Runtime.InteropServices;
 class P { public static void M([Optional, DefaultParameterValue(5)] int a, [MarshalAs(UnmanagedType.LPStr)] string s) { } static void Main() { Console.Write(typeof(P).GetMethod(""M"").GetParameters()[1].Attributes); } }", "HasFieldMarshal")]
+        [InlineData("a user-defined && and || with an operand that converts to the operator's type (C && 3, 0 || C)", @"using System;
+class C { public int V; public static implicit operator C(int v) { return new C { V = v }; } public static bool operator true(C c) { return c.V != 0; } public static bool operator false(C c) { return c.V == 0; }
+public static C operator &(C a, C b) { return a.V & b.V; } public static C operator |(C a, C b) { return a.V | b.V; } }
+class P { static void Main() { C d = 5; Console.Write((d && 3).V + "" "" + (0 || d).V + (6 && d).V); } }", "1 54")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
