@@ -121,6 +121,7 @@ namespace Pelnorex
             List<TypeBuilder> missing = new List<TypeBuilder>();
             foreach (Module mod in infile.MetadataFile.GetModules())
             {
+                Dictionary<int, TypeBuilder> nested = new Dictionary<int, TypeBuilder>();
                 for (int token = 0x01000001; ; ++token) // the TypeRef table
                 {
                     try
@@ -136,8 +137,15 @@ namespace Pelnorex
                         SerializationInfo info = new SerializationInfo(typeof(TypeLoadException), new FormatterConverter());
                         ex.GetObjectData(info, new StreamingContext());
                         string asmName = info.GetString("TypeLoadAssemblyName");
-                        ModuleBuilder standIn;
-                        if (!string.IsNullOrEmpty(asmName) && standIns.TryGetValue(new AssemblyName(asmName).Name, out standIn) && standIn.GetType(ex.TypeName) == null)
+                        ModuleBuilder standIn = null;
+                        if (!string.IsNullOrEmpty(asmName) && standIns.TryGetValue(new AssemblyName(asmName).Name, out standIn) && standIn.GetType(ex.TypeName) != null)
+                        {
+                            if (standIn.GetType(ex.TypeName) is TypeBuilder) // a nested type gives the error of its outer type
+                            {
+                                nested[token] = standIn.GetType(ex.TypeName) as TypeBuilder;
+                            }
+                        }
+                        else if (standIn != null)
                         {
                             TypeBuilder tb = standIn.DefineType(ex.TypeName, TypeAttributes.Public);
                             int tick = ex.TypeName.LastIndexOf('`');
@@ -149,10 +157,48 @@ namespace Pelnorex
                         }
                     }
                 }
+                if (nested.Count > 0)
+                {
+                    DefineNestedMissingTypes(mod, nested, missing);
+                }
             }
             // Made only now: a reference to a nested type gives the error of its outer type, and
             // Mono would warn of one not found in an outer type already made.
             missing.ForEach(tb => tb.CreateType());
+        }
+
+        /// <summary>
+        /// Mono names a missing nested type only once its outer type is made, which then takes no
+        /// more nested types: so a copy of mod, its missing assemblies stood in anew by the outer
+        /// types made, gives the names of the nested types, defined then in the outer types.
+        /// </summary>
+        private void DefineNestedMissingTypes(Module mod, Dictionary<int, TypeBuilder> nested, List<TypeBuilder> missing)
+        {
+            Dictionary<string, ModuleBuilder> kept = new Dictionary<string, ModuleBuilder>(standIns);
+            foreach (string name in kept.Keys)
+            {
+                standIns[name] = AppDomain.CurrentDomain.DefineDynamicAssembly(kept[name].Assembly.GetName(), AssemblyBuilderAccess.Run).DefineDynamicModule(name);
+            }
+            foreach (TypeBuilder outer in new HashSet<TypeBuilder>(nested.Values))
+            {
+                standIns[outer.Assembly.GetName().Name].DefineType(outer.FullName, TypeAttributes.Public).CreateType();
+            }
+            Module copy = Assembly.Load(File.ReadAllBytes(mod.FullyQualifiedName)).ManifestModule;
+            foreach (KeyValuePair<int, TypeBuilder> pair in nested)
+            {
+                try
+                {
+                    copy.ResolveType(pair.Key);
+                }
+                catch (TypeLoadException ex)
+                {
+                    missing.Add(pair.Value.DefineNestedType(ex.TypeName, TypeAttributes.NestedPublic));
+                }
+            }
+            foreach (string name in kept.Keys)
+            {
+                standIns[name] = kept[name];
+            }
         }
 
         private bool OpenMetadataFile(INFILESYM infile, string outputName)
@@ -504,7 +550,12 @@ namespace Pelnorex
                 {
                     return agg;
                 }
-                return DeclareType(type, outer.FirstDeclSym, outer.IsUnresolved ? SYMKIND.UNRESAGGSYM : SYMKIND.AGGSYM);
+                agg = DeclareType(type, outer.FirstDeclSym, outer.IsUnresolved ? SYMKIND.UNRESAGGSYM : SYMKIND.AGGSYM);
+                if (outer.IsUnresolved)
+                {
+                    (agg as UNRESAGGSYM).MetadataFile = (outer as UNRESAGGSYM).MetadataFile;
+                }
+                return agg;
             }
             INFILESYM file;
             if (assemblyToFile.TryGetValue(type.Assembly, out file))
@@ -651,9 +702,12 @@ namespace Pelnorex
             foreach (Type iface in type.GetInterfaces())
             {
                 AGGTYPESYM ifaceType = ImportType(iface, agg, null) as AGGTYPESYM;
+                if (ifaceType != null)
+                {
+                    ResolveInheritance(ifaceType.GetAggregate()); // one of an assembly not referenced is reported (CS0012)
+                }
                 if (ifaceType != null && !ifaceType.GetAggregate().IsUnresolved)
                 {
-                    ResolveInheritance(ifaceType.GetAggregate());
                     ifaces.Add(ifaceType);
                 }
             }

@@ -205,7 +205,10 @@ class H { static void Main(int x) { } }
             {
                 Directory.CreateDirectory(Path.Combine(run.Dir, "libs"));
                 Directory.CreateDirectory(Path.Combine(run.Dir, "one"));
-                run.Write("l1.cs", "public class L1 { public static string Hi() { return \"L1\"; } }\n");
+                run.Write("l1.cs", "public class L1 { public static string Hi() { return \"L1\"; } public class N { } } public interface I1 { }\n");
+                run.Write("l3.cs", "public class H { public static string Hi() { return \"H\"; } public static L1.N Make() { return null; } } public class C : I1 { public static string Hi() { return \"C\"; } }\n");
+                run.Write("x.cs", "class X { static void Main() { System.Console.WriteLine(H.Hi()); } }\n");
+                run.Write("y.cs", "class Y { static void Main() { object o = H.Make(); System.Console.WriteLine(C.Hi()); } }\n");
                 run.Write("l2.cs", "public class L2 : L1 { } public class M { public static string Hi() { return \"M\"; } public static L1 Get() { return null; } }\n");
                 run.Write("u.cs", "class U { static void Main() { System.Console.WriteLine(L2.Hi()); } }\n");
                 run.Write("v.cs", "class V { static void Main() { System.Console.WriteLine(M.Hi()); } }\n");
@@ -216,11 +219,17 @@ class H { static void Main(int x) { } }
                 Assert.Contains("u.cs(1,57): error CS0012: The type 'L1' comes from an assembly that is not referenced; add a reference to the assembly 'l1, Version", run.Compile("/nologo", "/r:libs/l2.dll", "u.cs"));
                 Assert.Equal(1, run.ExitCode);
                 Assert.Equal("", run.Compile("/nologo", "/r:libs/l2.dll", "v.cs"));
+                Assert.Equal("", run.Compile("/nologo", "/t:library", "/lib:one", "/r:l1.dll", "/out:libs/l3.dll", "l3.cs"));
+                Assert.DoesNotContain("error", run.Compile("/nologo", "/r:libs/l3.dll", "x.cs")); // Mono warns of the nested type looked for
+                Assert.Contains("error CS0012: The type 'L1.N' comes from an assembly that is not referenced", run.Compile("/nologo", "/r:libs/l3.dll", "y.cs"));
+                Assert.Contains("y.cs(1,78): error CS0012: The type 'I1'", run.Output);
                 Assert.Contains("warning CS1668: The search path 'none'", run.Compile("/nologo", "/lib:none,libs", "/r:l2.dll;one/l1.dll", "u.cs"));
                 File.Copy(Path.Combine(run.Dir, "one/l1.dll"), Path.Combine(run.Dir, "l1.dll"));
                 File.Copy(Path.Combine(run.Dir, "libs/l2.dll"), Path.Combine(run.Dir, "l2.dll"));
                 Assert.Equal("L1\n", run.Mono("u.exe"));
                 Assert.Equal("M\n", run.Mono("v.exe"));
+                File.Copy(Path.Combine(run.Dir, "libs/l3.dll"), Path.Combine(run.Dir, "l3.dll"));
+                Assert.Equal("H\n", run.Mono("x.exe"));
             }
         }
 
