@@ -183,6 +183,7 @@ namespace Pelnorex
             {
                 standIns[outer.Assembly.GetName().Name].DefineType(outer.FullName, TypeAttributes.Public).CreateType();
             }
+            HashSet<string> named = new HashSet<string>();
             Module copy = Assembly.Load(File.ReadAllBytes(mod.FullyQualifiedName)).ManifestModule;
             foreach (KeyValuePair<int, TypeBuilder> pair in nested)
             {
@@ -192,7 +193,10 @@ namespace Pelnorex
                 }
                 catch (TypeLoadException ex)
                 {
-                    missing.Add(pair.Value.DefineNestedType(ex.TypeName, TypeAttributes.NestedPublic));
+                    if (named.Add(pair.Value.FullName + "+" + ex.TypeName)) // a type nested deeper gives the error of the one it is in
+                    {
+                        missing.Add(pair.Value.DefineNestedType(ex.TypeName, TypeAttributes.NestedPublic));
+                    }
                 }
             }
             foreach (string name in kept.Keys)
