@@ -706,9 +706,9 @@ namespace Pelnorex
             foreach (Type iface in type.GetInterfaces())
             {
                 AGGTYPESYM ifaceType = ImportType(iface, agg, null) as AGGTYPESYM;
-                if (ifaceType != null)
+                if (ifaceType != null && (!ifaceType.GetAggregate().IsUnresolved || standIns.ContainsKey(iface.Assembly.GetName().Name)))
                 {
-                    ResolveInheritance(ifaceType.GetAggregate()); // one of an assembly not referenced is reported (CS0012)
+                    ResolveInheritance(ifaceType.GetAggregate()); // one of an assembly that cannot be found is reported (CS0012)
                 }
                 if (ifaceType != null && !ifaceType.GetAggregate().IsUnresolved)
                 {
