@@ -165,7 +165,8 @@ namespace Pelnorex
         /// </summary>
         internal void SetCustomAttribute(CustomAttributeBuilder caBuilder, bool late = false)
         {
-            if (caBuilder == null)
+            // A module has no assembly row for them to be written on.
+            if (caBuilder == null || (flags & AssemblyFlagsEnum.ModuleOnly) != 0)
             {
                 return;
             }

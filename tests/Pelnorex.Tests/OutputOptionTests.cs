@@ -22,7 +22,7 @@ namespace Pelnorex.Tests
                 Assert.Equal("", run.Compile("/nologo", "/t:module", "m2.cs"));
                 run.Write("p.cs", "class P { static void Main() { System.Console.WriteLine(N.Lib.Twice(21) + N.Hidden.K + N.G<int>.One()); } }\n");
                 Assert.Equal("", run.Compile("/nologo", "/addmodule:m.netmodule;m2.netmodule", "p.cs"));
-                Assert.Equal("45\n", run.Mono("p.exe"));
+                Assert.Equal("45\n", run.Mono("--verify-all", "p.exe"));
             }
         }
 
