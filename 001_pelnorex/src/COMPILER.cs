@@ -2298,6 +2298,11 @@ namespace Pelnorex
                         ((RESFILESYM)resourceFile).IsEmbedded = true;
                     }
                 }
+                else if (!assembly.IsManifest)
+                {
+                    this.Error(CSCERRID.ERR_CantRefResource, new ErrArg(pair.Value.FileInfo.Name));
+                    continue;
+                }
                 else
                 {
                     OUTFILESYM resourceAssembly = this.GlobalSymbolManager.CreateOutFile(pair.Value.SearchName, TargetType.None, null, null, null, null);

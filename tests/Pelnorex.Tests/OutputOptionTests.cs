@@ -209,6 +209,7 @@ namespace Pelnorex.Tests
         [InlineData("/addmodule:r.txt", "error CS0009")]
         [InlineData("/addmodule:lib.dll", "error CS1542")]
         [InlineData("/moduleassemblyname:a", "error CS0734")]
+        [InlineData("/t:module /linkresource:r.txt", "error CS1507")]
         public void OutputOptionErrorIsReported(string options, string expected)
         {
             using (CompilerRun run = new CompilerRun())
