@@ -6,7 +6,7 @@ namespace Pelnorex
     /// <summary>
     /// The assembly linker: binds the manifest output to its PE kind and checks its signing
     /// before it is written. System.Reflection.Emit writes the manifest itself. Its diagnostics
-    /// are the AL ones of ALErrorInfoManager.
+    /// are the AL messages of ALErrorInfoManager, given as CS ones.
     /// </summary>
     internal class CAsmLink
     {
@@ -75,7 +75,7 @@ namespace Pelnorex
             }
             if (attrs.DelaySign && attrs.KeyBlob == null && attrs.KeyName == null)
             {
-                Error(ALERRID.WRN_DelaySignWithNoKey);
+                controller.Compiler.Error(CSCERRID.WRN_ALinkWarn, new ErrArg(CResources.GetString(errorInfo.GetResourceNumber(ALERRID.WRN_DelaySignWithNoKey))));
             }
             if (!attrs.DelaySign && attrs.KeyBlob != null && (attrs.KeyBlob.Length == 0 || attrs.KeyBlob[0] != 0x07))
             {
@@ -90,13 +90,6 @@ namespace Pelnorex
             // A module-only build has no assembly to close.
             assemblyBuilderEx = null;
             return true;
-        }
-
-        private void Error(ALERRID id, params object[] args)
-        {
-            string format = CResources.GetString(errorInfo.GetResourceNumber(id)) ?? id.ToString();
-            ERRORKIND kind = errorInfo.GetSeverity(id) > 0 ? ERRORKIND.WARNING : ERRORKIND.ERROR;
-            controller.SubmitError(new CError(kind, errorInfo.Prefix, errorInfo.GetErrorNumber(id), string.Format(format, args)));
         }
     }
 }

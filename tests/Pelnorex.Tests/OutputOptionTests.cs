@@ -210,6 +210,7 @@ namespace Pelnorex.Tests
         [InlineData("/addmodule:lib.dll", "error CS1542")]
         [InlineData("/moduleassemblyname:a", "error CS0734")]
         [InlineData("/t:module /linkresource:r.txt", "error CS1507")]
+        [InlineData("/delaysign+ /warnaserror:1607", "error CS1607")]
         public void OutputOptionErrorIsReported(string options, string expected)
         {
             using (CompilerRun run = new CompilerRun())
