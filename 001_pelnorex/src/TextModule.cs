@@ -48,6 +48,14 @@ namespace Pelnorex
                         using (StreamReader reader = new StreamReader(FileInfo.FullName,
                             OptionManager.CodePage != 0 ? Encoding.GetEncoding(OptionManager.CodePage) : Encoding.UTF8, true))
                             text = reader.ReadToEnd();
+                        // Two NUL characters in a row are not found in text.
+                        if (text.IndexOf("\0\0", StringComparison.Ordinal) >= 0)
+                        {
+                            text = "";
+                            CError err;
+                            if (Controller.CreateError(CSCERRID.ERR_BinaryFile, new ErrArg[] { new ErrArg(FileInfo.FullName) }, out err))
+                                AddError(err);
+                        }
                     }
                     catch (Exception ex)
                     {

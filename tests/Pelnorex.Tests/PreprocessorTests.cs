@@ -47,6 +47,7 @@ namespace Pelnorex.Tests
         [InlineData("#if false\n#if (\n#endif\n#endif\nclass C { }\n", "p.cs(2,6): error CS1517:")]
         [InlineData("class C { string s = \"open\n; }\n", "error CS1010:")]
         [InlineData("class C { int i = 99999999999999999999; }\n", "error CS1021:")]
+        [InlineData("class C { }\0\0", "error CS2015:")]
         public void DirectiveAndLiteralErrors(string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
