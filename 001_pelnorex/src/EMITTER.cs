@@ -189,7 +189,8 @@ namespace Pelnorex
             for (SYM sym = compiler.MainSymbolManager.LookupAggMember("Main", agg, SYMBMASK.METHSYM); sym != null; sym = compiler.MainSymbolManager.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
                 METHSYM meth = sym as METHSYM;
-                if (!meth.IsStatic || meth.IsExplicitImplementation)
+                // A partial method's declaration without a body is not emitted.
+                if (!meth.IsStatic || meth.IsExplicitImplementation || meth.IsPartialMethod && meth.HasNoBody)
                 {
                     continue;
                 }

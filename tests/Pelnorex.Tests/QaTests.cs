@@ -164,6 +164,7 @@ class P { public static void M([Optional, DefaultParameterValue(5)] int a, [Mars
 class C { public int V; public static implicit operator C(int v) { return new C { V = v }; } public static bool operator true(C c) { return c.V != 0; } public static bool operator false(C c) { return c.V == 0; }
 public static C operator &(C a, C b) { return a.V & b.V; } public static C operator |(C a, C b) { return a.V | b.V; } }
 class P { static void Main() { C d = 5; Console.Write((d && 3).V + "" "" + (0 || d).V + (6 && d).V); } }", "1 54")]
+        [InlineData("a partial Main's declaration without a body is no second entry point", @"partial class P { static partial void Main(); static partial void Main() { System.Console.Write(1); } }", "1")]
         public void ProgramRuns(string what, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
