@@ -22,7 +22,7 @@ namespace Pelnorex.Tests
                 Assert.Equal("", run.Compile("/nologo", "/t:module", "m2.cs"));
                 run.Write("p.cs", "class P { static void Main() { System.Console.WriteLine(N.Lib.Twice(21) + N.Hidden.K + N.G<int>.One()); } }\n");
                 Assert.Equal("", run.Compile("/nologo", "/addmodule:m.netmodule;m2.netmodule", "p.cs"));
-                Assert.Equal("45\n", run.Mono("p.exe"));
+                Assert.Equal("45\n", run.Mono("--verify-all", "p.exe"));
             }
         }
 
@@ -209,6 +209,8 @@ namespace Pelnorex.Tests
         [InlineData("/addmodule:r.txt", "error CS0009")]
         [InlineData("/addmodule:lib.dll", "error CS1542")]
         [InlineData("/moduleassemblyname:a", "error CS0734")]
+        [InlineData("/t:module /linkresource:r.txt", "error CS1507")]
+        [InlineData("/delaysign+ /warnaserror:1607", "error CS1607")]
         public void OutputOptionErrorIsReported(string options, string expected)
         {
             using (CompilerRun run = new CompilerRun())
