@@ -29,6 +29,10 @@ namespace Pelnorex
         // the lambda when that body becomes a tree too
         private readonly Dictionary<EXPR, KeyValuePair<AnonMethInfo, List<TreeCapture>>> treeQuotes = new Dictionary<EXPR, KeyValuePair<AnonMethInfo, List<TreeCapture>>>();
 
+        // a lifted operator as bound, by the operator on its operands typed as the nullable they are lifted to:
+        // a tree keeps the operator on the nullables (a < b, not a.HasValue && ...)
+        private readonly Dictionary<EXPR, EXPRBINOP> treeLifted = new Dictionary<EXPR, EXPRBINOP>();
+
         /// <summary>
         /// The delegate type D of Expression&lt;D&gt;, or null.
         /// </summary>
@@ -316,6 +320,17 @@ namespace Pelnorex
                 quote.Value.ForEach(c => treeCaptures.Remove(c));
                 return Factory(tree, exprType, "Quote", TreeLambda(quote.Key, ExpressionTreeDelegate(expr.TypeSym), exprType, tree));
             }
+            EXPRBINOP lifted;
+            if (treeLifted.TryGetValue(expr, out lifted))
+            {
+                Func<EXPR, TYPESYM, EXPR> lift = (e, t) => e.TypeSym.IsNULLSYM ? Factory(tree, exprType, "Constant", NewConst(obj, null, tree), TypeOf(t, tree))
+                    : e.TypeSym == t ? ToTree(e, exprType, tree) : Factory(tree, exprType, "Convert", ToTree(e, exprType, tree), TypeOf(t, tree));
+                // a shift count stays an int (or int?)
+                TYPESYM count = lifted.Operand2 == null || lifted.Operand2.TypeSym.IsNUBSYM ? SymMgr.GetNubType(PT(PREDEFTYPE.INT)) : PT(PREDEFTYPE.INT);
+                return lifted.Operand2 == null ? Factory(tree, exprType, TreeOperator(lifted.Kind), lift(lifted.Operand1, lifted.TypeSym))
+                    : Factory(tree, exprType, TreeOperator(lifted.Kind), lift(lifted.Operand1, lifted.TypeSym),
+                        lift(lifted.Operand2, lifted.Kind == EXPRKIND.LSHIFT || lifted.Kind == EXPRKIND.RSHIFT ? count : lifted.TypeSym));
+            }
             switch (expr.Kind)
             {
                 case EXPRKIND.LOCAL:
@@ -396,6 +411,11 @@ namespace Pelnorex
                         {
                             return Factory(tree, exprType, "Invoke", ToTree(call.ObjectExpr, exprType, tree), argArray);
                         }
+                        if ((call.Flags & EXPRFLAG.NEWOBJCALL) != 0 && expr.TypeSym.IsNUBSYM && (expr.TreeNode == null || expr.TreeNode.Kind != NODEKIND.NEW))
+                        {
+                            // a value converted to its nullable
+                            return Factory(tree, exprType, "Convert", args[0], TypeOf(expr.TypeSym, tree));
+                        }
                         if ((call.Flags & EXPRFLAG.NEWOBJCALL) != 0)
                         {
                             EXPR ctor = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetConstructor", TypeOf(expr.TypeSym, tree), new List<EXPR> { typeArray }, false);
@@ -460,6 +480,11 @@ namespace Pelnorex
                     compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_ExprTreeContainsAssignment);
                     return NewError(tree);
                 case EXPRKIND.ZEROINIT:
+                    if (expr.TreeNode != null && expr.TreeNode.Kind == NODEKIND.CONSTVAL)
+                    {
+                        // null converted to a nullable
+                        return Factory(tree, exprType, "Constant", NewConst(obj, null, tree), TypeOf(expr.TypeSym, tree));
+                    }
                     return Factory(tree, exprType, expr.TreeNode != null && expr.TreeNode.Kind == NODEKIND.NEW ? "New" : "Default", TypeOf(expr.TypeSym, tree));
                 case EXPRKIND.TYPEOF:
                     return Factory(tree, exprType, "Constant", expr, TypeOf(PT(PREDEFTYPE.TYPE), tree));

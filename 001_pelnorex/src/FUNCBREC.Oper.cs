@@ -534,7 +534,9 @@ namespace Pelnorex
                     return always;
                 }
                 EXPR hasValue = BindNubMember(tree, nub, PREDEFNAME.HASVALUE, true);
-                return kind == EXPRKIND.NE ? hasValue : NewBinop(EXPRKIND.LOGNOT, PT(PREDEFTYPE.BOOL), hasValue, null, tree);
+                EXPR test = kind == EXPRKIND.NE ? hasValue : NewBinop(EXPRKIND.LOGNOT, PT(PREDEFTYPE.BOOL), hasValue, null, tree);
+                treeLifted[test] = NewBinop(kind, nub.TypeSym, a, b, tree);
+                return test;
             }
             // A constant stays in the probe of an enum operator: it may convert to the underlying type (Dir? + 1).
             // The probe is silent: when it fails, the unlifted operators report the operands once.
@@ -591,7 +593,14 @@ namespace Pelnorex
                 result = NewBinop(EXPRKIND.QMARK, nubType, both, NewBinop(EXPRKIND.COLON, nubType, WrapNullable(op, nubType, tree),
                     New<EXPRZEROINIT>(EXPRKIND.ZEROINIT, tree, nubType), null), tree);
             }
-            return WithStores(stores, result);
+            result = WithStores(stores, result);
+            EXPRCALL userOp = op as EXPRCALL;
+            if (op.Kind == (kind == EXPRKIND.NE ? EXPRKIND.EQ : kind) || userOp != null && userOp.MethodWithInst.MethSym.IsOperator)
+            {
+                TYPESYM operand = userOp != null ? SymMgr.SubstType(userOp.MethodWithInst.MethSym.ParameterTypes[0], userOp.MethodWithInst.AggTypeSym) : (op as EXPRBINOP).Operand1.TypeSym;
+                treeLifted[result] = NewBinop(kind, SymMgr.GetNubType(operand), a, b, tree);
+            }
+            return result;
         }
 
         //------------------------------------------------------------
@@ -656,6 +665,7 @@ namespace Pelnorex
                 EXPR lifted = type.IsNUBSYM ? LiftUnary(tree, a, v => BindUnaryOperator(tree, kind, v)) : null;
                 if (lifted != null)
                 {
+                    treeLifted[lifted] = NewBinop(kind, lifted.TypeSym, a, null, tree);
                     return lifted;
                 }
                 compiler.Error(tree, CSCERRID.ERR_BadUnaryOp, new ErrArg(OperatorText(kind)), new ErrArg(type));

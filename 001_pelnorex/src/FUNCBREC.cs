@@ -62,6 +62,7 @@ namespace Pelnorex
             queryOutputs.Clear();
             treeCaptures.Clear();
             treeQuotes.Clear();
+            treeLifted.Clear();
         }
 
         internal void SetUnsafe(bool unsafeContext)
