@@ -507,7 +507,9 @@ namespace Pelnorex
                 }
                 EXPRSTTMP st = NewTemp(expr);
                 EXPR value = Convert(BindNubMember(tree, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false), toBase, flags, tree);
-                return LiftedValue(st, value, to as NUBSYM, tree);
+                EXPR lifted = LiftedValue(st, value, to as NUBSYM, tree);
+                treeConverted[lifted] = expr;
+                return lifted;
             }
             TYPESYM baseType = (from as NUBSYM).BaseTypeSym;
             if (to.IsReferenceType())
@@ -519,7 +521,12 @@ namespace Pelnorex
                 return null;
             }
             EXPR val = BindPredefCall(tree, (from as NUBSYM).GetAggTypeSym(), compiler.NameManager.GetPredefinedName(PREDEFNAME.CAP_VALUE), expr, null, true);
-            return Convert(val, to, flags, tree);
+            EXPR result = Convert(val, to, flags, tree);
+            if (result != null)
+            {
+                treeConverted[result] = expr;
+            }
+            return result;
         }
 
         /// <summary>

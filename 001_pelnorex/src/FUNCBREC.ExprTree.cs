@@ -33,6 +33,9 @@ namespace Pelnorex
         // a tree keeps the operator on the nullables (a < b, not a.HasValue && ...)
         private readonly Dictionary<EXPR, EXPRBINOP> treeLifted = new Dictionary<EXPR, EXPRBINOP>();
 
+        // a conversion from a nullable (S? to T?, T? to T) as bound, by the value converted: a tree converts it
+        private readonly Dictionary<EXPR, EXPR> treeConverted = new Dictionary<EXPR, EXPR>();
+
         /// <summary>
         /// The delegate type D of Expression&lt;D&gt;, or null.
         /// </summary>
@@ -319,6 +322,11 @@ namespace Pelnorex
             {
                 quote.Value.ForEach(c => treeCaptures.Remove(c));
                 return Factory(tree, exprType, "Quote", TreeLambda(quote.Key, ExpressionTreeDelegate(expr.TypeSym), exprType, tree));
+            }
+            EXPR converted;
+            if (treeConverted.TryGetValue(expr, out converted))
+            {
+                return Factory(tree, exprType, (expr.Flags & EXPRFLAG.CHECKOVERFLOW) != 0 ? "ConvertChecked" : "Convert", ToTree(converted, exprType, tree), TypeOf(expr.TypeSym, tree));
             }
             EXPRBINOP lifted;
             if (treeLifted.TryGetValue(expr, out lifted))

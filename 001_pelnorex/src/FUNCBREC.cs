@@ -63,6 +63,7 @@ namespace Pelnorex
             treeCaptures.Clear();
             treeQuotes.Clear();
             treeLifted.Clear();
+            treeConverted.Clear();
         }
 
         internal void SetUnsafe(bool unsafeContext)

@@ -137,6 +137,7 @@ class P {
         [InlineData("", "Expression<Func<int, object>> e = x => new { A = x, B = \"b\" }; NewExpression n = (NewExpression)e.Body; Console.Write(n.Members.Count + n.Members[1].Name + \" \" + e.Compile()(1));", "2B { A = 1, B = b }")]
         [InlineData("struct SP { public int X, Y; }", "Expression<Func<SP>> e = () => new SP { X = 1, Y = 2 }, f = () => new SP(); Console.Write(e + \" \" + e.Compile()().Y + \" \" + f.Body.NodeType);", "() => new SP() {X = 1, Y = 2} 2 New")]
         [InlineData("", "Expression<Func<int?, int?, bool>> e = (a, b) => a < b && a != null; Expression<Func<int?, int?>> f = a => -a + 1 << 2; Expression<Func<int?>> g = () => null; Console.Write(e + \" \" + f + \" \" + g + \" \" + e.Compile()(1, null) + f.Compile()(3));", "(a, b) => ((a < b) AndAlso (a != null)) a => ((-a + Convert(1, Nullable`1)) << 2) () => null False-8")]
+        [InlineData("", "Expression<Func<int?, long?>> e = x => x; Expression<Func<int?, int>> f = x => (int)x; Console.Write(e + \" \" + f + \" \" + e.Compile()(2) + f.Compile()(3));", "x => Convert(x, Nullable`1) x => Convert(x, Int32) 23")]
         [InlineData("static class G { public static Expression<Func<T>> Make<T>() where T : new() { return () => new T(); } }", "Console.Write(G.Make<List<int>>() + \" \" + G.Make<List<int>>().Compile()().Count);", "() => new List`1() 0")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
