@@ -395,7 +395,7 @@ namespace Pelnorex
             {
                 return left;
             }
-            if (left.TypeSym.IsVOIDSYM || left.TypeSym.IsNULLSYM || left.TypeSym.IsANONMETHSYM || left.TypeSym.IsLAMBDAEXPRSYM || left.TypeSym.IsMETHGRPSYM)
+            if (left.TypeSym.IsVOIDSYM || left.TypeSym.IsNULLSYM || left.TypeSym.IsANONMETHSYM || left.TypeSym.IsLAMBDAEXPRSYM || left.TypeSym.IsMETHGRPSYM || left.TypeSym.IsPTRSYM)
             {
                 compiler.Error(dot, CSCERRID.ERR_BadUnaryOp, new ErrArg("."), new ErrArg(left.TypeSym));
                 return NewError(dot);

@@ -72,6 +72,7 @@ class P
         [InlineData("/unsafe", "unsafe class C { long M(void* v) { return v - v; } }", "error CS0242:")]
         [InlineData("/unsafe", "unsafe class C { int M(int* p) { return p[1.5]; } }", "u.cs(1,43): error CS0266:")]
         [InlineData("/unsafe", "class C { unsafe static int* F(int* p) { return p; } static void M() { F(null); } }", "error CS0214:")]
+        [InlineData("/unsafe", "struct S { public int X; } unsafe class C { void M(S* p) { p.X = 1; } }", "u.cs(1,62): error CS0023:")]
         public void UnsafeMistakesAreReported(string option, string source, string expected)
         {
             using (CompilerRun run = new CompilerRun())
