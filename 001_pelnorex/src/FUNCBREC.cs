@@ -62,6 +62,8 @@ namespace Pelnorex
             queryOutputs.Clear();
             treeCaptures.Clear();
             treeQuotes.Clear();
+            treeLifted.Clear();
+            treeConverted.Clear();
         }
 
         internal void SetUnsafe(bool unsafeContext)
