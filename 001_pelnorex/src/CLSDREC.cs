@@ -2336,6 +2336,11 @@ namespace Pelnorex
                     return;
                 }
             }
+            if (meth.ReturnTypeSym.IsVOIDSYM && op != OPERATOR.IMPLICIT && op != OPERATOR.EXPLICIT)
+            {
+                compiler.Error(errNode, CSCERRID.ERR_OperatorCantReturnVoid);
+                return;
+            }
             string opText = CParser.GetTokenInfo(OPINFO.Table[(int)op].TokenID).Text;
             switch (op)
             {
@@ -2531,7 +2536,7 @@ namespace Pelnorex
             CheckMemberFlags(prop, agg, errNode, flags);
             if (prop.ReturnTypeSym.IsVOIDSYM)
             {
-                compiler.Error(errNode, CSCERRID.ERR_PropertyCantHaveVoidType, new ErrArg(prop));
+                compiler.Error(errNode, isIndexer ? CSCERRID.ERR_IndexerCantHaveVoidType : CSCERRID.ERR_PropertyCantHaveVoidType, new ErrArg(prop));
             }
             CheckVisible(prop.ReturnTypeSym, prop, node.TypeNode, isIndexer ? CSCERRID.ERR_BadVisIndexerReturn : CSCERRID.ERR_BadVisPropertyType);
             CheckParamsVisible(prop, prop, node.ParametersNode, CSCERRID.ERR_BadVisIndexerParam);

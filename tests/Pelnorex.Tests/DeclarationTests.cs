@@ -58,6 +58,8 @@ namespace Pelnorex.Tests
         [InlineData("class X { public static implicit operator int(X a) { return 0; } public static explicit operator int(X a) { return 0; } public static bool operator ==(X a, X b) { return true; } public X operator +(X a) { return a; } }",
             "d.cs(1,80): error CS0557: The type 'X' defines the same user-defined conversion twice\nd.cs(1,188): error CS0558: The user-defined operator 'X.operator +(X)' must be declared static and public\n"
             + "d.cs(1,140): error CS0216: The operator 'X.operator ==(X, X)' needs the matching operator '!=' to be defined too")]
+        [InlineData("class E { public static void operator +(E a, E b) { } }", "d.cs(1,30): error CS0590: A user-defined operator cannot return void")]
+        [InlineData("class A { public void this[int i] { set { } } }", "d.cs(1,23): error CS0620: An indexer cannot have the type void")]
         [InlineData("class E { public static E operator ++(int d) { return null; } public static E operator -(int d) { return null; } }",
             "d.cs(1,27): error CS0559: The parameter of a ++ or -- operator must be the containing type\nd.cs(1,79): error CS0562: The parameter of a unary operator must be the containing type")]
         [InlineData("abstract class A { public abstract void M(); public abstract int P { get; } } abstract class B : A { public new abstract void M(); public int P; } abstract class C : A { new void M() { } internal new int P; }",
