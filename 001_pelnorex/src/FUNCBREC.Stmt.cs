@@ -1219,13 +1219,12 @@ namespace Pelnorex
                 compiler.Error(node.TypeNode, CSCERRID.ERR_BadExceptionType);
                 type = SymMgr.GetErrorSym();
             }
-            foreach (TYPESYM prev in caught)
+            if (caught.Exists(prev => prev.IsPredefType(PREDEFTYPE.OBJECT)))
             {
-                if (prev.IsPredefType(PREDEFTYPE.OBJECT))
-                {
-                    compiler.Error(node, CSCERRID.ERR_TooManyCatches);
-                    break;
-                }
+                compiler.Error(node, CSCERRID.ERR_TooManyCatches);
+            }
+            else foreach (TYPESYM prev in caught)
+            {
                 if (!type.IsERRORSYM && (compiler.IsBaseType(type, prev) || node.TypeNode == null && prev == exception))
                 {
                     if (node.TypeNode == null)

@@ -77,6 +77,7 @@ namespace Pelnorex.Tests
         [InlineData("static object T() { return null ?? null; }", "(5,33): error CS0019")]
         [InlineData("static void T() { try { } catch { } catch (Exception) { } }", "(5,37): error CS1017")]
         [InlineData("static void T() { try { } catch (Exception) { } catch { } }", "(5,49): warning CS1058")]
+        [InlineData("static void T() { try { } catch (Exception) { } catch { } catch { } }", "(5,59): error CS1017")]
         [InlineData("struct Q { public int X; } static void T(object o) { ((Q)o).X = 1; }", "(5,61): error CS0445")]
         [InlineData("struct Q { public int P { get; set; } } Q SP { get { return new Q(); } } void T() { SP.P = 1; }", "(5,88): error CS1612: The return value of 'D.SP'")]
         [InlineData("static void A(Action<int> f) { } static void T() { A(x => { string s = x; }); }", "(5,72): error CS0029")]
