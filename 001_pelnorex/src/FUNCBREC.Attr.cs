@@ -245,7 +245,7 @@ namespace Pelnorex
             switch (arg.Kind)
             {
                 case EXPRKIND.CONSTANT:
-                    if (!arg.TypeSym.IsPredefType(PREDEFTYPE.DECIMAL))
+                    if (!arg.TypeSym.IsPredefType(PREDEFTYPE.DECIMAL) && IsAttributeParamType(arg.TypeSym))
                     {
                         return true;
                     }

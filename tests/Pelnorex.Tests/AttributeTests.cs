@@ -174,6 +174,7 @@ using System.Diagnostics;
         [InlineData("", "class X : Attribute { } class XAttribute : Attribute { } [X] void M() { } [@X] void N() { }", "(5,59): error CS1614")]
         [InlineData("[Obsolete] namespace N { class K { } }", "class F { N.K k; }", "(2,22): error CS1671")]
         [InlineData("", "[System.Reflection.DefaultMember(\"X\")] class K { int this[int i] { get { return i; } } }", "(5,20): error CS0646")]
+        [InlineData("", "class T : Attribute { public T(int[][] a) { } } [T(null)] void M() { }", "(5,52): error CS0182")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
