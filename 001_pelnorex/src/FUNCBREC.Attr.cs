@@ -183,7 +183,7 @@ namespace Pelnorex
                     field.IsAssigned = true;
                 }
                 else if (prop != null && !prop.IsStatic && !prop.IsIndexer && prop.SetMethodSym != null && prop.GetMethodSym != null
-                    && prop.SetMethodSym.Access == ACCESS.PUBLIC)
+                    && prop.SetMethodSym.Access == ACCESS.PUBLIC && prop.GetMethodSym.Access == ACCESS.PUBLIC)
                 {
                     target = BindProperty(name, set.First as MethPropWithInst, null, null);
                 }
