@@ -201,7 +201,7 @@ namespace Pelnorex
         {
             // binding has verifed the arguments to the extern attribute.
             // we need to verify that it is even legal to call extern here.
-            if (!methodSym.IsStatic || !methodSym.IsExternal)
+            if (!methodSym.IsStatic || !methodSym.IsExternal || TypeArray.Size(methodSym.TypeVariables) > 0 || methodSym.ClassSym.AllTypeVariables.Count > 0)
             {
                 compiler.Error(attrNode.NameNode, CSCERRID.ERR_DllImportOnInvalidMethod);
                 return;

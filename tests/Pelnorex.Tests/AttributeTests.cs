@@ -175,6 +175,8 @@ using System.Diagnostics;
         [InlineData("[Obsolete] namespace N { class K { } }", "class F { N.K k; }", "(2,22): error CS1671")]
         [InlineData("", "[System.Reflection.DefaultMember(\"X\")] class K { int this[int i] { get { return i; } } }", "(5,20): error CS0646")]
         [InlineData("", "class T : Attribute { public T(int[][] a) { } } [T(null)] void M() { }", "(5,52): error CS0182")]
+        [InlineData("", "class T : Attribute { public int P { private get { return 0; } set { } } } [T(P = 1)] void M() { }", "(5,79): error CS0617")]
+        [InlineData("", "[DllImport(\"libc\")] static extern void G<T>();", "(5,2): error CS0601")]
         public void AttributeRuleIsReported(string header, string member, string expected)
         {
             using (CompilerRun run = new CompilerRun())
