@@ -183,7 +183,7 @@ namespace Pelnorex
                     field.IsAssigned = true;
                 }
                 else if (prop != null && !prop.IsStatic && !prop.IsIndexer && prop.SetMethodSym != null && prop.GetMethodSym != null
-                    && prop.SetMethodSym.Access == ACCESS.PUBLIC)
+                    && prop.SetMethodSym.Access == ACCESS.PUBLIC && prop.GetMethodSym.Access == ACCESS.PUBLIC)
                 {
                     target = BindProperty(name, set.First as MethPropWithInst, null, null);
                 }
@@ -245,7 +245,7 @@ namespace Pelnorex
             switch (arg.Kind)
             {
                 case EXPRKIND.CONSTANT:
-                    if (!arg.TypeSym.IsPredefType(PREDEFTYPE.DECIMAL))
+                    if (!arg.TypeSym.IsPredefType(PREDEFTYPE.DECIMAL) && IsAttributeParamType(arg.TypeSym))
                     {
                         return true;
                     }
