@@ -597,9 +597,9 @@ namespace Pelnorex
                             p = SymMgr.GetNubType(p);
                             r = SymMgr.GetNubType(r);
                         }
-                        bool inOk = Convert(expr, p, std, tree) != null || isExplicit && Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, p), from, std, tree) != null;
+                        bool inOk = Convert(expr, p, std, tree) != null || isExplicit && IsImplicitTypeConv(p, from, true);
                         bool outOk = Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, r), to, std, tree) != null
-                            || isExplicit && Convert(New<EXPRWRAP>(EXPRKIND.WRAP, null, to), r, std, tree) != null;
+                            || isExplicit && IsImplicitTypeConv(to, r, true);
                         if (inOk && outOk)
                         {
                             cands.Add(new MethWithInst(m, ats, null));

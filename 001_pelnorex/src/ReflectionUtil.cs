@@ -53,6 +53,23 @@ namespace Pelnorex
         }
 
         /// <summary>
+        /// The types of module (none for null) in the order they are written, and the number the
+        /// first method of the first is written with.
+        /// </summary>
+        private static List<TypeBuilder> TypesAsWritten(ModuleBuilder module, out int firstMethod)
+        {
+            List<TypeBuilder> types = new List<TypeBuilder>();
+            TypeBuilder[] top = module == null ? null : Get<TypeBuilder[]>(module, "types");
+            for (int i = 0; top != null && i < Get<int>(module, "num_types"); i++)
+            {
+                Collect(top[i], types);
+            }
+            types.Sort((a, b) => Get<int>(a, "table_idx").CompareTo(Get<int>(b, "table_idx")));
+            firstMethod = 1 + (module == null ? 0 : (Get<MethodBuilder[]>(module, "global_methods") ?? new MethodBuilder[0]).Length);
+            return types;
+        }
+
+        /// <summary>
         /// The runtime numbers methods as they are defined but writes them type by type (ctors
         /// first), while a method implementation is written with the first number of its created
         /// declaration. When a method was added late (an anonymous method), the created method
@@ -62,14 +79,8 @@ namespace Pelnorex
         internal static MethodInfo MethodWrittenAs(MethodBuilder decl)
         {
             ModuleBuilder module = decl == null || decl.DeclaringType.IsGenericType ? null : decl.Module as ModuleBuilder;
-            List<TypeBuilder> types = new List<TypeBuilder>();
-            TypeBuilder[] top = module == null ? null : Get<TypeBuilder[]>(module, "types");
-            for (int i = 0; top != null && i < Get<int>(module, "num_types"); i++)
-            {
-                Collect(top[i], types);
-            }
-            types.Sort((a, b) => Get<int>(a, "table_idx").CompareTo(Get<int>(b, "table_idx")));
-            int index = 1 + (module == null ? 0 : (Get<MethodBuilder[]>(module, "global_methods") ?? new MethodBuilder[0]).Length), token = 0;
+            int index, token = 0;
+            List<TypeBuilder> types = TypesAsWritten(module, out index);
             foreach (TypeBuilder type in types)
             {
                 index += (Get<ConstructorBuilder[]>(type, "ctors") ?? new ConstructorBuilder[0]).Length;
@@ -99,14 +110,8 @@ namespace Pelnorex
         /// </summary>
         internal static void NumberMethodsAsWritten(ModuleBuilder module)
         {
-            List<TypeBuilder> types = new List<TypeBuilder>();
-            TypeBuilder[] top = Get<TypeBuilder[]>(module, "types");
-            for (int i = 0; top != null && i < Get<int>(module, "num_types"); i++)
-            {
-                Collect(top[i], types);
-            }
-            types.Sort((a, b) => Get<int>(a, "table_idx").CompareTo(Get<int>(b, "table_idx")));
-            int index = 1 + (Get<MethodBuilder[]>(module, "global_methods") ?? new MethodBuilder[0]).Length;
+            int index;
+            List<TypeBuilder> types = TypesAsWritten(module, out index);
             FieldInfo ctorIndex = typeof(ConstructorBuilder).GetField("table_idx", Private), methIndex = typeof(MethodBuilder).GetField("table_idx", Private);
             foreach (TypeBuilder type in types)
             {
