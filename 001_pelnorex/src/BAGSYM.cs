@@ -33,15 +33,14 @@ namespace Pelnorex
             if (lastDeclSym == null)
             {
                 firstDeclSym = lastDeclSym = decl;
-                // The first declaration's link is cleared here; later ones keep whatever link they
-                // already had.
-                decl.NextDeclSym = null;
             }
             else
             {
                 lastDeclSym.NextDeclSym = decl;
                 lastDeclSym = decl;
             }
+            // The new tail's link is cleared, so the list ends at it.
+            decl.NextDeclSym = null;
             decl.BagSym = this;
 
             // Namespace declarations must reach their namespace so its alias filter takes in the

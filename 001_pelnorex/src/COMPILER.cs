@@ -2497,10 +2497,10 @@ namespace Pelnorex
                 // ...then we add system.dll...
                 try
                 {
-                    // On failure, this falls back to system.dll beside the path that was obtained.
+                    // On failure, this falls back to system.dll beside mscorlib.
                     // Any exception from either attempt is reported as the missing library.
                     if (!IOUtil.CreateFileInfo(Assembly.GetAssembly(typeof(System.Text.RegularExpressions.Regex)).Location, out systemFileInfo, out exception) &&
-                        !IOUtil.CreateFileInfo(Path.Combine(systemFileInfo.DirectoryName, "system.dll"), out systemFileInfo, out exception))
+                        !IOUtil.CreateFileInfo(Path.Combine(mscorlibFileInfo.DirectoryName, "system.dll"), out systemFileInfo, out exception))
                     {
                         errorArg = new ErrArg("system.dll");
                         Error(errorId, errorArg);
@@ -2529,7 +2529,7 @@ namespace Pelnorex
                 try
                 {
                     if (!IOUtil.CreateFileInfo(Assembly.GetAssembly(typeof(System.Linq.Enumerable)).Location, out systemCoreFileInfo, out exception) &&
-                        !IOUtil.CreateFileInfo(Path.Combine(systemCoreFileInfo.DirectoryName, "system.core.dll"), out systemCoreFileInfo, out exception))
+                        !IOUtil.CreateFileInfo(Path.Combine(mscorlibFileInfo.DirectoryName, "system.core.dll"), out systemCoreFileInfo, out exception))
                     {
                         errorArg = new ErrArg("system.core.dll");
                         Error(errorId, errorArg);
@@ -2646,7 +2646,7 @@ namespace Pelnorex
                     ErrorBuffer.Length = start;
                 }
 
-                if (string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(str))
                 {
                     CharUtil.ClobberBadChars(ref str);
                 }

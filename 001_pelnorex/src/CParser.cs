@@ -349,7 +349,7 @@ namespace Pelnorex
         }
 
         // Fills start and end with the start of node's first token and the end of its last one.
-        // Like the result code it stands for, the return value is true when node has no extent.
+        // False when node has no extent.
         internal bool GetExtent(CBasenodeLookupCache cache, BASENODE node, ExtentFlags flags, POSDATA start, POSDATA end)
         {
             int first = int.MaxValue, last = -1;
@@ -371,13 +371,13 @@ namespace Pelnorex
                     }
                 foreach (BASENODE c in Children(n)) stack.Push(c);
             }
-            if (last < 0) return true;
+            if (last < 0) return false;
             POSDATA s = Tok(first), e = Tok(last).StopPosition();
             start.LineIndex = s.LineIndex;
             start.CharIndex = s.CharIndex;
             end.LineIndex = e.LineIndex;
             end.CharIndex = e.CharIndex;
-            return false;
+            return true;
         }
     }
 }

@@ -187,14 +187,15 @@ namespace Pelnorex
 					arg = (list.Kind == EXPRKIND.LIST) ? list.AsBIN.Operand1 : list;
 					int value;
 					GetValue(arg, out value);
-					// Values 0 to 4 are accepted; an out-of-range value is reported but still
-					// stored by the cast that follows.
+					// Values 0 to 4 are accepted; an out-of-range value is reported and the default
+					// is stored instead.
 					if (value < 0 || value > 4)
 					{
 						compiler.Error(arg.TreeNode, CSCERRID.ERR_InvalidDefaultCharSetValue);
 						outFileSym.DefaultCharSet = default(CharSet);
 					}
-					outFileSym.DefaultCharSet = (CharSet)value;
+					else
+						outFileSym.DefaultCharSet = (CharSet)value;
 				}
 				break;
 			case PREDEFATTR.COMPILATIONRELAXATIONS:

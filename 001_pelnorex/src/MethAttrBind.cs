@@ -156,6 +156,7 @@ namespace Pelnorex
                             if (methodSym.ParameterTypes[i].IsPARAMMODSYM && (methodSym.ParameterTypes[i] as PARAMMODSYM).IsOut)
                             {
                                 compiler.Error(attrNode, CSCERRID.ERR_ConditionalWithOutParam, new ErrArg(methodSym));
+                                return;
                             }
                         }
                     }

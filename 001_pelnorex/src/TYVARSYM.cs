@@ -167,7 +167,7 @@ namespace Pelnorex
             return (Constraints & SpecialConstraintEnum.Value) != 0;
         }
         /// <summary>
-        /// True for a new() constraint, a class constraint, or a value-type bound.
+        /// True for a new() constraint, a struct constraint, or a value-type bound.
         /// </summary>
         internal bool CanNew()
         {

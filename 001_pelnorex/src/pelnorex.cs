@@ -276,9 +276,9 @@ namespace Pelnorex
 			BASENODE n2 = (BASENODE)array[i+1];
 			bool hasExtentA;
 			hasExtentA = parser.GetExtent(lastTokenChache, n1, flags, posA, posA2);
-			if(hasExtentA || parser.GetExtent(lastTokenChache, n2, flags, posB, posB2))
+			if(!hasExtentA || !parser.GetExtent(lastTokenChache, n2, flags, posB, posB2))
 				return found;
-			if(Object.ReferenceEquals(pos, posA2) && Object.ReferenceEquals(pos, posB))
+			if(pos.Equals(posA2) && pos.Equals(posB))
 				return n2;
 			return found;
 		}

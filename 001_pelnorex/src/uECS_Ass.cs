@@ -277,7 +277,7 @@ namespace Pelnorex
                 return;
             try {
                 if (metadataDictionary.ContainsKey(mdfile.Name) == false) {
-                    metadataDictionary.Add(mdfile.FileName, mdfile);
+                    metadataDictionary.Add(mdfile.Name, mdfile);
                 }
             } catch (System.ArgumentException) { }
         }
@@ -305,9 +305,10 @@ namespace Pelnorex
             CAssemblyEx newAsm;
             if (asm == null)
                 return null;
-            // An assembly found by Get is returned as is, so repeated calls share one CAssemblyEx.
-            newAsm = Get(asm.FullName);
-            if (newAsm != null)
+            // The entry stored under the assembly's name is returned when it holds this assembly, so
+            // repeated calls share one CAssemblyEx.
+            newAsm = Get(asm.GetName().Name);
+            if (newAsm != null && newAsm.Assembly == asm)
                 return newAsm;
             newAsm = new CAssemblyEx(cntr);
             newAsm.SetAssembly(asm);
