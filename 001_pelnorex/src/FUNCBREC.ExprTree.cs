@@ -407,6 +407,24 @@ namespace Pelnorex
                             // new T(), bound as Activator.CreateInstance<T>()
                             return Factory(tree, exprType, "New", TypeOf(expr.TypeSym, tree));
                         }
+                        EXPRFUNCPTR fn = (call.Flags & EXPRFLAG.NEWOBJCALL) != 0 && expr.TypeSym.IsDelegateType() ? ListToArray(call.ArgumentsExpr)[1] as EXPRFUNCPTR : null;
+                        if (fn != null)
+                        {
+                            // a method group converted to a delegate: Convert(Constant(method).CreateDelegate(D, target), D), the
+                            // method found from its token (a FUNCPTR typed as the handle)
+                            TYPESYM methodInfo = (FindMember("GetMethod", PT(PREDEFTYPE.TYPE).GetAggregate(), SYMBMASK.METHSYM) as METHSYM).ReturnTypeSym;
+                            MemberSet fromHandle = LookupMembers(methodInfo, "GetMethodFromHandle", 0, SYMBMASK.METHSYM, null);
+                            EXPRFUNCPTR handle = New<EXPRFUNCPTR>(EXPRKIND.FUNCPTR, tree, (fromHandle.First.Sym as METHSYM).ParameterTypes[0]);
+                            handle.MethWithInst = fn.MethWithInst;
+                            EXPR method = BindPredefCall(tree, methodInfo, "GetMethodFromHandle", null, new List<EXPR> { handle,
+                                BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "TypeHandle", TypeOf(fn.MethWithInst.AggTypeSym, tree), null, true) }, false);
+                            EXPR create = BindPredefCall(tree, PT(PREDEFTYPE.TYPE), "GetMethod", TypeOf(methodInfo, tree), new List<EXPR> { NewConst(str, "CreateDelegate", tree),
+                                TreeArray(PT(PREDEFTYPE.TYPE), new List<EXPR> { TypeOf(PT(PREDEFTYPE.TYPE), tree), TypeOf(obj, tree) }, tree) }, false);
+                            EXPR delegateType = Factory(tree, exprType, "Constant", TypeOf(expr.TypeSym, tree), TypeOf(PT(PREDEFTYPE.TYPE), tree));
+                            EXPR created = Factory(tree, exprType, "Call", Factory(tree, exprType, "Constant", method, TypeOf(methodInfo, tree)), create,
+                                TreeArray(exprType, new List<EXPR> { delegateType, ToTree(ListToArray(call.ArgumentsExpr)[0], exprType, tree) }, tree));
+                            return Factory(tree, exprType, "Convert", created, TypeOf(expr.TypeSym, tree));
+                        }
                         List<EXPR> args = ListToArray(call.ArgumentsExpr).ConvertAll(a => ToTree(a, exprType, tree));
                         EXPRARRINIT argArray = TreeArray(exprType, args, tree);
                         List<EXPR> types = new List<EXPR>();

@@ -482,7 +482,7 @@ namespace Pelnorex
                 }
                 return NewConst(resultType, v, tree);
             }
-            return NewCast(result, resultType, 0);
+            return NewCast(result, resultType, CheckedContext.IsNormal ? EXPRFLAG.CHECKOVERFLOW : 0);
         }
 
         /// <summary>

@@ -515,7 +515,12 @@ namespace Pelnorex
                     EXPRFUNCPTR funcPtr = expr as EXPRFUNCPTR;
                     METHSYM target = funcPtr.MethWithInst.MethSym;
                     MethodInfo targetInfo = GetMethodInfo(target, funcPtr.MethWithInst.AggTypeSym, funcPtr.MethWithInst.TypeArguments);
-                    if (funcPtr.ObjectExpr != null)
+                    if (funcPtr.TypeSym.IsAGGTYPESYM)
+                    {
+                        // the method's handle, for a method of an expression tree
+                        il.Emit(Ldtoken, targetInfo);
+                    }
+                    else if (funcPtr.ObjectExpr != null)
                     {
                         // The delegate's target object is the argument just pushed; the verifier takes no boxed struct to ldvirtftn.
                         if (funcPtr.ObjectExpr.Kind == EXPRKIND.CAST && (funcPtr.ObjectExpr as EXPRCAST).Operand.TypeSym.IsValueType())
