@@ -579,6 +579,11 @@ namespace Pelnorex
                 compiler.Error(expr.TreeNode ?? tree, CSCERRID.ERR_CannotConvertToExprTree);
                 return NewError(tree);
             }
+            if ((expr.Kind == EXPRKIND.LSHIFT || expr.Kind == EXPRKIND.RSHIFT) && bin.Operand2.Kind == EXPRKIND.BITAND && (bin.Operand2 as EXPRBINOP).Operand2.TreeNode == null)
+            {
+                // the mask of a shift count is the shift instruction's own rule, no node of the tree
+                return Factory(tree, exprType, op, ToTree(bin.Operand1, exprType, tree), ToTree((bin.Operand2 as EXPRBINOP).Operand1, exprType, tree));
+            }
             return bin.Operand2 == null ? Factory(tree, exprType, op, ToTree(bin.Operand1, exprType, tree))
                 : Factory(tree, exprType, op, ToTree(bin.Operand1, exprType, tree), ToTree(bin.Operand2, exprType, tree));
         }

@@ -139,8 +139,8 @@ class P {
         [InlineData("", "Expression<Func<int?, int?, bool>> e = (a, b) => a < b && a != null; Expression<Func<int?, int?>> f = a => -a + 1 << 2; Expression<Func<int?>> g = () => null; Console.Write(e + \" \" + f + \" \" + g + \" \" + e.Compile()(1, null) + f.Compile()(3));", "(a, b) => ((a < b) AndAlso (a != null)) a => ((-a + Convert(1, Nullable`1)) << 2) () => null False-8")]
         [InlineData("", "Expression<Func<int?, long?>> e = x => x; Expression<Func<int?, int>> f = x => (int)x; Console.Write(e + \" \" + f + \" \" + e.Compile()(2) + f.Compile()(3));", "x => Convert(x, Nullable`1) x => Convert(x, Int32) 23")]
         [InlineData("static class G { public static Expression<Func<T>> Make<T>() where T : new() { return () => new T(); } }", "Console.Write(G.Make<List<int>>() + \" \" + G.Make<List<int>>().Compile()().Count);", "() => new List`1() 0")]
-        [InlineData("static class M { public static int F(int x) { return x * 4; } }", "string s = \"ab\"; Expression<Func<int[], int>> e = a => a.Select(M.F).Sum(); Expression<Func<Func<string>>> f = () => s.ToString; Console.Write(e + \" \" + e.Compile()(new[] { 1, 2 }) + f.Compile()()());",
-            "a => a.Select(Convert(Int32 F(Int32).CreateDelegate(System.Func`2[System.Int32,System.Int32], null), Func`2)).Sum() 12ab")]
+        [InlineData("static class M { public static int F(int x) { return x * 4; } }", "string s = \"ab\"; Expression<Func<int[], int>> e = a => a.Select(M.F).Sum(); Expression<Func<Func<string>>> f = () => s.ToString; Expression<Func<int, int, int>> h = (x, k) => x << k; Console.Write(e + \" \" + e.Compile()(new[] { 1, 2 }) + f.Compile()()() + \" \" + h);",
+            "a => a.Select(Convert(Int32 F(Int32).CreateDelegate(System.Func`2[System.Int32,System.Int32], null), Func`2)).Sum() 12ab (x, k) => (x << k)")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
