@@ -516,7 +516,7 @@ namespace Pelnorex
         /// <summary>
         /// The attribute's blob (prolog, fixed arguments, named arguments) written here, as
         /// CustomAttributeBuilder cannot encode an enum of this compilation that is not created
-        /// yet, nor an enum array given as object; needBlob tells whether one was met.
+        /// yet, an enum array given as object nor a string holding NUL; needBlob tells whether one was met.
         /// </summary>
         private byte[] Blob()
         {
@@ -560,7 +560,9 @@ namespace Pelnorex
             }
             else if (type.IsPredefType(PREDEFTYPE.TYPE) || type.IsPredefType(PREDEFTYPE.STRING))
             {
-                WriteString(w, value.Kind == EXPRKIND.TYPEOF ? TypeName((value as EXPRTYPEOF).SourceTypeSym) : constant.ConstVal.IsNull ? null : constant.ConstVal.GetString());
+                string text = value.Kind == EXPRKIND.TYPEOF ? TypeName((value as EXPRTYPEOF).SourceTypeSym) : constant.ConstVal.IsNull ? null : constant.ConstVal.GetString();
+                needBlob |= text != null && text.IndexOf('\0') >= 0; // CustomAttributeBuilder cuts a string at its first NUL
+                WriteString(w, text);
             }
             else
             {

@@ -32,7 +32,7 @@ public class TagAttribute : Attribute {
   [field: Tag(""bf"")] public event EventHandler FE;
   [Tag(""e""), Tag(""e2"")] public event EventHandler E { add { } remove { } }
   [return: Tag(""ret"")] public static int R([Tag(""par"")] int x, [Optional, DefaultParameterValue(5)] int y, [In, Out] ref int z, [Optional, DefaultParameterValue(Kind.B)] Kind k, params int[] rest) { return x; }
-  public P(int alpha) { }
+  [Tag(""a\0b"")] public P(int alpha) { }
   static string S(object[] a) { string r = """"; foreach (object t in a) r += t is TagAttribute ? ((TagAttribute)t).S + "";"" : """"; return r; }
   static void Main() {
     Type p = typeof(P);
@@ -45,7 +45,7 @@ public class TagAttribute : Attribute {
     ParameterInfo[] ps = r.GetParameters();
     Console.WriteLine(S(r.ReturnParameter.GetCustomAttributes(false)) + S(ps[0].GetCustomAttributes(false)) + ps[0].Name + S(typeof(Dl).GetMethod(""Invoke"").ReturnParameter.GetCustomAttributes(false)));
     Console.WriteLine(ps[1].IsOptional + "" "" + ps[1].DefaultValue + "" "" + ps[2].IsIn + ps[2].IsOut + "" "" + ps[3].DefaultValue + "" "" + ps[4].IsDefined(typeof(ParamArrayAttribute), false));
-    Console.WriteLine(p.GetConstructors()[0].GetParameters()[0].Name);
+    Console.WriteLine(p.GetConstructors()[0].GetParameters()[0].Name + ((TagAttribute)p.GetConstructors()[0].GetCustomAttributes(false)[0]).S.Length);
     Console.WriteLine(((TagAttribute)typeof(G<>).GetCustomAttributes(false)[0]).A.Length + S(typeof(G<>).GetCustomAttributes(false)) + S(typeof(G<>).GetGenericArguments()[0].GetCustomAttributes(false)) + S(typeof(G<>).GetMethod(""M"").GetGenericArguments()[0].GetCustomAttributes(false)));
     Console.WriteLine(S(p.Module.GetCustomAttributes(false)) + S(p.Assembly.GetCustomAttributes(typeof(TagAttribute), false)) + "" "" + p.Assembly.GetName().Version);
     foreach (Type t in new Type[] { typeof(AssemblyTitleAttribute), typeof(System.Runtime.CompilerServices.RuntimeCompatibilityAttribute) })
@@ -65,7 +65,7 @@ class LateAttribute : Attribute { }
             {
                 run.Write("t.cs", Targets);
                 Assert.Equal("", run.Compile("/nologo", "t.cs"));
-                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha\n0gen;T;U;\nmod;asm; 1.2.3.4\n11self;True\nshade;dark;B\n", run.Mono("t.exe"));
+                Assert.Equal("fEnum 3 System.String 2B\np;e;e2;val;bf;\nret;par;xdr;\nTrue 5 TrueTrue B True\nalpha3\n0gen;T;U;\nmod;asm; 1.2.3.4\n11self;True\nshade;dark;B\n", run.Mono("t.exe"));
             }
         }
 
