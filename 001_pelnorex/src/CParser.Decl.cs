@@ -28,8 +28,13 @@ namespace Pelnorex
         void ParseNamespaceBody(NAMESPACENODE ns, bool top)
         {
             Chain<BASENODE> usings = new Chain<BASENODE>(), attrs = new Chain<BASENODE>(), elements = new Chain<BASENODE>();
+            bool usingSeen = false;
             while (CurTok == TOKENID.USING || (CurTok == TOKENID.EXTERN && IsContextual(cur + 1, "alias")))
+            {
+                if (CurTok == TOKENID.EXTERN && usingSeen) ErrorAt(cur, CSCERRID.ERR_ExternAfterElements);
+                usingSeen |= CurTok == TOKENID.USING;
                 usings.Add(ParseUsing());
+            }
             while (top && CurTok == TOKENID.OPENSQUARE && IsGlobalAttributeTarget(cur + 1))
                 attrs.Add(ParseAttributeSection());
             while (CurTok != TOKENID.ENDFILE && (top || CurTok != TOKENID.CLOSECURLY))
@@ -37,7 +42,7 @@ namespace Pelnorex
                 int start = cur;
                 if (CurTok == TOKENID.USING || CurTok == TOKENID.EXTERN && IsContextual(cur + 1, "alias"))
                 {
-                    ErrorAt(cur, CSCERRID.ERR_UsingAfterElements);
+                    ErrorAt(cur, CurTok == TOKENID.EXTERN ? CSCERRID.ERR_ExternAfterElements : CSCERRID.ERR_UsingAfterElements);
                     ParseUsing();
                 }
                 else if (CurTok == TOKENID.NAMESPACE) elements.Add(ParseNamespace());

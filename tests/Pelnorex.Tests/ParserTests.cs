@@ -107,6 +107,7 @@ class P
         [InlineData("enum E { A, B\nclass C { }", "(1,14): error CS1513")]
         [InlineData("class C { public D(int x) : base() { } }", "(1,18): error CS1520")]
         [InlineData("class C { int M(int[] a) { return a[]; } }", "(1,37): error CS0443")]
+        [InlineData("using System;\nextern alias X;\nclass C { }", "(2,1): error CS0439")]
         public void SyntaxErrorIsReportedOnceAtItsPlace(string source, string expected)
         {
             AssertOnly(source, expected);
