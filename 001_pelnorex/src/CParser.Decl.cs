@@ -115,8 +115,10 @@ namespace Pelnorex
             if ((CurTok == TOKENID.IDENTIFIER || tokens[cur].IsKeyword) && PeekTok(1) == TOKENID.COLON)
             {
                 node.NameNode = NewName(cur, TokText(cur));
-                int t = System.Array.IndexOf(targetNames, TokText(NextTok()));
+                int t = System.Array.IndexOf(targetNames, TokText(cur));
                 node.Target = t > 0 ? (ATTRTARGET)t : ATTRTARGET.UNKNOWN;
+                if (node.Target == ATTRTARGET.MODULE) ReportFeatureUse(ResNo.CSCSTR_FeatureModuleAttrLoc);
+                NextTok();
                 NextTok();
             }
             CListMaker list = new CListMaker(this);

@@ -170,6 +170,7 @@ namespace Pelnorex
                     return op;
                 case TOKENID.NEW: return ParseNew();
                 case TOKENID.TYPEOF: case TOKENID.SIZEOF: case TOKENID.DEFAULT:
+                    if (tokens[tok].TokenID == TOKENID.DEFAULT) ReportFeatureUse(ResNo.CSCSTR_FeatureDefault);
                     NextTok();
                     Eat(TOKENID.OPENPAREN);
                     inTypeof = tokens[tok].TokenID == TOKENID.TYPEOF;
@@ -217,6 +218,7 @@ namespace Pelnorex
                     if (CurTok == TOKENID.COLONCOLON)
                     {
                         if (name.Kind == NODEKIND.NAME) name.Kind = NODEKIND.ALIASNAME;
+                        if (TokText(name.TokenIndex) == "global") ReportFeatureUse(ResNo.CSCSTR_FeatureGlobalNamespace);
                         NextTok();
                         BASENODE right = ParseSimpleName(NameContext.Expression);
                         name = NewBinop(NODEKIND.DOT, OPERATOR.NONE, name, right, right.TokenIndex);

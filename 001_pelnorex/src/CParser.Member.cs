@@ -269,6 +269,7 @@ namespace Pelnorex
                     else Check(TOKENID.SEMICOLON);
                     continue;
                 }
+                if (flags != 0) ReportFeatureUse(ResNo.CSCSTR_FeaturePropertyAccessorMods);
                 ACCESSORNODE acc = Alloc<ACCESSORNODE>(NODEKIND.ACCESSOR, NextTok());
                 acc.Flags = flags;
                 acc.AttributesNode = attrs;

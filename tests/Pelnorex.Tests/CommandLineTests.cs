@@ -81,10 +81,10 @@ namespace Pelnorex.Tests
         {
             using (CompilerRun run = new CompilerRun())
             {
-                run.Write("g.cs", "class G<T> { } class P { static void Main() { int? n = null; } }");
+                run.Write("g.cs", "[module: System.CLSCompliant(false)] class G<T> { public int Q { get { return 0; } private set { } } } class P { static void Main() { int? n = null; global::System.Console.Write(default(int)); } }");
                 string output = run.Compile("/nologo", "/langversion:ISO-1", "g.cs");
-                Assert.Contains("g.cs(1,8): error CS1644:", output);
-                Assert.Contains("error CS1644:", output.Substring(output.IndexOf("CS1644") + 6));
+                foreach (string place in new[] { "(1,2): warning CS1645", "(1,45): error CS1644", "(1,92): error CS1644", "(1,138): error CS1644", "(1,156): error CS1644", "(1,179): error CS1644" })
+                    Assert.Contains("g.cs" + place, output);
                 run.Compile("/nologo", "/langversion:ISO-2", "g.cs");
                 Assert.Equal(0, run.ExitCode);
             }
