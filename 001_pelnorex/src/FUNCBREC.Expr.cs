@@ -377,6 +377,12 @@ namespace Pelnorex
                     return best == null ? NewError(node) : BuildCall(node, best, fn, args, false);
                 }
             }
+            SYM member = fn.Kind == EXPRKIND.PROP || fn.Kind == EXPRKIND.FIELD ? fn.GetSymWithType().Sym : null;
+            if (member != null)
+            {
+                compiler.Error(node.Operand1, CSCERRID.ERR_BadSKknown, new ErrArg(member), new ErrArg(member.IsPROPSYM ? ResNo.CSCSTR_SK_PROPERTY : ResNo.CSCSTR_SK_FIELD), new ErrArg(ResNo.CSCSTR_SK_METHOD));
+                return NewError(node);
+            }
             compiler.Error(node.Operand1, CSCERRID.ERR_MethodNameExpected);
             return NewError(node);
         }
