@@ -3349,7 +3349,7 @@ namespace Pelnorex
                     }
                     if (impl.IsMETHSYM)
                     {
-                        MakeImplVirtual(impl as METHSYM, agg);
+                        MakeImplVirtual(impl as METHSYM, agg, sym as METHSYM, iface);
                         CheckImplConstraints(impl as METHSYM, sym as METHSYM, iface, agg);
                         if ((impl as METHSYM).ConditionalSymbolNameList != null && (impl as METHSYM).ConditionalSymbolNameList.Count > 0)
                         {
@@ -3358,8 +3358,8 @@ namespace Pelnorex
                     }
                     else if (impl.IsPROPSYM)
                     {
-                        MakeImplVirtual((impl as PROPSYM).GetMethodSym, agg);
-                        MakeImplVirtual((impl as PROPSYM).SetMethodSym, agg);
+                        MakeImplVirtual((impl as PROPSYM).GetMethodSym, agg, (sym as PROPSYM).GetMethodSym, iface);
+                        MakeImplVirtual((impl as PROPSYM).SetMethodSym, agg, (sym as PROPSYM).SetMethodSym, iface);
                         if (((sym as PROPSYM).GetMethodSym != null && (impl as PROPSYM).GetMethodSym == null)
                             || ((sym as PROPSYM).SetMethodSym != null && (impl as PROPSYM).SetMethodSym == null))
                         {
@@ -3379,8 +3379,8 @@ namespace Pelnorex
                     }
                     else
                     {
-                        MakeImplVirtual((impl as EVENTSYM).AddMethodSym, agg);
-                        MakeImplVirtual((impl as EVENTSYM).RemoveMethodSym, agg);
+                        MakeImplVirtual((impl as EVENTSYM).AddMethodSym, agg, (sym as EVENTSYM).AddMethodSym, iface);
+                        MakeImplVirtual((impl as EVENTSYM).RemoveMethodSym, agg, (sym as EVENTSYM).RemoveMethodSym, iface);
                     }
                 }
             }
@@ -3411,11 +3411,27 @@ namespace Pelnorex
             }
         }
 
-        private static void MakeImplVirtual(METHSYM meth, AGGSYM agg)
+        /// <summary>
+        /// A non-virtual implementation of ifaceMeth becomes virtual final in metadata; one inherited
+        /// from another assembly is called by an IFACEIMPLMETHSYM of agg that implements ifaceMeth.
+        /// </summary>
+        private void MakeImplVirtual(METHSYM meth, AGGSYM agg, METHSYM ifaceMeth, AGGTYPESYM iface)
         {
             if (meth != null && !meth.IsMetadataVirtual && meth.ClassSym.IsSource)
             {
                 meth.IsMetadataVirtual = true;
+            }
+            else if (meth != null && !meth.IsMetadataVirtual && ifaceMeth != null)
+            {
+                IFACEIMPLMETHSYM impl = SymMgr.CreateGlobalSym(SYMKIND.IFACEIMPLMETHSYM, MetaDataHelper.GetTypeName(iface) + "." + ifaceMeth.Name, agg) as IFACEIMPLMETHSYM;
+                impl.Access = ACCESS.PRIVATE;
+                impl.ContainingAggDeclSym = agg.FirstDeclSym;
+                impl.TypeVariables = ifaceMeth.TypeVariables;
+                impl.ParameterTypes = SymMgr.SubstTypeArray(ifaceMeth.ParameterTypes, iface);
+                impl.ReturnTypeSym = SymMgr.SubstType(ifaceMeth.ReturnTypeSym, iface);
+                impl.IsMetadataVirtual = impl.IsInterfaceImpl = impl.IsFabricated = true;
+                impl.SlotSymWithType = new SymWithType(ifaceMeth, iface);
+                impl.ImplMethSym = meth;
             }
         }
 
@@ -3917,7 +3933,7 @@ namespace Pelnorex
 
         private void CompileMethod(METHSYM meth)
         {
-            if (meth.IsPartialMethod && meth.HasNoBody)
+            if (meth.IsPartialMethod && meth.HasNoBody || meth.IsInterfaceImpl)
             {
                 return;
             }

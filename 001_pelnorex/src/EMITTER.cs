@@ -628,6 +628,23 @@ namespace Pelnorex
                 {
                     builder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
                 }
+                if (meth.IsInterfaceImpl)
+                {
+                    // the body calls the inherited method that implements the interface method
+                    METHSYM target = meth.AsIFACEIMPLMETHSYM().ImplMethSym;
+                    AGGTYPESYM owner = agg.GetThisType();
+                    while (owner.GetAggregate() != target.ClassSym)
+                    {
+                        owner = owner.GetBaseClass();
+                    }
+                    ILGenerator il = builder.GetILGenerator();
+                    for (int i = 0; i <= TypeArray.Size(meth.ParameterTypes); i++)
+                    {
+                        il.Emit(OpCodes.Ldarg, (short)i);
+                    }
+                    il.Emit(OpCodes.Call, SymUtil.GetMethodInfo(target, owner, meth.TypeVariables, agg, meth));
+                    il.Emit(OpCodes.Ret);
+                }
                 if (isImpl && slot != null && slot.Sym != null)
                 {
                     List<MethodImpl> impls;

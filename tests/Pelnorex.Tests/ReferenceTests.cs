@@ -88,6 +88,8 @@ public class Y : I1 { string I1.F() { return ""y""; } string I1.G() { return ""z
             "class U { static void Main() { SO s = new SO(); s[1, 2, 3] = 10; System.Console.Write(s.Last); } }", "13")]
         [InlineData("a struct assigned field by field", "public struct V2 { public int X, Y; }",
             "class U { static void Main() { V2 v; v.X = 1; v.Y = 2; System.Console.Write(v.X + v.Y); } }", "3")]
+        [InlineData("interfaces implemented by non-virtual members of its classes", "public class H<T> { public T V; public T Get() { return V; } public string Echo<U>(U u) { return \"e\" + u; } public int P { get { return 2; } } }",
+            "interface IG<T> { T Get(); string Echo<U>(U u); int P { get; } } class K : H<string>, IG<string> { } class U { static void Main() { IG<string> g = new K { V = \"v\" }; System.Console.Write(g.Get() + g.Echo(1) + g.P); } }", "ve12")]
         public void LibraryIsUsedByAProgram(string what, string lib, string user, string expected)
         {
             using (CompilerRun run = new CompilerRun())
