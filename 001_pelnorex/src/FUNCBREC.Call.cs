@@ -50,6 +50,10 @@ namespace Pelnorex
                     continue;
                 }
                 TypeArray ps = SymMgr.SubstTypeArray(mp.ParameterTypes, swt.AggTypeSym.AllTypeArguments, methArgs);
+                if (arity > 0 && !ps.List.TrueForAll(ConstraintsHold))
+                {
+                    continue;
+                }
                 METHLIST entry = new METHLIST();
                 entry.MethPropWithInst.Set(mp, swt.AggTypeSym, methArgs);
                 if (IsApplicable(args, ps))
@@ -104,6 +108,34 @@ namespace Pelnorex
         /// <summary>
         /// The parameter types of the expanded form of a params method for count arguments.
         /// </summary>
+        /// <summary>
+        /// Whether the constructed types of type satisfy their constraints: a generic method whose
+        /// parameter list, with its type arguments, holds one that does not is no candidate.
+        /// </summary>
+        private bool ConstraintsHold(TYPESYM type)
+        {
+            while (type.IsARRAYSYM || type.IsPARAMMODSYM || type.IsPTRSYM)
+            {
+                type = type.ParentSym as TYPESYM;
+            }
+            if (type.IsNUBSYM)
+            {
+                return (type as NUBSYM).BaseTypeSym.IsNonNullableValueType();
+            }
+            AGGTYPESYM ats = type as AGGTYPESYM;
+            if (ats == null || TypeArray.Size(ats.AllTypeArguments) == 0)
+            {
+                return true;
+            }
+            AGGSYM agg = ats.GetAggregate();
+            compiler.EnsureState(agg, AggStateEnum.Bounds);
+            bool suppressed = compiler.Controller.SuppressErrors;
+            compiler.Controller.SuppressErrors = true;
+            bool ok = compiler.ClsDeclRec.CheckConstraints(agg, agg.TypeVariables, ats.TypeArguments, ats.AllTypeArguments, null) && ats.AllTypeArguments.List.TrueForAll(ConstraintsHold);
+            compiler.Controller.SuppressErrors = suppressed;
+            return ok;
+        }
+
         private static TypeArray ExpandParams(METHPROPSYM mp, TypeArray ps, int count)
         {
             if (!mp.IsParameterArray || ps.Count == 0 || count < ps.Count - 1)
@@ -457,7 +489,7 @@ namespace Pelnorex
             {
                 return null;
             }
-            TypeArray pts = expanded ?? ps;
+            TypeArray pts = expanded ?? ps, raw = expanded == null ? meth.ParameterTypes : ExpandParams(meth, meth.ParameterTypes, args.Count);
             List<int> anons = new List<int>();
             for (int i = 0; i < args.Count; i++)
             {
@@ -486,7 +518,11 @@ namespace Pelnorex
                         anons.Remove(i);
                         continue;
                     }
-                    TypeArray ips = SymMgr.SubstTypeArray(SymMgr.SubstTypeArray(invoke.ParameterTypes, del), null, fixedArgs);
+                    // the type arguments of the class and the fixed ones of meth at once: a type variable of the
+                    // calling method in the class's type arguments stays itself
+                    AGGTYPESYM fixedDel;
+                    DelegateInvoke(SymMgr.SubstType(raw[i], new SubstContext(type, fixedArgs, SubstTypeFlagsEnum.NormNone)), out fixedDel);
+                    TypeArray ips = SymMgr.SubstTypeArray(invoke.ParameterTypes, fixedDel);
                     if (HasMethodTypeVars(ips, meth.TypeVariables))
                     {
                         continue;

@@ -141,6 +141,7 @@ class P {
         [InlineData("static class G { public static Expression<Func<T>> Make<T>() where T : new() { return () => new T(); } }", "Console.Write(G.Make<List<int>>() + \" \" + G.Make<List<int>>().Compile()().Count);", "() => new List`1() 0")]
         [InlineData("static class M { public static int F(int x) { return x * 4; } }", "string s = \"ab\"; Expression<Func<int[], int>> e = a => a.Select(M.F).Sum(); Expression<Func<Func<string>>> f = () => s.ToString; Expression<Func<int, int, int>> h = (x, k) => x << k; Console.Write(e + \" \" + e.Compile()(new[] { 1, 2 }) + f.Compile()()() + \" \" + h);",
             "a => a.Select(Convert(Int32 F(Int32).CreateDelegate(System.Func`2[System.Int32,System.Int32], null), Func`2)).Sum() 12ab (x, k) => (x << k)")]
+        [InlineData("static class N { public static List<string> Names<T>(List<T> xs) { return xs.ConvertAll(x => \"<\" + x + \">\"); } }", "Console.Write(N.Names(new List<int> { 1, 2 })[1]);", "<2>")]
         public void QueryOrExpressionTreeGivesResult(string types, string main, string expected)
         {
             string source = "using System; using System.Linq; using System.Linq.Expressions; using System.Collections.Generic;\n" + types + "\nclass P { static void Main() {\n" + main + "\n} }\n";
