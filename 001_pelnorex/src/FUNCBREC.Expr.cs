@@ -736,7 +736,7 @@ namespace Pelnorex
                 return NewZero(type, tree);
             }
             MemberSet set = LookupMembers(type, compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), 0, SYMBMASK.METHSYM, null);
-            List<SymWithType> ctors = new List<SymWithType>();
+            List<SymWithType> ctors = new List<SymWithType>(), hidden = new List<SymWithType>();
             compiler.EnsureState(agg, AggStateEnum.Prepared);
             for (SYM sym = FindMember(compiler.NameManager.GetPredefinedName(PREDEFNAME.CTOR), agg, SYMBMASK.METHSYM); sym != null; sym = SymMgr.LookupNextSym(sym, SYMBMASK.METHSYM))
             {
@@ -748,6 +748,7 @@ namespace Pelnorex
                 if (!CheckAccess(ctor, type, null))
                 {
                     set.Inaccessible = new SymWithType(ctor, type);
+                    hidden.Add(new MethPropWithInst(ctor, type, null));
                     continue;
                 }
                 ctors.Add(new MethPropWithInst(ctor, type, null));
@@ -764,7 +765,18 @@ namespace Pelnorex
                 }
                 return NewError(tree);
             }
-            METHLIST best = ResolveOverload(tree, ctors, args, BSYMMGR.EmptyTypeArray, agg.Name, true);
+            METHLIST best = ResolveOverload(tree, ctors, args, BSYMMGR.EmptyTypeArray, agg.Name, hidden.Count == 0);
+            if (best == null && hidden.Count > 0)
+            {
+                // no accessible constructor fits: one that fits is inaccessible, else the accessible ones are reported
+                METHLIST fits = ResolveOverload(tree, hidden, args, BSYMMGR.EmptyTypeArray, agg.Name, false);
+                if (fits != null)
+                {
+                    compiler.Error(tree, CSCERRID.ERR_BadAccess, new ErrArg(fits.MethPropWithInst.Sym));
+                    return NewError(tree);
+                }
+                ResolveOverload(tree, ctors, args, BSYMMGR.EmptyTypeArray, agg.Name, true);
+            }
             if (best == null)
             {
                 return NewError(tree);

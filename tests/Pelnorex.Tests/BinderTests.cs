@@ -41,6 +41,7 @@ namespace Pelnorex.Tests
         [InlineData("struct Q : IDisposable { public int X; public int P { get; set; } public void M() { } public void Dispose() { } } static void R(ref int i) { } static void T(Q[] a) { foreach (Q s in a) { s.X = 1; s.P = 2; s.X++; s.X += 1; R(ref s.X); s.M(); } using (Q d = new Q()) d.X = 1; }", "(5,190): error CS1654|(5,199): error CS1654|(5,208): error CS1654|(5,215): error CS1654|(5,225): error CS1655|(5,268): error CS1654")]
         [InlineData("static void T(string s) { s.Length(); }", "(5,29): error CS0118")]
         [InlineData("void T() { inst(); }", "(5,12): error CS0118")]
+        [InlineData("class Pc { protected Pc() { } public Pc(int x) { } } static void T() { new Pc(); }", "(5,72): error CS0122")]
         [InlineData("static void T() { M<int>(1); }", "(5,19): error CS0308")]
         [InlineData("static void T() { inst = 3; }", "(5,19): error CS0120")]
         [InlineData("int f = inst + 1;", "(5,9): error CS0236")]
