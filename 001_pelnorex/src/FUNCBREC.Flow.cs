@@ -17,11 +17,16 @@ namespace Pelnorex
         private int daBits;
         private bool daReport, daChanged, daInAnon;
 
+        // the enclosing finally blocks: what each assigns, and the labels inside its try block (a
+        // jump to any other label, and a return, leave the try through the finally)
+        private readonly List<KeyValuePair<BitSet, HashSet<EXPRLABEL>>> daFinallies = new List<KeyValuePair<BitSet, HashSet<EXPRLABEL>>>();
+
         private void CheckDefiniteAssignment(EXPRBLOCK block)
         {
             daBits = 1;
             labelStates.Clear();
             daReported.Clear();
+            daFinallies.Clear();
             AssignBits(outerScope);
             anonMethods.ForEach(i => i.OutParams.ForEach(TrackVariable));
             if (thisPointer != null && methSym.IsCtor && parentAgg.IsStruct)
@@ -282,7 +287,7 @@ namespace Pelnorex
                     {
                         break;
                     }
-                    CheckOutParams(st, stmt.TreeNode);
+                    CheckOutParams(ThroughFinallies(st, null), stmt.TreeNode);
                     st = null;
                     break;
                 case EXPRKIND.THROW:
@@ -298,7 +303,7 @@ namespace Pelnorex
                     }
                     break;
                 case EXPRKIND.GOTO:
-                    MergeLabel((stmt as EXPRGOTO).LabelExpr, st);
+                    MergeLabel((stmt as EXPRGOTO).LabelExpr, ThroughFinallies(st, (stmt as EXPRGOTO).LabelExpr));
                     st = null;
                     break;
                 case EXPRKIND.GOTOIF:
@@ -306,7 +311,7 @@ namespace Pelnorex
                         EXPRGOTOIF gt = stmt as EXPRGOTOIF;
                         BitSet t, f;
                         DACond(gt.ConditionExpr, st, out t, out f);
-                        MergeLabel(gt.LabelExpr, gt.HasSense ? t : f);
+                        MergeLabel(gt.LabelExpr, ThroughFinallies(gt.HasSense ? t : f, gt.LabelExpr));
                         st = gt.HasSense ? f : t;
                         break;
                     }
@@ -329,9 +334,21 @@ namespace Pelnorex
                     {
                         EXPRTRY tr = stmt as EXPRTRY;
                         BitSet start = Copy(st);
+                        if ((tr.Flags & EXPRFLAG.LITERALCONST) != 0)
+                        {
+                            BitSet assigned = Copy(start);
+                            bool report = daReport;
+                            daReport = false;
+                            DAStmt(tr.HandlersExpr, ref assigned);
+                            daReport = report;
+                            HashSet<EXPRLABEL> inner = new HashSet<EXPRLABEL>();
+                            LabelsIn(tr.TryBlockExpr, inner);
+                            daFinallies.Add(new KeyValuePair<BitSet, HashSet<EXPRLABEL>>(assigned, inner));
+                        }
                         DAStmt(tr.TryBlockExpr, ref st);
                         if ((tr.Flags & EXPRFLAG.LITERALCONST) != 0)
                         {
+                            daFinallies.RemoveAt(daFinallies.Count - 1);
                             BitSet fin = Copy(start);
                             DAStmt(tr.HandlersExpr, ref fin);
                             if (st != null && fin != null)
@@ -359,6 +376,38 @@ namespace Pelnorex
                         }
                         break;
                     }
+            }
+        }
+
+        /// <summary>
+        /// The state st at a jump to label (a return when null) with what the finally blocks it
+        /// leaves assign; null when one of them does not end.
+        /// </summary>
+        private BitSet ThroughFinallies(BitSet st, EXPRLABEL label)
+        {
+            foreach (KeyValuePair<BitSet, HashSet<EXPRLABEL>> fin in daFinallies)
+            {
+                if (st != null && (label == null || !fin.Value.Contains(label)))
+                {
+                    st = fin.Key == null ? null : Copy(st);
+                    if (st != null)
+                    {
+                        st.Union(fin.Key);
+                    }
+                }
+            }
+            return st;
+        }
+
+        private static void LabelsIn(EXPRSTMT stmt, HashSet<EXPRLABEL> labels)
+        {
+            for (; stmt != null; stmt = stmt.NextStatement)
+            {
+                if (stmt is EXPRLABEL)
+                {
+                    labels.Add(stmt as EXPRLABEL);
+                }
+                ForEachChild(stmt, e => e, s => LabelsIn(s, labels));
             }
         }
 
@@ -557,12 +606,15 @@ namespace Pelnorex
                         BitSet inner = Copy(st);
                         bool outer = daInAnon;
                         List<LOCVARSYM> outerParams = outParams;
+                        List<KeyValuePair<BitSet, HashSet<EXPRLABEL>>> finallies = new List<KeyValuePair<BitSet, HashSet<EXPRLABEL>>>(daFinallies);
                         daInAnon = true;
                         outParams = info.OutParams;
+                        daFinallies.Clear();
                         DAStmts(info.BodyBlockExpr, ref inner);
                         CheckOutParams(inner, EndNode(info.ParseTreeNode));
                         daInAnon = outer;
                         outParams = outerParams;
+                        daFinallies.AddRange(finallies);
                         return;
                     }
             }

@@ -221,6 +221,7 @@ class P {
   static string N(int? n) { switch (n) { case 1: return ""one""; case null: return ""null""; default: return ""other""; } }
   static List<U> Map<T, U>(List<T> l, Converter<T, U> f) { return l.ConvertAll(f); }
   static string Q<T>(T v) { return ""Q""; } static string Q<T>(T? v) where T : struct { return ""N""; }
+  static int Fin(out int y, bool b) { try { if (b) return 1; } finally { y = 2; } return 0; }
   static void Main() {
     using (System.IO.StringWriter w = new System.IO.StringWriter()) { }
     Box o = new Box(); o.s.X += 2; o.s.P *= 5; o.s[1] += 3; o.arr[1].X++; ++o.arr[1].P; o.arr[0][2] -= 1;
@@ -229,12 +230,12 @@ class P {
     Console.WriteLine(B(t & n) + B(f & n) + B(t | n) + B(f | n) + B(n ^ t));
     int? i = 4, z = null; i++; Console.Write(i); i += z; Console.WriteLine(i == null);
     Console.WriteLine(new K<object, string>().Up(""up"") + typeof(Dictionary<,>).Name);
-    Nullable<int> e = 2; long? l2 = 7; int da; if (e != null ? (da = 1) > 0 : false) da++; Console.WriteLine((z ?? l2) + "" "" + (e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0] + N(1) + N(null) + N(5) + new D0().F(1) + L(() => 1) + L(() => 1.5) + CountP(""a"") + CountP(1, 2) + PS(new List<int>()) + Q<string>(null) + Q<int>(null));
+    Nullable<int> e = 2; long? l2 = 7; int da, fy; if (e != null ? (da = 1) > 0 : false) da++; Console.WriteLine((z ?? l2) + "" "" + (e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0] + N(1) + N(null) + N(5) + new D0().F(1) + L(() => 1) + L(() => 1.5) + CountP(""a"") + CountP(1, 2) + PS(new List<int>()) + Q<string>(null) + Q<int>(null) + Fin(out fy, true) + fy);
   }
 }
 ");
                 Assert.Equal("", run.Compile("/nologo", "/nowarn:464", "h.cs"));
-                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\n7 True False 4.5onenullotherDid12LQN\n", run.Mono("h.exe"));
+                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\n7 True False 4.5onenullotherDid12LQN12\n", run.Mono("h.exe"));
             }
         }
     }
