@@ -623,18 +623,6 @@ namespace Pelnorex
                     return ud;
                 }
             }
-            if (kind == EXPRKIND.NEG && a.Kind == EXPRKIND.CONSTANT && tree is UNOPNODE && (tree as UNOPNODE).Operand.Kind == NODEKIND.CONSTVAL)
-            {
-                object v = (a as EXPRCONSTANT).ConstVal.GetObject();
-                if (v is uint && (uint)v == 2147483648u)
-                {
-                    return NewInt(int.MinValue, tree);
-                }
-                if (v is ulong && (ulong)v == 9223372036854775808ul)
-                {
-                    return NewConst(PT(PREDEFTYPE.LONG), long.MinValue, tree);
-                }
-            }
             if (type.IsEnumType() && kind == EXPRKIND.BITNOT)
             {
                 TYPESYM u = type.UnderlyingType();

@@ -41,7 +41,7 @@ class P
         global::System.Console.Write(lib::N.T.S);
         @class k = new @class(); int \u0061bc = 9; Console.WriteLine(k.@int + abc);
         int* q = &a; int m = a * b; Console.WriteLine(m + *q);
-        Console.WriteLine(0xFF + 0x10L + 10UL + 3LU + 5uL + 2u + "" "" + (1.5e3 + 2E-1 + 1e+2f + .5 + 1d));
+        Console.WriteLine(0xFF + 0x10L + 10UL + 3LU + 5uL + 2u + "" "" + (1.5e3 + 2E-1 + 1e+2f + .5 + 1d) + "" "" + -(2147483648) * 2);
         Console.WriteLine((int)'\x41' + "" "" + '\u0042' + '\U00000043' + ""\x41\u0042\U00000043"" + '\'' + ""\t|\0|"".Length + @""a""""b\n"");
     }
 }
@@ -56,7 +56,7 @@ class P
                 run.Compile("/nologo", "/t:library", "l.cs");
                 run.Write("h.cs", HardCases);
                 Assert.DoesNotContain("error", run.Compile("/nologo", "/unsafe", "/r:lib=l.dll", "h.cs"));
-                Assert.Equal("False5-15150\n1NDictionary`21\nanon 2 12 8\n21\n46 523\nlib 12\n9\n291 1601.7\n65 BCABC'4a\"b\\n\n",
+                Assert.Equal("False5-15150\n1NDictionary`21\nanon 2 12 8\n21\n46 523\nlib 12\n9\n291 1601.7 -4294967296\n65 BCABC'4a\"b\\n\n",
                     run.Mono("h.exe"));
             }
         }
