@@ -317,13 +317,14 @@ namespace Pelnorex
             {
                 double d = value is decimal ? (double)(decimal)value : value is float ? (float)value : value is double ? (double)value
                     : value is ulong ? (ulong)value : value is char ? (char)value : System.Convert.ToDouble(value);
-                return pt == PREDEFTYPE.FLOAT ? (object)(float)d : d;
+                // a long or ulong is rounded to float once, not through double
+                return pt == PREDEFTYPE.FLOAT ? (object)(value is long ? (float)(long)value : value is ulong ? (float)(ulong)value : (float)d) : d;
             }
             decimal n;
             if (value is float || value is double)
             {
                 double d = System.Convert.ToDouble(value);
-                if (double.IsNaN(d) || double.IsInfinity(d) || Math.Abs(d) >= 7.9e28)
+                if (double.IsNaN(d) || double.IsInfinity(d) || Math.Abs(d) >= 7.9228162514264338E+28)
                 {
                     if (check || pt == PREDEFTYPE.DECIMAL)
                     {
@@ -331,7 +332,10 @@ namespace Pelnorex
                     }
                     return System.Convert.ChangeType(0, TypeOf(pt));
                 }
-                n = pt == PREDEFTYPE.DECIMAL ? (decimal)d : Math.Truncate((decimal)d);
+                // a whole number within long or ulong is taken exactly (decimal keeps only 15 digits of a double)
+                double t = Math.Truncate(d);
+                n = pt == PREDEFTYPE.DECIMAL ? (decimal)d : t >= -9.2233720368547758E+18 && t < 9.2233720368547758E+18 ? (long)t
+                    : t > 0 && t < 1.8446744073709552E+19 ? (ulong)t : (decimal)t;
             }
             else
             {

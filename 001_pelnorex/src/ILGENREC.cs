@@ -1245,7 +1245,7 @@ namespace Pelnorex
                 EXPR elem = list.Kind == EXPRKIND.LIST ? list.AsBIN.Operand1 : list;
                 list = list.Kind == EXPRKIND.LIST ? list.AsBIN.Operand2 : null;
                 FUNDTYPE ft = elem.TypeSym.FundamentalType();
-                if (elem.Kind != EXPRKIND.ZEROINIT && !(elem.IsZero(true) && ft != FUNDTYPE.R4 && ft != FUNDTYPE.R8))
+                if (elem.Kind != EXPRKIND.ZEROINIT && !(elem.IsZero(true) && ft != FUNDTYPE.R4 && ft != FUNDTYPE.R8 && ft != FUNDTYPE.STRUCT)) // -0.0 and 0.00m are no default
                 {
                     il.Emit(Dup);
                     foreach (int i in index)

@@ -231,11 +231,12 @@ class P {
     int? i = 4, z = null; i++; Console.Write(i); i += z; Console.WriteLine(i == null);
     Console.WriteLine(new K<object, string>().Up(""up"") + typeof(Dictionary<,>).Name);
     Nullable<int> e = 2; long? l2 = 7; int da, fy; if (e != null ? (da = 1) > 0 : false) da++; Console.WriteLine((z ?? l2) + "" "" + (e == 2) + "" "" + (e >= null) + "" "" + Map(new List<int>(new int[] { 3 }), x => x * 1.5)[0] + N(1) + N(null) + N(5) + new D0().F(1) + L(() => 1) + L(() => 1.5) + CountP(""a"") + CountP(1, 2) + PS(new List<int>()) + Q<string>(null) + Q<int>(null) + Fin(out fy, true) + fy);
+    decimal[] dz = { 0.00m }; Console.WriteLine((long)1234567890123456789.0 + "" "" + ((double)(float)((1L << 53) + (1L << 29) + 1)).ToString(""R"") + "" "" + dz[0]);
   }
 }
 ");
                 Assert.Equal("", run.Compile("/nologo", "/nowarn:464", "h.cs"));
-                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\n7 True False 4.5onenullotherDid12LQN12\n", run.Mono("h.exe"));
+                Assert.Equal("13 2 -1\nnullFalseTruenullnull\n5True\nupDictionary`2\n7 True False 4.5onenullotherDid12LQN12\n1234567890123456768 9007200328482816 0.00\n", run.Mono("h.exe"));
             }
         }
     }
