@@ -124,6 +124,10 @@ namespace Pelnorex
 
         internal void AddLineMap(int line, int mappedLine, string file)
         {
+            if (file == null && mappedLine >= 0 && lineMaps.Count > 0)
+            {
+                file = lineMaps[lineMaps.Count - 1].File; // a #line without a file keeps the one named before
+            }
             lineMaps.Add(new LineMap { Line = line, MappedLine = mappedLine, File = file });
         }
 

@@ -27,13 +27,14 @@ namespace Pelnorex.Tests
             using (CompilerRun run = new CompilerRun())
             {
                 run.Write("w.cs", "class A { static void Main() {\nint a;\n#pragma warning disable CS0168\nint b;\n#pragma warning restore 168\nint c;\n" +
-                    "#line 100 \"other.cs\"\nint x = \"s\";\n#line default\nint y = \"t\";\n} }\n");
+                    "#line 100 \"other.cs\"\nint x = \"s\";\n#line 200\nint z = \"u\";\n#line default\nint y = \"t\";\n} }\n");
                 string output = run.Compile("/nologo", "w.cs");
                 Assert.Contains("w.cs(2,5): warning CS0168:", output);
                 Assert.DoesNotContain("w.cs(4,", output);
                 Assert.Contains("w.cs(6,5): warning CS0168:", output);
                 Assert.Contains("other.cs(100,9): error CS0029:", output);
-                Assert.Contains("w.cs(10,9): error CS0029:", output);
+                Assert.Contains("other.cs(200,9): error CS0029:", output);
+                Assert.Contains("w.cs(12,9): error CS0029:", output);
                 Assert.Contains("w.cs(5,25): warning CS1635:", run.Compile("/nologo", "/nowarn:168", "w.cs"));
             }
         }
