@@ -339,6 +339,20 @@ namespace Pelnorex
         // Calls
         //------------------------------------------------------------
 
+        /// <summary>
+        /// Whether a and b are the same local, or the same field of the same variable (or static).
+        /// </summary>
+        private static bool SameVariable(EXPR a, EXPR b)
+        {
+            if (a == null || b == null)
+            {
+                return a == b;
+            }
+            return a.Kind == EXPRKIND.LOCAL && b.Kind == EXPRKIND.LOCAL ? (a as EXPRLOCAL).LocVarSym == (b as EXPRLOCAL).LocVarSym
+                : a.Kind == EXPRKIND.FIELD && b.Kind == EXPRKIND.FIELD && (a as EXPRFIELD).FieldWithType.Sym == (b as EXPRFIELD).FieldWithType.Sym
+                    && SameVariable((a as EXPRFIELD).ObjectExpr, (b as EXPRFIELD).ObjectExpr);
+        }
+
         private EXPR BindCall(CALLNODE node)
         {
             BINOPNODE dot = node.Operand1.Kind == NODEKIND.DOT && node.Operand1.AsDOT.Operand1.Kind != NODEKIND.ALIASNAME ? node.Operand1.AsDOT : null;
@@ -1174,10 +1188,10 @@ namespace Pelnorex
             if (lhs.Kind == EXPRKIND.LOCAL)
             {
                 NoteAssigned((lhs as EXPRLOCAL).LocVarSym, rhs);
-                if (rhs.Kind == EXPRKIND.LOCAL && (rhs as EXPRLOCAL).LocVarSym == (lhs as EXPRLOCAL).LocVarSym)
-                {
-                    compiler.Error(node, CSCERRID.WRN_AssignmentToSelf);
-                }
+            }
+            if (SameVariable(lhs, rhs))
+            {
+                compiler.Error(node, CSCERRID.WRN_AssignmentToSelf);
             }
             EXPR assg = Assign(lhs, rhs);
             assg.TreeNode = node;

@@ -69,6 +69,7 @@ namespace Pelnorex.Tests
         [InlineData("struct Q { public int X; } static readonly Q P; static void T() { P.X = 1; }", "(5,69): error CS1650")]
         [InlineData("static void T(string s, object o) { if (o == s) { } }", "(5,43): warning CS0252")]
         [InlineData("static void T(bool b) { if (b = true) { } }", "(5,31): warning CS0665")]
+        [InlineData("int g; void T() { g = this.g; }", "(5,21): warning CS1717")]
         [InlineData("static bool T(int i) { return i == null; }", "(5,33): warning CS0472")]
         [InlineData("static bool T(byte b) { return b == 300; }", "(5,34): warning CS0652")]
         [InlineData("static bool T(int k) { return k is long; }", "(5,33): warning CS0184")]
