@@ -106,9 +106,6 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// The parameter types of the expanded form of a params method for count arguments.
-        /// </summary>
-        /// <summary>
         /// Whether the constructed types of type satisfy their constraints: a generic method whose
         /// parameter list, with its type arguments, holds one that does not is no candidate.
         /// </summary>
@@ -136,6 +133,9 @@ namespace Pelnorex
             return ok;
         }
 
+        /// <summary>
+        /// The parameter types of the expanded form of a params method for count arguments.
+        /// </summary>
         private static TypeArray ExpandParams(METHPROPSYM mp, TypeArray ps, int count)
         {
             if (!mp.IsParameterArray || ps.Count == 0 || count < ps.Count - 1)
