@@ -102,7 +102,7 @@ namespace Pelnorex
         internal string ComImportCoClass;
 
         // Whether class streaming consumed RuntimeTypeHandle and need production in the end
-        internal bool IsParameterProcuct;
+        internal bool IsParameterProduct;
       
         
         /// <summary>

@@ -40,7 +40,7 @@ namespace Pelnorex
         }
         internal bool IsBitDefAssgCountSet => bitDefAssgCount > 0;
 
-        internal bool IsParameterProcuct => GetAggregate().IsParameterProcuct;
+        internal bool IsParameterProduct => GetAggregate().IsParameterProduct;
 
         /// <summary>
         /// Computed once by substituting this type's arguments into the aggregate's declared base

@@ -5,7 +5,7 @@ namespace Pelnorex
     /// </summary>
     internal class AnonScopeInfo
     {
-        internal AnonMethInfo FirstAnonyousMethodInfo;
+        internal AnonMethInfo FirstAnonymousMethodInfo;
         internal AGGSYM HoistedAggSym;
         internal EXPRLOCAL LocalExpr;
     }

@@ -994,7 +994,7 @@ namespace Pelnorex
                     case SYMKIND.LOCVARSYM:
                         {
                             LOCVARSYM locSym = (LOCVARSYM)symSym;
-                            locSym.DegubBlockFirstUsed = null;
+                            locSym.DebugBlockFirstUsed = null;
                             locSym.DebugOffsetFirstUsed = 0;
                             locSym.LocSlotInfo.TypeSym = null;
                             if ((scopeSym.ScopeFlags & SCOPEFLAGS.DISPOSESCOPE) == 0)

@@ -765,7 +765,7 @@ namespace Pelnorex
                 USINGNODE node = alias.ParseTreeNode as USINGNODE;
                 if (alias.IsExtern)
                 {
-                    EXTERNALIASSYM ext = compiler.LookupGlobalSym(alias.Name, compiler.ExternalAilasParentSym, SYMBMASK.EXTERNALIASSYM) as EXTERNALIASSYM;
+                    EXTERNALIASSYM ext = compiler.LookupGlobalSym(alias.Name, compiler.ExternalAliasParentSym, SYMBMASK.EXTERNALIASSYM) as EXTERNALIASSYM;
                     if (ext == null)
                     {
                         compiler.Error(node, CSCERRID.ERR_BadExternAlias, new ErrArg(alias.Name));

@@ -72,7 +72,7 @@ namespace Pelnorex
         public FUNCBREC       FuncBRec;
         internal CLSDREC      ClsDeclRec;
         internal ILGENREC     IlGenRec;
-        internal CAsmLink     ALinkErro;
+        internal CAsmLink     ALinkError;
 
         // These are component objects.
 
@@ -107,7 +107,7 @@ namespace Pelnorex
 
         protected PARENTSYM privExternAliasParentSym;
 
-        internal PARENTSYM ExternalAilasParentSym
+        internal PARENTSYM ExternalAliasParentSym
         { get { return privExternAliasParentSym; } }
 
         protected LSYMMGR localSymbolManager = new LSYMMGR();
@@ -2307,7 +2307,7 @@ namespace Pelnorex
                 {
                     OUTFILESYM resourceAssembly = this.GlobalSymbolManager.CreateOutFile(pair.Value.SearchName, TargetType.None, null, null, null, null);
                     resourceAssembly.IsResource = true;
-                    resourceFile = GlobalSymbolManager.CreateSeperateResourceFile(pair.Value.FileInfo, resourceAssembly, logicalName, pair.Value.Access);
+                    resourceFile = GlobalSymbolManager.CreateSeparateResourceFile(pair.Value.FileInfo, resourceAssembly, logicalName, pair.Value.Access);
                     if (resourceFile != null)
                     {
                         resourceFile.IsEmbedded = false;
@@ -2450,9 +2450,9 @@ namespace Pelnorex
             return false;
         }
 
-        internal INFILESYM AddOneMetadataFile(string file, int assemlyId)
+        internal INFILESYM AddOneMetadataFile(string file, int assemblyId)
         {
-            return this.GlobalSymbolManager.CreateMetadataFile(file, assemlyId, this.MainSymbolManager.MetadataFileRootSym);
+            return this.GlobalSymbolManager.CreateMetadataFile(file, assemblyId, this.MainSymbolManager.MetadataFileRootSym);
         }
 
         /// <summary>
@@ -2589,7 +2589,7 @@ namespace Pelnorex
             SYM lookupResult = null;
             EXTERNALIASSYM externalAlias = null;
 
-            lookupResult = LookupGlobalSym(aliasName, ExternalAilasParentSym, SYMBMASK.EXTERNALIASSYM);
+            lookupResult = LookupGlobalSym(aliasName, ExternalAliasParentSym, SYMBMASK.EXTERNALIASSYM);
             if (lookupResult != null)
             {
                 externalAlias = lookupResult as EXTERNALIASSYM;
@@ -2597,7 +2597,7 @@ namespace Pelnorex
 
             if (externalAlias == null)
             {
-                externalAlias = MainSymbolManager.CreateGlobalSym(SYMKIND.EXTERNALIASSYM, aliasName, ExternalAilasParentSym) as EXTERNALIASSYM;
+                externalAlias = MainSymbolManager.CreateGlobalSym(SYMKIND.EXTERNALIASSYM, aliasName, ExternalAliasParentSym) as EXTERNALIASSYM;
 
                 externalAlias.SetAssemblyID(MainSymbolManager.AllocateAssemblyID(externalAlias));
                 externalAlias.NsAidSym = MainSymbolManager.GetRootNsAid(externalAlias.GetAssemblyID());

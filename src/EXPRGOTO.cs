@@ -8,24 +8,24 @@ namespace Pelnorex
         /// Holds either a name string or a resolved label; each getter returns null for the other
         /// kind.
         /// </summary>
-        private object labelObjct;
+        private object labelObject;
 
         internal String LabelName
         {
             get
             {
-                return labelObjct as String ;
+                return labelObject as String ;
             }
             set
             {
-                this.labelObjct = value;
+                this.labelObject = value;
             }
         }
 
         internal EXPRLABEL LabelExpr
         {
-            get { return labelObjct as EXPRLABEL; }
-            set { this.labelObjct = value; }
+            get { return labelObject as EXPRLABEL; }
+            set { this.labelObject = value; }
         }
 
         internal SCOPESYM CurrentScopeSym;

@@ -86,7 +86,7 @@ namespace Pelnorex
                     case NODEKIND.ORDERBYCLAUSE:
                         for (ORDERBYCLAUSENODE.Ordering o = (clause as ORDERBYCLAUSENODE).FirstOrdering; o != null && current.IsOK; o = o.Next)
                         {
-                            string name = (o == (clause as ORDERBYCLAUSENODE).FirstOrdering ? "OrderBy" : "ThenBy") + (o.ByDesending ? "Descending" : "");
+                            string name = (o == (clause as ORDERBYCLAUSENODE).FirstOrdering ? "OrderBy" : "ThenBy") + (o.ByDescending ? "Descending" : "");
                             current = QueryCall(clause, current, name, null, QueryLambda(o.LambdaExpressionNode));
                         }
                         break;

@@ -29,7 +29,7 @@ namespace Pelnorex
             get { return moduleBreak; }
         }
 
-        internal uint AssemBlyRefBreak
+        internal uint AssemblyRefBreak
         {
             get { return tokenBreak; }
         }

@@ -6,7 +6,7 @@ namespace Pelnorex
     internal class LOCVARSYM : VARSYM
     {
         internal LOCSLOTINFO LocSlotInfo = new LOCSLOTINFO();
-        internal BBLOCK DegubBlockFirstUsed;
+        internal BBLOCK DebugBlockFirstUsed;
         internal int DebugOffsetFirstUsed;
         internal bool IsConst;
         internal bool IsNonWriteable;

@@ -19,7 +19,7 @@ namespace Pelnorex
         /// <summary>
         /// False unless the parameter's type is an aggregate type.
         /// </summary>
-        internal bool IsParameterProcuct
+        internal bool IsParameterProduct
         {
             get
             {
@@ -27,7 +27,7 @@ namespace Pelnorex
                 if (typeSym == null)
                     return false;
 
-                return typeSym.IsParameterProcuct;
+                return typeSym.IsParameterProduct;
             }
         }
 

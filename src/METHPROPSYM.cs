@@ -27,7 +27,7 @@ namespace Pelnorex
 
         internal TYPESYM ReturnTypeSym;
         internal TypeArray ParameterTypes;
-        internal List<ParameterBuilder> PrameterBuilderList;
+        internal List<ParameterBuilder> ParameterBuilderList;
 
         internal BASENODE ParseTreeNode;
         internal AGGDECLSYM ContainingAggDeclSym;

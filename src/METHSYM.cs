@@ -38,7 +38,7 @@ namespace Pelnorex
 
         internal TypeArray TypeVariables;
 
-        internal uint EmittedTypeVariablestoken;
+        internal uint EmittedTypeVariablesToken;
 
         internal Type[] GenericParameterTypes;
 

@@ -193,7 +193,7 @@ namespace Pelnorex
 
         internal bool DefineAssembly(
           COptionManager options,
-          CAssemblyInitialAttributes initalAttrs,
+          CAssemblyInitialAttributes initialAttrs,
           PermissionSet requiredSet,
           PermissionSet optionalSet,
           PermissionSet refusedSet,
@@ -201,7 +201,7 @@ namespace Pelnorex
         {
             // The assembly name is the file name without its extension. For example, "app.exe"
             // gives "app".
-            return this.assemblyBuilderEx.DefineAssembly(Path.GetFileNameWithoutExtension(this.Name), this.fileInfo, System.Reflection.Emit.AssemblyBuilderAccess.RunAndSave, options, initalAttrs, requiredSet, optionalSet, refusedSet, out excp);
+            return this.assemblyBuilderEx.DefineAssembly(Path.GetFileNameWithoutExtension(this.Name), this.fileInfo, System.Reflection.Emit.AssemblyBuilderAccess.RunAndSave, options, initialAttrs, requiredSet, optionalSet, refusedSet, out excp);
         }
 
         internal bool CreateManifestModuleBuilder()

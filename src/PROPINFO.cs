@@ -5,6 +5,6 @@ namespace Pelnorex
     /// </summary>
     internal class PROPINFO
     {
-        internal PARAMINFO[] ParmeterInfos;
+        internal PARAMINFO[] ParameterInfos;
     }
 }

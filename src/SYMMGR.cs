@@ -93,7 +93,7 @@ namespace Pelnorex
         /// <summary>
         /// A resource linked as its own file, held by the resource-only output outfile.
         /// </summary>
-        internal RESFILESYM CreateSeperateResourceFile(FileInfo fileInfo, OUTFILESYM outfile, string logicalName, ResourceAttributes access)
+        internal RESFILESYM CreateSeparateResourceFile(FileInfo fileInfo, OUTFILESYM outfile, string logicalName, ResourceAttributes access)
         {
             return CreateResourceFile(fileInfo, outfile, logicalName, access);
         }

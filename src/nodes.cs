@@ -441,7 +441,7 @@ namespace Pelnorex {
         internal void Add(LAMBDAEXPRNODE expr, bool descend) {
             Ordering order = new Ordering();
             order.LambdaExpressionNode = expr;
-            order.ByDesending = descend;
+            order.ByDescending = descend;
             if (FirstOrdering == null) {
                 FirstOrdering = order;
                 LastOrdering = order;
@@ -452,7 +452,7 @@ namespace Pelnorex {
         }
         internal class Ordering {
             internal LAMBDAEXPRNODE LambdaExpressionNode;
-            internal bool ByDesending;
+            internal bool ByDescending;
             internal Ordering Next;
         }
     }

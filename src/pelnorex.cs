@@ -211,7 +211,7 @@ namespace Pelnorex
 	class CContainingNodeFinder : IPComparer<POSDATA,BASENODE>
 	{
 		CParser parser;
-		CBasenodeLookupCache lastTokenChache;
+		CBasenodeLookupCache lastTokenCache;
 		ExtentFlags flags;
 		POSDATA pos;
 		List<BASENODE> array;
@@ -238,7 +238,7 @@ namespace Pelnorex
 		internal CContainingNodeFinder(CParser pParser, CBasenodeLookupCache lastTokenCache, POSDATA pos, List<BASENODE> array, ExtentFlags flags)
 		{
 			this.parser = pParser;
-			this.lastTokenChache = lastTokenCache;
+			this.lastTokenCache = lastTokenCache;
 			this.flags = flags;
 			this.pos = pos;
 			this.array = array;
@@ -275,8 +275,8 @@ namespace Pelnorex
 			BASENODE n1 = found;
 			BASENODE n2 = (BASENODE)array[i+1];
 			bool hasExtentA;
-			hasExtentA = parser.GetExtent(lastTokenChache, n1, flags, posA, posA2);
-			if(!hasExtentA || !parser.GetExtent(lastTokenChache, n2, flags, posB, posB2))
+			hasExtentA = parser.GetExtent(lastTokenCache, n1, flags, posA, posA2);
+			if(!hasExtentA || !parser.GetExtent(lastTokenCache, n2, flags, posB, posB2))
 				return found;
 			if(pos.Equals(posA2) && pos.Equals(posB))
 				return n2;
@@ -293,7 +293,7 @@ namespace Pelnorex
 			posA = new POSDATA();
 			posA2 = new POSDATA();
 			BASENODE n = (BASENODE)cpNode;
-			parser.GetExtent(lastTokenChache, n, flags, posA, posA2);
+			parser.GetExtent(lastTokenCache, n, flags, posA, posA2);
 			if(pos < posA)
 				return -1;
 			if(pos > posA2)
