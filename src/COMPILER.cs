@@ -76,9 +76,9 @@ namespace Pelnorex
 
         // These are component objects.
 
-        CNameManager nameManger;
+        CNameManager nameManager;
         public CNameManager NameManager
-        { get { return nameManger; } }
+        { get { return nameManager; } }
 
         internal LSYMMGR LocalSymbolManager
         { get { return localSymbolManager; } }
@@ -89,7 +89,7 @@ namespace Pelnorex
             globalSymbolManager = new SYMMGR(Controller, this);
             CCSymbolTable = new NAMETABLE();
             OptionManager = Controller.OptionManager;
-            nameManger = manager;
+            nameManager = manager;
             Importer = new IMPORTER(this);
             FuncBRec = new FUNCBREC(this);
             ClsDeclRec = new CLSDREC(this);
@@ -365,23 +365,23 @@ namespace Pelnorex
         /// </summary>
         internal bool CleanUp(bool succeeded)
         {
-            bool succeeded2 = succeeded;
+            bool result = succeeded;
 
             if (succeeded)
             {
                 if (GetFirstOutFile() == MainSymbolManager.MetadataFileRootSym && GetFirstOutFile().NextOutputFile() == null)
                 {
-                    succeeded2 = false;
+                    result = false;
                 }
                 else if (FAbortEarly(0, null))
                 {
-                    succeeded2 = false;
+                    result = false;
                 }
             }
 
             Term(true);
 
-            return succeeded2;
+            return result;
         }
 
         // Error handling functions
@@ -732,7 +732,7 @@ namespace Pelnorex
 
                 rgstrErrText.CopyTo(dupStr, 0);
 
-                // i is the current candidate.
+                // candidateIndex is the current candidate.
                 for (int candidateIndex = 0; candidateIndex < cstr; ++candidateIndex)
                 {
                     if (index[candidateIndex] >= 0 && dupStr[candidateIndex] == rgstrErrText[candidateIndex])
@@ -2923,11 +2923,11 @@ namespace Pelnorex
 
             for (int i = 0; i < this.ArlRefsToOutput.Count; i++)
             {
-                AssemblyRefList ArlT = this.ArlRefsToOutput[i];
+                AssemblyRefList arl = this.ArlRefsToOutput[i];
 
-                if (string.Compare(nameRef, ArlT.NameRef, true) == 0)
+                if (string.Compare(nameRef, arl.NameRef, true) == 0)
                 {
-                    arlt = ArlT;
+                    arlt = arl;
                     break;
                 }
             }
@@ -3679,7 +3679,7 @@ namespace Pelnorex
             TypeArray allIfaceArr;
             if (ifaceCnt > 0)
             {
-                List<AGGTYPESYM> unifiedifaceList = new List<AGGTYPESYM>();
+                List<AGGTYPESYM> unifiedIfaceList = new List<AGGTYPESYM>();
                 int ibnd = boundArray.Count;
 
                 // Bounds are walked from last to first and each new interface is put at the front.
@@ -3694,7 +3694,7 @@ namespace Pelnorex
                     {
                         AGGTYPESYM boundAgg = boundType as AGGTYPESYM;
 
-                        if (!boundAgg.GetAggregate().IsInterface || BSYMMGR.FindAts(boundAgg, unifiedifaceList))
+                        if (!boundAgg.GetAggregate().IsInterface || BSYMMGR.FindAts(boundAgg, unifiedIfaceList))
                         {
                             continue;
                         }
@@ -3716,9 +3716,9 @@ namespace Pelnorex
                     {
                         AGGTYPESYM iface = ifaceArr[iiface] as AGGTYPESYM;
 
-                        if (!BSYMMGR.FindAts(iface, unifiedifaceList))
+                        if (!BSYMMGR.FindAts(iface, unifiedIfaceList))
                         {
-                            unifiedifaceList.Insert(0, iface);
+                            unifiedIfaceList.Insert(0, iface);
                         }
                     }
 
@@ -3728,11 +3728,11 @@ namespace Pelnorex
                     // lists.
                     if (boundType.IsAGGTYPESYM)
                     {
-                        unifiedifaceList.Insert(0, (boundType as AGGTYPESYM));
+                        unifiedIfaceList.Insert(0, (boundType as AGGTYPESYM));
                     }
                 }
 
-                allIfaceArr = MainSymbolManager.AllocParams(unifiedifaceList.ConvertAll<TYPESYM>(SystemConverter.AggTypeSymToTypeSym));
+                allIfaceArr = MainSymbolManager.AllocParams(unifiedIfaceList.ConvertAll<TYPESYM>(SystemConverter.AggTypeSymToTypeSym));
             }
             else
             {
@@ -3877,11 +3877,11 @@ namespace Pelnorex
                             return true;
                         }
 
-                        AGGTYPESYM derivedColAgg = (derivedTypeSym as NUBSYM).GetAggTypeSym();
+                        AGGTYPESYM derivedAggType = (derivedTypeSym as NUBSYM).GetAggTypeSym();
 
-                        if (derivedColAgg != null)
+                        if (derivedAggType != null)
                         {
-                            derivedTypeSym = derivedColAgg;
+                            derivedTypeSym = derivedAggType;
                             continue;
                         }
 
@@ -4519,14 +4519,14 @@ namespace Pelnorex
                         optpset = null;
                     }
 
-                    System.Security.PermissionSet runpset;
+                    System.Security.PermissionSet refusedpset;
 
-                    if (!globalAttrBindResults.TryGetValue(System.Security.Permissions.SecurityAction.RequestRefuse, out runpset))
+                    if (!globalAttrBindResults.TryGetValue(System.Security.Permissions.SecurityAction.RequestRefuse, out refusedpset))
                     {
-                        runpset = null;
+                        refusedpset = null;
                     }
 
-                    if (!outfile.DefineAssembly(this.OptionManager, this.AssemblyInitialAttributes, pset, optpset, runpset, out ex))
+                    if (!outfile.DefineAssembly(this.OptionManager, this.AssemblyInitialAttributes, pset, optpset, refusedpset, out ex))
                     {
                         this.Error(ERRORKIND.ERROR, ex);
                     }
@@ -4547,8 +4547,8 @@ namespace Pelnorex
                     // 4 for Itanium and 5 for x64.
                     this.Linker.SetPEKind(COMPILER.PlatformPEKind[(int)OptionManager.Platform], COMPILER.PlatformMachine[(int)OptionManager.Platform]);
 
-                    InFileIterator nextInFileSym = new InFileIterator();
-                    for (inFileSym = nextInFileSym.Reset(this.MainSymbolManager.MetadataFileRootSym); inFileSym != null; inFileSym = nextInFileSym.Next())
+                    InFileIterator moduleIter = new InFileIterator();
+                    for (inFileSym = moduleIter.Reset(this.MainSymbolManager.MetadataFileRootSym); inFileSym != null; inFileSym = moduleIter.Next())
                     {
                         // Only added modules that the linker accepts are merged into the assembly
                         // builder.
@@ -5065,11 +5065,11 @@ namespace Pelnorex
             SourceOutFileIterator outfiles = new SourceOutFileIterator();
             INFILESYM infile;
             InFileIterator moduleIter = new InFileIterator();
-            bool foundfClsAttr = foundGlobalClsAttr;
+            bool foundClsAttr = foundGlobalClsAttr;
             bool fClsAttrValue = fIsCls;
 
             // check for CLS attribute on metadata modules
-            if (!foundfClsAttr)
+            if (!foundClsAttr)
             {
                 // The first module with an explicit attribute sets the assembly-wide value when
                 // the assembly itself has none. The loop stops at that first module.
@@ -5084,14 +5084,14 @@ namespace Pelnorex
                             clsAttrSym = infile;
                         }
 
-                        foundfClsAttr = true;
+                        foundClsAttr = true;
                         fClsAttrValue = infile.IsCLS;
                         break;
                     }
                 }
             }
 
-            if (foundfClsAttr)
+            if (foundClsAttr)
             {
                 this.checkCLS = true;
             }
@@ -5108,7 +5108,7 @@ namespace Pelnorex
                 // A module-level attribute that differs from the assembly value gives a warning
                 // that points to both places. A module-level attribute with no assembly value
                 // gives its own warning.
-                if (foundfClsAttr && foundOutFileClsAttr && fOutFileClsAttrValue != fClsAttrValue)
+                if (foundClsAttr && foundOutFileClsAttr && fOutFileClsAttrValue != fClsAttrValue)
                 {
                     CError pErrorTmp = this.MakeError(tempGlobalAttr2.ParseTreeNode, CSCERRID.WRN_CLS_NotOnModules2);
 
@@ -5123,14 +5123,14 @@ namespace Pelnorex
 
                     this.SubmitError(pErrorTmp);
                 }
-                else if (!foundfClsAttr && foundOutFileClsAttr)
+                else if (!foundClsAttr && foundOutFileClsAttr)
                 {
                     this.Error(tempGlobalAttr2.ParseTreeNode, CSCERRID.WRN_CLS_NotOnModules);
                 }
 
                 // The assembly value is pushed onto every output file and source file, which is
                 // where CheckSymForCLS stops.
-                if (foundfClsAttr)
+                if (foundClsAttr)
                 {
                     outfile.HasCLSAttribute = true;
                     outfile.IsCLS = fClsAttrValue;
@@ -5181,7 +5181,7 @@ namespace Pelnorex
                         this.Error(new ERRLOC(infile, OptionManager.FullPaths), CSCERRID.WRN_CLS_NotOnModules);
                     }
 
-                    infile.HasCLSAttribute = foundfClsAttr;
+                    infile.HasCLSAttribute = foundClsAttr;
                     infile.IsCLS = fClsAttrValue;
                 }
             }
@@ -5271,9 +5271,9 @@ namespace Pelnorex
                 System.Reflection.AssemblyName fxname = null;
                 string fxstrAssemblyDir;
                 fxname = this.Importer.GetOutputAssemblyName(this.AssemblyOutfileSym, out fxstrAssemblyDir);
-                foreach (AssemblyRefList pairt in this.ArlRefsToOutput)
+                foreach (AssemblyRefList arl in this.ArlRefsToOutput)
                 {
-                    this.Importer.ConfirmMatchesThisAssembly(fxname, fxstrAssemblyDir, pairt.NameRef, pairt.SymList, pairt.IsFriendAssemblyRefOnly);
+                    this.Importer.ConfirmMatchesThisAssembly(fxname, fxstrAssemblyDir, arl.NameRef, arl.SymList, arl.IsFriendAssemblyRefOnly);
                 }
             }
         }

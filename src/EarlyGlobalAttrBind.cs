@@ -225,10 +225,10 @@ namespace Pelnorex
 						}
 						string namedArgumentName = GetNamedArgumentName(arg);
 						EXPR namedArgumentValue = GetNamedArgumentValue(arg);
-						bool value2;
+						bool wrapNonExceptionThrows;
 						// Only an explicit WrapNonExceptionThrows = false turns off wrapping; true
 						// or an unreadable value leaves it on.
-						if (namedArgumentName == GetPredefName(PREDEFNAME.WRAPNONEXCEPTIONTHROWS) && GetValue(namedArgumentValue, out value2) && !value2)
+						if (namedArgumentName == GetPredefName(PREDEFNAME.WRAPNONEXCEPTIONTHROWS) && GetValue(namedArgumentValue, out wrapNonExceptionThrows) && !wrapNonExceptionThrows)
 						{
 							compiler.SuppressWrapNonExceptionThrows();
 						}

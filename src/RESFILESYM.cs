@@ -41,12 +41,12 @@ namespace Pelnorex
 
         internal RESFILESYM NextResfile()
         {
-            SYM symA;
+            SYM next;
             // Skips siblings that are not resource files, and returns null at the end of the list.
-            for (symA = this.NextSym; symA != null && !symA.IsRESFILESYM; symA = symA.NextSym)
+            for (next = this.NextSym; next != null && !next.IsRESFILESYM; next = next.NextSym)
             {
             }
-            return symA as RESFILESYM;
+            return next as RESFILESYM;
         }
     }
 }
