@@ -2295,7 +2295,7 @@ namespace Pelnorex
                     resourceFile = GlobalSymbolManager.CreateEmbeddedResourceFile(pair.Value.FileInfo, logicalName, pair.Value.Access);
                     if (resourceFile != null)
                     {
-                        ((RESFILESYM)resourceFile).IsEmbedded = true;
+                        resourceFile.IsEmbedded = true;
                     }
                 }
                 else if (!assembly.IsManifest)

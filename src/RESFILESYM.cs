@@ -16,18 +16,18 @@ namespace Pelnorex
 
         internal FileInfo FileInfo => this.fileInfo;
 
-        internal override string Name => this.fileInfo == null ? (string)null : this.fileInfo.Name;
+        internal override string Name => this.fileInfo == null ? null : this.fileInfo.Name;
 
-        internal string FileName => this.fileInfo == null ? (string)null : this.fileInfo.Name;
+        internal string FileName => this.fileInfo == null ? null : this.fileInfo.Name;
 
-        internal string FullName => this.fileInfo == null ? (string)null : this.fileInfo.FullName;
+        internal string FullName => this.fileInfo == null ? null : this.fileInfo.FullName;
 
         /// <summary>
         /// Lookups use the logical name, which can differ from the file name.
         /// </summary>
         internal override string SearchName => this.LogicalName;
 
-        internal OUTFILESYM OutputFile => this.ParentSym == null ? (OUTFILESYM)null : this.ParentSym as OUTFILESYM;
+        internal OUTFILESYM OutputFile => this.ParentSym == null ? null : this.ParentSym as OUTFILESYM;
 
         internal void Set(FileInfo fi, string logName)
         {
