@@ -1076,9 +1076,7 @@ namespace Pelnorex
 
         internal void ErrAppendId(CSCERRID eid)
         {
-            ResNo resNo = CSCErrorInfo.Manager.GetResourceNumber(eid);
-
-            ErrAppendId(resNo);
+            ErrAppendId(CSCErrorInfo.Manager.GetResourceNumber(eid));
         }
 
         internal void ErrAppendSym(SYM sym, SubstContext context, bool fArgs)
@@ -3436,9 +3434,7 @@ namespace Pelnorex
 
         internal void SetIfaces(AGGSYM aggSym, AGGTYPESYM[] ifaceArray)
         {
-            TypeArray baseIfaceList = new TypeArray(ifaceArray);
-
-            SetIfaces(aggSym, baseIfaceList);
+            SetIfaces(aggSym, new TypeArray(ifaceArray));
         }
 
         /// <summary>
@@ -4479,8 +4475,7 @@ namespace Pelnorex
 
             if (outFileSym == null)
             {
-                SourceOutFileIterator tmpOutFileSymNext = new SourceOutFileIterator();
-                this.AssemblyOutfileSym = outFileSym = tmpOutFileSymNext.Reset(this);
+                this.AssemblyOutfileSym = outFileSym = new SourceOutFileIterator().Reset(this);
             }
 
             outFileSym.FileID = 0;
@@ -5102,8 +5097,7 @@ namespace Pelnorex
                 bool fOutFileClsAttrValue = false;
 
                 GLOBALATTRSYM tempGlobalAttr2 = null;
-                bool foundOutFileClsAttrLocal = this.ScanAttributesForCLS(outfile.AttributesSym, ref tempGlobalAttr2, ref fOutFileClsAttrValue);
-                foundOutFileClsAttr = foundOutFileClsAttrLocal;
+                foundOutFileClsAttr = this.ScanAttributesForCLS(outfile.AttributesSym, ref tempGlobalAttr2, ref fOutFileClsAttrValue);
 
                 // A module-level attribute that differs from the assembly value gives a warning
                 // that points to both places. A module-level attribute with no assembly value
