@@ -279,7 +279,7 @@ namespace Pelnorex
                             }
                             else
                             {
-                                file.AddToAlias(0);
+                                file.AddToAlias(UAIDConstants.Global);
 
                                 MainSymbolManager.GlobalAssemblyBitset.SetBit(file.GetAssemblyID());
                             }
@@ -296,7 +296,7 @@ namespace Pelnorex
                 {
                     // Modules are added under assembly id 2, the id that the lookup code treats as
                     // the added-module case.
-                    FindAndAddMetadataFile(modules[index], 2, false);
+                    FindAndAddMetadataFile(modules[index], UAIDConstants.Primary, false);
                 }
             }
 
@@ -1173,7 +1173,7 @@ namespace Pelnorex
                     int assemblyId = (sym as NSAIDSYM).GetAssemblyID();
                     sym = (sym as NSAIDSYM).NamespaceSym;
 
-                    if (assemblyId != 0)
+                    if (assemblyId != UAIDConstants.Global)
                     {
                         ErrAppendSym(MainSymbolManager.GetSymForAid(assemblyId), null, true);
                         if (sym == MainSymbolManager.RootNamespaceSym)
@@ -1596,7 +1596,7 @@ namespace Pelnorex
 
                 parentSym = (parentSym as NSAIDSYM).NamespaceSym;
 
-                if (assemblyID != 0)
+                if (assemblyID != UAIDConstants.Global)
                 {
                     ErrAppendSym(MainSymbolManager.GetSymForAid(assemblyID), null, true);
                     ErrAppendChar(':');
@@ -2486,7 +2486,7 @@ namespace Pelnorex
                 if (mscorlibFile != null)
                 {
                     mscorlibFile.SetFileInfo(mscorlibFileInfo);
-                    mscorlibFile.AddToAlias(0);
+                    mscorlibFile.AddToAlias(UAIDConstants.Global);
 
                     MainSymbolManager.MsCorLibSym = mscorlibFile;
                     MainSymbolManager.GlobalAssemblyBitset.SetBit(mscorlibFile.GetAssemblyID());
@@ -2517,7 +2517,7 @@ namespace Pelnorex
                 if (systemFile != null)
                 {
                     systemFile.SetFileInfo(systemFileInfo);
-                    systemFile.AddToAlias(0);
+                    systemFile.AddToAlias(UAIDConstants.Global);
 
                     MainSymbolManager.SystemDllSym = systemFile;
                     MainSymbolManager.GlobalAssemblyBitset.SetBit(systemFile.GetAssemblyID());
@@ -2546,7 +2546,7 @@ namespace Pelnorex
                 if (systemCoreFile != null)
                 {
                     systemCoreFile.SetFileInfo(systemCoreFileInfo);
-                    systemCoreFile.AddToAlias(0);
+                    systemCoreFile.AddToAlias(UAIDConstants.Global);
 
                     MainSymbolManager.SystemCoreDllSym = systemCoreFile;
                     MainSymbolManager.GlobalAssemblyBitset.SetBit(systemCoreFile.GetAssemblyID());
@@ -5552,14 +5552,14 @@ namespace Pelnorex
         {
             // Id 0 means the global alias: only assemblies in GlobalAssemblyBitset are checked. Id
             // 2 is the id InitWorker gives added modules, and it is checked directly.
-            if (assemblyId == 0)
+            if (assemblyId == UAIDConstants.Global)
             {
                 if (!nsSym.AnyTypesUnloaded(MainSymbolManager.GlobalAssemblyBitset))
                 {
                     return;
                 }
             }
-            else if (assemblyId == 2)
+            else if (assemblyId == UAIDConstants.Primary)
             {
                 if (!nsSym.TypesUnloaded(assemblyId))
                 {
@@ -5603,14 +5603,14 @@ namespace Pelnorex
         /// <param name="assemblyId">The assembly id whose types are loaded.</param>
         internal void EnsureTypesInNsAid(string name, NSSYM nsSym, int arity, int assemblyId)
         {
-            if (assemblyId == 0)
+            if (assemblyId == UAIDConstants.Global)
             {
                 if (!nsSym.AnyTypesUnloaded(MainSymbolManager.GlobalAssemblyBitset))
                 {
                     return;
                 }
             }
-            else if (assemblyId == 2)
+            else if (assemblyId == UAIDConstants.Primary)
             {
                 if (!nsSym.TypesUnloaded(assemblyId))
                 {
