@@ -1867,11 +1867,11 @@ namespace Pelnorex
             if (ma != null)
             {
                 if (TypeArray.Size(ma.TypeVariables) != TypeArray.Size(mb.TypeVariables)
-                    || (ma.IsConversionOperator && SymMgr.SubstType(mb.ReturnTypeSym, (TypeArray)null, ma.TypeVariables) != ma.ReturnTypeSym))
+                    || (ma.IsConversionOperator && SymMgr.SubstType(mb.ReturnTypeSym, null, ma.TypeVariables) != ma.ReturnTypeSym))
                 {
                     return false;
                 }
-                pb = SymMgr.SubstTypeArray(pb, (TypeArray)null, ma.TypeVariables);
+                pb = SymMgr.SubstTypeArray(pb, null, ma.TypeVariables);
             }
             if (TypeArray.Size(pa) != TypeArray.Size(pb))
             {
@@ -3685,7 +3685,7 @@ namespace Pelnorex
                     METHPROPSYM prev = other as METHPROPSYM;
                     int collision = prev != null && prev.Kind == mp.Kind && prev.Name == mp.Name && prev.HasExternalAccess() && !(prev.HasCLSAttribute && !prev.IsCLS)
                         && !(prev.IsMETHSYM && (prev as METHSYM).IsAnyAccessor) ? ClsOverloadCollision(prev.IsMETHSYM && TypeArray.Size((prev as METHSYM).TypeVariables) == TypeArray.Size((mp as METHSYM).TypeVariables)
-                        ? SymMgr.SubstTypeArray(prev.ParameterTypes, (TypeArray)null, (mp as METHSYM).TypeVariables) : prev.ParameterTypes, mp.ParameterTypes) : 0;
+                        ? SymMgr.SubstTypeArray(prev.ParameterTypes, null, (mp as METHSYM).TypeVariables) : prev.ParameterTypes, mp.ParameterTypes) : 0;
                     if (collision != 0)
                     {
                         compiler.Error(ErrNodeOf(sym), collision == 1 ? CSCERRID.WRN_CLS_OverloadRefOut : CSCERRID.WRN_CLS_OverloadUnnamed, new ErrArg(sym));

@@ -57,7 +57,7 @@ namespace Pelnorex
 			case PREDEFATTR.CONDITIONAL:
 				if (!AggSym.IsAttribute)
 				{
-					compiler.Error(attrNode.NameNode, CSCERRID.ERR_ConditionalOnNonAttributeClass, new ErrArg((SYM)attributeTypeSym));
+					compiler.Error(attrNode.NameNode, CSCERRID.ERR_ConditionalOnNonAttributeClass, new ErrArg(attributeTypeSym));
 				}
 				break;
 			case PREDEFATTR.ATTRIBUTEUSAGE:
@@ -93,7 +93,7 @@ namespace Pelnorex
 					// already set and is reported as the deprecated multi-argument constructor.
 					if (AggSym.AttributeClass != 0)
 					{
-						compiler.Error((BASENODE)attrNode, CSCERRID.ERR_DeprecatedSymbolStr, new ErrArg((MethPropWithInst)(ctorExpr as EXPRCALL).MethodWithInst), new ErrArg("Use single argument contsructor instead"));
+						compiler.Error(attrNode, CSCERRID.ERR_DeprecatedSymbolStr, new ErrArg((ctorExpr as EXPRCALL).MethodWithInst), new ErrArg("Use single argument contsructor instead"));
 						return;
 					}
 					int targets;
@@ -187,7 +187,7 @@ namespace Pelnorex
 			// interface is not treated as having a coclass.
 			if (!AggSym.IsComImport && AggSym.IsInterface && AggSym.ComImportCoClass != null)
 			{
-				compiler.ErrorRef(null, CSCERRID.WRN_CoClassWithoutComImport, new ErrArgRef((SYM)AggSym));
+				compiler.ErrorRef(null, CSCERRID.WRN_CoClassWithoutComImport, new ErrArgRef(AggSym));
 				AggSym.UnderlyingTypeSym = null;
 				AggSym.ComImportCoClass = null;
 			}
@@ -230,7 +230,7 @@ namespace Pelnorex
 						string fullName;
 						// The coclass is recorded only when its full metadata name resolves; on
 						// failure the interface keeps no coclass.
-						if (MetaDataHelper.GetFullName((SYM)coClassType.GetAggregate(), out fullName))
+						if (MetaDataHelper.GetFullName(coClassType.GetAggregate(), out fullName))
 						{
 							AggSym.UnderlyingTypeSym = coClassType as AGGTYPESYM;
 							AggSym.ComImportCoClass = fullName;

@@ -31,26 +31,26 @@ namespace Pelnorex
         /// </summary>
         internal bool RemoveFromChildList(SYM sym)
         {
-            if ((object)sym == (object)this.FirstChildSym)
+            if (sym == this.FirstChildSym)
             {
                 SYM firstChildSym = this.FirstChildSym;
                 this.FirstChildSym = firstChildSym.NextSym;
-                if ((object)this.LastChildSym == (object)firstChildSym)
-                    this.LastChildSym = (SYM)null;
-                firstChildSym.NextSym = (SYM)null;
-                firstChildSym.ParentSym = (PARENTSYM)null;
+                if (this.LastChildSym == firstChildSym)
+                    this.LastChildSym = null;
+                firstChildSym.NextSym = null;
+                firstChildSym.ParentSym = null;
                 return true;
             }
             SYM previousSym = this.FirstChildSym;
             for (SYM nextSym = this.FirstChildSym.NextSym; nextSym != null; nextSym = nextSym.NextSym)
             {
-                if ((object)nextSym == (object)sym)
+                if (nextSym == sym)
                 {
                     previousSym.NextSym = nextSym.NextSym;
-                    if ((object)this.LastChildSym == (object)nextSym)
+                    if (this.LastChildSym == nextSym)
                         this.LastChildSym = previousSym;
-                    nextSym.NextSym = (SYM)null;
-                    nextSym.ParentSym = (PARENTSYM)null;
+                    nextSym.NextSym = null;
+                    nextSym.ParentSym = null;
                     return true;
                 }
                 previousSym = nextSym;
@@ -63,8 +63,8 @@ namespace Pelnorex
         /// </summary>
         internal void ClearChildList()
         {
-            this.FirstChildSym = (SYM)null;
-            this.LastChildSym = (SYM)null;
+            this.FirstChildSym = null;
+            this.LastChildSym = null;
         }
 
         internal override void CopyFrom(SYM sym)
