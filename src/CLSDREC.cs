@@ -541,13 +541,13 @@ namespace Pelnorex
                             new ErrArg(ResNo.CSCSTR_SK_NAMESPACE), new ErrArg(ResNo.CSCSTR_SK_CLASS));
                         sym = null;
                     }
-                    AGGTYPESYM nullable = sym as AGGTYPESYM;
-                    if (nullable != null && compiler.CompilationPhase < CompilerPhaseEnum.Prepare)
+                    AGGTYPESYM ats = sym as AGGTYPESYM;
+                    if (ats != null && compiler.CompilationPhase < CompilerPhaseEnum.Prepare)
                     {
-                        pendingObsoleteChecks.Add(Tuple.Create((BASENODE)node, nullable.GetAggregate(), (SYM)ctx));
+                        pendingObsoleteChecks.Add(Tuple.Create((BASENODE)node, ats.GetAggregate(), (SYM)ctx));
                     }
-                    return sym == null ? SymMgr.GetErrorSym() : nullable != null && nullable.GetAggregate() == SymMgr.GetNullable() && node.Kind == NODEKIND.NAMEDTYPE
-                        ? SymMgr.GetNubType(nullable.TypeArguments[0]) : sym as TYPESYM;
+                    return sym == null ? SymMgr.GetErrorSym() : ats != null && ats.GetAggregate() == SymMgr.GetNullable() && node.Kind == NODEKIND.NAMEDTYPE
+                        ? SymMgr.GetNubType(ats.TypeArguments[0]) : sym as TYPESYM;
                 case NODEKIND.ARRAYTYPE:
                     ARRAYTYPENODE array = node as ARRAYTYPENODE;
                     TYPESYM elem = BindType(array.ElementTypeNode, ctx, skipUsings);

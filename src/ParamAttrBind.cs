@@ -159,19 +159,19 @@ namespace Pelnorex
                     break;
 
                 case PREDEFATTR.DEFAULTVALUE:
-                    EXPR arg = (ctorExpr as EXPRCALL).ArgumentsExpr;
-                    while (arg != null)
+                    EXPR list = (ctorExpr as EXPRCALL).ArgumentsExpr;
+                    while (list != null)
                     {
-                        EXPR arg1;
-                        if (arg.Kind == EXPRKIND.LIST)
+                        EXPR arg;
+                        if (list.Kind == EXPRKIND.LIST)
                         {
-                            arg1 = arg.AsBIN.Operand1;
-                            arg = arg.AsBIN.Operand2;
+                            arg = list.AsBIN.Operand1;
+                            list = list.AsBIN.Operand2;
                         }
                         else
                         {
-                            arg1 = arg;
-                            arg = null;
+                            arg = list;
+                            list = null;
                         }
                         {
                             // Type comparisons use the type behind ref or out.
@@ -179,9 +179,9 @@ namespace Pelnorex
                             // The cast operand's type must equal the parameter type unless the
                             // parameter is object. Arrays and Type are rejected even when the
                             // types match.
-                            if (arg1.Kind == EXPRKIND.CAST)
+                            if (arg.Kind == EXPRKIND.CAST)
                             {
-                                EXPR cast = (arg1 as EXPRCAST).Operand;
+                                EXPR cast = (arg as EXPRCAST).Operand;
                                 TYPESYM castType = cast.TypeSym;
                                 if (castType != paramType && !paramType.IsPredefType(PREDEFTYPE.OBJECT))
                                 {
