@@ -247,9 +247,9 @@ namespace Pelnorex
         {
             assemblyID = aid;
             bitsetFilter.SetBit(aid);
-            if (aid == 2)
+            if (aid == UAIDConstants.Primary)
             {
-                bitsetFilter.SetBit(0);
+                bitsetFilter.SetBit(UAIDConstants.Global);
             }
         }
 
