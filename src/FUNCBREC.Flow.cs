@@ -429,7 +429,7 @@ namespace Pelnorex
             }
             if (daReport)
             {
-                SYM sym = expr.Kind == EXPRKIND.LOCAL ? (SYM)(expr as EXPRLOCAL).LocVarSym : (expr as EXPRFIELD).FieldWithType.Sym;
+                SYM sym = expr.Kind == EXPRKIND.LOCAL ? (expr as EXPRLOCAL).LocVarSym : (expr as EXPRFIELD).FieldWithType.Sym;
                 if (daReported.Add(sym))
                 {
                     LOCVARSYM local = sym as LOCVARSYM;

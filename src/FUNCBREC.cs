@@ -492,7 +492,7 @@ namespace Pelnorex
             parentDecl = decl;
             outerScope = curScope = null;
             thisPointer = null;
-            isUnsafe = IsUnsafeDecl(decl as DECLSYM);
+            isUnsafe = IsUnsafeDecl(decl);
             inFieldInit = true;
         }
 

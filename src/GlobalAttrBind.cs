@@ -98,7 +98,7 @@ namespace Pelnorex
 				}
 				if (compiler.EmitRuntimeCompatibility())
 				{
-					binder.ProcessSynthAttr(compiler.GetOptPredefType(PREDEFTYPE.RUNTIMECOMPATIBILITY, true), compiler.FuncBRec.BindSimplePredefinedAttribute(PREDEFTYPE.RUNTIMECOMPATIBILITY, (EXPR)null), compiler.FuncBRec.BindRuntimeCompatibilityAttributeNamedArgs());
+					binder.ProcessSynthAttr(compiler.GetOptPredefType(PREDEFTYPE.RUNTIMECOMPATIBILITY, true), compiler.FuncBRec.BindSimplePredefinedAttribute(PREDEFTYPE.RUNTIMECOMPATIBILITY, null), compiler.FuncBRec.BindRuntimeCompatibilityAttributeNamedArgs());
 				}
 			}
 		}

@@ -60,9 +60,9 @@ namespace Pelnorex
 
         internal override string Name => this.fileInfo == null ? base.Name : this.fileInfo.Name;
 
-        internal string FullName => this.fileInfo == null ? (string)null : this.fileInfo.FullName;
+        internal string FullName => this.fileInfo == null ? null : this.fileInfo.FullName;
 
-        internal string Directory => this.fileInfo == null ? (string)null : this.fileInfo.Directory.FullName;
+        internal string Directory => this.fileInfo == null ? null : this.fileInfo.Directory.FullName;
 
         internal CAssemblyBuilderEx AssemblyBuilderEx => this.assemblyBuilderEx;
 
@@ -108,7 +108,7 @@ namespace Pelnorex
                 if (sym is INFILESYM infilesym)
                     return infilesym;
             }
-            return (INFILESYM)null;
+            return null;
         }
 
         internal RESFILESYM FirstResourceFileSym()
@@ -118,7 +118,7 @@ namespace Pelnorex
                 if (sym.IsRESFILESYM)
                     return sym as RESFILESYM;
             }
-            return (RESFILESYM)null;
+            return null;
         }
 
         internal OUTFILESYM NextOutputFile()
@@ -128,7 +128,7 @@ namespace Pelnorex
                 if (sym.IsOUTFILESYM)
                     return sym as OUTFILESYM;
             }
-            return (OUTFILESYM)null;
+            return null;
         }
 
         internal bool IsUnnamed => this.fileInfo == null || string.IsNullOrEmpty(this.Name) || this.Name == "*" || this.Name == "?";
@@ -187,7 +187,7 @@ namespace Pelnorex
             this.assemblyBuilderEx = new CAssemblyBuilderEx(cntr);
             // A failed Init leaves no builder, so later steps see null and skip their work.
             if (!this.assemblyBuilderEx.Init(flags, linker))
-                this.assemblyBuilderEx = (CAssemblyBuilderEx)null;
+                this.assemblyBuilderEx = null;
             return this.assemblyBuilderEx;
         }
 
