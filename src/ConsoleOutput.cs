@@ -135,11 +135,11 @@ namespace Pelnorex
 		// called by: CSCWindow.PrintARGS()
 		internal override void PrintBanner()
 		{
-			string sYear = "2.0.0001";
+			string sVersion = "2.0.0001";
 			Version ver = Environment.Version;
 
 			this.PrintInternal ("Microsoft (R) Shared Source CLI C# Compiler version ", false);
-			this.PrintInternal (sYear, true);
+			this.PrintInternal (sVersion, true);
 			// Only the major and minor parts of the running runtime's version are shown; for
 			// example, 4.0.30319 prints as 4.0.
 			this.PrintInternal (string.Format("for Microsoft (R) .NET Framework version {0}.{1}", ver.Major, ver.Minor), true);
