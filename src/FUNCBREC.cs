@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace Pelnorex
 {
     /// <summary>
-    /// Binds method bodies, field initializers and constant expressions into EXPR trees (see
-    /// /work/tools/EXPR-CONTRACT.md for the shapes ILGENREC reads). The class is split over the
+    /// Binds method bodies, field initializers and constant expressions into the EXPR trees
+    /// that ILGENREC reads. The class is split over the
     /// FUNCBREC.*.cs files: lookup, statements, expressions, operators, conversions, calls, flow.
     /// </summary>
     internal partial class FUNCBREC
