@@ -585,8 +585,7 @@ namespace Pelnorex
             {
                 if (set.Syms.Count == 1 && set.First.Sym.IsPROPSYM)
                 {
-                    EXPR prop = CheckValue(BindProperty(tree, set.First as MethPropWithInst, obj, null));
-                    return prop;
+                    return CheckValue(BindProperty(tree, set.First as MethPropWithInst, obj, null));
                 }
             }
             else if (set.Syms.Count > 0)
@@ -1791,7 +1790,7 @@ namespace Pelnorex
                 }
                 EXPRSTTMP st = NewTemp(a);
                 EXPR hasValue = BindNubMember(node, LoadTemp(st), PREDEFNAME.HASVALUE, true);
-                EXPR value = type == ta ? (EXPR)LoadTemp(st) : Convert(BindNubMember(node, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false), type, ConvFlags.None, node);
+                EXPR value = type == ta ? LoadTemp(st) : Convert(BindNubMember(node, LoadTemp(st), PREDEFNAME.GETVALUEORDEFAULT, false), type, ConvFlags.None, node);
                 EXPR other = Convert(b, type, ConvFlags.None, node);
                 return Seq(st, NewBinop(EXPRKIND.QMARK, type, hasValue, NewBinop(EXPRKIND.COLON, type, value, other, null), node));
             }

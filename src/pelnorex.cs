@@ -273,10 +273,8 @@ namespace Pelnorex
 					posB = new POSDATA(),
 					posB2 = new POSDATA();
 			BASENODE n1 = found;
-			BASENODE n2 = (BASENODE)array[i+1];
-			bool hasExtentA;
-			hasExtentA = parser.GetExtent(lastTokenCache, n1, flags, posA, posA2);
-			if(!hasExtentA || !parser.GetExtent(lastTokenCache, n2, flags, posB, posB2))
+			BASENODE n2 = array[i+1];
+			if(!parser.GetExtent(lastTokenCache, n1, flags, posA, posA2) || !parser.GetExtent(lastTokenCache, n2, flags, posB, posB2))
 				return found;
 			if(pos.Equals(posA2) && pos.Equals(posB))
 				return n2;
@@ -292,8 +290,7 @@ namespace Pelnorex
 			POSDATA posA, posA2;
 			posA = new POSDATA();
 			posA2 = new POSDATA();
-			BASENODE n = (BASENODE)cpNode;
-			parser.GetExtent(lastTokenCache, n, flags, posA, posA2);
+			parser.GetExtent(lastTokenCache, cpNode, flags, posA, posA2);
 			if(pos < posA)
 				return -1;
 			if(pos > posA2)
