@@ -239,19 +239,19 @@ namespace Pelnorex
                 return true;
             foreach (System.Object item in obj) {
                 // Items that are not Attribute instances are skipped.
-                Attribute atr = item as Attribute;
+                Attribute attr = item as Attribute;
                 System.Object found = null;
-                if (atr != null) {
+                if (attr != null) {
                     // Linear search with Attribute.Equals, so calling this again on the same list
                     // adds no duplicates.
                     foreach (Attribute existing in attrList) {
-                        if (atr.Equals(existing)) {
+                        if (attr.Equals(existing)) {
                             found = existing;
                             break;
                         }
                     }
                     if (found == null) {
-                        attrList.Add(atr);
+                        attrList.Add(attr);
                     }
                 }
             }
