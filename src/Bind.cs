@@ -20,7 +20,7 @@ namespace Pelnorex
         public virtual void StartPostBinding(EXPRBLOCK block) { }
         public virtual void ProcessExpression(EXPR expr, BitSet bset) { }
         public virtual void EndPostBinding(EXPRBLOCK block) { }
-        public virtual void ResolvedUsingNode(NSDECLSYM nsDeclSym, USINGNODE usingSym, SYM sym) { }
+        public virtual void ResolvedUsingNode(NSDECLSYM nsDeclSym, USINGNODE usingNode, SYM sym) { }
         public virtual void BoundToUsing(NSDECLSYM nsDeclSym, SYM sym) { }
         public virtual bool CheckForNameSimplification() { return false; }
         public virtual void CanSimplifyName(CSourceData data, BINOPNODE node) { }
@@ -964,12 +964,12 @@ namespace Pelnorex
 
         internal static void SetDisposeScopeFlagInner(SCOPESYM scopeSym)
         {
-            for (SYM symSym = scopeSym.FirstChildSym; symSym != null; symSym = symSym.NextSym)
+            for (SYM sym = scopeSym.FirstChildSym; sym != null; sym = sym.NextSym)
             {
-                if (symSym.IsSCOPESYM)
+                if (sym.IsSCOPESYM)
                 {
-                    ((SCOPESYM)symSym).ScopeFlags |= SCOPEFLAGS.DISPOSESCOPE;
-                    SetDisposeScopeFlagInner((SCOPESYM)symSym);
+                    ((SCOPESYM)sym).ScopeFlags |= SCOPEFLAGS.DISPOSESCOPE;
+                    SetDisposeScopeFlagInner((SCOPESYM)sym);
                 }
             }
         }
@@ -982,9 +982,9 @@ namespace Pelnorex
         {
             scopeSym.DebugStartBBlock = scopeSym.DebugEndBBlock = null;
             scopeSym.DebugStartOffset = scopeSym.DebugEndOffset = 0;
-            for (SYM symSym = scopeSym.FirstChildSym; symSym != null; symSym = symSym.NextSym)
+            for (SYM sym = scopeSym.FirstChildSym; sym != null; sym = sym.NextSym)
             {
-                switch (symSym.Kind)
+                switch (sym.Kind)
                 {
                     case SYMKIND.CACHESYM:
                     case SYMKIND.LABELSYM:
@@ -993,7 +993,7 @@ namespace Pelnorex
 
                     case SYMKIND.LOCVARSYM:
                         {
-                            LOCVARSYM locSym = (LOCVARSYM)symSym;
+                            LOCVARSYM locSym = (LOCVARSYM)sym;
                             locSym.DebugBlockFirstUsed = null;
                             locSym.DebugOffsetFirstUsed = 0;
                             locSym.LocSlotInfo.TypeSym = null;
@@ -1005,7 +1005,7 @@ namespace Pelnorex
                         break;
 
                     case SYMKIND.SCOPESYM:
-                        EraseDebugInfo((SCOPESYM)symSym);
+                        EraseDebugInfo((SCOPESYM)sym);
                         break;
 
                     case SYMKIND.MISCSYM:

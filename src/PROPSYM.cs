@@ -60,13 +60,13 @@ namespace Pelnorex
         /// </summary>
         internal EVENTSYM GetEvent(BSYMMGR symmgr)
         {
-            EVENTSYM symWithType2 = null;
+            EVENTSYM eventSym = null;
             SYM member = symmgr.LookupAggMember(Name, ClassSym, SYMBMASK.EVENTSYM);
             if (member != null)
-                symWithType2 = member as EVENTSYM;
+                eventSym = member as EVENTSYM;
 
-            if (symWithType2 != null && symWithType2.EventImplementSym == this)
-                return symWithType2;
+            if (eventSym != null && eventSym.EventImplementSym == this)
+                return eventSym;
 
             return null;
         }

@@ -14,7 +14,7 @@ namespace Pelnorex
         /// <summary>
         /// Number of checksum bytes collected so far.
         /// </summary>
-        internal int ChecksumDataCont { get { return checksumData.Count; } }
+        internal int ChecksumDataCount { get { return checksumData.Count; } }
 
         internal ERRLOC ErrlocChecksum;
         internal Guid GuidChecksumID;
