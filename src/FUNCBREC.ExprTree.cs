@@ -218,8 +218,7 @@ namespace Pelnorex
                 return null;
             }
             // the bindings of a member initializer are of their common base type MemberBinding
-            EXPRARRINIT list = TreeArray(isList ? inits[0].TypeSym : (inits[0].TypeSym as AGGTYPESYM).GetBaseClass(), inits, tree);
-            return list;
+            return TreeArray(isList ? inits[0].TypeSym : (inits[0].TypeSym as AGGTYPESYM).GetBaseClass(), inits, tree);
         }
 
         /// <summary>
@@ -236,7 +235,7 @@ namespace Pelnorex
         private TYPESYM ParameterExpressionType(AGGTYPESYM exprType)
         {
             METHSYM parameter = FindMember("Parameter", exprType.GetAggregate(), SYMBMASK.METHSYM) as METHSYM;
-            return parameter == null ? (TYPESYM)exprType : parameter.ReturnTypeSym;
+            return parameter == null ? exprType : parameter.ReturnTypeSym;
         }
 
         private EXPR TypeOf(TYPESYM type, BASENODE tree)

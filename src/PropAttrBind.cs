@@ -18,7 +18,7 @@ namespace Pelnorex
                 return;
 
             // Bind and process any attributes in meta data
-            UnknownAttrBind.Compile(compiler, prop.ContainingDeclaration() as PARENTSYM, attrs);
+            UnknownAttrBind.Compile(compiler, prop.ContainingDeclaration(), attrs);
             
             PropAttrBind binder = new PropAttrBind(compiler, prop);
             binder.ProcessAll(attrs, null);
