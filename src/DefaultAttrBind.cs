@@ -45,7 +45,7 @@ namespace Pelnorex
 			}
 			// Unknown attributes are compiled in the containing declaration's context before the
 			// predefined ones are bound here.
-			UnknownAttrBind.Compile(compiler, (PARENTSYM)sym.ContainingDeclaration(), attributes);
+			UnknownAttrBind.Compile(compiler, sym.ContainingDeclaration(), attributes);
 			DefaultAttrBind binder = new DefaultAttrBind(compiler, sym, false);
 			binder.ProcessAll(attributes, null);
 		}
