@@ -716,8 +716,7 @@ namespace Pelnorex
                 }
             }
             compiler.SetIfaces(agg, ifaces.ToArray());
-            Type attributeType = typeof(Attribute);
-            agg.IsAttribute = attributeType.IsAssignableFrom(type) && !type.IsInterface;
+            agg.IsAttribute = typeof(Attribute).IsAssignableFrom(type) && !type.IsInterface;
             agg.IsSecurityAttribute = typeof(System.Security.Permissions.SecurityAttribute).IsAssignableFrom(type);
             agg.IsMarshalByRef = typeof(MarshalByRefObject).IsAssignableFrom(type);
             agg.AggState = AggStateEnum.Inheritance;
