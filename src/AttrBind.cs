@@ -585,7 +585,7 @@ namespace Pelnorex
         {
             if (type.IsARRAYSYM)
             {
-                w.Write((byte)0x1D);
+                w.Write((byte)ELEMENT_TYPE.SZARRAY);
                 needBlob |= (type as ARRAYSYM).ElementTypeSym.IsEnumType(); // CustomAttributeBuilder writes an enum array as object badly
                 WriteTypeTag(w, (type as ARRAYSYM).ElementTypeSym);
             }

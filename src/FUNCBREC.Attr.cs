@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 
 namespace Pelnorex
 {
@@ -336,7 +337,7 @@ namespace Pelnorex
         {
             AGGTYPESYM action = compiler.GetOptPredefType(PREDEFTYPE.SECURITYACTION, true);
             if (action != null) compiler.EnsureState(action, AggStateEnum.Prepared);
-            return action == null ? null : NewConst(action, ConvertConstValue(8, action.UnderlyingType(), false), null);
+            return action == null ? null : NewConst(action, ConvertConstValue((int)System.Security.Permissions.SecurityAction.RequestMinimum, action.UnderlyingType(), false), null);
         }
 
         internal EXPR BindSkipVerifyNamedArgs()
@@ -354,7 +355,7 @@ namespace Pelnorex
         /// </summary>
         internal EXPR BindCompilationRelaxationsAttributeArgs()
         {
-            return NewInt(8, null);
+            return NewInt((int)System.Runtime.CompilerServices.CompilationRelaxations.NoStringInterning, null);
         }
 
         /// <summary>
@@ -374,7 +375,9 @@ namespace Pelnorex
                 if (TypeArray.Size(ctor.ParameterTypes) == 1 && ctor.ParameterTypes[0].IsEnumType())
                 {
                     compiler.EnsureState(ctor.ParameterTypes[0], AggStateEnum.Prepared);
-                    int modes = 2 | (compiler.OptionManager.GenerateDebugInfo ? 1 : 0) | (compiler.OptionManager.Optimize ? 0 : 256);
+                    int modes = (int)DebuggableAttribute.DebuggingModes.IgnoreSymbolStoreSequencePoints
+                        | (compiler.OptionManager.GenerateDebugInfo ? (int)DebuggableAttribute.DebuggingModes.Default : 0)
+                        | (compiler.OptionManager.Optimize ? 0 : (int)DebuggableAttribute.DebuggingModes.DisableOptimizations);
                     return NewConst(ctor.ParameterTypes[0], ConvertConstValue(modes, ctor.ParameterTypes[0].UnderlyingType(), false), null);
                 }
             }
