@@ -160,12 +160,12 @@ namespace Pelnorex
         {
             if (this.IsAGGTYPESYM)
             {
-                AGGTYPESYM aggtypesym = (AGGTYPESYM)this;
-                if (aggtypesym.IsEnumType())
-                    aggtypesym = aggtypesym.UnderlyingEnumType();
-                if (!aggtypesym.IsPredefined())
+                AGGTYPESYM ats = (AGGTYPESYM)this;
+                if (ats.IsEnumType())
+                    ats = ats.UnderlyingEnumType();
+                if (!ats.IsPredefined())
                     return false;
-                PREDEFTYPE predefType = aggtypesym.GetPredefType();
+                PREDEFTYPE predefType = ats.GetPredefType();
                 // This relies on USHORT through ULONG being contiguous in PREDEFTYPE. Pointers
                 // also count as unsigned.
                 return predefType == PREDEFTYPE.UINTPTR || predefType == PREDEFTYPE.BYTE || (predefType >= PREDEFTYPE.USHORT && predefType <= PREDEFTYPE.ULONG);
@@ -286,7 +286,7 @@ namespace Pelnorex
 
         internal bool CanBeVolatile()
         {
-            bool flag;
+            bool allowed;
             switch (this.FundamentalType())
             {
                 case FUNDTYPE.U1:
@@ -298,23 +298,23 @@ namespace Pelnorex
                 case FUNDTYPE.R4:
                 case FUNDTYPE.PTR:
                 case FUNDTYPE.REF:
-                    flag = true;
+                    allowed = true;
                     break;
                 case FUNDTYPE.VAR:
-                    flag = ((TYVARSYM)this).IsReferenceType();
+                    allowed = ((TYVARSYM)this).IsReferenceType();
                     break;
                 default:
-                    flag = false;
+                    allowed = false;
                     break;
             }
             // IntPtr and UIntPtr are admitted separately, because their fundamental type is not
             // one of the cases above.
-            if (!flag && this.IsPredefined())
+            if (!allowed && this.IsPredefined())
             {
                 PREDEFTYPE predefType = this.GetPredefType();
                 return predefType == PREDEFTYPE.INTPTR || predefType == PREDEFTYPE.UINTPTR;
             }
-            return flag;
+            return allowed;
         }
 
         internal override void CopyFrom(SYM sym)

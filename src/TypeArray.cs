@@ -163,10 +163,10 @@ namespace Pelnorex
         {
             // Compares c items starting at i1 and i2 by reference. A range that runs past the end
             // of either array counts as unequal rather than throwing.
-            int num = i1 + c;
-            if (num > typeArray1.items.Count || i2 + c > typeArray2.items.Count)
+            int end = i1 + c;
+            if (end > typeArray1.items.Count || i2 + c > typeArray2.items.Count)
                 return false;
-            while (i1 < num)
+            while (i1 < end)
             {
                 if ((object)typeArray2.items[i2] != (object)typeArray1.items[i1])
                     return false;
@@ -204,10 +204,10 @@ namespace Pelnorex
             // comparison is skipped.
             if (this.TypeArrayID == typeArray.TypeArrayID)
                 return true;
-            int count1 = this.items.Count;
-            if (count1 != typeArray.items.Count)
+            int count = this.items.Count;
+            if (count != typeArray.items.Count)
                 return false;
-            for (int index = 0; index < count1; ++index)
+            for (int index = 0; index < count; ++index)
             {
                 if ((object)this.items[index] != (object)typeArray.items[index])
                     return false;
@@ -223,17 +223,17 @@ namespace Pelnorex
 
         internal int CalcHashCode()
         {
-            int num = 0;
+            int hash = 0;
             if (this.items != null)
             {
-                foreach (TYPESYM obj in this.items)
+                foreach (TYPESYM sym in this.items)
                 {
                     // XOR makes the hash ignore order, which stays consistent with Equals because
                     // equal arrays hash the same. Null slots are skipped.
-                    if (obj != null)
-                        num ^= obj.GetHashCode();
+                    if (sym != null)
+                        hash ^= sym.GetHashCode();
                 }
-                this.hashCode = num & int.MaxValue;
+                this.hashCode = hash & int.MaxValue;
             }
             return this.hashCode;
         }
