@@ -289,7 +289,7 @@ internal class CSTOKEN : POSDATA
       if (this.TokenID == TOKENID.VSLITERAL) return VSLiteral.PosEnd;
       if (this.TokenID == TOKENID.DOCCOMMENT || this.TokenID == TOKENID.MLDOCCOMMENT) return DocLiteral.PosEnd;
 
-      POSDATA pd = new POSDATA((POSDATA)this);
+      POSDATA pd = new POSDATA(this);
       // Single-line tokens hold no end position, so a copy of the start is moved right by the
       // source width, e.g. "abc" at (2,5) stops at (2,8).
       pd.CharIndex += SourceLength();

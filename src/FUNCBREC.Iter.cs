@@ -106,7 +106,7 @@ namespace Pelnorex
             {
                 if (methSym.ParameterTypes[i].IsPARAMMODSYM || methSym.ParameterTypes[i].IsUnsafe())
                 {
-                    compiler.Error(methInfo.ParameterInfos.Count > i ? (BASENODE)methInfo.ParameterInfos[i].ParameterNode : methSym.ParseTreeNode,
+                    compiler.Error(methInfo.ParameterInfos.Count > i ? methInfo.ParameterInfos[i].ParameterNode : methSym.ParseTreeNode,
                         methSym.ParameterTypes[i].IsPARAMMODSYM ? CSCERRID.ERR_BadIteratorArgType : CSCERRID.ERR_UnsafeIteratorArgType);
                 }
             }

@@ -437,7 +437,7 @@ namespace Pelnorex
             {
                 ca = Convert(a, e, ConvFlags.NoError, tree);
                 cb = Convert(b, e, ConvFlags.NoError, tree);
-                resultType = IsCompare(kind) ? (TYPESYM)PT(PREDEFTYPE.BOOL) : kind == EXPRKIND.SUB ? u : e;
+                resultType = IsCompare(kind) ? PT(PREDEFTYPE.BOOL) : kind == EXPRKIND.SUB ? u : e;
             }
             else if (kind == EXPRKIND.ADD || kind == EXPRKIND.SUB)
             {

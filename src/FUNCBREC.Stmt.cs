@@ -1213,7 +1213,7 @@ namespace Pelnorex
         {
             EXPRHANDLER handler = New<EXPRHANDLER>(EXPRKIND.HANDLER, node, null);
             AGGTYPESYM exception = PT(PREDEFTYPE.EXCEPTION);
-            TYPESYM type = node.TypeNode == null ? (TYPESYM)PT(PREDEFTYPE.OBJECT) : BindType(node.TypeNode as TYPEBASENODE);
+            TYPESYM type = node.TypeNode == null ? PT(PREDEFTYPE.OBJECT) : BindType(node.TypeNode as TYPEBASENODE);
             if (node.TypeNode != null && !type.IsERRORSYM && !compiler.IsBaseType(type, exception))
             {
                 compiler.Error(node.TypeNode, CSCERRID.ERR_BadExceptionType);

@@ -82,7 +82,7 @@ namespace Pelnorex
         internal AGGSYM GetNakedAgg(bool stripNub)
         {
             TYPESYM nakedType = this.GetNakedType(stripNub);
-            return nakedType.IsAGGTYPESYM ? ((AGGTYPESYM)nakedType).GetAggregate() : (AGGSYM)null;
+            return nakedType.IsAGGTYPESYM ? ((AGGTYPESYM)nakedType).GetAggregate() : null;
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Pelnorex
 
         internal bool IsClassType() => this.IsAGGTYPESYM && this.GetAggregate().IsClass;
 
-        internal AGGTYPESYM UnderlyingEnumType() => !this.IsEnumType() ? (AGGTYPESYM)null : this.GetAggregate().UnderlyingTypeSym;
+        internal AGGTYPESYM UnderlyingEnumType() => !this.IsEnumType() ? null : this.GetAggregate().UnderlyingTypeSym;
 
         internal bool IsUnsigned()
         {

@@ -98,7 +98,7 @@ namespace Pelnorex
         {
             if (typeArray == null || typeArray.items == null)
                 return;
-            this.items.AddRange((IEnumerable<TYPESYM>)typeArray.items);
+            this.items.AddRange(typeArray.items);
         }
 
         internal void Add(IEnumerable<TYPESYM> syms)
@@ -112,7 +112,7 @@ namespace Pelnorex
         {
             if (syms == null)
                 return;
-            this.items.AddRange((IEnumerable<TYPESYM>)syms);
+            this.items.AddRange(syms);
         }
 
         internal TYVARSYM ItemAsTYVARSYM(int i) => this.items != null && i >= 0 && i < this.items.Count ? this.items[i] as TYVARSYM : null;
@@ -125,7 +125,7 @@ namespace Pelnorex
         {
             try
             {
-                dest.AddRange((IEnumerable<TYPESYM>)new List<TYPESYM>((IEnumerable<TYPESYM>)this.items.GetRange(i, c)));
+                dest.AddRange(new List<TYPESYM>(this.items.GetRange(i, c)));
             }
             catch (ArgumentException)
             {
@@ -168,7 +168,7 @@ namespace Pelnorex
                 return false;
             while (i1 < end)
             {
-                if ((object)typeArray2.items[i2] != (object)typeArray1.items[i1])
+                if (typeArray2.items[i2] != typeArray1.items[i1])
                     return false;
                 ++i1;
                 ++i2;
@@ -185,7 +185,7 @@ namespace Pelnorex
         {
             for (int index = 0; index < this.items.Count; ++index)
             {
-                if ((object)type == (object)this.items[index])
+                if (type == this.items[index])
                     return index;
             }
             return -1;
@@ -195,7 +195,7 @@ namespace Pelnorex
 
         public override bool Equals(object obj)
         {
-            if ((object)this == obj)
+            if (this == obj)
                 return true;
             TypeArray typeArray = obj as TypeArray;
             if (typeArray == null || this.items == null || typeArray.items == null)
@@ -209,7 +209,7 @@ namespace Pelnorex
                 return false;
             for (int index = 0; index < count; ++index)
             {
-                if ((object)this.items[index] != (object)typeArray.items[index])
+                if (this.items[index] != typeArray.items[index])
                     return false;
             }
             return true;
@@ -260,7 +260,7 @@ namespace Pelnorex
 
         internal bool GetSubArray(int start, int count, out TYPESYM[] symArray)
         {
-            symArray = (TYPESYM[])null;
+            symArray = null;
             // A zero count with a valid start succeeds and yields an empty array.
             if (start < 0 || count < 0 || start + count > this.items.Count)
                 return false;
