@@ -233,7 +233,7 @@ internal class CSTOKEN : POSDATA
   /// <summary>
   /// This reads bit 2 of the same storage as TokenFlags.
   /// </summary>
-  internal bool IsUnterminated { get { return (UserBits & 2) != 0; } } // strings, char literals and comments - valid or invalid - only
+  internal bool IsUnterminated { get { return (UserBits & (int)TOKFLAGS.UNTERMINATED) != 0; } } // strings, char literals and comments - valid or invalid - only
 
   internal bool IsComment { get { return UserByte == (int)TOKENID.SLCOMMENT || UserByte == (int)TOKENID.MLCOMMENT || UserByte == (int)TOKENID.DOCCOMMENT || UserByte == (int)TOKENID.MLDOCCOMMENT; } }
 
