@@ -859,10 +859,9 @@ namespace Pelnorex
             {
                 ulong p = (ulong)x, q = y is int ? unchecked((ulong)(int)y) : (ulong)y;
                 int s = (int)(q & 63);
-                ulong v = kind == EXPRKIND.ADD ? unchecked(p + q) : kind == EXPRKIND.SUB ? unchecked(p - q) : kind == EXPRKIND.MUL ? unchecked(p * q)
+                return kind == EXPRKIND.ADD ? unchecked(p + q) : kind == EXPRKIND.SUB ? unchecked(p - q) : kind == EXPRKIND.MUL ? unchecked(p * q)
                     : kind == EXPRKIND.DIV ? p / q : kind == EXPRKIND.MOD ? p % q : kind == EXPRKIND.BITAND ? p & q : kind == EXPRKIND.BITOR ? p | q
                     : kind == EXPRKIND.BITXOR ? p ^ q : kind == EXPRKIND.LSHIFT ? p << s : p >> s;
-                return v;
             }
             long lp = System.Convert.ToInt64(x), lq = System.Convert.ToInt64(y);
             long w;
