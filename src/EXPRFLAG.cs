@@ -1,7 +1,7 @@
 namespace Pelnorex
 {
     /// <summary>
-    /// Flags of bound nodes. Some are reused with a kind-specific meaning (see EXPR-CONTRACT.md):
+    /// Flags of bound nodes. Some are reused with a kind-specific meaning:
     /// LITERALCONST marks a try/finally TRY and a yield RETURN, INDEXER a SWITCH with a default
     /// label, CTOR a GOTO/RETURN that leaves a try or catch (and a LABEL that is jumped to);
     /// LITERALCONST also marks a CAST written in the source.

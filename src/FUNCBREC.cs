@@ -5,8 +5,8 @@ namespace Pelnorex
 {
     /// <summary>
     /// Binds method bodies, field initializers and constant expressions into the EXPR trees
-    /// that ILGENREC reads. The class is split over the
-    /// FUNCBREC.*.cs files: lookup, statements, expressions, operators, conversions, calls, flow.
+    /// that ILGENREC reads. The class is split over the FUNCBREC.*.cs files: lookup,
+    /// statements, expressions, operators, conversions, calls, flow.
     /// </summary>
     internal partial class FUNCBREC
     {

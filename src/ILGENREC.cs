@@ -8,8 +8,8 @@ using static System.Reflection.Emit.OpCodes;
 namespace Pelnorex
 {
     /// <summary>
-    /// Generates the IL of a bound method body (the trees of /work/tools/EXPR-CONTRACT.md) through
-    /// the ILGenerator of the method's MethodBuilder or ConstructorBuilder.
+    /// Generates the IL of a bound method body (the EXPR trees that FUNCBREC builds) through the
+    /// ILGenerator of the method's MethodBuilder or ConstructorBuilder.
     /// </summary>
     internal class ILGENREC
     {
