@@ -64,7 +64,7 @@ namespace Pelnorex
         internal NAMENODE AsANYNAME { get { return this as NAMENODE; } }
         internal PROPERTYNODE AsANYPROPERTY { get { return this as PROPERTYNODE; } }
         internal TYPEBASENODE AsTYPEBASE { get { return this as TYPEBASENODE; } }
-        internal FIELDNODE asANYFIELD() { return this as FIELDNODE; }
+        internal FIELDNODE AsANYFIELD() { return this as FIELDNODE; }
         internal LOOPSTMTNODE AsDO { get { return As<LOOPSTMTNODE>(NODEKIND.DO); } }
         internal BINOPNODE AsDOT { get { return As<BINOPNODE>(NODEKIND.DOT); } }
         internal BINOPNODE AsLIST { get { return As<BINOPNODE>(NODEKIND.LIST); } }

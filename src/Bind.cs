@@ -1027,7 +1027,7 @@ namespace Pelnorex
             SCOPESYM scopeSym = blockExpr.ScopeSym;
             while (scopeSym == null)
             {
-                blockExpr = blockExpr.OwingBlockExpr;
+                blockExpr = blockExpr.OwningBlockExpr;
                 scopeSym = blockExpr.ScopeSym;
             }
             for (SCOPESYM s = scopeSym; s != null; s = s.ParentSym as SCOPESYM)

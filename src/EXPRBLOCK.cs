@@ -6,7 +6,7 @@ namespace Pelnorex
     internal class EXPRBLOCK : EXPRSTMT
     {
         internal EXPRSTMT StatementsExpr;
-        internal EXPRBLOCK OwingBlockExpr;
+        internal EXPRBLOCK OwningBlockExpr;
         internal SCOPESYM ScopeSym;
 
         internal BitSet ExitBitSet = new BitSet(); 

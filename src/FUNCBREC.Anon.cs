@@ -205,7 +205,7 @@ namespace Pelnorex
             }
             EXPRBLOCK block = New<EXPRBLOCK>(EXPRKIND.BLOCK, node, null);
             block.ScopeSym = paramScope;
-            block.OwingBlockExpr = savedBlock;
+            block.OwningBlockExpr = savedBlock;
             curBlock = block;
             StmtList list = new StmtList();
             int errorCount = compiler.ErrorCount();

@@ -10,7 +10,7 @@ namespace Pelnorex
         private EXPRBLOCK OpenBlock(BASENODE tree, SCOPEFLAGS flags)
         {
             EXPRBLOCK block = New<EXPRBLOCK>(EXPRKIND.BLOCK, tree, null);
-            block.OwingBlockExpr = curBlock;
+            block.OwningBlockExpr = curBlock;
             block.ScopeSym = NewScope(tree, flags);
             curBlock = block;
             curScope = block.ScopeSym;
@@ -20,7 +20,7 @@ namespace Pelnorex
         private EXPRBLOCK CloseBlock(EXPRBLOCK block, StmtList list)
         {
             block.StatementsExpr = list.First;
-            curBlock = block.OwingBlockExpr;
+            curBlock = block.OwningBlockExpr;
             curScope = block.ScopeSym.ParentSym as SCOPESYM;
             return block;
         }

@@ -252,7 +252,7 @@ namespace Pelnorex
                         tmpnode = tmpnode.ParentNode;
                     }
 
-                    return tmpnode.asANYFIELD().AttributesNode;
+                    return tmpnode.AsANYFIELD().AttributesNode;
 
                 default:
                     return null;
