@@ -2365,12 +2365,6 @@ namespace Pelnorex
         }
 
         /// <summary>
-        /// Check whether the filename is one of the built-in references and try to locate the 
-        /// metadata file using the companion assembly.
-        /// </summary>
-        /// <param name="fileName">Must never be null.</param>
-        /// <param name="fileInfo">Can be null.</param>
-        /// <summary>
         /// Loads a framework assembly by name: Mono's copies of these hold no public types, and a
         /// typeof of a type they lack would stop FindSpecialMetadataFile from compiling at run time.
         /// </summary>
@@ -2379,6 +2373,12 @@ namespace Pelnorex
             return Assembly.Load(name + ", Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
         }
 
+        /// <summary>
+        /// Check whether the filename is one of the built-in references and try to locate the 
+        /// metadata file using the companion assembly.
+        /// </summary>
+        /// <param name="fileName">Must never be null.</param>
+        /// <param name="fileInfo">Can be null.</param>
         private bool FindSpecialMetadataFile(string fileName, out FileInfo fileInfo)
         {
             // Maps a known framework file name to the location of an assembly already loaded in
