@@ -90,8 +90,8 @@ namespace Pelnorex
 
         internal List<SYM> AbstractMethodSymList;
 
-        // If we are a delegate, the Invoke method. If this is a multicast delegate with others this
-        // will be the first invoke method. Linked to others via nextDelegate.
+        // The first user-defined conversion operator; the others are linked through
+        // METHSYM.NextConvertMethSym.
         internal METHSYM FirstConversionMethSym;
         // Tells what kind of element this attribute class is targeted to attach to. This is set
         // and used for definition time checking of entities. This is only valid for attribute classes

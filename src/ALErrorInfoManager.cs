@@ -189,7 +189,7 @@ namespace Pelnorex
 			ErrorInfoDic.Add(ALERRID.ERR_ParentNotAnAssembly,
                 new BCErrorInfoManager<ALERRID>.ERRORINFO(ALERRID.ERR_ParentNotAnAssembly,
                     1052, 0, ResNo.ALSTR_ParentNotAnAssembly));  
-			// Codes 1053 and 1056 use the same message resource as 1054 below. The same text is
+			// Code 1053 uses the same message resource as 1054 below. The same text is
 			// shown once as a warning and once as an error. Editing that resource changes both
 			// diagnostics.
 			ErrorInfoDic.Add(ALERRID.WRN_InvalidVersionString,

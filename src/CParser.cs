@@ -6,7 +6,8 @@ namespace Pelnorex
 {
     // The C# 3 parser: reads the tokens of a LEXDATA and builds the tree of nodes.cs, method bodies
     // included. Parts: CParser.cs (tokens, errors, nodes), CParser.Decl.cs (declarations),
-    // CParser.Stmt.cs (statements), CParser.Expr.cs (expressions, types, lambdas, queries).
+    // CParser.Member.cs (members), CParser.Type.cs (names and types), CParser.Stmt.cs (statements),
+    // CParser.Expr.cs (expressions, lambdas), CParser.Query.cs (query expressions).
     internal abstract partial class CParser
     {
         protected readonly CNameManager NameManager;

@@ -10,7 +10,7 @@ namespace Pelnorex
         //or a statement expression (catch filter or fault)
         internal EXPRSTMT HandlersExpr;
 
-        //FTryFinallyBlocked: Does the finally of a try/fault actually block
+        //IsFinallyBlocked: Does the finally of a try/fault actually block
         internal bool IsFinallyBlocked()
         {
             // The flag is reused here as a marker; without it the finally is never seen as
